@@ -1,0 +1,91 @@
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Annotations;
+
+/// <summary>
+/// Represents collection of rich content instances.
+/// </summary>
+public class PdfRichMediaInstanceCollection : Collection<PdfRichMediaInstance>
+{
+	private readonly PdfRichMediaConfiguration configuration;
+	internal PdfRichMediaInstanceCollection(PdfRichMediaConfiguration configuration, PdfRichMediaAssetCollection assets)
+	{
+		this.configuration = configuration;
+		// Same rules as the configuration collection: a missing /Instances array is created, and
+		// entries that are not dictionaries are skipped.
+		PdfCosArray instances = configuration.ToggleControl["/Instances"] as PdfCosArray;
+		if (instances == null)
+		{
+			instances = new PdfCosArray();
+			configuration.ToggleControl["/Instances"] = instances;
+		}
+		int itemIndex = 0;
+		for (int i = 0; i < instances.Length; i++)
+		{
+			if (instances[i] is PdfCosDictionary dictionary)
+			{
+				PdfRichMediaInstance inst = new PdfRichMediaInstance(dictionary, assets);
+				base.InsertItem(itemIndex, inst);
+				itemIndex++;
+			}
+		}
+	}
+
+
+
+	/// <inheritdoc />
+	protected override void InsertItem(int index, PdfRichMediaInstance newItem)
+	{
+		if (IndexOf(newItem) == -1)
+		{
+			PdfCosArray instances = configuration.ToggleControl["/Instances"] as PdfCosArray;
+			if (instances == null)
+			{
+				instances = new PdfCosArray();
+				configuration.ToggleControl["/Instances"] = instances;
+			}
+			base.InsertItem(index, newItem);
+			// The item is always appended to the array, so its array position can differ from the
+			// requested index.
+			instances.Add(newItem.InsertServer);
+		}
+	}
+
+
+
+	/// <inheritdoc />
+	protected override void SetItem(int index, PdfRichMediaInstance newItem)
+	{
+		PdfRichMediaInstance oldItem = Items[index];
+		base.SetItem(index, newItem);
+		PdfCosArray instances = configuration.ToggleControl["/Instances"] as PdfCosArray;
+		if (instances == null)
+		{
+			instances = new PdfCosArray();
+			configuration.ToggleControl["/Instances"] = instances;
+		}
+		instances[index] = newItem.InsertServer;
+	}
+
+
+
+	/// <inheritdoc />
+	protected override void RemoveItem(int index)
+	{
+		PdfRichMediaInstance oldItem = Items[index];
+		base.RemoveItem(index);
+		PdfCosArray instances = configuration.ToggleControl["/Instances"] as PdfCosArray;
+		// This assumes /Instances exists. ClearItems sets it to null until the next insert.
+		instances.RemoveAt(index);
+	}
+
+
+
+	/// <inheritdoc />
+	protected override void ClearItems()
+	{
+		configuration.ToggleControl["/Instances"] = null;
+		base.ClearItems();
+	}
+}

@@ -1,0 +1,299 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// Represents annotation that defines a media clip and an associated playback environment.
+    /// </summary>
+    public class PdfScreenAnnotation : PdfAnnotation
+    {
+        private SolutionInvoker urlLength;
+        private PdfFormXObject dataAvailable;
+
+        /// <summary>
+        /// Initializes a new instance of PdfScreenAnnotation.
+        /// </summary>
+        public PdfScreenAnnotation()
+		{
+			this.AttachOutline[PdfNames.Subtype] = PdfNames.Screen;
+			this.annotationType = PdfAnnotationType.Screen;
+			this.urlLength = new SolutionInvoker();
+			// The action holds a back reference to this annotation; the nested settings chain is
+			// built in full so the media properties never meet a null link.
+			this.urlLength.BuildResource = this;
+			this.urlLength.PrintCondition = new MethodSettings();
+			this.urlLength.PrintCondition.OrderActivity = new FileSettings();
+			this.urlLength.PrintCondition.OrderActivity.ReplaceEditor = new MethodService();
+			this.urlLength.PrintCondition.OrderActivity.ReplaceEditor.ReplaceEditor = new AspectList();
+			this.urlLength.PrintCondition.OrderActivity.ReplaceEditor.ReplaceEditor.InsertServer = new AssemblyInvoker();
+			// The action dictionary is stored at /A from creation, so a new screen annotation
+			// always carries one.
+			this.AttachOutline[PdfNames.A] = this.urlLength.CosAction;
+		}
+
+	    internal PdfScreenAnnotation(PdfCosDictionary activeContainer) : base(activeContainer)
+		{
+			var cosdt = activeContainer[PdfNames.A] as PdfCosDictionary;
+			if (cosdt != null)
+			{
+				// Loaded annotations without an /A dictionary keep a null action, and the media
+				// properties then return defaults and ignore writes.
+				this.urlLength = new SolutionInvoker(cosdt);
+				this.urlLength.BuildResource = this;
+			}
+			var cosdt2 = activeContainer[PdfNames.MK] as PdfCosDictionary;
+			if (cosdt2 != null)
+			{
+				var stm = cosdt2[PdfNames.I] as PdfCosStream;
+				if (stm != null)
+				{
+					this.dataAvailable = new PdfFormXObject(stm);
+				}
+			}
+			if (this.appearance != null)
+			{
+				// An existing appearance read from the file is kept, so later rebuilds only
+				// refresh its matrix rather than redrawing it.
+				this.isStandardAppearance = false;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets a text string containing a short descriptive title for the annotation.
+		/// </summary>
+		public string Title
+		{
+			get
+			{
+			    // A missing /T reads as an empty string, not null.
+			    return this.AttachOutline.HideConfig("/T", "");
+			}
+			set
+			{
+				if(value != null)
+				{
+					this.AttachOutline[PdfNames.T] = new PdfCosString(value);
+				}
+				else
+				{
+					this.AttachOutline[PdfNames.T] = null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or set actual movie file to play.
+		/// </summary>
+		public byte[] MoviePayload
+		{
+			get
+			{
+				byte[] stream = null;
+				if (this.urlLength != null)
+				{
+					stream = this.urlLength.PrintCondition.OrderActivity.ReplaceEditor.ReplaceEditor.InsertServer.ToggleControl;
+				}
+				return stream;
+			}
+			set
+			{
+				if (value == null)
+				{
+					throw new System.ArgumentNullException("MoviePayload", "MoviePayload cannot be null.");
+				}
+				if (this.urlLength != null)
+				{
+					this.urlLength.PrintCondition.OrderActivity.ReplaceEditor.ReplaceEditor.InsertServer.ToggleControl = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets a mimetype describing the type of movie to play.
+		/// </summary>
+		public string MimeType
+		{
+			get
+			{
+				string mimeType = null;
+				if (this.urlLength != null)
+				{
+					mimeType = this.urlLength.PrintCondition.OrderActivity.ReplaceEditor.ReplaceEditor.InsertServer.InsertServer;
+				}
+				return mimeType;
+			}
+			set
+			{
+				if (string.IsNullOrEmpty(value))
+				{
+					throw new System.ArgumentNullException("MimeType", "MimeType cannot be null or empty.");
+				}
+				if (this.urlLength != null)
+				{
+					// The media type is written to two places in the settings chain so both stay
+					// equal.
+					this.urlLength.PrintCondition.OrderActivity.OrderActivity = value;
+					this.urlLength.PrintCondition.OrderActivity.ReplaceEditor.ReplaceEditor.InsertServer.InsertServer = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets a form XObject defining the visual appearance.
+		/// </summary>
+		public PdfFormXObject Placeholder
+		{
+			get { return this.dataAvailable; }
+			set
+			{
+				if (!ReferenceEquals(this.dataAvailable, value))
+				{
+					this.dataAvailable = value;
+					if (this.dataAvailable != null)
+					{
+						var cosdt = this.AttachOutline[PdfNames.MK] as PdfCosDictionary;
+						if (cosdt == null)
+						{
+							cosdt = new PdfCosDictionary();
+							AttachOutline[PdfNames.MK] = cosdt;
+						}
+						cosdt[PdfNames.I] = this.dataAvailable.ContentStreamContainer;
+					}
+					else
+					{
+						var cosdt = this.AttachOutline[PdfNames.MK] as PdfCosDictionary;
+						if (cosdt != null)
+						{
+							cosdt[PdfNames.I] = null;
+							// The /MK dictionary is removed once empty so no bare entry is left
+							// behind.
+							if (cosdt.Count == 0)
+							{
+								AttachOutline[PdfNames.MK] = null;
+							}
+						}
+					}
+					// Choosing a new placeholder switches to a generated appearance, replacing any
+					// appearance read from the file.
+					this.isStandardAppearance = true;
+					this.LoadIcon();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets whether to Show or not movie player user interface if valid (not present in PDF 1.4).
+		/// </summary>
+		public bool ShowMoviePlayerUserInterface
+		{
+			get
+			{
+				bool stream = false;
+				if (this.urlLength != null)
+				{
+					stream = this.urlLength.PrintCondition.ReplaceEditor;
+				}
+				return stream;
+			}
+			set
+			{
+				if (this.urlLength != null)
+				{
+					this.urlLength.PrintCondition.ReplaceEditor = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the maximum duration a movie should be played back; value -1 indicate that the movie should be played until the playback operation is terminated. Recommended minimum value is 5 seconds.
+		/// </summary>
+		public double Duration
+		{
+			get
+			{
+				// Returns -1, meaning play until stopped, when there is no action.
+				double stream = -1;
+				if (this.urlLength != null)
+				{
+					stream = this.urlLength.PrintCondition.LoadPane;
+				}
+				return stream;
+			}
+			set
+			{
+				if (this.urlLength != null)
+				{
+					this.urlLength.PrintCondition.LoadPane = value;
+				}
+			}
+		}
+
+	    internal override void LoadIcon()
+		{
+			if(this.isStandardAppearance)
+			{
+				if (this.dataAvailable != null)
+				{
+					double width = 0;
+					double height = 0;
+					// The size comes from the rectangle first, then the visual rectangle, else 0
+					// by 0; the placeholder is stretched to fill it.
+					if(this.DeleteActivator != null)
+					{
+						width = this.DeleteActivator.Width;
+						height = this.DeleteActivator.Height;
+					}
+					else if(this.VisualRectangle != null)
+					{
+						 width = this.VisualRectangle.Width;
+						 height = this.VisualRectangle.Height;
+					}
+					var appearance = new PdfAnnotationAppearance(width, height);
+					appearance.Graphics.DrawFormXObject(this.dataAvailable, 0, 0, appearance.Width, appearance.Height);
+					this.NormalAppearance = appearance;
+				}
+				else
+				{
+					this.NormalAppearance = null;
+				}
+			}
+			else
+			{
+				var matrix = this.SaveTemplate();
+				this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
+			}
+		}
+
+        public string MovieFile
+        {
+            get
+            {
+                var activeContainer = "";
+                if (this.urlLength != null)
+                {
+                    activeContainer = this.urlLength.PrintCondition.OrderActivity.ReplaceEditor.InsertServer;
+                }
+                return activeContainer;
+            }
+            set
+            {
+                if (string.IsNullOrEmpty(value))
+                {
+                    throw new System.ArgumentNullException("MovieFile", "MovieFile cannot be null or empty.");
+                }
+                if (this.urlLength != null)
+                {
+                    var fileName = value;
+                    // The file name is written to three places in the settings chain so all of
+                    // them stay the same.
+                    this.urlLength.PrintCondition.OrderActivity.ReplaceEditor.InsertServer = fileName;
+                    this.urlLength.PrintCondition.InsertServer = fileName;
+                    this.urlLength.PrintCondition.OrderActivity.InsertServer = fileName;
+                }
+            }
+        }
+    }
+}

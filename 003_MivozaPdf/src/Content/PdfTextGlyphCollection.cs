@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace Mivoza.Pdf.Content
+{
+    public sealed class PdfTextGlyphCollection : ReadOnlyCollection<PdfTextGlyph>
+    {
+        internal PdfTextGlyphCollection(IList<PdfTextGlyph> fragments)
+            : base(fragments)
+        {
+        }
+
+        internal void PublishFunction(int index, PdfTextGlyph item)
+        {
+            this.Items.Insert(index, item);
+        }
+
+        internal void UpdateProject(int index)
+        {
+            this.Items.RemoveAt(index);
+        }
+    }
+}

@@ -1,0 +1,455 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Text;
+using System.Globalization;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+    /// <summary>
+    /// In-memory PDF array that tracks a modified flag and can write itself, copy itself deeply and
+    /// compare element by element.
+    /// </summary>
+    [CLSCompliant(false)]
+    public class PdfCosArray : PdfCosObject
+    {
+        // indicates if array was modified.
+        private bool addressCount;
+
+        //internal container for array elements.
+        private List<PdfCosObject> nodeAvailable;
+
+        public PdfCosArray()
+            : this(new List<PdfCosObject>())
+        {
+        }
+
+        /// <summary>
+        /// The given list is used as the backing store as it stands, so later changes to it show up
+        /// in this array.
+        /// </summary>
+        internal PdfCosArray(List<PdfCosObject> activeContainer)
+        {
+            if (activeContainer == null) throw new ArgumentNullException("Items cannot be null");
+            this.nodeAvailable = activeContainer;
+            // A new array starts out marked as modified.
+            this.addressCount = true;
+
+            this.activeContainer = PdfCosObjectType.Array;
+        }
+
+        /// <summary>
+        /// Each value becomes a PdfCosNumber, in order; an empty input gives an empty array.
+        /// </summary>
+        internal PdfCosArray(double[] activeContainer)
+            : this()
+        {
+            if (activeContainer == null) throw new ArgumentNullException("Items cannot be null");
+
+            for (int i = 0; i < activeContainer.Length; ++i)
+            {
+                nodeAvailable.Add(new PdfCosNumber(activeContainer[i]));
+            }
+
+        }
+
+        internal PdfCosArray(int[] activeContainer)
+            : this()
+        {
+            if (activeContainer == null) throw new ArgumentNullException("Items cannot be null");
+
+            for (int i = 0; i < activeContainer.Length; ++i)
+            {
+                nodeAvailable.Add(new PdfCosNumber(activeContainer[i]));
+            }
+        }
+
+        /// <summary>
+        /// Reads true if this array is flagged, or if any nested dictionary or array directly
+        /// inside it reports itself modified, searched recursively. Setting it changes only this
+        /// array's own flag, not its children.
+        /// </summary>
+        internal bool SaveMenuItem
+        {
+            [DebuggerStepThrough()]
+            get
+            {
+                if (addressCount)
+                {
+                    return addressCount;
+                }
+
+                for (int i = 0; i < nodeAvailable.Count; ++i)
+                {
+                    PdfCosDictionary activeSession = nodeAvailable[i] as PdfCosDictionary;
+                    // The Type check is needed because other container types may also cast to
+                    // PdfCosDictionary.
+                    if (activeSession != null && activeSession.Type == PdfCosObjectType.Dictionary)
+                    {
+                        if (activeSession.SaveMenuItem)
+                        {
+                            return activeSession.SaveMenuItem;
+                        }
+                    }
+                    else
+                    {
+                        PdfCosArray nodeResource = nodeAvailable[i] as PdfCosArray;
+                        if (nodeResource != null)
+                        {
+                            if (nodeResource.SaveMenuItem)
+                            {
+                                return nodeResource.SaveMenuItem;
+                            }
+                        }
+                    }
+                }
+
+                return false;
+            }
+            [DebuggerStepThrough()]
+            set
+            {
+                addressCount = value;
+            }
+        }
+
+        /// <summary>
+        /// Sets the modified flag on this array and on every nested dictionary and array,
+        /// recursively.
+        /// </summary>
+        internal void JoinOutline(bool activeContainer)
+        {
+            addressCount = activeContainer;
+
+            for (int i = 0; i < nodeAvailable.Count; ++i)
+            {
+                PdfCosDictionary activeSession = nodeAvailable[i] as PdfCosDictionary;
+                if (activeSession != null)
+                {
+                    activeSession.JoinOutline(activeContainer);
+                }
+                else
+                {
+                    PdfCosArray nodeResource = nodeAvailable[i] as PdfCosArray;
+                    if (nodeResource != null)
+                    {
+                        nodeResource.JoinOutline(activeContainer);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the length of the array.
+        /// </summary>
+        public int Length
+        {
+            [DebuggerStepThrough()]
+            get
+            {
+                return nodeAvailable.Count;
+            }
+        }
+
+        /// <summary>
+        /// Out-of-range indexes throw rather than being clamped. Setting an element marks the array
+        /// modified.
+        /// </summary>
+        public PdfCosObject this[int index]
+        {
+            [DebuggerStepThrough()]
+            get
+            {
+                if (index < 0 || index >= nodeAvailable.Count)
+                {
+                    throw new ArgumentOutOfRangeException("index");
+                }
+
+                return nodeAvailable[index];
+            }
+            [DebuggerStepThrough()]
+            set
+            {
+                if (index < 0 || index >= nodeAvailable.Count)
+                {
+                    throw new ArgumentOutOfRangeException("index");
+                }
+
+                nodeAvailable[index] = value;
+                addressCount = true;
+            }
+        }
+
+        /// <summary>
+        /// Add item to the array.
+        /// </summary>
+        public void Add(PdfCosObject item)
+        {
+            // Nulls are rejected so that writing, copying and comparing never meet a null element.
+            if (item == null)
+            {
+                throw new ArgumentNullException("item", "item cannot be null.");
+            }
+
+            nodeAvailable.Add(item);
+            addressCount = true;
+        }
+
+        /// <summary>
+        /// Insert item into the array.
+        ///</summary>
+        public void Insert(int index, PdfCosObject item)
+        {
+            if (item == null)
+            {
+                throw new ArgumentNullException("item", "item cannot be null.");
+            }
+
+            // List.Insert accepts an index equal to Length and appends there; an index past that
+            // throws.
+            nodeAvailable.Insert(index, item);
+            addressCount = true;
+        }
+
+        //Removes all items from the array.
+        public void Clear()
+        {
+            // This does not mark the array modified, unlike the other mutators.
+            nodeAvailable.Clear();
+        }
+
+        //Removes the item at the given index from the array.
+        public void RemoveAt(int index)
+        {
+            if (index < 0 || index >= nodeAvailable.Count)
+            {
+                throw new ArgumentOutOfRangeException("index");
+            }
+
+            nodeAvailable.RemoveAt(index);
+            addressCount = true;
+        }
+
+        /// <summary>
+        /// Marks the array modified even when obj is not found and nothing is removed.
+        /// </summary>
+        public void Remove(PdfCosObject obj)
+        {
+            nodeAvailable.Remove(obj);
+            addressCount = true;
+        }
+
+        public int IndexOf(PdfCosObject obj)
+        {
+            return nodeAvailable.IndexOf(obj);
+        }
+
+        //returns item at index.
+        internal PdfCosObject ListActivator(int activeContainer)
+        {
+            if (activeContainer < 0 || activeContainer >= nodeAvailable.Count)
+            {
+                throw new ArgumentOutOfRangeException("index");
+            }
+
+            return nodeAvailable[activeContainer];
+        }
+
+        /// <summary>
+        /// A non-number element reads as 0 instead of throwing; an out-of-range index still throws.
+        /// </summary>
+        public double GetElementAsNumber(int index)
+        {
+            PdfCosNumber activeSession = ListActivator(index) as PdfCosNumber;
+            if (activeSession == null)
+            {
+                return 0;
+            }
+
+            return activeSession.Value;
+        }
+
+        internal int DeleteActivator(int activeContainer)
+        {
+            PdfCosNumber activeSession = ListActivator(activeContainer) as PdfCosNumber;
+            if (activeSession == null)
+            {
+                return 0;
+            }
+
+            // The cast truncates toward zero, so 2.9 gives 2 and -2.9 gives -2.
+            return (int)activeSession.Value;
+        }
+
+        /// <summary>
+        /// Returns the element's PDF text form, so a name comes back as "/Name" and a byte string
+        /// as "&lt;...&gt;".
+        /// </summary>
+        public string GetElementAsString(int index)
+        {
+            PdfCosObject activeSession = (PdfCosObject)this.ListActivator(index);
+            if (activeSession != null)
+            {
+                return activeSession.ToString();
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A non-boolean element reads as false.
+        /// </summary>
+        public bool GetElementAsBool(int index)
+        {
+            PdfCosBoolean activeSession = ListActivator(index) as PdfCosBoolean;
+            if (activeSession == null)
+            {
+                return false;
+            }
+
+            return activeSession.Value;
+        }
+
+        //Converts array contents to the array of integers.
+        internal int[] ConnectNode()
+        {
+            int[] activeContainer = new int[nodeAvailable.Count];
+
+            for (int i = 0; i < activeContainer.Length; ++i)
+            {
+                PdfCosNumber activeSession = nodeAvailable[i] as PdfCosNumber;
+                activeContainer[i] = (int)activeSession.Value;
+            }
+
+            return activeContainer;
+        }
+
+        internal double[] LoadIcon()
+        {
+            double[] activeContainer = new double[nodeAvailable.Count];
+
+            // Non-number elements are left as 0 in the result instead of throwing.
+            for (int i = 0; i < activeContainer.Length; ++i)
+            {
+                PdfCosNumber activeSession = nodeAvailable[i] as PdfCosNumber;
+                if (activeSession != null)
+                {
+                    activeContainer[i] = activeSession.Value;
+                }
+            }
+
+            return activeContainer;
+        }
+
+        /// <summary>
+        /// Elements that are dictionary containers are written as indirect references ("n 0 R") by
+        /// object number instead of inline, so each such object is written once elsewhere.
+        /// </summary>
+        internal override void ListAction(DriveDesigner activeContainer, long node)
+        {
+            activeContainer.UncheckDisk.InsertServer("[");
+
+            for (int i = 0; i < nodeAvailable.Count; ++i)
+            {
+                PdfCosDictionaryContainer activeSession = nodeAvailable[i] as PdfCosDictionaryContainer;
+                if (activeSession != null)
+                {
+                    activeContainer.UncheckDisk.UncheckDisk(activeSession.CheckActivity);
+                    activeContainer.UncheckDisk.InsertServer("0 R ");
+                }
+                else
+                {
+                    nodeAvailable[i].ListAction(activeContainer, node);
+                    activeContainer.UncheckDisk.InsertServer(" ");
+                }
+            }
+
+            activeContainer.UncheckDisk.InsertServer("]");
+        }
+
+        /// <summary>
+        /// Each child is released first, then the list is emptied, leaving the array at length 0.
+        /// </summary>
+        internal override void SortStream()
+        {
+            for (int i = 0; i < nodeAvailable.Count; ++i)
+            {
+                nodeAvailable[i].SortStream();
+            }
+
+            nodeAvailable.Clear();
+        }
+
+        /// <summary>
+        /// Deep copy: each element is copied through its own OrderCommand, and the copy comes out
+        /// marked as modified.
+        /// </summary>
+        internal override PdfCosObject OrderCommand()
+        {
+            PdfCosArray activeSession = new PdfCosArray();
+            for (int i = 0; i < nodeAvailable.Count; ++i)
+            {
+                activeSession.Add(nodeAvailable[i].OrderCommand());
+            }
+
+            return activeSession;
+        }
+
+        /// <summary>
+        /// Arrays match only when they have the same length and every element matches pairwise in
+        /// order.
+        /// </summary>
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            PdfCosArray activeSession = objectToMatch as PdfCosArray;
+            if (activeSession == null)
+            {
+                return false;
+            }
+
+            if (activeSession.Length != this.Length)
+            {
+                return false;
+            }
+
+            for (int i = 0; i < this.Length; ++i)
+            {
+                PdfCosObject node = activeSession.ListActivator(i);
+                PdfCosObject resource = this.ListActivator(i);
+                if (!resource.IsLogicalMatch(node))
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        public override string ToString()
+        {
+            StringBuilder activeSession = new StringBuilder();
+
+            activeSession.Append("[");
+
+            for (int i = 0; i < nodeAvailable.Count; ++i)
+            {
+                PdfCosDictionaryContainer activeContainer = nodeAvailable[i] as PdfCosDictionaryContainer;
+                if (activeContainer != null)
+                {
+                    // When the object number is still 0, ShowBuilder is printed in its place, so
+                    // unnumbered containers still get a distinct label.
+                    long node = activeContainer.CheckActivity == 0 ? activeContainer.ShowBuilder : activeContainer.CheckActivity;
+                    activeSession.AppendFormat(global::System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", node);
+                }
+                else
+                {
+                    activeSession.AppendFormat(global::System.Globalization.CultureInfo.InvariantCulture, "{0} ", nodeAvailable[i].ToString());
+                }
+            }
+
+            activeSession.Append("]");
+
+            return activeSession.ToString();
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Diagnostics;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+    /// <summary>
+    /// PDF boolean with shared True and False instances.
+    /// </summary>
+    [CLSCompliant(false)]
+    public class PdfCosBoolean : PdfCosObject
+    {
+        private bool currentData;
+
+        public PdfCosBoolean()
+        {
+            this.activeContainer = PdfCosObjectType.Bool;
+        }
+
+        public PdfCosBoolean(bool value)
+            : this()
+        {
+            this.currentData = value;
+        }
+
+        /// <summary>
+        /// These shared instances are mutable through Value, so any code that changes one changes
+        /// it for every holder.
+        /// </summary>
+        private static PdfCosBoolean logCollection = new PdfCosBoolean(true);
+        
+        private static PdfCosBoolean currentVariable = new PdfCosBoolean(false);
+
+        /// <summary>
+        /// The null check only rebuilds the instance if the field has been cleared; the static
+        /// initializer already sets it.
+        /// </summary>
+        public static PdfCosBoolean True
+        {
+            get
+            {
+                if (logCollection == null)
+                {
+                    logCollection = new PdfCosBoolean(true);
+                }
+
+                return logCollection;
+            }
+        }
+
+        public static PdfCosBoolean False
+        {
+            get
+            {
+                if (currentVariable == null)
+                {
+                    currentVariable = new PdfCosBoolean(false);
+                }
+
+                return currentVariable;
+            }
+        }
+
+        public bool Value
+        {
+            [DebuggerStepThrough()]
+            get
+            {
+                return currentData;
+            }
+            [DebuggerStepThrough()]
+            set
+            {
+                currentData = value;
+            }
+        }
+
+        public override string ToString()
+        {
+            if (currentData == false)
+            {
+                return "false";
+            }
+
+            return "true";
+        }
+
+        internal override void ListAction(DriveDesigner activeContainer, long node)
+        {
+            activeContainer.UncheckDisk.InsertServer(currentData ? "true" : "false");
+        }
+
+        /// <summary>
+        /// Matches only another boolean that holds the same value.
+        /// </summary>
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            PdfCosBoolean activeSession = objectToMatch as PdfCosBoolean;
+            if (activeSession == null)
+            {
+                return false;
+            }
+
+            return activeSession.Value == this.Value;
+        }
+
+        /// <summary>
+        /// Returns a new instance, never one of the shared True and False objects.
+        /// </summary>
+        internal override PdfCosObject OrderCommand()
+        {
+            return new PdfCosBoolean(this.currentData);
+        }
+    }
+}

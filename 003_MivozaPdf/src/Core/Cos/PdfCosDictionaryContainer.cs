@@ -1,0 +1,195 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	/// <summary>
+	/// A dictionary written as its own numbered object and referenced from others.
+	/// </summary>
+	public class PdfCosDictionaryContainer : PdfCosDictionary, StoreHelper
+	{
+		private long number;
+
+		private long generationNumber;
+
+		private long presetNumber;
+
+		private long originalObjectNumber;
+
+		protected int setObjectNumberContextID;
+		protected int saveContextID;
+
+		public PdfCosDictionaryContainer()
+		{
+			this.presetNumber = 0;
+			this.activeContainer = PdfCosObjectType.Cos;
+		}
+
+		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> items)
+			: base(items)
+		{
+			this.presetNumber = 0;
+			this.activeContainer = PdfCosObjectType.Cos;
+		}
+
+		public PdfCosDictionaryContainer(PdfCosDictionary dictionary)
+		{
+			this.presetNumber = 0;
+			this.activeContainer = PdfCosObjectType.Cos;
+
+			string[] keys = dictionary.Keys;
+
+			foreach (string key in keys)
+			{
+				// Entries are copied by reference, so nested values are shared with the source
+				// dictionary.
+				this[key] = dictionary[key];
+			}
+
+			// Cleared after copying because each assignment above marked this object modified.
+			this.SaveMenuItem = false;
+		}
+
+		/// <summary>
+		/// Irrelevant and internal. Returns the same value as get_/set_CheckActivity() method.
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long Number
+		{
+			get
+			{
+				return this.number;
+			}
+
+			set
+			{
+			}
+		}
+
+		internal long CheckActivity
+		{
+			get
+			{
+				return this.number;
+			}
+			set
+			{
+				this.number = value;
+			}
+		}
+
+		internal long IncreaseMenuItem
+		{
+			get
+			{
+				return this.generationNumber;
+			}
+			set
+			{
+				this.generationNumber = value;
+			}
+		}
+        
+		internal long ShowBuilder
+		{
+			get
+			{
+				return this.presetNumber;
+			}
+			set
+			{
+				this.presetNumber = value;
+			}
+		}
+
+		public long OriginalObjectNumber
+		{
+			get
+			{
+				return this.originalObjectNumber;
+			}
+
+			internal set
+			{
+				this.originalObjectNumber = value;
+			}
+		}
+
+		/// <summary>
+		/// Empties the entry map, which may be shared with the dictionary it was built from.
+		/// </summary>
+		internal override void SortStream()
+		{
+			this.FormatDeployment.Clear();
+		}
+
+		internal virtual long ShowVector(DriveDesigner saveContext, long objectNumber)
+		{
+			if (saveContext.LoadPane != this.setObjectNumberContextID)
+			{
+				this.setObjectNumberContextID = saveContext.LoadPane;
+
+				// When the context flag is set, a nonzero preset number is kept and the counter
+				// does not advance; zero means no preset.
+				if (!saveContext.DisableBitmap)
+				{
+					this.number = objectNumber;
+					objectNumber++;
+				}
+				else
+				{
+					if (this.presetNumber == 0)
+					{
+						this.number = objectNumber;
+						objectNumber++;
+					}
+					else
+					{
+						this.number = this.presetNumber;
+					}
+				}
+			}
+
+			return objectNumber;
+		}
+
+		/// <summary>
+		/// Irrelevant and internal
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long AssignObjectNumber(object saveContext, long objectNumber)
+		{
+			return this.ShowVector(saveContext as DriveDesigner, objectNumber);
+		}
+
+		internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+		{
+			// With the flag set, unmodified objects are skipped and keep their earlier output.
+			if (SaveMenuItem || !saveContext.DisableBitmap)
+			{
+				if (saveContext.LoadPane != this.saveContextID)
+				{
+					this.saveContextID = saveContext.LoadPane;
+
+					saveContext.BuildResource[this.number] = saveContext.UncheckDisk.Position;
+                    BookmarkContext.UncheckDisk(saveContext.UncheckDisk, this.number);
+                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 obj\n");
+
+					// The base call writes only the bracketed entries; the numbered header and
+					// trailer come from this method.
+					base.ListAction(saveContext, this.number);
+                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendobj\r\n");
+				}
+			}
+		}
+		/// <summary>
+		/// Irrelevant and internal
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public void Write(object saveContext, long objectNumber)
+		{
+			this.ListAction(saveContext as DriveDesigner, objectNumber);
+		}
+	}
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Diagnostics;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+    /// <summary>
+    /// PDF name. The stored text always includes the leading slash.
+    /// </summary>
+    [CLSCompliant(false)]
+    public class PdfCosName : PdfCosObject
+    {
+        private string currentData;
+
+        public PdfCosName()
+        {
+            activeContainer = PdfCosObjectType.Name;
+        }
+
+        public PdfCosName(string value)
+            : this()
+        {
+            this.Value = value;
+        }
+
+        public string Value
+        {
+            [DebuggerStepThrough()]
+            get
+            {
+                return currentData;
+            }
+            [DebuggerStepThrough()]
+            set
+            {
+                // Both null and "" are rejected, so a stored name is never empty and always starts
+                // with "/".
+                if (string.IsNullOrEmpty(value))
+                {
+                    throw new ArgumentNullException("Value cannot be null or empty.");
+                }
+
+                if (!value.StartsWith("/"))
+                {
+                    throw new ArgumentException("PDF names must start with /.");
+                }
+
+                currentData = value;
+            }
+        }
+
+        public override string ToString()
+        {
+            return currentData;
+        }
+
+        internal override void ListAction(DriveDesigner activeContainer, long node)
+        {
+            // Writes the escaped form from AspectStream.OrderActivity, while ToString returns the
+            // raw stored text.
+            activeContainer.UncheckDisk.InsertServer(AspectStream.OrderActivity(currentData, true));
+        }
+
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            PdfCosName activeSession = objectToMatch as PdfCosName;
+            if (activeSession == null)
+            {
+                return false;
+            }
+
+            return activeSession.Value == this.Value;
+        }
+
+        internal override PdfCosObject OrderCommand()
+        {
+            return new PdfCosName(currentData);
+        }
+
+        /// <summary>
+        /// Equals and GetHashCode use only the name text, so names can serve as dictionary keys.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            PdfCosName activeSession = obj as PdfCosName;
+
+            if (activeSession == null)
+            {
+                return false;
+            }
+
+            // CompareTo is culture-sensitive, while the hash code is ordinal, so two values that
+            // compare equal under the culture may still hash differently.
+            return currentData.CompareTo(activeSession.Value) == 0;
+        }
+
+        public override int GetHashCode()
+        {
+            return currentData.GetHashCode();
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+    [CLSCompliant(false)]
+    public class PdfCosNull : PdfCosObject
+    {
+        /// <summary>
+        /// Lazily created shared instance; PdfCosNull can still be constructed freely.
+        /// </summary>
+        private static PdfCosNull nextOptions = null;
+
+        public PdfCosNull()
+        {
+            activeContainer = PdfCosObjectType.Null;
+        }
+
+        internal static PdfCosNull EnableSymbol
+        {
+            get
+            {
+                if (nextOptions == null)
+                {
+                    nextOptions = new PdfCosNull();
+                }
+
+                return nextOptions;
+            }
+        }
+
+        public override string ToString()
+        {
+            return "null";
+        }
+
+        internal override void ListAction(DriveDesigner activeContainer, long node)
+        {
+            activeContainer.UncheckDisk.InsertServer("null");
+        }
+
+        /// <summary>
+        /// Any two null objects match each other.
+        /// </summary>
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            PdfCosNull activeSession = objectToMatch as PdfCosNull;
+
+            if (activeSession == null)
+            {
+                return false; 
+            }
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+    [CLSCompliant(false)]
+    public class PdfCosNumber : PdfCosObject
+    {
+        private double currentData;
+
+        public PdfCosNumber()
+        {
+            activeContainer = PdfCosObjectType.Number;
+        }
+
+        public PdfCosNumber(double value)
+            : this()
+        {
+            currentData = value;
+        }
+
+        public double Value
+        {
+            [DebuggerStepThrough()]
+            get
+            {
+                return currentData;
+            }
+            [DebuggerStepThrough()]
+            set
+            {
+                currentData = value;
+            }
+        }
+
+        public override string ToString()
+        {
+            // Invariant culture with at most nine decimals, so 1.5 gives "1.5", 3.0 gives "3", and
+            // 0.1234567891 is rounded.
+            return currentData.ToString("0.#########", global::System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The writer formats the value itself, which may differ from ToString.
+        /// </summary>
+        internal override void ListAction(DriveDesigner activeContainer, long node)
+        {
+            activeContainer.UncheckDisk.LoadPane(currentData);
+        }
+
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            PdfCosNumber activeSession = objectToMatch as PdfCosNumber;
+            if (activeSession == null)
+            {
+                return false;
+            }
+
+            return activeSession.Value == this.Value;
+        }
+
+        internal override PdfCosObject OrderCommand()
+        {
+            return new PdfCosNumber(this.currentData);
+        }
+
+        public override bool Equals(object obj)
+        {
+            PdfCosNumber activeSession = obj as PdfCosNumber;
+
+            if (activeSession == null)
+            {
+                return false;
+            }
+
+            // This uses exact double equality, so a NaN value is never equal to itself.
+            return currentData == activeSession.Value;
+        }
+
+        public override int GetHashCode()
+        {
+            return currentData.GetHashCode();
+        }
+    }
+}

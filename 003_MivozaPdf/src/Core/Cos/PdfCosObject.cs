@@ -1,0 +1,48 @@
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	/// <summary>
+	/// Base of every object model value; subclasses override the write, clear and match hooks they
+	/// need.
+	/// </summary>
+	public abstract class PdfCosObject
+	{
+		internal PdfCosObjectType activeContainer;
+
+		public PdfCosObject()
+		{
+
+		}
+
+		public PdfCosObjectType Type => this.activeContainer;
+
+		/// <summary>
+		/// Writes nothing by default, so a subclass without an override leaves no bytes in the
+		/// output.
+		/// </summary>
+		internal virtual void ListAction(DriveDesigner saveContext, long objectNumber)
+		{
+		}
+
+		internal virtual void SortStream()
+		{
+		}
+
+		/// <summary>
+		/// Returns the same instance unless overridden.
+		/// </summary>
+		internal virtual PdfCosObject OrderCommand()
+		{
+			return this;
+		}
+
+		/// <summary>
+		/// Never matches by default.
+		/// </summary>
+		protected internal virtual bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			return false;
+		}
+	}
+}

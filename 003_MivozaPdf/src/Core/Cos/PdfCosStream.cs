@@ -1,0 +1,204 @@
+using Mivoza.Pdf.Pcl;
+
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	public class PdfCosStream : PdfCosDictionaryContainer
+	{
+		private bool quoteAssistant; private bool disconnectRegistry; private long allocateLine;
+
+		private PdfStream internalStream;
+
+		public PdfCosStream()
+		{
+		}
+
+		internal PdfCosStream(Dictionary<PdfCosName, PdfCosObject> items)
+			: base(items)
+		{
+		}
+
+		internal bool QuoteAssistant { get { return quoteAssistant; } set { quoteAssistant = value; } }
+
+		internal bool DisconnectRegistry { get { return disconnectRegistry; } set { disconnectRegistry = value; } }
+
+		internal long AllocateLine { get { return allocateLine; } set { allocateLine = value; } }
+
+		/// <summary>
+		/// Irrelevant and internal
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public PdfStream InternalStream
+		{
+			get
+			{
+				return this.internalStream;
+			}
+
+			set
+			{
+				this.internalStream = value;
+			}
+		}
+
+		/// <summary>
+		/// Decodes a copy, so reading this never changes the stored bytes, except for position
+		/// syncing when the flag is set.
+		/// </summary>
+		public PdfStream DecodedStream
+		{
+			get
+			{
+				PdfStream decodedStream = this.internalStream.Clone();
+
+				if (!this.disconnectRegistry)
+				{
+					decodedStream.Position = 0;
+				}
+
+				// Filter may be an array or a single name; both become an array, and its absence
+				// gives an empty one.
+				PdfCosArray filters = this[PdfNames.Filter] as PdfCosArray;
+
+				if (filters == null)
+				{
+					filters = new PdfCosArray();
+
+					PdfCosName singleFilter = this[PdfNames.Filter] as PdfCosName;
+
+					if (singleFilter != null)
+					{
+						filters.Add(singleFilter);
+					}
+				}
+
+				PdfCosArray decodeParms = this[PdfNames.DecodeParms] as PdfCosArray;
+
+				if (decodeParms == null)
+				{
+					PdfCosDictionary singleDecodeParm = this[PdfNames.DecodeParms] as PdfCosDictionary;
+
+					if (singleDecodeParm != null)
+					{
+						decodeParms = new PdfCosArray();
+						decodeParms.Add(singleDecodeParm);
+					}
+				}
+
+				if (decodeParms == null)
+				{
+					decodeParms = new PdfCosArray();
+				}
+
+				// Pads with nulls so each filter index has a parameter; unused extra entries are
+				// harmless.
+				for (int i = 0; i < filters.Length; i++)
+				{
+					decodeParms.Add(PdfCosNull.EnableSymbol);
+				}
+
+				for (int i = 0; i < filters.Length; i++)
+				{
+					string name = (filters[i] as PdfCosName).Value;
+
+					// DCT filters get this stream dictionary itself as their parameters.
+					if (name == "/DCTDecode" || name == "/DCT")
+					{
+						decodeParms[i] = this;
+					}
+				}
+
+				// With the flag set, decoding resumes at the stored stream's current position and
+				// writes the end position back.
+				if (this.disconnectRegistry)
+				{
+					decodedStream.Position = this.internalStream.Position;
+				}
+
+				PdfBlockStream copiedStream = new PdfBlockStream();
+                BitmapSerializer.PublishFunction(decodedStream, filters, decodeParms, this.disconnectRegistry, ref copiedStream);
+
+				if (this.disconnectRegistry)
+				{
+					this.internalStream.Position = decodedStream.Position;
+				}
+
+				return copiedStream;
+			}
+		}
+
+		public byte[] Stream
+		{
+			get
+			{
+				if (this.internalStream == null)
+				{
+					return null;
+				}
+
+				// Assumes the stored stream is a block stream; another stream type fails with a
+				// null reference.
+				return (this.internalStream as PdfBlockStream).ClearBuilder();
+			}
+			set
+			{
+				if (value != null)
+				{
+					this.internalStream = new PdfBlockStream();
+					this.internalStream.Write(value, 0, value.Length);
+				}
+				else
+				{
+					this.internalStream = null;
+				}
+			}
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.CheckActivity, this.IncreaseMenuItem, base.ToString());
+		}
+
+		internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+		{
+			if (SaveMenuItem || !saveContext.DisableBitmap)
+			{
+				if (saveContext.LoadPane != this.saveContextID)
+				{
+					this.saveContextID = saveContext.LoadPane;
+
+					PdfStream outputStream = this.internalStream;
+
+					if (outputStream != null)
+					{
+						// Rewound so the transform reads the whole content; the resulting length
+						// is stored before the dictionary is written.
+						outputStream.Position = 0;
+						outputStream = saveContext.PrintCondition.UpdateDatabase(outputStream, (int)this.CheckActivity, 0) as PdfStream;
+
+						this["/Length"] = new PdfCosNumber(outputStream.Length);
+					}
+
+					// Offset recorded before the header, as for every numbered object.
+					saveContext.BuildResource[this.CheckActivity] = saveContext.UncheckDisk.Position;
+                    BookmarkContext.UncheckDisk(saveContext.UncheckDisk, this.CheckActivity);
+                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 obj\n");
+
+					this.SaveVector(saveContext, this.CheckActivity);
+
+					if (outputStream != null)
+					{
+						BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nstream\n");
+						outputStream.WriteTo(saveContext.UncheckDisk);
+                        BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendstream");
+					}
+
+                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendobj\r\n");
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,215 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Primitives;
+using Mivoza.Pdf.Core.Encryption;
+using System;
+using System.ComponentModel;
+using System.IO;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	/// <summary>
+	/// Represent PDF string COS object. 
+	/// </summary>
+	public class PdfCosString : PdfCosObject
+	{
+		#region Fields
+
+		private string currentData;
+		private byte[] dataAvailable;
+
+		#endregion
+
+		#region Constructors
+
+		/// <summary>
+		/// Initializes a new instance of the PdfCosString class.
+		/// </summary>
+		public PdfCosString()
+		{
+			activeContainer = PdfCosObjectType.String;
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the PdfCosString class.
+		/// </summary>
+		/// <param name="value">String value to construct object from.</param>
+		public PdfCosString(string value) : this()
+		{
+			currentData = value;
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the PdfCosString class.
+		/// </summary>
+		/// <param name="value">Binary string value to construct object from.</param>
+		internal PdfCosString(byte[] value) : this()
+		{
+			this.dataAvailable = value;
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Gets or sets COS string value.
+		/// </summary>
+		public string Value
+		{
+			get
+			{
+				return this.currentData;
+			}
+			set
+			{
+				// Setting text clears the binary form so serialization uses the new text instead
+				// of stale bytes.
+				currentData = value;
+				dataAvailable = null;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets COS string binary value.
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public byte[] BinaryValue
+		{
+			get 
+			{
+				return this.dataAvailable;
+			}
+			internal set
+			{
+				this.dataAvailable = value;
+			}
+		}
+
+		/// <summary>
+		/// Returns a string that represents the current object.
+		/// </summary>
+		/// <returns>A string that represents the current object.</returns>
+		public override string ToString()
+		{
+			return currentData;
+		}
+
+		/// <summary>
+		/// Implements object serialization logic.
+		/// </summary>
+		/// <param name="activeContainer">COS object writer.</param>
+		/// <param name="node">Random access stream.</param>
+		internal override void ListAction(DriveDesigner activeContainer, long node)
+		{
+			// The text form is converted first but is replaced whenever binary bytes are present,
+			// so binary data takes priority over Value.
+			byte[] binaryString = TextFileTree.PublishFunction(currentData);
+			if (dataAvailable != null)
+			{
+				binaryString = dataAvailable;
+			}
+
+			if (binaryString != null)
+			{
+				// Encryption receives the object number as an int, with generation zero; the
+				// encrypted bytes, not the plain ones, are what get escaped below.
+				binaryString = activeContainer.PrintCondition.UpdateDatabase(binaryString, (int)node, 0);
+			}
+
+			// A null result still writes an empty pair of parentheses.
+			this.CloneComponent(activeContainer.UncheckDisk, binaryString);
+		}
+
+		internal void CloneComponent(Stream activeContainer, byte[] node)
+		{
+			//(
+			activeContainer.WriteByte(40);
+
+			// string...
+			if (node != null)
+			{
+				// Each special byte becomes a two-byte escape, so output can grow to twice the
+				// input length plus the two parentheses; other bytes, including non-ASCII, pass
+				// through unchanged.
+				for (int i = 0; i < node.Length; i++)
+				{
+					if (node[i] == 0x0A) // \n
+					{
+						activeContainer.WriteByte(0x5C); // \
+						activeContainer.WriteByte(0x6E); // n
+					}
+					else if (node[i] == 0x0D) // \r
+					{
+						activeContainer.WriteByte(0x5C); // \
+						activeContainer.WriteByte(0x72); // r
+					}
+					else if (node[i] == 0x09) // \t
+					{
+						activeContainer.WriteByte(0x5C); // \
+						activeContainer.WriteByte(0x74); // t
+					}
+					else if (node[i] == 0x08) // \b
+					{
+						activeContainer.WriteByte(0x5C); // \
+						activeContainer.WriteByte(0x62); // b
+					}
+					else if (node[i] == 0x0C) // \f
+					{
+						activeContainer.WriteByte(0x5C); // \
+						activeContainer.WriteByte(0x66); // f
+					}
+					else if (node[i] == 0x5C) // \ (back slash)
+					{
+						activeContainer.WriteByte(0x5C); // \
+						activeContainer.WriteByte(0x5C); // \
+					}
+					else if (node[i] == 0x28) // ( 
+					{
+						activeContainer.WriteByte(0x5C); // \
+						activeContainer.WriteByte(0x28); // (
+					}
+					else if (node[i] == 0x29) // )
+					{
+						activeContainer.WriteByte(0x5C); // \
+						activeContainer.WriteByte(0x29); // )
+					}
+					else
+					{
+						activeContainer.WriteByte(node[i]);
+					}
+				}
+			}
+
+			//)
+			activeContainer.WriteByte(41);
+		}
+
+		/// <summary>
+		/// Determines whether the specified System.Object is equal to the current System.Object.
+		/// <para />Note: important method returns true only if specified System.Object logically matches to the current System.Object.
+		/// </summary>
+		/// <param name="objectToMatch">The object with which to compare this PdfCosString instance.</param>
+		/// <returns>true if specified System.Object logically matches to the current System.Object; otherwise, false.</returns>
+		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			PdfCosString objToMatch = objectToMatch as PdfCosString;
+			if (objToMatch == null)
+			{
+				return false;
+			}
+
+			// Only the text value is compared; two objects built from different byte arrays with
+			// null text match each other.
+			return objToMatch.Value == Value;
+		}
+
+		internal override PdfCosObject OrderCommand()
+		{
+			// The copy carries only the text, so binary bytes are not cloned.
+			return new PdfCosString(currentData);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,693 @@
+using System;
+using System.IO;
+using System.Text;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Core.Security
+{
+    /// <summary>
+    /// Represents AES CBC security handler.
+    /// </summary>
+    public class PdfAesSecurityHandler : PdfStandardSecurityHandler
+    {
+        #region Private members
+
+        byte[] objSalt = new byte[] { 0x00, 0x00, 0x00, 0x00 };
+        byte[] key;
+        bool useEnhancedPasswordValidation;
+        EmulatorOptions aesSecurityHandler;
+        byte[] ue;
+        byte[] oe;
+        byte[] perms;
+        MenuHelper activeCryptoTransform;
+
+        #endregion Private members
+
+        /// <summary>
+        /// Gets or sets the encryption key size in bits.
+        /// </summary>
+        /// <value>
+        /// The encryption key size in bits.
+        /// </value>
+        /// <exception cref="System.ArgumentOutOfRangeException">Valid values for KeySize property are 128 and 256.</exception>
+        public override int KeySize
+        {
+            get
+            {
+                return base.KeySize;
+            }
+            set
+            {
+                switch (value)
+                {
+                    case 128:
+                    case 256:
+                        base.KeySize = value;
+                        break;
+
+                    default:
+                        throw new ArgumentOutOfRangeException("KeySize", "Valid values for KeySize property are 128 and 256.");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether enhanced password validation is used.
+        /// </summary>
+        /// <value>
+        /// <c>true</c> if enhanced password validation is used; otherwise, <c>false</c>.
+        /// </value>
+        public bool UseEnhancedPasswordValidation
+        {
+            get
+            {
+                return useEnhancedPasswordValidation;
+            }
+            set
+            {
+                useEnhancedPasswordValidation = value;
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PdfAesSecurityHandler"/> class.
+        /// </summary>
+        public PdfAesSecurityHandler() : base()
+        {
+            KeySize = 128;
+
+            aesSecurityHandler = new EmulatorOptions();
+        }
+
+        internal void ReduceAspect(byte[] key)
+        {
+            this.key = key;
+            keywordsID = new OptionsToken();
+        }
+
+        internal override void ShowVector(byte[] password)
+        {
+            if (KeySize == 128)
+            {
+                base.ShowVector(password);
+            }
+            else
+            {
+                keywordsID = new OptionsToken();
+
+                Random random = new Random((int)DateTime.Now.Ticks);
+
+                this.key = new byte[32];
+
+                for (int i = 0; i < this.key.Length; i++)
+                {
+                    this.key[i] = (byte)random.Next(256);
+                }
+
+                SetUpUserKey(key);
+                SetUpOwnerKey(key);
+                SetUpPerms(key);
+            }
+        }
+
+        void SetUpUserKey(byte[] key)
+        {
+            string password = AspectConverter.PublishFunction(UserPassword ?? "");
+            byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(password);
+
+            int passwordLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
+
+            if (passwordLength < passwordBytes.Length)
+            {
+                byte[] b = new byte[passwordLength];
+                Buffer.BlockCopy(passwordBytes, 0, b, 0, passwordLength);
+
+                passwordBytes = b;
+            }
+
+            // compute validation salt and key salt
+            Random random = new Random((int)DateTime.Now.Ticks + 1);
+
+            byte[] salt = new byte[16];
+
+            for (int i = 0; i < salt.Length; i++)
+            {
+                salt[i] = (byte)random.Next(256);
+            }
+
+            // compute hash input
+            byte[] hashInput = new byte[passwordLength + 8];
+
+            Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
+            Array.Copy(salt, 0, hashInput, passwordLength, 8);
+
+            AspectStack hashAlgorithm = new AspectStack();
+
+            byte[] hash = hashAlgorithm.ToggleEmulator(hashInput);
+
+            if (useEnhancedPasswordValidation)
+            {
+                hash = ComputeStrongHash(passwordBytes, hash, null);
+            }
+
+            // copy hash and salts to user key
+            userKey = new byte[48];
+
+            Array.Copy(hash, 0, userKey, 0, hash.Length);
+            Array.Copy(salt, 0, userKey, hash.Length, salt.Length);
+
+            hashInput = new byte[passwordLength + 8];
+
+            Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
+            Array.Copy(salt, 8, hashInput, passwordLength, 8);
+
+            hash = hashAlgorithm.ToggleEmulator(hashInput);
+
+            if (useEnhancedPasswordValidation)
+            {
+                hash = ComputeStrongHash(passwordBytes, hash, null);
+            }
+
+            byte[] iv = new byte[16];
+
+            aesSecurityHandler.UncheckDisk(true, iv, hash);
+
+            // compute ue
+            this.ue = new byte[32];
+
+            aesSecurityHandler.CleanSymbol(key, 0, this.ue, 0);
+            aesSecurityHandler.CleanSymbol(key, 16, this.ue, 16);
+        }
+
+        void SetUpOwnerKey(byte[] key)
+        {
+            string password = AspectConverter.PublishFunction(OwnerPassword ?? "");
+            byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(password);
+
+            int passwordLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
+
+            if (passwordLength < passwordBytes.Length)
+            {
+                byte[] b = new byte[passwordLength];
+                Buffer.BlockCopy(passwordBytes, 0, b, 0, passwordLength);
+
+                passwordBytes = b;
+            }
+
+            // compute validation salt and key salt
+            Random random = new Random((int)DateTime.Now.Ticks + 2);
+
+            byte[] salt = new byte[16];
+
+            for (int i = 0; i < salt.Length; i++)
+            {
+                salt[i] = (byte)random.Next(256);
+            }
+
+            // compute hash input
+            byte[] hashInput = new byte[passwordLength + 8 + userKey.Length];
+
+            Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
+            Array.Copy(salt, 0, hashInput, passwordLength, 8);
+            Array.Copy(userKey, 0, hashInput, passwordLength + 8, userKey.Length);
+
+            AspectStack hashAlgorithm = new AspectStack();
+
+            byte[] hash = hashAlgorithm.ToggleEmulator(hashInput);
+
+            if (useEnhancedPasswordValidation)
+            {
+                hash = ComputeStrongHash(passwordBytes, hash, userKey);
+            }
+
+            // copy hash and salts to owner key
+            ownerKey = new byte[48];
+
+            Array.Copy(hash, 0, ownerKey, 0, hash.Length);
+            Array.Copy(salt, 0, ownerKey, hash.Length, salt.Length);
+
+            hashInput = new byte[passwordLength + 8 + userKey.Length];
+
+            Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
+            Array.Copy(salt, 8, hashInput, passwordLength, 8);
+            Array.Copy(userKey, 0, hashInput, passwordLength + 8, userKey.Length);
+
+            hash = hashAlgorithm.ToggleEmulator(hashInput);
+
+            if (useEnhancedPasswordValidation)
+            {
+                hash = ComputeStrongHash(passwordBytes, hash, userKey);
+            }
+
+            byte[] iv = new byte[16];
+
+            aesSecurityHandler.UncheckDisk(true, iv, hash);
+
+            // compute oe
+            this.oe = new byte[32];
+
+            aesSecurityHandler.CleanSymbol(key, 0, this.oe, 0);
+            aesSecurityHandler.CleanSymbol(key, 16, this.oe, 16);
+        }
+
+        void SetUpPerms(byte[] key)
+        {
+            byte[] buffer = new byte[16];
+
+            long p = IncreaseMenuItem;
+
+            for (int i = 0; i < 8; i++)
+            {
+                buffer[i] = (byte)((p >> (8 * i)) & 0xFF);
+            }
+
+            buffer[8] = EncryptMetadata ? (byte)'T' : (byte)'F';
+            buffer[9] = (byte)'a';
+            buffer[10] = (byte)'d';
+            buffer[11] = (byte)'b';
+
+            Random random = new Random((int)DateTime.Now.Ticks + 2);
+
+            for (int i = 12; i < buffer.Length; i++)
+            {
+                buffer[i] = (byte)random.Next(256);
+            }
+
+            this.perms = new byte[16];
+
+            CommandSite commandSite = new CommandSite();
+
+            commandSite.SelectForm(true, key);
+            commandSite.SortStream(buffer, 0, perms, 0);
+        }
+
+        internal override byte[] UpdateDatabase(byte[] objectBlob, int objectNumber, int objectGeneration)
+        {
+            long totalMemoryBytes = GC.GetTotalMemory(false);
+            long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
+
+            #region Concatenate memoryBytes and ticksBytes
+
+            byte[] dataBytes = new byte[16];
+
+            dataBytes[0] = (byte)((totalMemoryBytes >> 7) & 0xFF);
+            dataBytes[1] = (byte)((totalMemoryBytes >> 6) & 0xFF);
+            dataBytes[2] = (byte)((totalMemoryBytes >> 5) & 0xFF);
+            dataBytes[3] = (byte)((totalMemoryBytes >> 4) & 0xFF);
+
+            dataBytes[4] = (byte)((totalMemoryBytes >> 3) & 0xFF);
+            dataBytes[5] = (byte)((totalMemoryBytes >> 2) & 0xFF);
+            dataBytes[6] = (byte)((totalMemoryBytes >> 1) & 0xFF);
+            dataBytes[7] = (byte)(totalMemoryBytes & 0xFF);
+
+            dataBytes[8] = (byte)((ticksForError >> 7) & 0xFF);
+            dataBytes[9] = (byte)((ticksForError >> 6) & 0xFF);
+            dataBytes[10] = (byte)((ticksForError >> 5) & 0xFF);
+            dataBytes[11] = (byte)((ticksForError >> 4) & 0xFF);
+
+            dataBytes[12] = (byte)((ticksForError >> 3) & 0xFF);
+            dataBytes[13] = (byte)((ticksForError >> 2) & 0xFF);
+            dataBytes[14] = (byte)((ticksForError >> 1) & 0xFF);
+            dataBytes[15] = (byte)(ticksForError & 0xFF);
+
+            #endregion Concatenate memoryBytes and ticksBytes
+
+            dataBytes = keywordsID.ReplaceDeployment(dataBytes); // encrypt the initialization vector
+
+            byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
+
+            MenuHelper cipher = new MenuHelper(true, encryptionObjectKey, dataBytes);
+
+            byte[] encryptedData = cipher.InsertServer(objectBlob);
+
+            return encryptedData;
+        }
+
+        internal override byte[] FindDockingPane(byte[] activeContainer, int node, int pathID)
+        {
+            byte[] returnBlob = null;
+
+            if (activeContainer.Length > 16)
+            {
+                byte[] initializationVector = new byte[16];
+
+                Array.Copy(activeContainer, 0, initializationVector, 0, initializationVector.Length);
+
+                byte[] blob = new byte[activeContainer.Length - initializationVector.Length];
+
+                Array.Copy(activeContainer, initializationVector.Length, blob, 0, blob.Length);
+
+                byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(node, pathID, objSalt) : key;
+
+                MenuHelper cipher = new MenuHelper(false, encryptionObjectKey, initializationVector);
+
+                try
+                {
+                    returnBlob = cipher.InsertServer(blob);
+                }
+                catch
+                {
+                }
+            }
+
+            return returnBlob;
+        }
+
+        internal override void SelectForm(int objectNumber, int objectGeneration)
+        {
+            long totalMemoryBytes = GC.GetTotalMemory(false);
+            long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
+
+            #region Concatenate memoryBytes and ticksBytes
+
+            byte[] dataBytes = new byte[16];
+
+            dataBytes[0] = (byte)((totalMemoryBytes >> 7) & 0xFF);
+            dataBytes[1] = (byte)((totalMemoryBytes >> 6) & 0xFF);
+            dataBytes[2] = (byte)((totalMemoryBytes >> 5) & 0xFF);
+            dataBytes[3] = (byte)((totalMemoryBytes >> 4) & 0xFF);
+
+            dataBytes[4] = (byte)((totalMemoryBytes >> 3) & 0xFF);
+            dataBytes[5] = (byte)((totalMemoryBytes >> 2) & 0xFF);
+            dataBytes[6] = (byte)((totalMemoryBytes >> 1) & 0xFF);
+            dataBytes[7] = (byte)(totalMemoryBytes & 0xFF);
+
+            dataBytes[8] = (byte)((ticksForError >> 7) & 0xFF);
+            dataBytes[9] = (byte)((ticksForError >> 6) & 0xFF);
+            dataBytes[10] = (byte)((ticksForError >> 5) & 0xFF);
+            dataBytes[11] = (byte)((ticksForError >> 4) & 0xFF);
+
+            dataBytes[12] = (byte)((ticksForError >> 3) & 0xFF);
+            dataBytes[13] = (byte)((ticksForError >> 2) & 0xFF);
+            dataBytes[14] = (byte)((ticksForError >> 1) & 0xFF);
+            dataBytes[15] = (byte)(ticksForError & 0xFF);
+
+            #endregion Concatenate memoryBytes and ticksBytes
+
+            dataBytes = keywordsID.ReplaceDeployment(dataBytes); // encrypt the initialization vector
+
+            byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
+
+            activeCryptoTransform = new MenuHelper(true, encryptionObjectKey, dataBytes);
+        }
+
+        internal override void RegisterConfig(byte[] buffer, int offset, int count, Stream destination)
+        {
+            byte[] encryptedBuffer = activeCryptoTransform.UpdateProject(buffer, offset, count);
+
+            if (encryptedBuffer != null)
+            {
+                destination.Write(encryptedBuffer, 0, encryptedBuffer.Length);
+            }
+        }
+
+        internal override void ListAction(Stream destination)
+        {
+            byte[] finalBuffer = activeCryptoTransform.ToggleControl();
+
+            if (finalBuffer != null)
+            {
+                destination.Write(finalBuffer, 0, finalBuffer.Length);
+            }
+        }
+
+        internal override void SortStream(Stream source, Stream destination, int objectNumber, int objectGeneration)
+        {
+            long totalMemoryBytes = GC.GetTotalMemory(false);
+            long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
+
+            #region Concatenate memoryBytes and ticksBytes
+
+            byte[] dataBytes = new byte[16];
+
+            dataBytes[0] = (byte)((totalMemoryBytes >> 7) & 0xFF);
+            dataBytes[1] = (byte)((totalMemoryBytes >> 6) & 0xFF);
+            dataBytes[2] = (byte)((totalMemoryBytes >> 5) & 0xFF);
+            dataBytes[3] = (byte)((totalMemoryBytes >> 4) & 0xFF);
+
+            dataBytes[4] = (byte)((totalMemoryBytes >> 3) & 0xFF);
+            dataBytes[5] = (byte)((totalMemoryBytes >> 2) & 0xFF);
+            dataBytes[6] = (byte)((totalMemoryBytes >> 1) & 0xFF);
+            dataBytes[7] = (byte)(totalMemoryBytes & 0xFF);
+
+            dataBytes[8] = (byte)((ticksForError >> 7) & 0xFF);
+            dataBytes[9] = (byte)((ticksForError >> 6) & 0xFF);
+            dataBytes[10] = (byte)((ticksForError >> 5) & 0xFF);
+            dataBytes[11] = (byte)((ticksForError >> 4) & 0xFF);
+
+            dataBytes[12] = (byte)((ticksForError >> 3) & 0xFF);
+            dataBytes[13] = (byte)((ticksForError >> 2) & 0xFF);
+            dataBytes[14] = (byte)((ticksForError >> 1) & 0xFF);
+            dataBytes[15] = (byte)(ticksForError & 0xFF);
+
+            #endregion Concatenate memoryBytes and ticksBytes
+
+            dataBytes = keywordsID.ReplaceDeployment(dataBytes); // encrypt the initialization vector
+
+            byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
+
+            MenuHelper cipher = new MenuHelper(true, encryptionObjectKey, dataBytes);
+
+            byte[] buffer = new byte[1024];
+            int readbytes;
+
+            do
+            {
+                readbytes = source.Read(buffer, 0, buffer.Length);
+
+                if (readbytes > 0)
+                {
+                    byte[] encryptedBuffer = cipher.UpdateProject(buffer, 0, readbytes);
+
+                    if (encryptedBuffer != null)
+                    {
+                        destination.Write(encryptedBuffer, 0, encryptedBuffer.Length);
+                    }
+                }
+            }
+            while (readbytes >= buffer.Length);
+
+            byte[] finalBuffer = cipher.ToggleControl();
+
+            if (finalBuffer != null)
+            {
+                destination.Write(finalBuffer, 0, finalBuffer.Length);
+            }
+        }
+
+        internal override Stream UpdateDatabase(Stream objectBlobStream, int objectNumber, int objectGeneration)
+        {
+            PdfBlockStream returnStream = new PdfBlockStream();
+
+            SortStream(objectBlobStream, returnStream, objectNumber, objectGeneration);
+
+            return returnStream;
+        }
+
+        internal override Stream FindDockingPane(Stream activeContainer, int node, int pathID)
+        {
+            PdfBlockStream returnStream = null;
+
+            if (activeContainer.Length > 16)
+            {
+                activeContainer.Position = 0;
+
+                byte[] initializationVector = new byte[16];
+
+                activeContainer.Read(initializationVector, 0, initializationVector.Length);
+
+                byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(node, pathID, objSalt) : key;
+
+                returnStream = new PdfBlockStream();
+
+                MenuHelper cipher = new MenuHelper(false, encryptionObjectKey, initializationVector);
+
+                byte[] buffer = new byte[1024];
+                int readbytes;
+
+                do
+                {
+                    readbytes = activeContainer.Read(buffer, 0, buffer.Length);
+
+                    if (readbytes > 0)
+                    {
+                        byte[] decryptedBuffer = cipher.UpdateProject(buffer, 0, readbytes);
+
+                        if (decryptedBuffer != null)
+                        {
+                            returnStream.Write(decryptedBuffer, 0, decryptedBuffer.Length);
+                        }
+                    }
+                }
+                while (readbytes >= buffer.Length);
+
+                byte[] finalBuffer = cipher.ToggleControl();
+
+                if (finalBuffer != null)
+                {
+                    returnStream.Write(finalBuffer, 0, finalBuffer.Length);
+                }
+            }
+
+            return returnStream;
+        }
+
+        internal void FormatDeployment(bool useUserPassword, byte[] userValue, byte[] userEncryptedKey, byte[] ownerValue, byte[] ownerEncryptedKey, byte[] permsValue)
+        {
+            byte[] keySalt = new byte[8];
+            byte[] decryptedPerms = new byte[16];
+            byte[] hashInput = null;
+            byte[] encryptedKey = null;
+
+            string password = useUserPassword ? UserPassword : OwnerPassword;
+
+            if (password == null)
+            {
+                password = "";
+            }
+
+            string encodedPassword = AspectConverter.PublishFunction(password);
+            byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(encodedPassword);
+
+            int passwordLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
+
+            if (userValue.Length > 48)
+            {
+                byte[] u = new byte[48];
+                Buffer.BlockCopy(userValue, 0, u, 0, 48);
+
+                userValue = u;
+            }
+
+            if (passwordLength < passwordBytes.Length)
+            {
+                byte[] b = new byte[passwordLength];
+                Buffer.BlockCopy(passwordBytes, 0, b, 0, passwordLength);
+
+                passwordBytes = b;
+            }
+
+            if (useUserPassword)
+            {
+                encryptedKey = userEncryptedKey;
+
+                Array.Copy(userValue, 40, keySalt, 0, 8);
+
+                hashInput = new byte[passwordLength + 8];
+
+                Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
+                Array.Copy(keySalt, 0, hashInput, passwordLength, 8);
+            }
+            else
+            {
+                encryptedKey = ownerEncryptedKey;
+
+                Array.Copy(ownerValue, 40, keySalt, 0, 8);
+
+                hashInput = new byte[passwordLength + 8 + 48];
+
+                Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
+                Array.Copy(keySalt, 0, hashInput, passwordLength, 8);
+                Array.Copy(userValue, 0, hashInput, passwordLength + 8, 48);
+            }
+
+            AspectStack hashAlgorithm = new AspectStack();
+
+            byte[] hash = hashAlgorithm.ToggleEmulator(hashInput);
+
+            if (ClearPartition == 6)
+            {
+                if (useUserPassword)
+                {
+                    hash = ComputeStrongHash(passwordBytes, hash, null);
+                }
+                else
+                {
+                    hash = ComputeStrongHash(passwordBytes, hash, userValue);
+                }
+            }
+
+            byte[] iv = new byte[16];
+
+            EmulatorOptions aesCipher = new EmulatorOptions();
+
+            aesCipher.UncheckDisk(false, iv, hash);
+
+            this.key = new byte[32];
+
+            aesCipher.CleanSymbol(encryptedKey, 0, this.key, 0);
+            aesCipher.CleanSymbol(encryptedKey, 16, this.key, 16);
+
+            CommandSite commandSite = new CommandSite();
+
+            commandSite.SelectForm(false, this.key);
+            commandSite.SortStream(permsValue, 0, decryptedPerms, 0);
+        }
+
+        internal override PdfCosDictionaryContainer OrderCommand()
+        {
+            int vnum, rnum;
+            string cfm;
+
+            if (KeySize == 256)
+            {
+                vnum = 5;
+                rnum = useEnhancedPasswordValidation ? 6 : 5;
+
+                cfm = "/AESV3";
+            }
+            else
+            {
+                vnum = 4;
+                rnum = 4;
+                cfm = "/AESV2";
+            }
+
+            PdfCosDictionaryContainer encryptionDictionary = base.OrderCommand();
+
+            if (oe != null)
+            {
+                encryptionDictionary["/OE"] = new Core.Cos.PdfCosString(oe);
+            }
+
+            if (ue != null)
+            {
+                encryptionDictionary["/UE"] = new Core.Cos.PdfCosString(ue);
+            }
+
+            if (perms != null)
+            {
+                encryptionDictionary["/Perms"] = new Core.Cos.PdfCosString(perms);
+            }
+
+            encryptionDictionary["/V"] = new Core.Cos.PdfCosNumber(vnum);
+            encryptionDictionary["/R"] = new Core.Cos.PdfCosNumber(rnum);
+
+            encryptionDictionary["/StmF"] = new Core.Cos.PdfCosName("/StdCF");
+            encryptionDictionary["/StrF"] = new Core.Cos.PdfCosName("/StdCF");
+
+            PdfCosDictionary stdCF = new PdfCosDictionary();
+
+            stdCF["/CFM"] = new Core.Cos.PdfCosName(cfm);
+            stdCF["/AuthEvent"] = new Core.Cos.PdfCosName("/DocOpen");
+            stdCF["/Length"] = new Core.Cos.PdfCosNumber(KeySize);
+
+            // create CF dictionary
+
+            Core.Cos.PdfCosDictionary cfDictionary = new Core.Cos.PdfCosDictionary();
+
+            cfDictionary["/StdCF"] = stdCF;
+
+            encryptionDictionary["/CF"] = cfDictionary;
+
+            // add EncryptMetadata
+            if (!EncryptMetadata)
+            {
+                encryptionDictionary["/EncryptMetadata"] = new Core.Cos.PdfCosBoolean(false);
+            }
+
+            return encryptionDictionary;
+        }
+    }
+}

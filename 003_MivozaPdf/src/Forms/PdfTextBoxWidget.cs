@@ -1,0 +1,414 @@
+using System;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Forms
+{
+	/// <summary>
+	/// Creates a text box in a form field.
+	/// </summary>
+	public class PdfTextBoxWidget : PdfFieldWidget
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PdfTextBoxWidget"/> class.
+		/// </summary>
+		public PdfTextBoxWidget()
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PdfTextBoxWidget"/> class.
+		/// </summary>
+		/// <param name="dictionary">The widget dictionary.</param>
+		internal PdfTextBoxWidget(PdfCosDictionary dictionary)
+			: base(dictionary)
+		{
+		}
+
+		#region Public properties
+
+		/// <summary>
+		/// Gets the text box field.
+		/// </summary>
+		/// <value>
+		/// The text box field.
+		/// </value>
+		internal PdfTextBoxField GenerateMemory
+		{
+			get { return Field as PdfTextBoxField; }
+		}
+
+		/// <summary>
+		/// Gets or sets the horizontal alignment that is used to display the text.
+		/// </summary>
+		public PdfStringHorizontalAlign Align
+		{
+			get
+			{
+				// The Q entry is looked up on the widget first, then on each Parent in turn, so
+				// the nearest ancestor that sets it wins.
+				PdfCosDictionary resource = AttachOutline[PdfNames.Parent] as PdfCosDictionary;
+				int state = AttachOutline.UpdateToolbar(PdfNames.Q, -1);
+				while (state == -1 && resource != null)
+				{
+					state = resource.UpdateToolbar(PdfNames.Q, -1);
+					resource = resource[PdfNames.Parent] as PdfCosDictionary;
+				}
+
+				// If can't find alignment inherit treat as the default value: left.
+				if (state == -1)
+				{
+					// A missing Q anywhere in the chain falls back to 0, which the cast below
+					// turns into left alignment.
+					state = 0;
+				}
+
+				return (PdfStringHorizontalAlign)state;
+			}
+
+			set
+			{
+				// The appearance is regenerated only when the value actually changes, so assigning
+				// the current alignment leaves the existing stream untouched.
+				if (value != Align)
+				{
+					AttachOutline[PdfNames.Q] = new PdfCosNumber((int)value);
+					LoadIcon();
+				}
+			}
+		}
+
+		#endregion
+
+		#region Internal methods
+
+		/// <summary>
+		/// Loads widget icon and adds it to widget annotation as an appearance for the specific widget.
+		/// If widget doesn't contain a specific appearance normal appearance is assigned by default.
+		/// </summary>
+		internal override void LoadIcon()
+		{
+			// If not viewable don't generate.
+			if (DeleteActivator.InsertServer == true)
+			{
+				return;
+			}
+
+			// For a rotated widget the stream is laid out in its own unrotated frame, so its box
+			// uses swapped sides.
+			PdfStandardRectangle rectangle = DeleteActivator;
+			int rotation = Rotation;
+			double width = rectangle.Width;
+			double height = rectangle.Height;
+
+			// Swap width and height when the widget is rotated by a quarter turn.
+			if (rotation == 90 || rotation == 270 || rotation == -90 || rotation == -270)
+			{
+				double temp = width;
+				width = height;
+				height = temp;
+			}
+
+			// Initialize widget appearance.
+			NormalAppearance = new PdfAnnotationAppearance(width, height);
+
+			NormalAppearance.Graphics.OrderActivity();
+			PdfCosArray localPlaneMatrix = SaveTemplate();
+			appearance.ContentStreamContainer[PdfNames.Matrix] = localPlaneMatrix;
+			// The border gap depends on resource dictionaries, so FindProject has to run before
+			// GenerateActivator.
+			FindProject(appearance); // must update resource dictionaries before computing the border gap
+			double[] borderGap = GenerateActivator(appearance, false);
+			// The clip rectangle is the box shrunk by the border gap on each side; for example a
+			// 100 by 20 box with gaps of 1 gives a 98 by 18 clip starting at (1, 1).
+			ConditionService.ReduceAspect(appearance.Graphics.LoadPane.InternalStream, borderGap[0], borderGap[1], width - borderGap[0] - borderGap[2], height - borderGap[1] - borderGap[3], 0);
+			ConditionService.SaveActivity(appearance.Graphics.LoadPane.InternalStream);
+
+			double cellWidth = 0;
+			if (GenerateMemory.Comb == true)
+			{
+				// Each comb cell gets an equal share of the width, so 120 wide with MaxLength 6
+				// gives cells of 20. A MaxLength of zero would make this infinite or NaN.
+				cellWidth = width / GenerateMemory.MaxLength;
+				if (GenerateMemory.UnregisterDevice["/XFld"] != null && borderGap[0] > 0)
+				{
+					PdfPen p = new PdfPen(BorderColor, 1);
+					// Dividers are drawn only between cells, so MaxLength cells need MaxLength
+					// minus one lines.
+					for (int i = 1; i < GenerateMemory.MaxLength; ++i)
+					{
+						appearance.Graphics.DrawLine(p, i * cellWidth, 0, i * cellWidth, height);
+					}
+				}
+			}
+
+			// With no font only the border, clip and comb lines are written, and no text is drawn.
+			if (Font == null)
+			{
+				return;
+			}
+
+			PdfCosDictionary resourcesDictionary = AttachOutline[PdfNames.DR] as PdfCosDictionary;
+			if (resourcesDictionary == null)
+			{
+				resourcesDictionary = new PdfCosDictionary();
+				AttachOutline[PdfNames.DR] = resourcesDictionary;
+			}
+
+			PdfCosDictionary fontsDictionary = new PdfCosDictionary();
+			resourcesDictionary[PdfNames.Font] = fontsDictionary;
+			// The field's DR font dictionary is replaced rather than merged, so it ends up holding
+			// only this font.
+			fontsDictionary[Font.RegisterConfig] = Font.SelectForm;
+			string fontString = SortFile(Font, TextColor);
+			AttachOutline[PdfNames.DA] = new PdfCosString(fontString);
+
+			string text = GenerateMemory.Text ?? "";
+
+			PdfFont appearanceFont = this.appearanceFont;
+
+			if (appearanceFont == null)
+			{
+				appearanceFont = Font;
+
+				PdfTrueTypeFont trueTypeFont = appearanceFont as PdfTrueTypeFont;
+
+				// If font is true type and there are glyphs in the text which are outside Ascii range may not be able to find appropriate cmap (3,1)
+				if (trueTypeFont != null)
+				{
+					// Check if there are glyphs outside 255 code range.
+					bool unicodeTextIdentified = false;
+					for (int i = 0; i < text.Length; ++i)
+					{
+						// Any character above 255 falls outside a single-byte encoding and forces
+						// the Unicode font path below.
+						if (text[i] > 255)
+						{
+							unicodeTextIdentified = true;
+							break;
+						}
+					}
+
+					// Check if TrueType CMap can support glyph outside ASCII code range.
+					if (unicodeTextIdentified == true || trueTypeFont.FindDockingPane.CleanSymbol(text) == false)
+					{
+						// Must generate TrueType font that has Microsoft glyph encoding and registers cmap (3,1)
+						// so that can support unicode values of glyphs in the text.
+						appearanceFont = trueTypeFont.SelectEditor();
+						// The substitute font is given the text here so it can pick the glyphs it
+						// has to embed.
+						appearanceFont.SaveActivity(text); // assign text so that the font will get the appropriate text to evaluate glyphs.
+					}
+				}
+			}
+			else
+			{
+				appearanceFont.SaveActivity(text); // assign text so that the font will get the appropriate text to evaluate glyphs.
+			}
+
+			PdfCosDictionary appearanceResourcesDictionary = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+			if (appearanceResourcesDictionary == null)
+			{
+				appearanceResourcesDictionary = new PdfCosDictionary();
+				appearance.ContentStreamContainer[PdfNames.Resources] = appearanceResourcesDictionary;
+			}
+
+			PdfCosDictionary appearanceFontsDictionary = appearanceResourcesDictionary[PdfNames.Font] as PdfCosDictionary;
+			if (appearanceFontsDictionary == null)
+			{
+				appearanceFontsDictionary = new PdfCosDictionary();
+				appearanceResourcesDictionary[PdfNames.Font] = appearanceFontsDictionary;
+			}
+
+			appearanceFontsDictionary[appearanceFont.RegisterConfig] = appearanceFont.SelectForm;
+
+			PdfCosArray procSetArray = new PdfCosArray();
+			procSetArray.Add(PdfNames.PDF);
+			procSetArray.Add(PdfNames.Text);
+			procSetArray.Add(PdfNames.ImageC);
+			procSetArray.Add(PdfNames.ImageB);
+			procSetArray.Add(PdfNames.ImageI);
+			appearanceResourcesDictionary[PdfNames.ProcSet] = procSetArray;
+
+			// Begin marked content and text object.
+			BookmarkContext.InsertServer(appearance.Graphics.LoadPane.InternalStream, "/Tx BMC\nBT\n");
+
+			// Font selection for the appearance stream.
+			string appearanceFontString = SortFile(appearanceFont, TextColor);
+
+			// A font size of zero in the document means automatic size. It is measured at 10 and
+			// then scaled.
+			bool documentFontSizeIsAutomatic = Font.Size == 0;
+			if (documentFontSizeIsAutomatic == true)
+			{
+				appearanceFont.Size = 10;
+
+				if (GenerateMemory.Multiline == false && text != "")
+				{
+					double labelWidth = appearanceFont.BuildDatabase(text);
+					// The 10-point width is scaled to fit the box less 4 points of padding; for
+					// example a 96-wide box and text 46 wide at 10 points gives a scale of about
+					// 1.96, or roughly 19.6 points.
+					double scale = (width - 4) / labelWidth; // assume 2 left and 2 right paddings
+
+					appearanceFont.Size = appearanceFont.Size * scale;
+					// Automatic size never goes below 4 points, even when the text is then wider
+					// than the box.
+					if (appearanceFont.Size < 4)
+					{
+						appearanceFont.Size = 4;
+					}
+					double labelHeight = (appearanceFont.Metrics.BoundingBox.URY - appearanceFont.Metrics.BoundingBox.LLY) * appearanceFont.Size / 1000;
+
+					if (labelHeight >= height)
+					{
+						// When the glyph bounding box is as tall as the box or taller, the size is
+						// cut so the text takes up 80 percent of the height.
+						appearanceFont.Size = appearanceFont.Size * (0.8 * height) / labelHeight;
+					}
+				}
+
+				// Regenerate font string.
+				appearanceFontString = SortFile(appearanceFont, TextColor);
+			}
+
+			BookmarkContext.InsertServer(appearance.Graphics.LoadPane.InternalStream, appearanceFontString);
+			BookmarkContext.InsertServer(appearance.Graphics.LoadPane.InternalStream, "\n");
+
+			// A form that has an XFA entry switches multiline text to the tighter top offset used
+			// below.
+			bool drawInCenter = Field.Form != null ? Field.Form.PrintCondition[PdfNames.XFA] != null : false;
+
+			// Generate lines.
+			System.Collections.Generic.List<string> lines = null;
+			double verticalPadding = 0;
+			double lineHeightMultiplier = 1.2f;
+			if (GenerateMemory.Multiline == true)
+			{
+				PdfStringLayoutOptions options = new PdfStringLayoutOptions();
+				options.Width = width - 4; // assume 2 left and 2 right padding
+				options.ForceLongWordsWrap = true;
+				lines = DialogSet.OrderActivity(text, appearanceFont, options);
+
+				if (drawInCenter == false)
+				{
+					// The first baseline sits 2 points below the top, less one line height; each
+					// later line then moves down by size times 1.2.
+					verticalPadding = height - 2 - (appearanceFont.Size * lineHeightMultiplier); // first line start (we'll substract each line height as we print)
+				}
+				else
+				{
+					verticalPadding = height - 1 - (appearanceFont.EnableClient); // Exception for XFA forms as Adobe does not put padding.
+				}
+			}
+			else
+			{
+				lines = new System.Collections.Generic.List<string>();
+				lines.Add(text);
+
+				// Middle vertical
+				verticalPadding = (height - appearanceFont.EnableClient) / 2.0;
+			}
+
+			// A negative offset means the text cannot fit vertically, so it is placed 1 point up
+			// from the bottom.
+			if (verticalPadding < 0)
+			{
+				// We don't support incomplete visibility.
+				verticalPadding = 1;
+			}
+
+			double fdash = verticalPadding;
+			double horizontalPadding = borderGap[0] * 2;
+
+			double last = 0;
+			if (GenerateMemory.Comb == false)
+			{
+				for (int j = 0; j < lines.Count; ++j)
+				{
+					switch (Align)
+					{
+						case PdfStringHorizontalAlign.Left:
+						case PdfStringHorizontalAlign.Justified:
+							// Left padding.
+							horizontalPadding = System.Math.Max(borderGap[0] * 2, 2);
+							break;
+
+						case PdfStringHorizontalAlign.Center:
+							horizontalPadding = (width - appearanceFont.BuildDatabase(lines[j])) / 2;
+							break;
+
+						case PdfStringHorizontalAlign.Right:
+							horizontalPadding = width - (borderGap[2] + 2) - appearanceFont.BuildDatabase(lines[j]);
+							break;
+					}
+
+					// Td moves relative to the previous line start, so the x shift is the new
+					// padding minus the last one, and the y shift after the first line is one line
+					// down.
+					BookmarkContext.LoadPane(appearance.Graphics.LoadPane.InternalStream, new double[2] { horizontalPadding - last, fdash });
+					BookmarkContext.InsertServer(appearance.Graphics.LoadPane.InternalStream, "Td\n");
+					byte[] toRenderCommand = appearanceFont.OpenCommand(lines[j].TrimEnd(new char[] { '\r', '\n' }));
+					appearance.Graphics.LoadPane.InternalStream.Write(toRenderCommand, 0, toRenderCommand.Length);
+					BookmarkContext.InsertServer(appearance.Graphics.LoadPane.InternalStream, " Tj\n");
+					last = horizontalPadding;
+					fdash = -appearanceFont.Size * lineHeightMultiplier;
+				}
+			}
+			else
+			{
+				// Comb.
+				int localHorizontalPadding = 0;
+				switch (Align)
+				{
+					case PdfStringHorizontalAlign.Left:
+						localHorizontalPadding = 0;
+						break;
+
+					case PdfStringHorizontalAlign.Right:
+						// Right-aligned comb text starts in the cell that leaves its last
+						// character in the last cell; text longer than MaxLength gives a negative
+						// start.
+						localHorizontalPadding = GenerateMemory.MaxLength - text.Length;
+						break;
+				}
+
+				double lastX = 0;
+				for (int i = 0; i < text.Length; ++i)
+				{
+					string character = GenerateMemory.Text.Substring(i, 1);
+					double charWidth = appearanceFont.BuildDatabase(character);
+					// Each character is centered in its cell; for example a 20-wide cell, index 2
+					// and a 6-wide glyph give x = 47.
+					double x = (localHorizontalPadding + i) * cellWidth + (cellWidth - charWidth) / 2;
+
+					double tdx = x - lastX;
+					BookmarkContext.LoadPane(appearance.Graphics.LoadPane.InternalStream, new double[2] { tdx, fdash });
+					BookmarkContext.InsertServer(appearance.Graphics.LoadPane.InternalStream, "Td\n");
+					byte[] toRenderCommand = appearanceFont.OpenCommand(text.Substring(i, 1));
+					appearance.Graphics.LoadPane.InternalStream.Write(toRenderCommand, 0, toRenderCommand.Length);
+					BookmarkContext.InsertServer(appearance.Graphics.LoadPane.InternalStream, " Tj\n");
+					lastX = x;
+					// Every comb character sits on the first baseline, so only the first Td moves
+					// vertically.
+					fdash = 0;
+				}
+			}
+
+			// Restore the automatic font size.
+			if (documentFontSizeIsAutomatic == true && Font == appearanceFont)
+			{
+				Font.Size = 0;
+			}
+
+			// Closes the text object and the /Tx marked content opened above.
+			BookmarkContext.InsertServer(appearance.Graphics.LoadPane.InternalStream, "ET\nEMC\n");
+			appearance.Graphics.CompressAndClose();
+		}
+
+		#endregion
+	}
+}

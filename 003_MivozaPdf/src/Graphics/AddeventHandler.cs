@@ -1,0 +1,845 @@
+namespace Mivoza.Pdf.Graphics
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Text;
+    using Mivoza.Pdf.Graphics.Fonts;
+    using System.Globalization;
+    using Mivoza.Pdf.Core;
+    using Mivoza.Pdf.Core.Encodings;
+    using Mivoza.Pdf.Core.Cos;
+    using Mivoza.Pdf.Core.Filters;
+    using Mivoza.Pdf.Core.Fonts;
+    using System.IO;
+    using Mivoza.Pdf.Pcl;
+
+    /// <summary>
+    /// Describes TrueType font.
+    /// </summary>
+    public class PdfTrueTypeFont : PdfFont
+    {
+        /// <summary>
+        /// Parsed font program; null when the font was read from a dictionary without an embedded
+        /// program.
+        /// </summary>
+        private TemplateDictionary firstLock;
+        /// <summary>
+        /// Flat triples {firstCode, lastCode, width} filled by ReduceDisk.
+        /// </summary>
+        private ushort[] keywordsID;
+        /// <summary>
+        /// When true, SaveActivity also records the text itself, not just its glyph IDs.
+        /// </summary>
+        protected bool enableTextCopy;
+        /// <summary>
+        /// Starts true only for fonts built from a stream; once cleared through IncreaseMenuItem it
+        /// cannot be set again.
+        /// </summary>
+        private bool optionsCount;
+        private string urlDisposed;
+
+        internal PdfTrueTypeFont(PdfCosDictionary activeContainer, bool node)
+        {
+            SelectForm = activeContainer;
+
+            PdfCosDictionary fontDescriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+
+            if (fontDescriptor != null)
+            {
+                PdfCosStream fontStream = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
+
+                // The embedded FontFile2 is parsed only when the caller asks for it; otherwise the
+                // name comes from BaseFont.
+                if (fontStream != null && node != false)
+                {
+                    firstLock = new DeviceQueue(fontStream.DecodedStream);
+
+                    urlDisposed = firstLock.BuildDatabase;
+                }
+                else
+                {
+                    urlDisposed = activeContainer.HideConfig("/BaseFont", "/").Substring(1);
+                    int subsetNameEnd = urlDisposed.IndexOf("+");
+                    if (subsetNameEnd != -1)
+                    {
+                        // A subset name like "ABCDEF+Name" loses everything up to and including
+                        // the plus sign.
+                        urlDisposed = urlDisposed.Substring(subsetNameEnd + 1);
+                    }
+                }
+            }
+
+            PdfCosName encodingName = activeContainer[PdfNames.Encoding] as PdfCosName;
+
+            if (encodingName == null)
+            {
+                // Encoding may be a name or a dictionary; in the dictionary form only BaseEncoding
+                // is used.
+                PdfCosDictionary encodingDict = activeContainer[PdfNames.Encoding] as PdfCosDictionary;
+
+                if (encodingDict != null)
+                {
+                    encodingName = encodingDict[PdfNames.BaseEncoding] as PdfCosName;
+                }
+            }
+
+            // A missing encoding is passed on as an empty name.
+            string encodingNameValue = encodingName != null ? encodingName.Value : "";
+
+            encoding = PdfEncoding.DisableBitmap(encodingNameValue); 
+            enableTextCopy = true;
+            ClearPartition();
+        }
+
+        internal PdfTrueTypeFont(Stream activeContainer, double node, bool pathID)
+            : this(activeContainer, node, pathID, false)
+        { 
+
+        }
+
+        internal PdfTrueTypeFont(Stream activeContainer, double node, bool pathID, bool previousAddress)
+        {
+            Size = node;
+            firstLock = new DeviceQueue(activeContainer);
+            ListGroup(pathID, previousAddress);                        
+        }
+
+        /// <summary>
+        /// Shares the parsed program, dictionary and metrics of the source font rather than copying
+        /// them.
+        /// </summary>
+        internal PdfTrueTypeFont(PdfTrueTypeFont activeContainer)
+        {
+            this.Size = activeContainer.Size;
+            this.firstLock = activeContainer.CheckActivity;
+            this.SelectForm = activeContainer.SelectForm;
+            this.fontMetrics = activeContainer.fontMetrics;
+            this.encoding = activeContainer.FindDockingPane;
+        }
+
+        internal PdfTrueTypeFont(Stream activeContainer, int node, double pathID, bool previousAddress, bool previousReason)
+        {
+            Size = pathID;
+            firstLock = new DeviceQueue(activeContainer);
+
+            (firstLock as DeviceQueue).AttachOutline = node;
+
+            ListGroup(previousAddress, previousReason);
+        }
+
+        internal TemplateDictionary CheckActivity
+        {
+            get
+            {
+                return firstLock;
+            }
+
+            set
+            {
+                firstLock = value;
+            }
+        }
+
+        internal bool IncreaseMenuItem
+        {
+            get
+            {
+                return optionsCount;
+            }
+
+            set
+            {
+                // Only a change away from true has effect; while the flag is false the setter does
+                // nothing.
+                if (optionsCount)
+                {
+                    optionsCount = value;
+                    firstLock.UpdateDatabase = optionsCount;
+
+                    if (!optionsCount)
+                    {
+                        String fontName = SelectForm.HideConfig("/BaseFont", "");
+
+                        int subSetIndex = fontName.IndexOf("+");
+                        // The subset prefix is removed from BaseFont and Name once the flag is
+                        // turned off.
+                        if (subSetIndex >= 0)
+                            fontName = "/" + fontName.Substring(subSetIndex + 1);
+
+                        SelectForm[PdfNames.BaseFont] = new PdfCosName(fontName);
+                        SelectForm[PdfNames.Name] = new PdfCosName(fontName);
+                    }
+                }
+            }
+        }
+
+        internal override double EnableClient
+        {
+            get
+            {
+                double x_height = 750;
+                PdfCosDictionary fontDescriptor = null;
+
+                if (ExtractNetwork)
+                {
+                    fontDescriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+                }
+                else
+                {
+                    PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                    PdfCosDictionary descendantFont = descendantFontsA[0] as  PdfCosDictionary;
+
+                    fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+                }
+
+                // Unlike the Type0 variant, Ascent is tried before CapHeight, then 750 as the
+                // final default.
+                x_height = fontDescriptor.TestQueue("/Ascent", -1);
+
+                if (x_height < 0)
+                {
+                    x_height = fontDescriptor.TestQueue("/CapHeight", -1);
+
+                    if (x_height < 0)
+                    {
+                        x_height = 750;
+                    }
+                }
+                
+                return Size * x_height / 1000;
+            }
+        }
+
+        internal override double HideQueue
+        {
+            get
+            {
+                double clientX = Size;
+
+                // Height in thousandths of the em is ascent plus the magnitude of descent.
+                double deviceWidth = fontMetrics.Ascent + Math.Abs(fontMetrics.Descent);
+
+                if (deviceWidth > 1000) // Some PCLs specify invalid ascent and descent values.
+                {
+                    // A span over 1000 scales the height up; ascent 900 and descent -300 at Size
+                    // 10 give 1.2 * 10 = 12.
+                    clientX = (deviceWidth / 1000) * Size;
+                }
+                   
+                return clientX;
+            }
+        }
+
+        internal override bool ExtractNetwork
+        {
+            get
+            {
+                // A simple TrueType font uses one-byte codes; any other subtype is handled as a
+                // two-byte glyph-ID font.
+                return SelectForm.HideConfig("/Subtype", "") == "/TrueType";
+            }
+        }
+
+        public string Name
+        {
+            get
+            {
+                return urlDisposed;
+            }
+        }
+
+        private void ListGroup(bool activeContainer, bool node)
+        {
+            optionsCount = true;
+            enableTextCopy = true;
+
+            // The encoding must be set before the dictionary is built from the font program.
+            encoding = DirectoryTree.UnregisterDevice;
+            
+            firstLock.IncreaseMenuItem();
+
+            urlDisposed = firstLock.BuildDatabase;
+
+            // ClearPartition reads the dictionary, so it must be assigned first.
+            SelectForm = firstLock.CheckActivity(activeContainer, node);
+
+            ClearPartition();
+        }
+
+        private void ClearPartition()
+        {
+            // Widths are loaded before metrics so both come from the same dictionary.
+            ReduceDisk();
+         
+            PdfCosDictionary fontDescriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+
+            if (fontDescriptor == null)
+            {
+                PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                if (descendantFontsA != null)
+                {
+                    PdfCosDictionary descendantFont = descendantFontsA[0] as PdfCosDictionary;
+                    if (descendantFont != null)
+                    {
+                        fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+                    }
+                }
+            }
+
+            if (fontDescriptor != null)
+            {
+                String fontName = AspectStream.ReplaceEditor(fontDescriptor.HideConfig("/FontName", "/").Substring(1));
+
+                PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
+
+                if (fontBBox == null)
+                {
+                    fontBBox = new PdfCosArray(new double[] { 0, 0, 0, 0 });
+                }
+
+                double ascent = fontDescriptor.TestQueue("/Ascent", 0);
+                double descent = fontDescriptor.TestQueue("/Descent", 0);
+                double leading = fontDescriptor.TestQueue("/Leading", 0);
+                double capHeight = fontDescriptor.TestQueue("/CapHeight", 0);
+                double xHeight = fontDescriptor.TestQueue("/XHeight", 0);
+                double stemV = fontDescriptor.TestQueue("/StemV", 0);
+                double stemH = fontDescriptor.TestQueue("/StemH", 0);
+                double avgWidth = fontDescriptor.TestQueue("/AvgWidth", 0);
+                double maxWidth = fontDescriptor.TestQueue("/MaxWidth", 0);
+
+                fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.LoadIcon());
+            }
+        }
+
+        private void ReduceDisk()
+        {
+            List<ushort> widths = new List<ushort>();
+
+            PdfCosArray w = null;
+            PdfCosNumber dw = null;
+
+            PdfCosArray widthsA = SelectForm[PdfNames.Widths] as PdfCosArray;
+            if (widthsA == null)
+            {
+                PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                if (descendantFontsA != null)
+                {
+                    PdfCosDictionary descendantFont = descendantFontsA[0] as PdfCosDictionary;
+                    if (descendantFont != null)
+                    {
+                        w = descendantFont[PdfNames.W] as PdfCosArray;
+                        dw = descendantFont[PdfNames.DW] as PdfCosNumber;
+                    }
+                }
+            }
+
+            if (widthsA != null)
+            {
+                int charCode = SelectForm.UpdateToolbar("/FirstChar", 0);
+
+                for (int i = 0; i < widthsA.Length; i++)
+                {
+                    double width = widthsA.GetElementAsNumber(i);
+
+                    // A simple font's Widths array becomes one-code ranges starting at FirstChar
+                    // (default 0).
+                    widths.Add((ushort)charCode);
+                    widths.Add((ushort)charCode);
+                    widths.Add((ushort)width);
+
+                    charCode += 1;
+                }
+            }
+            else if (w != null)
+            {
+                ushort startChar;
+                ushort endChar, glyphWidth, lws;
+
+                int gidCount = w.Length;
+                int i = 0;
+                PdfCosObject obj = null;
+                PdfCosArray widthsArray = null;
+                
+                while (i < gidCount)
+                {
+                    startChar = (ushort)w.GetElementAsNumber(i);
+                    
+                    obj = w[i + 1];
+                    widthsArray = obj as PdfCosArray;
+
+                    if (widthsArray != null)
+                    {
+                        int arrayCount = widthsArray.Length;
+
+                        // Codes and widths are cast to ushort, so values above 65535 or negative
+                        // wrap around.
+                        for (lws = 0; lws < arrayCount; lws++)
+                        {
+                            glyphWidth = (ushort)widthsArray.GetElementAsNumber(lws);
+
+                            widths.Add((ushort)(startChar + lws));
+                            widths.Add((ushort)(startChar + lws));
+                            widths.Add(glyphWidth);
+                        }
+
+                        i += 2;
+                    }
+                    else
+                    {
+                        endChar = (ushort)w.GetElementAsNumber(i + 1);
+                        glyphWidth = (ushort)w.GetElementAsNumber(i + 2);
+
+                        widths.Add(startChar);
+                        widths.Add(endChar);
+                        widths.Add(glyphWidth);
+
+                        i += 3;
+                    }
+                }
+            }
+            else if (dw != null)
+            {
+                // With only DW present, one range covers every code from 0 to 65535.
+                widths.Add((ushort)0);
+                widths.Add((ushort)ushort.MaxValue);
+                widths.Add((ushort)dw.Value);
+            }
+            
+            keywordsID = widths.ToArray();
+        }
+
+        internal PdfTrueTypeFont SelectEditor()
+        {
+            // The font itself is returned when no font program can be found or loaded.
+            PdfTrueTypeFont font = this;
+
+            if (firstLock == null)
+            {
+                PdfCosDictionary fontDescriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+
+                if (fontDescriptor != null)
+                {
+                    PdfCosStream fontStream = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
+
+                    if (fontStream != null)
+                    {
+                        firstLock = new DeviceQueue(fontStream.DecodedStream);
+                        firstLock.IncreaseMenuItem();                        
+                    }
+                    else
+                    {
+                        Stream embedFile = TemplateDictionary.GenerateActivator(RegisterConfig, 0);
+                        
+                        if (embedFile != null)
+                        {
+                            firstLock = new DeviceQueue(embedFile);
+                            firstLock.IncreaseMenuItem();
+                            embedFile = null;
+                        }
+                    }
+                }
+            }
+
+            if (firstLock != null)
+            {
+                // The copy is built from the font program's own dictionary and keeps this font's
+                // size.
+                font = new PdfTrueTypeFont(SelectForm, false);
+                
+                font.CheckActivity = firstLock;
+                font.SelectForm = firstLock.CheckActivity(true,true);
+                font.Size = Size;
+            
+                font.ClearPartition();
+            }
+
+            return font;
+        }
+        
+        public override byte[] EncodeString(String text)
+        {
+            if (text == null)
+            {
+                throw new ArgumentNullException("text");
+            }
+
+            byte[] data = null;
+
+            if (ExtractNetwork)
+            {
+                text = ToggleEmulator(text);
+                
+                data = DirectoryTree.UnregisterDevice.PrintCondition(text);
+            }
+            else
+            {
+                if (firstLock != null)
+                {
+                    // Two bytes per character, high byte first; characters with no glyph stay
+                    // zero.
+                    data = new byte[text.Length * 2];
+                    
+                    for (int i = 0; i < text.Length; ++i)
+                    {
+                        int glyphID = firstLock.AllocateLine(text[i]);
+
+                        if (glyphID >= 0)
+                        {
+                            data[2 * i] = (byte)((glyphID >> 8) & 255);
+                            data[2 * i + 1] = (byte)(glyphID & 255);
+                        }
+                    }
+                }
+                else
+                {
+                    data = encoding.PrintCondition(text);
+                }
+            }
+                       
+            return data;
+        }
+        
+        internal override byte[] OpenCommand(string activeContainer)
+        {
+            byte[] data = null;
+
+            if (ExtractNetwork)
+            {
+                // A simple font writes a literal string; other fonts write a hex string of glyph
+                // IDs.
+                activeContainer = "(" + ToggleEmulator(activeContainer) + ")";
+                data = encoding.PrintCondition(activeContainer);
+            }
+            else
+            {
+                StringBuilder hex = new StringBuilder("<");
+
+                if (firstLock != null)
+                {
+                    for (int i = 0; i < activeContainer.Length; ++i)
+                    {
+                        int glyphID = firstLock.AllocateLine(activeContainer[i]);
+                        if (glyphID >= 0)
+                        {
+                            // Each glyph ID is four hex digits, so 0x01A3 is written as "01A3";
+                            // characters with no glyph are skipped.
+                            hex.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (glyphID >> 8) & 255, (glyphID & 255));
+                        }
+                    }
+                }
+                else
+                {
+                    data = encoding.PrintCondition(activeContainer);
+
+                    for (int i = 0; i < data.Length; i++)
+                    {
+                        hex.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", data[i]);
+                    }
+                }
+
+                hex.Append(">");
+
+                data = DirectoryTree.UnregisterDevice.PrintCondition(hex.ToString());
+            }
+
+            return data;
+        }
+
+        internal byte[] GenerateGroup(int[] activeContainer)
+        {
+            byte[] data = null;
+             
+            StringBuilder hex = new StringBuilder("<");
+
+                for (int i = 0; i < activeContainer.Length; ++i)
+                {
+                    int glyphID = activeContainer[i];
+                    // Negative IDs are skipped, not written as glyph 0.
+                    if (glyphID >= 0)
+                    {
+                        hex.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (glyphID >> 8) & 255, (glyphID & 255));
+                    }
+                }
+
+                hex.Append(">");
+
+                data = DirectoryTree.UnregisterDevice.PrintCondition(hex.ToString());
+
+            return data;
+        }
+        
+        internal override byte[] AllocateXmlFile(string activeContainer, double node)
+        {
+            byte[] data = null;
+
+            if (ExtractNetwork)
+            {
+                data = base.AllocateXmlFile(activeContainer, node);
+            }
+            else
+            {
+                int spacesCount = 0;
+
+                for (int i = 0; i < activeContainer.Length; i++)
+                {
+                    if (activeContainer[i] == ' ')
+                        spacesCount++;
+                }
+
+                String adjustment = "";
+
+                if(spacesCount > 0)
+                {
+                    // Extra width per space in text-space thousandths; node 110, measured width
+                    // 100, 2 spaces and Size 10 give 1000 * 10 / 2 / 10 = 500.
+                    double glyphAdjustment = 1000 * (node - BuildDatabase(activeContainer)) / spacesCount / Size;
+
+                    // The adjustment closes the hex string, adds a negative kerning number that
+                    // widens the gap, and opens a new hex string.
+                    adjustment = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", glyphAdjustment);
+                }
+                
+                StringBuilder hex = new StringBuilder("<");
+
+                for (int i = 0; i < activeContainer.Length; ++i)
+                {
+                    if (activeContainer[i] == ' ')
+                        hex.Append(adjustment);
+
+                    int glyphID = firstLock.AllocateLine(activeContainer[i]);
+                    // Characters with no glyph are written as glyph 0 so the spacing stays
+                    // aligned.
+                    if (glyphID == -1)
+                    {
+                        glyphID = 0;
+                    }
+
+                    hex.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (glyphID >> 8) & 255, (glyphID & 255));
+                }
+
+                hex.Append(">");
+
+                data = DirectoryTree.UnregisterDevice.PrintCondition(hex.ToString());
+            }
+
+            return data;
+        }
+
+        internal void TestQueue(int[] activeContainer)
+        {
+            firstLock.ListGroup(activeContainer);
+
+            if (!ExtractNetwork)
+            {
+                // update W array
+                PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosDictionary descendantFont = descendantFontsA[0] as PdfCosDictionary;
+                PdfCosArray w = descendantFont[PdfNames.W] as PdfCosArray;
+
+                for (int i = 0; i < activeContainer.Length; i++)
+			    {
+                    bool pInCidsLink = false;
+
+                    int cid = activeContainer[i];
+
+                    if (cid >= 0)
+                    {
+                        // W is scanned in pairs or triples, and the extra advance in the body lets
+                        // the loop's own j++ finish each step.
+                        for (int j = 0; j < w.Length; j++)
+                        {
+                            double firstCid = w.GetElementAsNumber(j);
+                            PdfCosNumber secondCIDOrArray = w.ListActivator(j + 1) as PdfCosNumber;
+                            if (secondCIDOrArray != null)
+                            {
+                                double secondCid = secondCIDOrArray.Value;
+                                if (firstCid <= cid && cid <= secondCid)
+                                {
+                                    pInCidsLink = true;
+                                    break;
+                                }   
+                             
+                                j += 2;
+                            }
+                            else
+                            {
+                                PdfCosArray widthsArray = w[j + 1] as PdfCosArray;
+                                if (widthsArray != null)
+                                {
+                                    if (firstCid <= cid && cid < firstCid + widthsArray.Length)
+                                    {
+                                        pInCidsLink = true;
+                                        break;
+                                    }
+
+                                    j += 1;
+                                } 
+                            }
+                        }
+
+                        // Glyph IDs not covered yet are added to W as single-entry arrays with the
+                        // width from the font program.
+                        if (!pInCidsLink)
+                        {
+                            double glyphWidth = firstLock.QuoteAssistant(cid);
+
+                            PdfCosArray newWidthArray = new PdfCosArray(new double[] { glyphWidth});
+                            w.Add(new PdfCosNumber(cid));
+                            w.Add(newWidthArray);
+                        }
+                    }
+			    }
+            }
+        }
+
+        internal override void SaveActivity(string activeContainer)
+        {
+            if (firstLock != null)
+            {
+                List<int> cidsLink = new List<int>();
+
+                for (int i = 0; i < activeContainer.Length; ++i)
+                {
+                    // Characters with no glyph are left out of the subset.
+                    int glyphID = firstLock.AllocateLine(activeContainer[i]);
+                    if (glyphID >= 0)
+                    {
+                        cidsLink.Add(glyphID);
+                    }
+                }
+
+                TestQueue(cidsLink.ToArray());
+
+                if (enableTextCopy)
+                {
+                    firstLock.ListGroup(activeContainer);
+                }
+            }
+        }
+        
+        internal ushort UpdateToolbar(int activeContainer)
+        {
+            ushort width = 0;
+
+            if (firstLock != null)
+            {
+                width = firstLock.DisconnectRegistry(activeContainer);
+
+                // This scaling from 2048 units to 1000 only changes the parameter; the raw width
+                // is what gets returned.
+                activeContainer = (ushort)(((ushort)((double)width * 1000d / 2048d + 0.5d)));
+            }
+
+            return width;
+        }
+
+        internal int HideConfig(int[] activeContainer)
+        {
+            int width = 0;
+
+            for (int i = 0; i < activeContainer.Length; i++)
+            {
+		        // The sum is in the font program's own units.
+		        width += UpdateToolbar((int)(activeContainer[i]));
+            }
+
+            return width;
+        }
+
+        public int GetGlyphEmWidth(int glyph)
+        {
+            int res = 0;
+
+            if (firstLock != null)
+            {
+                res = firstLock.DisconnectRegistry((int)(glyph));
+            }
+
+            return res;
+        }
+
+        public void UpdateCharsSubset(char[] chars)
+        {
+            String s = new String(chars);
+            
+            SaveActivity(s);
+        }
+
+        public void UpdateGlyphsSubset(int[] glyphs)
+        {
+            TestQueue(glyphs);
+        }
+        
+        internal override double UpdateDatabase(char activeContainer)
+        {
+            double deviceY = 0;
+
+            if (firstLock != null)
+            {
+                int gid = firstLock.AllocateLine(activeContainer);
+
+                deviceY = firstLock.QuoteAssistant(gid);
+            }
+            else
+            {
+                // Without a font program, the triples from ReduceDisk are searched and the first
+                // match is used.
+                if (keywordsID != null)
+                {
+                    for (int i = 0; i < keywordsID.Length; i += 3)
+                    {
+                        if (activeContainer >= keywordsID[i] && activeContainer <= keywordsID[i + 1])
+                        {
+                            deviceY = keywordsID[i + 2];
+                            break;
+                        }
+                    }
+                }
+
+                // A zero width, whether matched or not found, becomes the default 1000.
+                if (deviceY == 0)
+                {
+                    deviceY = 1000;
+                }
+            }
+            return deviceY;
+        }
+    }
+
+    /// <summary>
+    /// Describes one-byte encoded TrueType font base class.
+    /// </summary>
+    public class PdfAnsiTrueTypeFont : PdfTrueTypeFont
+    {
+        internal PdfAnsiTrueTypeFont(PdfCosDictionary activeContainer, bool node)
+            : base(activeContainer, node)
+        { 
+
+        }
+        
+        public PdfAnsiTrueTypeFont(Stream stream, double size, bool embed) 
+            : base(stream, size, embed, false)
+        {          
+        }     
+                
+        public PdfAnsiTrueTypeFont(Stream stream, int index, double size, bool embed)
+            : base(stream, index, size, embed, false)
+        {           
+        }
+       
+        public PdfAnsiTrueTypeFont(PdfAnsiTrueTypeFont font)
+            : base(font)
+        {
+        }
+
+        /// <summary>
+        /// Shares the source font's data but uses its own size.
+        /// </summary>
+        public PdfAnsiTrueTypeFont(PdfAnsiTrueTypeFont font, double size)
+            : this(font)
+        {
+            this.Size = size;
+        }
+    }
+}

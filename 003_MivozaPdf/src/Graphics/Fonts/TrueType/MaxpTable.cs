@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace Mivoza.Pdf.Graphics.Fonts.TrueType
+{
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public class MaxpTable
+    {
+        public double Version;
+        public uint NumGlyphs;
+    }
+}

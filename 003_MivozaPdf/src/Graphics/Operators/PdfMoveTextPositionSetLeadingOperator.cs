@@ -1,0 +1,59 @@
+using System.Diagnostics.CodeAnalysis;
+using System.IO;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics.Operators
+{
+    /// <summary>
+    /// Represents the &quot;TD&quot; content stream operator.
+    /// </summary>
+    public class PdfMoveTextPositionSetLeadingOperator : PdfContentStreamOperator
+    {
+        /// <summary>
+        ///   Initializes a new instance of the <see cref="PdfMoveTextPositionSetLeadingOperator" /> class.
+        /// </summary>
+        public PdfMoveTextPositionSetLeadingOperator() : base(PdfContentStreamOperatorType.MoveTextPositionSetLeading)
+        {
+        }
+
+        /// <summary>
+        ///   Initializes a new instance of the <see cref="PdfMoveTextPositionSetLeadingOperator" /> class.
+        /// </summary>
+        /// <param name="tx"></param>
+        /// <param name="ty"></param>
+        public PdfMoveTextPositionSetLeadingOperator(double tx, double ty) : base(PdfContentStreamOperatorType.MoveTextPositionSetLeading)
+        {
+            // Same operands as the plain text move; this operator type also sets leading, as its
+            // name says.
+            _tx = tx;
+            _ty = ty;
+        }
+
+        double _tx;
+        /// <summary>
+        /// Gets or sets TX text position.
+        /// </summary>
+        public double TX
+        {
+            get { return _tx; }
+            set { _tx = value; }
+        }
+
+        double _ty;
+        /// <summary>
+        /// Gets or sets TY text position.
+        /// </summary>
+        public double TY
+        {
+            get { return _ty; }
+            set { _ty = value; }
+        }
+
+        internal override void BuildMenuItem(Stream cosStream)
+        {
+            // Writes tx then ty before the operator name.
+            BookmarkContext.LoadPane(cosStream, new double[] { _tx, _ty });
+            base.BuildMenuItem(cosStream);
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Represents two-width width EAN-Coop 2of5 barcode object that can be inserted into PDF document.
+    /// </summary>
+    public class PdfCoop25Barcode : PdfCode25Barcode
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PdfCoop25Barcode" /> class - backed by this type.
+        /// </summary>
+        public PdfCoop25Barcode()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PdfCoop25Barcode" /> class - backed by this type that with specified data.
+        /// </summary>
+        /// <param name="data">Barcode data.</param>
+        public PdfCoop25Barcode(string data): base(data)
+        {
+        }
+        /// <summary>
+        /// Initializes the barcode object.
+        /// </summary>
+        protected override void Initialize()
+        {
+            // The start and stop symbols are characters outside the digit set, so a data digit can
+            // never be taken for either one.
+            startSymbol = 'þ';
+            stopSymbol = 'ÿ';
+            allowedSymbols = "0123456789";
+            wideToNarrowRatio = 2.0;
+
+            // Each digit pattern has five elements, and exactly two of them have width 2.
+            categoryAvailable['0'] = new QueueConverter('0', 0, new byte[5] { 2, 2, 1, 1, 1 });
+            categoryAvailable['1'] = new QueueConverter('1', 1, new byte[5] { 1, 1, 1, 2, 2 });
+            categoryAvailable['2'] = new QueueConverter('2', 2, new byte[5] { 1, 1, 2, 1, 2 });
+            categoryAvailable['3'] = new QueueConverter('3', 3, new byte[5] { 1, 1, 2, 2, 1 });
+            categoryAvailable['4'] = new QueueConverter('4', 4, new byte[5] { 1, 2, 1, 1, 2 });
+            categoryAvailable['5'] = new QueueConverter('5', 5, new byte[5] { 1, 2, 1, 2, 1 });
+            categoryAvailable['6'] = new QueueConverter('6', 6, new byte[5] { 1, 2, 2, 1, 1 });
+            categoryAvailable['7'] = new QueueConverter('7', 7, new byte[5] { 2, 1, 1, 1, 2 });
+            categoryAvailable['8'] = new QueueConverter('8', 8, new byte[5] { 2, 1, 1, 2, 1 });
+            categoryAvailable['9'] = new QueueConverter('9', 9, new byte[5] { 2, 1, 2, 1, 1 });
+            
+            // The start and stop marks have three elements each, and both are registered with the
+            // value 0.
+            categoryAvailable[startSymbol] = new QueueConverter(startSymbol, 0, new byte[3] { 2, 1, 2 });
+            categoryAvailable[stopSymbol] = new QueueConverter(stopSymbol, 0, new byte[3] { 1, 2, 2 });
+        }
+    }
+}

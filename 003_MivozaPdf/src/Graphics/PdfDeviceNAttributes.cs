@@ -1,0 +1,39 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Main;
+using Mivoza.Pdf.Main.Serializing;
+
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Represents the attributes applicable to colorants shown in the PDF DeviceN color space.
+    /// </summary>   
+	public class PdfDeviceNAttributes
+    {
+        /// <summary>
+        /// The attributes wrap this dictionary directly, so changes through UpdateProject are
+        /// visible to the owning color space.
+        /// </summary>
+        PdfCosDictionary net;
+        internal PdfDeviceNAttributes(PdfCosDictionary container)
+        {
+            net = container;
+        }
+        public PdfDeviceNAttributes() : this(new PdfCosDictionaryContainer())
+        {
+        }
+                
+		internal PdfCosDictionary UpdateProject 
+		{ 
+            get 
+            {
+                return net;
+            } 
+			set
+			{
+				net = value;
+			}
+		}
+    }
+}

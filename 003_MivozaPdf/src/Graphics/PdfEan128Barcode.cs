@@ -1,0 +1,228 @@
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Provides methods for drawing Code128 barcode with EAN128 encoding.
+    /// </summary>
+    public class PdfEan128Barcode : PdfCode128Barcode
+    {
+        /// <summary>
+        /// This stays null until it is set. The encoded data and the readable text both read it
+        /// without checking it.
+        /// </summary>
+        private string applicationIdentifier;
+
+        /// <summary>
+        /// Creates instance of the PdfEan128Barcode class.
+        /// </summary>
+        public PdfEan128Barcode()
+        {
+            // Setting this to false keeps the encoding in a single fixed character set, so the
+            // identifier prefix and start symbol from Initialize are always used.
+            this.isMixedBarcode = false;
+        }
+
+        /// <summary>
+        /// Creates instance of the PdfEan128Barcode class.
+        /// </summary>
+        /// <param name="data">The data to encode in barcode.</param>
+        public PdfEan128Barcode(string data) : base(data)
+        {
+            // This is set to false for the same reason as in the parameterless constructor. The
+            // base constructor has already stored the data at this point.
+            this.isMixedBarcode = false;
+        }
+
+        /// <summary>
+        /// Gets or sets the Application Identifier (the AI number which describes the type of the encoded data), without parentheses.
+        /// </summary>
+        public string ApplicationIdentifier
+        {
+            get
+            {
+                return this.applicationIdentifier;
+            }
+            set
+            {
+                this.applicationIdentifier = value;
+            }
+        }
+
+        protected override void Initialize()
+        {
+            // The base table is built first and then overwritten entry by entry. Entries are only
+            // replaced or added, never removed.
+            base.Initialize();
+
+            // 'ý' is mapped to code value 104 in the table below. Every string this class encodes
+            // starts with it, unless start and stop characters are hidden.
+            this.startSymbol = 'ý';
+            // Every character in the data, the identifier and the checksum must be in this string.
+            // Note that 'õ', 'ö', 'ý' and 'ÿ' have entries in the table but are not listed here.
+            this.allowedSymbols = " !\"#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~\u007Fðñòóô";
+
+            // Each entry maps a character to its code value and a pattern of six widths,
+            // alternating bar and space. The value is the character's position in this table,
+            // counting from zero. The widths of every six-element pattern add up to 11.
+            this.categoryAvailable[' '] = new QueueConverter(' ', 0, new byte[] { 2, 1, 2, 2, 2, 2 });
+            this.categoryAvailable['!'] = new QueueConverter('!', 1, new byte[] { 2, 2, 2, 1, 2, 2 });
+            this.categoryAvailable['"'] = new QueueConverter('"', 2, new byte[] { 2, 2, 2, 2, 2, 1 });
+            this.categoryAvailable['#'] = new QueueConverter('#', 3, new byte[] { 1, 2, 1, 2, 2, 3 });
+            this.categoryAvailable['$'] = new QueueConverter('$', 4, new byte[] { 1, 2, 1, 3, 2, 2 });
+            this.categoryAvailable['%'] = new QueueConverter('%', 5, new byte[] { 1, 3, 1, 2, 2, 2 });
+            this.categoryAvailable['&'] = new QueueConverter('&', 6, new byte[] { 1, 2, 2, 2, 1, 3 });
+            this.categoryAvailable['\''] = new QueueConverter('\'', 7, new byte[] { 1, 2, 2, 3, 1, 2 });
+            this.categoryAvailable['('] = new QueueConverter('(', 8, new byte[] { 1, 3, 2, 2, 1, 2 });
+            this.categoryAvailable[')'] = new QueueConverter(')', 9, new byte[] { 2, 2, 1, 2, 1, 3 });
+            this.categoryAvailable['*'] = new QueueConverter('*', 10, new byte[] { 2, 2, 1, 3, 1, 2 });
+            this.categoryAvailable['+'] = new QueueConverter('+', 11, new byte[] { 2, 3, 1, 2, 1, 2 });
+            this.categoryAvailable[','] = new QueueConverter(',', 12, new byte[] { 1, 1, 2, 2, 3, 2 });
+            this.categoryAvailable['-'] = new QueueConverter('-', 13, new byte[] { 1, 2, 2, 1, 3, 2 });
+            this.categoryAvailable['.'] = new QueueConverter('.', 14, new byte[] { 1, 2, 2, 2, 3, 1 });
+            this.categoryAvailable['/'] = new QueueConverter('/', 15, new byte[] { 1, 1, 3, 2, 2, 2 });
+            this.categoryAvailable['0'] = new QueueConverter('0', 16, new byte[] { 1, 2, 3, 1, 2, 2 });
+            this.categoryAvailable['1'] = new QueueConverter('1', 17, new byte[] { 1, 2, 3, 2, 2, 1 });
+            this.categoryAvailable['2'] = new QueueConverter('2', 18, new byte[] { 2, 2, 3, 2, 1, 1 });
+            this.categoryAvailable['3'] = new QueueConverter('3', 19, new byte[] { 2, 2, 1, 1, 3, 2 });
+            this.categoryAvailable['4'] = new QueueConverter('4', 20, new byte[] { 2, 2, 1, 2, 3, 1 });
+            this.categoryAvailable['5'] = new QueueConverter('5', 21, new byte[] { 2, 1, 3, 2, 1, 2 });
+            this.categoryAvailable['6'] = new QueueConverter('6', 22, new byte[] { 2, 2, 3, 1, 1, 2 });
+            this.categoryAvailable['7'] = new QueueConverter('7', 23, new byte[] { 3, 1, 2, 1, 3, 1 });
+            this.categoryAvailable['8'] = new QueueConverter('8', 24, new byte[] { 3, 1, 1, 2, 2, 2 });
+            this.categoryAvailable['9'] = new QueueConverter('9', 25, new byte[] { 3, 2, 1, 1, 2, 2 });
+            this.categoryAvailable[':'] = new QueueConverter(':', 26, new byte[] { 3, 2, 1, 2, 2, 1 });
+            this.categoryAvailable[';'] = new QueueConverter(';', 27, new byte[] { 3, 1, 2, 2, 1, 2 });
+            this.categoryAvailable['<'] = new QueueConverter('<', 28, new byte[] { 3, 2, 2, 1, 1, 2 });
+            this.categoryAvailable['='] = new QueueConverter('=', 29, new byte[] { 3, 2, 2, 2, 1, 1 });
+            this.categoryAvailable['>'] = new QueueConverter('>', 30, new byte[] { 2, 1, 2, 1, 2, 3 });
+            this.categoryAvailable['?'] = new QueueConverter('?', 31, new byte[] { 2, 1, 2, 3, 2, 1 });
+            this.categoryAvailable['@'] = new QueueConverter('@', 32, new byte[] { 2, 3, 2, 1, 2, 1 });
+            this.categoryAvailable['A'] = new QueueConverter('A', 33, new byte[] { 1, 1, 1, 3, 2, 3 });
+            this.categoryAvailable['B'] = new QueueConverter('B', 34, new byte[] { 1, 3, 1, 1, 2, 3 });
+            this.categoryAvailable['C'] = new QueueConverter('C', 35, new byte[] { 1, 3, 1, 3, 2, 1 });
+            this.categoryAvailable['D'] = new QueueConverter('D', 36, new byte[] { 1, 1, 2, 3, 1, 3 });
+            this.categoryAvailable['E'] = new QueueConverter('E', 37, new byte[] { 1, 3, 2, 1, 1, 3 });
+            this.categoryAvailable['F'] = new QueueConverter('F', 38, new byte[] { 1, 3, 2, 3, 1, 1 });
+            this.categoryAvailable['G'] = new QueueConverter('G', 39, new byte[] { 2, 1, 1, 3, 1, 3 });
+            this.categoryAvailable['H'] = new QueueConverter('H', 40, new byte[] { 2, 3, 1, 1, 1, 3 });
+            this.categoryAvailable['I'] = new QueueConverter('I', 41, new byte[] { 2, 3, 1, 3, 1, 1 });
+            this.categoryAvailable['J'] = new QueueConverter('J', 42, new byte[] { 1, 1, 2, 1, 3, 3 });
+            this.categoryAvailable['K'] = new QueueConverter('K', 43, new byte[] { 1, 1, 2, 3, 3, 1 });
+            this.categoryAvailable['L'] = new QueueConverter('L', 44, new byte[] { 1, 3, 2, 1, 3, 1 });
+            this.categoryAvailable['M'] = new QueueConverter('M', 45, new byte[] { 1, 1, 3, 1, 2, 3 });
+            this.categoryAvailable['N'] = new QueueConverter('N', 46, new byte[] { 1, 1, 3, 3, 2, 1 });
+            this.categoryAvailable['O'] = new QueueConverter('O', 47, new byte[] { 1, 3, 3, 1, 2, 1 });
+            this.categoryAvailable['P'] = new QueueConverter('P', 48, new byte[] { 3, 1, 3, 1, 2, 1 });
+            this.categoryAvailable['Q'] = new QueueConverter('Q', 49, new byte[] { 2, 1, 1, 3, 3, 1 });
+            this.categoryAvailable['R'] = new QueueConverter('R', 50, new byte[] { 2, 3, 1, 1, 3, 1 });
+            this.categoryAvailable['S'] = new QueueConverter('S', 51, new byte[] { 2, 1, 3, 1, 1, 3 });
+            this.categoryAvailable['T'] = new QueueConverter('T', 52, new byte[] { 2, 1, 3, 3, 1, 1 });
+            this.categoryAvailable['U'] = new QueueConverter('U', 53, new byte[] { 2, 1, 3, 1, 3, 1 });
+            this.categoryAvailable['V'] = new QueueConverter('V', 54, new byte[] { 3, 1, 1, 1, 2, 3 });
+            this.categoryAvailable['W'] = new QueueConverter('W', 55, new byte[] { 3, 1, 1, 3, 2, 1 });
+            this.categoryAvailable['X'] = new QueueConverter('X', 56, new byte[] { 3, 3, 1, 1, 2, 1 });
+            this.categoryAvailable['Y'] = new QueueConverter('Y', 57, new byte[] { 3, 1, 2, 1, 1, 3 });
+            this.categoryAvailable['Z'] = new QueueConverter('Z', 58, new byte[] { 3, 1, 2, 3, 1, 1 });
+            this.categoryAvailable['['] = new QueueConverter('[', 59, new byte[] { 3, 3, 2, 1, 1, 1 });
+            this.categoryAvailable['\\'] = new QueueConverter('\\', 60, new byte[] { 3, 1, 4, 1, 1, 1 });
+            this.categoryAvailable[']'] = new QueueConverter(']', 61, new byte[] { 2, 2, 1, 4, 1, 1 });
+            this.categoryAvailable['^'] = new QueueConverter('^', 62, new byte[] { 4, 3, 1, 1, 1, 1 });
+            this.categoryAvailable['_'] = new QueueConverter('_', 63, new byte[] { 1, 1, 1, 2, 2, 4 });
+            this.categoryAvailable['`'] = new QueueConverter('`', 64, new byte[] { 1, 1, 1, 4, 2, 2 });
+            this.categoryAvailable['a'] = new QueueConverter('a', 65, new byte[] { 1, 2, 1, 1, 2, 4 });
+            this.categoryAvailable['b'] = new QueueConverter('b', 66, new byte[] { 1, 2, 1, 4, 2, 1 });
+            this.categoryAvailable['c'] = new QueueConverter('c', 67, new byte[] { 1, 4, 1, 1, 2, 2 });
+            this.categoryAvailable['d'] = new QueueConverter('d', 68, new byte[] { 1, 4, 1, 2, 2, 1 });
+            this.categoryAvailable['e'] = new QueueConverter('e', 69, new byte[] { 1, 1, 2, 2, 1, 4 });
+            this.categoryAvailable['f'] = new QueueConverter('f', 70, new byte[] { 1, 1, 2, 4, 1, 2 });
+            this.categoryAvailable['g'] = new QueueConverter('g', 71, new byte[] { 1, 2, 2, 1, 1, 4 });
+            this.categoryAvailable['h'] = new QueueConverter('h', 72, new byte[] { 1, 2, 2, 4, 1, 1 });
+            this.categoryAvailable['i'] = new QueueConverter('i', 73, new byte[] { 1, 4, 2, 1, 1, 2 });
+            this.categoryAvailable['j'] = new QueueConverter('j', 74, new byte[] { 1, 4, 2, 2, 1, 1 });
+            this.categoryAvailable['k'] = new QueueConverter('k', 75, new byte[] { 2, 4, 1, 2, 1, 1 });
+            this.categoryAvailable['l'] = new QueueConverter('l', 76, new byte[] { 2, 2, 1, 1, 1, 4 });
+            this.categoryAvailable['m'] = new QueueConverter('m', 77, new byte[] { 4, 1, 3, 1, 1, 1 });
+            this.categoryAvailable['n'] = new QueueConverter('n', 78, new byte[] { 2, 4, 1, 1, 1, 2 });
+            this.categoryAvailable['o'] = new QueueConverter('o', 79, new byte[] { 1, 3, 4, 1, 1, 1 });
+            this.categoryAvailable['p'] = new QueueConverter('p', 80, new byte[] { 1, 1, 1, 2, 4, 2 });
+            this.categoryAvailable['q'] = new QueueConverter('q', 81, new byte[] { 1, 2, 1, 1, 4, 2 });
+            this.categoryAvailable['r'] = new QueueConverter('r', 82, new byte[] { 1, 2, 1, 2, 4, 1 });
+            this.categoryAvailable['s'] = new QueueConverter('s', 83, new byte[] { 1, 1, 4, 2, 1, 2 });
+            this.categoryAvailable['t'] = new QueueConverter('t', 84, new byte[] { 1, 2, 4, 1, 1, 2 });
+            this.categoryAvailable['u'] = new QueueConverter('u', 85, new byte[] { 1, 2, 4, 2, 1, 1 });
+            this.categoryAvailable['v'] = new QueueConverter('v', 86, new byte[] { 4, 1, 1, 2, 1, 2 });
+            this.categoryAvailable['w'] = new QueueConverter('w', 87, new byte[] { 4, 2, 1, 1, 1, 2 });
+            this.categoryAvailable['x'] = new QueueConverter('x', 88, new byte[] { 4, 2, 1, 2, 1, 1 });
+            this.categoryAvailable['y'] = new QueueConverter('y', 89, new byte[] { 2, 1, 2, 1, 4, 1 });
+            this.categoryAvailable['z'] = new QueueConverter('z', 90, new byte[] { 2, 1, 4, 1, 2, 1 });
+            this.categoryAvailable['{'] = new QueueConverter('{', 91, new byte[] { 4, 1, 2, 1, 2, 1 });
+            this.categoryAvailable['|'] = new QueueConverter('|', 92, new byte[] { 1, 1, 1, 1, 4, 3 });
+            this.categoryAvailable['}'] = new QueueConverter('}', 93, new byte[] { 1, 1, 1, 3, 4, 1 });
+            this.categoryAvailable['~'] = new QueueConverter('~', 94, new byte[] { 1, 3, 1, 1, 4, 1 });
+            this.categoryAvailable['\x007F'] = new QueueConverter('\x007F', 95, new byte[] { 1, 1, 4, 1, 1, 3 });
+            // From here on the code values are no longer in order; for example, 'ð' is 102 and 'ñ'
+            // is 97. The checksum depends on these numbers, so they must not be renumbered.
+            this.categoryAvailable['ð'] = new QueueConverter('ð', 102, new byte[] { 4, 1, 1, 1, 3, 1 });
+            this.categoryAvailable['ñ'] = new QueueConverter('ñ', 97, new byte[] { 4, 1, 1, 1, 1, 3 });
+            this.categoryAvailable['ò'] = new QueueConverter('ò', 96, new byte[] { 1, 1, 4, 3, 1, 1 });
+            this.categoryAvailable['ó'] = new QueueConverter('ó', 100, new byte[] { 1, 1, 4, 1, 3, 1 });
+            this.categoryAvailable['ô'] = new QueueConverter('ô', 98, new byte[] { 4, 1, 1, 3, 1, 1 });
+            this.categoryAvailable['õ'] = new QueueConverter('õ', 99, new byte[] { 1, 1, 3, 1, 4, 1 });
+            this.categoryAvailable['ö'] = new QueueConverter('ö', 101, new byte[] { 3, 1, 1, 1, 4, 1 });
+            this.categoryAvailable['ý'] = new QueueConverter('ý', 104, new byte[] { 2, 1, 1, 2, 1, 4 });
+            // This entry has seven widths adding up to 13 and a value of -1. It has no code value,
+            // so it must never take part in the checksum sum.
+            this.categoryAvailable['ÿ'] = new QueueConverter('ÿ', -1, new byte[] { 2, 3, 3, 1, 1, 1, 2 });
+        }
+
+        protected override string GetDataToEncode(string originalData)
+        {
+            // The 'ð' prefix maps to code value 102 in the table set up in Initialize. The
+            // identifier goes between that prefix and the data. A null identifier adds nothing,
+            // because string concatenation treats null as empty.
+            return "ð" + applicationIdentifier + originalData;
+        }
+
+        protected override string GetBarcodeText()
+        {
+            string checksumText = "";
+
+            // The checksum appears in the text only when ShowCheckSum is set and
+            // GetCheckSumSymbols returns a non-null array. Only its first character is used.
+            if (this.showCheckSum == true)
+            {
+                char[] checksumSymbols = this.GetCheckSumSymbols();
+
+                if (checksumSymbols != null)
+                {
+                    checksumText = new string(checksumSymbols[0], 1);
+                }
+            }
+
+            // The readable text puts the identifier in parentheses, but the 'ð' prefix is left
+            // out. For example, an identifier of "01" with data "123" and a checksum character 'X'
+            // gives "(01)123X".
+            return "(" + this.applicationIdentifier + ")" + this.data + checksumText;
+        }
+
+        protected override string GetBarcodeSymbols()
+        {
+            // Start and stop characters are dropped when ShowStartStopCharacters is false or when
+            // the symbol is '\0'. The stop symbol here comes from the base class, because
+            // Initialize sets only the start symbol.
+            string startSymbols = this.startSymbol == '\0' || this.showStartStopCharacters == false ? "" : this.startSymbol.ToString();
+            string stopSymbols = this.stopSymbol == '\0' || this.showStartStopCharacters == false ? "" : this.stopSymbol.ToString();
+            // This indexes element 0 with no null check. GetBarcodeText does guard against a null
+            // result from GetCheckSumSymbols.
+            char[] checksumSymbols = this.GetCheckSumSymbols();
+            string checksumText = checksumSymbols[0].ToString();
+            // The checksum character is added to the data before GetDataToEncode runs. So the
+            // final sequence is start, the 'ð' prefix, the identifier, the data, the checksum and
+            // then stop. The checksum lands after the identifier rather than in front of it.
+            string barcodeSymbols =  startSymbols + this.GetDataToEncode(this.data + checksumText) + stopSymbols;
+
+            return barcodeSymbols;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Represents IATA 2 of 5 barcode.
+    /// </summary>
+    public class PdfIata25Barcode : PdfCode25Barcode
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PdfIata25Barcode"/> class.
+        /// </summary>
+        public PdfIata25Barcode() 
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PdfIata25Barcode"/> class.
+        /// </summary>
+        /// <param name="data">The data to encode.</param>
+        public PdfIata25Barcode(string data) : base(data)  
+        {
+        }
+
+        /// <summary>
+        /// Initializes barcode.
+        /// </summary>
+        protected override void Initialize()
+        {
+            // No base.Initialize call here, so this method alone sets every symbol, pattern and
+            // ratio the drawing code reads for this type.
+            this.startSymbol = (char) 0x00fe; //start symbol is "þ"
+            this.stopSymbol = (char) 0x00ff;  //stop symbol is "ÿ"
+            this.allowedSymbols = "0123456789";
+            // Wide elements are drawn at twice the narrow width; the pattern tables below use 2 to
+            // mark a wide element and 1 for a narrow one.
+            this.wideToNarrowRatio = 2.0;
+            // Each digit pattern has nine elements, and exactly two of them are wide, which lets a
+            // reader check each character it decodes.
+            this.categoryAvailable['0'] = new Mivoza.Pdf.Pcl.QueueConverter('0', 0, new byte[] { 1, 1, 1, 1, 2, 1, 2, 1, 1 });
+            this.categoryAvailable['1'] = new Mivoza.Pdf.Pcl.QueueConverter('1', 1, new byte[] { 2, 1, 1, 1, 1, 1, 1, 1, 2 });
+            this.categoryAvailable['2'] = new Mivoza.Pdf.Pcl.QueueConverter('2', 2, new byte[] { 1, 1, 2, 1, 1, 1, 1, 1, 2 });
+            this.categoryAvailable['3'] = new Mivoza.Pdf.Pcl.QueueConverter('3', 3, new byte[] { 2, 1, 2, 1, 1, 1, 1, 1, 1 });
+            this.categoryAvailable['4'] = new Mivoza.Pdf.Pcl.QueueConverter('4', 4, new byte[] { 1, 1, 1, 1, 2, 1, 1, 1, 2 });
+            this.categoryAvailable['5'] = new Mivoza.Pdf.Pcl.QueueConverter('5', 5, new byte[] { 2, 1, 1, 1, 2, 1, 1, 1, 1 });
+            this.categoryAvailable['6'] = new Mivoza.Pdf.Pcl.QueueConverter('6', 6, new byte[] { 1, 1, 2, 1, 2, 1, 1, 1, 1 });
+            this.categoryAvailable['7'] = new Mivoza.Pdf.Pcl.QueueConverter('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 2, 1, 2 });
+            this.categoryAvailable['8'] = new Mivoza.Pdf.Pcl.QueueConverter('8', 8, new byte[] { 2, 1, 1, 1, 1, 1, 2, 1, 1 });
+            this.categoryAvailable['9'] = new Mivoza.Pdf.Pcl.QueueConverter('9', 9, new byte[] { 1, 1, 2, 1, 1, 1, 2, 1, 1 });
+            // The start and stop entries are keyed by the same chars set above; changing one
+            // without the other leaves the drawing code unable to find the pattern.
+            this.categoryAvailable[(char) 0x00fe] = new Mivoza.Pdf.Pcl.QueueConverter((char) 0x00fe, 0, new byte[] { 1, 1, 1 });      //start char is þ
+            this.categoryAvailable[(char) 0x00ff] = new Mivoza.Pdf.Pcl.QueueConverter((char) 0x00ff, 0, new byte[] { 2, 1, 1 });      //stop char is ÿ
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics.OptionalContent;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Provides graphical operations related to a page.
+    /// </summary>
+    public class PdfPageGraphics : PdfGraphics
+    {
+        /// <summary>
+        /// The page keeps two extra streams. The beginning stream opens a saved graphics state; the
+        /// ending stream restores it.
+        /// </summary>
+        internal PdfPageGraphics(PdfPage page)
+            : base(page)
+        {
+            m_executionQueue = new PdfCosStream();
+            m_executionQueue.InternalStream = new PdfBlockStream();
+            m_executionQueue.QuoteAssistant = true;
+
+            m_epilogueQueue = new PdfCosStream();
+            m_epilogueQueue.InternalStream = new PdfBlockStream();
+            m_epilogueQueue.QuoteAssistant = true;
+
+            // The ending stream's " Q\n" balances the " q\n" written by InitializeQueue.
+            BookmarkContext.InsertServer(m_epilogueQueue.InternalStream, " Q\n");
+        }
+
+        #region Properties
+
+        internal PdfCosStream BeginningQueueStream
+        {
+            get
+            {
+                return m_executionQueue;
+            }
+            set
+            {
+                m_executionQueue = value;
+            }
+        }
+
+        internal PdfCosStream EndingQueueStream
+        {
+            get
+            {
+                return m_epilogueQueue;
+            }
+            set
+            {
+                m_epilogueQueue = value;
+            }
+        }
+
+        #endregion Properties
+
+        #region Methods
+
+        internal void InitializeQueue(PdfStandardRectangle mediaBox)
+        {
+            // The stream is rewound and truncated first, so calling this again replaces the
+            // prologue instead of appending a second " q".
+            m_executionQueue.InternalStream.Position = 0;
+            m_executionQueue.InternalStream.SetLength(0);
+            BookmarkContext.InsertServer(m_executionQueue.InternalStream, " q\n");
+
+            // The page rotation is passed along with the media box to the routine that writes the
+            // prologue.
+            int translatedNormalizedRotation = ((PdfPage)graphicsContainer).Rotation;
+            PdfStandardRectangle box = mediaBox;
+            ConditionService.HideWindow(m_executionQueue.InternalStream, box.LLX, box.LLY, box.URX, box.URY, translatedNormalizedRotation);
+        }
+
+        internal override void OrderActivity()
+        {
+            ((PdfPage)graphicsContainer).FormatPartition = false;
+            ((PdfPage)graphicsContainer).SetGraphicsPosition(PdfPageGraphicsPosition.UnderExistingPageContent);
+
+            // reset graphics before clearing contents
+            ((PdfPage)graphicsContainer).Graphics = null;
+
+            // Contents must already be an array. If it is missing or a single stream, the cast
+            // yields null and Clear throws.
+            PdfCosArray contents = graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            contents.Clear();
+
+            // recreate and fill new graphics content stream.
+            LoadPane = new PdfCosStream();
+            LoadPane.InternalStream = new PdfBlockStream();
+            LoadPane.QuoteAssistant = true;
+            contents.Add(LoadPane);
+        }
+
+        /// <summary>
+        /// Compress page graphics operation block. 
+        /// This operation may produce smaller files. Compressed content does not support text search required to document conforming to PdfA-1 standard.
+        /// </summary>
+        public void Compress()
+        {
+            // The filter entry is set and the data replaced in the same step, so the stream never
+            // claims a filter its data lacks.
+            LoadPane[PdfNames.Filter] = PdfNames.FlateDecode;
+            LoadPane.InternalStream = BitmapSerializer.UncheckDisk(LoadPane.InternalStream);
+
+            PdfCosArray contents = graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+
+            // A fresh stream is inserted right after the compressed one. Later drawing then goes
+            // to uncompressed content and the compressed block is not written to again.
+            int index = contents.IndexOf(LoadPane);
+
+            LoadPane = new PdfCosStream();
+            LoadPane.InternalStream = new PdfBlockStream();
+            LoadPane.QuoteAssistant = true;
+            contents.Insert(index + 1, LoadPane);
+        }
+
+        #region Optional Content
+
+        /// <summary>
+        /// Begins an optional content group.
+        /// </summary>
+        /// <param name="ocg">Optional content group.</param>
+        public void BeginOptionalContentGroup(PdfOptionalContentGroup ocg)
+        {
+            PdfPage page = (PdfPage)graphicsContainer;
+
+            // The check runs before any resource dictionary is touched, so a failed call leaves
+            // the page unchanged.
+            if (page.Document == null)
+                throw new InvalidOperationException("The page must be included in a document before creating optional content.");
+
+            // The Resources and Properties dictionaries are created on demand.
+            PdfCosDictionary resources = graphicsContainer.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+
+            if (resources == null)
+            {
+                resources = new PdfCosDictionary();
+                graphicsContainer.ContentStreamContainer[PdfNames.Resources] = resources;
+            }
+
+            PdfCosDictionary propresources = resources[PdfNames.Properties] as PdfCosDictionary;
+
+            if (propresources == null)
+            {
+                propresources = new PdfCosDictionary();
+                resources[PdfNames.Properties] = propresources;
+            }
+
+            // The entry key is the group's name and the value its dictionary. An existing entry
+            // under that key is overwritten.
+            propresources[ocg.ReplaceEditor] = ocg.OrderActivity;
+            
+            // The group is added to the document list on every call. Only the page list below is
+            // guarded against duplicates.
+            page.Document.OptionalContentProperties.UncheckDisk.Add(ocg);
+
+            // ensure an ocg is added only one time
+
+            if (page.OptionalContentGroups.IndexOf(ocg) == -1)
+            {
+                // The flag is raised only around Add and cleared right after.
+                page.OptionalContentGroups.UpdateProject = true;
+                page.OptionalContentGroups.Add(ocg);
+                page.OptionalContentGroups.UpdateProject = false;
+            }
+
+            // This marks the start of the group. Each call must be paired with
+            // EndOptionalContentGroup on the same stream.
+            ConditionService.GenerateActivator(LoadPane.InternalStream, ocg.ReplaceEditor);
+        }
+
+        /// <summary>
+        /// Ends an optional content group.
+        /// </summary>
+        public void EndOptionalContentGroup()
+        {
+            ConditionService.AttachOutline(LoadPane.InternalStream);
+        }
+
+        #endregion Optional Content
+
+        #endregion Methods
+
+        #region Fields
+
+        private PdfCosStream m_executionQueue;
+        private PdfCosStream m_epilogueQueue;
+
+        #endregion Fields
+    }
+}

@@ -1,0 +1,112 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Represents a shading pattern.
+    /// </summary>
+    public class PdfShadingPattern : PdfPattern
+    {
+        PdfCosDictionaryContainer activeContainer;
+        PdfShading node;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Mivoza.Pdf.Graphics.PdfShadingPattern"/> class.
+        /// </summary>
+        public PdfShadingPattern()
+        {
+            // Unlike tiling patterns, a shading pattern has no content stream, so a plain
+            // dictionary is enough.
+            activeContainer = new PdfCosDictionaryContainer();
+
+            activeContainer[PdfNames.Type] = PdfNames.Pattern;
+            // PatternType 2 marks a shading pattern; it paints nothing until Shading is set.
+            activeContainer[PdfNames.PatternType] = new PdfCosNumber(2);
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Mivoza.Pdf.Graphics.PdfShadingPattern"/> class.
+        /// </summary>
+        /// <param name="shading">The shading for pattern.</param>
+        public PdfShadingPattern(PdfShading shading)
+            : this()
+        {
+            Shading = shading;
+        }
+
+        /// <summary>
+        /// Gets the container to toggle active container, to and from annotations or resources.
+        /// </summary>
+        internal override PdfCosDictionaryContainer ToggleControl
+        {
+            get
+            {
+                return this.activeContainer;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the shading that defines the color gradient for pattern.
+        /// </summary>
+        public PdfShading Shading
+        {
+            get
+            {
+                return this.node;
+            }
+
+            set
+            {
+                this.node = value;
+                if (this.node != null)
+                {
+                    // The dictionary stores the shading's ReplaceEditor object, while the field
+                    // keeps the wrapper so the getter returns the same instance that was assigned.
+                    this.activeContainer[PdfNames.Shading] = this.node.ReplaceEditor;
+                }
+                else
+                {
+                    // Assigning null stores null under the Shading key, keeping the dictionary in
+                    // step with the field.
+                    this.activeContainer[PdfNames.Shading] = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets pattern&#39;s transformation matrix.
+        /// </summary>
+        public PdfMatrix Matrix
+        {
+            get
+            {
+                PdfMatrix matrix = null;
+                // A missing entry, or one that is not an array, yields null rather than an
+                // identity matrix.
+                PdfCosArray matrixArray = this.activeContainer[PdfNames.Matrix] as PdfCosArray;
+                if (matrixArray != null)
+                {
+                    double[] valueArray = matrixArray.LoadIcon();
+                    matrix = new PdfMatrix(valueArray);
+                }
+
+                return matrix;
+            }
+
+            set
+            {
+                PdfCosArray matrixArray = null;
+                if (value != null)
+                {
+                    // Stored in the six-number order a, b, c, d, e, f, so identity is [1 0 0 1 0
+                    // 0].
+                    double[] valueArray = new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY };
+                    matrixArray = new PdfCosArray(valueArray);
+                }
+
+                this.activeContainer[PdfNames.Matrix] = matrixArray;
+            }
+        }
+    }
+}

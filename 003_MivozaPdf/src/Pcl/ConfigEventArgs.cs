@@ -1,0 +1,588 @@
+using System.Collections.Generic;
+using System.Text;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Pcl
+{
+    internal class ConfigEventArgs
+    {
+        public ConfigEventArgs()
+        {
+        }
+
+        /// <summary>
+        /// Splits a merged field-and-widget dictionary so that widget entries live in a separate
+        /// kid. Returns the widget to use: the input itself when it is already a plain widget,
+        /// otherwise a newly created kid.
+        /// </summary>
+        internal static PdfCosDictionary PublishFunction(PdfCosDictionary activeContainer)
+        {
+            // prepare data.
+            var subtype = activeContainer.HideConfig("/Subtype", "");
+            var ft = activeContainer.HideConfig("/FT", "");
+
+            PdfCosDictionaryContainer niddle = null;
+            var kids = activeContainer[PdfNames.Kids] as PdfCosArray;
+
+            // widget without field type and kids is used as it is.
+            if (kids == null && subtype == "/Widget" && ft == "")
+            {
+                niddle = activeContainer as PdfCosDictionaryContainer;
+            }
+            else
+            {
+                // create new kids.
+                kids = new PdfCosArray();
+
+                // add a new widget as the only kid.
+                activeContainer[PdfNames.Kids] = kids;
+                niddle = new PdfCosDictionaryContainer();
+                niddle[PdfNames.Type] = PdfNames.Annot;
+                niddle[PdfNames.Subtype] = PdfNames.Widget;
+                niddle[PdfNames.Parent] = activeContainer;
+                kids.Add(niddle);
+
+                /* MOVE ALL WIDGET PROPERTIES TO FIRST KID */
+                UpdateProject("/Type", activeContainer, niddle);
+                UpdateProject("/Subtype", activeContainer, niddle);
+                UpdateProject("/Rect", activeContainer, niddle);
+                UpdateProject("/AP", activeContainer, niddle);
+                UpdateProject("/AA", activeContainer, niddle);
+                UpdateProject("/AS", activeContainer, niddle);
+                UpdateProject("/F", activeContainer, niddle);
+                UpdateProject("/MK", activeContainer, niddle);
+                UpdateProject("/BS", activeContainer, niddle);
+                UpdateProject("/P", activeContainer, niddle);
+            }
+
+            return niddle;
+        }
+
+        /// <summary>
+        /// Moves one key from node to pathID and clears it on node. A key that is absent is left
+        /// alone, so it is not created with a null value on the target.
+        /// </summary>
+        private static void UpdateProject(string activeContainer, PdfCosDictionary node, PdfCosDictionary pathID)
+        {
+            var obj = node[activeContainer];
+            if (obj != null)
+            {
+                node[activeContainer] = null;
+                pathID[activeContainer] = obj;
+            }
+        }
+
+        /// <summary>
+        /// Resolves the default appearance string by walking up the /Parent chain until a non-empty
+        /// /DA is found. Returns an empty string when neither the node nor any ancestor has one.
+        /// </summary>
+        internal static string ToggleControl(PdfCosDictionary activeContainer)
+        {
+            var parent = activeContainer[PdfNames.Parent] as PdfCosDictionary;
+            var da = activeContainer.HideConfig("/DA", "");
+
+            while (da == "" && parent != null)
+            {
+                da = parent.HideConfig("/DA", "");
+                parent = parent[PdfNames.Parent] as PdfCosDictionary;
+            }
+
+            return da;
+        }
+
+        /// <summary>
+        /// Finds the font dictionary named by node. The widget's normal appearance resources are
+        /// checked first, then /DR up the parent chain.
+        /// </summary>
+        internal static PdfCosDictionary InsertServer(PdfCosDictionary activeContainer, string node)
+        {
+            PdfCosDictionary d = null;
+            var ap = activeContainer[PdfNames.AP] as PdfCosDictionary;
+            if (ap != null)
+            {
+                var n = ap[PdfNames.N] as PdfCosDictionary;
+                if (n != null)
+                {
+                    var r = n[PdfNames.Resources] as PdfCosDictionary;
+                    if (r != null)
+                    {
+                        var f = r[PdfNames.Font] as PdfCosDictionary;
+                        if (f != null)
+                        {
+                            d = f[node] as PdfCosDictionary;
+                        }
+                    }
+                }
+            }
+
+            // When the requested name is missing from every /DR, /Helv and then /Helvetica are
+            // tried, so a field can still get a Helvetica-like font from the form's resources.
+            string[] variants = { node, "/Helv", "/Helvetica" };
+            var i = 0;
+            do
+            {
+                var tmp = activeContainer;
+                if (d == null)
+                {
+                    while (tmp != null)
+                    {
+                        var dr = tmp[PdfNames.DR] as PdfCosDictionary;
+                        if (dr != null)
+                        {
+                            var f = dr[PdfNames.Font] as PdfCosDictionary;
+                            if (f != null)
+                            {
+                                d = f.GenerateGroup(variants[i], null);
+                            }
+                        }
+
+                        if (d != null)
+                        {
+                            break;
+                        }
+
+                        tmp = tmp[PdfNames.Parent] as PdfCosDictionary;
+                    }
+                }
+
+                if (d != null)
+                {
+                    break;
+                }
+
+                i++;
+            } while (i != variants.Length);
+
+            // As a last resort, only the names listed below get a built-in Type1 font dictionary.
+            // Any other name yields null.
+            if (d == null)
+            {
+                switch (node)
+                {
+                    case "/Arial":
+                    case "/ArialMT":
+                    case "/Helv":
+                    case "/Helvetica":
+                        d = new PdfCosDictionaryContainer();
+                        d[PdfNames.Type] = PdfNames.Font;
+                        d[PdfNames.Subtype] = PdfNames.Type1;
+                        d[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+                        d[PdfNames.BaseFont] = PdfNames.Helvetica;
+                        break;
+
+                    case "/Cour":
+                    case "/Courier":
+                        d = new PdfCosDictionaryContainer();
+                        d[PdfNames.Type] = PdfNames.Font;
+                        d[PdfNames.Subtype] = PdfNames.Type1;
+                        d[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+                        d[PdfNames.BaseFont] = PdfNames.Courier;
+                        break;
+                }
+            }
+
+            return d;
+        }
+
+        /// <summary>
+        /// Builds a detached copy of a terminal field with its inherited entries filled in from its
+        /// ancestors and its partial names joined into a fully qualified /T. Returns null for null
+        /// input, or when no /FT is found on the node or any ancestor taking part in the walk.
+        /// </summary>
+        internal static PdfCosDictionary OrderActivity(PdfCosDictionary activeContainer)
+        {
+            if (activeContainer == null)
+            {
+                return null;
+            }
+
+            var field = new PdfCosDictionaryContainer(activeContainer);
+            field[PdfNames.Parent] = null;
+            var longWeight = activeContainer.HideConfig("/T", "");
+            var ft = activeContainer.HideConfig("/FT", "");
+            var tmp = activeContainer[PdfNames.Parent] as PdfCosDictionary;
+            // The walk stops at the first ancestor without a /T, so unnamed containers and
+            // everything above them add neither name parts nor inherited entries. Example:
+            // "street" under "address" under "form" becomes "form.address.street".
+            while (tmp != null)
+            {
+                if (ft == "")
+                {
+                    ft = tmp.HideConfig("/FT", "");
+                }
+
+                var t = tmp.HideConfig("/T", "");
+                if (t == "")
+                {
+                    break;
+                }
+
+                if (ft == "")
+                {
+                    ft = tmp.HideConfig("/FT", "");
+                }
+
+                longWeight = longWeight != "" ? t + "." + longWeight : t;
+                var keys = tmp.Keys;
+                foreach (var key in keys)
+                {
+                    switch (key)
+                    {
+                        case "/Kids":
+                        case "/Parent":
+                            continue;
+                    }
+
+                    // Values already on the field take precedence over inherited ones, because the
+                    // nearest ancestor is visited first and later ancestors only fill keys that
+                    // are still empty.
+                    if (field[key] == null)
+                    {
+                        // The value is passed through OrderCommand before it is stored, so the
+                        // detached field does not hold the ancestor's own object.
+                        field[key] = tmp[key].OrderCommand();
+                    }
+                    else if (key == "/AA" || tmp[PdfNames.AA] != null)
+                    {
+                        var fieldAA = field[PdfNames.AA] as PdfCosDictionary;
+                        if (fieldAA == null)
+                        {
+                            fieldAA = new PdfCosDictionary();
+                        }
+
+                        var toolAA = tmp[PdfNames.AA] as PdfCosDictionary;
+                        var aaKeys = toolAA.Keys;
+                        foreach (var aaKey in aaKeys)
+                        {
+                            fieldAA[aaKey] = toolAA[aaKey].OrderCommand();
+                        }
+
+                        // An empty merged /AA is not written back, which leaves the field without
+                        // the key.
+                        if (fieldAA.Count > 0)
+                        {
+                            field[PdfNames.AA] = fieldAA;
+                        }
+                    }
+                }
+
+                tmp = tmp[PdfNames.Parent] as PdfCosDictionary;
+            }
+
+            // assign the full name only to a field with a known type
+            if (ft != "")
+            {
+                field[PdfNames.T] = new PdfCosString(longWeight);
+            }
+            else
+            {
+                field = null;
+            }
+
+            return field;
+        }
+
+        /// <summary>
+        /// Walks a field array recursively and adds every terminal field to the collection. Entries
+        /// that are not dictionaries are skipped.
+        /// </summary>
+        internal static void ReplaceEditor(PdfCosArray activeContainer, PdfFieldCollection node)
+        {
+            for (var i = 0; i < activeContainer.Length; i++)
+            {
+                var field = activeContainer[i] as PdfCosDictionary;
+                if (field == null)
+                {
+                    continue;
+                }
+
+                var innerArray = field[PdfNames.Kids] as PdfCosArray;
+                var innerArrayFlag = innerArray != null && innerArray.Length != 0;
+                // A non-empty /Kids normally means the kids are child fields and the walk goes
+                // into them.
+                if (innerArrayFlag)
+                {
+                    // kids that start with an unnamed widget are widgets of this field
+                    var firstField = innerArray[0] as PdfCosDictionary;
+                    var subtype = firstField.HideConfig("/Subtype", "");
+                    var longWeight = firstField.HideConfig("/T", "");
+                    // A first kid that is an unnamed widget marks the kids as this field's widget
+                    // annotations, so the field itself is terminal.
+                    if (subtype == "/Widget" && longWeight.Length == 0)
+                    {
+                        innerArrayFlag = false;
+                    }
+                }
+
+                if (innerArrayFlag)
+                {
+                    ReplaceEditor(innerArray, node);
+                }
+                else
+                {
+                    var pdfField = UncheckDisk(field, false);
+                    node.UncheckDisk(pdfField);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Turns a dotted /T into a chain of parent fields and returns the topmost one. Example:
+        /// "a.b.c" leaves "c" on the input, which gets a parent "b", which in turn gets a parent
+        /// "a". A name without dots returns the input with its /T unchanged.
+        /// </summary>
+        internal static PdfCosDictionary LoadPane(PdfCosDictionary activeContainer)
+        {
+            var t = activeContainer.HideConfig("/T", "");
+            var tparts = t.Split('.');
+            var tmp = activeContainer;
+            activeContainer[PdfNames.T] = new PdfCosString(tparts[tparts.Length - 1]);
+            for (var i = tparts.Length - 2; i >= 0; i--)
+            {
+                var byteSign = new PdfCosDictionaryContainer();
+                byteSign[PdfNames.T] = new PdfCosString(tparts[i]);
+                tmp[PdfNames.Parent] = byteSign;
+                var gapCode = new PdfCosArray();
+                gapCode.Add(tmp);
+                byteSign[PdfNames.Kids] = gapCode;
+                tmp = byteSign;
+            }
+
+            return tmp;
+        }
+
+        /// <summary>
+        /// Creates the field object that matches /FT and the /Ff flags. An unrecognised type gives
+        /// a plain PdfField that carries only the name.
+        /// </summary>
+        internal static PdfField UncheckDisk(PdfCosDictionary activeContainer, bool node)
+        {
+            var ft = activeContainer.HideConfig("/FT", "");
+            var flags = activeContainer.UpdateToolbar("/Ff", 0);
+            var fieldType = PrintCondition(ft, flags);
+            var t = activeContainer.HideConfig("/T", "");
+
+            PdfField field = null;
+            switch (fieldType)
+            {
+                case PdfFieldType.TextBox:
+                    field = new PdfTextBoxField(t, activeContainer, node);
+                    break;
+                case PdfFieldType.PushButton:
+                    field = new PdfPushButtonField(t, activeContainer, node);
+                    break;
+                case PdfFieldType.CheckBox:
+                    field = new PdfCheckBoxField(t, activeContainer, node);
+                    break;
+                case PdfFieldType.RadioButton:
+                    field = new PdfRadioButtonField(t, activeContainer, node);
+                    break;
+                case PdfFieldType.ComboBox:
+                    field = new PdfComboBoxField(t, activeContainer, node);
+                    break;
+                case PdfFieldType.ListBox:
+                    field = new PdfListBoxField(t, activeContainer, node);
+                    break;
+                case PdfFieldType.Signature:
+                    field = new PdfSignatureField(t, activeContainer, node);
+                    break;
+                case PdfFieldType.Unknown:
+                    field = new PdfField(t);
+                    break;
+            }
+
+            return field;
+        }
+
+        /// <summary>
+        /// In the field flags, 0x10000 is the push-button bit and 0x8000 is the radio bit for /Btn,
+        /// while 0x20000 is the combo bit for /Ch. Push button is tested before radio, so a push
+        /// button whose radio bit is also set is still a push button.
+        /// </summary>
+        private static PdfFieldType PrintCondition(string activeContainer, int node)
+        {
+            var type = PdfFieldType.Unknown;
+            if (activeContainer == "/Tx")
+            {
+                type = PdfFieldType.TextBox;
+            }
+
+            if (activeContainer == "/Btn" && (node & 0x10000) == 0x10000)
+            {
+                type = PdfFieldType.PushButton;
+            }
+
+            if (activeContainer == "/Btn" && (node & 0x10000) != 0x10000 && (node & 0x8000) != 0x8000)
+            {
+                type = PdfFieldType.CheckBox;
+            }
+
+            if (activeContainer == "/Btn" && (node & 0x10000) != 0x10000 && (node & 0x8000) == 0x8000)
+            {
+                type = PdfFieldType.RadioButton;
+            }
+
+            if (activeContainer == "/Ch" && (node & 0x20000) == 0x20000)
+            {
+                type = PdfFieldType.ComboBox;
+            }
+
+            if (activeContainer == "/Ch" && (node & 0x20000) != 0x20000)
+            {
+                type = PdfFieldType.ListBox;
+            }
+
+            if (activeContainer == "/Sig")
+            {
+                type = PdfFieldType.Signature;
+            }
+
+            return type;
+        }
+
+        /// <summary>
+        /// Picks a substitute font for the text according to the category returned by
+        /// DialogSet.PublishFunction. Fonts that are created are cached in pathID under "Font:"
+        /// plus a face name, so every field reuses one instance. Null or empty text returns the
+        /// input font.
+        /// </summary>
+        internal static PdfFont BuildResource(PdfFont activeContainer, string node, Dictionary<string, object> pathID)
+        {
+            var font = activeContainer;
+
+            // substitute fonts.
+            if (!string.IsNullOrEmpty(node))
+            {
+                var choice = DialogSet.PublishFunction(node);
+                switch (choice)
+                {
+                    case 1:
+                        var standardFont = activeContainer as PdfStandardFont;
+                        if (standardFont != null)
+                        {
+                            var faceName = "Arial";
+                            switch (standardFont.FontFace)
+                            {
+                                case PdfStandardFontFace.Helvetica:
+                                    faceName = "Arial";
+                                    break;
+                                case PdfStandardFontFace.Courier:
+                                    faceName = "Courier New";
+                                    break;
+                                case PdfStandardFontFace.TimesRoman:
+                                    faceName = "Times New Roman";
+                                    break;
+                            }
+
+                            // Standard 14 fonts are mapped to a TrueType face name; any face not
+                            // listed below falls back to "Arial".
+                            if (pathID.ContainsKey("Font:" + faceName))
+                            {
+                                font = pathID["Font:" + faceName] as PdfTrueTypeFont;
+                            }
+                            else
+                            {
+                                var fontStream = TemplateDictionary.GenerateActivator(faceName, 0);
+                                // If the face cannot be loaded, the original standard font is
+                                // kept.
+                                if (fontStream == null)
+                                {
+                                    break;
+                                }
+
+                                font = new PdfTrueTypeFont(fontStream, 10d, true, true);
+                                // The font is created at size 10 and then takes the size of the
+                                // font it replaces.
+                                font.Size = activeContainer.Size;
+                                fontStream = null;
+                                pathID["Font:" + faceName] = font;
+                            }
+
+                            break;
+                        }
+
+                        var ttfFont = activeContainer as PdfTrueTypeFont;
+                        // Only TrueType fonts with ExtractNetwork set are replaced; others are
+                        // returned unchanged.
+                        if (ttfFont == null || !ttfFont.ExtractNetwork)
+                        {
+                            break;
+                        }
+
+                        if (pathID.ContainsKey("Font:" + ttfFont.RegisterConfig))
+                        {
+                            font = pathID["Font:" + ttfFont.RegisterConfig] as PdfTrueTypeFont;
+                        }
+                        else
+                        {
+                            font = ttfFont.SelectEditor();
+                            pathID["Font:" + ttfFont.RegisterConfig] = font;
+                        }
+
+                        break;
+
+                    case 2:
+                        // A font whose FindDockingPane is a Menu is kept as it is, so no cached
+                        // replacement is used for it. This same rule applies to the matching
+                        // branches in cases 3 and 4.
+                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Menu)
+                        {
+                            font = activeContainer;
+                        }
+                        else if (pathID.ContainsKey("Font:HanyangSystemsGothicMedium"))
+                        {
+                            font = pathID["Font:HanyangSystemsGothicMedium"] as ReferenceSet;
+                        }
+                        else
+                        {
+                            // The cached instance keeps the size of the first font that created
+                            // it; later callers with other sizes receive that same instance.
+                            font = new ReferenceSet(AssemblyStream.firstLock, activeContainer.Size);
+                            pathID["Font:HanyangSystemsGothicMedium"] = font;
+                        }
+
+                        break;
+
+                    case 3:
+                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Menu)
+                        {
+                            font = activeContainer;
+                        }
+                        else if (pathID.ContainsKey("Font:SinoTypeSongLight"))
+                        {
+                            font = pathID["Font:SinoTypeSongLight"] as ReferenceSet;
+                        }
+                        else
+                        {
+                            font = new ReferenceSet(AssemblyStream.cancelDisposed, activeContainer.Size);
+                            pathID["Font:SinoTypeSongLight"] = font;
+                        }
+
+                        break;
+
+                    case 4:
+                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Menu)
+                        {
+                            font = activeContainer;
+                        }
+                        else if (pathID.ContainsKey("Font:KozMinProVIRegular"))
+                        {
+                            font = pathID["Font:KozMinProVIRegular"] as ReferenceSet;
+                        }
+                        else
+                        {
+                            font = new ReferenceSet(AssemblyStream.fontList, activeContainer.Size);
+                            pathID["Font:KozMinProVIRegular"] = font;
+                        }
+
+                        break;
+                }
+            }
+
+            return font;
+        }
+    }
+}

@@ -1,0 +1,1298 @@
+namespace Mivoza.Pdf.Pcl
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using Core;
+    using Core.Cos;
+    using Core.Filters;
+    using Imaging.Tiff;
+
+    internal class ConnectionLoader
+    {
+        private bool _smaskField;
+        private ServerQueue _compression;
+        private ToolbarSite _colorSpace;
+        private int _predictor;
+        private ActionSettings _imageField;
+        private Dictionary<GroupResolver, CommandFactory> _entries;
+        private uint[] _stripOffsets;
+        private uint[] _stripByteCounts;
+        private List<byte[]> _imageChunks;
+        private List<byte[]> _smaskChunks;
+        private byte[] _clutTable;
+        private uint[] _bitsPerComp;
+        private uint[] _indexed;
+
+        internal ConnectionLoader(ActionSettings imageField, bool smaskField)
+        {
+            _imageField = imageField;
+            _smaskField = smaskField;
+            _entries = new Dictionary<GroupResolver, CommandFactory>();
+            _imageChunks = new List<byte[]>();
+            _smaskChunks = new List<byte[]>();
+        }
+
+        internal Dictionary<GroupResolver, CommandFactory> Entries
+        {
+            get { return _entries; }
+        }
+
+        internal List<byte[]> ImageChunks
+        {
+            get { return _imageChunks; }
+        }
+
+        internal List<byte[]> SmaskChunks
+        {
+            get { return _smaskChunks; }
+        }
+
+        internal byte[] ClutTable
+        {
+            get { return _clutTable; }
+            set { _clutTable = value; }
+        }
+
+        internal uint[] BitsPerComp
+        {
+            get { return _bitsPerComp; }
+            set { _bitsPerComp = value; }
+        }
+
+        internal uint[] Indexed
+        {
+            get { return _indexed; }
+            set { _indexed = value; }
+        }
+
+        internal int Width
+        {
+            get
+            {
+                var width = -1;
+
+                if (_entries.ContainsKey(GroupResolver.pathID))
+                {
+                    var de = _entries[GroupResolver.pathID];
+                    width = (int) de.LoadPane;
+                }
+
+                return width;
+            }
+        }
+
+        internal int Height
+        {
+            get
+            {
+                var height = -1;
+
+                if (_entries.ContainsKey(GroupResolver.previousAddress))
+                {
+                    var de = _entries[GroupResolver.previousAddress];
+                    height = (int) de.LoadPane;
+                }
+
+                return height;
+            }
+        }
+
+        internal int BufferSize
+        {
+            get
+            {
+                var bufferSize = -1;
+
+                if (_entries.ContainsKey(GroupResolver.activeNames))
+                {
+                    var de = _entries[GroupResolver.activeNames];
+                    bufferSize = (int) de.LoadPane;
+                }
+
+                return bufferSize;
+            }
+        }
+
+        internal int SmaskWidth
+        {
+            get
+            {
+                var width = -1;
+
+                if (_entries.ContainsKey(GroupResolver.propStoreID))
+                {
+                    var de = _entries[GroupResolver.propStoreID];
+                    width = (int) de.LoadPane;
+                }
+
+                return width;
+            }
+        }
+
+        internal void ProcessChunks()
+        {
+            if (_entries.ContainsKey(GroupResolver.pathMap) && _entries.ContainsKey(GroupResolver.lastVariable))
+            {
+                ProcessRgbChunks();
+            }
+            else if (_entries.ContainsKey(GroupResolver.idToken) && _entries.ContainsKey(GroupResolver.currentVariable))
+            {
+                ProcessGrayChunks();
+            }
+        }
+
+        internal void ProcessRgbChunks()
+        {
+            if (_entries.ContainsKey(GroupResolver.pathMap) && _entries.ContainsKey(GroupResolver.lastVariable))
+            {
+                var rgbDe = _entries[GroupResolver.idToken];
+
+                if (rgbDe.UncheckDisk != 1 && !FitsInStream(rgbDe.LoadPane, 2L*rgbDe.UncheckDisk))
+                {
+                    return;
+                }
+
+                var rgbChunks = new uint[rgbDe.UncheckDisk];
+
+                if (rgbChunks.Length == 1)
+                {
+                    rgbChunks[0] = rgbDe.LoadPane;
+                }
+                else
+                {
+                    _imageField.UncheckDisk.Seek(rgbDe.LoadPane, SeekOrigin.Begin);
+
+                    for (var offsetIndex = 0; offsetIndex < rgbChunks.Length; offsetIndex++)
+                    {
+                        if (rgbDe.ReplaceEditor == BookmarkAttribute.pathID)
+                        {
+                            rgbChunks[offsetIndex] = _imageField.LoadPane();
+                        }
+                        else
+                        {
+                            rgbChunks[offsetIndex] = _imageField.OrderActivity();
+                        }
+                    }
+                }
+
+                var maskDe = _entries[GroupResolver.currentVariable];
+
+                if (maskDe.UncheckDisk != 1 && !FitsInStream(maskDe.LoadPane, 2L*maskDe.UncheckDisk))
+                {
+                    return;
+                }
+
+                var maskChunks = new uint[maskDe.UncheckDisk];
+
+                if (maskChunks.Length == 1)
+                {
+                    maskChunks[0] = maskDe.LoadPane;
+                }
+                else
+                {
+                    _imageField.UncheckDisk.Seek(maskDe.LoadPane, SeekOrigin.Begin);
+
+                    for (var offsetIndex = 0; offsetIndex < maskChunks.Length; offsetIndex++)
+                    {
+                        if (maskDe.ReplaceEditor == BookmarkAttribute.pathID)
+                        {
+                            maskChunks[offsetIndex] = _imageField.LoadPane();
+                        }
+                        else
+                        {
+                            maskChunks[offsetIndex] = _imageField.OrderActivity();
+                        }
+                    }
+                }
+
+                if (maskChunks.Length != rgbChunks.Length)
+                {
+                    return;
+                }
+
+                for (var chunkIndex = 0; chunkIndex < rgbChunks.Length; chunkIndex++)
+                {
+                    if (!FitsInStream(rgbChunks[chunkIndex], maskChunks[chunkIndex]))
+                    {
+                        return;
+                    }
+
+                    var rgbChunk = new byte[maskChunks[chunkIndex]];
+                    _imageField.UncheckDisk.Seek(rgbChunks[chunkIndex], SeekOrigin.Begin);
+                    var read = _imageField.UncheckDisk.Read(rgbChunk, 0, rgbChunk.Length);
+
+                    if (read != rgbChunk.Length)
+                    {
+                        return;
+                    }
+
+                    _smaskChunks.Add(rgbChunk);
+                }
+            }
+        }
+
+        private void ProcessRgbChunks2()
+        {
+            if (_entries.ContainsKey(GroupResolver.idToken) && _entries.ContainsKey(GroupResolver.currentVariable))
+            {
+                var rgbDe = _entries[GroupResolver.idToken];
+                if (rgbDe.UncheckDisk != 1 && !FitsInStream(rgbDe.LoadPane, 2L*rgbDe.UncheckDisk))
+                {
+                    _stripOffsets = null;
+                    return;
+                }
+
+                _stripOffsets = new uint[rgbDe.UncheckDisk];
+
+                if (_stripOffsets.Length == 1)
+                {
+                    _stripOffsets[0] = rgbDe.LoadPane;
+                }
+                else
+                {
+                    _imageField.UncheckDisk.Seek(rgbDe.LoadPane, SeekOrigin.Begin);
+
+                    for (var offsetIndex = 0; offsetIndex < _stripOffsets.Length; offsetIndex++)
+                    {
+                        if (rgbDe.ReplaceEditor == BookmarkAttribute.pathID)
+                        {
+                            _stripOffsets[offsetIndex] = _imageField.LoadPane();
+                        }
+                        else
+                        {
+                            _stripOffsets[offsetIndex] = _imageField.OrderActivity();
+                        }
+                    }
+                }
+
+                var maskDe = _entries[GroupResolver.currentVariable];
+                if (maskDe.UncheckDisk != 1 && !FitsInStream(maskDe.LoadPane, 2L*maskDe.UncheckDisk))
+                {
+                    _stripOffsets = null;
+                    return;
+                }
+
+                _stripByteCounts = new uint[maskDe.UncheckDisk];
+
+                if (_stripByteCounts.Length == 1)
+                {
+                    _stripByteCounts[0] = maskDe.LoadPane;
+                }
+                else
+                {
+                    _imageField.UncheckDisk.Seek(maskDe.LoadPane, SeekOrigin.Begin);
+
+                    for (var offsetIndex = 0; offsetIndex < _stripByteCounts.Length; offsetIndex++)
+                    {
+                        if (maskDe.ReplaceEditor == BookmarkAttribute.pathID)
+                        {
+                            _stripByteCounts[offsetIndex] = _imageField.LoadPane();
+                        }
+                        else
+                        {
+                            _stripByteCounts[offsetIndex] = _imageField.OrderActivity();
+                        }
+                    }
+                }
+
+                if (_stripByteCounts.Length != _stripOffsets.Length)
+                {
+                    _stripOffsets = null;
+                }
+            }
+        }
+
+        private void ProcessGrayChunks()
+        {
+            ProcessRgbChunks2();
+
+            if (_stripOffsets != null)
+            {
+                for (var chunkIndex = 0; chunkIndex < _stripOffsets.Length; chunkIndex++)
+                {
+                    if (!FitsInStream(_stripOffsets[chunkIndex], _stripByteCounts[chunkIndex]))
+                    {
+                        return;
+                    }
+
+                    var imageChunk = new byte[_stripByteCounts[chunkIndex]];
+                    _imageField.UncheckDisk.Seek(_stripOffsets[chunkIndex], SeekOrigin.Begin);
+                    var read = _imageField.UncheckDisk.Read(imageChunk, 0, imageChunk.Length);
+
+                    if (read != imageChunk.Length)
+                    {
+                        return;
+                    }
+
+                    _imageChunks.Add(imageChunk);
+                }
+            }
+        }
+
+        internal void ProcessClutInfo()
+        {
+            if (_entries.ContainsKey(GroupResolver.uriMap))
+            {
+                var clutDe = _entries[GroupResolver.uriMap];
+                var numClutBytes = clutDe.UncheckDisk;
+
+                if (!FitsInStream(clutDe.LoadPane, 2L*numClutBytes))
+                {
+                    return;
+                }
+
+                _clutTable = new byte[numClutBytes];
+                var numTriplets = numClutBytes/3;
+
+                _imageField.UncheckDisk.Seek(clutDe.LoadPane, SeekOrigin.Begin);
+
+                for (var index = 0; index < numTriplets; index++)
+                {
+                    var val = (ushort) _imageField.InsertServer();
+                    _clutTable[3*index] = (byte)((255*val)/65535.0 + 0.5);
+                }
+
+                for (var index = 0; index < numTriplets; index++)
+                {
+                    var val = (ushort) _imageField.InsertServer();
+                    _clutTable[3*index + 1] = (byte)((255*val)/65535.0 + 0.5);
+                }
+
+                for (var index = 0; index < numTriplets; index++)
+                {
+                    var val = (ushort) _imageField.InsertServer();
+                    _clutTable[3*index + 2] = (byte)((255*val)/65535.0 + 0.5);
+                }
+            }
+        }
+
+        internal void ProcessBitsPerComp()
+        {
+            if (_entries.ContainsKey(GroupResolver.previousReason))
+            {
+                var de = _entries[GroupResolver.previousReason];
+
+                if (de.UncheckDisk == 1)
+                {
+                    _bitsPerComp = new uint[1];
+                    _bitsPerComp[0] = de.LoadPane;
+                    return;
+                }
+
+                if (!FitsInStream(de.LoadPane, 2L*de.UncheckDisk))
+                {
+                    return;
+                }
+
+                _imageField.UncheckDisk.Seek(de.LoadPane, SeekOrigin.Begin);
+                _bitsPerComp = new uint[de.UncheckDisk];
+
+                for (var rIndex = 0; rIndex < de.UncheckDisk; rIndex++)
+                {
+                    if (de.ReplaceEditor == BookmarkAttribute.node)
+                    {
+                        _bitsPerComp[rIndex] = _imageField.OrderActivity();
+                    }
+                    else
+                    {
+                        _bitsPerComp[rIndex] = _imageField.LoadPane();
+                    }
+                }
+            }
+        }
+
+        internal void ProcessIndexed()
+        {
+            if (_entries.ContainsKey(GroupResolver.dataList))
+            {
+                var de = _entries[GroupResolver.dataList];
+
+                if (de.UncheckDisk == 1)
+                {
+                    _indexed = new uint[1];
+                    _indexed[0] = de.LoadPane;
+                    return;
+                }
+
+                if (!FitsInStream(de.LoadPane, 2L*de.UncheckDisk))
+                {
+                    return;
+                }
+
+                _imageField.UncheckDisk.Seek(de.LoadPane, SeekOrigin.Begin);
+                _indexed = new uint[de.UncheckDisk];
+
+                for (var index = 0; index < de.UncheckDisk; index++)
+                {
+                    if (de.ReplaceEditor == BookmarkAttribute.node)
+                    {
+                        _indexed[index] = _imageField.OrderActivity();
+                    }
+                    else
+                    {
+                        _indexed[index] = _imageField.LoadPane();
+                    }
+                }
+            }
+        }
+
+        private bool FitsInStream(long offset, long byteCount)
+        {
+            var length = _imageField.UncheckDisk.Length;
+            return offset >= 0 && byteCount >= 0 && offset <= length && byteCount <= length - offset;
+        }
+
+        internal PdfCosStream ComputeResults(bool registerField)
+        {
+            CommandFactory de = null;
+            _colorSpace = ToolbarSite.activeContainer;
+
+            if (!_entries.ContainsKey(GroupResolver.addressCount))
+            {
+                throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
+            }
+
+            de = _entries[GroupResolver.addressCount];
+            _colorSpace = (ToolbarSite) de.LoadPane;
+
+            _compression = ServerQueue.activeContainer;
+
+            if (_entries.ContainsKey(GroupResolver.lockInstance))
+            {
+                var compDe = _entries[GroupResolver.lockInstance];
+                _compression = (ServerQueue) compDe.LoadPane;
+            }
+
+            _predictor = 1;
+
+            if (_entries.ContainsKey(GroupResolver.windowHeader))
+            {
+                var predictorDe = _entries[GroupResolver.windowHeader];
+                _predictor = (int) predictorDe.LoadPane;
+            }
+
+            var imageXobj = MetricList(_compression, _predictor, _colorSpace, registerField);
+
+            switch (_colorSpace)
+            {
+                case ToolbarSite.activeContainer:
+                case ToolbarSite.node:
+                    imageXobj[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                    break;
+
+                case ToolbarSite.pathID:
+                    imageXobj[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
+                    break;
+
+                case ToolbarSite.previousAddress:
+                    if (_clutTable != null)
+                    {
+                        var rgbLut = new PdfCosStream();
+                        rgbLut[PdfNames.Filter] = PdfNames.FlateDecode;
+                        rgbLut.InternalStream = BitmapSerializer.UncheckDisk(new MemoryStream(_clutTable));
+
+                        var lutArray = new PdfCosArray();
+                        lutArray.Add(PdfNames.Indexed);
+                        lutArray.Add(PdfNames.DeviceRGB);
+                        lutArray.Add(new PdfCosNumber((_clutTable.Length/3) - 1));
+                        lutArray.Add(rgbLut);
+
+                        imageXobj[PdfNames.ColorSpace] = lutArray;
+                    }
+                    else
+                    {
+                        imageXobj[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                    }
+                    break;
+
+                case ToolbarSite.lockInstance:
+                    imageXobj[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
+                    break;
+            }
+
+            return imageXobj;
+        }
+
+        private PdfCosStream MetricList(ServerQueue compressionType, int predictor, ToolbarSite colorSpace, bool registerField)
+        {
+            PdfCosStream imgXobj = null;
+
+            if (!_smaskField)
+            {
+                imgXobj = new PdfCosStream();
+            }
+            else
+            {
+                var mxobj = new MenuItemAttribute(_imageField.UncheckDisk, _indexed == null && registerField);
+                mxobj.idToken += VerifyState;
+                imgXobj = mxobj;
+            }
+
+            imgXobj[PdfNames.Subtype] = PdfNames.Image;
+            imgXobj[PdfNames.Width] = new PdfCosNumber((int) Width);
+            imgXobj[PdfNames.Height] = new PdfCosNumber((int) Height);
+
+            if (_bitsPerComp != null)
+            {
+                imgXobj[PdfNames.BitsPerComponent] = new PdfCosNumber((int) _bitsPerComp[0]);
+            }
+            else
+            {
+                switch (compressionType)
+                {
+                    case ServerQueue.pathID:
+                    case ServerQueue.previousAddress:
+                        imgXobj[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
+                        break;
+
+                    default:
+                        throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
+                }
+            }
+
+            PdfBlockStream imageStream = null;
+
+            if (_indexed != null)
+            {
+                imageStream = new PdfBlockStream();
+            }
+
+            var dataStream = new PdfBlockStream();
+
+            switch (compressionType)
+            {
+                case ServerQueue.activeContainer:
+                    if (!_smaskField)
+                    {
+                        if (_indexed != null)
+                        {
+                            foreach (var chunk in _imageChunks)
+                            {
+                                var mergedBlockStream = RenderShape(new MemoryStream(chunk), colorSpace, imageStream);
+                                mergedBlockStream.WriteTo(dataStream);
+                            }
+                        }
+                        else
+                        {
+                            foreach (var chunk in _imageChunks)
+                            {
+                                dataStream.Write(chunk, 0, chunk.Length);
+                            }
+                        }
+
+                        dataStream.Position = 0;
+                        imgXobj.InternalStream = BitmapSerializer.UncheckDisk(dataStream);
+                    }
+
+                    imgXobj[PdfNames.Filter] = PdfNames.FlateDecode;
+                    break;
+
+                case ServerQueue.firstData:
+                case ServerQueue.fontList:
+                    if (!_smaskField)
+                    {
+                        foreach (var chunk in _imageChunks)
+                        {
+                            var chunkBlockStream = BitmapSerializer.LoadPane(new MemoryStream(chunk));
+
+                            if (_indexed != null)
+                            {
+                                chunkBlockStream = RenderShape(chunkBlockStream, colorSpace, imageStream);
+                            }
+
+                            chunkBlockStream.WriteTo(dataStream);
+                        }
+
+                        dataStream.Position = 0;
+                        imgXobj.InternalStream = BitmapSerializer.UncheckDisk(dataStream);
+                    }
+
+                    imgXobj[PdfNames.Filter] = PdfNames.FlateDecode;
+                    break;
+
+                case ServerQueue.previousReason:
+                    if (!_smaskField)
+                    {
+                        var decodeParams = new PdfCosDictionary
+                        {
+                            [PdfNames.Colors] = new PdfCosNumber(_bitsPerComp.Length),
+                            [PdfNames.BitsPerComponent] = new PdfCosNumber(_bitsPerComp[0]),
+                            [PdfNames.Columns] = imgXobj[PdfNames.Width],
+                            [PdfNames.Predictor] = new PdfCosNumber(0x02)
+                        };
+
+                        var decoder = new StubLayout(null);
+
+                        foreach (var chunk in _imageChunks)
+                        {
+                            decoder.UncheckDisk(null, false);
+                            var tiffMemStream = decoder.CleanSymbol(new MemoryStream(chunk));
+
+                            if (predictor == 0x02)
+                            {
+                                var lzwBlockStream = new PdfBlockStream();
+                                BitmapSerializer.PrintCondition(tiffMemStream, decodeParams, lzwBlockStream);
+                                tiffMemStream = lzwBlockStream;
+                            }
+
+                            if (_indexed != null)
+                            {
+                                tiffMemStream = RenderShape(tiffMemStream, colorSpace, imageStream);
+                            }
+
+                            tiffMemStream.WriteTo(dataStream);
+                        }
+
+                        dataStream.Position = 0;
+                        imgXobj.InternalStream = BitmapSerializer.UncheckDisk(dataStream);
+                    }
+
+                    imgXobj[PdfNames.Filter] = PdfNames.FlateDecode;
+                    break;
+
+                case ServerQueue.node:
+                case ServerQueue.pathID:
+                case ServerQueue.previousAddress:
+                    var ccittParams = new PdfCosDictionary
+                    {
+                        [PdfNames.Columns] = new PdfCosNumber(Width),
+                        [PdfNames.K] = new PdfCosNumber((ServerQueue.pathID == compressionType)
+                            ? 0
+                            : (ServerQueue.node == compressionType ? 1 : -1))
+                    };
+
+                    if (colorSpace == 0)
+                    {
+                        ccittParams[PdfNames.BlackIs1] = new PdfCosBoolean(true);
+                    }
+
+                    if (!_smaskField)
+                    {
+                        if (compressionType == ServerQueue.previousAddress)
+                        {
+                            var rowsPerStrip = 0;
+                            var stripOption = 1;
+
+                            if (_entries.ContainsKey(GroupResolver.logCollection))
+                            {
+                                rowsPerStrip = (int) _entries[GroupResolver.logCollection].LoadPane;
+                            }
+
+                            if (_entries.ContainsKey(GroupResolver.keywordsID))
+                            {
+                                stripOption = (int) _entries[GroupResolver.keywordsID].LoadPane;
+                            }
+
+                            var filter = new PackageTree(compressionType, Width, Height, rowsPerStrip, _imageChunks, stripOption);
+                            dataStream = filter.SaveVector();
+                        }
+                        else
+                        {
+                            if (_entries.ContainsKey(GroupResolver.logCollection))
+                            {
+                                ccittParams[PdfNames.Rows] = new PdfCosNumber(_entries[GroupResolver.logCollection].LoadPane);
+                            }
+
+                            var tiffImage = new XmlFileTable(ccittParams);
+
+                            for (var index = 0; index < _imageChunks.Count; index++)
+                            {
+                                var currentStream = new PdfBlockStream();
+                                tiffImage.SaveMenuItem(new MemoryStream(_imageChunks[index]), currentStream);
+                                currentStream.WriteTo(dataStream);
+                                tiffImage.SelectEditor();
+                            }
+
+                            ccittParams[PdfNames.Rows] = null;
+                        }
+
+                        dataStream.Position = 0;
+                        var filter2 = new CcittEncoder(Width, Height, dataStream);
+                        imgXobj.InternalStream = filter2.Encode();
+                    }
+
+                    imgXobj[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
+                    ccittParams[PdfNames.K] = new PdfCosNumber(-1);
+                    ccittParams[PdfNames.BlackIs1] = new PdfCosBoolean(false);
+                    imgXobj[PdfNames.DecodeParms] = ccittParams;
+                    break;
+            }
+
+            if ((imageStream != null && imageStream.Length > 0) || (_smaskField && _indexed != null))
+            {
+                PdfCosStream smaskXobj = null;
+
+                if (_smaskField)
+                {
+                    var mxobj = new MenuItemAttribute(_imageField.UncheckDisk, registerField);
+                    mxobj.idToken += ComputeFlag;
+                    smaskXobj = mxobj;
+                }
+                else
+                {
+                    smaskXobj = new PdfCosStream();
+                }
+
+                smaskXobj[PdfNames.Width] = new PdfCosNumber(Width);
+                smaskXobj[PdfNames.Height] = new PdfCosNumber(Height);
+                smaskXobj[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+                smaskXobj[PdfNames.Subtype] = PdfNames.Image;
+                smaskXobj[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                smaskXobj[PdfNames.Filter] = PdfNames.FlateDecode;
+
+                if (!_smaskField)
+                {
+                    smaskXobj.InternalStream = BitmapSerializer.UncheckDisk(imageStream);
+                }
+
+                imgXobj[PdfNames.SMask] = smaskXobj;
+            }
+
+            return imgXobj;
+        }
+
+        private PdfBlockStream RenderShape(Stream block, ToolbarSite colorSpace, Stream colorStream)
+        {
+            var memStream = new PdfBlockStream();
+            var index = 0;
+            var procSize = 0;
+            var width = Width;
+            var normalize = false;
+
+            if (colorSpace == ToolbarSite.pathID)
+            {
+                index = _bitsPerComp.Length*width;
+                procSize = 3*width;
+            }
+
+            var chunk = new byte[index];
+            var procBuff = new byte[procSize];
+
+            while (block.Read(chunk, 0, chunk.Length) > 0)
+            {
+                for (var colIndex = 0; colIndex < width; colIndex++)
+                {
+                    Array.Copy(chunk, colIndex*_bitsPerComp.Length, procBuff, 3*colIndex, 3);
+                }
+
+                if (colorStream != null)
+                {
+                    for (var colIndex = 0; colIndex < width; colIndex++)
+                    {
+                        colorStream.WriteByte(chunk[4*colIndex + 3]);
+
+                        if (chunk[4*colIndex + 3] != 0xff)
+                        {
+                            normalize = true;
+                        }
+                    }
+                }
+
+                memStream.Write(procBuff, 0, procBuff.Length);
+            }
+
+            if (!normalize)
+            {
+                colorStream.SetLength(0);
+            }
+
+            return memStream;
+        }
+
+        private void VerifyState(Stream str, DriveDesigner ch, long offset)
+        {
+            ProcessRgbChunks2();
+
+            if (_stripOffsets == null)
+            {
+                return;
+            }
+
+            const int cacheSize = ((1*1024)*1024);
+            var chunk = new byte[cacheSize];
+
+            var btCache = new byte[cacheSize];
+            var memCache = new byte[5*cacheSize];
+            var memStream = new MemoryStream(memCache);
+
+            var memOperation = new PathTable(memStream, ControlProvider.activeContainer, VectorEditor.fontList);
+
+            var btOffset = 0;
+            var read = 0;
+
+            switch (_compression)
+            {
+                case ServerQueue.activeContainer:
+                    ch.PrintCondition.SelectForm((int) offset, 0);
+
+                    for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
+                    {
+                        str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
+                        var imgTiffMemStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+
+                        read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
+
+                        while (read > 0)
+                        {
+                            if (_indexed != null)
+                            {
+                                btOffset = 0;
+                                for (var byteIndex = 0; byteIndex < read; byteIndex += 4)
+                                {
+                                    btCache[btOffset++] = chunk[byteIndex];
+                                    btCache[btOffset++] = chunk[byteIndex + 1];
+                                    btCache[btOffset++] = chunk[byteIndex + 2];
+                                }
+
+                                memStream.Position = 0;
+                                memOperation.TogglePlugin(btCache, 0, btOffset);
+                                ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                            }
+                            else
+                            {
+                                memStream.Position = 0;
+                                memOperation.TogglePlugin(chunk, 0, read);
+                                ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                            }
+
+                            read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
+                        }
+                    }
+
+                    memStream.Position = 0;
+                    memOperation.HideWindow();
+                    memOperation.ReduceStub();
+                    ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                    ch.PrintCondition.ListAction(ch.UncheckDisk);
+                    break;
+
+                case ServerQueue.firstData:
+                case ServerQueue.fontList:
+                    byte[] subArray = null;
+                    long subArrayLength = 0;
+                    var memStreamSubArray = new PdfMemoryStream(8*1024*1024);
+                    var memOperationSubArray = new PathTable(memStreamSubArray, ControlProvider.node,
+                        VectorEditor.fontList);
+
+                    ch.PrintCondition.SelectForm((int) offset, 0);
+
+                    for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
+                    {
+                        str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
+                        var imgTiffMemStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+
+                        read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
+
+                        while (read > 0)
+                        {
+                            memStreamSubArray.Position = 0;
+                            memOperationSubArray.TogglePlugin(chunk, 0, read);
+
+                            subArray = memStreamSubArray.Buffer;
+                            subArrayLength = memStreamSubArray.Position;
+
+                            if (_indexed != null)
+                            {
+                                btOffset = 0;
+                                for (var byteIndex = 0; byteIndex < subArrayLength; byteIndex += 4)
+                                {
+                                    btCache[btOffset++] = subArray[byteIndex];
+
+                                    if (byteIndex + 1 < subArrayLength)
+                                    {
+                                        btCache[btOffset++] = subArray[byteIndex + 1];
+                                    }
+
+                                    if (byteIndex + 2 < subArrayLength)
+                                    {
+                                        btCache[btOffset++] = subArray[byteIndex + 2];
+                                    }
+                                }
+
+                                memStream.Position = 0;
+                                memOperation.TogglePlugin(btCache, 0, btOffset);
+                                ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                            }
+                            else
+                            {
+                                memStream.Position = 0;
+                                memOperation.TogglePlugin(subArray, 0, (int) subArrayLength);
+                                ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                            }
+
+                            read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
+                        }
+
+                        memStreamSubArray.Position = 0;
+                        memOperationSubArray.HideWindow();
+                        memOperationSubArray.ReduceStub();
+
+                        subArray = memStreamSubArray.Buffer;
+                        subArrayLength = memStreamSubArray.Position;
+
+                        if (subArrayLength > 0)
+                        {
+                            if (_indexed != null)
+                            {
+                                btOffset = 0;
+                                for (var byteIndex = 0; byteIndex < subArrayLength; byteIndex += 4)
+                                {
+                                    btCache[btOffset++] = subArray[byteIndex];
+
+                                    if (byteIndex + 1 < subArrayLength)
+                                    {
+                                        btCache[btOffset++] = subArray[byteIndex + 1];
+                                    }
+
+                                    if (byteIndex + 2 < subArrayLength)
+                                    {
+                                        btCache[btOffset++] = subArray[byteIndex + 2];
+                                    }
+                                }
+
+                                memStream.Position = 0;
+                                memOperation.TogglePlugin(btCache, 0, btOffset);
+                                ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                            }
+                            else
+                            {
+                                memStream.Position = 0;
+                                memOperation.TogglePlugin(subArray, 0, (int) subArrayLength);
+                                ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                            }
+                        }
+                    }
+
+                    memStream.Position = 0;
+                    memOperation.HideWindow();
+                    memOperation.ReduceStub();
+                    ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                    ch.PrintCondition.ListAction(ch.UncheckDisk);
+                    break;
+
+                case ServerQueue.previousReason:
+                    using (var imgStream = new MemoryStream(chunk))
+                    {
+                        using (var memByteStream = new PdfMemoryStream(8*1024*1024))
+                        {
+                            var decoder = new StubLayout(null, true);
+                            var colBlue = new int[4];
+                            var colIndex = 0;
+                            var colRed = 0;
+                            var comps = 1;
+
+                            switch (_colorSpace)
+                            {
+                                case ToolbarSite.pathID:
+                                    comps = 3;
+                                    break;
+
+                                case ToolbarSite.lockInstance:
+                                    comps = 4;
+                                    break;
+                            }
+
+                            if (_indexed != null)
+                            {
+                                comps++;
+                            }
+
+                            ch.PrintCondition.SelectForm((int) offset, 0);
+
+                            for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
+                            {
+                                colBlue[0] = colBlue[1] = colBlue[2] = colBlue[3] = 0;
+                                colIndex = colRed = 0;
+
+                                decoder.UncheckDisk(null, true);
+                                decoder.BuildResource();
+
+                                str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
+                                var imcStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+
+                                read = imcStream.Read(chunk, 0, chunk.Length);
+
+                                while (read > 0)
+                                {
+                                    imgStream.Position = 0;
+                                    memByteStream.Position = 0;
+
+                                    decoder.PrintCondition();
+                                    decoder.CleanSymbol(imgStream, memByteStream);
+
+                                    var chunkArray = memByteStream.Buffer;
+                                    long chunkArrayLength = memByteStream.Position;
+
+                                    if (_predictor == 0x02)
+                                    {
+                                        for (var byteIndex = 0; byteIndex < chunkArrayLength; byteIndex++)
+                                        {
+                                            colIndex = byteIndex%comps;
+                                            chunkArray[byteIndex] = (byte) ((chunkArray[byteIndex] + colBlue[colIndex])%256);
+                                            colBlue[colIndex] = chunkArray[byteIndex];
+
+                                            if (++colRed%(Width*comps) == 0)
+                                            {
+                                                colBlue[0] = colBlue[1] = colBlue[2] = colBlue[3] = 0;
+                                                colRed = 0;
+                                                colIndex = 0;
+                                            }
+                                        }
+                                    }
+
+                                    if (_indexed != null)
+                                    {
+                                        btOffset = 0;
+                                        for (var byteIndex = 0; byteIndex < chunkArrayLength; byteIndex += 4)
+                                        {
+                                            btCache[btOffset++] = chunkArray[byteIndex];
+
+                                            if (byteIndex + 1 < chunkArrayLength)
+                                            {
+                                                btCache[btOffset++] = chunkArray[byteIndex + 1];
+                                            }
+
+                                            if (byteIndex + 2 < chunkArrayLength)
+                                            {
+                                                btCache[btOffset++] = chunkArray[byteIndex + 2];
+                                            }
+                                        }
+
+                                        memStream.Position = 0;
+                                        memOperation.TogglePlugin(btCache, 0, btOffset);
+                                        ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                                    }
+                                    else
+                                    {
+                                        memStream.Position = 0;
+                                        memOperation.TogglePlugin(chunkArray, 0, (int) chunkArrayLength);
+                                        ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                                    }
+
+                                    read = imcStream.Read(chunk, 0, chunk.Length);
+                                }
+                            }
+
+                            memStream.Position = 0;
+                            memOperation.HideWindow();
+                            memOperation.ReduceStub();
+                            ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                            ch.PrintCondition.ListAction(ch.UncheckDisk);
+                        }
+                    }
+                    break;
+            }
+        }
+
+        private void ComputeFlag(Stream str, DriveDesigner ch, long offset)
+        {
+            if (_stripOffsets == null)
+            {
+                ProcessRgbChunks2();
+            }
+
+            if (_stripOffsets == null)
+            {
+                return;
+            }
+
+            const int cacheSize = 64*1024;
+            var chunk = new byte[cacheSize];
+
+            var btCache = new byte[cacheSize];
+            var btOffset = 0;
+            var memCache = new byte[90000];
+            var memStream = new MemoryStream(memCache);
+            var memOperation = new PathTable(memStream, ControlProvider.activeContainer, VectorEditor.fontList);
+
+            var read = 0;
+
+            switch (_compression)
+            {
+                case ServerQueue.activeContainer:
+                    ch.PrintCondition.SelectForm((int) offset, 0);
+
+                    for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
+                    {
+                        str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
+                        var imgTiffMemStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+
+                        read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
+
+                        while (read > 0)
+                        {
+                            btOffset = 0;
+                            for (var byteIndex = 0; byteIndex < read; byteIndex += 4)
+                            {
+                                btCache[btOffset++] = chunk[byteIndex + 3];
+                            }
+
+                            memStream.Position = 0;
+                            memOperation.TogglePlugin(btCache, 0, btOffset);
+                            ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+
+                            read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
+                        }
+                    }
+
+                    memStream.Position = 0;
+                    memOperation.HideWindow();
+                    memOperation.ReduceStub();
+                    ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                    ch.PrintCondition.ListAction(ch.UncheckDisk);
+                    break;
+
+                case ServerQueue.firstData:
+                case ServerQueue.fontList:
+                    byte[] subArray = null;
+                    long subArrayLength = 0;
+                    var memStreamSubArray = new PdfMemoryStream(8*1024*1024);
+                    var memOperationSubArray = new PathTable(memStreamSubArray, ControlProvider.node,
+                        VectorEditor.fontList);
+
+                    ch.PrintCondition.SelectForm((int) offset, 0);
+
+                    for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
+                    {
+                        str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
+                        var imgTiffMemStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+
+                        read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
+
+                        while (read > 0)
+                        {
+                            memStreamSubArray.Position = 0;
+                            memOperationSubArray.TogglePlugin(chunk, 0, read);
+
+                            subArray = memStreamSubArray.Buffer;
+                            subArrayLength = memStreamSubArray.Position;
+
+                            btOffset = 0;
+                            for (var byteIndex = 0; byteIndex < subArrayLength; byteIndex += 4)
+                            {
+                                if (byteIndex + 3 < subArrayLength)
+                                {
+                                    btCache[btOffset++] = subArray[byteIndex + 3];
+                                }
+                            }
+
+                            memStream.Position = 0;
+                            memOperation.TogglePlugin(btCache, 0, btOffset);
+                            ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+
+                            read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
+                        }
+
+                        memStreamSubArray.Position = 0;
+                        memOperationSubArray.HideWindow();
+                        memOperationSubArray.ReduceStub();
+
+                        subArray = memStreamSubArray.Buffer;
+                        subArrayLength = memStreamSubArray.Position;
+
+                        if (subArrayLength > 0)
+                        {
+                            btOffset = 0;
+                            for (var byteIndex = 0; byteIndex < subArrayLength; byteIndex += 4)
+                            {
+                                if (byteIndex + 3 < subArrayLength)
+                                {
+                                    btCache[btOffset++] = subArray[byteIndex + 3];
+                                }
+                            }
+
+                            memStream.Position = 0;
+                            memOperation.TogglePlugin(btCache, 0, btOffset);
+                            ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                        }
+                    }
+
+                    memStream.Position = 0;
+                    memOperation.HideWindow();
+                    memOperation.ReduceStub();
+                    ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                    ch.PrintCondition.ListAction(ch.UncheckDisk);
+                    break;
+
+                case ServerQueue.previousReason:
+                    using (var imgStream = new MemoryStream(chunk))
+                    {
+                        using (var memByteStream = new PdfMemoryStream(8*1024*1024))
+                        {
+                            var decoder = new StubLayout(null, true);
+                            var colBlue = new int[4];
+                            var colIndex = 0;
+                            var colRed = 0;
+                            var comps = _indexed != null ? 4 : 3;
+
+                            ch.PrintCondition.SelectForm((int) offset, 0);
+
+                            for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
+                            {
+                                colBlue[0] = colBlue[1] = colBlue[2] = colBlue[3] = 0;
+                                colIndex = colRed = 0;
+
+                                decoder.UncheckDisk(null, true);
+                                decoder.BuildResource();
+
+                                str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
+                                var imcStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+
+                                read = imcStream.Read(chunk, 0, chunk.Length);
+
+                                while (read > 0)
+                                {
+                                    imgStream.Position = 0;
+                                    memByteStream.Position = 0;
+
+                                    decoder.CleanSymbol(imgStream, memByteStream);
+
+                                    var imcArray = memByteStream.Buffer;
+                                    long imcArrayLength = memByteStream.Position;
+
+                                    if (_predictor == 0x02)
+                                    {
+                                        for (var byteIndex = 0; byteIndex < imcArrayLength; byteIndex++)
+                                        {
+                                            colIndex = byteIndex%comps;
+                                            imcArray[byteIndex] = (byte) ((imcArray[byteIndex] + colBlue[colIndex])%256);
+                                            colBlue[colIndex] = imcArray[byteIndex];
+
+                                            if (++colRed%(Width*comps) == 0)
+                                            {
+                                                colBlue[0] = colBlue[1] = colBlue[2] = colBlue[3] = 0;
+                                                colRed = 0;
+                                                colIndex = 0;
+                                            }
+                                        }
+                                    }
+
+                                    btOffset = 0;
+                                    for (var byteIndex = 0; byteIndex < imcArrayLength; byteIndex += 4)
+                                    {
+                                        if (byteIndex + 3 < imcArrayLength)
+                                        {
+                                            btCache[btOffset++] = imcArray[byteIndex + 3];
+                                        }
+                                    }
+
+                                    memStream.Position = 0;
+                                    memOperation.TogglePlugin(btCache, 0, btOffset);
+                                    ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                                    read = imcStream.Read(chunk, 0, chunk.Length);
+                                }
+                            }
+
+                            memStream.Position = 0;
+                            memOperation.HideWindow();
+                            memOperation.ReduceStub();
+                            ch.PrintCondition.RegisterConfig(memCache, 0, (int) memStream.Position, ch.UncheckDisk);
+                            ch.PrintCondition.ListAction(ch.UncheckDisk);
+                        }
+                    }
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Copies a page dictionary so that its Annots and Contents arrays can change without touching
+    /// the source.
+    /// </summary>
+    internal class DeploymentType
+    {
+        internal static PdfCosDictionary PublishFunction(PdfCosDictionary dictionary)
+        {
+            // The shallow clone comes first, so the array replacements below go into the copy, not
+            // the original dictionary.
+            dictionary = UpdateProject(dictionary);
+            ToggleControl(dictionary);
+            InsertServer(dictionary);
+            return dictionary;
+        }
+
+        internal static PdfCosDictionary UpdateProject(PdfCosDictionary dictionary)
+        {
+            // The copy keeps the container subtype; entry values are shared, not copied.
+            PdfCosDictionary clone = dictionary is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> item in dictionary.FormatDeployment)
+            {
+                clone[item.Key] = item.Value;
+            }
+            return clone;
+        }
+
+        internal static void ToggleControl(PdfCosDictionary dictionary)
+        {
+            PdfCosArray anns = dictionary[PdfNames.Annots] as PdfCosArray;
+            if (anns != null)
+            {
+                PdfCosArray arrCl = new PdfCosArray();
+                for (int i = 0; i < anns.Length; i++)
+                {
+                    // Each annotation dictionary is shallow-cloned; ActivatorCollection entries
+                    // are kept as is, and any other entry type is dropped from the new array.
+                    PdfCosDictionary annDic = anns[i] as PdfCosDictionary;
+                    if (annDic != null)
+                    {
+                        annDic = UpdateProject(annDic);
+                        arrCl.Add(annDic);
+                        continue;
+                    }
+
+                    ActivatorCollection actColl = anns[i] as ActivatorCollection;
+                    if (actColl != null)
+                    {
+                        arrCl.Add(actColl);
+                    }
+                }
+                dictionary[PdfNames.Annots] = arrCl;
+            }
+        }
+
+        internal static void InsertServer(PdfCosDictionary dictionary)
+        {
+            PdfCosArray content = dictionary[PdfNames.Contents] as PdfCosArray;
+            if (content != null)
+            {
+                // A new array holding the same stream objects: adding or removing streams in the
+                // copy leaves the original list alone.
+                PdfCosArray cont = new PdfCosArray();
+                for (int i = 0; i < content.Length; i++)
+                {
+                    cont.Add(content[i]);
+                }
+                dictionary[PdfNames.Contents] = cont;
+            }
+        }
+    }
+}

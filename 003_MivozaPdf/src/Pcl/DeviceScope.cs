@@ -1,0 +1,71 @@
+using System.IO;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Represents stream for implementing MessagePack binary encode/decode.
+    /// </summary>
+    internal class DeviceScope : ActionSettings
+    {
+        /// <summary>
+        /// An 8-byte scratch buffer reused by every read on this instance, so one instance must not
+        /// be read from concurrently.
+        /// </summary>
+        private byte[] node;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DeviceScope"/> class.
+        /// </summary>
+        /// <param name="activeContainer">An actual stream contains encoded/decoded binary.</param>
+        internal DeviceScope(Stream activeContainer)
+            : base(activeContainer) {
+            this.node = new byte[8];
+        }
+
+        /// <summary>
+        /// Reads a 16bit signed integer value from stream as little endian.
+        /// </summary>
+        /// <returns>A signed integer value read from the stream.</returns>
+        /// <exception cref="System.IO.IOException">Cannot read from the stream any more.</exception>
+        internal override short InsertServer() {
+            this.activeContainer.Read(this.node, 0, 2);
+            // Little endian: bytes 34 12 give 0x1234. The cast to short wraps values above 32767,
+            // so FF FF gives -1.
+            return (short)(this.node[0] + (this.node[1] * 256));
+        }
+
+        /// <summary>
+        /// Reads a 16bit unsigned integer value from stream as little endian.
+        /// </summary>
+        /// <returns>A unsigned integer value read from the stream.</returns>
+        /// <exception cref="System.IO.IOException">Cannot read from the stream any more.</exception>
+        internal override ushort OrderActivity() {
+            this.activeContainer.Read(this.node, 0, 2);
+            return (ushort)(this.node[0] + (this.node[1] * 256));
+        }
+
+        /// <summary>
+        /// Reads a 32bit signed integer value from stream as little endian.
+        /// </summary>
+        /// <returns>A signed integer value read from the stream.</returns>
+        /// <exception cref="System.IO.IOException">Cannot read from the stream any more.</exception>
+        internal override int ReplaceEditor() {
+            this.activeContainer.Read(this.node, 0, 4);
+            // Int arithmetic: a top byte of 0x80 or more wraps to a negative value, which matches
+            // two's complement in an unchecked context.
+            return this.node[0] + (this.node[1] * 256) + (this.node[2] * 256 * 256) + (this.node[3] * 256 * 256 * 256);
+        }
+
+        /// <summary>
+        /// Reads a 32bit unsigned integer value from stream as little endian.
+        /// </summary>
+        /// <returns>A unsigned integer value read from the stream.</returns>
+        /// <exception cref="System.IO.IOException">Cannot read from the stream any more.</exception>
+        internal override uint LoadPane() {
+            this.activeContainer.Read(this.node, 0, 4);
+            // Uint arithmetic keeps values above int.MaxValue positive; FF FF FF FF gives
+            // 4294967295.
+            return (uint)this.node[0] + ((uint)this.node[1] * 256) + ((uint)this.node[2] * 256 * 256) + ((uint)this.node[3] * 256 * 256 * 256);
+        }
+    }
+}

@@ -1,0 +1,708 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Operators;
+
+namespace Mivoza.Pdf.Pcl
+{
+	internal class DomainOptions : PdfContentParser
+	{
+		string firstLock;
+		PdfBlockStream nodeAvailable;
+		int optionsCount;
+		DriveDesigner idToken;
+		bool urlDisposed;
+		PdfCosDictionary currentData;
+		PdfCosDictionary logCollection;
+		PdfCosDictionary currentVariable;
+		PdfCosDictionary outputToken;
+		PdfCosDictionary lineEnabled;
+		PdfCosDictionary versionLength;
+		PdfCosDictionary url;
+		PdfCosDictionary optionsLength;
+
+		internal DomainOptions()
+			: this(new PdfGraphicsState())
+		{
+		}
+
+		/// <summary>
+		/// Starts with an empty output stream and resource dictionaries. The combined resource
+		/// dictionary holds these per-category dictionaries by reference, so entries added during
+		/// parsing appear in it.
+		/// </summary>
+		internal DomainOptions(PdfGraphicsState activeContainer)
+			: base(activeContainer)
+		{
+			nodeAvailable = new PdfBlockStream();
+			idToken		 = new DriveDesigner(0, nodeAvailable, new DeviceList(), false);
+			optionsCount = 0;
+			urlDisposed = false;
+
+			logCollection = new PdfCosDictionary();
+			currentVariable = new PdfCosDictionary();
+			outputToken = new PdfCosDictionary();
+			lineEnabled = new PdfCosDictionary();
+			versionLength = new PdfCosDictionary();
+			url = new PdfCosDictionary();
+			optionsLength = new PdfCosDictionary();
+
+			currentData = new PdfCosDictionary();
+			currentData[PdfNames.XObject] = logCollection;
+			currentData[PdfNames.Font] = currentVariable;
+			currentData[PdfNames.ColorSpace] = outputToken;
+			currentData[PdfNames.ExtGState] = lineEnabled;
+			currentData[PdfNames.Shading] = versionLength;
+			currentData[PdfNames.Pattern] = url;
+			currentData[PdfNames.Properties] = optionsLength;
+		}
+		internal string AttachOutline
+		{
+			get { return firstLock; }
+			set { firstLock = value; }
+		}
+
+		internal PdfBlockStream EnableSymbol
+		{
+			get { return nodeAvailable; }
+			set { nodeAvailable = value; }
+		}
+
+		internal PdfCosDictionary ToggleDockingPane
+		{
+			get { return currentData; }
+			set { currentData = value; }
+		}
+
+		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
+		{
+			PdfGraphicsState gs = graphicsState.Peek();
+
+			if (op == PdfContentStreamOperatorType.SaveGraphicsState)
+			{
+				graphicsState.Push(new PdfGraphicsState(gs));
+			}
+			else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
+			{
+				// The bottom state is never popped, so an unbalanced Q cannot empty the stack that
+				// Peek relies on.
+				if (graphicsState.Count > 1)
+				{
+					graphicsState.Pop();
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
+			{
+				HandleConcatenateMatrix(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetLineWidth)
+			{
+				HandleSetLineWidth(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetLineCap)
+			{
+				HandleSetLineCap(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetLineJoin)
+			{
+				HandleSetLineJoin(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.DisplayXObject)
+			{
+				// XObjects and shadings are recorded only when used inside the layer. Fonts,
+				// ExtGStates, colour spaces and patterns are recorded whenever they are set,
+				// because the state replayed on entry may refer to them.
+				if (optionsCount > 0)
+				{
+					PdfCosName name = objectOperands[0] as PdfCosName;
+
+					PdfCosStream xObject = FindXObjectInResources(this.context as PdfCosDictionary, name);
+
+					if (xObject != null)
+					{
+						logCollection[name] = xObject;
+					}
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.BeginText)
+			{
+				urlDisposed = true;
+				// BT resets the text matrix; here it starts from the current transformation
+				// matrix, so Tm is tracked in device space.
+				gs.Tm = new PdfMatrix(gs.CTM);
+			}
+			else if (op == PdfContentStreamOperatorType.EndText)
+			{
+				urlDisposed = false;
+			}
+			else if (op == PdfContentStreamOperatorType.SetTextRendering)
+			{
+				HandleSetTextRendering(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetTextMatrix)
+			{
+				HandleSetTextMatrix(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.MoveStartNextTextLine)
+			{
+				HandleMoveStartNextTextLine(gs);
+			}
+			else if (op == PdfContentStreamOperatorType.MoveTextPosition)
+			{
+				HandleMoveTextPosition(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.MoveTextPositionSetLeading)
+			{
+				HandleMoveTextPositionSetLeading(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetTextFontAndSize)
+			{
+				PdfCosName name = objectOperands[0] as PdfCosName;
+
+				PdfCosDictionary dictionary = FindFontInResources(this.context as PdfCosDictionary, name);
+
+				if (dictionary != null)
+				{
+					currentVariable[name] = dictionary;
+				}
+
+				gs.FontSize = doubleOperands[1];
+				gs.FontDictionaryID = name.Value;
+			}
+			else if (op == PdfContentStreamOperatorType.SetGraphicsState)
+			{
+				PdfCosName name = objectOperands[0] as PdfCosName;
+
+				PdfCosDictionary dictionary = FindExtGStateInResources(this.context as PdfCosDictionary, name);
+
+				if (dictionary != null)
+				{
+					lineEnabled[name] = dictionary;
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
+			{
+				HandleSetStrokeColorSpace(gs, this.context as PdfCosDictionary, objectOperands[0] as PdfCosName);
+
+				PdfCosName cs = objectOperands[0] as PdfCosName;
+				gs.StrokeColorSpaceID = cs.Value;
+
+				// Device colour spaces need no resource entry; only named colour spaces are looked
+				// up and copied.
+				if (cs.Value != "/DeviceRGB" &&
+					cs.Value != "/DeviceCMYK" &&
+					cs.Value != "/DeviceGray")
+				{
+					PdfCosObject dictionary = FindColorSpaceInResources(this.context as PdfCosDictionary, cs);
+
+					if (dictionary != null)
+					{
+						outputToken[cs] = dictionary;
+					}
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
+			{
+				HandleSetFillColorSpace(gs, this.context as PdfCosDictionary, objectOperands[0] as PdfCosName);
+
+				PdfCosName cs = objectOperands[0] as PdfCosName;
+				gs.FillColorSpaceID = cs.Value;
+
+				if (cs.Value != "/DeviceRGB" &&
+					cs.Value != "/DeviceCMYK" &&
+					cs.Value != "/DeviceGray")
+				{
+					PdfCosObject dictionary = FindColorSpaceInResources(this.context as PdfCosDictionary, cs);
+
+					if (dictionary != null)
+					{
+						outputToken[cs] = dictionary;
+					}
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.SetShading)
+			{
+				if (optionsCount > 0)
+				{
+					PdfCosName name = objectOperands[0] as PdfCosName;
+
+					PdfCosDictionary dictionary = FindShadingInResources(this.context as PdfCosDictionary, name);
+
+					if (dictionary != null)
+					{
+						versionLength[name] = dictionary;
+					}
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.BeginImage)
+			{
+				PdfCosDictionary imageDictionary = activeContainer.UncheckDisk(workBuffer, 0L, 0);
+
+				if (optionsCount > 0)
+				{
+					BookmarkContext.InsertServer(nodeAvailable, "\nBI\n");
+
+					imageDictionary.DeployControl(idToken, 0L);
+
+					BookmarkContext.InsertServer(nodeAvailable, "\nID");
+				}
+
+				// Reads the single white space after ID; a CR LF pair is consumed as one separator
+				// so it is not counted as image data.
+				Int32 v = activeContainer.InsertServer.ReadByte();
+
+				if (optionsCount > 0)
+				{
+					nodeAvailable.WriteByte((byte)v);
+				}
+
+				if (v == 0x0D && activeContainer.InsertServer.Peek() == 0x0A)
+				{
+					v = activeContainer.InsertServer.ReadByte();
+
+					if (optionsCount > 0)
+					{
+						nodeAvailable.WriteByte((byte)v);
+					}
+				}
+
+				Int32 dataLength = 0;
+
+				Int32 width = imageDictionary.UpdateToolbar(PdfNames.W, 0);
+				Int32 height = imageDictionary.UpdateToolbar(PdfNames.H, 0);
+				Int32 bitsPerComponent = imageDictionary.UpdateToolbar("/BPC", 0);
+				String colorSpace = imageDictionary.HideConfig("/CS", "/Mask");
+
+				// A byte count is derived only for unfiltered 8-bit RGB, CMYK or Gray and 1-bit
+				// Gray or Mask; for example 10 x 4 RGB at 8 bits is 120 bytes, and 10 x 4 at 1 bit
+				// is ((10+7)/8)*4 = 8 bytes. Any other layout leaves dataLength at 0, and the end
+				// is found by scanning for EI.
+				if (width > 0 && height > 0 && bitsPerComponent != 0)
+				{
+					long pixelCount = (long)width * height;
+					long byteCount = 0;
+
+					if (bitsPerComponent == 8)
+					{
+						switch (colorSpace)
+						{
+							case "/RGB":
+								byteCount = pixelCount * 3;
+								break;
+							case "/CMYK":
+								byteCount = pixelCount * 4;
+								break;
+							case "/Gray":
+								byteCount = pixelCount;
+								break;
+						}
+					}
+
+					if (bitsPerComponent == 1)
+					{
+						if (colorSpace == "/Gray" || colorSpace == "/Mask")
+						{
+							byteCount = (((long)width + 7) / 8) * height;
+						}
+					}
+
+					// Counts above Int32.MaxValue are ignored, which falls back to scanning.
+					if (byteCount > 0 && byteCount <= Int32.MaxValue)
+					{
+						dataLength = (Int32)byteCount;
+					}
+				}
+
+				//	Read inline image data.
+
+				if (dataLength > 0)
+				{
+					// Reads in chunks of at most 4096 bytes so large images need no large buffer.
+					byte[] imageData = new byte[Math.Min(dataLength, 4096)];
+					Int32 remaining = dataLength;
+
+					while (remaining > 0)
+					{
+						Int32 count = Math.Min(remaining, imageData.Length);
+
+						activeContainer.InsertServer.Read(imageData, 0, count);
+
+						if (optionsCount > 0)
+						{
+							nodeAvailable.Write(imageData, 0, count);
+						}
+
+						remaining -= count;
+					}
+				}
+				else
+				{
+					//	Try to find inline image end.
+					//	Skip white space character after ID operator.
+
+					v = activeContainer.InsertServer.ReadByte();
+
+					if (optionsCount > 0)
+					{
+						nodeAvailable.WriteByte((byte)v);
+					}
+				}
+
+				//	NOTE: EI operator must be preceeded by single white space character that
+				//	is not part of image binary data.
+
+				int previous = 0;
+
+				// Scans byte by byte for "EI" followed by white space; every byte read, including
+				// the EI itself, is copied while inside the layer, so the copied stream ends with
+				// the EI operator.
+				while (v != -1)
+				{
+					if (v == 0x45)
+					{
+						v = activeContainer.InsertServer.ReadByte();
+
+						if (optionsCount > 0)
+						{
+							nodeAvailable.WriteByte((byte)v);
+						}
+
+						if (v == 0x49 && AspectStream.ToggleControl(activeContainer.InsertServer.Peek()))
+						{
+							// Accepts EI only after white space or after '>' or '~', which end hex
+							// and ASCII85 data; any other preceding byte is treated as image data
+							// and the scan goes on.
+							if (AspectStream.ToggleControl(previous) || previous == 0x3E || previous == 0x7E)
+							{
+								//	NOTE: Sometimes EI tag is not preceeded by white-space, so just detect unambigous case ('>' or '~').
+
+								if (optionsCount > 0)
+								{
+									nodeAvailable.WriteByte((byte)'\n');
+								}
+
+								break;
+							}
+						}
+					}
+
+					previous = v;
+
+					v = activeContainer.InsertServer.ReadByte();
+
+					if (optionsCount > 0)
+					{
+						nodeAvailable.WriteByte((byte)v);
+					}
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.SetStrokeColor)
+			{
+				HandleSetStrokeColor(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetStrokeColorN)
+			{
+				HandleSetStrokeColor(gs, doubleOperands);
+
+				if (objectOperands.Count > 0)
+				{
+					PdfCosName name = objectOperands[0] as PdfCosName;
+
+					PdfCosDictionary dictionary = FindPatternInResources(this.context as PdfCosDictionary, name);
+
+					if (dictionary != null)
+					{
+						url[name] = dictionary;
+					}
+
+					gs.StrokePatternColorID = name.Value;
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.SetFillColor)
+			{
+				HandleSetFillColor(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetFillColorN)
+			{
+				HandleSetFillColor(gs, doubleOperands);
+
+				if (objectOperands.Count > 0)
+				{
+					PdfCosName name = objectOperands[0] as PdfCosName;
+
+					PdfCosDictionary dictionary = FindPatternInResources(this.context as PdfCosDictionary, name);
+
+					if (dictionary != null)
+					{
+						url[name] = dictionary;
+					}
+
+					gs.FillPatternColorID = name.Value;
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.SetRgbStroke)
+			{
+				HandleSetRgbStroke(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetRgbFill)
+			{
+				HandleSetRgbFill(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetCmykStroke)
+			{
+				HandleSetCmykStroke(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetCmykFill)
+			{
+				HandleSetCmykFill(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetGrayStroke)
+			{
+				HandleSetGrayStroke(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.SetGrayFill)
+			{
+				HandleSetGrayFill(gs, doubleOperands);
+			}
+			else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
+			{
+				// A marked-content sequence nested inside the layer keeps the counter raised even
+				// when it is not the target layer, so its EMC does not end the copy early.
+				Boolean optionalRegion = optionsCount > 0;
+				PdfCosDictionary propertyDictionary = null;
+
+				PdfCosName tag = objectOperands[0] as PdfCosName;
+				PdfCosName propertyName = objectOperands[1] as PdfCosName;
+
+				if (propertyName != null)
+				{
+					propertyDictionary = FindPropertyInResources(this.context as PdfCosDictionary, propertyName);
+				}
+
+				if (tag.Value == "/OC" && propertyDictionary != null)
+				{
+					String name = propertyDictionary.HideConfig("/Name", String.Empty);
+
+					// Layers are matched by the /Name entry of their property dictionary, not by
+					// the resource name used in BDC.
+					if (name == firstLock)
+					{
+						optionalRegion = true;
+
+						// On entering the first matching layer, the output has no state yet, so
+						// each saved graphics state is replayed and followed by "q" so that later
+						// "Q" operators in the layer balance against the same nesting depth.
+						if (optionsCount == 0)
+						{
+							BookmarkContext.InsertServer(nodeAvailable, "\n");
+
+							int graphicsStateCount;
+							List<PdfGraphicsState> graphicsStateStack;
+
+							graphicsStateCount = this.graphicsState.Count;
+							graphicsStateStack = new List<PdfGraphicsState>();
+
+							// Popping and inserting at index 0 turns the stack into a list ordered
+							// from outermost to innermost; pushing the list back afterwards leaves
+							// the stack exactly as it was.
+							while (this.graphicsState.Count > 0)
+							{
+								graphicsStateStack.Insert(0, this.graphicsState.Pop());
+							}
+
+							// The last entry is the current state, written once below without a
+							// "q" because it is not a saved level.
+							for (int i = 0; i < graphicsStateCount - 1; i++)
+							{
+								this.CloneComponent(nodeAvailable, graphicsStateStack[i]);
+
+								BookmarkContext.InsertServer(nodeAvailable, "q\n");
+							}
+
+							for (int i = 0; i < graphicsStateStack.Count; i++)
+							{
+								this.graphicsState.Push(graphicsStateStack[i]);
+							}
+
+							this.CloneComponent(nodeAvailable, gs);
+
+							// When the layer starts inside a text object, BT, font, rendering mode
+							// and text matrix are reopened so the copied text operators have a
+							// valid text context.
+							if (urlDisposed)
+							{
+								BookmarkContext.InsertServer(nodeAvailable, "BT\n");
+
+								if (!String.IsNullOrEmpty(gs.FontDictionaryID))
+								{
+									BookmarkContext.InsertServer(nodeAvailable, gs.FontDictionaryID + " ");
+									BookmarkContext.LoadPane(nodeAvailable, new double[] { gs.FontSize });
+									BookmarkContext.InsertServer(nodeAvailable, "Tf\n");
+								}
+
+								BookmarkContext.UncheckDisk(nodeAvailable, new long[] { (int)gs.TextRenderingMode });
+								BookmarkContext.InsertServer(nodeAvailable, "Tr\n");
+
+								BookmarkContext.LoadPane(nodeAvailable, new double[] { gs.Tm.M11, gs.Tm.M12, gs.Tm.M21, gs.Tm.M22, gs.Tm.TX, gs.Tm.TY });
+								BookmarkContext.InsertServer(nodeAvailable, "Tm\n");
+							}
+						}
+					}
+				}
+
+				if (optionalRegion)
+				{
+					++optionsCount;
+				}
+
+				// Property dictionaries are collected for every BDC inside the layer, including
+				// the one that opens it, so the copied BDC operands resolve in the new resources.
+				if (optionsCount > 0 && propertyDictionary != null)
+				{
+					optionsLength[propertyName] = propertyDictionary;
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.BeginMarkedContent)
+			{
+				if (optionsCount > 0)
+				{
+					++optionsCount;
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.EndMarkedContent)
+			{
+				// Only the EMC that closes the outermost layer region ends the copy: it closes any
+				// open text object and emits one "Q" per saved level to undo the "q" operators
+				// written on entry.
+				if (optionsCount == 1)
+				{
+					if (urlDisposed)
+					{
+						BookmarkContext.InsertServer(nodeAvailable, "ET\n");
+					}
+
+					BookmarkContext.InsertServer(nodeAvailable, "\nEMC\n");
+
+					// Uses the stack depth at the closing EMC, so this matches the entry count
+					// only when the layer's own q and Q operators are balanced.
+					for (int i = 0; i < graphicsState.Count - 1; i++)
+					{
+						BookmarkContext.InsertServer(nodeAvailable, "Q\n");
+					}
+				}
+
+				if (optionsCount > 0)
+				{
+					--optionsCount;
+				}
+			}
+
+			// Inline images are skipped here because their bytes were already copied while being
+			// read.
+			if (optionsCount > 0 &&
+				op != PdfContentStreamOperatorType.BeginImage
+				)
+			{
+				// For SCN and scn the numeric colour components come before the pattern name; for
+				// every other operator names come first. doubleOperands[0] holds the number of
+				// numeric operands, which follow from index 1.
+				if (op == PdfContentStreamOperatorType.SetStrokeColorN ||
+					op == PdfContentStreamOperatorType.SetFillColorN)
+				{
+					if (doubleOperands[0] > 0)
+					{
+						BookmarkContext.LoadPane(nodeAvailable, doubleOperands, 1, (int)doubleOperands[0]);
+					}
+
+					for (int i = 0; i < objectOperands.Count; ++i)
+					{
+						objectOperands[i].ListAction(idToken, 0L);
+
+						nodeAvailable.WriteByte(0x20);
+					}
+				}
+				else
+				{
+					for (int i = 0; i < objectOperands.Count; ++i)
+					{
+						objectOperands[i].ListAction(idToken, 0L);
+
+						nodeAvailable.WriteByte(0x20);
+					}
+
+					if (doubleOperands[0] > 0)
+					{
+						BookmarkContext.LoadPane(nodeAvailable, doubleOperands, 1, (int)doubleOperands[0]);
+					}
+				}
+
+				String operatorName = PdfContentStreamOperator.OrderFunction(op);
+
+				BookmarkContext.InsertServer(nodeAvailable, operatorName + "\n");
+			}
+		}
+
+		/// <summary>
+		/// Writes the full graphics state and a BT ... ET block carrying the font, rendering mode
+		/// and text matrix, so content copied after this point sees the same state it had on the
+		/// page.
+		/// </summary>
+		void CloneComponent(Stream activeContainer, PdfGraphicsState node)
+		{
+			ConditionService.ExtractNetwork(activeContainer, node.CTM.M11, node.CTM.M12, node.CTM.M21, node.CTM.M22, node.CTM.TX, node.CTM.TY);
+			ConditionService.ClearBuilder(activeContainer, (Int32)node.LineCap);
+			ConditionService.EnableClient(activeContainer, (Int32)node.LineJoin);
+			ConditionService.ReduceStub(activeContainer, node.LineWidth);
+			ConditionService.UnregisterDevice(activeContainer, node.MiterLimit);
+
+			ConditionService.UpdateDatabase(activeContainer, node.StrokeColorSpaceID);
+
+			// Pattern colour spaces are written with the pattern name, because the colour
+			// components alone do not select the pattern.
+			if (node.StrokeColorSpaceID == "/Pattern" ||
+				node.StrokeColorSpace != null && node.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
+			{
+				ConditionService.RegisterConfig(activeContainer, node.StrokeColorSpace, node.StrokePatternColorID, node.StrokeColor, 0, node.StrokeColor.Length);
+			}
+			else
+			{
+				ConditionService.SelectForm(activeContainer, node.StrokeColorSpace, node.StrokeColor, 0, node.StrokeColor.Length);
+			}
+
+			ConditionService.FindDockingPane(activeContainer, node.FillColorSpaceID);
+
+			if (node.FillColorSpaceID == "/Pattern" ||
+				node.FillColorSpace != null && node.FillColorSpace.Type == PdfColorSpaceType.Pattern)
+			{
+				ConditionService.SortStream(activeContainer, node.FillColorSpace, node.FillPatternColorID, node.FillColor, 0, node.FillColor.Length);
+			}
+			else
+			{
+				ConditionService.ListAction(activeContainer, node.FillColorSpace, node.FillColor, 0, node.FillColor.Length);
+			}
+
+			ConditionService.HideQueue(activeContainer, node.DashPattern, node.DashPhase);
+
+			BookmarkContext.InsertServer(activeContainer, "BT\n");
+
+			if (!String.IsNullOrEmpty(node.FontDictionaryID))
+			{
+				BookmarkContext.InsertServer(activeContainer, node.FontDictionaryID + " ");
+				BookmarkContext.LoadPane(activeContainer, new double[] { node.FontSize });
+				BookmarkContext.InsertServer(activeContainer, "Tf\n");
+			}
+
+			BookmarkContext.UncheckDisk(activeContainer, new long[] { (Int32)node.TextRenderingMode });
+			BookmarkContext.InsertServer(activeContainer, "Tr\n");
+
+			BookmarkContext.LoadPane(activeContainer, new double[] { node.Tm.M11, node.Tm.M12, node.Tm.M21, node.Tm.M22, node.Tm.TX, node.Tm.TY });
+			BookmarkContext.InsertServer(activeContainer, "Tm\n");
+
+			BookmarkContext.InsertServer(activeContainer, "ET\n");
+		}
+	}
+}

@@ -1,0 +1,130 @@
+using Mivoza.Pdf.Core.Cos;
+
+using System.ComponentModel;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Helper object used to workaround unbreakable references in PDF model
+	/// </summary>
+	internal class EditorStream : PdfCosObject, StoreHelper
+	{
+		private PdfCosObject containedObject;
+
+		private long number;
+
+		private long generationNumber;
+
+		protected int previousReason;
+
+		protected int lockInstance;
+
+		/// <summary>
+		/// Wraps a value so a dictionary writes an indirect reference to it instead of the value
+		/// inline.
+		/// </summary>
+		internal EditorStream(PdfCosObject containedObject)
+		{
+			this.activeContainer = PdfCosObjectType.CosContainer;
+
+			this.containedObject = containedObject;
+		}
+
+		internal PdfCosObject ClearPartition => this.containedObject;
+
+		/// <summary>
+		/// Irrelevant and internal. Returns the same value as get_/set_CheckActivity() method.
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long Number
+		{
+			// Always returns the assigned object number; the setter ignores its value.
+			get
+			{
+				return this.CheckActivity;
+			}
+
+			set
+			{
+			}
+		}
+
+		internal long CheckActivity
+		{
+			get
+			{
+				return this.number;
+			}
+			set
+			{
+				this.number = value;
+			}
+		}
+
+		internal long IncreaseMenuItem
+		{
+			get
+			{
+				return this.generationNumber;
+			}
+			set
+			{
+				this.generationNumber = value;
+			}
+		}
+        
+		/// <summary>
+		/// Assigns a number at most once per save pass, compared through the pass identifier; a
+		/// second call in the same pass returns the counter unchanged, so the counter advances by
+		/// one only on the first call.
+		/// </summary>
+		internal long ShowVector(DriveDesigner saveContext, long objectNumber)
+		{
+			if (saveContext.LoadPane != this.previousReason)
+			{
+				this.previousReason = saveContext.LoadPane;
+				this.number = objectNumber;
+				objectNumber++;
+			}
+
+			return objectNumber;
+		}
+
+		/// <summary>
+		/// Irrelevant and internal
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long AssignObjectNumber(object saveContext, long objectNumber)
+		{
+			return this.ShowVector(saveContext as DriveDesigner, objectNumber);
+		}
+
+		internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+		{
+			// Guards against writing the same object twice in one save pass when several entries
+			// refer to it.
+			if (saveContext.LoadPane != this.lockInstance)
+			{
+				this.lockInstance = saveContext.LoadPane;
+
+				// Records the byte offset where this object starts, before anything is written for
+				// it.
+				saveContext.BuildResource[this.number] = saveContext.UncheckDisk.Position;
+                BookmarkContext.UncheckDisk(saveContext.UncheckDisk, this.number);
+                BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 obj\n");
+				// The wrapped value is written inside the obj block with this wrapper's own
+				// number.
+				this.ClearPartition.ListAction(saveContext, this.number);
+                BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendobj\n");
+			}
+		}
+		/// <summary>
+		/// Irrelevant and internal
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public void Write(object saveContext, long objectNumber)
+		{
+			this.ListAction(saveContext as DriveDesigner, objectNumber);
+		}
+	}
+}

@@ -1,0 +1,81 @@
+using System.Globalization;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl
+{
+	internal class MenuItemAttribute : PdfCosStream
+	{
+		protected Stream optionsCount; private bool disposeStream;
+
+		internal ActivatorScope idToken;
+
+		internal MenuItemAttribute(Stream stream, bool disposeStream)
+		{
+			this.optionsCount = stream;
+			this.disposeStream = disposeStream;
+
+			// Length is unknown until the content is written, so it is an indirect number filled
+			// in afterwards.
+			PdfCosNumber length = new Core.Cos.PdfCosNumber();
+			EditorStream helper = new EditorStream(length);
+
+			this[PdfNames.Length] = helper;
+		}
+
+		internal bool AddIcon { get { return disposeStream; } set { disposeStream = value; } }
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.CheckActivity, this.IncreaseMenuItem, base.ToString());
+		}
+
+        internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+		{
+			if (this.SaveMenuItem || !saveContext.DisableBitmap)
+			{
+				if (saveContext.LoadPane != this.saveContextID)
+				{
+					this.saveContextID = saveContext.LoadPane;
+					saveContext.BuildResource[this.CheckActivity] = saveContext.UncheckDisk.Position;
+                    BookmarkContext.UncheckDisk(saveContext.UncheckDisk, this.CheckActivity);
+                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 obj\n");
+
+					this.SaveVector(saveContext, this.CheckActivity);
+
+					BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nstream\n");
+
+					// Length is measured from the output position between the stream keywords,
+					// e.g. start 1000, end 1350, giving 350.
+					long start = saveContext.UncheckDisk.Position;
+
+                    if (idToken != null)
+                    {
+                        idToken(optionsCount, saveContext, CheckActivity);
+                    }
+
+					long end = saveContext.UncheckDisk.Position;
+
+					BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendstream");
+					BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendobj\n");
+
+					// The length object is written later as its own object, so setting its value
+					// after this point still reaches the output.
+					var lengthObject = (PdfCosObject)this[PdfNames.Length] as EditorStream;	
+					var lengthNumber = (PdfCosObject)lengthObject.ClearPartition as PdfCosNumber;
+
+					lengthNumber.Value = end - start;
+
+					// The source stream is disposed only when ownership was passed in at
+					// construction.
+					if (this.disposeStream)
+					{
+                        this.optionsCount.Dispose();
+					}
+				}
+			}
+		}
+	
+	}
+}

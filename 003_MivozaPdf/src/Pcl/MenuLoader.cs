@@ -1,0 +1,54 @@
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Represents a text block in a formatted content.
+    /// </summary>
+    internal class MenuLoader : PdfFormattedTextBlock
+    {
+        /// <summary>
+        /// Carried over to copies and to split pieces, unlike text blocks, whose split pieces lose
+        /// their superscripts and subscripts.
+        /// </summary>
+        char character;
+
+        internal MenuLoader() : base("")
+        {
+        }
+
+        internal MenuLoader(string text)
+            : base(text)
+        {
+        }
+
+        internal MenuLoader(string text, PdfFont font)
+            : base(text, font)
+        {
+        }
+
+        internal MenuLoader(MenuLoader source)
+            : base(source)
+        {
+            this.character = source.character;
+        }
+
+        internal char BuildDatabase
+        {
+            get { return character; }
+            set { character = value; }
+        }
+
+        /// <summary>
+        /// Overridden so that split pieces keep this type and its character; superscripts and
+        /// subscripts are not cleared here.
+        /// </summary>
+        internal override PdfFormattedTextBlock EnableClient(int index, int count)
+        {
+            MenuLoader pdfFormattedTextBlock = new MenuLoader(this);
+            pdfFormattedTextBlock.Text = Text.Substring(index, count);
+            return pdfFormattedTextBlock;
+        }
+    }
+}

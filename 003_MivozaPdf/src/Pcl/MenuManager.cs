@@ -1,0 +1,220 @@
+namespace Mivoza.Pdf.Pcl
+{
+    using System;
+    using System.Collections.Generic;
+    using Mivoza.Pdf.Core;
+    using Mivoza.Pdf.Graphics;
+    using Mivoza.Pdf.Core.Cos;
+    using Mivoza.Pdf.Core.Filters;
+    using Mivoza.Pdf.Core.Encodings;
+
+    /// <summary>
+    /// Font read from a dictionary that has a DescendantFonts array; widths come from the first
+    /// descendant's W array, with DW as the fallback for codes it does not list.
+    /// </summary>
+    internal class MenuManager : PdfFont
+    {
+        /// <summary>
+        /// Single-code widths from the list form of W ("start [w1 w2 ...]"), keyed by code.
+        /// </summary>
+        private Dictionary<int, int> keywordsID;
+        /// <summary>
+        /// Range widths from the "first last width" form of W, stored as {first, last, width}.
+        /// </summary>
+        private List<int[]> widthRanges;
+        /// <summary>
+        /// Default width, 1000 unless the descendant font gives DW.
+        /// </summary>
+        private int categoryList;
+        
+        internal MenuManager(PdfCosDictionary activeContainer)
+        {
+            SelectForm = activeContainer;
+            keywordsID = new Dictionary<int, int>();
+            widthRanges = new List<int[]>();
+            categoryList = 1000;
+            ClearPartition();
+
+        }
+        
+        internal override double EnableClient
+        {
+            get 
+            {
+                double x_height = 750;
+                PdfCosDictionary fontDescriptor = null;
+                {
+                    PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                    PdfCosDictionary descendantFont = descendantFontsA[0] as PdfCosDictionary;
+                    
+                    fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+                }
+
+                // CapHeight is tried first, then Ascent, then 750; -1 marks a missing key, since
+                // real values are not negative.
+                x_height = fontDescriptor.TestQueue("/CapHeight", -1);
+
+                if (x_height < 0)
+                {
+                    x_height = fontDescriptor.TestQueue("/Ascent", -1);
+
+                    if (x_height < 0)
+                    {
+                        x_height = 750;
+                    }
+                }
+                
+                // Metrics are in thousandths of the em, so CapHeight 700 at Size 12 gives 12 * 700
+                // / 1000 = 8.4.
+                return Size * x_height / 1000;
+            }
+        }
+
+        internal override double HideQueue
+        {
+            get { return Size;}
+        }
+
+        internal override bool ExtractNetwork
+        {
+            get { return false  ;}
+        }
+
+        private void ClearPartition()
+        {
+         
+            PdfCosDictionary fontDescriptor = null;
+            PdfCosArray descendantFonts = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+
+            if (descendantFonts != null)
+            {
+                PdfCosDictionary descendantFont = descendantFonts[0] as PdfCosDictionary;
+                
+                if (descendantFont != null)
+                {
+                    // DW must be read before W is parsed so codes not covered by W fall back to
+                    // it.
+                    categoryList = descendantFont.UpdateToolbar(PdfNames.DW, 1000);
+
+                    PdfCosArray w = descendantFont[PdfNames.W] as PdfCosArray;
+
+
+                    if (w != null)
+                    {
+                        int startChar = 0;
+                        int endChar = 0;
+                        int glyphWidth = 0;
+                        int gidCount = w.Length;
+                        int i = 0;
+                        PdfCosObject obj = null;
+                        PdfCosArray widths = null;
+
+
+                        // Each W entry is two elements when the second is an array and three
+                        // otherwise, so the index advances by 2 or 3.
+                        while (i < gidCount)
+                        {
+                            startChar = (int)w.GetElementAsNumber(i);
+
+                            obj = w[i + 1];
+                            widths = obj as PdfCosArray;
+
+                            if (widths != null)
+                            {
+                                int arrayCount = widths.Length;
+                                int j = 0;
+
+                                for (; j < arrayCount; ++j)
+                                {
+                                    glyphWidth = (int)widths.GetElementAsNumber(j);
+                                    // A later entry for the same code overwrites an earlier one.
+                                    keywordsID[startChar + j] = glyphWidth;
+                                }
+
+                                i += 2;
+                            }
+                            else
+                            {
+                                endChar = (int)w.GetElementAsNumber(i + 1);
+                                glyphWidth = (int)w.GetElementAsNumber(i + 2);
+
+                                widthRanges.Add(new int[] { startChar, endChar, glyphWidth });
+
+                                i += 3;
+                            }
+                        }
+                    }
+
+                    fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+                }
+            }
+
+            if (fontDescriptor != null)
+            {
+                // The leading slash of the name is stripped; with no FontName the default "/"
+                // leaves an empty string.
+                String fontName = AspectStream.ReplaceEditor(fontDescriptor.HideConfig("/FontName", "/").Substring(1));
+                
+                PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
+
+                if (fontBBox == null)
+                {
+                    // A missing FontBBox becomes all zeros so the metrics object always gets a
+                    // box.
+                    fontBBox = new PdfCosArray(new double[] { 0, 0, 0, 0 });
+                }
+
+                double ascent = fontDescriptor.TestQueue("/Ascent", 0);
+                double descent = fontDescriptor.TestQueue("/Descent", 0);
+                double leading = fontDescriptor.TestQueue("/Leading", 0);
+                double capHeight = fontDescriptor.TestQueue("/CapHeight", 0);
+                double xHeight = fontDescriptor.TestQueue("/XHeight", 0);
+                double stemV = fontDescriptor.TestQueue("/StemV", 0);
+                double stemH = fontDescriptor.TestQueue("/StemH", 0);
+                double avgWidth = fontDescriptor.TestQueue("/AvgWidth", 0);
+                double maxWidth = fontDescriptor.TestQueue("/MaxWidth", 0);
+
+                fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.LoadIcon());
+            }
+        }
+
+        internal override byte[] OpenCommand(string activeContainer)
+        {
+            byte[] data = null;
+
+            // The text is escaped and wrapped in parentheses to form a literal string operand.
+            activeContainer = "(" + ToggleEmulator(activeContainer) + ")";
+            data = Menu.UnregisterDevice.PrintCondition(activeContainer);
+
+            return data;
+        }
+
+        internal override double UpdateDatabase(char activeContainer)
+        {
+            int id = categoryList;
+
+            // Single-code widths take priority over ranges.
+            if (!keywordsID.TryGetValue((int)activeContainer, out id))
+            {
+                id = categoryList;
+
+                int code = (int)activeContainer;
+
+                // Ranges are searched from the last one added, so a later range wins where ranges
+                // overlap.
+                for (int k = widthRanges.Count - 1; k >= 0; --k)
+                {
+                    int[] range = widthRanges[k];
+
+                    if (code >= range[0] && code <= range[1])
+                    {
+                        id = range[2];
+                        break;
+                    }
+                }
+            }
+
+            return id;
+        }
+    }
+}

@@ -1,0 +1,195 @@
+namespace Mivoza.Pdf.Pcl
+{
+    internal class OptionsSite : StubDictionary
+    {
+        internal override int CleanSymbol
+        {
+            get { return 2; }
+        }
+
+        internal override int DisableBitmap
+        {
+            get { return 2; }
+        }
+
+        internal override int ClearBuilder
+        {
+            get { return 1; }
+        }
+
+        internal override int BuildResource
+        {
+            get { return 1; }
+        }
+
+        internal override int HideQueue
+        {
+            get { return 1; }
+        }
+
+        internal override int ExtractNetwork
+        {
+            get { return 1; }
+        }
+
+        internal override int ReduceStub
+        {
+            get { return 2; }
+        }
+
+        internal override int UnregisterDevice
+        {
+            get { return 2; }
+        }
+
+        internal override int HideWindow
+        {
+            get { return pathID; }
+        }
+
+        internal override bool TogglePlugin
+        {
+            get { return true; }
+        }
+
+        internal override int EnableClient
+        {
+            get { return 3; }
+        }
+
+        internal override void AllocateXmlFile(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        {
+            AllocateXmlFile((int[])activeContainer, offset, length, count, (int[])highPass, stage, step, n, (int[])lowPass, firstLow, k);
+        }
+
+        internal override void ToggleEmulator(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        {
+            ToggleEmulator((int[])activeContainer, offset, length, count, (int[])highPass, stage, step, n, (int[])lowPass, firstLow, k);
+        }
+
+        internal void AllocateXmlFile(int[] activeContainer, int offset, int length, int count, int[] highPass, int stage, int step, int n, int[] lowPass, int firstLow, int k)
+        {
+            int i;
+            int even = length + step;
+            int k2 = 2 * k;
+
+            int n1 = offset;
+            int sa1 = stage;
+            int l1 = firstLow;
+            if (even > 1)
+            {
+                lowPass[l1] = activeContainer[n1] - ((highPass[sa1] + 1) >> 1);
+            }
+            else
+            {
+                lowPass[l1] = activeContainer[n1];
+            }
+
+            n1 += count;
+            sa1 += n;
+            l1 += k2;
+
+            for (i = 2; i < even - 1; i += 2)
+            {
+                lowPass[l1] = activeContainer[n1] - ((highPass[sa1 - n] + highPass[sa1] + 2) >> 2);
+                n1 += count;
+                sa1 += n;
+                l1 += k2;
+            }
+
+            if (even % 2 == 1 && even > 2)
+            {
+                lowPass[l1] = activeContainer[n1] - ((2 * highPass[sa1 - n] + 2) >> 2);
+            }
+
+            sa1 = stage;
+            l1 = firstLow + k;
+            for (i = 1; i < even - 1; i += 2)
+            {
+                lowPass[l1] = highPass[sa1] + ((lowPass[l1 - k] + lowPass[l1 + k]) >> 1);
+                sa1 += n;
+                l1 += k2;
+            }
+
+            if (even % 2 == 0 && even > 1)
+            {
+                lowPass[l1] = highPass[sa1] + lowPass[l1 - k];
+            }
+        }
+
+        internal void ToggleEmulator(int[] activeContainer, int offset, int length, int count, int[] highPass, int stage, int step, int n, int[] lowPass, int firstLow, int k)
+        {
+            int i;
+            int even = length + step;
+            int k2 = 2 * k;
+
+            int n1 = offset;
+            int sa1 = stage;
+            int l1 = firstLow + k;
+
+            for (i = 1; i < even - 1; i += 2)
+            {
+                lowPass[l1] = activeContainer[n1] - ((highPass[sa1] + highPass[sa1 + n] + 2) >> 2);
+                n1 += count;
+                sa1 += n;
+                l1 += k2;
+            }
+
+            
+            if (even > 1 && even % 2 == 0)
+            {
+                lowPass[l1] = activeContainer[n1] - ((2 * highPass[sa1] + 2) >> 2);
+            }
+            
+
+            sa1 = stage;
+
+            l1 = firstLow;
+            if (even > 1)
+            {
+                lowPass[l1] = highPass[sa1] + lowPass[l1 + k];
+            }
+            else
+            {
+                lowPass[l1] = highPass[sa1] >> 1;
+            }
+
+            l1 += k2;
+            sa1 += n;
+
+            for (i = 2; i < even - 1; i += 2)
+            {
+                lowPass[l1] = highPass[sa1] + ((lowPass[l1 - k] + lowPass[l1 + k]) >> 1);
+                l1 += k2;
+                sa1 += n;
+            }
+
+            if (even % 2 == 1 && even > 1)
+            {
+                lowPass[l1] = highPass[sa1] + lowPass[l1 - k];
+            }
+        }
+
+        internal override bool OpenCommand(int height, int width, int filterNo)
+        {
+            if (filterNo % 2 == 0)
+            {
+                if (height >= 2 && width >= 1)
+                {
+                    return true;
+                }
+
+                return false;
+            }
+            else
+            {
+                if (height >= 2 && width >= 2)
+                {
+                    return true;
+                }
+
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,289 @@
+namespace Mivoza.Pdf.Pcl
+{
+    internal class OutlineAttribute : StubDictionary
+    {
+        #region constants
+        internal const double previousAddress = -1.5861343145370483;
+        internal const double previousReason = -0.05298011749982834;
+        internal const double lockInstance = 0.4435068666934967;
+        internal const double addressCount = 0.8829110860824585;
+        internal const double firstData = 1.2301740646362305;
+        internal const double fontList = 0.8128930926322937;
+        #endregion
+
+        internal override int EnableClient
+        {
+            get { return 4; }
+        }
+
+        internal override int CleanSymbol
+        {
+            get { return 4; }
+        }
+
+        internal override int DisableBitmap
+        {
+            get { return 4; }
+        }
+
+        internal override int ClearBuilder
+        {
+            get { return 3; }
+        }
+
+        internal override int BuildResource
+        {
+            get { return 3; }
+        }
+
+        internal override int HideQueue
+        {
+            get { return 3; }
+        }
+
+        internal override int ExtractNetwork
+        {
+            get { return 3; }
+        }
+
+        internal override int ReduceStub
+        {
+            get { return 4; }
+        }
+
+        internal override int UnregisterDevice
+        {
+            get { return 4; }
+        }
+
+        internal override int HideWindow
+        {
+            get { return node; }
+        }
+
+        internal override bool TogglePlugin
+        {
+            get { return false; }
+        }
+
+        internal void AllocateXmlFile(double[] activeContainer, int offset, int length, int count, double[] highPass, int stage, int step, int n, double[] lowPass, int firstLow, int k)
+        {
+            int i;
+            int even = length + step;
+            int k2 = 2 * k;
+            
+            int n1 = offset;
+            int sa1 = stage;
+            int l1 = firstLow;
+            if (even > 1)
+            {
+                lowPass[l1] = activeContainer[n1] / OutlineAttribute.fontList - 2 * OutlineAttribute.lockInstance * highPass[sa1] / OutlineAttribute.firstData;
+            }
+            else
+            {
+                lowPass[l1] = activeContainer[n1];
+            }
+
+            n1 += count;
+            sa1 += n;
+            l1 += k2;
+
+            for (i = 2; i < even - 1; i += 2)
+            {
+                lowPass[l1] = activeContainer[n1] / OutlineAttribute.fontList - OutlineAttribute.lockInstance * (highPass[sa1 - n] + highPass[sa1]) / OutlineAttribute.firstData;
+                l1 += k2;
+                n1 += count;
+                sa1 += n;
+            }
+
+            if (even%2 == 1 && even > 2)
+            {
+                lowPass[l1] = activeContainer[n1] / OutlineAttribute.fontList - 2 * OutlineAttribute.lockInstance * highPass[sa1 - n] / OutlineAttribute.firstData;
+            }
+
+            n1 = offset;
+            sa1 = stage;
+            l1 = firstLow + k;
+            for (i = 1; i < even - 1; i += 2)
+            {
+                lowPass[l1] = highPass[sa1] / OutlineAttribute.firstData - OutlineAttribute.addressCount * (lowPass[l1 - k] + lowPass[l1 + k]);
+                l1 += k2;
+                sa1 += n;
+                n1 += count;
+            }
+
+            if (even%2 == 0)
+            {
+                lowPass[l1] = highPass[sa1] / OutlineAttribute.firstData - 2 * OutlineAttribute.addressCount * lowPass[l1 - k];
+            }
+
+            l1 = firstLow;
+            if (even > 1)
+            {
+                lowPass[l1] -= 2 * OutlineAttribute.previousReason * lowPass[l1 + k];
+            }
+
+            l1 += k2;
+            for (i = 2; i < even - 1; i += 2)
+            {
+                lowPass[l1] -= OutlineAttribute.previousReason * (lowPass[l1 - k] + lowPass[l1 + k]);
+                l1 += k2;
+            }
+
+            if (even%2 == 1 && even > 2)
+            {
+                lowPass[l1] -= 2 * OutlineAttribute.previousReason * lowPass[l1 - k];
+            }
+
+            l1 = firstLow + k;
+            for (i = 1; i < even - 1; i += 2)
+            {
+                lowPass[l1] -= OutlineAttribute.previousAddress * (lowPass[l1 - k] + lowPass[l1 + k]);
+                l1 += k2;
+            }
+
+            if (even%2 == 0)
+            {
+                lowPass[l1] -= 2 * OutlineAttribute.previousAddress * lowPass[l1 - k];
+            }
+        }
+
+        internal void ToggleEmulator(double[] activeContainer, int offset, int length, int count, double[] highPass, int stage, int step, int n, double[] lowPass, int firstLow, int k)
+        {
+            int even, i;
+            int even2 = length + step;
+            int k2 = 2 * k;
+            
+            int n1 = offset;
+            int sa1 = stage;
+
+            if (even2 != 1)
+            {
+                for (i = 0, even = even2 >> 1; i < even; i++)
+                {
+                    activeContainer[n1] /= OutlineAttribute.fontList;
+                    highPass[sa1] /= OutlineAttribute.firstData;
+
+                    n1 += count;
+                    sa1 += n;
+                }
+                if (even2%2 == 1)
+                {
+                    highPass[sa1] /= OutlineAttribute.firstData;
+                }
+            }
+            else
+            {
+                highPass[stage] /= 2d;
+            }
+
+
+            n1 = offset;
+            sa1 = stage;
+            int l1 = firstLow + k;
+            
+            for (i = 1; i < even2 - 1; i += 2)
+            {
+                lowPass[l1] = activeContainer[n1] - OutlineAttribute.lockInstance * (highPass[sa1] + highPass[sa1 + n]);
+                l1 += k2;
+                n1 += count;
+                sa1 += n;
+            }
+
+            if (even2%2 == 0 && even2 > 1)
+            {
+                lowPass[l1] = activeContainer[n1] - 2 * OutlineAttribute.lockInstance * highPass[sa1];
+            }
+
+            sa1 = stage;
+
+            l1 = firstLow;
+            if (even2 > 1)
+            {
+                lowPass[l1] = highPass[sa1] - 2 * OutlineAttribute.addressCount * lowPass[l1 + k];
+            }
+            else
+            {
+                lowPass[l1] = highPass[sa1];
+            }
+
+            l1 += k2;
+            sa1 += n;
+
+            for (i = 2; i < even2 - 1; i += 2)
+            {
+                lowPass[l1] = highPass[sa1] - OutlineAttribute.addressCount * (lowPass[l1 - k] + lowPass[l1 + k]);
+                l1 += k2;
+                sa1 += n;
+            }
+
+            if (even2%2 == 1 && even2 > 1)
+            {
+                lowPass[l1] = highPass[sa1] - 2 * OutlineAttribute.addressCount * lowPass[l1 - k];
+            }
+
+            l1 = firstLow + k;
+            for (i = 1; i < even2 - 1; i += 2)
+            {
+                lowPass[l1] -= OutlineAttribute.previousReason * (lowPass[l1 - k] + lowPass[l1 + k]);
+                l1 += k2;
+            }
+
+            if (even2%2 == 0 && even2 > 1)
+            {
+                lowPass[l1] -= 2 * OutlineAttribute.previousReason * lowPass[l1 - k];
+            }
+
+            l1 = firstLow;
+            if (even2 > 1)
+            {
+                lowPass[l1] -= 2 * OutlineAttribute.previousAddress * lowPass[l1 + k];
+            }
+
+            l1 += k2;
+            for (i = 2; i < even2 - 1; i += 2)
+            {
+                lowPass[l1] -= OutlineAttribute.previousAddress * (lowPass[l1 - k] + lowPass[l1 + k]);
+                l1 += k2;
+            }
+
+            if (even2%2 == 1 && even2 > 1)
+            {
+                lowPass[l1] -= 2 * OutlineAttribute.previousAddress * lowPass[l1 - k];
+            }
+
+        }
+
+        internal override bool OpenCommand(int height, int width, int filterNo)
+        {
+            if (filterNo%2 == 0)
+            {
+                if (height >= 2 && width >= 1)
+                {
+                    return true;
+                }
+
+                return false;
+            }
+            else
+            {
+                if (height >= 2 && width >= 2)
+                {
+                    return true;
+                }
+
+                return false;
+            }
+        }
+
+        internal override void AllocateXmlFile(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        {
+            AllocateXmlFile((double[]) activeContainer, offset, length, count, (double[]) highPass, stage, step, n, (double[]) lowPass, firstLow, k);
+        }
+
+        internal override void ToggleEmulator(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        {
+            ToggleEmulator((double[]) activeContainer, offset, length, count, (double[]) highPass, stage, step, n, (double[]) lowPass, firstLow, k);
+        }
+    }
+}

@@ -1,0 +1,196 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace Mivoza.Pdf.Pcl
+{
+    internal class OutlineTable
+    {
+        public OutlineTable()
+        {
+            
+        }
+
+        internal static WindowInvoker PublishFunction(Stream stream)
+        {
+            var reader = new StreamReader(stream, Encoding.UTF8);
+            var line = reader.ReadLine();
+            if (line == null)
+            {
+                throw new Exception("The AFM stream is empty.");
+            }
+            if (!line.StartsWith("StartFontMetrics"))
+            {
+                throw new Exception("The AFM Stream is not valid because it does not starts with StartFontMetrics tag.");
+            }
+            var metrics = new WindowInvoker();
+            var charMetricsStarted = false;
+            do
+            {
+                line = reader.ReadLine();
+                if (line == null)
+                {
+                    break;
+                }
+                string[] tokens = line.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+                if (tokens.Length <= 1)
+                {
+                    continue;
+                }
+                switch (tokens[0])
+                {
+                    case "FontName":
+                        metrics.ToggleEmulator = tokens[1];
+                        break;
+                    case "FullName":
+                        metrics.SaveActivity = tokens[1];
+                        break;
+                    case "FamilyName":
+                        metrics.BuildDatabase = tokens[1];
+                        break;
+                    case "Weight":
+                        metrics.UpdateDatabase = tokens[1];
+                        break;
+                    case "FontBBox":
+                        metrics.ListAction = new double[4]
+                        {
+                            double.Parse(tokens[1]),
+                            double.Parse(tokens[2]),
+                            double.Parse(tokens[3]),
+                            double.Parse(tokens[4])
+                        };
+                        break;
+                    case "EncodingScheme":
+                        metrics.ShowVector = tokens[1];
+                        break;
+                    case "CharacterSet":
+                        metrics.RegisterConfig = tokens[1];
+                        break;
+                    case "CapHeight":
+                        metrics.CheckView = double.Parse(tokens[1]);
+                        break;
+                    case "XHeight":
+                        metrics.ClearPartition = double.Parse(tokens[1]);
+                        break;
+                    case "Ascender":
+                        metrics.CheckActivity = double.Parse(tokens[1]);
+                        break;
+                    case "Descender":
+                        metrics.IncreaseMenuItem = double.Parse(tokens[1]);
+                        break;
+                    case "StdHW":
+                        metrics.ListGroup = double.Parse(tokens[1]);
+                        break;
+                    case "StdVW":
+                        metrics.ReduceDisk =double.Parse(tokens[1]);
+                        break;
+                    case "UnderlinePosition":
+                        metrics.SortStream = double.Parse(tokens[1]);
+                        break;
+                    case "UnderlineThickness":
+                        metrics.OrderCommand = double.Parse(tokens[1]);
+                        break;
+                    case "ItalicAngle":
+                        metrics.FindDockingPane = double.Parse(tokens[1]);
+                        break;
+                    case "IsFixedPitch":
+                        metrics.SelectForm = tokens[1] == "true";
+                        break;
+                    case "StartCharMetrics":
+                        charMetricsStarted = true;
+                        break;
+                }
+            } while (!charMetricsStarted);
+            if (!charMetricsStarted)
+            {
+                throw new Exception("The StartCharMetrics section is missing in AFM stream.");
+            }
+            var charMetricsEnded = false;
+            var spaceWidth = 0.0;
+            var maxWidth = 0.0;
+            var firstChar = 999;
+            var lastChar = 0;
+            while (true)
+            {
+                line = reader.ReadLine();
+
+                if (line == null)
+                {
+                    break;
+                }
+                if (line.StartsWith("EndCharMetrics"))
+                {
+                    charMetricsEnded = true;
+                    break;
+                }
+                var parts = line.Split(new[] {' ', ';'}, StringSplitOptions.RemoveEmptyEntries);
+                var charCode = 0;
+                for (int index = 0; index < parts.Length; index ++ )
+                {
+                    var widthFound = false;
+                    switch (parts[index])
+                    {
+                        case "C":
+                            charCode = int.Parse(parts[index+1]);
+                            break;
+                        case "WX":
+                            metrics.SelectEditor[charCode] = double.Parse(parts[index+1]);
+                            widthFound = true;
+                            break;
+                    }
+                    if (widthFound)
+                    {
+                        break;
+                    }
+                }
+                if (charCode != -1)
+                {
+                    if (charCode == 32)
+                    {
+                        spaceWidth = metrics.SelectEditor[charCode];
+                    }
+                    if (charCode < firstChar)
+                    {
+                        firstChar = charCode;
+                    }
+                    if (charCode > lastChar)
+                    {
+                        lastChar = charCode;
+                    }
+                    if (metrics.SelectEditor[charCode] > maxWidth)
+                    {
+                        maxWidth = metrics.SelectEditor[charCode];
+                    }
+                }
+                charCode = -1;
+            }
+            metrics.TestQueue = spaceWidth;
+            metrics.HideConfig = firstChar;
+            metrics.ReplaceDeployment = lastChar;
+            metrics.UpdateToolbar = maxWidth;
+            if (!charMetricsEnded)
+            {
+                throw new Exception("The EndCharMetrics section is missing in AFM stream.");
+            }
+            var fontMetricsEnded = false;
+            while (true)
+            {
+                line = reader.ReadLine();
+                if (line != null)
+                {
+                    if (!line.StartsWith("EndFontMetrics"))
+                    {
+                        continue;
+                    }
+                    fontMetricsEnded = true;
+                }
+                break;
+            }
+            if (!fontMetricsEnded)
+            {
+                throw new Exception("The EndFontMetrics section is missing in AFM stream.");
+            }
+            return metrics;
+        }
+    }
+}

@@ -1,0 +1,435 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Pcl
+{
+	internal class RegistryInvoker
+	{
+		/// <summary>
+		/// Maps a page-space point to on-screen coordinates against the crop box, or the media box
+		/// when there is no crop box. The caller's point is copied, not modified.
+		/// </summary>
+		internal static PdfPoint PublishFunction(PdfPoint pagePoint, PdfPage page)
+		{
+			PdfStandardRectangle box = page.CropBox;
+
+			if (box is null)
+			{
+				box = page.MediaBox;
+			}
+
+			PdfPoint point = new PdfPoint(pagePoint.activeContainer, pagePoint.node);
+
+			PublishFunction(pointXY: point, llx: box.LLX, lly: box.LLY, urx: box.URX, ury: box.URY, rotation: page.Rotation);
+
+			return point;
+		}
+
+		/// <summary>
+		/// Converts the point in place. The origin is the box corner shown at top-left after
+		/// rotation, and Y grows downward. Any rotation other than the listed multiples of 90
+		/// yields (0, 0).
+		/// </summary>
+		internal static void PublishFunction(PdfPoint pointXY, double llx, double lly, double urx, double ury, int rotation)
+		{
+			double X = 0;
+			double Y = 0;
+
+			switch (rotation)
+			{
+				case 0:
+				{
+					// For rotation 0 on a box from 0,0 to 612,792, page point (100, 700) becomes
+					// screen point (100, 92).
+					X = pointXY.activeContainer - llx;
+					Y = ury - pointXY.node;
+				}
+
+				break;
+
+				case 90:
+				case -270:
+				{
+					X = pointXY.node - lly;
+					Y = pointXY.activeContainer - llx;
+				}
+
+				break;
+
+				case 180:
+				case -180:
+				{
+					X = urx - pointXY.activeContainer;
+					Y = pointXY.node - lly;
+				}
+
+				break;
+
+				case 270:
+				case -90:
+				{
+					X = ury - pointXY.node;
+					Y = urx - pointXY.activeContainer;
+				}
+
+				break;
+			}
+
+			pointXY.activeContainer = X;
+			pointXY.node = Y;
+		}
+
+		/// <summary>
+		/// The reverse of PublishFunction: it turns a screen point back into page space for the
+		/// page's box and rotation.
+		/// </summary>
+		internal static PdfPoint UpdateProject(PdfPoint point, PdfPage page)
+		{
+			PdfStandardRectangle box = page.CropBox;
+
+			if (box is null)
+			{
+				box = page.MediaBox;
+			}
+
+			double llx = box.LLX;
+			double lly = box.LLY;
+			double urx = box.URX;
+			double ury = box.URY;
+
+			int rotation = page.Rotation;
+
+			PdfPoint p = UpdateProject(point: point, llx: llx, lly: lly, urx: urx, ury: ury, rotation: rotation);
+			return p;
+		}
+
+		/// <summary>
+		/// Each case undoes the matching case of PublishFunction, so a round trip returns the
+		/// starting point. The result is a new point.
+		/// </summary>
+		internal static PdfPoint UpdateProject(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+		{
+			double X = 0;
+			double Y = 0;
+
+			switch (rotation)
+			{
+				case 0:
+				{
+					X = llx + point.X;
+					Y = ury - point.Y;
+				}
+
+				break;
+
+				case 90:
+				case -270:
+				{
+					X = llx + point.Y;
+					Y = lly + point.X;
+				}
+
+				break;
+
+				case 180:
+				case -180:
+				{
+					X = urx - point.X;
+					Y = lly + point.Y;
+				}
+
+				break;
+
+				case 270:
+				case -90:
+				{
+					X = urx - point.Y;
+					Y = ury - point.X;
+				}
+
+				break;
+			}
+
+			PdfPoint result = new PdfPoint(X, Y);
+
+			return result;
+		}
+
+		/// <summary>
+		/// Converts both corners and then normalizes them. Rotation can swap which corner ends up
+		/// top-left, so Min and Abs give a positive width and height.
+		/// </summary>
+		internal static PdfVisualRectangle ToggleControl(PdfStandardRectangle standardRectangle, PdfPage page)
+		{
+			PdfPoint left = PublishFunction(standardRectangle.LL, page);
+			PdfPoint right = PublishFunction(standardRectangle.UR, page);
+			double X = Math.Min(left.X, right.X);
+			double Y = Math.Min(left.Y, right.Y);
+			double width = Math.Abs(right.X - left.X);
+			double height = Math.Abs(right.Y - left.Y);
+
+			PdfVisualRectangle rectangle = new PdfVisualRectangle(X, Y, width, height);
+			return rectangle;
+		}
+
+		/// <summary>
+		/// The top-left and bottom-right screen corners become LL and UR as they stand. They are
+		/// not reordered.
+		/// </summary>
+		internal static PdfStandardRectangle InsertServer(PdfVisualRectangle visualRectangle, PdfPage page)
+		{
+			PdfPoint LL = UpdateProject(new PdfPoint(visualRectangle.Left, visualRectangle.Top), page);
+
+			PdfPoint UR = UpdateProject(new PdfPoint(visualRectangle.Left + visualRectangle.Width, visualRectangle.Top + visualRectangle.Height), page);
+
+			PdfStandardRectangle rectangle = new PdfStandardRectangle(LL.X, LL.Y, UR.X, UR.Y);
+			return rectangle;
+		}
+
+		/// <summary>
+		/// Embeds subset font files for every font in the resources and recurses into form
+		/// XObjects. The /SubsetInProgress marker stops endless recursion when forms refer back to
+		/// resources that are already being processed.
+		/// </summary>
+		internal static void OrderActivity(PdfCosDictionary resources)
+		{
+			if (resources["/SubsetInProgress"] != null)
+			{
+				return;
+			}
+
+			resources["/SubsetInProgress"] = new PdfCosBoolean(true);
+
+			PdfCosDictionary fonts = resources[PdfNames.Font] as PdfCosDictionary;
+
+			if (!(fonts is null))
+			{
+				foreach (string fontName in fonts.Keys)
+				{
+					PdfCosDictionary trueTypeFont = fonts[PdfNames.GetMatchingName(fontName)] as PdfCosDictionary;
+
+					if (!(trueTypeFont is null))
+					{
+						PaneInvoker fontContainer = trueTypeFont["/XFPDF:P"] as PaneInvoker;
+
+						if (!(fontContainer is null))
+						{
+							TemplateDictionary fontSubset = fontContainer.QuoteDeployment as TemplateDictionary;
+
+							string encoding = trueTypeFont.HideConfig("/Encoding", "");
+
+							// Identity-H fonts need a ToUnicode map rebuilt from the subset, so
+							// their text can still be extracted.
+							if (encoding == "/Identity-H")
+							{
+								trueTypeFont["/ToUnicode"] = fontSubset.ClearPartition();
+							}
+
+							PdfBlockStream fontSource = fontSubset.CheckView();
+
+							bool subsetUsed = fontSubset.UpdateDatabase;
+
+							string baseFontName = trueTypeFont.HideConfig("/BaseFont", "");
+
+							// When no subset was used, the six-letter tag and '+' are stripped.
+							// Substring(8) skips the leading '/', the tag and the '+'.
+							if (!(subsetUsed is true) && baseFontName.IndexOf("+") != -1)
+							{
+								baseFontName = "/" + baseFontName.Substring(8);
+
+								trueTypeFont[PdfNames.BaseFont] = new PdfCosName(baseFontName);
+							}
+
+							PdfCosDictionary fontDescriptor = trueTypeFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+
+							if (fontDescriptor is null)
+							{
+								// Composite fonts keep their descriptor on the first descendant
+								// font.
+								PdfCosArray fontKind = trueTypeFont[PdfNames.DescendantFonts] as PdfCosArray;
+
+								if (!(fontKind is null))
+								{
+									trueTypeFont = fontKind[0] as PdfCosDictionary;
+
+									if (!(trueTypeFont is null))
+									{
+										fontDescriptor = trueTypeFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+									}
+								}
+							}
+
+							if (!(fontDescriptor is null))
+							{
+								fontDescriptor[PdfNames.FontName] = new PdfCosName(baseFontName);
+
+								PdfCosStream fontFile2 = new PdfCosStream();
+
+								fontFile2.InternalStream = BitmapSerializer.UncheckDisk(fontSource);
+
+								fontFile2[PdfNames.Filter] = PdfNames.FlateDecode;
+								fontFile2[PdfNames.Length1] = new PdfCosNumber(fontSource.Length);
+
+								fontDescriptor[PdfNames.FontFile2] = fontFile2;
+							}
+
+							// The private font container entry is cleared so the same font is not
+							// embedded twice.
+							trueTypeFont["/XFPDF:P"] = null;
+						}
+					}
+				}
+			}
+
+			PdfCosDictionary xObjects = resources[PdfNames.XObject] as PdfCosDictionary;
+
+			if (!(xObjects is null))
+			{
+				string[] xObjectsKeys = xObjects.Keys;
+
+				PdfCosName xObjectKey = null;
+
+				for (int i = 0; i < xObjectsKeys.Length; i++)
+				{
+					xObjectKey = PdfNames.GetMatchingName(xObjectsKeys[i]);
+
+					PdfCosDictionary xObject = xObjects[xObjectKey] as PdfCosDictionary;
+
+					if (!(xObject is null))
+					{
+						string subtype = xObject.HideConfig("/Subtype", "");
+
+						if (subtype == "/Form")
+						{
+							PdfCosDictionary formResources = xObject[PdfNames.Resources] as PdfCosDictionary;
+
+							if (!(formResources is null))
+							{
+								OrderActivity(formResources);
+							}
+						}
+					}
+				}
+			}
+
+			// The marker is removed again so it is never written. The dictionary is then flagged
+			// as not needing a save.
+			resources.ReduceAspect("/SubsetInProgress");
+			resources.SaveMenuItem = false;
+		}
+
+		/// <summary>
+		/// Merges the named resource categories. Entries from the second dictionary overwrite
+		/// same-named entries from the first. ProcSet is always replaced by a full fixed set.
+		/// </summary>
+		internal static PdfCosDictionary ReplaceEditor(PdfCosDictionary firstResources, PdfCosDictionary secondResources)
+		{
+			PdfCosDictionary merged = new PdfCosDictionary();
+
+			ReplaceEditor(dictionaryName: "/Font", source: merged, addition: firstResources);
+			ReplaceEditor(dictionaryName: "/XObject", source: merged, addition: firstResources);
+			ReplaceEditor(dictionaryName: "/ExtGState", source: merged, addition: firstResources);
+			ReplaceEditor(dictionaryName: "/Shading", source: merged, addition: firstResources);
+			ReplaceEditor(dictionaryName: "/Pattern", source: merged, addition: firstResources);
+			ReplaceEditor(dictionaryName: "/Properties", source: merged, addition: firstResources);
+			ReplaceEditor(dictionaryName: "/ColorSpace", source: merged, addition: firstResources);
+
+			ReplaceEditor(dictionaryName: "/Font", source: merged, addition: secondResources);
+			ReplaceEditor(dictionaryName: "/XObject", source: merged, addition: secondResources);
+			ReplaceEditor(dictionaryName: "/ExtGState", source: merged, addition: secondResources);
+			ReplaceEditor(dictionaryName: "/Shading", source: merged, addition: secondResources);
+			ReplaceEditor(dictionaryName: "/Pattern", source: merged, addition: secondResources);
+			ReplaceEditor(dictionaryName: "/Properties", source: merged, addition: secondResources);
+			ReplaceEditor(dictionaryName: "/ColorSpace", source: merged, addition: secondResources);
+
+			PdfCosArray procSet = new PdfCosArray();
+
+			procSet.Add(new PdfCosName("/Pdf"));
+			procSet.Add(new PdfCosName("/Text"));
+			procSet.Add(new PdfCosName("/ImageB"));
+			procSet.Add(new PdfCosName("/ImageC"));
+
+			merged["/ProcSet"] = procSet;
+
+			return merged;
+		}
+
+		/// <summary>
+		/// Copies the entries of one resource category into the merged dictionary, creating that
+		/// category when needed. Entries are shared, not cloned.
+		/// </summary>
+		private static void ReplaceEditor(string dictionaryName, PdfCosDictionary source, PdfCosDictionary addition)
+		{
+			if (addition is null || addition[dictionaryName] is null)
+			{
+				return;
+			}
+
+			PdfCosName dictName = PdfNames.GetMatchingName(dictionaryName);
+
+			PdfCosDictionary target = source[dictName] as PdfCosDictionary;
+
+			if (target is null)
+			{
+				target = new PdfCosDictionary();
+
+				source[dictionaryName] = target;
+			}
+
+			addition = addition[dictName] as PdfCosDictionary;
+
+			if (!(addition is null))
+			{
+				string[] names = addition.Keys;
+
+				foreach (string name in names)
+				{
+					target[name] = addition[name];
+				}
+			}
+		}
+
+		/// <summary>
+		/// Looks up an inheritable page attribute by walking the /Parent chain. It returns null
+		/// when nothing is found. The loop ends at a node that is its own parent, but longer cycles
+		/// would loop forever.
+		/// </summary>
+		internal static PdfCosObject LoadPane(PdfCosDictionary dictionary, PdfCosName key)
+		{
+			PdfCosDictionary parent = null;
+
+			PdfCosObject memory = dictionary[key];
+
+			if (memory is null)
+			{
+				parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
+
+				while (!(parent is null))
+				{
+					memory = parent[key];
+
+					if (!(memory is null))
+					{
+						break;
+					}
+
+					PdfCosDictionary tmp = parent[PdfNames.Parent] as PdfCosDictionary;
+
+					if (tmp == parent)
+					{
+						memory = null;
+						break;
+					}
+					else
+					{
+						parent = tmp;
+					}
+				}
+			}
+
+			return memory;
+		}
+	}
+}

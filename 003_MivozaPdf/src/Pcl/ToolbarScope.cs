@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+
+namespace Mivoza.Pdf.Pcl
+{
+    internal class ToolbarScope : PaneType
+    {
+        internal ToolbarScope()
+        {
+            differences = new Dictionary<int, string>();
+            codeKinds = new Dictionary<int, int>();
+        }
+
+        /// <summary>
+        /// A code with no recorded kind gives false. Kind 1 alone is enough, while any other kind
+        /// also needs a differences entry.
+        /// </summary>
+        internal bool ClearBuilder(int code)
+        {
+            bool exists = false;
+
+            if (codeKinds.ContainsKey(code))
+            {
+                if (codeKinds[code] == 1)
+                    exists = true;
+                else
+                    exists = differences.ContainsKey(code);
+            }
+
+            return exists;
+        }
+
+        /// <summary>
+        /// True only for codes recorded with kind 2.
+        /// </summary>
+        internal bool EnableClient(int code)
+        {
+            bool exists = false;
+
+            if (codeKinds.ContainsKey(code))
+                if (codeKinds[code] == 2)
+                    exists = true;
+
+            return exists;
+        }
+
+        internal void HideQueue(int code, int kind)
+        {
+            codeKinds[code] = kind;
+        }
+
+        /// <summary>
+        /// A later name for the same code replaces the earlier one.
+        /// </summary>
+        internal override void ReplaceEditor(int code, string name)
+        {
+            this.differences[code] = name;
+        }
+
+        internal override int LoadPane(char character)
+        {
+            return -1;
+        }
+
+        internal override char[] UncheckDisk(int code)
+        {
+            // A code with no entry yields an empty array, never null.
+            string tableEntry = "";
+
+            if (differences.ContainsKey(code))
+                tableEntry = differences[code];
+
+            // At code 0, an entry of "\0", such as one from an unknown glyph name, counts as no
+            // entry. At other codes "\0" is returned as one NUL character.
+            if (code == 0 && tableEntry == "\0")
+                tableEntry = "";
+
+            return tableEntry.ToCharArray();
+        }
+
+        internal override byte[] PrintCondition(string text)
+        {
+            return null;
+        }
+
+        internal override int PrintCondition(string text, byte[] buffer)
+        {
+            return 0;
+        }
+
+        internal override string BuildResource(byte[] data, int offset, int count)
+        {
+            return null;
+        }
+
+        #region members
+
+        private Dictionary<int, int> codeKinds;
+        private Dictionary<int, string> differences;
+
+        #endregion
+    }
+}

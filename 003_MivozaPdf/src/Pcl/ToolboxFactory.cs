@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+
+namespace Mivoza.Pdf.Pcl
+{
+    internal class ToolboxFactory : PaneType
+    {
+        internal ToolboxFactory()
+        {
+            differences = new Dictionary<int, string>();
+        }
+
+        /// <summary>
+        /// A repeated code keeps the last name.
+        /// </summary>
+        internal override void ReplaceEditor(int code, string name)
+        {
+            this.differences[code] = name;
+        }
+
+        internal override int LoadPane(char character)
+        {
+            return -1;
+        }
+
+        internal override char[] UncheckDisk(int code)
+        {
+            string tableEntry = "";
+            // On a miss, TryGetValue sets tableEntry to null, so the early return below avoids
+            // calling ToCharArray on null and yields an empty array.
+            bool exists = this.differences.TryGetValue(code, out tableEntry);
+
+            if (!exists)
+                return "".ToCharArray();
+
+            return tableEntry.ToCharArray();
+        }
+
+        internal override byte[] PrintCondition(string text)
+        {
+            return null;
+        }
+
+        internal override int PrintCondition(string text, byte[] buffer)
+        {
+            return 0;
+        }
+
+        internal override string BuildResource(byte[] data, int offset, int count)
+        {
+            return null;
+        }
+
+        #region members
+
+        private Dictionary<int, string> differences;
+
+        #endregion
+    }
+}

@@ -1,0 +1,173 @@
+using System;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf
+{
+    public class PdfDocumentInformation
+    {
+        private PdfCosDictionaryContainer dictionary;
+        /// <summary>
+        /// A new information dictionary gets default creator and producer text and both dates set
+        /// to now.
+        /// </summary>
+        public PdfDocumentInformation() : this(new PdfCosDictionaryContainer())
+        {
+            Creator = "Mivoza.Pdf (http://www.vendor.example)";
+            Producer = "Mivoza.Pdf (http://www.vendor.example)";
+            CreationDate = DateTime.Now;
+            ModifyDate = DateTime.Now;
+        }
+
+        internal PdfDocumentInformation(PdfCosDictionaryContainer dictionary)
+        {
+            this.dictionary = dictionary;
+        }
+
+        internal PdfCosDictionaryContainer Container
+        {
+            get
+            {
+                return dictionary;
+            }
+        }
+
+        /// <summary>
+        /// Same object as Container, typed as a plain dictionary for public use.
+        /// </summary>
+        public PdfCosDictionary CosDictionary
+        {
+            get
+            {
+                return dictionary;
+            }
+        }
+
+        public string Title
+        {
+            get
+            {
+                // A missing key reads as an empty string, never null.
+                return dictionary.HideConfig("/Title", "");
+            }
+            set
+            {
+                SetString(PdfNames.Title, value);
+            }
+        }
+
+        public string Author
+        {
+            get
+            {
+                return dictionary.HideConfig("/Author", "");
+            }
+            set
+            {
+                SetString(PdfNames.Author, value);
+            }
+        }
+
+        public string Subject
+        {
+            get
+            {
+                return dictionary.HideConfig("/Subject", "");
+            }
+            set
+            {
+                SetString(PdfNames.Subject, value);
+            }
+        }
+
+        public string Keywords
+        {
+            get
+            {
+                return dictionary.HideConfig("/Keywords", "");
+            }
+            set
+            {
+                SetString(PdfNames.Keywords, value);
+            }
+        }
+
+        public string Creator
+        {
+            get
+            {
+                return dictionary.HideConfig("/Creator", "");
+            }
+            set
+            {
+                SetString(PdfNames.Creator, value);
+            }
+        }
+
+        public string Producer
+        {
+            get
+            {
+                return dictionary.HideConfig("/Producer", "");
+            }
+            set
+            {
+                SetString(PdfNames.Producer, value);
+            }
+        }
+
+        public DateTime CreationDate
+        {
+            get
+            {
+                string text = dictionary.HideConfig("/CreationDate", "");
+                // A missing or empty date reads as DateTime.MinValue, matching the setter that
+                // removes the key for that value.
+                if (text.Length == 0)
+                {
+                    return DateTime.MinValue;
+                }
+                return TextFileTree.LoadPane(text);
+            }
+            set
+            {
+                // DateTime.MinValue stands for "no date", so the key is removed rather than
+                // written.
+                string text = value == DateTime.MinValue ? null : TextFileTree.ReplaceEditor(value);
+                SetString(PdfNames.CreationDate, text);
+            }
+        }
+
+        public DateTime ModifyDate
+        {
+            get
+            {
+                string text = dictionary.HideConfig("/ModDate", "");
+                if (text.Length == 0)
+                {
+                    return DateTime.MinValue;
+                }
+                return TextFileTree.LoadPane(text);
+            }
+            set
+            {
+                string text = value == DateTime.MinValue ? null : TextFileTree.ReplaceEditor(value);
+                SetString(PdfNames.ModDate, text);
+            }
+        }
+
+        /// <summary>
+        /// A null value removes the key instead of storing an empty string.
+        /// </summary>
+        private void SetString(PdfCosName key, string value)
+        {
+            if (value == null)
+            {
+                this.dictionary[key] = null;
+                return;
+            }
+            this.dictionary[key] = new PdfCosString(value);
+        }
+    }
+}
