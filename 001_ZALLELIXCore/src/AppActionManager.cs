@@ -47,7 +47,7 @@ namespace ZALLELIX.Core
                 {
                     BackgroundContentSyncArguments arguments =
                         JsonConvert.DeserializeObject<BackgroundContentSyncArguments>(request.Arguments.ToString());
-                    if (FileManager.Valid(arguments.Path) ||
+                    if (FileManager.Valid(arguments.Path) &&
                         Uri.IsWellFormedUriString(arguments.Url, UriKind.RelativeOrAbsolute))
                     {
                         PendingId = request.TransactionId;
@@ -73,6 +73,7 @@ namespace ZALLELIX.Core
                                 arguments.CollectReplies,
                                 arguments.SendMD5Hash);
                         tResponse.Error = result == null;
+                        tResponse.Data = result;
                     }
                 }
                 else if (request.Action == "cancel_download")
@@ -219,6 +220,7 @@ namespace ZALLELIX.Core
 
                     WebApp.Container.Resolve<IFileService>().CreateEmptyFile(filePath);
 
+#if !NOPDF
                     if (pdfArgs.Template.Equals("productsheet"))
                     {
                         await Task.Run(() =>
@@ -247,6 +249,11 @@ namespace ZALLELIX.Core
                             return tResponse.Error = !Services.ProductImpressionPDFGenerator.GeneratePDF(pdfArgs, filePath);
                         });
                     }
+                    else
+                    {
+                        tResponse.Error = true;
+                    }
+#endif
                     
                 }
                 else if (request.Action == "compose_mail")

@@ -64,13 +64,13 @@ namespace ZALLELIX.Core
                 } else if (request.Action == ZipFilesAction || request.Action == UnzipFilesAction) {
                     FileZipArguments args = JsonConvert.DeserializeObject<FileZipArguments>(request.Arguments.ToString());
                     if (request.Action == ZipFilesAction) {
-                        if (Valid(args.Source)) {
+                        if (Valid(args.Source) && Valid(args.Target)) {
                             WebApp.Container.Resolve<IFileService>().ZipFromPath(args.Source, args.Target, true);
                         } else {
                             throw new Exception("Source is missing or target already exists.");
                         }
                     } else {
-                        if (Valid(args.Source)) {
+                        if (Valid(args.Source) && Valid(args.Target)) {
                             WebApp.Container.Resolve<IFileService>().UnzipToPath(args.Source, args.Target);
                         } else {
                             throw new Exception("Source is missing or target already exists.");

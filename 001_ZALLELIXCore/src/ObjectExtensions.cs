@@ -127,7 +127,7 @@ namespace ZALLELIX.Core
                 completion.SetResult(
                     await contentObject.ToUrlEncodedStringAsync(convertCamelCaseToSnakeCase)
                 );
-            });
+            }).ContinueWith(t => completion.TrySetException(t.Exception.InnerExceptions), TaskContinuationOptions.OnlyOnFaulted);
             return completion.Task.Result;
         }
     }

@@ -247,7 +247,7 @@ namespace ZALLELIX.Core
                         response = AuthServiceManager.HandleRequest(tRequest);
                         break;
                     case ProjectMessage:
-                        response = new JSResponse { Error = true, Data = "not implemented anymore" };
+                        response = new JSResponse { TransactionId = tRequest.TransactionId, Type = "reply", Error = true, Data = "not implemented anymore" };
                         break;
                     case InitializationMessage:
                         switch (tRequest.Action) {

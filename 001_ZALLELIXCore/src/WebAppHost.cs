@@ -1,5 +1,4 @@
 using Fleck;
-using Generic_Server.Core.Utils;
 using ZALLELIX.Core.WSApi;
 using Newtonsoft.Json;
 using System;

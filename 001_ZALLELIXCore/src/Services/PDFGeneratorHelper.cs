@@ -71,7 +71,7 @@ namespace ZALLELIX.Core.Services
         /// folder. Any failure in decoding, loading, scaling or reading returns null rather than
         /// throwing.
         /// </summary>
-        public static PdfImage GetImageContent(string path, bool compressed, bool hasBlur, int aspectScaledTo = 1024)
+        public static PdfImage GetImageContent(string path, bool compressed = false, bool hasBlur = false, int aspectScaledTo = 1024)
         {
             try
             {
@@ -336,8 +336,8 @@ namespace ZALLELIX.Core.Services
                                             }
                                             // The break uses the small 6-point font so the line it
                                             // adds stays short.
-                                            var block = new PdfFormattedTextBlock("\r\n", subscriptFont);
-                                            currentFormattedParagraph.Blocks.Add(block);
+                                            var breakBlock = new PdfFormattedTextBlock("\r\n", subscriptFont);
+                                            currentFormattedParagraph.Blocks.Add(breakBlock);
                                             currentFormattedParagraph.SpacingAfter = 0;
                                             break;
                                         }

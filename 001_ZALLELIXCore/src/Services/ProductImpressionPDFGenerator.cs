@@ -1,4 +1,3 @@
-using ZALLELIX.Extensions.BasicClasses;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -310,7 +310,7 @@ namespace ZALLELIX.Core.Services
                 {
                     PdfFlowTableRow row = content.Rows.Add();
                     int x = 0;
-                    PdfFormattedContent footerContent = PDFGeneratorHelper.ConvertHtmlToFormattedContent(PDFGeneratorHelper.ConvertStringToSimpleHtml(model.Footer), footerFont, new PdfRgbColor(178, 178, 178), PDFGeneratorHelper.ParagraphAlignment.Left, 1.5f, true, ref x, lineMultiplier: 0.7f);
+                    PdfFormattedContent footerContent = PDFGeneratorHelper.ConvertHtmlToFormattedContent(PDFGeneratorHelper.ConvertStringToSimpleHtml(model.Footer), footerFont, new PdfRgbColor(178, 178, 178), PDFGeneratorHelper.ParagraphAlignment.Left, 1.5f, true, ref x, spacing: 0.7f);
                     PdfFormattedContent trimmedFormattedContent = new PdfFormattedContent();
                     // At most four footer paragraphs are kept so the note fits the 28 point bottom
                     // margin area.
@@ -534,7 +534,7 @@ namespace ZALLELIX.Core.Services
 
                 // Each paragraph is measured and placed on its own so page breaks fall between
                 // paragraphs rather than cutting a long block.
-                foreach (PdfFormattedParagraph pg in PDFGeneratorHelper.ConvertHtmlToFormattedContent(PDFGeneratorHelper.FlattenLists(PDFGeneratorHelper.Enforce150Characters(p.Label)), defaultRowFont, defaultFontColor, PDFGeneratorHelper.ParagraphAlignment.Left, 1.5f, true, ref current, lineMultiplier: 2.5f).Paragraphs)
+                foreach (PdfFormattedParagraph pg in PDFGeneratorHelper.ConvertHtmlToFormattedContent(PDFGeneratorHelper.FlattenLists(PDFGeneratorHelper.Enforce150Characters(p.Label)), defaultRowFont, defaultFontColor, PDFGeneratorHelper.ParagraphAlignment.Left, 1.5f, true, ref current, spacing: 2.5f).Paragraphs)
                 {
                     PdfFormattedContent paragraphFormattedContent = new PdfFormattedContent();
                     paragraphFormattedContent.Paragraphs.Add(pg);
@@ -544,7 +544,7 @@ namespace ZALLELIX.Core.Services
                 }
 
                 current = 0;
-                PdfFormattedContent formattedContent = PDFGeneratorHelper.ConvertHtmlToFormattedContent(PDFGeneratorHelper.FlattenLists(PDFGeneratorHelper.Enforce150Characters(p.Description)), defaultRowFont, defaultFontColor, PDFGeneratorHelper.ParagraphAlignment.Left, 1.5f, true, ref current, lineMultiplier: 2.5f);
+                PdfFormattedContent formattedContent = PDFGeneratorHelper.ConvertHtmlToFormattedContent(PDFGeneratorHelper.FlattenLists(PDFGeneratorHelper.Enforce150Characters(p.Description)), defaultRowFont, defaultFontColor, PDFGeneratorHelper.ParagraphAlignment.Left, 1.5f, true, ref current, spacing: 2.5f);
                 formattedContent.Wrap(columnRightWidth);
 
                 foreach (PdfFormattedParagraph pg in formattedContent.Paragraphs)

@@ -146,7 +146,7 @@ namespace ZALLELIX.Core.WSApi
             }
             // Reached when the action is unknown or the arguments do not match the type expected
             // for that action.
-            ConsoleMessagesHelper.PrintMessage($"[WSApiFilesystemEndpoint]: {clientId}: Invalid request '{apiRequest.__Action}', data: {apiRequest.__Arguments.ToString()}");
+            ConsoleMessagesHelper.PrintMessage($"[WSApiFilesystemEndpoint]: {clientId}: Invalid request '{apiRequest.__Action}', data: {apiRequest.__Arguments?.ToString()}");
             socket.Send($"{FSErrorPrefix}Invalid request '{apiRequest.__Action}'");
             return true;
         }

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net.WebSockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Unity;
+using Xunit;
+using ZALLELIX.Core;
+using ZALLELIX.Core.Models.WSApi;
+
+namespace ZALLELIX.Tests
+{
+    /// <summary>
+    /// Platform services for the tests: folders point into one temporary folder, everything else
+    /// answers with the default value.
+    /// </summary>
+    public class CorePlatformProxy : DispatchProxy
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "zallelix-core-tests-" + Guid.NewGuid().ToString("N"));
+
+        protected override object Invoke(MethodInfo targetMethod, object[] args)
+        {
+            if (targetMethod.Name.StartsWith("Get") && targetMethod.Name.EndsWith("Folder"))
+                return Root;
+            var type = targetMethod.ReturnType;
+            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+        }
+    }
+
+    public class CoreRulesTests : IJavaScriptCaller
+    {
+        static readonly BlockingCollection<string> scripts = new BlockingCollection<string>();
+
+        static CoreRulesTests()
+        {
+            Directory.CreateDirectory(CorePlatformProxy.Root);
+            WebApp.Container.RegisterInstance(DispatchProxy.Create<IFileService, CorePlatformProxy>());
+            WebApp.Container.RegisterInstance(DispatchProxy.Create<IAppActionService, CorePlatformProxy>());
+        }
+
+        void IJavaScriptCaller.Call(string method) => scripts.Add(method);
+
+        static JObject Post(string message)
+        {
+            while (scripts.TryTake(out _)) { }
+            WebApp.JSRequestHandler(message);
+            Assert.True(scripts.TryTake(out var script, 5000), "no reply");
+            const string prefix = "window.postMessage(", suffix = ", '*');";
+            Assert.StartsWith(prefix, script);
+            return JObject.Parse(script.Substring(prefix.Length, script.Length - prefix.Length - suffix.Length));
+        }
+
+        [Theory]
+        [InlineData("external://https://example.org/a", true, "https://example.org/a")]
+        [InlineData("https://example.org/a", false, "https://example.org/a")]
+        public void ExternalUrlsLoseTheirPrefix(string url, bool external, string plain)
+        {
+            Assert.Equal(external, WebApp.IsExternalUrl(url, out var plainUrl));
+            Assert.Equal(plain, plainUrl);
+        }
+
+        [Theory]
+        [InlineData("https://facts.service.example/app_version/3.0/", true)]
+        [InlineData("https://presentation.service.example/x", true)]
+        [InlineData("https://example.org/", false)]
+        public void InternalUrlsAreTheServiceHosts(string url, bool expected)
+        {
+            Assert.Equal(expected, WebApp.IsInternalUrl(url));
+        }
+
+        [Fact]
+        public void ReplyCarriesTheRequestIdAndType()
+        {
+            WebApp.JSCaller = this;
+            var reply = Post("{\"id\":7,\"type\":\"project\",\"action\":\"open\"}");
+            Assert.Equal(7, (int)reply["id"]);
+            Assert.Equal("reply", (string)reply["type"]);
+            Assert.True((bool)reply["error"]);
+        }
+
+        [Theory]
+        [InlineData("/dir/", "/a.zip", false)]
+        [InlineData("/dir/", "/../../evil.zip", true)]
+        [InlineData("/../dir/", "/a.zip", true)]
+        public void ZipChecksSourceAndTarget(string source, string target, bool error)
+        {
+            WebApp.JSCaller = this;
+            var reply = Post($"{{\"id\":3,\"type\":\"fs\",\"action\":\"zip\",\"arguments\":{{\"src\":\"{source}\",\"target\":\"{target}\"}}}}");
+            Assert.Equal(error, (bool)reply["error"]);
+        }
+
+        [Theory]
+        [InlineData("{\"action\":\"READ\",\"arguments\":{\"paths\":[\"/a.bin\"]}}", WSApiRequest.RequestAction.Read, true)]
+        [InlineData("{\"action\":\"write\",\"arguments\":{\"paths\":[{\"path\":\"/a.txt\",\"binary\":false}]}}", WSApiRequest.RequestAction.Write, false)]
+        public void ReadWritePathsAreBinaryUnlessSaidOtherwise(string json, WSApiRequest.RequestAction action, bool binary)
+        {
+            var request = Newtonsoft.Json.JsonConvert.DeserializeObject<WSApiRequest>(json);
+            Assert.Equal(action, request.Action);
+            var args = Assert.IsType<WSApiFilesystemReadWriteArguments>(request.Arguments);
+            Assert.Equal(binary, Assert.Single(args.Paths).IsBinary);
+        }
+
+        [Theory]
+        [InlineData("{\"action\":\"move\",\"arguments\":{}}")]
+        [InlineData("{\"action\":\"size\"}")]
+        public void UnknownActionOrMissingArgumentsGiveNoArguments(string json)
+        {
+            Assert.Null(Newtonsoft.Json.JsonConvert.DeserializeObject<WSApiRequest>(json).Arguments);
+        }
+
+        static async Task<string> Receive(ClientWebSocket socket)
+        {
+            var buffer = new byte[4096];
+            using var cancel = new CancellationTokenSource(5000);
+            var result = await socket.ReceiveAsync(buffer, cancel.Token);
+            return Encoding.UTF8.GetString(buffer, 0, result.Count);
+        }
+
+        static Task Send(ClientWebSocket socket, string text) =>
+            socket.SendAsync(Encoding.UTF8.GetBytes(text), WebSocketMessageType.Text, true, CancellationToken.None);
+
+        [Fact]
+        public async Task WebSocketWritesAndReadsFiles()
+        {
+            WebAppHost.Instance.ForceWSEndpointActive();
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri(WebAppHost.Instance.WsEndpoint), CancellationToken.None);
+
+            await Send(socket, "R{\"action\":\"write\",\"arguments\":{\"paths\":[{\"path\":\"/w/x.txt\",\"binary\":false}]}}");
+            await Send(socket, "Dhello");
+            Assert.Equal("S", await Receive(socket));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(CorePlatformProxy.Root, "w", "x.txt")));
+
+            await Send(socket, "R{\"action\":\"read\",\"arguments\":{\"paths\":[{\"path\":\"/w/x.txt\",\"binary\":false}]}}");
+            Assert.Equal("Dhello", await Receive(socket));
+            Assert.Equal("S", await Receive(socket));
+        }
+
+        [Theory]
+        [InlineData("R{\"action\":\"size\"}", "EInvalid request 'size'")]
+        [InlineData("R{\"action\":\"copy\",\"arguments\":[1]}", "EInvalid request 'copy'")]
+        [InlineData("R{not json", "ERequest could not be parsed")]
+        public async Task BadWebSocketRequestsGetAnErrorReply(string frame, string expected)
+        {
+            WebAppHost.Instance.ForceWSEndpointActive();
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri(WebAppHost.Instance.WsEndpoint), CancellationToken.None);
+            await Send(socket, frame);
+            Assert.StartsWith(expected, await Receive(socket));
+        }
+    }
+}
