@@ -946,16 +946,16 @@ namespace ZALLELIX.Android
                 {
                     switch (args.Type)
                     {
-                        case HapticFeedbackArguments.FeedbackType.Click:
+                        case HapticFeedbackArguments.FeedbackType.Success:
                             effect = VibrationEffect.CreatePredefined(VibrationEffect.EffectClick);
                             break;
-                        case HapticFeedbackArguments.FeedbackType.Heavy:
+                        case HapticFeedbackArguments.FeedbackType.Error:
                             effect = VibrationEffect.CreatePredefined(VibrationEffect.EffectHeavyClick);
                             break;
-                        case HapticFeedbackArguments.FeedbackType.LightImpact:
+                        case HapticFeedbackArguments.FeedbackType.SelectionChanged:
                             effect = VibrationEffect.CreatePredefined(VibrationEffect.EffectTick);
                             break;
-                        case HapticFeedbackArguments.FeedbackType.DoubleClick:
+                        case HapticFeedbackArguments.FeedbackType.Warning:
                             effect = VibrationEffect.CreatePredefined(VibrationEffect.EffectDoubleClick);
                             break;
                     }

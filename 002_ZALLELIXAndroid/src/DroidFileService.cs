@@ -355,7 +355,7 @@ namespace ZALLELIX.Android
             }
         }
 
-        public Task<List<int>> UploadFiles(string method, ZALLELIX.Core.UploadFilesPayloadArguments[] files, int requestId, bool sendMD5 = false, bool collectReplies = false)
+        public Task<List<int>> UploadFiles(string method, ZALLELIX.Core.UploadFilesPayloadArguments[] files, int requestId, bool collectReplies = false, bool sendMD5 = false)
         {
             try
             {
@@ -606,6 +606,45 @@ namespace ZALLELIX.Android
                 throw e;
             }
             return data;
+        }
+
+        public void WriteFile(string path, string data, string mode, string converter)
+        {
+            // A whole write through Open/Write/Close; without a mode the file is overwritten.
+            var descriptor = Open(path, mode ?? "w", converter);
+            if (descriptor == null)
+            {
+                throw new ArgumentException("Unsupported mode " + mode);
+            }
+            try
+            {
+                Write(descriptor, data);
+            }
+            finally
+            {
+                Close(descriptor);
+            }
+        }
+
+        public string ReadFile(string path, int size, int offset, string converter)
+        {
+            using (var stream = System.IO.File.OpenRead(GetFilePath(path, false)))
+            {
+                // Reads size bytes from offset, or up to the end of the file when size is not
+                // given or larger than what is left.
+                long sizeLeft = System.Math.Max(0, stream.Length - offset);
+                int sizeBuffer = (size <= 0 || size > sizeLeft) ? (int)sizeLeft : size;
+                byte[] bytes = new byte[sizeBuffer];
+                stream.Seek(offset, SeekOrigin.Begin);
+                stream.ReadExactly(bytes, 0, sizeBuffer);
+                switch (converter)
+                {
+                    case "base64":
+                        return Convert.ToBase64String(bytes);
+                    default:
+                        return System.Text.Encoding.UTF8.GetString(bytes);
+                }
+            }
         }
 
         public void Copy(string src, string dst, bool toOverride)

@@ -46,10 +46,38 @@ namespace ZALLELIX.Android
                 // HTML open their own chooser, and a saved image queues nothing, so
                 // StartSharingUrls does nothing after them.
                 StartSharingUrls();
+
+                // A saved file stays; any other is removed once the app is in front again, after
+                // the receiving app had the chance to read it.
+                if (deleteFile && !args.Save)
+                {
+                    lock (filesToDelete) filesToDelete.Add(filePath);
+                }
             }
             catch (Exception e)
             {
                 ConsoleMessagesHelper.PrintMessage("Exception: " + e.Message);
+            }
+        }
+
+        private static readonly List<string> filesToDelete = new List<string>();
+
+        /// <summary>
+        /// Deletes the files shared with deleteFile; called when the main screen resumes.
+        /// </summary>
+        public static void DeleteSharedFiles()
+        {
+            lock (filesToDelete)
+            {
+                foreach (var path in filesToDelete)
+                {
+                    try
+                    {
+                        System.IO.File.Delete(path);
+                    }
+                    catch (Exception) { }
+                }
+                filesToDelete.Clear();
             }
         }
 
@@ -115,7 +143,7 @@ namespace ZALLELIX.Android
                 System.IO.File.WriteAllBytes(filePath, contentConvertedFromBase64String);
             }
 
-            authority = "com.brametra.pfx.files";
+            authority = WebApp.AndroidFileProviderAuthorityFacts;
 
             // The image, PDF and default cases only queue URIs for StartSharingUrls. The
             // text/plain and text/html cases start their own chooser here.

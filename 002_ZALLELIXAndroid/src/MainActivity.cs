@@ -33,7 +33,6 @@ using ZALLELIX.Android.Activities;
 using ZALLELIX.Android.GoogleAR;
 using ZALLELIX.Android.Utils;
 using ZALLELIX.Android.Utils.NativeDebug;
-using ZALLELIX.Android.Views;
 using ZALLELIX.Core;
 
 using Newtonsoft.Json;
@@ -178,11 +177,11 @@ namespace ZALLELIX.Android
     {
       RunOnUiThread(() => {
         switch (mode) {
-          case ShutterModeArguments.ShutterMode.Default:
-          case ShutterModeArguments.ShutterMode.White:
+          case ShutterModeArguments.ShutterMode.WhiteOut:
+          case ShutterModeArguments.ShutterMode.WhiteOutFlash:
             splashView.SetBackgroundColor(Color.White);
             break;
-          case ShutterModeArguments.ShutterMode.Black:
+          case ShutterModeArguments.ShutterMode.BlackOut:
             splashView.SetBackgroundColor(Color.Black);
             break;
         }

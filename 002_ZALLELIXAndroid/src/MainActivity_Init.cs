@@ -35,7 +35,6 @@ using ZALLELIX.Android.Activities;
 using ZALLELIX.Android.GoogleAR;
 using ZALLELIX.Android.Utils;
 using ZALLELIX.Android.Utils.NativeDebug;
-using ZALLELIX.Android.Views;
 using ZALLELIX.Core;
 
 using Newtonsoft.Json;
@@ -63,7 +62,7 @@ namespace ZALLELIX.Android
       // mark app not initialized
       WebApp.IsInitialized = false;
 
-      if (Constants.AppFlavor.Equals("pCon.facts")) {
+      if (WebApp.Title.Equals("pCon.facts")) {
         var telephonyManager = GetSystemService(Context.TelephonyService) as global::Android.Telephony.TelephonyManager;
         if (telephonyManager.PhoneType != global::Android.Telephony.PhoneType.None) {
           RequestedOrientation = ScreenOrientation.Portrait;
@@ -282,13 +281,13 @@ namespace ZALLELIX.Android
           RunOnUiThread(() => {
             if (!WebApp.IsInitialized) {
               switch (ev) {
-                case WebAppHost.LocalCacheEvent.Preparing:
+                case WebAppHost.LocalCacheEvent.CacheInit:
                   UpdateMessageLabel(GetString(Resource.String.message_local_cache_prepare), 0);
                   break;
-                case WebAppHost.LocalCacheEvent.Running:
+                case WebAppHost.LocalCacheEvent.CacheInitProgress:
                   UpdateMessageLabel(GetString(Resource.String.message_local_cache_running) + $" ({progress}%)", progress);
                   break;
-                case WebAppHost.LocalCacheEvent.Finished:
+                case WebAppHost.LocalCacheEvent.CacheReady:
                   UpdateMessageLabel(GetString(Resource.String.message_local_cache_finished), 100);
                   break;
               }
@@ -466,6 +465,7 @@ namespace ZALLELIX.Android
 
         // Preventing deleting file from cache
         // after start camera preview app.
+        DroidShareService.DeleteSharedFiles();
         if (!IsPreviewingFile) DeleteFileFromCasch();
         else IsPreviewingFile = false;
 
@@ -702,7 +702,7 @@ namespace ZALLELIX.Android
             var url = intent.DataString;
 
             // ... and the the scheme part (for example some.app://) of the link could be removed successful...
-            if (url.StartsWith("egr.pfx://?") || url.StartsWith("https://app.vendor-eu.example")) {
+            if (url.StartsWith(WebApp.CustomUrlPrefix) || url.StartsWith("https://app.vendor-eu.example")) {
               // ... then check whether we have a parameter 'url' which indicates we want to open some web site
               // this is not super clean but works for our purposes since we don't expect more parameters beside 'url'
               // for such purposes
@@ -720,7 +720,7 @@ namespace ZALLELIX.Android
               }
             }
             // NEW: add support for our incoming <zallelix://..> url for PARAMS.JSON
-            if (url.StartsWith("https://app.portal-host.example") || url.StartsWith("egr.pfx://?") || url.StartsWith("https://app.vendor-eu.example")) {
+            if (url.StartsWith("https://app.portal-host.example") || url.StartsWith(WebApp.CustomUrlPrefix) || url.StartsWith("https://app.vendor-eu.example")) {
               try {
                 Uri newUri = new Uri(url);
                 foreach (var param in newUri.Query.Split("&")) {
@@ -1019,18 +1019,18 @@ namespace ZALLELIX.Android
     {
       // Set Custom Useragent for WebView
       if (value != null && CheckOnline()) {
-        string ua = value.ToString();
+        string ua = value.ToString().Trim('"');
 
         if (ua.Contains("Mozilla"))
         {
-          webView.Settings.UserAgentString = ua + " " + Constants.AppFlavor + "/3.0.0.7";
+          webView.Settings.UserAgentString = ua + " " + WebApp.Title + "/3.0.0.7";
 
           if (this.Intent != null && "android.intent.action.VIEW".Equals(this.Intent.Action)) {
             if (!this.Intent.Scheme.Equals("file") && !this.Intent.Scheme.Equals("content") && !string.IsNullOrEmpty(this.Intent.DataString)) {
               var dataString = this.Intent.DataString;
               var urlForCustom = WebUtility.UrlDecode(dataString);
-              if (urlForCustom.StartsWith("egr.pfx://?url=", StringComparison.InvariantCulture)) {
-                WebApp.CustomUrl = urlForCustom.Substring("egr.pfx://?url=".Length);
+              if (urlForCustom.StartsWith(WebApp.ResetDefaultUrlPrefix, StringComparison.InvariantCulture)) {
+                WebApp.CustomUrl = urlForCustom.Substring(WebApp.ResetDefaultUrlPrefix.Length);
 
                 LoadPage(WebApp.GetServiceAndroidUrl(false));
                 return;

@@ -370,7 +370,7 @@ namespace ZALLELIX.Android
 
         private class WebChromeClientProxy : WebChromeClient
         {
-            public System.Func<WebView, bool, bool, Message, bool> CreateWindow { get; set; }
+            public System.Func<WebView, bool, bool, global::Android.OS.Message, bool> CreateWindow { get; set; }
             public System.Action<WebView> CloseWindow { get; set; }
             public override void OnCloseWindow(WebView window)
             {
@@ -381,7 +381,7 @@ namespace ZALLELIX.Android
             public System.Action<View, WebChromeClient.ICustomViewCallback> ShowCustomView { get; set; }
             public System.Action HideCustomView { get; set; }
 
-            public override bool OnCreateWindow(WebView view, bool isDialog, bool isUserGesture, Message resultMsg)
+            public override bool OnCreateWindow(WebView view, bool isDialog, bool isUserGesture, global::Android.OS.Message resultMsg)
                 => CreateWindow != null ? CreateWindow(view, isDialog, isUserGesture, resultMsg) : false;
 
             public override bool OnConsoleMessage(global::Android.Webkit.ConsoleMessage consoleMessage)

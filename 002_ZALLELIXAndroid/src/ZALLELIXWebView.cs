@@ -168,7 +168,7 @@ namespace ZALLELIX.Android
                     }
                     File file = new File(attachmentFilePath);
                     file.SetReadable(true, false);
-                    var authority = "com.brametra.pfx.files";
+                    var authority = WebApp.AndroidFileProviderAuthorityFacts;
 
                     var contentUri = FileProvider.GetUriForFile(Application.Context, authority, new File(attachmentFilePath));
                     uriList.Add(contentUri);

@@ -97,7 +97,7 @@ namespace ZALLELIX.Android
 
         public override WebResourceResponse? ShouldInterceptRequest(WebView view, IWebResourceRequest request)
         {
-            NativeDebug.DebugTools.TrackDebugCookieDomain(request.Url);
+            Utils.NativeDebug.DebugTools.TrackDebugCookieDomain(request.Url);
 
             if (request.Url.Scheme == "pcon")
             {
@@ -216,9 +216,9 @@ namespace ZALLELIX.Android
                                 {
                                     file.SetReadable(true, false);
 
-                                    var id = "com.brametra.zallelix.files";
-                                    if (BuildInfo.AppName.Equals("pCon.facts"))
-                                        id = "com.brametra.pfx.files";
+                                    var id = WebApp.AndroidFileProviderAuthorityBox;
+                                    if (WebApp.Title.Equals("pCon.facts"))
+                                        id = WebApp.AndroidFileProviderAuthorityFacts;
 
                                     //2. Use FileProvider:
                                     //3. Put File Uri:

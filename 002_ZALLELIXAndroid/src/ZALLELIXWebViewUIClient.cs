@@ -10,7 +10,7 @@ using Android.Support.V4.App;
 using Java.IO;
 using Android;
 using Android.Content.PM;
-using ZALLELIX.Android.FileIO;
+using Android.Provider;
 
 namespace ZALLELIX.Android
 {
@@ -33,7 +33,7 @@ namespace ZALLELIX.Android
         }
 
         // 새창 제어
-        public override bool OnCreateWindow(WebView view, bool isDialog, bool isUserGesture, Message resultMsg)
+        public override bool OnCreateWindow(WebView view, bool isDialog, bool isUserGesture, global::Android.OS.Message resultMsg)
         {
             // Any failure, such as no app handling the URI, is swallowed and the request is just
             // dropped.
@@ -83,11 +83,11 @@ namespace ZALLELIX.Android
                 var filesDir = new File(fileService.GetZALLELIXExternalStorageFolder());
                 var outputFile = new File(string.Format("{0}{1}ZALLELIX_choosed_img.jpg",
                         filesDir, File.Separator));
-                var authority = "com.example.zallelix.files";
+                var authority = ZALLELIX.Core.WebApp.AndroidFileProviderAuthorityBox;
                 // The authority must match the FileProvider declared for this application ID, or
                 // GetUriForFile throws.
-                if (AppID.ApplicationId.Equals("pCon.facts"))
-                    authority = "com.example.pfx.files";
+                if (ZALLELIX.Core.WebApp.Title.Equals("pCon.facts"))
+                    authority = ZALLELIX.Core.WebApp.AndroidFileProviderAuthorityFacts;
                 var uri = FileProvider.GetUriForFile(context, authority, outputFile);
                 context.CapturedImageUri = uri;
 

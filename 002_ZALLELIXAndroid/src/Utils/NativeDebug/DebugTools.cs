@@ -1007,9 +1007,8 @@ namespace ZALLELIX.Android.Utils.NativeDebug
 
                 Intent sendIntent = new Intent(Intent.ActionSend);
 
-                // The authority must match a FileProvider declared by the app. The condition
-                // compares two constant strings, so it always evaluates to the same authority.
-                var fileAuthority = "pCon.facts".Equals("pCon.box") ? "com.egr.zallelix.files" : "com.egr.pfx.files";
+                // The authority must match a FileProvider declared by the app.
+                var fileAuthority = WebApp.IspConBoxApp ? WebApp.AndroidFileProviderAuthorityBox : WebApp.AndroidFileProviderAuthorityFacts;
                 var fileUri = FileProvider.GetUriForFile(Application.Context,fileAuthority, new Java.IO.File(location));
 
                 sendIntent.SetDataAndType(fileUri, ZALLELIXWebViewClient.GetMimeTypeFromFileName(location));
@@ -1214,7 +1213,7 @@ namespace ZALLELIX.Android.Utils.NativeDebug
                     cell.TitleText.Text = info.Name;
                     // The cast holds because everything that is not a directory comes from
                     // GetFiles.
-                    cell.DetailText.Text = $"type: {info.Extension}, size: {((FileInfo)info).Length}";
+                    cell.DetailText.Text = $"type: {info.Extension}, size: {((System.IO.FileInfo)info).Length}";
                     cell.OnClick = () => ShowFileActions(info);
                 }
             }
@@ -1332,7 +1331,7 @@ namespace ZALLELIX.Android.Utils.NativeDebug
             {
                 Intent sendIntent = new Intent(Intent.ActionSend);
 
-                var fileAuthority = "pCon.facts".Equals("pCon.box") ? "com.egr.zallelix.files" : "com.egr.pfx.files";
+                var fileAuthority = WebApp.IspConBoxApp ? WebApp.AndroidFileProviderAuthorityBox : WebApp.AndroidFileProviderAuthorityFacts;
                 var fileUri = FileProvider.GetUriForFile(Application.Context, fileAuthority, new Java.IO.File(sharePath));
 
                 sendIntent.SetDataAndType(fileUri, ZALLELIXWebViewClient.GetMimeTypeFromFileName(sharePath));

@@ -1,0 +1,4 @@
+(function () {
+  var e = document.activeElement;
+  return (e && e.getAttribute && e.getAttribute('data-keyboard-tag')) || '';
+})();

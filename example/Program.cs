@@ -1,0 +1,217 @@
+// The start: plays the Android device for the app (on the Android stand-in in stubs/Android) and plays the page from
+// standard input. It prints what the app does: scripts evaluated, URLs loaded, intents, dialogs, toasts, vibrations...
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+using Android.Support.V7.App;
+using Android.Webkit;
+
+static class Program
+{
+    static readonly List<Activity> stack = new List<Activity>();
+    static bool quit;
+    static readonly ManualResetEventSlim settled = new ManualResetEventSlim();
+
+    static Activity Current => stack.LastOrDefault();
+
+    static int Main(string[] args)
+    {
+        int at = Array.IndexOf(args, "--data");
+        AndroidHost.DataDir = at >= 0 && at + 1 < args.Length ? args[at + 1] : Directory.CreateTempSubdirectory("zallelix-").FullName;
+        AndroidHost.Output = (kind, text) =>
+        {
+            Console.WriteLine("[" + kind + "] " + text);
+            if (kind == "task") AndroidHost.Post(() => Run("pause")); // moved to the background
+        };
+        AndroidHost.InstallUiThread();
+        Console.WriteLine("[host] data folder " + AndroidHost.DataDir);
+
+        var app = new ZALLELIX.Android.MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        app.OnCreate();
+
+        var launcher = AndroidHost.LauncherActivity() ?? throw new InvalidOperationException("no launcher activity");
+        var main = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
+        main.Component = launcher;
+        Launch(launcher, main);
+
+        new Thread(ReadInput) { IsBackground = true }.Start();
+        while (!quit)
+        {
+            bool idle = AndroidHost.RunPending(100) == 0 && AndroidHost.StartedActivities.IsEmpty;
+            FollowStarts();
+            CloseFinished();
+            if (idle) settled.Set(); // the next input line waits until the app has settled
+        }
+        foreach (var activity in Enumerable.Reverse(stack.ToList())) Close(activity);
+        app.OnTerminate();
+        return 0;
+    }
+
+    static void ReadInput()
+    {
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            var command = line.Trim();
+            if (command.Length == 0) continue;
+            settled.Wait();
+            settled.Reset();
+            AndroidHost.Post(() => Run(command));
+        }
+        AndroidHost.Post(() => quit = true);
+    }
+
+    /// <summary>The WebView of the current activity that carries the page's "droid" interface.</summary>
+    static WebView PageView() => WebView.All.FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey("droid") && w.Context == Current)
+                                 ?? WebView.All.FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey("droid"));
+
+    static void Run(string line)
+    {
+        var word = line.Split(' ', 2)[0];
+        var rest = line.Length > word.Length ? line.Substring(word.Length).Trim() : "";
+        try
+        {
+            switch (word)
+            {
+                case "url":
+                    var view = PageView();
+                    if (view.HostShouldOverride(rest)) Console.WriteLine("[host] taken by the app: " + rest);
+                    else if (view.HostRequest(rest) == null) Console.WriteLine("[host] not intercepted: " + rest);
+                    break;
+                case "window":
+                    PageView().HostOpenWindow(rest);
+                    break;
+                case "call": // call <interface> <method> [argument]: the page calls another JS interface (e.g. Native)
+                    var c = rest.Split(' ', 3);
+                    var target = WebView.All.First(w => w.JavascriptInterfaces.ContainsKey(c[0]));
+                    target.CallJavascriptInterface(c[0], c[1], c.Skip(2).ToArray())
+                        .ContinueWith(t => Console.WriteLine("[host] call failed: " + t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
+                    break;
+                case "back":
+                    Current?.PerformBack();
+                    break;
+                case "pause":
+                    Current?.PerformPause();
+                    Current?.PerformStop();
+                    break;
+                case "resume":
+                    Current?.PerformRestart();
+                    Current?.PerformStart();
+                    Current?.PerformResume();
+                    break;
+                case "intent":
+                    var parts = rest.Split(' ', 2);
+                    var intent = new Intent(parts[0]);
+                    var uri = parts.Length > 1 ? Android.Net.Uri.Parse(parts[1]) : null;
+                    if (intent.Action == Intent.ActionSend) intent.PutExtra(Intent.ExtraStream, uri);
+                    else intent.Data = uri;
+                    var type = AndroidHost.ResolveActivity(intent);
+                    if (type == null) Console.WriteLine("[host] no activity of the app takes " + intent);
+                    else if (Current?.GetType() == type) Current.PerformNewIntent(intent);
+                    else Launch(type, intent);
+                    break;
+                case "result":
+                    var r = rest.Split(' ', 2);
+                    var data = r.Length > 1 && r[1] != "-" ? new Intent { Data = Android.Net.Uri.Parse(r[1]) } : null;
+                    Current?.PerformActivityResult(int.Parse(r[0]), Result.Ok, data);
+                    break;
+                case "button":
+                    var dialog = Dialog.Showing.OfType<AlertDialog>().Last();
+                    dialog.PerformButton(Enum.Parse<DialogButtonType>(rest, true));
+                    break;
+                case "quit":
+                    quit = true;
+                    break;
+                default:
+                    if (line.StartsWith("{") || line.StartsWith("["))
+                    {
+                        var call = PageView().CallJavascriptInterface("droid", "postMessage", line);
+                        call.ContinueWith(t => Console.WriteLine("[host] postMessage failed: " + t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
+                    }
+                    else Console.WriteLine("[host] unknown command: " + line);
+                    break;
+            }
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("[host] " + word + " failed: " + e.Message);
+        }
+    }
+
+    /// <summary>Starts the activities the app asked for, when they are the app's own; other intents are only printed.</summary>
+    static void FollowStarts()
+    {
+        while (AndroidHost.StartedActivities.TryDequeue(out var start))
+        {
+            if (start.RequestCode == -2)
+            {
+                // re-created (theme change): a new instance replaces the old one
+                Close(start.From);
+                Launch(start.Intent.Component, start.Intent);
+                continue;
+            }
+            var type = AndroidHost.ResolveActivity(start.Intent);
+            if (type == null) continue;
+            var existing = stack.LastOrDefault(a => a.GetType() == type);
+            if (existing != null && IsSingle(type))
+            {
+                while (Current != existing) Close(Current);
+                existing.PerformNewIntent(start.Intent);
+                if (existing.LifecycleState != "Resumed") { existing.PerformRestart(); existing.PerformStart(); existing.PerformResume(); }
+            }
+            else Launch(type, start.Intent);
+        }
+    }
+
+    static bool IsSingle(Type type)
+    {
+        System.Xml.Linq.XNamespace a = "http://schemas.android.com/apk/res/android";
+        var mode = (string)System.Xml.Linq.XDocument.Load(Path.Combine(AndroidHost.AppDir, "Properties", "AndroidManifest.xml"))
+            .Descendants("activity").FirstOrDefault(e => (string)e.Attribute(a + "name") == type.FullName)?.Attribute(a + "launchMode");
+        return mode == "singleTask" || mode == "singleTop" || mode == "singleInstance";
+    }
+
+    static void Launch(Type type, Intent intent)
+    {
+        Console.WriteLine("[host] start " + type.FullName);
+        var previous = Current;
+        if (previous?.LifecycleState == "Resumed") previous.PerformPause();
+        var activity = AndroidHost.CreateActivity(type, intent);
+        stack.Add(activity);
+        activity.PerformCreate(null);
+        activity.PerformStart();
+        activity.PerformResume();
+        if (previous?.LifecycleState == "Paused" && !previous.IsFinishing) previous.PerformStop();
+    }
+
+    static void CloseFinished()
+    {
+        foreach (var activity in stack.Where(a => a.IsFinishing).ToList())
+        {
+            bool wasCurrent = activity == Current;
+            Close(activity);
+            if (wasCurrent && Current != null)
+            {
+                Current.PerformRestart();
+                Current.PerformStart();
+                Current.PerformResume();
+            }
+        }
+        if (stack.Count == 0) quit = true;
+    }
+
+    static void Close(Activity activity)
+    {
+        if (activity.LifecycleState == "Resumed") activity.PerformPause();
+        if (activity.LifecycleState == "Paused" || activity.LifecycleState == "Started") activity.PerformStop();
+        if (!activity.IsDestroyed) activity.PerformDestroy();
+        stack.Remove(activity);
+        Console.WriteLine("[host] closed " + activity.GetType().FullName);
+    }
+}
