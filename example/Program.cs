@@ -79,8 +79,8 @@ static class Program
         {
             switch (word)
             {
-                case "url":
-                    var view = PageView();
+                case "url": // a page shown over the app's page (the login view) takes what the user does there
+                    var view = WebView.All.LastOrDefault(w => !w.JavascriptInterfaces.ContainsKey("droid") && w.Context == Current && w.Visibility == Android.Views.ViewStates.Visible) ?? PageView();
                     if (view.HostShouldOverride(rest)) Console.WriteLine("[host] taken by the app: " + rest);
                     else if (view.HostRequest(rest) == null) Console.WriteLine("[host] not intercepted: " + rest);
                     break;
@@ -109,7 +109,8 @@ static class Program
                     var parts = rest.Split(' ', 2);
                     var intent = new Intent(parts[0]);
                     var uri = parts.Length > 1 ? Android.Net.Uri.Parse(parts[1]) : null;
-                    if (intent.Action == Intent.ActionSend) intent.PutExtra(Intent.ExtraStream, uri);
+                    if (intent.Action == Intent.ActionSend) // the sending app names the type of what it sends
+                        intent.SetType(MimeTypeMap.Singleton.GetMimeTypeFromExtension(MimeTypeMap.GetFileExtensionFromUrl(parts[1])) ?? "application/octet-stream").PutExtra(Intent.ExtraStream, uri);
                     else intent.Data = uri;
                     var type = AndroidHost.ResolveActivity(intent);
                     if (type == null) Console.WriteLine("[host] no activity of the app takes " + intent);
@@ -120,6 +121,12 @@ static class Program
                     var r = rest.Split(' ', 2);
                     var data = r.Length > 1 && r[1] != "-" ? new Intent { Data = Android.Net.Uri.Parse(r[1]) } : null;
                     Current?.PerformActivityResult(int.Parse(r[0]), Result.Ok, data);
+                    break;
+                case "tap": // the user taps the row or button that shows this text: on the dialog on top, else on the screen
+                    var roots = Dialog.Showing.Select(d => d.ContentView).Reverse().Append(Current?.Window.DecorView).Where(r => r != null);
+                    Android.Views.View tapped = roots.Select(r => Shown(r).OfType<Android.Widget.TextView>().LastOrDefault(t => t.Text == rest)).FirstOrDefault(t => t != null);
+                    while (tapped != null && !tapped.PerformClick()) tapped = tapped.Parent as Android.Views.View;
+                    if (tapped == null) Console.WriteLine("[host] nothing to tap: " + rest);
                     break;
                 case "button":
                     var dialog = Dialog.Showing.OfType<AlertDialog>().Last();
@@ -142,6 +149,15 @@ static class Program
         {
             Console.WriteLine("[host] " + word + " failed: " + e.Message);
         }
+    }
+
+    static IEnumerable<Android.Views.View> Shown(Android.Views.View view)
+    {
+        if (view.Visibility != Android.Views.ViewStates.Visible) yield break;
+        yield return view;
+        if (view is Android.Views.ViewGroup group)
+            for (int i = 0; i < group.ChildCount; i++)
+                foreach (var child in Shown(group.GetChildAt(i))) yield return child;
     }
 
     /// <summary>Starts the activities the app asked for, when they are the app's own; other intents are only printed.</summary>

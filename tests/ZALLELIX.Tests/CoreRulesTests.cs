@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Net.WebSockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,45 +12,15 @@ using ZALLELIX.Core.Models.WSApi;
 
 namespace ZALLELIX.Tests
 {
-    /// <summary>
-    /// Platform services for the tests: folders point into one temporary folder, everything else
-    /// answers with the default value.
-    /// </summary>
-    public class CorePlatformProxy : DispatchProxy
+    [Collection("app")]
+    public class CoreRulesTests
     {
-        public static readonly string Root = Path.Combine(Path.GetTempPath(), "zallelix-core-tests-" + Guid.NewGuid().ToString("N"));
+        readonly AppHarness app;
+        static string Root => WebApp.Container.Resolve<IFileService>().GetFilesExternalStorageFolder();
 
-        protected override object Invoke(MethodInfo targetMethod, object[] args)
-        {
-            if (targetMethod.Name.StartsWith("Get") && targetMethod.Name.EndsWith("Folder"))
-                return Root;
-            var type = targetMethod.ReturnType;
-            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-        }
-    }
+        public CoreRulesTests(AppHarness app) => this.app = app;
 
-    public class CoreRulesTests : IJavaScriptCaller
-    {
-        static readonly BlockingCollection<string> scripts = new BlockingCollection<string>();
-
-        static CoreRulesTests()
-        {
-            Directory.CreateDirectory(CorePlatformProxy.Root);
-            WebApp.Container.RegisterInstance(DispatchProxy.Create<IFileService, CorePlatformProxy>());
-            WebApp.Container.RegisterInstance(DispatchProxy.Create<IAppActionService, CorePlatformProxy>());
-        }
-
-        void IJavaScriptCaller.Call(string method) => scripts.Add(method);
-
-        static JObject Post(string message)
-        {
-            while (scripts.TryTake(out _)) { }
-            WebApp.JSRequestHandler(message);
-            Assert.True(scripts.TryTake(out var script, 5000), "no reply");
-            const string prefix = "window.postMessage(", suffix = ", '*');";
-            Assert.StartsWith(prefix, script);
-            return JObject.Parse(script.Substring(prefix.Length, script.Length - prefix.Length - suffix.Length));
-        }
+        JObject Post(string message) => app.Post(message);
 
         [Theory]
         [InlineData("external://https://example.org/a", true, "https://example.org/a")]
@@ -75,7 +43,6 @@ namespace ZALLELIX.Tests
         [Fact]
         public void ReplyCarriesTheRequestIdAndType()
         {
-            WebApp.JSCaller = this;
             var reply = Post("{\"id\":7,\"type\":\"project\",\"action\":\"open\"}");
             Assert.Equal(7, (int)reply["id"]);
             Assert.Equal("reply", (string)reply["type"]);
@@ -88,7 +55,7 @@ namespace ZALLELIX.Tests
         [InlineData("/../dir/", "/a.zip", true)]
         public void ZipChecksSourceAndTarget(string source, string target, bool error)
         {
-            WebApp.JSCaller = this;
+            Directory.CreateDirectory(Path.Combine(Root, "dir"));
             var reply = Post($"{{\"id\":3,\"type\":\"fs\",\"action\":\"zip\",\"arguments\":{{\"src\":\"{source}\",\"target\":\"{target}\"}}}}");
             Assert.Equal(error, (bool)reply["error"]);
         }
@@ -133,7 +100,7 @@ namespace ZALLELIX.Tests
             await Send(socket, "R{\"action\":\"write\",\"arguments\":{\"paths\":[{\"path\":\"/w/x.txt\",\"binary\":false}]}}");
             await Send(socket, "Dhello");
             Assert.Equal("S", await Receive(socket));
-            Assert.Equal("hello", File.ReadAllText(Path.Combine(CorePlatformProxy.Root, "w", "x.txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(Root, "w", "x.txt")));
 
             await Send(socket, "R{\"action\":\"read\",\"arguments\":{\"paths\":[{\"path\":\"/w/x.txt\",\"binary\":false}]}}");
             Assert.Equal("Dhello", await Receive(socket));
