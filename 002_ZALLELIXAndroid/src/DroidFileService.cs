@@ -390,7 +390,7 @@ namespace ZALLELIX.Android
                         foreach (var file in files)
                         {
                             WebClient wc = new WebClient();
-                            var fileUrl = "file://" + GetFilesExternalStorageFolder() + "$" + file.Path;
+                            var fileUrl = "file://" + GetFilesExternalStorageFolder() + file.Path;
 
                             if (sendMD5)
                             {

@@ -187,6 +187,8 @@ namespace Android.Webkit
         public WebSettings Settings { get; } = new WebSettings();
         public string Url { get; private set; }
         public string OriginalUrl { get; private set; }
+        /// <summary>The page text last given to LoadDataWithBaseURL (what the host can look into).</summary>
+        public string Data { get; private set; }
         public int Progress { get; private set; }
         public WebViewClient WebViewClient { get; private set; } = new WebViewClient();
         public WebChromeClient WebChromeClient { get; private set; }
@@ -217,6 +219,7 @@ namespace Android.Webkit
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {
             AndroidHost.Report("load", "data (" + (data?.Length ?? 0) + " chars, " + mimeType + ") base " + (baseUrl ?? "about:blank"));
+            Data = data;
             Url = baseUrl ?? "about:blank";
             OriginalUrl = Url;
             AndroidHost.Post(() => FinishPage(Url));

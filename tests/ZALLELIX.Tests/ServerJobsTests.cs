@@ -257,7 +257,8 @@ namespace ZALLELIX.Tests
             using var server = new LoopbackServer();
             Assert.True((bool)app.Post(Msg(390, "appaction", "preview", "{\"index\":0,\"files\":[{\"url\":\"" + server.Url + "none.pdf\",\"mimetype\":\"application/pdf\",\"title\":\"none\"}]}"))["error"]);
             Assert.True((bool)app.Post(Msg(391, "appaction", "background_content_synchronization", "{\"url\":\"" + server.Url + "a.txt\",\"path\":\"BAD PATH\"}"))["error"]);
-            Assert.Equal(404, app.Url("pcon://localhost/fs/../../shared_prefs/x.xml").Response.StatusCode);
+            File.WriteAllText(Path.Combine(Files.GetFilesExternalStorageFolder(), "..", "outside.txt"), "not served");
+            Assert.Equal(404, app.Url("pcon://localhost/fs/../outside.txt").Response.StatusCode);
         }
 
         /// <summary>An HTTP server on loopback (the OS picks the port): serves Files (GET, HEAD), keeps what is posted,
