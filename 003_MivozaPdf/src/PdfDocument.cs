@@ -23,6 +23,10 @@ namespace Mivoza.Pdf
 
 		internal Core.PdfFile PdfFile { get { return pdfFile; } }
 
+		internal Core.PdfFile File { get { return pdfFile; } }
+
+		internal Core.PdfFile ListGroup { get { return pdfFile; } }
+
 		public Core.Cos.PdfCosDictionary CosDictionary { get { return pdfFile.PdfDictionaryTrailer; } }
 
 		public byte[] ID { get { return id; } }

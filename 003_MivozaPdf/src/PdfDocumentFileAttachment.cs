@@ -1,6 +1,9 @@
 using System;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Pcl;
+using AssociatedFileTreeNode = Mivoza.Pdf.Pcl.MethodService;
+using EmbeddedFilesNameTreeNode = Mivoza.Pdf.Pcl.AspectList;
+using EmbeddedFileStream = Mivoza.Pdf.Pcl.AssemblyInvoker;
 
 namespace Mivoza.Pdf
 {
@@ -49,6 +52,12 @@ namespace Mivoza.Pdf
 		internal AssociatedFileTreeNode AssociatedFile { get { return cosAssociatedFile; } set { this.cosAssociatedFile = value; } }
 
 		internal PdfCosString CosStringFileName { get { return cosStringFileName; } set { cosStringFileName = value; } }
+
+		internal PdfCosString InsertServer { get { return cosStringFileName; } set { cosStringFileName = value; } }
+
+		internal PdfCosString Name { get { return cosStringFileName; } }
+
+		internal AssociatedFileTreeNode ToggleControl { get { return cosAssociatedFile; } }
 
 		/// <summary>
 		/// A missing key reads as Unspecified, and so does any name not listed here.

@@ -52,6 +52,16 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Exposed so the flat pair list can be written back as the embedded-files name tree.
         /// </summary>
+        internal PdfCosArray WrappedObject
+        {
+            get { return NamesArray; }
+        }
+
+        internal void SaveLine()
+        {
+            SortByName();
+        }
+
         internal PdfCosArray NamesArray
         {
             get

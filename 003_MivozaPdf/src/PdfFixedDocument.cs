@@ -133,9 +133,9 @@ namespace Mivoza.Pdf
 			if (this.optionalContentProperties != null)
 			{
 				// merge OCG
-				if (appendedFile.PdfXrefTable.OptionalContentDictionary != null)
+				if (appendedFile.PdfXrefTable.OCProperties != null)
 				{
-					PdfCosDictionary d = appendedFile.PdfXrefTable.OptionalContentDictionary[PdfNames.D] as PdfCosDictionary;
+					PdfCosDictionary d = appendedFile.PdfXrefTable.OCProperties[PdfNames.D] as PdfCosDictionary;
 					if (d != null)
 					{
 						PdfCosArray order = d[PdfNames.Order] as PdfCosArray;
@@ -1228,7 +1228,7 @@ namespace Mivoza.Pdf
 
 				for (int i = 0; i < this.optionalContentProperties.OptionalContentGroups.Count; i++)
 				{
-					if (this.optionalContentProperties.OptionalContentGroups[i].DefaultState == PdfOptionalContentState.Off)
+					if (this.optionalContentProperties.OptionalContentGroups[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
 					{
 						this.optionalContentProperties.OffOptionalContentGroups.Add(this.optionalContentProperties.OptionalContentGroups[i]);
 					}
@@ -1244,17 +1244,17 @@ namespace Mivoza.Pdf
 
 					// Only groups whose state differs from Default are listed for automatic state
 					// changes.
-					if (this.optionalContentProperties.OptionalContentGroups[i].VisibilityState != PdfOptionalContentVisibilityState.Default)
+					if (this.optionalContentProperties.OptionalContentGroups[i].VisibilityState != PdfOptionalContentGroupVisibilityState.VisibleWhenOn)
 					{
 						viewArray.Add(this.optionalContentProperties.OptionalContentGroups[i].Container);
 					}
 
-					if (this.optionalContentProperties.OptionalContentGroups[i].PrintState != PdfOptionalContentState.Default)
+					if (this.optionalContentProperties.OptionalContentGroups[i].PrintState != PdfOptionalContentGroupPrintState.PrintWhenVisible)
 					{
 						printArray.Add(this.optionalContentProperties.OptionalContentGroups[i].Container);
 					}
 
-					if (this.optionalContentProperties.OptionalContentGroups[i].ExportState != PdfOptionalContentState.Default)
+					if (this.optionalContentProperties.OptionalContentGroups[i].ExportState != PdfOptionalContentGroupExportState.ExportWhenVisible)
 					{
 						exportArray.Add(this.optionalContentProperties.OptionalContentGroups[i].Container);
 					}
@@ -1500,7 +1500,7 @@ namespace Mivoza.Pdf
 			// init cos objects list
 			if (this.documentFeatures != null)
 			{
-				this.objectIdentifier = this.pdfFile.PdfXrefTable.HighestObjectIdentifier;
+				this.objectIdentifier = this.pdfFile.PdfXrefTable.XrefEntryCount;
 			}
 
 
@@ -1508,12 +1508,12 @@ namespace Mivoza.Pdf
 			// GetCosObjectByNumber returns.
 			if (this.pdfFile.PdfXrefTable != null)
 			{
-				this.cosObjects = new PdfCosObject[this.pdfFile.PdfXrefTable.Entries.Length];
+				this.cosObjects = new PdfCosObject[this.pdfFile.PdfXrefTable.XrefEntries.Length];
 				for (int i = 0; i < this.cosObjects.Length; i++)
 				{
-					if (this.pdfFile.PdfXrefTable.Entries[i] != null)
+					if (this.pdfFile.PdfXrefTable.XrefEntries[i] != null)
 					{
-						this.cosObjects[i] = this.pdfFile.PdfXrefTable.Entries[i].Value;
+						this.cosObjects[i] = this.pdfFile.PdfXrefTable.XrefEntries[i].ParsedObject;
 					}
 				}
 			}
@@ -1786,7 +1786,7 @@ namespace Mivoza.Pdf
 					if (c != null)
 					{
 						// renew page object for named page destination
-						int pageIndex = pdfFile.PdfXrefTable.GetObjectIndex(c.CosDictionary);
+						int pageIndex = pdfFile.PdfXrefTable.PageObjects.IndexOf(c.CosDictionary);
 
 						if (pageIndex >= 0)
 						{

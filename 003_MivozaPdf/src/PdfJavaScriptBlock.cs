@@ -60,6 +60,11 @@ namespace Mivoza.Pdf
             }
         }
 
+        internal PdfCosDictionary ToggleControl
+        {
+            get { return dictionary; }
+        }
+
         internal PdfCosString NameString
         {
             get

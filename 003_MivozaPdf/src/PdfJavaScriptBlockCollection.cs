@@ -39,6 +39,16 @@ namespace Mivoza.Pdf
             }
         }
 
+        internal PdfCosArray WrappedObject
+        {
+            get { return NamesArray; }
+        }
+
+        internal void EnableBlock()
+        {
+            SortByName();
+        }
+
         internal PdfCosArray NamesArray
         {
             get

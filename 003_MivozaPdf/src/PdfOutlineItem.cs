@@ -122,6 +122,11 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets or sets information dictionary.
 		/// </summary>
+		internal PdfCosDictionary WrappedObject
+		{
+			get { return ItemDictionary; }
+		}
+
 		internal PdfCosDictionary ItemDictionary
 		{
 			get { return _information; }

@@ -59,6 +59,23 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets or sets document.
 		/// </summary>
+		internal PdfOutlineItem ParentItem
+		{
+			get { return _owner; }
+		}
+
+		internal PdfFixedDocument OrderActivity
+		{
+			get { return _document; }
+			set { _document = value; }
+		}
+
+		internal bool LoadOperation
+		{
+			get { return _custom; }
+			set { _custom = value; }
+		}
+
 		internal PdfFixedDocument Document
 		{
 			get { return _document; }

@@ -213,7 +213,7 @@ namespace Mivoza.Pdf
 				else
 				{
 					// Element 1 of the colour-space array holds the profile stream.
-					_intent[PdfNames.DestOutputProfile] = _colorSpace.SaveActivity[1];
+					_intent[PdfNames.DestOutputProfile] = _colorSpace.CosColorSpace[1];
 				}
 			}
 		}

@@ -59,6 +59,11 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets or sets output intents array.
 		/// </summary>
+		internal PdfCosArray Container
+		{
+			get { return IntentsArray; }
+		}
+
 		internal PdfCosArray IntentsArray
 		{
 			get { return _intents; }

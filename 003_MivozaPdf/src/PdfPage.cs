@@ -490,6 +490,16 @@ namespace Mivoza.Pdf
 			}
 		}
 
+		internal void RenewResources()
+		{
+			DisconnectPciture();
+		}
+
+		internal void EnablePsi()
+		{
+			DisablePartition();
+		}
+
 		internal void DisablePartition()
 		{
 			PdfCosDictionary resources = this.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

@@ -31,12 +31,12 @@ namespace Mivoza.Pdf
             // since the loop below reads pages from that list by index.
             if (document.ListGroup.ReduceStub != null)
             {
-                count = document.ListGroup.ReduceStub.HideConfig.Count;
+                count = document.ListGroup.ReduceStub.PageObjects.Count;
             }
 
             for (int i = 0; i < count; ++i)
             {
-                PdfPage page = new PdfPage(document.ListGroup.ReduceStub.HideConfig[i] as PdfCosDictionaryContainer, readParts, strictParsing, suppressExceptions);
+                PdfPage page = new PdfPage(document.ListGroup.ReduceStub.PageObjects[i] as PdfCosDictionaryContainer, readParts, strictParsing, suppressExceptions);
                 page.Document = document;
                 // Pages loaded from the file are marked so they are not written back as changed
                 // until edited.
@@ -173,6 +173,11 @@ namespace Mivoza.Pdf
                 }
             }
             return -1;
+        }
+
+        internal int IndexOf(PdfCosDictionary cosDictionary)
+        {
+            return ToggleControl(cosDictionary);
         }
 
         public PdfPage Add()

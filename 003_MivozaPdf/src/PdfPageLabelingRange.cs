@@ -1,3 +1,4 @@
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf
@@ -58,6 +59,11 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets or sets page labeling range dictionary.
 		/// </summary>
+		internal PdfCosDictionary ToggleControl
+		{
+			get { return RangeDictionary; }
+		}
+
 		internal PdfCosDictionary RangeDictionary
 		{
 			get { return _dictionaryModul; }

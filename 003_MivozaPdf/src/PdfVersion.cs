@@ -42,6 +42,9 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Represents PDF version 1.7.
         /// </summary>
-        Version17 = 17
+        Version17 = 17,
+        PDF15 = Version15,
+        PDF17 = Version17,
+        V1_7 = Version17
     }
 }

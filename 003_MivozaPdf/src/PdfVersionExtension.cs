@@ -53,6 +53,11 @@ namespace Mivoza.Pdf
         /// Exposes the backing dictionary, and assigning it moves Level and PdfVersion to the new
         /// dictionary while the developer ID stays with this instance.
         /// </summary>
+        internal PdfCosDictionary ExtensionDictionary
+        {
+            get { return ToggleControl; }
+        }
+
         internal PdfCosDictionary ToggleControl
         {
             get { return activeContainer; }

@@ -6,6 +6,8 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Xml;
 using Mivoza.Pdf.Pcl;
+using XmlNode = Mivoza.Pdf.Core.Xml.XmlNode;
+using XmlDocument = Mivoza.Pdf.Core.Xml.XmlDocument;
 
 namespace Mivoza.Pdf
 {
@@ -149,6 +151,16 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Gets PDF dictionary that stores metadata xml.
         /// </summary>
+        internal PdfCosStream WrappedObject
+        {
+            get { return ReplaceEditor; }
+        }
+
+        internal void InitFromDocumentInformation(PdfDocumentInformation documentInformation)
+        {
+            BuildResource(documentInformation);
+        }
+
         internal PdfCosStream ReplaceEditor
         {
             get { return this.node; }

@@ -878,6 +878,7 @@ namespace Mivoza.Pdf.Forms
 		/// Field represents a text box.
 		/// </summary>
 		TextBox = 0,
+		Text = TextBox,
 		/// <summary>
 		/// Field represents push button.
 		/// </summary>
@@ -928,6 +929,7 @@ namespace Mivoza.Pdf.Forms
 		/// Widget is hidden but printable.
 		/// </summary>
 		HiddenPrintable = 0x0024,
+		HiddenButPrintable = HiddenPrintable,
 	}
 	/// <summary>
 	/// Defines type of field data format.
@@ -1537,7 +1539,18 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Even odd shape fill mode.
 		/// </summary>
-		EvenOdd = 1
+		EvenOdd = 1,
+		Winding = NonZeroWinding
+	}
+	/// <summary>
+	/// Defines how a clipping path is set up.
+	/// </summary>
+	public enum PdfClipMode
+	{
+		/// <summary>
+		/// The clip starts a new path.
+		/// </summary>
+		NewPath = 0
 	}
 	/// <summary>
 	/// Defines visual object flip direction.
@@ -1578,7 +1591,13 @@ namespace Mivoza.Pdf.Graphics
 		/// For horizontal align - align to right.
 		/// For vertical align - align to bottom.
 		/// </summary>
-		Far = 2
+		Far = 2,
+		/// <summary>Same as Near.</summary>
+		Left = Near, Top = Near,
+		/// <summary>Same as Center.</summary>
+		Middle = Center,
+		/// <summary>Same as Far.</summary>
+		Right = Far, Bottom = Far
 	}
 	/// <summary>
 	/// Defines hatch brush style.
@@ -2075,7 +2094,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Line spacing is specified in multiples of single line spacing.
 		/// </summary>
-		Multiple = 2
+		Multiple = 2,
+		/// <summary>
+		/// Line spacing is the extra space added to single line spacing.
+		/// </summary>
+		Leading = 3
 	}
 }
 namespace Mivoza.Pdf.Graphics.Operators
@@ -2345,7 +2368,8 @@ namespace Mivoza.Pdf.Graphics.Text
 		/// <summary>Fill, stroke text and add to clipping path.</summary>
 		FillStrokeAndClipText = 6,
 		/// <summary>Only add text to clipping path.</summary>
-		ClipText = 7
+		ClipText = 7,
+		Fill = FillText
 	}
 }
 namespace Mivoza.Pdf.Pcl

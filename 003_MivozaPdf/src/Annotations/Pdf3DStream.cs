@@ -89,6 +89,11 @@ namespace Mivoza.Pdf.Annotations
             set { activeContainer = value; }
         }
 
+        internal PdfCosDictionary ReplaceEditor
+        {
+            get { return activeContainer; }
+        }
+
         /// <summary>
         /// Gets or sets 3D stream content data.
         /// </summary>

@@ -104,6 +104,11 @@ namespace Mivoza.Pdf.Annotations
             get { return activeContainer; }
         }
 
+        internal PdfCosDictionary UncheckDisk
+        {
+            get { return activeContainer; }
+        }
+
         /// <summary>
         /// Gets or sets the name of this 3D view.
         /// </summary>

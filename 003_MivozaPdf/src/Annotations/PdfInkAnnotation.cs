@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
                                 // is.
                                 if (Page != null)
                                 {
-                                    points[i][j] = new PdfPoint(x, y).TransformPointUsingRotation(Page);
+                                    points[i][j] = PdfPointConverter.PdfPointToPagePoint(new PdfPoint(x, y), Page);
                                 }
                                 else
                                 {
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Annotations
                                 // Points are given in the rotated page view and stored in
                                 // unrotated page space, so the getter's rotation transform returns
                                 // the caller's original coordinates.
-                                PdfPoint point = value[i][j].InverseTransformPointUsingRotation(Page);
+                                PdfPoint point = PdfPointConverter.PagePointToPdfPoint(value[i][j], Page);
 
                                 vertice.Add(new PdfCosNumber(point.X));
                                 vertice.Add(new PdfCosNumber(point.Y));
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("InkColor", "InkColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] c = value.Copy;
+                    double[] c = value.Components;
 
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(c);
                 }
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Annotations
             double yShift = 0;
 
             // Upright annotation.
-            PdfStandardRectangle rect = StandardRectangle;
+            PdfStandardRectangle rect = DeleteActivator;
 
             double width = rect.Width;
             double height = rect.Height;
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Annotations
 
             icon[PdfNames.BBox] = new PdfCosArray(bbox);
 
-            double[] matrixArray = bbox.GetRotationMatrix(rotation);
+            double[] matrixArray = PdfRotationHelper.GetRotationMatrix(bbox, rotation);
             icon[PdfNames.Matrix] = new PdfCosArray(matrixArray);
 
             double borderWidth = InkWidth;

@@ -86,7 +86,7 @@ hasConcens3 = "/Opacity gs\r\n";
 BookmarkContext.InsertServer(stampAppearance.InternalStream, hasConcens3);
 			// BBox starts at the origin and takes only the rectangle's size; for a rect of 100,200
 			// to 250,260 it is [0 0 150 60].
-			double[] rectangleValues = this.DeleteActivator.ToggleControl();
+			double[] rectangleValues = this.DeleteActivator.ToDoubleArray();
 			double[] arrayForBBox = new double[4];
 			arrayForBBox[2] = System.Math.Abs(rectangleValues[2] - rectangleValues[0]);
 			arrayForBBox[3] = System.Math.Abs(rectangleValues[3] - rectangleValues[1]);

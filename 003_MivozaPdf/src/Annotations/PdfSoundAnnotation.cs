@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// Runs last, so the appearance is built from the subtype, name, rectangle, colour and
 			// flags already set above.
-			UpdateAppearance();
+			LoadIcon();
 		}
 
 		internal PdfSoundAnnotation(PdfCosDictionary pdfCosDictionary) : base(pdfCosDictionary)
@@ -92,10 +92,10 @@ namespace Mivoza.Pdf.Annotations
 					// Icon names are checked against the text annotation list, not
 					// PdfSoundAnnotationName; only names that pass redraw the appearance, and
 					// other names are stored escaped with no redraw.
-					if (PdfTextAnnotationName.IsValidIcon(value))
+					if (PdfTextAnnotationName.PublishFunction(value))
 					{
 						m_pdfCosDictionary[PdfNames.Name] = new PdfCosName("/" + value);
-						UpdateAppearance();
+						LoadIcon();
 					}
 					else
 					{
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Annotations
 					m_pdfCosDictionary[PdfNames.C] = null;
 				}
 
-				UpdateAppearance();
+				LoadIcon();
 			}
 		}
 
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Annotations
 				double[] aa = value.Components;
 				m_pdfCosDictionary["/XFPDF:OC"] = new PdfCosArray(aa);
 
-				UpdateAppearance();
+				LoadIcon();
 			}
 		}
 

@@ -46,12 +46,12 @@ namespace Mivoza.Pdf.Content
       propertyListDictionary[PdfNames.Subtype] = PdfNames.BatesN;
 
       // The provider's document-level value is read once and copied into every page's piece info.
-      string docSettings = batesNumberProvider.OrderActivity();
+      string docSettings = batesNumberProvider.ToXml();
 
       for (int i = 0; i < document.Pages.Count; i++)
       {
         // The number is requested by zero-based page index.
-        string currentBatesNumber = batesNumberProvider.ReplaceEditor(i);
+        string currentBatesNumber = batesNumberProvider.FormatNumber(i);
 
         PdfStringAppearanceOptions options = new PdfStringAppearanceOptions(batesNumberAppearance.Font, null, batesNumberAppearance.Brush);
         PdfStringLayoutOptions layout = new PdfStringLayoutOptions();
@@ -118,9 +118,9 @@ namespace Mivoza.Pdf.Content
         // The value returned is the last number found across all of the page's streams.
         batesNumber.HandleEndParsing();
 
-        if (batesNumber.QuoteDeployment.Count > 0)
+        if (batesNumber.BatesNumbers.Count > 0)
         {
-          result = batesNumber.QuoteDeployment[batesNumber.QuoteDeployment.Count - 1];
+          result = batesNumber.BatesNumbers[batesNumber.BatesNumbers.Count - 1];
         }
       }
 
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Content
       {
         StreamDictionary editor = new StreamDictionary();
         editor.Context = activeContainer.ContentStreamContainer;
-        editor.ConnectNode = true;
+        editor.RemoveBatesNumbers = true;
 
         PdfBlockStream block = new PdfBlockStream();
 
@@ -180,13 +180,13 @@ namespace Mivoza.Pdf.Content
               if (block.Position > 0)
               {
                 block.Position = 0;
-                editor.LoadIcon = new PdfBlockStream();
+                editor.OutputStream = new PdfBlockStream();
                 editor.ParseContent(block, true, true);
-                editor.LoadIcon.Position = 0;
+                editor.OutputStream.Position = 0;
 
                 stream = new PdfCosStream();
                 stream[PdfNames.Filter] = PdfNames.FlateDecode;
-                stream.InternalStream = BitmapSerializer.UncheckDisk(editor.LoadIcon);
+                stream.InternalStream = BitmapSerializer.UncheckDisk(editor.OutputStream);
 
                 // Removing at the same index repeatedly deletes the whole run, because later
                 // entries shift down each time.
@@ -203,19 +203,19 @@ namespace Mivoza.Pdf.Content
               }
               else
               {
-                editor.LoadIcon = new PdfBlockStream();
+                editor.OutputStream = new PdfBlockStream();
                 editor.ParseContent(stream.DecodedStream, true, true);
-                editor.LoadIcon.Position = 0;
+                editor.OutputStream.Position = 0;
 
                 // The rewritten content is compressed only when the stream already had a filter;
                 // otherwise it is stored as is.
                 if (stream[PdfNames.Filter] != null)
                 {
-                  stream.InternalStream = BitmapSerializer.UncheckDisk(editor.LoadIcon);
+                  stream.InternalStream = BitmapSerializer.UncheckDisk(editor.OutputStream);
                 }
                 else
                 {
-                  stream.InternalStream = editor.LoadIcon;
+                  stream.InternalStream = editor.OutputStream;
                 }
               }
             }

@@ -345,6 +345,21 @@ namespace Mivoza.Pdf.Core
 			return clone;
 		}
 
+		internal List<byte[]> InternalArray
+		{
+			get { return UnregisterDevice; }
+		}
+
+		internal byte[] GetBytes()
+		{
+			return ClearBuilder();
+		}
+
+		internal byte[] ToArray()
+		{
+			return ClearBuilder();
+		}
+
 		internal byte[] ClearBuilder()
 		{
 			// Copies exactly Length bytes into a new array.

@@ -751,6 +751,55 @@ namespace Mivoza.Pdf.Core
 			}
 		}
 
+		internal PartitionService DocumentCatalog
+		{
+			get { return this.catalog; }
+		}
+
+		/// <summary>
+		/// The document-level entries (such as /DSS) are kept in the catalog.
+		/// </summary>
+		internal PdfCosDictionary PdfDictionaryTrailer
+		{
+			get { return this.catalog; }
+		}
+
+		internal PdfCosDictionaryContainer DocumentInformation
+		{
+			get { return this.infoDictionary; }
+			set { this.infoDictionary = value; }
+		}
+
+		internal ComponentContext PdfXrefTable
+		{
+			get { return this.parser; }
+		}
+
+		internal PdfPage GetPage(int pageNumber, bool initializeAcroForm)
+		{
+			return this.PrintCondition(pageNumber, initializeAcroForm);
+		}
+
+		internal void Save(Stream stream, byte[] fileID, PdfSecurityHandler securityHandler, bool useObjectStreams)
+		{
+			this.ExtractNetwork(stream, fileID, securityHandler, useObjectStreams);
+		}
+
+		internal void SaveNoDefaultFeatures(Stream stream, byte[] fileID, PdfSecurityHandler securityHandler, long objectIdentifier)
+		{
+			this.FindDockingPane(stream, fileID, securityHandler, objectIdentifier);
+		}
+
+		internal PdfDocumentSteamExtension Write(Stream output, PdfSecurityHandler securityHandler, long objectIdentifier)
+		{
+			return (PdfDocumentSteamExtension)this.BuildDatabase(output, securityHandler, objectIdentifier);
+		}
+
+		internal void Write(DriveDesigner stream, byte[] fileID)
+		{
+			this.UpdateDatabase(stream, fileID);
+		}
+
 		internal ComponentContext ReduceStub
 		{
 			get
@@ -1184,7 +1233,7 @@ namespace Mivoza.Pdf.Core
 
 			Random random = new Random();
 			PdfSecurityHandler localHandler = securityHandler ?? new DeviceList();
-			DriveDesigner result = new DriveDesigner(random.Next(), output, localHandler, writePdfHeader);
+			DriveDesigner result = new PdfDocumentSteamExtension(random.Next(), output, localHandler, writePdfHeader);
 
 			PdfCosDictionaryContainer pageTree = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 

@@ -53,6 +53,23 @@ namespace Mivoza.Pdf.Destinations
 			}
 		}
 
+
+		internal PdfCosArray WrappedObject
+		{
+			get { return this.cosArray; }
+		}
+
+		internal PdfCosArray ReplaceEditor
+		{
+			get { return this.cosArray; }
+		}
+
+		internal PdfCosArray cosContainer
+		{
+			get { return this.cosArray; }
+			set { this.cosArray = value; }
+		}
+
 		#endregion
 
 		#region Public properties

@@ -103,6 +103,12 @@ namespace Mivoza.Pdf.Destinations
 		/// PdfCosString is used in event if newer standard is used.
 		/// PdfCosName is used if older standard is used.
 		/// </remarks>
+		internal PdfCosObject UncheckDisk
+		{
+			get { return this.CosName; }
+			set { this.CosName = value; }
+		}
+
 		internal PdfCosObject CosName
 		{
 			get

@@ -106,6 +106,16 @@ namespace Mivoza.Pdf.Destinations
 		/// Gets the cos array.
 		/// </summary>
 		/// <value>The cos array.</value>
+		internal PdfCosArray WrappedObject
+		{
+			get { return CosArray; }
+		}
+
+		internal void SaveLine()
+		{
+			SortByName();
+		}
+
 		internal PdfCosArray CosArray
 		{
 			get

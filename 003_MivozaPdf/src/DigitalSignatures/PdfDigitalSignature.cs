@@ -25,6 +25,8 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		internal TreeNodeProvider CosSignatureDictionary { get { return cosSignatureDict; } }
 
+		internal TreeNodeProvider Core { get { return cosSignatureDict; } }
+
 		internal int CertificationLevel { get { return certificationLevel; } set { certificationLevel = value; } }
 
 		internal long PrintSymbol { get { return cosSignatureDict.PrintSymbol; } }

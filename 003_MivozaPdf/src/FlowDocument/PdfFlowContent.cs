@@ -110,6 +110,16 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// The base defaults to near alignment. Derived content may override it.
         /// </summary>
+        /// <summary>
+        /// Gets the height of the content laid out in the specified width.
+        /// </summary>
+        public abstract double GetContentHeight(double width);
+
+        /// <summary>
+        /// Splits the content into the part that fits in the given size and the rest.
+        /// </summary>
+        internal abstract PdfFlowContent[] ReplaceDeployment(double width, double height);
+
         internal virtual PdfGraphicAlign GenerateGroup()
         {
             return PdfGraphicAlign.Near;

@@ -335,9 +335,9 @@ namespace Mivoza.Pdf.FlowDocument
             // The number block copies the first text block so it keeps the heading's font and
             // colour; the heading must have at least one paragraph whose first block is a text
             // block.
-            PdfFormattedTextBlock numderingBlock = new PdfFormattedTextBlock(headingContent.ParagraphContent.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
+            PdfFormattedTextBlock numderingBlock = new PdfFormattedTextBlock(headingContent.Content.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
             numderingBlock.Text = headingContent.NumberingSeparator + " ";
-            headingContent.ParagraphContent.Paragraphs[0].Blocks.Insert(0, numderingBlock);
+            headingContent.Content.Paragraphs[0].Blocks.Insert(0, numderingBlock);
         }
 
         private void UpdateDocumentOutline(PdfFlowDocumentTOCSettings tocSettings)
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.FlowDocument
                     if (headings[i].Level <= tocSettings.MaxHeadingLevelForContentsPage ||
                         tocSettings.MaxHeadingLevelForContentsPage == 0)
                     {
-                        PdfFormattedTextBlock tocHeadingTextBlock = new PdfFormattedTextBlock(headings[i].ParagraphContent.ToString(), tocSettings.ContentsTextFont);
+                        PdfFormattedTextBlock tocHeadingTextBlock = new PdfFormattedTextBlock(headings[i].Content.ToString(), tocSettings.ContentsTextFont);
                         tocHeadingTextBlock.TextColor = tocSettings.ContentsTextColor;
 
                         // These trial numbers are only for measuring the page count and are
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.FlowDocument
                         PdfGoToAction action = new PdfGoToAction();
                         action.Destination = destinationEntry;
 
-                        PdfFormattedTextBlock tocHeadingTextBlock = new PdfFormattedTextBlock(headings[i].ParagraphContent.ToString(), tocSettings.ContentsTextFont);
+                        PdfFormattedTextBlock tocHeadingTextBlock = new PdfFormattedTextBlock(headings[i].Content.ToString(), tocSettings.ContentsTextFont);
                         tocHeadingTextBlock.TextColor = tocSettings.ContentsTextColor;
                         tocHeadingTextBlock.Action = action;
 
@@ -872,13 +872,13 @@ namespace Mivoza.Pdf.FlowDocument
 
             // Layout is reset so content that was split across pages before starts again from its
             // beginning.
-            flowContent.ResetLayout();
+            flowContent.TestQueue();
 
             do
             {
                 // Result 1 means all remaining content fits, 0 means a part fits and the rest
                 // needs a new page, -1 means nothing fits on this page.
-                availableWidthResult = flowContent.LayoutContent(pageDefaults.Margins.Left, currentY, CurrentPageAvailableWidth, CurrentPageAvailableHeight, contentBounds, ref tempContentHeight);
+                availableWidthResult = flowContent.UpdateToolbar(pageDefaults.Margins.Left, currentY, CurrentPageAvailableWidth, CurrentPageAvailableHeight, contentBounds, ref tempContentHeight);
 
                 if (availableWidthResult == 0 || availableWidthResult == 1)
                 {
@@ -935,7 +935,7 @@ namespace Mivoza.Pdf.FlowDocument
                         beforeContentDraw(this, beforedrawargs);
                     }
 
-                    flowContent.DrawContent(currentPage.Graphics, pageDefaults.Margins.Left, currentY, CurrentPageAvailableWidth, CurrentPageAvailableHeight, contentBounds);
+                    flowContent.HideConfig(currentPage.Graphics, pageDefaults.Margins.Left, currentY, CurrentPageAvailableWidth, CurrentPageAvailableHeight, contentBounds);
 
                     if (afterContentDraw != null)
                     {

@@ -84,12 +84,12 @@ namespace Mivoza.Pdf.FlowDocument
             set { m_autoNumber = value; }
         }
 
-        internal int[] Headings 
+        internal int[] NumberingLevels 
         {
             get { return headings; }
             set { headings = value; }
         }
-        internal string FormattedHeadings 
+        internal string NumberingSeparator 
         {
             // Builds a dotted number from the first Level entries. For example, Level 2 with
             // headings {3,1,…} gives "3.1.". Headings must hold at least Level entries.
@@ -106,17 +106,17 @@ namespace Mivoza.Pdf.FlowDocument
                 return headingString; 
             }
         }
-        internal string HeadingsString 
+        internal string HeadingDestinationName 
         {
             get { return m_formattedHeadingsString; }
             set { m_formattedHeadingsString = value; }
         }
-        internal PdfFlowHeadingContent PreviousHeading 
+        internal PdfFlowHeadingContent ParentHeading 
         {
             get { return m_prevHeading; }
             set { m_prevHeading = value; }
         }
-        internal PdfPage DestinationPage 
+        internal PdfPage CurrentPage 
         {
             get { return m_destPage; }
             set { m_destPage = value; }

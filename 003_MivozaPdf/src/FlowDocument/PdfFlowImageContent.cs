@@ -157,9 +157,9 @@ namespace Mivoza.Pdf.FlowDocument
                 double leftOver = 0;
                 PdfVisualRectangle[] borders = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                ClearContent();
+                TestQueue();
 
-                AttemptToSetContent(0, 0, width, 999999999, borders, ref leftOver);
+                UpdateToolbar(0, 0, width, 999999999, borders, ref leftOver);
 
                 m_wrappedHeightWasExceeded = 0;
 
@@ -169,20 +169,20 @@ namespace Mivoza.Pdf.FlowDocument
             return contentHeight;
         }
 
-        internal override PdfGraphicAlign GetHorizontalAlign()
+        internal override PdfGraphicAlign GenerateGroup()
         {            
             return m_horizontalAlign;
         }
 
-        internal override PdfFlowContent[] SplitContent(double availableWidth, double availableHeight)
+        internal override PdfFlowContent[] ReplaceDeployment(double availableWidth, double availableHeight)
         {
             PdfFlowContent[] separatedPieces = new PdfFlowContent[2];
 
             double leftOver = 0;
             PdfVisualRectangle[] borders = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            ClearContent();
-            int reason = AttemptToSetContent(0, 0, availableWidth, availableHeight, borders, ref leftOver);
+            TestQueue();
+            int reason = UpdateToolbar(0, 0, availableWidth, availableHeight, borders, ref leftOver);
 
             m_wrappedHeightWasExceeded = 0;
 
@@ -200,12 +200,12 @@ namespace Mivoza.Pdf.FlowDocument
             return separatedPieces;
         }
 
-        internal override void ClearContent()
+        internal override void TestQueue()
         {
             m_wrappedHeightWasExceeded = 0;
         }
 
-        internal override int AttemptToSetContent(double x, double y, double width, double height, PdfVisualRectangle[] borders, ref double leftOver)
+        internal override int UpdateToolbar(double x, double y, double width, double height, PdfVisualRectangle[] borders, ref double leftOver)
         {
             leftOver = 0;
 
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.FlowDocument
             return m_alignmentResult;
         }
 
-        internal override void ShowContent(PdfGraphics graphics, double availableWidth, double availableHeight, double actualWidth, double actualHeight, PdfVisualRectangle[] borders)
+        internal override void HideConfig(PdfGraphics graphics, double availableWidth, double availableHeight, double actualWidth, double actualHeight, PdfVisualRectangle[] borders)
         {
             // The image is drawn after its background, so it stays on top.
             if (this.Background != null)

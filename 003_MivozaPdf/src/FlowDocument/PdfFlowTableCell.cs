@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.FlowDocument
         #endregion
 
         #region Properties
-        internal virtual bool HasMergedContentOnPageBreak 
+        internal virtual bool IsFlexible 
         {
             // Returns true until the cell is flagged as merged.
             get { return !m_hadMerge; }
@@ -214,10 +214,30 @@ namespace Mivoza.Pdf.FlowDocument
 
         #region Methods
 
-        internal virtual double PreCalculateHeightByWidth(double width) 
+        internal virtual double SortStream(double width) 
         {
             return cellHeight;
         }
+
+        /// <summary>
+        /// Copies the cell with its content.
+        /// </summary>
+        internal abstract PdfFlowTableCell CloneCell();
+
+        /// <summary>
+        /// Copies the cell formatting without the content.
+        /// </summary>
+        internal abstract PdfFlowTableCell CloneCellStyle();
+
+        /// <summary>
+        /// Splits the cell into the part that fits in the given height and the rest.
+        /// </summary>
+        internal abstract PdfFlowTableCell[] SplitCell(double width, double height);
+
+        /// <summary>
+        /// Draws the cell (background, borders and content) in the given rectangle.
+        /// </summary>
+        internal abstract void RenderCell(PdfGraphics graphics, int colId, double x, double y, double width, double height);
 
         internal virtual void ShowCell(PdfGraphics graphics, int colId, double x, double y, double availableWidth, double availableHeight, double actualWidth, double actualHeight) 
         {
@@ -267,7 +287,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 // Round and square caps already reach past the line end, so the extension is
                 // dropped to avoid overlap.
-                if (borderRight.LineCap != PdfLineCap.Butt)
+                if (borderRight.LineCap != PdfLineCap.Flat)
                 {
                     topOffset = 0;
                     bottomOffset = 0;
@@ -281,7 +301,7 @@ namespace Mivoza.Pdf.FlowDocument
                 double topOffset = topLeftOffset;
                 double bottomOffset = rightBottomOffset;
 
-                if (borderLeft.LineCap != PdfLineCap.Butt)
+                if (borderLeft.LineCap != PdfLineCap.Flat)
                 {
                     topOffset = 0;
                     bottomOffset = 0;
@@ -294,7 +314,7 @@ namespace Mivoza.Pdf.FlowDocument
         internal int GetColIdFromParent() 
         {
             // Requires both the parent row and its table to be set. No null check is made here.
-            return m_parentRow.Table.GetIndexOf(this);
+            return m_parentRow.Table.GetActualCellCountInRow(this);
         }
 
         internal PdfPen GetBorderTop()
@@ -307,7 +327,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 pen = m_borders.Top;
             }
-            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Top == null && !m_borders.HasBorderTop))
+            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Top == null && !m_borders.PrintCondition))
             {
                 if (m_parentRow != null && m_parentRow.Table != null)
                 {
@@ -326,7 +346,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 pen = m_borders.Right;
             }
-            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Right == null && !m_borders.HasBorderRight)) 
+            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Right == null && !m_borders.BuildResource)) 
             {
                 if (m_parentRow != null && m_parentRow.Table != null)
                 {
@@ -345,7 +365,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 pen = m_borders.Bottom;
             }
-            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Bottom == null && !m_borders.HasBorderBottom)) 
+            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Bottom == null && !m_borders.CleanSymbol)) 
             {
                 if (m_parentRow != null && m_parentRow.Table != null)
                 {
@@ -364,7 +384,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 pen = m_borders.Left;
             }
-            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Left == null && !m_borders.HasBorderLeft)) 
+            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Left == null && !m_borders.DisableBitmap)) 
             {
                 if (m_parentRow != null && m_parentRow.Table != null)
                 {

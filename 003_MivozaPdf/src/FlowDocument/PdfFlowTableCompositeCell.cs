@@ -38,13 +38,13 @@ namespace Mivoza.Pdf.FlowDocument
 			if (source.Borders != null)
 			{
 				this.Borders = new PdfFlowContentBorders(source.Borders);
-				this.CheckActivity = source.CheckActivity;
+				this.CheckHasBorders = source.CheckHasBorders;
 			}
 
 			this.HorizontalAlign = source.HorizontalAlign;
-			this.CheckView = false;
+			this.CheckHasHAlign = false;
 			this.VerticalAlign = source.VerticalAlign;
-			this.ClearPartition = false;
+			this.CheckHasVAlign = false;
 			this.ColSpan = source.ColSpan;
 			this.RowSpan = source.RowSpan;
 
@@ -70,16 +70,16 @@ namespace Mivoza.Pdf.FlowDocument
 		#endregion
 		#region methods
 
-		internal override PdfFlowTableCell RegisterConfig()
+		internal override PdfFlowTableCell CloneCell()
 		{
 			return new PdfFlowTableCompositeCell(this);
 		}
 
-		internal override PdfFlowTableCell ListAction()
+		internal override PdfFlowTableCell CloneCellStyle()
 		{
             // Produces a copy with the same formatting but no content, used as a base for split
             // parts.
-            var result = RegisterConfig() as PdfFlowTableCompositeCell;
+            var result = CloneCell() as PdfFlowTableCompositeCell;
 			result.contentCollection.Clear();
 
 			return result;
@@ -93,18 +93,18 @@ namespace Mivoza.Pdf.FlowDocument
 				widthForCellHeight = activeContainer;
 				cellHeight = 0.0;
 
-				PdfPen borderTop = this.GenerateGroup();
+				PdfPen borderTop = this.GetBorderTop();
 				// Only half of each border pen width is counted, since a stroke is centred on the
 				// cell edge. For example, a 2-point top border adds 1 point.
 				double borderTopCorrection = borderTop != null ? borderTop.Width / 2.0 : 0.0;
 
-				PdfPen borderLeft = this.TestQueue();
+				PdfPen borderLeft = this.GetBorderRight();
 				double borderLeftCorrection = borderLeft != null ? borderLeft.Width / 2.0 : 0.0;
 
-				PdfPen borderBottom = this.UpdateToolbar();
+				PdfPen borderBottom = this.GetBorderBottom();
 				double borderBottomCorrection = borderBottom != null ? borderBottom.Width / 2.0 : 0.0;
 
-				PdfPen borderRight = this.HideConfig();
+				PdfPen borderRight = this.GetBorderLeft();
 				double borderRightCorrection = borderRight != null ? borderRight.Width / 2.0 : 0.0;
 
 				cellHeight = this.InnerMargins.Top + this.InnerMargins.Bottom + borderTopCorrection + borderBottomCorrection;
@@ -122,21 +122,21 @@ namespace Mivoza.Pdf.FlowDocument
 			return cellHeight;
 		}
 
-		internal override PdfFlowTableCell[] OrderCommand(double activeContainer, double node)
+		internal override PdfFlowTableCell[] SplitCell(double activeContainer, double node)
 		{
 			PdfFlowTableCompositeCell part1 = null;
 			PdfFlowTableCompositeCell part2 = this;
 
-			PdfPen borderTop = this.GenerateGroup();
+			PdfPen borderTop = this.GetBorderTop();
 			double borderTopCorrection = borderTop != null ? borderTop.Width / 2.0 : 0.0;
 
-			PdfPen borderBottom = this.UpdateToolbar();
+			PdfPen borderBottom = this.GetBorderBottom();
 			double borderBottomCorrection = borderBottom != null ? borderBottom.Width / 2.0 : 0.0;
 
-			PdfPen borderRight = this.HideConfig();
+			PdfPen borderRight = this.GetBorderLeft();
 			double borderRightCorrection = borderRight != null ? borderRight.Width / 2.0 : 0.0;
 
-			PdfPen borderLeft = this.TestQueue();
+			PdfPen borderLeft = this.GetBorderRight();
 			double borderLeftCorrection = borderLeft != null ? borderLeft.Width / 2.0 : 0.0;
 
 			double offsetX = activeContainer - this.InnerMargins.Left - this.InnerMargins.Right - borderRightCorrection - borderLeftCorrection;
@@ -167,8 +167,8 @@ namespace Mivoza.Pdf.FlowDocument
 			// page and the whole cell moves on unchanged.
 			if (offsetY < 0.0)
 			{
-				part1 = (PdfFlowTableCompositeCell)ListAction();
-				part1.IncreaseMenuItem = true; //empty
+				part1 = (PdfFlowTableCompositeCell)CloneCellStyle();
+				part1.HadMerge = true; //empty
 				part2 = this; //return same cell as it remainder
 			}
 			else if (fitContentIndex < this.contentCollection.Count)
@@ -179,18 +179,18 @@ namespace Mivoza.Pdf.FlowDocument
 				// next page, as in the case above.
 				if (splittedCell[0] == null && fitContentIndex == 0)
 				{
-					part1 = (PdfFlowTableCompositeCell)ListAction();
-					part1.IncreaseMenuItem = true; //empty
+					part1 = (PdfFlowTableCompositeCell)CloneCellStyle();
+					part1.HadMerge = true; //empty
 					part2 = this;
 				}
 				else
 				{
-					part1 = (PdfFlowTableCompositeCell)ListAction();
+					part1 = (PdfFlowTableCompositeCell)CloneCellStyle();
 					// Touching edges at the page break lose their margin, so no gap appears at the
 					// split.
 					part1.InnerMargins.Bottom = 0.0;
 
-					part2 = (PdfFlowTableCompositeCell)ListAction();
+					part2 = (PdfFlowTableCompositeCell)CloneCellStyle();
 					part2.InnerMargins.Top = 0.0;
 
 					for (int i = 0; i < fitContentIndex; i++)
@@ -218,36 +218,36 @@ namespace Mivoza.Pdf.FlowDocument
 			{
 				// When all content fits, the first part is a full copy and the remainder is an
 				// empty cell.
-				part1 = (PdfFlowTableCompositeCell)RegisterConfig();
+				part1 = (PdfFlowTableCompositeCell)CloneCell();
 				part1.InnerMargins.Bottom = 0.0;
 
-				part2 = (PdfFlowTableCompositeCell)ListAction();
+				part2 = (PdfFlowTableCompositeCell)CloneCellStyle();
 			}
 
 			return new PdfFlowTableCell[]{ part1, part2 };
 		}
 
-		internal override void ShowVector(PdfGraphics activeContainer, int node, double pathID, double previousAddress, double previousReason, double lockInstance)
+		internal override void RenderCell(PdfGraphics activeContainer, int node, double pathID, double previousAddress, double previousReason, double lockInstance)
 		{
-			this.ListGroup(activeContainer, node, pathID, previousAddress, previousReason, lockInstance);
+			this.DrawBackground(activeContainer, node, pathID, previousAddress, previousReason, lockInstance);
 
 
-			PdfPen borderTop = this.GenerateGroup();
+			PdfPen borderTop = this.GetBorderTop();
 			double borderTopCorrection = borderTop != null ? borderTop.Width / 2.0 : 0.0;
 
-			PdfPen borderLeft = this.TestQueue();
+			PdfPen borderLeft = this.GetBorderRight();
 			double borderLeftCorrection = borderLeft != null ? borderLeft.Width / 2.0 : 0.0;
 
-			PdfPen borderBottom = this.UpdateToolbar();
+			PdfPen borderBottom = this.GetBorderBottom();
 			double bottomVorrection = borderBottom != null ? borderBottom.Width / 2.0 : 0.0;
 
-			PdfPen borderRight = this.HideConfig();
+			PdfPen borderRight = this.GetBorderLeft();
 			double borderRightCorrection = borderRight != null ? borderRight.Width / 2.0 : 0.0;
 
 			double offsetX = previousReason - this.InnerMargins.Left - this.InnerMargins.Right - borderRightCorrection - borderLeftCorrection;
 			double offsetY = lockInstance - this.InnerMargins.Top - this.InnerMargins.Bottom - borderTopCorrection - bottomVorrection;
 
-			this.ReduceDisk(activeContainer, borderTop, borderLeft, borderBottom, borderRight, pathID, previousAddress, previousReason, lockInstance);
+			this.DrawBorder(activeContainer, borderTop, borderLeft, borderBottom, borderRight, pathID, previousAddress, previousReason, lockInstance);
 
 			double cellX = pathID + this.InnerMargins.Left + borderRightCorrection;
 			double cellY = previousAddress + this.InnerMargins.Top + borderTopCorrection;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.FlowDocument
 				this.contentCollection[i].TestQueue();
 				this.contentCollection[i].UpdateToolbar(cellX, cellY, offsetX, offsetY, rectangles, ref pageOffset);
 
-				if (this.contentCollection[i].GenerateGroup() == PdfFlowElementAlign.Far)
+				if (this.contentCollection[i].GenerateGroup() == PdfGraphicAlign.Far)
 				{
 					switch (this.HorizontalAlign)
 					{

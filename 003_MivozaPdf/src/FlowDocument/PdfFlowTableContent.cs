@@ -225,9 +225,9 @@ namespace Mivoza.Pdf.FlowDocument
                 newStringCell.Content = stringCell.Content;
                 newStringCell.Font = stringCell.Font;
                 newStringCell.HorizontalAlign = stringCell.HorizontalAlign;
-                newStringCell.KeepTogether = stringCell.KeepTogether;
+                newStringCell.CheckHasHAlign = stringCell.CheckHasHAlign;
                 newStringCell.VerticalAlign = stringCell.VerticalAlign;
-                newStringCell.OnCanSplit = stringCell.OnCanSplit;
+                newStringCell.CheckHasVAlign = stringCell.CheckHasVAlign;
                 newStringCell.InnerMargins = new PdfFlowContentMargins(stringCell.InnerMargins);
                 newStringCell.Multiline = stringCell.Multiline;
 
@@ -304,8 +304,8 @@ namespace Mivoza.Pdf.FlowDocument
                 double textIndent = 0;
                 PdfVisualRectangle[] actualBounds = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                CacheCellSpans();
-                UpdateCacheSize(0, 0, width, 999999999, actualBounds, ref textIndent);
+                TestQueue();
+                UpdateToolbar(0, 0, width, 999999999, actualBounds, ref textIndent);
 
                 contentHeight = actualBounds[2].Height;
             }
@@ -319,16 +319,16 @@ namespace Mivoza.Pdf.FlowDocument
         /// it returns two new tables. The first keeps rows 0 through m_cachedRowCount and has no
         /// bottom margins. The second keeps the rest and has no top margins.
         /// </summary>
-        internal override PdfFlowContent[] Fill(double width, double height)
+        internal override PdfFlowContent[] ReplaceDeployment(double width, double height)
         {
             PdfFlowContent[] returnValue = new PdfFlowContent[2];
 
             double textIndent = 0;
             PdfVisualRectangle[] actualBounds = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            CacheCellSpans();
+            TestQueue();
 
-            int drawResult = UpdateCacheSize(0, 0, width, height, actualBounds, ref textIndent);
+            int drawResult = UpdateToolbar(0, 0, width, height, actualBounds, ref textIndent);
 
             if (-1 == drawResult)
             {
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 for (int r = 0; r <= m_cachedRowCount; r++)
                 {
-                    firstPartTable.Rows.Add(m_tableRows[r].CreateCopy());
+                    firstPartTable.Rows.Add(m_tableRows[r].CloneRow());
                 }
 
 
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 for (int r = m_cachedRowCount + 1; r < m_tableRows.Count; r++)
                 {
-                    remainingPartTable.Rows.Add(m_tableRows[r].CreateCopy());
+                    remainingPartTable.Rows.Add(m_tableRows[r].CloneRow());
                 }
 
                 returnValue[0] = firstPartTable;
@@ -397,14 +397,14 @@ namespace Mivoza.Pdf.FlowDocument
         /// This resets the pass state and rebuilds the working row list from Rows. Splitting then
         /// changes only the working list, never Rows.
         /// </summary>
-        internal override void CacheCellSpans()
+        internal override void TestQueue()
         {
             // The header copies the table's background and border before it is laid out.
             if (m_headerTable != null && m_headerTable.Rows.Count > 0)
             {
                 m_headerTable.Background = Background;
                 m_headerTable.Border = m_border;
-                m_headerTable.CacheCellSpans();
+                m_headerTable.TestQueue();
             }
 
             m_cachedDrawTime = 0;
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// later pass, and 1 when every row fits. The m_cachedColIndex field is reused here as the
         /// index of the first row for this pass.
         /// </summary>
-        internal override int UpdateCacheSize(double actualBoundLeft, double actualBoundTop, double actualBoundWidth, double actualBoundHeight, PdfVisualRectangle[] actualBounds, ref double actualTextIndent)
+        internal override int UpdateToolbar(double actualBoundLeft, double actualBoundTop, double actualBoundWidth, double actualBoundHeight, PdfVisualRectangle[] actualBounds, ref double actualTextIndent)
         {
             double headerTableHeight = 0;
             // This holds the height left for body rows. It starts as the full available height and
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.FlowDocument
             double tempActualBoundTop = actualBoundHeight;
             if (m_headerTable != null && m_headerTable.Rows.Count > 0)
             {
-                m_headerTable.CacheCellSpans();
+                m_headerTable.TestQueue();
 
                 m_headerTable.OuterMargins = new PdfFlowContentMargins(OuterMargins);
                 m_headerTable.OuterMargins.Bottom = 0;
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.FlowDocument
                     m_headerTable.InnerMargins.Top = 0;
                 }
 
-                m_headerTable.UpdateCacheSize(actualBoundLeft, actualBoundTop, actualBoundWidth, actualBoundHeight, actualBounds, ref actualTextIndent);
+                m_headerTable.UpdateToolbar(actualBoundLeft, actualBoundTop, actualBoundWidth, actualBoundHeight, actualBounds, ref actualTextIndent);
 
                 tempActualBoundTop -= actualBounds[2].Height;
                 headerTableHeight = actualBounds[2].Height;
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.FlowDocument
                     // returning -1 lets the caller retry in a fresh area.
                     if (rowIndex == startRowIndex)
                     {
-                        if (!m_tableRows[rowIndex].LoadPane ||
+                        if (!m_tableRows[rowIndex].IsRowFlexible ||
                             !m_tableRows[rowIndex].EnableRowSplit)
                         {
                             if (m_cachedDrawTime > 0 || m_cachedRowIndex > 2)
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// The background fills the inner-margin bounds. The header is drawn first, and then only
         /// the rows placed in the last pass.
         /// </summary>
-        internal override void Draw(PdfGraphics graphics, double boundLeft, double boundTop, double boundWidth, double boundHeight, PdfVisualRectangle[] actualBounds)
+        internal override void HideConfig(PdfGraphics graphics, double boundLeft, double boundTop, double boundWidth, double boundHeight, PdfVisualRectangle[] actualBounds)
         {
             if (Background != null)
             {
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.FlowDocument
             double headerTableHeight = 0;
             if (m_headerTable != null && m_headerTable.Rows.Count > 0)
             {
-                m_headerTable.Draw(graphics, boundLeft, boundTop, boundWidth, boundHeight, actualBounds);
+                m_headerTable.HideConfig(graphics, boundLeft, boundTop, boundWidth, boundHeight, actualBounds);
                 
                 headerTableHeight = m_headerTable.ReduceAspect(boundWidth);
 
@@ -676,7 +676,7 @@ namespace Mivoza.Pdf.FlowDocument
                             appliedHeight = span.spanHeight;
                         }
 
-                        cell.Draw(graphics, colIndex, x, y, appliedWidth, appliedHeight);
+                        cell.RenderCell(graphics, colIndex, x, y, appliedWidth, appliedHeight);
                     }
                     // The position advances even for empty or covered slots, so later columns stay
                     // aligned.
@@ -1060,10 +1060,10 @@ namespace Mivoza.Pdf.FlowDocument
 
                     // The span's content is divided at the height of the rows that remain on this
                     // page. If nothing fits, a copy keeps the anchor occupied on this page.
-                    PdfFlowTableCell[] cellDivisions = oldSpan.cell.Divide(oldSpan.spanWidth, updatedSpanHeight);
+                    PdfFlowTableCell[] cellDivisions = oldSpan.cell.SplitCell(oldSpan.spanWidth, updatedSpanHeight);
                     if (cellDivisions[0] == null)
                     {
-                        cellDivisions[0] = oldSpan.cell.CreateCopy();
+                        cellDivisions[0] = oldSpan.cell.CloneCellStyle();
                     }
 
                     CellSpan firstSpan = new CellSpan();
@@ -1145,7 +1145,7 @@ namespace Mivoza.Pdf.FlowDocument
                     }
                     else
                     {
-                        PdfFlowTableRow firstRow = m_tableRows[oldSpan.actualRow].CreateCopy();
+                        PdfFlowTableRow firstRow = m_tableRows[oldSpan.actualRow].CloneRow();
                         int oldCellIndexInRow = m_tableRows[oldSpan.actualRow].Cells.IndexOf(oldSpan.cell);
                         m_tableRows[oldSpan.actualRow] = firstRow;
                         firstRow.Cells[oldCellIndexInRow] = firstSpan.cell;
@@ -1277,7 +1277,7 @@ namespace Mivoza.Pdf.FlowDocument
                     if (row.Cells[colCount] != null &&
                         span == null)
                     {
-                        cellDivisions = row.Cells[colCount].Divide(cellWidth, height);
+                        cellDivisions = row.Cells[colCount].SplitCell(cellWidth, height);
                     }
                     else
                     {
@@ -1300,11 +1300,11 @@ namespace Mivoza.Pdf.FlowDocument
                     }
 
                     // The split parts are used only when at least one first part reports
-                    // AddBorders as false. Otherwise the first result is null, and the caller
+                    // HadMerge as false. Otherwise the first result is null, and the caller
                     // treats the row as not divided.
                     if (cellDivisions[0] != null)
                     {
-                        allCellsBordersEmpty = allCellsBordersEmpty || !cellDivisions[0].AddBorders;
+                        allCellsBordersEmpty = allCellsBordersEmpty || !cellDivisions[0].HadMerge;
                     }
 
                     if (span != null)

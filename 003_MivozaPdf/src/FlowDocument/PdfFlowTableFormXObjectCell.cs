@@ -59,14 +59,14 @@ namespace Mivoza.Pdf.FlowDocument
 			if (source.Borders != null)
 			{
 				Borders = new PdfFlowContentBorders(source.Borders);
-				BordersOpacity = source.BordersOpacity;
+				CheckHasBorders = source.CheckHasBorders;
 			}
 
 			HorizontalAlign = source.HorizontalAlign;
 			// Copies are never marked as repeated, whatever the source holds.
-			IsRepeated = false;
+			CheckHasHAlign = false;
 			VerticalAlign = source.VerticalAlign;
-			TransparentRepeat = false;
+			CheckHasVAlign = false;
 
 			m_contentSize = new PdfSize();
 
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// The result is cached per canvas width in widthForCellHeight. Height is content height
 		/// plus top and bottom margins plus half of each horizontal border width.
 		/// </summary>
-		internal override double CalculateCellHeight(double canvasWidth)
+		internal override double SortStream(double canvasWidth)
 		{
 			if (widthForCellHeight != canvasWidth)
 			{
@@ -219,16 +219,16 @@ namespace Mivoza.Pdf.FlowDocument
 
 				cellHeight = 0;
 
-				PdfPen borderLeftPen = GetBorderLeftPen();
+				PdfPen borderLeftPen = GetBorderLeft();
 				double borderLeftHalfWidth = borderLeftPen != null ? borderLeftPen.Width / 2 : 0;
 
-				PdfPen borderTopPen = GetBorderTopPen();
+				PdfPen borderTopPen = GetBorderTop();
 				double borderTopHalfWidth = borderTopPen != null ? borderTopPen.Width / 2 : 0;
 
-				PdfPen borderRightPen = GetBorderRightPen();
+				PdfPen borderRightPen = GetBorderRight();
 				double borderRightHalfWidth = borderRightPen != null ? borderRightPen.Width / 2 : 0;
 
-				PdfPen borderBottomPen = GetBorderBottomPen();
+				PdfPen borderBottomPen = GetBorderBottom();
 				double borderBottomHalfWidth = borderBottomPen != null ? borderBottomPen.Width / 2 : 0;
 
 				// Must run before the height sum, because that sum reads m_contentSize.
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.FlowDocument
 			PdfFlowTableFormXObjectCell firstCell = null;
 			PdfFlowTableFormXObjectCell secondCell = this;
 
-			double height = CalculateCellHeight(canvasWidth);
+			double height = SortStream(canvasWidth);
 
 			// The comparison is strict, so a height exactly equal to availableHeight moves the
 			// content into the second part.
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.FlowDocument
 				secondCell.ColSpan = this.ColSpan;
 				secondCell.RowSpan = this.RowSpan;
 				// The empty continuation does not reserve space for its top border.
-				secondCell.IgnoreTopBorderWidth = true;
+				secondCell.HadMerge = true;
 			}
 			else
 			{ 
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.FlowDocument
 				firstCell.InnerMargins.Bottom = 0;
 				firstCell.ColSpan = this.ColSpan;
 				firstCell.RowSpan = this.RowSpan;
-				firstCell.IgnoreTopBorderWidth = true;
+				firstCell.HadMerge = true;
 
 				secondCell = new PdfFlowTableFormXObjectCell(this);
 				secondCell.InnerMargins.Top = 0;
@@ -294,21 +294,21 @@ namespace Mivoza.Pdf.FlowDocument
 		{
 			// Decoration and borders are drawn first so the content lands on top. They are drawn
 			// even when there is no content.
-			DrawCellDecoration(graphics, visualRow, x, y, canvasWidth, canvasHeight);
+			DrawBackground(graphics, visualRow, x, y, canvasWidth, canvasHeight);
 
-			PdfPen borderLeftPen = GetBorderLeftPen();
+			PdfPen borderLeftPen = GetBorderLeft();
 			double borderLeftHalfWidth = borderLeftPen != null ? borderLeftPen.Width / 2 : 0;
 
-			PdfPen borderTopPen = GetBorderTopPen();
+			PdfPen borderTopPen = GetBorderTop();
 			double borderTopHalfWidth = borderTopPen != null ? borderTopPen.Width / 2 : 0;
 
-			PdfPen borderRightPen = GetBorderRightPen();
+			PdfPen borderRightPen = GetBorderRight();
 			double borderRightHalfWidth = borderRightPen != null ? borderRightPen.Width / 2 : 0;
 
-			PdfPen borderBottomPen = GetBorderBottomPen();
+			PdfPen borderBottomPen = GetBorderBottom();
 			double borderBottomHalfWidth = borderBottomPen != null ? borderBottomPen.Width / 2 : 0;
 
-			DrawCellBorders(graphics, borderTopPen, borderRightPen, borderBottomPen, borderLeftPen, x, y, canvasWidth, canvasHeight);
+			DrawBorder(graphics, borderTopPen, borderRightPen, borderBottomPen, borderLeftPen, x, y, canvasWidth, canvasHeight);
 
 			if (m_content == null)
 			{
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.FlowDocument
 			double cX = x + InnerMargins.Left + borderLeftHalfWidth;
 			double cY = y + InnerMargins.Top + borderTopHalfWidth;
 
-			PdfGraphicAlign alignH = GetAlignH(visualRow);
+			PdfGraphicAlign alignH = GetCellHorizontalAlign(visualRow);
 
 			switch (alignH)
 			{
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.FlowDocument
 					break;
 			}
 
-			PdfGraphicAlign alignV = GetAlignV(visualRow);
+			PdfGraphicAlign alignV = GetCellVerticalAlign(visualRow);
 
 			switch (alignV)
 			{

@@ -63,14 +63,14 @@ namespace Mivoza.Pdf.FlowDocument
 			if (source.Borders != null)
 			{
 				Borders = new PdfFlowContentBorders(source.Borders);
-				BordersOpacity = source.BordersOpacity;
+				CheckHasBorders = source.CheckHasBorders;
 			}
 
 			HorizontalAlign = source.HorizontalAlign;
 			// Copies are never marked as repeated, whatever the source holds.
-			IsRepeated = false;
+			CheckHasHAlign = false;
 			VerticalAlign = source.VerticalAlign;
-			TransparentRepeat = false;
+			CheckHasVAlign = false;
 
 			// The computed drawn size is carried over, unlike the requested sizes alone.
 			m_contentSize = new PdfSize(source.m_contentSize.Width, source.m_contentSize.Height);
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Cached per canvas width. Height is image height plus top and bottom margins plus half of
 		/// each horizontal border.
 		/// </summary>
-		internal override double CalculateCellHeight(double canvasWidth)
+		internal override double SortStream(double canvasWidth)
 		{
 			if (widthForCellHeight != canvasWidth)
 			{
@@ -222,16 +222,16 @@ namespace Mivoza.Pdf.FlowDocument
 
 				cellHeight = 0;
 
-				PdfPen borderLeftPen = GetBorderLeftPen();
+				PdfPen borderLeftPen = GetBorderLeft();
 				double borderLeftHalfWidth = borderLeftPen != null ? borderLeftPen.Width / 2 : 0;
 
-				PdfPen borderTopPen = GetBorderTopPen();
+				PdfPen borderTopPen = GetBorderTop();
 				double borderTopHalfWidth = borderTopPen != null ? borderTopPen.Width / 2 : 0;
 
-				PdfPen borderRightPen = GetBorderRightPen();
+				PdfPen borderRightPen = GetBorderRight();
 				double borderRightHalfWidth = borderRightPen != null ? borderRightPen.Width / 2 : 0;
 
-				PdfPen borderBottomPen = GetBorderBottomPen();
+				PdfPen borderBottomPen = GetBorderBottom();
 				double borderBottomHalfWidth = borderBottomPen != null ? borderBottomPen.Width / 2 : 0;
 
 				// Must precede the height sum, which reads m_contentSize.
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.FlowDocument
 			PdfFlowTableImageCell firstCell = null;
 			PdfFlowTableImageCell secondCell = this;
 
-			double height = CalculateCellHeight(canvasWidth);
+			double height = SortStream(canvasWidth);
 
 			// Strict comparison: when the height equals the available space, the image moves to
 			// the second part.
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.FlowDocument
 				secondCell.InnerMargins.Top = 0;
 				secondCell.ColSpan = this.ColSpan;
 				secondCell.RowSpan = this.RowSpan;
-				secondCell.IgnoreTopBorderWidth = true;
+				secondCell.HadMerge = true;
 			}
 			else
 			{ 
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.FlowDocument
 				firstCell.InnerMargins.Bottom = 0;
 				firstCell.ColSpan = this.ColSpan;
 				firstCell.RowSpan = this.RowSpan;
-				firstCell.IgnoreTopBorderWidth = true;
+				firstCell.HadMerge = true;
 
 				secondCell = new PdfFlowTableImageCell(this);
 				secondCell.InnerMargins.Top = 0;
@@ -296,21 +296,21 @@ namespace Mivoza.Pdf.FlowDocument
 		{
 			// The background and borders are drawn before the image and are drawn even without
 			// one.
-			DrawCellDecoration(graphics, visualRow, x, y, canvasWidth, canvasHeight);
+			DrawBackground(graphics, visualRow, x, y, canvasWidth, canvasHeight);
 
-			PdfPen borderLeftPen = GetBorderLeftPen();
+			PdfPen borderLeftPen = GetBorderLeft();
 			double borderLeftHalfWidth = borderLeftPen != null ? borderLeftPen.Width / 2 : 0;
 
-			PdfPen borderTopPen = GetBorderTopPen();
+			PdfPen borderTopPen = GetBorderTop();
 			double borderTopHalfWidth = borderTopPen != null ? borderTopPen.Width / 2 : 0;
 
-			PdfPen borderRightPen = GetBorderRightPen();
+			PdfPen borderRightPen = GetBorderRight();
 			double borderRightHalfWidth = borderRightPen != null ? borderRightPen.Width / 2 : 0;
 
-			PdfPen borderBottomPen = GetBorderBottomPen();
+			PdfPen borderBottomPen = GetBorderBottom();
 			double borderBottomHalfWidth = borderBottomPen != null ? borderBottomPen.Width / 2 : 0;
 
-			DrawCellBorders(graphics, borderTopPen, borderRightPen, borderBottomPen, borderLeftPen, x, y, canvasWidth, canvasHeight);
+			DrawBorder(graphics, borderTopPen, borderRightPen, borderBottomPen, borderLeftPen, x, y, canvasWidth, canvasHeight);
 
 			if (m_content == null)
 			{
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.FlowDocument
 			double cX = x + InnerMargins.Left + borderLeftHalfWidth;
 			double cY = y + InnerMargins.Top + borderTopHalfWidth;
 
-			PdfGraphicAlign alignH = GetAlignH(visualRow);
+			PdfGraphicAlign alignH = GetCellHorizontalAlign(visualRow);
 
 			switch (alignH)
 			{
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.FlowDocument
 					break;
 			}
 
-			PdfGraphicAlign alignV = GetAlignV(visualRow);
+			PdfGraphicAlign alignV = GetCellVerticalAlign(visualRow);
 
 			switch (alignV)
 			{

@@ -70,16 +70,16 @@ namespace Mivoza.Pdf.FlowDocument
             if (source.Borders != null)
             {
                 this.Borders = new PdfFlowContentBorders(source.Borders);
-                // CheckActivity is carried over only when the source has borders; otherwise the
+                // CheckHasBorders is carried over only when the source has borders; otherwise the
                 // new cell keeps its own default.
-                this.CheckActivity = source.CheckActivity;
+                this.CheckHasBorders = source.CheckHasBorders;
             }
             this.HorizontalAlign = source.HorizontalAlign;
-            // The copy always starts with CheckView and ClearPartition false, whatever the source
+            // The copy always starts with CheckHasHAlign and CheckHasVAlign false, whatever the source
             // had.
-            this.CheckView = false;
+            this.CheckHasHAlign = false;
             this.VerticalAlign = source.VerticalAlign;
-            this.ClearPartition = false;
+            this.CheckHasVAlign = false;
             this.ColSpan = source.ColSpan;
             this.RowSpan = source.RowSpan;
         }
@@ -146,14 +146,14 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Copies this cell with all its settings; used as the prototype for split and blank cells.
         /// </summary>
-        internal override PdfFlowTableCell RegisterConfig() { return new PdfFlowTableStringCell(this); }
+        internal override PdfFlowTableCell CloneCell() { return new PdfFlowTableStringCell(this); }
 
         /// <summary>
         /// Gives a cell with the same styling and span but empty text.
         /// </summary>
-        internal override PdfFlowTableCell ListAction()
+        internal override PdfFlowTableCell CloneCellStyle()
         {
-            var newCell = this.RegisterConfig() as PdfFlowTableStringCell;
+            var newCell = this.CloneCell() as PdfFlowTableStringCell;
             newCell.content = "";
             return newCell;
         }
@@ -171,18 +171,18 @@ namespace Mivoza.Pdf.FlowDocument
                 // width is not returned.
                 this.cellHeight = 0;
 
-                var borderPath = this.GenerateGroup();
+                var borderPath = this.GetBorderTop();
                 // Border lines are stroked on their centre line, so only half of each border width
                 // lies inside the cell. For example, a 2-point top border adds 1 point.
                 var borderPathDelta = borderPath != null ? borderPath.Width / 2 : 0;
 
-                var leftBorderPath = this.TestQueue();
+                var leftBorderPath = this.GetBorderRight();
                 var leftBorderPathDelta = leftBorderPath != null ? leftBorderPath.Width / 2 : 0;
 
-                var bottomBorderPath = this.UpdateToolbar();
+                var bottomBorderPath = this.GetBorderBottom();
                 var bottomBorderPathDelta = bottomBorderPath != null ? bottomBorderPath.Width / 2 : 0;
 
-                var rightBorderPath = this.HideConfig();
+                var rightBorderPath = this.GetBorderLeft();
                 var rightBorderPathDelta = rightBorderPath != null ? rightBorderPath.Width / 2 : 0;
 
                 if (!string.IsNullOrEmpty(this.content) && this.font != null)
@@ -219,20 +219,20 @@ namespace Mivoza.Pdf.FlowDocument
         /// Splits the cell at a page break into two parts: what fits in the remaining height and
         /// what carries on. Both parts keep the column and row span.
         /// </summary>
-        internal override PdfFlowTableCell[] OrderCommand(double activeContainer, double node)
+        internal override PdfFlowTableCell[] SplitCell(double activeContainer, double node)
         {
             PdfFlowTableStringCell item1 = null;
             PdfFlowTableStringCell item2 = this;
 
             if (this.multiline)
             {
-                var borderPath = this.GenerateGroup();
+                var borderPath = this.GetBorderTop();
                 var borderPathDelta = borderPath != null ? borderPath.Width / 2 : 0;
 
-                var bottomBorderPath = this.HideConfig();
+                var bottomBorderPath = this.GetBorderLeft();
                 var bottomBorderPathDelta = bottomBorderPath != null ? bottomBorderPath.Width / 2 : 0;
 
-                var rightBorderPath = this.TestQueue();
+                var rightBorderPath = this.GetBorderRight();
                 var rightBorderPathDelta = rightBorderPath != null ? rightBorderPath.Width / 2 : 0;
 
                 // Gets the leading part of the text that fits in the box left on the page. The
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.FlowDocument
                     item1.InnerMargins.Bottom = 0;
                     item1.ColSpan = this.ColSpan;
                     item1.RowSpan = this.RowSpan;
-                    item1.IncreaseMenuItem = true;
+                    item1.HadMerge = true;
 
                     item2 = new PdfFlowTableStringCell(this);                    
                     item2.InnerMargins.Top = 0;
@@ -295,8 +295,8 @@ namespace Mivoza.Pdf.FlowDocument
                     item2.InnerMargins.Top = 0;
                     item2.ColSpan = this.ColSpan;
                     item2.RowSpan = this.RowSpan;
-                    // IncreaseMenuItem marks the empty piece made by the split.
-                    item2.IncreaseMenuItem = true;
+                    // HadMerge marks the empty piece made by the split.
+                    item2.HadMerge = true;
                 }
                 else
                 {
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.FlowDocument
                     item1.InnerMargins.Bottom = 0; 
                     item1.ColSpan = this.ColSpan;
                     item1.RowSpan = this.RowSpan;
-                    item1.IncreaseMenuItem = true;
+                    item1.HadMerge = true;
 
                     item2 = new PdfFlowTableStringCell(this);                
                     item2.InnerMargins.Top = 0;
@@ -321,23 +321,23 @@ namespace Mivoza.Pdf.FlowDocument
         /// Draws the background and borders first, then the text inside the margins and half-border
         /// insets, aligned as the cell and row ask.
         /// </summary>
-        internal override void ShowVector(PdfGraphics activeContainer, int node, double pathID, double previousAddress, double previousReason, double lockInstance)
+        internal override void RenderCell(PdfGraphics activeContainer, int node, double pathID, double previousAddress, double previousReason, double lockInstance)
         {
-            this.ListGroup(activeContainer, node, pathID, previousAddress, previousReason, lockInstance);
+            this.DrawBackground(activeContainer, node, pathID, previousAddress, previousReason, lockInstance);
 
-            var borderPath = this.GenerateGroup();
+            var borderPath = this.GetBorderTop();
             var borderPathDelta = borderPath != null ? borderPath.Width / 2 : 0;
 
-            var leftBorderPath = this.TestQueue();
+            var leftBorderPath = this.GetBorderRight();
             var leftBorderPathDelta = leftBorderPath != null ? leftBorderPath.Width / 2 : 0;
 
-            var bottomBorderPath = this.UpdateToolbar();
+            var bottomBorderPath = this.GetBorderBottom();
             var bottomBorderPathDelta = bottomBorderPath != null ? bottomBorderPath.Width / 2 : 0;
 
-            var rightBorderPath = this.HideConfig();
+            var rightBorderPath = this.GetBorderLeft();
             var rightBorderPathDelta = rightBorderPath != null ? rightBorderPath.Width / 2 : 0;
 
-            this.ReduceDisk(activeContainer, borderPath, leftBorderPath, bottomBorderPath, rightBorderPath, pathID, previousAddress, previousReason, lockInstance);
+            this.DrawBorder(activeContainer, borderPath, leftBorderPath, bottomBorderPath, rightBorderPath, pathID, previousAddress, previousReason, lockInstance);
 
             if (this.content != null && this.font != null && this.color != null)
             {
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.FlowDocument
                 layoutOptions.X = pathID + this.InnerMargins.Left + rightBorderPathDelta;
                 layoutOptions.Y = previousAddress + this.InnerMargins.Top + borderPathDelta;
 
-                switch (this.ReduceAspect(node))
+                switch (this.GetCellHorizontalAlign(node))
                 {
                     case PdfGraphicAlign.Near:
                         layoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.FlowDocument
                         break;
                 }
 
-                switch (this.UncheckWindow(node))
+                switch (this.GetCellVerticalAlign(node))
                 {
                     case PdfGraphicAlign.Near:
                         layoutOptions.VerticalAlign = PdfStringVerticalAlign.Top;

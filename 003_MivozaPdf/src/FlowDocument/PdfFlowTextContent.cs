@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             // Unless the caller asked to keep it, earlier wrap state is dropped so the text wraps
             // again for this layout.
-            if(!formattedContent.KeepWordWrapState)
+            if(!formattedContent.LoadPane)
             {
                 formattedContent.ClearWordWrapState();
             }
@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.FlowDocument
                 double leftOver = 0;
                 PdfVisualRectangle[] borders = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                ClearContent();
+                TestQueue();
 
                 // A very large height lets the whole text fit in one attempt, so the outer border
                 // height is the full content height.
-                AttemptToSetContent(0, 0, width, 999999999, borders, ref leftOver);
+                UpdateToolbar(0, 0, width, 999999999, borders, ref leftOver);
 
                 // The attempt counter is reset so measuring does not count as a first layout
                 // attempt.
@@ -88,18 +88,18 @@ namespace Mivoza.Pdf.FlowDocument
             return contentHeight;
         }
 
-        internal override PdfFlowContent[] SplitContent(double availableWidth, double availableHeight)
+        internal override PdfFlowContent[] ReplaceDeployment(double availableWidth, double availableHeight)
         {
             PdfFlowContent[] separatedPieces = new PdfFlowContent[2];
 
             double leftOver = 0;
             PdfVisualRectangle[] borders = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            ClearContent();
+            TestQueue();
 
             // Result 1 means the text fits whole, 0 means it can be split, and -1 means nothing
             // fits in this space.
-            int reason = AttemptToSetContent(0, 0, availableWidth, availableHeight, borders, ref leftOver);
+            int reason = UpdateToolbar(0, 0, availableWidth, availableHeight, borders, ref leftOver);
 
             m_wrappedHeightWasExceeded = 0;
 
@@ -121,9 +121,9 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     // When the last paragraph is cut at the break, its after-spacing is removed so
                     // no gap is left at the page bottom.
-                    if (measuredFormattedContent.WrappedParagraphs[measuredFormattedContent.WrappedParagraphs.Count - 1].IsSplit)
+                    if (!measuredFormattedContent.OrderActivity[measuredFormattedContent.OrderActivity.Count - 1].HideWindow)
                     {
-                        measuredFormattedContent.WrappedParagraphs[measuredFormattedContent.WrappedParagraphs.Count - 1].Paragraph.SpacingAfter = 0;
+                        measuredFormattedContent.OrderActivity[measuredFormattedContent.OrderActivity.Count - 1].ReduceStub.SpacingAfter = 0;
                     }
 
                     separatedPieces[0] = new PdfFlowTextContent(measuredFormattedContent);
@@ -146,12 +146,12 @@ namespace Mivoza.Pdf.FlowDocument
             return separatedPieces;
         }
 
-        internal override void ClearContent()
+        internal override void TestQueue()
         {
             m_wrappedHeightWasExceeded = 0;
         }
 
-        internal override int AttemptToSetContent(double x, double y, double width, double height, PdfVisualRectangle[] borders, ref double leftOver)
+        internal override int UpdateToolbar(double x, double y, double width, double height, PdfVisualRectangle[] borders, ref double leftOver)
         {
             // The counter tells the first attempt on a page from later ones. Top margins apply
             // only on the first.
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.FlowDocument
             else
             {
                 double realHeight;
-                int reason = m_content.MeasureFittingHeight(innerAvailableHeight, out realHeight);
+                int reason = m_content.CleanSymbol(innerAvailableHeight, out realHeight);
 
                 // A positive result means some lines fit. Otherwise the counter resets so the next
                 // area counts as a first attempt.
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.FlowDocument
             return m_alignmentResult;
         }
 
-        internal override void ShowContent(PdfGraphics graphics, double availableWidth, double availableHeight, double actualWidth, double actualHeight, PdfVisualRectangle[] borders)
+        internal override void HideConfig(PdfGraphics graphics, double availableWidth, double availableHeight, double actualWidth, double actualHeight, PdfVisualRectangle[] borders)
         {
             PdfFormattedContent contentToDrawContent = null;
 

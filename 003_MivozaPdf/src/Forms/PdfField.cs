@@ -49,6 +49,34 @@ namespace Mivoza.Pdf.Forms
 		#endregion
 		#region INTERNAL PROPERTIES
 
+		internal PdfCosDictionary Core
+		{
+			get { return UnregisterDevice; }
+			set { UnregisterDevice = value; }
+		}
+
+		internal int Configuration
+		{
+			get { return HideQueue; }
+			set { HideQueue = value; }
+		}
+
+		internal PdfCosDictionary MergeResource
+		{
+			get { return ClearBuilder; }
+			set { ClearBuilder = value; }
+		}
+
+		internal void AttachWidgets()
+		{
+			ToggleEmulator();
+		}
+
+		internal void InitializeExtension(string name)
+		{
+			AllocateXmlFile(name);
+		}
+
 		internal PdfCosDictionary UnregisterDevice
 		{
 			get { return activeContainer; }

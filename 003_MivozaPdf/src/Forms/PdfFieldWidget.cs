@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			annotationType = PdfAnnotationType.Widget;
 			// Focus and blur actions are read from /AA after the base load.
-			OnLoaded();
+			PrintSymbol();
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				_focusAction = value;
 				// Null removes the focus entry from the additional actions.
-				this.SetAdditionalActions("/Fo", _focusAction);
+				this.ToggleDockingPane("/Fo", _focusAction);
 			}
 		}
 
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
 			set
 			{
 				_blurAction = value;
-				this.SetAdditionalActions("/Bl", _blurAction);
+				this.ToggleDockingPane("/Bl", _blurAction);
 			}
 		}
 
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Forms
 						}
 					}
 				}
-				this.RefreshAppearance();
+				this.LoadIcon();
 			}
 		}
 
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Forms
 						pdfCosDictionary[PdfNames.S] = PdfNames.S;
 					}
 					pdfCosDictionary[PdfNames.W] = new PdfCosNumber(value);
-					RefreshAppearance();
+					LoadIcon();
 				}
 			}
 		}
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Forms
 						}
 					}
 				}
-				this.RefreshAppearance();
+				this.LoadIcon();
 			}
 		}
 
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				PdfColor pdfColor = null;
-				var defaultAppearance = PdfFieldUtils.GetDefaultAppearance(this.AnnotationDictionary);
+				var defaultAppearance = ConfigEventArgs.ToggleControl(this.AnnotationDictionary);
 				if (defaultAppearance != "")
 				{
 					// Tokens are scanned from the end, so the last colour operator in the string
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				// The colour is stored only inside the DA string, together with the current font.
 				UpdateDefaultAppearance(_font, value);
-				RefreshAppearance();
+				LoadIcon();
 			}
 		}
 
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Forms
 								this.AnnotationDictionary[PdfNames.MK] = pdfCosDictionary;
 							}
 							pdfCosDictionary[PdfNames.R] = new PdfCosNumber(value);
-							RefreshAppearance();
+							LoadIcon();
 						}
 					}
 						break;
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Forms
 				// The current text colour is read back from DA so that rewriting the font keeps
 				// it.
 				UpdateDefaultAppearance(_font, TextColor);
-				RefreshAppearance();
+				LoadIcon();
 			}
 		}
 
@@ -603,12 +603,12 @@ namespace Mivoza.Pdf.Forms
 			page = null;
 		}
 
-		internal override void OnLoading()
+		internal override void QuoteDeployment()
 		{
-			base.OnLoading();
+			base.QuoteDeployment();
 			var defaultAppearance = "";
 			double defaultAppearanceSize = 0;
-			var defaultAppearanceValue = PdfFieldUtils.GetDefaultAppearance(this.AnnotationDictionary);
+			var defaultAppearanceValue = ConfigEventArgs.ToggleControl(this.AnnotationDictionary);
 			if (defaultAppearanceValue != "")
 			{
 				// Tokens are split on spaces only. The loop runs to index 0, so when several Tf
@@ -632,7 +632,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// The font is looked up by its resource name in the default resources. If it is
 				// not found there, _font stays unset.
-				var fontDictionary = PdfFieldUtils.GetFontDictionary(this.AnnotationDictionary, defaultAppearance);
+				var fontDictionary = ConfigEventArgs.InsertServer(this.AnnotationDictionary, defaultAppearance);
 				if (fontDictionary != null)
 				{
 					_font = PdfFont.FromCosDictionary(fontDictionary);
@@ -644,9 +644,9 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void OnLoaded()
+		internal override void PrintSymbol()
 		{
-			base.OnLoaded();
+			base.PrintSymbol();
 			var pdfCosDictionary = this.AnnotationDictionary[PdfNames.AA] as PdfCosDictionary;
 			if (pdfCosDictionary != null)
 			{
@@ -688,6 +688,23 @@ namespace Mivoza.Pdf.Forms
 			return daString + colorCmd;
 		}
 
+		internal string SortFile(PdfFont font, PdfColor textColor)
+		{
+			return GetDefaultAppearance(font, textColor);
+		}
+
+		internal PdfCosDictionary InternalObject => AttachOutline;
+
+		internal void FindProject(PdfAnnotationAppearance appearance)
+		{
+			UpdateAppearance(appearance);
+		}
+
+		internal double[] GenerateActivator(PdfAnnotationAppearance appearance, bool usePadding)
+		{
+			return UpdateAppearance(appearance, usePadding);
+		}
+
 		internal void UpdateDefaultAppearance(PdfFont font, PdfColor textColor)
 		{
 			var defaultAppearance = GetDefaultAppearance(font, textColor);
@@ -719,15 +736,15 @@ namespace Mivoza.Pdf.Forms
 				var height = appearance.Height;
 				// The background fills the whole appearance box from (0,0) to (width, height),
 				// with no inset for the border.
-				PdfContentStreamWriter.MoveTo(appearance.Graphics.ContentStream.InternalStream, 0, 0);
-				PdfContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, width, 0);
-				PdfContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, width, height);
-				PdfContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, 0, height);
-				PdfContentStreamWriter.ClosePath(appearance.Graphics.ContentStream.InternalStream);
-				PdfContentStreamWriter.SetFillColorSpace(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace.ResourceName);
+				ConditionService.SelectEditor(appearance.Graphics.LoadPane.InternalStream, 0, 0);
+				ConditionService.GenerateGroup(appearance.Graphics.LoadPane.InternalStream, width, 0);
+				ConditionService.GenerateGroup(appearance.Graphics.LoadPane.InternalStream, width, height);
+				ConditionService.GenerateGroup(appearance.Graphics.LoadPane.InternalStream, 0, height);
+				ConditionService.ReduceDisk(appearance.Graphics.LoadPane.InternalStream);
+				ConditionService.FindDockingPane(appearance.Graphics.LoadPane.InternalStream, c.ColorSpace.ResourceName);
 				var n = c.CopyComponents(doubleBuffer, 0);
-				PdfContentStreamWriter.SetFillColor(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, n);
-				PdfContentStreamWriter.FillPath(appearance.Graphics.ContentStream.InternalStream);
+				ConditionService.ListAction(appearance.Graphics.LoadPane.InternalStream, c.ColorSpace, doubleBuffer, 0, n);
+				ConditionService.ShowVector(appearance.Graphics.LoadPane.InternalStream);
 			}
 		}
 
@@ -745,16 +762,16 @@ namespace Mivoza.Pdf.Forms
 				var appearanceHeight = appearance.Height;
 				// The path is inset by half the line width so the stroke stays inside the box. For
 				// width 2 on a 100x20 box, it runs from (1,1) to (99,19).
-				PdfContentStreamWriter.MoveTo(appearance.Graphics.ContentStream.InternalStream, width / 2, width / 2);
-				PdfContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, appearanceWidth - (width / 2), width / 2);
-				PdfContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, appearanceWidth - (width / 2), appearanceHeight - (width / 2));
-				PdfContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, width / 2, appearanceHeight - (width / 2));
-				PdfContentStreamWriter.ClosePath(appearance.Graphics.ContentStream.InternalStream);
-				PdfContentStreamWriter.SetStrokeColorSpace(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace.ResourceName);
+				ConditionService.SelectEditor(appearance.Graphics.LoadPane.InternalStream, width / 2, width / 2);
+				ConditionService.GenerateGroup(appearance.Graphics.LoadPane.InternalStream, appearanceWidth - (width / 2), width / 2);
+				ConditionService.GenerateGroup(appearance.Graphics.LoadPane.InternalStream, appearanceWidth - (width / 2), appearanceHeight - (width / 2));
+				ConditionService.GenerateGroup(appearance.Graphics.LoadPane.InternalStream, width / 2, appearanceHeight - (width / 2));
+				ConditionService.ReduceDisk(appearance.Graphics.LoadPane.InternalStream);
+				ConditionService.UpdateDatabase(appearance.Graphics.LoadPane.InternalStream, c.ColorSpace.ResourceName);
 				var n = c.CopyComponents(doubleBuffer, 0);
-				PdfContentStreamWriter.SetStrokeColor(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, n);
-				PdfContentStreamWriter.SetLineWidth(appearance.Graphics.ContentStream.InternalStream, width);
-				PdfContentStreamWriter.StrokePath(appearance.Graphics.ContentStream.InternalStream);
+				ConditionService.SelectForm(appearance.Graphics.LoadPane.InternalStream, c.ColorSpace, doubleBuffer, 0, n);
+				ConditionService.ReduceStub(appearance.Graphics.LoadPane.InternalStream, width);
+				ConditionService.OrderCommand(appearance.Graphics.LoadPane.InternalStream);
 				bbLeftInset = width;
 				bbTopInset = bbLeftInset;
 				bbRightInset = bbLeftInset;

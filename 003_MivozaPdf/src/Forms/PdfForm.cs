@@ -67,6 +67,16 @@ namespace Mivoza.Pdf.Forms
 			get { return form; }
 		}
 		
+		internal PdfCosDictionary WrappedObject
+		{
+			get { return form; }
+		}
+
+		internal void EstablishConnection()
+		{
+			TogglePlugin();
+		}
+
 		internal PdfFixedDocument BuildResource
 		{
 			get { return document; }

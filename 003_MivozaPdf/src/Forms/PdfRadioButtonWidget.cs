@@ -10,18 +10,18 @@ namespace Mivoza.Pdf.Forms
     {
         public PdfRadioButtonWidget()
         {
-            Core[PdfNames.Type] = PdfNames.Annot;
-            Core[PdfNames.Subtype] = PdfNames.Widget;
-            Core[PdfNames.H] = PdfNames.I;
+            InternalObject[PdfNames.Type] = PdfNames.Annot;
+            InternalObject[PdfNames.Subtype] = PdfNames.Widget;
+            InternalObject[PdfNames.H] = PdfNames.I;
 
             // A new button starts in the Off appearance state, so it is unselected until a state
             // is chosen.
-            Core[PdfNames.AS] = PdfNames.Off;
+            InternalObject[PdfNames.AS] = PdfNames.Off;
 
             // Placeholder 1x1 rectangle; the appearances created below use the same 1x1 size.
-            Core[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            InternalObject[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             // Flag value 4 is the Print bit, so the widget is printed with the page.
-            Core[PdfNames.F] = new PdfCosNumber(4);
+            InternalObject[PdfNames.F] = new PdfCosNumber(4);
 
             PdfCosDictionary normalDictionary = new PdfCosDictionary();
             // Reserves the Yes on-state entry in the normal appearance dictionary; it holds null
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = normalDictionary;
 
-            Core[PdfNames.AP] = appearanceDictionary;
+            InternalObject[PdfNames.AP] = appearanceDictionary;
 
             Font = new PdfStandardFont(PdfStandardFontFace.ZapfDingbats, 1);
             TextColor = new PdfRgbColor(0, 0, 0);
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Fills the whole appearance box; with no background color nothing is drawn.
         /// </summary>
-        internal override void DrawBackground(PdfAnnotationAppearance appearanceContent)
+        internal override void UpdateAppearance(PdfAnnotationAppearance appearanceContent)
         {
             PdfColor backgroundColor = BackgroundColor;
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Forms
         /// Returns the border insets as left, top, right, bottom. With no color and zero width
         /// every inset is 0.
         /// </summary>
-        internal override double[] DrawBorder(PdfAnnotationAppearance appearanceContent, bool isChecked)
+        internal override double[] UpdateAppearance(PdfAnnotationAppearance appearanceContent, bool isChecked)
         {
             PdfColor borderColor = BorderColor;
             double borderWidth = BorderWidth;

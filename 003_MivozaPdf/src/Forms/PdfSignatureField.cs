@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Forms
             Core[PdfNames.BS] = borderDictionary;
 
             // Field and widget share one dictionary, so the widget is loaded from Core itself.
-            MergeResource = PdfFormFieldLoaderHelper.LoadWidget(Core);
+            MergeResource = ConfigEventArgs.LoadPane(Core);
             AttachWidgets();
         }
 
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Forms
             // When false, no widget is loaded from Core here, and AttachWidgets runs without one.
             if (createWidget)
             {
-                MergeResource = PdfFormFieldLoaderHelper.LoadWidget(Core);
+                MergeResource = ConfigEventArgs.LoadPane(Core);
             }
 
             PdfCosDictionary signature = Core[PdfNames.V] as PdfCosDictionary;
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            signatureWidget.GenerateIcon();
+            signatureWidget.LoadIcon();
         }
     }
 }

@@ -35,14 +35,14 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Does nothing while the field has no signature.
         /// </summary>
-        internal override void GenerateIcon()
+        internal override void LoadIcon()
         {
             if (SignatureField.Signature == null)
             {
                 return;
             }
 
-            PdfStandardRectangle viewPort = VisibleRectangle;
+            PdfStandardRectangle viewPort = DeleteActivator;
             int rotation = Rotation;
 
             double width = viewPort.Width;
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance = new PdfAnnotationAppearance(width, heigth);
 
             // The matrix undoes the widget rotation inside the appearance stream.
-            PdfCosArray matrix = WriteMatrix();
+            PdfCosArray matrix = SaveTemplate();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
             PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);

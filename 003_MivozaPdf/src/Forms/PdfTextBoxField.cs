@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Forms
             Scroll = true;
             ReadOnly = false;
 
-            MergeResource = PdfFormFieldLoaderHelper.LoadWidget(Core);
+            MergeResource = ConfigEventArgs.LoadPane(Core);
             AttachWidgets();
 
             // Default appearance: 10-point black Helvetica.
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // Loaded fields take their name from stateID only when a widget is created.
                 name = stateID;
-                MergeResource = PdfFormFieldLoaderHelper.LoadWidget(Core);
+                MergeResource = ConfigEventArgs.LoadPane(Core);
             }
 
             AttachWidgets();
@@ -325,59 +325,59 @@ namespace Mivoza.Pdf.Forms
 
                 for (int i = 0; i < Widgets.Count; i++)
                 {
-                    Widgets[i].GenerateIcon();
+                    Widgets[i].LoadIcon();
                 }
             }
         }
 
-        internal override void ApplyFormFieldProperties(PdfFormFillingProperties properties)
+        internal override void TogglePlugin(PluginStream properties)
         {
             // ReadOnly is lifted so the value can be written, then restored to what it was.
             bool readOnly = ReadOnly;
             ReadOnly = false;
-            Value = properties.Value;
-            Text = properties.Value;
+            Value = properties.CleanSymbol;
+            Text = properties.CleanSymbol;
             ReadOnly = readOnly;
 
-            base.ApplyFormFieldProperties(properties);
+            base.TogglePlugin(properties);
 
-            // long.MaxValue means "not supplied". ClearFlags takes priority and returns before
-            // SetFlags and FieldFlags are looked at.
-            if (properties.ClearFlags != long.MaxValue)
+            // long.MaxValue means "not supplied". DisableBitmap takes priority and returns before
+            // TogglePlugin and HideWindow are looked at.
+            if (properties.DisableBitmap != long.MaxValue)
             {
-                Multiline = ((properties.ClearFlags & 4096) == 4096);
-                Password = ((properties.ClearFlags & 8192) == 8192);
-                SpellCheck = !((properties.ClearFlags & 4194304) == 4194304);
-                Scroll = !((properties.ClearFlags & 8388608) == 8388608);
-                Comb = ((properties.ClearFlags & 16777216) == 16777216);
+                Multiline = ((properties.DisableBitmap & 4096) == 4096);
+                Password = ((properties.DisableBitmap & 8192) == 8192);
+                SpellCheck = !((properties.DisableBitmap & 4194304) == 4194304);
+                Scroll = !((properties.DisableBitmap & 8388608) == 8388608);
+                Comb = ((properties.DisableBitmap & 16777216) == 16777216);
                 return;
             }
-            if (properties.SetFlags != long.MaxValue)
+            if (properties.TogglePlugin != long.MaxValue)
             {
-                Multiline = ((properties.SetFlags & 4096) == 4096);
-                Password = ((properties.SetFlags & 8192) == 8192);
-                SpellCheck = !((properties.SetFlags & 4194304) == 4194304);
-                Scroll = !((properties.SetFlags & 8388608) == 8388608);
-                Comb = ((properties.SetFlags & 16777216) == 16777216);
+                Multiline = ((properties.TogglePlugin & 4096) == 4096);
+                Password = ((properties.TogglePlugin & 8192) == 8192);
+                SpellCheck = !((properties.TogglePlugin & 4194304) == 4194304);
+                Scroll = !((properties.TogglePlugin & 8388608) == 8388608);
+                Comb = ((properties.TogglePlugin & 16777216) == 16777216);
             }
-            if (properties.FieldFlags != long.MaxValue)
+            if (properties.HideWindow != long.MaxValue)
             {
-                Multiline = !((properties.ClearFlags & 4096) == 4096);
-                Password = !((properties.ClearFlags & 8192) == 8192);
-                SpellCheck = ((properties.ClearFlags & 4194304) == 4194304);
-                Scroll = ((properties.ClearFlags & 8388608) == 8388608);
-                Comb = !((properties.ClearFlags & 16777216) == 16777216);
+                Multiline = !((properties.DisableBitmap & 4096) == 4096);
+                Password = !((properties.DisableBitmap & 8192) == 8192);
+                SpellCheck = ((properties.DisableBitmap & 4194304) == 4194304);
+                Scroll = ((properties.DisableBitmap & 8388608) == 8388608);
+                Comb = !((properties.DisableBitmap & 16777216) == 16777216);
             }
         }
 
-        internal override void LoadValue(IFormDataProvider dataXmlFile)
+        internal override void HideWindow(ConfigDesigner dataXmlFile)
         {
             // ReadOnly is lifted while the value is loaded, then restored.
             bool readOnly = ReadOnly;
             ReadOnly = false;
 
-            Value = dataXmlFile.Value;
-            Text = dataXmlFile.Value;
+            Value = dataXmlFile.OrderActivity;
+            Text = dataXmlFile.OrderActivity;
 
             ReadOnly = readOnly;
         }

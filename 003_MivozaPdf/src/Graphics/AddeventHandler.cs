@@ -4,13 +4,10 @@ namespace Mivoza.Pdf.Graphics
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
-    using Mivoza.Pdf.Graphics.Fonts;
     using System.Globalization;
     using Mivoza.Pdf.Core;
     using Mivoza.Pdf.Core.Encodings;
     using Mivoza.Pdf.Core.Cos;
-    using Mivoza.Pdf.Core.Filters;
-    using Mivoza.Pdf.Core.Fonts;
     using System.IO;
     using Mivoza.Pdf.Pcl;
 
@@ -33,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         protected bool enableTextCopy;
         /// <summary>
-        /// Starts true only for fonts built from a stream; once cleared through IncreaseMenuItem it
+        /// Starts true only for fonts built from a stream; once cleared through CanSubset it
         /// cannot be set again.
         /// </summary>
         private bool optionsCount;
@@ -141,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal bool IncreaseMenuItem
+        internal bool CanSubset
         {
             get
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Pcl;
+using BarcodeSymbol = Mivoza.Pdf.Pcl.QueueConverter;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -356,7 +357,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                textWidth = this.font.GetTextWidth(text);
+                textWidth = this.font.BuildDatabase(text);
                 textHeight = this.font.Size;
             }
 
@@ -385,12 +386,12 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            // Relative to Left; RenderSymbol adds Left itself.
+            // Relative to Left; ShowBuilder adds Left itself.
             double offsetX = this.QuietZones.Left * this.xDimension;
             
             for (int i = 0; i < symbols.Length; i++)
             {
-                double singleSymbolWidth = this.RenderSymbol(symbols[i], offsetX, posY, heightBars, this.xDimension);
+                double singleSymbolWidth = this.ShowBuilder(symbols[i], offsetX, posY, heightBars, this.xDimension);
                 // The gap is also added after the last symbol, but that only moves offsetX and
                 // does not change the drawn width.
                 offsetX += singleSymbolWidth + this.intercharacterGapSize * this.xDimension;
@@ -412,7 +413,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="height">Height of the symbol.</param>
         /// <param name="xDimension">X-dimension of the symbol.</param>
         /// <returns>Width required to draw symbol.</returns>
-        internal override double RenderSymbol(char symbol, double offsetX, double offsetY, double height, double xDimension)
+        internal override double ShowBuilder(char symbol, double offsetX, double offsetY, double height, double xDimension)
         {
             // The indexer throws for a symbol missing from the dictionary, so every symbol passed
             // in must have been registered in Initialize.
@@ -451,7 +452,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         /// <param name="symbol">Symbol to calculate width for.</param>
         /// <returns>Width of the symbol with xDimension = 1</returns>
-        internal virtual double GetSymbolWidth(char symbol)
+        internal virtual double QuoteAssistant(char symbol)
         {
             BarcodeSymbol symbolSetting = this.categoryAvailable[symbol];
 
@@ -478,7 +479,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < symbols.Length; i++)
             {
-                width += this.GetSymbolWidth(symbols[i]);
+                width += this.QuoteAssistant(symbols[i]);
 
                 // The gap is only between symbols, never after the last one.
                 if (i != symbols.Length - 1)

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
 				_function = value;
 				// Stores the function's own dictionary, so later changes to that function object
 				// show in this shading.
-				DictionaryContainer[PdfNames.Function] = _function.DictionaryContainer;
+				DictionaryContainer[PdfNames.Function] = _function.ReplaceEditor;
 			}
 		}
 
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Coords] as PdfCosArray;
 				if (cosArray != null)
 				{
-					double[] points = cosArray.ToArrayOfDouble();
+					double[] points = cosArray.LoadIcon();
 					// Coords is read as x0 y0 x1 y1; the start point is the first pair.
 					result = new PdfPoint(points[0], points[1]);
 				}
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Coords] as PdfCosArray;
 				if (cosArray != null)
 				{
-					double[] points = cosArray.ToArrayOfDouble();
+					double[] points = cosArray.LoadIcon();
 					// The end point is the second pair, at indexes 2 and 3 of Coords.
 					result = new PdfPoint(points[2], points[3]);
 				}
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Domain] as PdfCosArray;
 				if (cosArray != null)
-					result = cosArray.ToArrayOfDouble();
+					result = cosArray.LoadIcon();
 
 				return result;
 			}
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// Colours map to the C0 value of an exponential function; other function kinds
 				// have no start colour slot.
-				exponentialFunction.C0 = _startColor.ColorComponets;
+				exponentialFunction.C0 = _startColor.HideQueue;
 			}
 		}
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 
 				// The end colour maps to the function's C1 value.
-				exponentialFunction.C1 = _endColor.ColorComponets;
+				exponentialFunction.C1 = _endColor.HideQueue;
 			}
 		}
 
@@ -317,8 +317,8 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// Colours are rebuilt only when both a colour space and an exponential
 					// function were loaded; otherwise they stay null.
-					_startColor = ColorSpace.CreateColorFromColorElements(exponentialFunction.C0);
-					_endColor = ColorSpace.CreateColorFromColorElements(exponentialFunction.C1);
+					_startColor = ColorSpace.CreateColor(exponentialFunction.C0);
+					_endColor = ColorSpace.CreateColor(exponentialFunction.C1);
 				}
 			}
 		}

@@ -80,6 +80,24 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets or sets PDF graphics interface.
         /// </summary>
+        internal NodeAttribute target => this.activeContainer;
+
+        internal NodeAttribute resources => this.activeContainer;
+
+        internal double Left => this.left;
+
+        internal double Top => this.node;
+
+        internal double top => this.node;
+
+        internal double quietZoneWidth => this.quietZones.Left;
+
+        internal double rightQuietZoneWidth => this.quietZones.Right;
+
+        internal double lineExtensionTop => this.quietZones.Top;
+
+        internal double lineExtensionDown => this.quietZones.Bottom;
+
         internal PdfGraphics DisconnectRegistry
         {
             get

@@ -1,8 +1,5 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Main;
-using Mivoza.Pdf.Main.Serializing;
-using Mivoza.Pdf.Main.Cmaps;
 using System;
 using System.ComponentModel;
 
@@ -139,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
             get { return 1; }
         }
 
-        internal override PdfColorSpaceType HideWindow
+        internal override PdfColorSpaceType EffectiveType
         {
             get { return PdfColorSpaceType.Gray; }
         }
@@ -180,10 +177,10 @@ namespace Mivoza.Pdf.Graphics
         }        
 
         /// <summary>
-        /// Same path as ConvertToRgb, but it ends in one gray value, which matches HideWindow
+        /// Same path as ConvertToRgb, but it ends in one gray value, which matches EffectiveType
         /// reporting Gray.
         /// </summary>
-        internal override void UnregisterDevice(double[] source, int sourceIndex, double[] destination, int destIndex)
+        internal override void GetColorComponents(double[] source, int sourceIndex, double[] destination, int destIndex)
         {
             double[] whitePoint = WhitePoint;
             double a = whitePoint[0] * source[sourceIndex];
@@ -205,7 +202,7 @@ namespace Mivoza.Pdf.Graphics
             destination[destIndex] = 0.210 * tmp[0] + 0.720 * tmp[1] + 0.070 * tmp[2];
         }
 
-        internal override PdfColor ClearBuilder(double[] comps)
+        internal override PdfColor CreateColor(double[] comps)
         {
             PdfCalGrayColor color = new PdfCalGrayColor(this);
             color.Gray = comps[0];

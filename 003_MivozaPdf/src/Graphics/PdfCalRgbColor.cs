@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
         /// Writes red, green and blue to three slots from destinationPosition and returns 3, the
         /// number of slots used.
         /// </summary>
-        internal override int EnableClient(double[] destinationArray, int destinationPosition)
+        internal override int ToCosArray(double[] destinationArray, int destinationPosition)
         {            
             destinationArray[destinationPosition] = _red;
             destinationArray[destinationPosition + 1] = _green;

@@ -1,8 +1,5 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Main;
-using Mivoza.Pdf.Main.Serializing;
-using Mivoza.Pdf.Main.Cmaps;
 using System;
 using System.ComponentModel;
 
@@ -198,7 +195,7 @@ namespace Mivoza.Pdf.Graphics
             get { return 3; }
         }
 
-        internal override PdfColorSpaceType HideWindow
+        internal override PdfColorSpaceType EffectiveType
         {
             get { return PdfColorSpaceType.Rgb; }
         }
@@ -264,10 +261,10 @@ namespace Mivoza.Pdf.Graphics
         }        
 
         /// <summary>
-        /// Fills three destination slots with sRGB values in 0..1, which matches HideWindow
+        /// Fills three destination slots with sRGB values in 0..1, which matches EffectiveType
         /// reporting Rgb.
         /// </summary>
-        internal override void UnregisterDevice(double[] source, int sourceIndex, double[] destination, int destIndex)
+        internal override void GetColorComponents(double[] source, int sourceIndex, double[] destination, int destIndex)
         {                           
             double[] gamma = Gamma;
             
@@ -311,7 +308,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColor ClearBuilder(double[] comps)
+        internal override PdfColor CreateColor(double[] comps)
         {
             PdfCalRgbColor color = new PdfCalRgbColor(this);
             // These setters throw for components outside 0..1.

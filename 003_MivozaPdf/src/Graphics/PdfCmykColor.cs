@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Writes C, M, Y and K to four slots and returns 4.
         /// </summary>
-        internal override int EnableClient(double[] destinationArray, int destinationPosition)
+        internal override int ToCosArray(double[] destinationArray, int destinationPosition)
         {            
             destinationArray[destinationPosition] = _c;
             destinationArray[destinationPosition + 1] = _m;

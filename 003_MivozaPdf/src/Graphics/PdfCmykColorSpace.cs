@@ -1,8 +1,5 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Main;
-using Mivoza.Pdf.Main.Serializing;
-using Mivoza.Pdf.Main.Cmaps;
 using System;
 using System.ComponentModel;
 
@@ -33,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
             return obj as PdfCmykColorSpace != null;
         }
 
-        internal override string TogglePlugin
+        internal override string ColorspaceName
         {
             get
             {
@@ -63,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColorSpaceType HideWindow
+        internal override PdfColorSpaceType EffectiveType
         {
             get { return PdfColorSpaceType.Cmyk; }
         }
@@ -83,7 +80,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// DeviceCMYK is already a base device space, so the four components are copied unchanged.
         /// </summary>
-        internal override void UnregisterDevice(double[] source, int sourceIndex, double[] destination, int destIndex)
+        internal override void GetColorComponents(double[] source, int sourceIndex, double[] destination, int destIndex)
         {            
             destination[destIndex] = source[sourceIndex];
             destination[destIndex + 1] = source[sourceIndex + 1];
@@ -91,7 +88,7 @@ namespace Mivoza.Pdf.Graphics
             destination[destIndex + 3] = source[sourceIndex + 3];            
         }
 
-        internal override PdfColor ClearBuilder(double[] comps)
+        internal override PdfColor CreateColor(double[] comps)
         {
             PdfCmykColor color = new PdfCmykColor(comps[0], comps[1], comps[2], comps[3]);
 

@@ -1,4 +1,5 @@
 using Mivoza.Pdf.Pcl;
+using BarcodeSymbol = Mivoza.Pdf.Pcl.QueueConverter;
 
 namespace Mivoza.Pdf.Graphics
 {

@@ -121,11 +121,11 @@ namespace Mivoza.Pdf.Graphics
             // zero can be resolved.
             if (string.IsNullOrEmpty(originalData))
             {
-                startSymbol = codeA.fontList;
-                categoryAvailable[codeA.fontList] = codeA.SaveStore[codeA.fontList];
-                stopSymbol = codeA.dataInstance;
-                categoryAvailable[codeA.dataInstance] = codeA.SaveStore[codeA.dataInstance];
-				categoryAvailable['\0'] = codeA.SaveStore['\0'];
+                startSymbol = codeA.StartSymbol;
+                categoryAvailable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
+                stopSymbol = codeA.StopSymbol;
+                categoryAvailable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
+				categoryAvailable['\0'] = codeA.Symbols['\0'];
                 return "";
             }
 
@@ -133,34 +133,34 @@ namespace Mivoza.Pdf.Graphics
             // in B otherwise. The check entry is stored straight under its code A key.
             if (originalData.Length == 1)
             {
-                if (codeA.EnableBuilder.IndexOf(originalData[0]) != -1)
+                if (codeA.AllowedSymbols.IndexOf(originalData[0]) != -1)
                 {
                     // 103 is the value of the Start A symbol. Example: "A" (33) gives (103 + 33) %
                     // 103 = 33.
                     checkSumValue = 103;
-                    startSymbol = codeA.fontList;
-                    categoryAvailable[codeA.fontList] = codeA.SaveStore[codeA.fontList];
-                    stopSymbol = codeA.dataInstance;
-                    categoryAvailable[codeA.dataInstance] = codeA.SaveStore[codeA.dataInstance];
-                    categoryAvailable[originalData[0]] = codeA.SaveStore[originalData[0]];
-                    symbolCode = codeA.SaveStore[originalData[0]];
+                    startSymbol = codeA.StartSymbol;
+                    categoryAvailable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
+                    stopSymbol = codeA.StopSymbol;
+                    categoryAvailable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
+                    categoryAvailable[originalData[0]] = codeA.Symbols[originalData[0]];
+                    symbolCode = codeA.Symbols[originalData[0]];
                     checkSumValue = (checkSumValue + symbolCode.ReplaceEditor) % 103;
                     char char1 = codeA.GetSymbolByValue(checkSumValue);
-                    categoryAvailable[char1] = codeA.SaveStore[char1];
+                    categoryAvailable[char1] = codeA.Symbols[char1];
                     return originalData;
                 }
                 else
                 {
                     checkSumValue = 104;
-                    startSymbol = codeB.fontList;
-                    categoryAvailable[codeB.fontList] = codeB.SaveStore[codeB.fontList];
-                    stopSymbol = codeB.dataInstance;
-                    categoryAvailable[codeB.dataInstance] = codeB.SaveStore[codeB.dataInstance];
-                    categoryAvailable[originalData[0]] = codeB.SaveStore[originalData[0]];
-                    symbolCode = codeB.SaveStore[originalData[0]];
+                    startSymbol = codeB.StartSymbol;
+                    categoryAvailable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
+                    stopSymbol = codeB.StopSymbol;
+                    categoryAvailable[codeB.StopSymbol] = codeB.Symbols[codeB.StopSymbol];
+                    categoryAvailable[originalData[0]] = codeB.Symbols[originalData[0]];
+                    symbolCode = codeB.Symbols[originalData[0]];
                     checkSumValue = (checkSumValue + symbolCode.ReplaceEditor) % 103;
                     char char1 = codeB.GetSymbolByValue(checkSumValue);
-                    categoryAvailable[char1] = codeB.SaveStore[char1];
+                    categoryAvailable[char1] = codeB.Symbols[char1];
                     return originalData;
                 }
             }
@@ -175,18 +175,18 @@ namespace Mivoza.Pdf.Graphics
             {
                 codeSet = "C";
                 checkSumValue = 105;
-                startSymbol = codeC.fontList;
-                categoryAvailable[codeC.fontList] = codeC.SaveStore[codeC.fontList];
+                startSymbol = codeC.StartSymbol;
+                categoryAvailable[codeC.StartSymbol] = codeC.Symbols[codeC.StartSymbol];
                 // This turns two ASCII digits into the code C value from 0 to 99. For example,
                 // "42" becomes (52-48)*10 + (50-48) = 42.
                 var digitPair = (char)(((int)originalData[0] - 48) * 10 + ((int)originalData[1]) - 48);
                 // A digit-pair value can clash with a char already in use, such as a control char
                 // in A, so a free key is looked for.
                 var symbol = GetUniqueSymbol(digitPair);
-                categoryAvailable[symbol] = codeC.SaveStore[digitPair];
+                categoryAvailable[symbol] = codeC.Symbols[digitPair];
                 result.Append(symbol);
                 index += 2;
-                symbolCode = codeC.SaveStore[digitPair];
+                symbolCode = codeC.Symbols[digitPair];
                 checkSumValue += symbolCode.ReplaceEditor * weight;
                 weight++;
             }
@@ -195,61 +195,61 @@ namespace Mivoza.Pdf.Graphics
                 // B is preferred whenever both leading characters are in B, and A is used only
                 // when both are in A. If neither pair fits, B is chosen when it holds the first
                 // character.
-                if (codeB.EnableBuilder.IndexOf(originalData[0]) != -1 && codeB.EnableBuilder.IndexOf(originalData[1]) != -1)
+                if (codeB.AllowedSymbols.IndexOf(originalData[0]) != -1 && codeB.AllowedSymbols.IndexOf(originalData[1]) != -1)
                 {
                     codeSet = "B";
                     checkSumValue = 104;
-                    startSymbol = codeB.fontList;
-                    categoryAvailable[codeB.fontList] = codeB.SaveStore[codeB.fontList];
+                    startSymbol = codeB.StartSymbol;
+                    categoryAvailable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
                     var symbol = GetUniqueSymbol(originalData[0]);
-                    categoryAvailable[symbol] = codeB.SaveStore[originalData[0]];
+                    categoryAvailable[symbol] = codeB.Symbols[originalData[0]];
                     result.Append(symbol);
                     symbol = GetUniqueSymbol(originalData[1]);
-                    categoryAvailable[symbol] = codeB.SaveStore[originalData[1]];
+                    categoryAvailable[symbol] = codeB.Symbols[originalData[1]];
                     result.Append(symbol);
                     index += 2;
-                    symbolCode = codeB.SaveStore[originalData[0]];
+                    symbolCode = codeB.Symbols[originalData[0]];
                     checkSumValue += symbolCode.ReplaceEditor * weight;
                     weight++;
-                    symbolCode = codeB.SaveStore[originalData[1]];
+                    symbolCode = codeB.Symbols[originalData[1]];
                     checkSumValue += symbolCode.ReplaceEditor * weight;
                     weight++;
                 }
                 else
                 {
-                    if (codeA.EnableBuilder.IndexOf(originalData[0]) != -1 && codeA.EnableBuilder.IndexOf(originalData[1]) != -1)
+                    if (codeA.AllowedSymbols.IndexOf(originalData[0]) != -1 && codeA.AllowedSymbols.IndexOf(originalData[1]) != -1)
                     {
                         codeSet = "A";
                         checkSumValue = 103;
-                        startSymbol = codeA.fontList;
-                        categoryAvailable[codeA.fontList] = codeA.SaveStore[codeA.fontList];
+                        startSymbol = codeA.StartSymbol;
+                        categoryAvailable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
                         var symbol = GetUniqueSymbol(originalData[0]);
-                        categoryAvailable[symbol] = codeA.SaveStore[originalData[0]];
+                        categoryAvailable[symbol] = codeA.Symbols[originalData[0]];
                         result.Append(symbol);
                         symbol = GetUniqueSymbol(originalData[1]);
-                        categoryAvailable[symbol] = codeA.SaveStore[originalData[1]];
+                        categoryAvailable[symbol] = codeA.Symbols[originalData[1]];
                         result.Append(symbol);
                         index += 2;
-                        symbolCode = codeA.SaveStore[originalData[0]];
+                        symbolCode = codeA.Symbols[originalData[0]];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
-                        symbolCode = codeA.SaveStore[originalData[1]];
+                        symbolCode = codeA.Symbols[originalData[1]];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
                     }
                     else
                     {
-                        if (codeB.EnableBuilder.IndexOf(originalData[0]) != -1)
+                        if (codeB.AllowedSymbols.IndexOf(originalData[0]) != -1)
                         {
                             codeSet = "B";
                             checkSumValue = 104;
-                            startSymbol = codeB.fontList;
-                            categoryAvailable[codeB.fontList] = codeB.SaveStore[codeB.fontList];
+                            startSymbol = codeB.StartSymbol;
+                            categoryAvailable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
                             var symbol = GetUniqueSymbol(originalData[0]);
-                            categoryAvailable[symbol] = codeB.SaveStore[originalData[0]];
+                            categoryAvailable[symbol] = codeB.Symbols[originalData[0]];
                             result.Append(symbol);
                             index++;
-                            symbolCode = codeB.SaveStore[originalData[0]];
+                            symbolCode = codeB.Symbols[originalData[0]];
                             checkSumValue += symbolCode.ReplaceEditor * weight;
                             weight++;
                         }
@@ -257,13 +257,13 @@ namespace Mivoza.Pdf.Graphics
                         {
                             codeSet = "A";
                             checkSumValue = 103;
-                            startSymbol = codeA.fontList;
-                            categoryAvailable[codeA.fontList] = codeA.SaveStore[codeA.fontList];
+                            startSymbol = codeA.StartSymbol;
+                            categoryAvailable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
                             var symbol = GetUniqueSymbol(originalData[0]);
-                            categoryAvailable[symbol] = codeA.SaveStore[originalData[0]];
+                            categoryAvailable[symbol] = codeA.Symbols[originalData[0]];
                             result.Append(symbol);
                             index++;
-                            symbolCode = codeA.SaveStore[originalData[0]];
+                            symbolCode = codeA.Symbols[originalData[0]];
                             checkSumValue += symbolCode.ReplaceEditor * weight;
                             weight++;
                         }
@@ -294,34 +294,34 @@ namespace Mivoza.Pdf.Graphics
                         codeSet = "C";
                         // 0xFC is the Code C switch key. Its value, 99, is the same in A and B.
                         result.Append('\u00fc');
-                        categoryAvailable['\u00fc'] = codeA.SaveStore['\u00fc'];
-                        symbolCode = codeA.SaveStore['\u00fc'];
+                        categoryAvailable['\u00fc'] = codeA.Symbols['\u00fc'];
+                        symbolCode = codeA.Symbols['\u00fc'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
 
                         continue;
                     }
 
-                    if (codeA.EnableBuilder.IndexOf(originalData[index]) != -1)
+                    if (codeA.AllowedSymbols.IndexOf(originalData[index]) != -1)
                     {
                         char symbol = GetUniqueSymbol(originalData[index]);
                         result.Append(symbol);
-                        categoryAvailable[symbol] = codeA.SaveStore[originalData[index]];
-                        symbolCode = codeA.SaveStore[originalData[index]];
+                        categoryAvailable[symbol] = codeA.Symbols[originalData[index]];
+                        symbolCode = codeA.Symbols[originalData[index]];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
                         index++;
                     }
-                    else if (codeB.EnableBuilder.IndexOf(originalData[index]) != -1)
+                    else if (codeB.AllowedSymbols.IndexOf(originalData[index]) != -1)
                     {
                         // Two B characters in a row justify a full switch to B. A single one is
                         // sent with the shift key below.
-                        if (index + 1 < originalData.Length && codeB.EnableBuilder.IndexOf(originalData[index + 1]) != -1)
+                        if (index + 1 < originalData.Length && codeB.AllowedSymbols.IndexOf(originalData[index + 1]) != -1)
                         {
                             codeSet = "B";
                             result.Append('\u00fb');
-                            categoryAvailable['\u00fb'] = codeA.SaveStore['\u00fb'];
-                            symbolCode = codeA.SaveStore['\u00fb'];
+                            categoryAvailable['\u00fb'] = codeA.Symbols['\u00fb'];
+                            symbolCode = codeA.Symbols['\u00fb'];
                             checkSumValue += symbolCode.ReplaceEditor * weight;
                             weight++;
                             continue;
@@ -330,14 +330,14 @@ namespace Mivoza.Pdf.Graphics
                         // 0xF4 shifts only the next character into the other set, and codeSet
                         // stays as it is.
                         result.Append('\u00f4');
-                        categoryAvailable['\u00f4'] = codeA.SaveStore['\u00f4'];
+                        categoryAvailable['\u00f4'] = codeA.Symbols['\u00f4'];
                         var symbol = GetUniqueSymbol(originalData[index]);
                         result.Append(symbol);
-                        categoryAvailable[symbol] = codeB.SaveStore[originalData[index]];
-                        symbolCode = codeA.SaveStore['\u00f4'];
+                        categoryAvailable[symbol] = codeB.Symbols[originalData[index]];
+                        symbolCode = codeA.Symbols['\u00f4'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
-                        symbolCode = codeB.SaveStore[originalData[index]];
+                        symbolCode = codeB.Symbols[originalData[index]];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
                         index++;
@@ -359,34 +359,34 @@ namespace Mivoza.Pdf.Graphics
                     {
                         codeSet = "C";
                         result.Append('\u00fc');
-                        categoryAvailable['\u00fc'] = codeB.SaveStore['\u00fc'];
-                        symbolCode = codeB.SaveStore['\u00fc'];
+                        categoryAvailable['\u00fc'] = codeB.Symbols['\u00fc'];
+                        symbolCode = codeB.Symbols['\u00fc'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
 
                         continue;
                     }
 
-                    if (codeB.EnableBuilder.IndexOf(originalData[index]) != -1)
+                    if (codeB.AllowedSymbols.IndexOf(originalData[index]) != -1)
                     {
                         char symbol = GetUniqueSymbol(originalData[index]);
                         result.Append(symbol);
-                        categoryAvailable[symbol] = codeB.SaveStore[originalData[index]];
-                        symbolCode = codeB.SaveStore[originalData[index]];
+                        categoryAvailable[symbol] = codeB.Symbols[originalData[index]];
+                        symbolCode = codeB.Symbols[originalData[index]];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
                         index++;
                     }
-                    else if (codeA.EnableBuilder.IndexOf(originalData[index]) != -1)
+                    else if (codeA.AllowedSymbols.IndexOf(originalData[index]) != -1)
                     {
                         // This mirrors the A branch: two A characters in a row lead to a full
                         // switch to A with 0xFA.
-                        if (index + 1 < originalData.Length && codeA.EnableBuilder.IndexOf(originalData[index + 1]) != -1)
+                        if (index + 1 < originalData.Length && codeA.AllowedSymbols.IndexOf(originalData[index + 1]) != -1)
                         {
                             codeSet = "A";
                             result.Append('\u00fa');
-                            categoryAvailable['\u00fa'] = codeB.SaveStore['\u00fa'];
-                            symbolCode = codeB.SaveStore['\u00fa'];
+                            categoryAvailable['\u00fa'] = codeB.Symbols['\u00fa'];
+                            symbolCode = codeB.Symbols['\u00fa'];
                             checkSumValue += symbolCode.ReplaceEditor * weight;
                             weight++;
 
@@ -394,14 +394,14 @@ namespace Mivoza.Pdf.Graphics
                         }
 
                         result.Append('\u00f4');
-                        categoryAvailable['\u00f4'] = codeB.SaveStore['\u00f4'];
+                        categoryAvailable['\u00f4'] = codeB.Symbols['\u00f4'];
                         var symbol = GetUniqueSymbol(originalData[index]);
                         result.Append(symbol);
-                        categoryAvailable[symbol] = codeA.SaveStore[originalData[index]];
-                        symbolCode = codeB.SaveStore['\u00f4'];
+                        categoryAvailable[symbol] = codeA.Symbols[originalData[index]];
+                        symbolCode = codeB.Symbols['\u00f4'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
-                        symbolCode = codeA.SaveStore[originalData[index]];
+                        symbolCode = codeA.Symbols[originalData[index]];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
                         index++;
@@ -417,10 +417,10 @@ namespace Mivoza.Pdf.Graphics
                     {
                         var digitPair = (char)(((int)originalData[index] - 48) * 10 + ((int)originalData[index + 1]) - 48);
                         char symbol = GetUniqueSymbol(digitPair);
-                        categoryAvailable[symbol] = codeC.SaveStore[digitPair];
+                        categoryAvailable[symbol] = codeC.Symbols[digitPair];
                         result.Append(symbol);
                         index += 2;
-                        symbolCode = codeC.SaveStore[digitPair];
+                        symbolCode = codeC.Symbols[digitPair];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
                         continue;
@@ -428,25 +428,25 @@ namespace Mivoza.Pdf.Graphics
 
                     // After a switch, no input is used up in this pass; the next pass encodes the
                     // character in the new set.
-                    if (index + 1 < originalData.Length && codeB.EnableBuilder.IndexOf(
-                        originalData[index]) != -1 && codeB.EnableBuilder.IndexOf(originalData[index + 1]) != -1)
+                    if (index + 1 < originalData.Length && codeB.AllowedSymbols.IndexOf(
+                        originalData[index]) != -1 && codeB.AllowedSymbols.IndexOf(originalData[index + 1]) != -1)
                     {
                         codeSet = "B";
                         result.Append('\u00fb');
-                        categoryAvailable['\u00fb'] = codeC.SaveStore['\u00fb'];
-                        symbolCode = codeC.SaveStore['\u00fb'];
+                        categoryAvailable['\u00fb'] = codeC.Symbols['\u00fb'];
+                        symbolCode = codeC.Symbols['\u00fb'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
                     }
                     else
                     {
-                        if (index + 1 < originalData.Length && codeA.EnableBuilder.IndexOf(
-                           originalData[index]) != -1 && codeA.EnableBuilder.IndexOf(originalData[index]) != -1)
+                        if (index + 1 < originalData.Length && codeA.AllowedSymbols.IndexOf(
+                           originalData[index]) != -1 && codeA.AllowedSymbols.IndexOf(originalData[index]) != -1)
                         {
                             codeSet = "A";
                             result.Append('\u00fa');
-                            categoryAvailable['\u00fa'] = codeC.SaveStore['\u00fa'];
-                            symbolCode = codeC.SaveStore['\u00fa'];
+                            categoryAvailable['\u00fa'] = codeC.Symbols['\u00fa'];
+                            symbolCode = codeC.Symbols['\u00fa'];
                             checkSumValue += symbolCode.ReplaceEditor * weight;
                             weight++;
                         }
@@ -454,12 +454,12 @@ namespace Mivoza.Pdf.Graphics
                         {
                             // Here the character is the last one, or its pair did not fit. The
                             // code goes to B if B holds it and to A otherwise.
-                            if (codeB.EnableBuilder.IndexOf(originalData[index]) != -1)
+                            if (codeB.AllowedSymbols.IndexOf(originalData[index]) != -1)
                             {
                                 codeSet = "B";
                                 result.Append('\u00fb');
-                                categoryAvailable['\u00fb'] = codeC.SaveStore['\u00fb'];
-                                symbolCode = codeC.SaveStore['\u00fb'];
+                                categoryAvailable['\u00fb'] = codeC.Symbols['\u00fb'];
+                                symbolCode = codeC.Symbols['\u00fb'];
                                 checkSumValue += symbolCode.ReplaceEditor * weight;
                                 weight++;
                             }
@@ -467,8 +467,8 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 codeSet = "A";
                                 result.Append('\u00fa');
-                                categoryAvailable['\u00fa'] = codeC.SaveStore['\u00fa'];
-                                symbolCode = codeC.SaveStore['\u00fa'];
+                                categoryAvailable['\u00fa'] = codeC.Symbols['\u00fa'];
+                                symbolCode = codeC.Symbols['\u00fa'];
                                 checkSumValue += symbolCode.ReplaceEditor * weight;
                                 weight++;
                             }
@@ -483,9 +483,9 @@ namespace Mivoza.Pdf.Graphics
             // GetCheckSumSymbols uses the offset to find this key again.
             var uniqueSymbol = GetUniqueSymbol((char) checkSumValue);
             checkSumOffset = uniqueSymbol - checkSumValue;
-            categoryAvailable[uniqueSymbol] = codeA.SaveStore[checkSumSymbol];
-            stopSymbol = codeA.dataInstance;
-            categoryAvailable[codeA.dataInstance] = codeA.SaveStore[codeA.dataInstance];
+            categoryAvailable[uniqueSymbol] = codeA.Symbols[checkSumSymbol];
+            stopSymbol = codeA.StopSymbol;
+            categoryAvailable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
             return result.ToString();
         }
 

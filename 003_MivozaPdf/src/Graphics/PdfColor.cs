@@ -82,6 +82,59 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
+        /// Creates a copy of the color.
+        /// </summary>
+        public abstract PdfColor Copy();
+
+        /// <summary>
+        /// Writes the color components at offset and returns how many were written.
+        /// </summary>
+        internal abstract int ToCosArray(double[] values, int offset);
+
+        internal int EnableClient(double[] values, int offset)
+        {
+            return ToCosArray(values, offset);
+        }
+
+        internal double[] HideQueue
+        {
+            get { return Value; }
+        }
+
+        // Other names used by annotation and form code for the same two members.
+        internal double[] Components { get { return Value; } }
+        internal double[] ComponentValues { get { return Value; } }
+        internal double[] ColorComponents { get { return Value; } }
+        internal int CopyComponents(double[] values, int offset) { return ToCosArray(values, offset); }
+        internal int WriteBuffer(double[] values, int offset) { return ToCosArray(values, offset); }
+        internal int NeedCommand(double[] values, int offset) { return ToCosArray(values, offset); }
+        internal int WriteToContext(double[] values, int offset) { return ToCosArray(values, offset); }
+
+        /// <summary>
+        /// True when values holds exactly the components of this color.
+        /// </summary>
+        internal bool ExtractNetwork(double[] values)
+        {
+            if (values == null)
+            {
+                return false;
+            }
+            double[] own = Value;
+            if (own.Length != values.Length)
+            {
+                return false;
+            }
+            for (int i = 0; i < own.Length; i++)
+            {
+                if (own[i] != values[i])
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Converts the PdfColor to an equivalent RGB Color.
         /// </summary>
         public virtual PdfRgbColor ToRgbColor()

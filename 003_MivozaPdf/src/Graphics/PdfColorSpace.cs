@@ -12,6 +12,7 @@ namespace Mivoza.Pdf.Graphics
         #region members
 
         private PdfCosObject _cosColorSpaceObject;
+        private string resourceName;
 
         #endregion members
 
@@ -124,7 +125,40 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal virtual PdfColorSpaceType BaseType
+        internal PdfCosObject ExtractNetwork
+        {
+            get { return _cosColorSpaceObject; }
+        }
+
+        internal virtual string ColorspaceName
+        {
+            get { return _cosColorSpaceObject is PdfCosName ? ((PdfCosName)_cosColorSpaceObject).Value : null; }
+        }
+
+        /// <summary>
+        /// Name used for this space in a content stream: the resource name given by a parser, or
+        /// else the device family name (/DeviceRGB, ...).
+        /// </summary>
+        internal string TogglePlugin
+        {
+            get { return resourceName != null ? resourceName : ColorspaceName; }
+            set { resourceName = value; }
+        }
+
+        internal string ResourceName { get { return TogglePlugin; } }
+        internal string ConstructActionResult { get { return TogglePlugin; } }
+
+        internal PdfColorSpaceType ColorSpaceType
+        {
+            get { return EffectiveType; }
+        }
+
+        internal PdfColorSpaceType HideWindow
+        {
+            get { return EffectiveType; }
+        }
+
+        internal virtual PdfColorSpaceType EffectiveType
         {
             get
             {
@@ -162,9 +196,37 @@ namespace Mivoza.Pdf.Graphics
             return rgbColor;
         }
 
-        internal virtual PdfColor TryParseCosArray(double[] colorValues)
+        internal virtual PdfColor CreateColor(double[] colorValues)
         {
             return null;
+        }
+
+        internal PdfColor ClearBuilder(double[] colorValues)
+        {
+            return CreateColor(colorValues);
+        }
+
+        internal PdfColor ApplyColor(double[] colorValues)
+        {
+            return CreateColor(colorValues);
+        }
+
+        /// <summary>
+        /// Converts color values of this space to the components of its device family (<see cref="EffectiveType"/>).
+        /// </summary>
+        internal virtual void GetColorComponents(double[] color, int colorOffset, double[] colorComponents, int offset)
+        {
+            Array.Copy(color, colorOffset, colorComponents, offset, ColorComponentCount);
+        }
+
+        internal void ToDeviceColor(double[] color, int colorOffset, double[] colorComponents, int offset)
+        {
+            GetColorComponents(color, colorOffset, colorComponents, offset);
+        }
+
+        internal void UnregisterDevice(double[] color, int colorOffset, double[] colorComponents, int offset)
+        {
+            GetColorComponents(color, colorOffset, colorComponents, offset);
         }
 
         #endregion Internal Methods

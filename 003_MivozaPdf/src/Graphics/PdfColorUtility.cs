@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
             b += 0.2235 * tmp;
 		}
 
-        internal static void PublishFunction(double c, double m, double y, out double r, out double g, out double b, out double k)
+        internal static void RgbToCmyk(double c, double m, double y, out double r, out double g, out double b, out double k)
         {
             // Pure zero input is handled separately, because the general formula would divide by
             // zero when k is 1.

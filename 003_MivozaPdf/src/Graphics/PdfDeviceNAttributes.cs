@@ -1,7 +1,5 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Main;
-using Mivoza.Pdf.Main.Serializing;
 
 
 namespace Mivoza.Pdf.Graphics

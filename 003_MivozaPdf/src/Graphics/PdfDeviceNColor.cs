@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
             return hash.GetHashCode();
         }
 
-        internal override int EnableClient(double[] destinationArray, int destinationPosition)
+        internal override int ToCosArray(double[] destinationArray, int destinationPosition)
         {            
             int colorComponentCount = this.points.Length;
             // Writes as many slots as there are components; the destination must have room for

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosArray cosNames = this.CosColorSpace[1] as PdfCosArray;
 			this._colorantNames = new PdfDeviceNColorantNameCollection(cosNames);
 
-			PdfCosObject cosAlternate = this.CosColorSpace.CosObjectAt(2);
+			PdfCosObject cosAlternate = this.CosColorSpace.ListActivator(2);
 			this._alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(cosAlternate);
 
 			// A tint transform that is not a dictionary (for example a stream-based function)
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 			// The default alternate is CMYK, so the default tint transform must yield four
 			// components, matching the eight range values below.
 			this._alternateColorSpace = new PdfCmykColorSpace();
-			this.CosColorSpace.Add(this._alternateColorSpace.CosColorSpaceObject);
+			this.CosColorSpace.Add(this._alternateColorSpace.CosColorSpace);
 
 			this._tintTransform = new PdfPostScriptFunction();
 			this._tintTransform.Domain = new double[] { 0, 1 };
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Order matters: the array must end up as name, names, alternate, transform so the
 			// positional indexes used elsewhere stay valid.
-			this.CosColorSpace.Add(this._tintTransform.CosFunction);
+			this.CosColorSpace.Add(this._tintTransform.ReplaceEditor);
 
 			this.type = PdfColorSpaceType.DeviceN;
 			this.strokeOperator = "SCN";
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.CosColorSpaceObject as PdfCosArray;
+				return base.CosColorSpace as PdfCosArray;
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
 				this._tintTransform = value;
 				// The array slot is replaced as well so the written object always matches the
 				// in-memory function.
-				this.CosColorSpace[3] = this._tintTransform.CosFunction;
+				this.CosColorSpace[3] = this._tintTransform.ReplaceEditor;
 			}
 		}
 
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				this._alternateColorSpace = value;
-				this.CosColorSpace[2] = this._alternateColorSpace.CosColorSpaceObject;
+				this.CosColorSpace[2] = this._alternateColorSpace.CosColorSpace;
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// Setting attributes on a four-entry array writes to index 4, which relies on
 					// the array indexer accepting the next free position.
-					this.CosColorSpace[4] = this._attributes.CosAttributes;
+					this.CosColorSpace[4] = this._attributes.UpdateProject;
 				}
 			}
 		}

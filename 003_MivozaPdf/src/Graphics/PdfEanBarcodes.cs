@@ -1,9 +1,9 @@
 using System;
 using System.Text;
 using Mivoza.Pdf.Graphics.Text;
-using Mivoza.Pdf.Resources;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Pcl;
+using BarPattern = Mivoza.Pdf.Pcl.QueueConverter;
 
 
 namespace Mivoza.Pdf.Graphics

@@ -7,7 +7,6 @@ using Mivoza.Pdf.Core.Encodings;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.Pcl;
-using Mivoza.Pdf.Pcl.DirectoryTree;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -67,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets font encoding.
         /// </summary>
-        internal PdfEncoding Encoding
+        internal PdfEncoding FindDockingPane
         {
             get { return encoding; }
             set { encoding = value; }
@@ -84,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets or sets cos dictionary node.
         /// </summary>
-        internal PdfCosDictionary CosDictionary
+        internal PdfCosDictionary SelectForm
         {
             get { return cosDictionary; }
             set { cosDictionary = value; }
@@ -93,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Font name without the subset prefix, like /TimesNewRoman.
         /// </summary>
-        internal string FontName
+        internal string RegisterConfig
         {
             get
             {
@@ -106,6 +105,12 @@ namespace Mivoza.Pdf.Graphics
                 return fontName;
             }
         }
+
+        internal string ResourceName { get { return RegisterConfig; } }
+        internal PdfCosDictionary FontDictionary { get { return SelectForm; } }
+        internal static PdfFont FromCosDictionary(PdfCosDictionary fontDictionary) { return SortStream(fontDictionary); }
+        internal double GetCharacterWidth(string text) { return BuildDatabase(text); }
+        internal double MeasureString(string text) { return BuildDatabase(text); }
 
         /// <summary>
         /// Font label like /ABCDEF+TimesNewRoman.
@@ -120,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the cap height scaled to the font size.
         /// </summary>
-        internal virtual double ScaledCapHeight
+        internal virtual double EnableClient
         {
             get { throw new NotSupportedException(); }
         }
@@ -128,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the line spacing.
         /// </summary>
-        internal virtual double EmbeddedLineSpacing
+        internal virtual double HideQueue
         {
             get { throw new NotSupportedException(); }
         }
@@ -146,18 +151,18 @@ namespace Mivoza.Pdf.Graphics
             // The literal form is wrapped in one delimiter byte at each end; dropping the first
             // and last byte leaves only the encoded content. This assumes the result holds at
             // least two bytes.
-            byte[] data = EncodeLiteralProperty(text);
+            byte[] data = OpenCommand(text);
             byte[] result = new byte[data.Length - 2];
             Array.Copy(data, 1, result, 0, result.Length);
             return result;
         }
 
-        internal virtual bool IsEmbedded
+        internal virtual bool ExtractNetwork
         {
             get { throw new NotSupportedException(); }
         }
 
-        internal virtual byte[] EncodeLiteralProperty(string text)
+        internal virtual byte[] OpenCommand(string text)
         {
             throw new NotSupportedException();
         }
@@ -165,7 +170,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Encodes the text, inserting word spacing adjustments so that it fills the given width.
         /// </summary>
-        internal virtual byte[] EncodeLiteralProperty(string text, double width)
+        internal virtual byte[] AllocateXmlFile(string text, double width)
         {
             // Spaces are counted before escaping because escaping adds backslashes but never adds
             // or removes spaces.
@@ -178,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // escape text with backslash character because PDF specification have special meaning for these chars.
-            text = EscapeString(text);
+            text = ToggleEmulator(text);
 
             double addDim = 0;
 
@@ -188,7 +193,7 @@ namespace Mivoza.Pdf.Graphics
                 // text space. For example, width 100, text width 90, 2 spaces and size 10 give
                 // (1000 * 10 / 2) / 10 = 500. The width is measured on the escaped text, so
                 // backslashes count toward it.
-                addDim = (1000 * (width - GetTextWidth(text)) / space) / Size;
+                addDim = (1000 * (width - BuildDatabase(text)) / space) / Size;
                 // Each space closes the string, inserts a negative adjustment that widens the gap,
                 // and reopens the string, like ")-500( ". A negative addDim gives "--", which
                 // narrows the gaps instead.
@@ -200,13 +205,13 @@ namespace Mivoza.Pdf.Graphics
             // escaped themselves.
             text = '(' + text + ")";
 
-            return UnregisterDevice.PrintCondition(text);
+            return DirectoryTree.UnregisterDevice.PrintCondition(text);
         }
 
         ///<summary>
         /// replaces special symbols with backslashed character.
         ///</summary>
-        internal virtual string EscapeString(string text)
+        internal virtual string ToggleEmulator(string text)
         {
             StringBuilder SB = new StringBuilder(text);
             // Backslashes must be doubled first; otherwise the backslashes added by the later
@@ -222,7 +227,7 @@ namespace Mivoza.Pdf.Graphics
             return SB.ToString();
         }
 
-        internal virtual void RegisterText(string text)
+        internal virtual void SaveActivity(string text)
         {
 
         }
@@ -285,7 +290,7 @@ namespace Mivoza.Pdf.Graphics
                     strLineFound = true;
                 }
 
-                double strWidth = GetTextWidth(text);
+                double strWidth = BuildDatabase(text);
 
                 // multiple words in string don't fit the line -> cancel 
                 if (strLineFound && (sumWidth + strWidth) > width && !firstWord)
@@ -321,7 +326,7 @@ namespace Mivoza.Pdf.Graphics
                                 strCharCount = 0;
                                 while (strCharCount < stringLen)
                                 {
-                                    charWidth = GetTextWidth(text.Substring(strCharCount, 1));
+                                    charWidth = BuildDatabase(text.Substring(strCharCount, 1));
                                     if (sumWordWidth + charWidth > width)
                                     {
                                         // char don't fit into word
@@ -393,13 +398,13 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the width of the text in points.
         /// </summary>
-        internal virtual double GetTextWidth(string text)
+        internal virtual double BuildDatabase(string text)
         {
             double width = 0;
             if (text != null)
             {
                 for (int i = 0; i < text.Length; i++)
-                    width += GetCharWidth(text[i]);
+                    width += UpdateDatabase(text[i]);
             }
 
             double addition = 0;
@@ -417,7 +422,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets char width for single char.
         /// </summary>
-        internal virtual double GetCharWidth(char character)
+        internal virtual double UpdateDatabase(char character)
         {
             throw new NotSupportedException();
         }
@@ -425,7 +430,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Retrieves font from context
         /// </summary>
-        internal static PdfFont CreateFont(PdfCosDictionary fontDictionary)
+        internal static PdfFont SortStream(PdfCosDictionary fontDictionary)
         {
             PdfFont font = null;
             string subtype = fontDictionary.HideConfig("/Subtype", "");

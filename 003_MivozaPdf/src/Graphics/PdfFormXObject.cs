@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// An existing Group entry is wrapped so TransparencyGroup reflects what the
 				// document already holds.
-				this.transparencyGroup = PdfGroupXObject.ToggleControl(cosTGroup);
+				this.transparencyGroup = PdfGroupXObject.Load(cosTGroup);
 			}
 		}
 
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (this.pointData != null)
 				{
-					this.ContentStreamContainer[PdfNames.PtData] = this.pointData.UpdateProject;
+					this.ContentStreamContainer[PdfNames.PtData] = this.pointData.CosDictionary;
 				}
 				else
 				{

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("Function", "Function cannot be null.");
 
 				_function = value;
-				DictionaryContainer[PdfNames.Function] = _function.DictionaryContainer;
+				DictionaryContainer[PdfNames.Function] = _function.ReplaceEditor;
 			}
 		}
 
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
 
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Domain] as PdfCosArray;
 				if (cosArray != null)
-					result = cosArray.ToArrayOfDouble();
+					result = cosArray.LoadIcon();
 
 				return result;
 			}
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Matrix] as PdfCosArray;
 				if (cosArray != null)
-					result = cosArray.ToArrayOfDouble();
+					result = cosArray.LoadIcon();
 
 				return result;
 			}

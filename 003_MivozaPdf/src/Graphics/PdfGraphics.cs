@@ -2515,6 +2515,9 @@ namespace Mivoza.Pdf.Graphics
                             currentHeight += lines[counter].ReduceStub.LineSpacing;
                             break;
                         }
+                    case PdfFormattedParagraphLineSpacing.Leading:
+                        currentHeight += lines[counter].PrintCondition + lines[counter].ReduceStub.LineSpacing;
+                        break;
                     case PdfFormattedParagraphLineSpacing.Multiple:
                         {
                             currentHeight += lines[counter].PrintCondition * lines[counter].ReduceStub.LineSpacing;
@@ -2617,6 +2620,9 @@ namespace Mivoza.Pdf.Graphics
                                 firstLeading += lines[i].ReduceStub.LineSpacing;
                                 break;
                             }
+                        case PdfFormattedParagraphLineSpacing.Leading:
+                            firstLeading += lines[i].PrintCondition + lines[i].ReduceStub.LineSpacing;
+                            break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
                             {
                                 firstLeading += lines[i].PrintCondition * lines[i].ReduceStub.LineSpacing;
@@ -2777,6 +2783,9 @@ namespace Mivoza.Pdf.Graphics
                                     ConditionService.ConnectNode(this.contentStream.InternalStream, -x, -lines[i + 1].ReduceStub.LineSpacing);
                                     break;
                                 }
+                            case PdfFormattedParagraphLineSpacing.Leading:
+                                ConditionService.ConnectNode(this.contentStream.InternalStream, -x, -(lines[i + 1].PrintCondition + lines[i + 1].ReduceStub.LineSpacing));
+                                break;
                             case PdfFormattedParagraphLineSpacing.Multiple:
                                 {
                                     ConditionService.ConnectNode(this.contentStream.InternalStream, -x, -lines[i + 1].PrintCondition * lines[i + 1].ReduceStub.LineSpacing);
@@ -2991,6 +3000,9 @@ namespace Mivoza.Pdf.Graphics
                                 firstLeading += lines[i].ReduceStub.LineSpacing;
                                 break;
                             }
+                        case PdfFormattedParagraphLineSpacing.Leading:
+                            firstLeading += lines[i].PrintCondition + lines[i].ReduceStub.LineSpacing;
+                            break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
                             {
                                 firstLeading += lines[i].PrintCondition * lines[i].ReduceStub.LineSpacing;
@@ -3117,6 +3129,9 @@ namespace Mivoza.Pdf.Graphics
                                 firstLeading += lines[i].ReduceStub.LineSpacing;
                                 break;
                             }
+                        case PdfFormattedParagraphLineSpacing.Leading:
+                            firstLeading += lines[i].PrintCondition + lines[i].ReduceStub.LineSpacing;
+                            break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
                             {
                                 firstLeading += lines[i].PrintCondition * lines[i].ReduceStub.LineSpacing;
@@ -3399,7 +3414,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // An SVG drawing is rendered into its form content only once, guarded by its flag,
                 // before being registered.
-                if (!svgDrawing.TestQueue)
+                if (!svgDrawing.IsRendered)
                 {
                     svgDrawing.RenderSvgDrawing();
                 }

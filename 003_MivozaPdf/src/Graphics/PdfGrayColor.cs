@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
 			return copy;
 		}
 
-		internal override int GetColorComponents(double[] color, int offset)
+		internal override int ToCosArray(double[] color, int offset)
 		{
 			color[offset] = this._grayValue;
 			return 1;

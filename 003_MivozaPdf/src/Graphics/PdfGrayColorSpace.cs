@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
 			return base.GetHashCode();
 		}
 
-		internal override string ColorSpaceNameCos
+		internal override string ColorspaceName
 		{
 			get
 			{

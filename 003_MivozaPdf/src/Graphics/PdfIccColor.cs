@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics
 			return colorValueHashCode.GetHashCode();
 		}
 
-		internal override int GetColorComponents(double[] color, int offset)
+		internal override int ToCosArray(double[] color, int offset)
 		{
 			int count = this._colorComponents.Length;
 			Array.Copy(this._colorComponents, 0, color, offset, count);

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Only N of 1, 3 or 4 yields a device alternate; any other N leaves the alternate
 				// null, and later conversions through it would fail.
-				int n = profileStream.IntegerValue("/N", 0);
+				int n = profileStream.UpdateToolbar("/N", 0);
 
 				switch (n)
 				{
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.CosColorSpaceObject as PdfCosArray;
+				return base.CosColorSpace as PdfCosArray;
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (this._alternateColorSpace != null)
 				{
-					profileStream[PdfNames.Alternate] = this._alternateColorSpace.CosColorSpaceObject;
+					profileStream[PdfNames.Alternate] = this._alternateColorSpace.CosColorSpace;
 				}
 			}
 		}
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfCosStream profileStream = this.CosColorSpace[1] as PdfCosStream;
 				// Returns 0 when N is absent from the profile stream.
-				return profileStream.IntegerValue("/N", 0);
+				return profileStream.UpdateToolbar("/N", 0);
 			}
 			set
 			{
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (cosRange != null)
 				{
-					range = cosRange.ToDoubleArray();
+					range = cosRange.LoadIcon();
 				}
 
 				return range;

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
 			return copy;
 		}
 
-		internal override int GetColorComponents(double[] color, int offset)
+		internal override int ToCosArray(double[] color, int offset)
 		{
 			// The index itself is the single component, written as a double.
 			color[offset] = this._colorIndex; ;

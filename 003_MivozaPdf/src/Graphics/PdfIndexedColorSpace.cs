@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfIndexedColorSpace(PdfCosArray cosColorSpace)
 			: base(cosColorSpace)
 		{
-			PdfCosObject cosObject = this.CosColorSpace.CosObjectAt(1);
+			PdfCosObject cosObject = this.CosColorSpace.ListActivator(1);
 			this._baseColorSpace = PdfColorSpace.CreateFromCosColorSpace(cosObject);
 
 			PdfIccColorSpace iccColorSpace = this._baseColorSpace as PdfIccColorSpace;
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			this.CosColorSpace.Add(PdfNames.Indexed);
 			this._baseColorSpace = new PdfRgbColorSpace();
-			this.CosColorSpace.Add(this._baseColorSpace.CosColorSpaceObject);
+			this.CosColorSpace.Add(this._baseColorSpace.CosColorSpace);
 
 			// The array stores the highest index (hival), not the count; 0 means one colour,
 			// matching the 3-byte table below for an RGB base.
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.CosColorSpaceObject as PdfCosArray;
+				return base.CosColorSpace as PdfCosArray;
 			}
 		}
 
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				this._baseColorSpace = value;
-				this.CosColorSpace[1] = this._baseColorSpace.CosColorSpaceObject;
+				this.CosColorSpace[1] = this._baseColorSpace.CosColorSpace;
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Converts the stored highest index to a count, e.g. hival 255 gives 256 colours.
-				return this.CosColorSpace.IntegerValue(2) + 1;
+				return this.CosColorSpace.DeleteActivator(2) + 1;
 			}
 			set
 			{
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.Graphics
 				if (cosStream != null)
 				{
 					// The decoded stream is read, so filtered tables come back as raw bytes.
-					data = (cosStream.DecodedStream as PdfBlockStream).GetBytes();
+					data = (cosStream.DecodedStream as PdfBlockStream).ClearBuilder();
 				}
 				else
 				{
-					PdfCosString cosString = this.CosColorSpace.CosObjectAt(3) as PdfCosString;
+					PdfCosString cosString = this.CosColorSpace.ListActivator(3) as PdfCosString;
 
 					if (cosString != null)
 					{
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double[] GrayColorTable
+		internal double[] DecodedColorTable
 		{
 			get
 			{

@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
 			return copy;
 		}
 
-		internal override int GetColorComponents(double[] color, int offset)
+		internal override int ToCosArray(double[] color, int offset)
 		{
 			color[offset] = this._l;
 			color[offset + 1] = this._a;

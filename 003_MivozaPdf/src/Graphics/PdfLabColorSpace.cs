@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return container as Core.Cos.PdfCosArray;
+                return CosColorSpace as Core.Cos.PdfCosArray;
             }
         }
 
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
                 // A missing or non-array WhitePoint entry yields null rather than throwing.
                 if (array != null)
                 {
-                    value = array.ToDoubleArray();
+                    value = array.LoadIcon();
                 }
 
                 return value;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
                 Core.Cos.PdfCosArray array = param[Core.PdfNames.BlackPoint] as Core.Cos.PdfCosArray;
                 if (array != null)
                 {
-                    value = array.ToDoubleArray();
+                    value = array.LoadIcon();
                 }
 
                 return value;
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
                 Core.Cos.PdfCosArray array = param[Core.PdfNames.Range] as Core.Cos.PdfCosArray;
                 if (array != null)
                 {
-                    value = array.ToDoubleArray();
+                    value = array.LoadIcon();
                 }
 
                 return value;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColorSpaceType ColorSpaceAlternateType
+        internal override PdfColorSpaceType EffectiveType
         {
             get
             {
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Graphics
         /// Same math as ConvertToRgb but leaves results as 0..1 doubles; keep both methods in step
         /// when editing either.
         /// </summary>
-        internal override void ConvertToNormalizedRgb(double[] color, int colorOffset, double[] rgb, int rgbOffset)
+        internal override void GetColorComponents(double[] color, int colorOffset, double[] rgb, int rgbOffset)
         {
             // PDF Reference, Third Edition
             // Table 4.16 Standard color spaces

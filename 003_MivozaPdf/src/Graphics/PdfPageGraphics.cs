@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
 
         #region Properties
 
-        internal PdfCosStream BeginningQueueStream
+        internal PdfCosStream EnableClient
         {
             get
             {
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfCosStream EndingQueueStream
+        internal PdfCosStream HideQueue
         {
             get
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 
         #region Methods
 
-        internal void InitializeQueue(PdfStandardRectangle mediaBox)
+        internal void ExtractNetwork(PdfStandardRectangle mediaBox)
         {
             // The stream is rewound and truncated first, so calling this again replaces the
             // prologue instead of appending a second " q".

@@ -4,6 +4,10 @@ namespace Mivoza.Pdf.Graphics
 {
     public partial class PdfPantoneColor : PdfSeparationColor
     {
+        internal PdfPantoneColor(PdfSeparationColorSpace colorSpace) : base(colorSpace)
+        {
+        }
+
         /// <summary>
         /// Each getter builds a new colour space, tint function and colour on every call. Callers
         /// never share one instance, and changing a returned object leaves later reads of the

@@ -1,7 +1,5 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Primitives;
-using Mivoza.Pdf.Graphics.Colorspace;
 
 namespace Mivoza.Pdf.Graphics
 {

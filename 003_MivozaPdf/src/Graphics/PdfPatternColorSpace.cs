@@ -20,11 +20,11 @@ namespace Mivoza.Pdf.Graphics
             // The pattern is stored as given; this constructor performs no null check.
             this._pattern = pattern;
 
-            _type = PdfColorSpaceType.Pattern;
+            type = PdfColorSpaceType.Pattern;
             // Pattern colours are set with the SCN and scn operators, which accept a pattern name
             // operand.
-            _strokeOperator = "SCN";
-            _fillOperator = "scn";
+            strokeOperator = "SCN";
+            fillOperator = "scn";
 
             // The family name must come first in the array, followed by the underlying colour
             // space. Adding these entries in the other order would produce an invalid colour space
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Returns the same array passed to the base constructor, so additions here change the
             // written colour space.
-            get { return this._object as PdfCosArray; }
+            get { return this.CosColorSpace as PdfCosArray; }
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
             get { return this._pattern; }
         }
 
-        internal override PdfColor ClearBuilder(double[] activeContainer)
+        internal override PdfColor CreateColor(double[] activeContainer)
         {
             // The colour values passed in are ignored; every call returns a new pattern colour
             // bound to this space.

@@ -1,7 +1,7 @@
 using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.Pcl;
-using Mivoza.Pdf.Resources;
+using PostalBarPattern = Mivoza.Pdf.Pcl.ConfigCollection;
 
 namespace Mivoza.Pdf.Graphics
 {

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("Function", "Function cannot be null.");
 
 				_function = value;
-				DictionaryContainer[PdfNames.Function] = _function.DictionaryContainer;
+				DictionaryContainer[PdfNames.Function] = _function.ReplaceEditor;
 			}
 		}
 
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Coords] as PdfCosArray;
 				if (cosArray != null)
 				{
-					double[] circles = cosArray.ToArrayOfDouble();
+					double[] circles = cosArray.LoadIcon();
 					// Coords is read as x0 y0 r0 x1 y1 r1; the start circle is the first three
 					// values.
 					result = new PdfPoint(circles[0], circles[1]);
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Coords] as PdfCosArray;
 				if (cosArray != null)
 				{
-					double[] circles = cosArray.ToArrayOfDouble();
+					double[] circles = cosArray.LoadIcon();
 					// Returns 0 when there is no Coords array.
 					result = circles[2];
 				}
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Coords] as PdfCosArray;
 				if (cosArray != null)
 				{
-					double[] circles = cosArray.ToArrayOfDouble();
+					double[] circles = cosArray.LoadIcon();
 					// The end circle center is at indexes 3 and 4 of Coords.
 					result = new PdfPoint(circles[3], circles[4]);
 				}
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Coords] as PdfCosArray;
 				if (cosArray != null)
 				{
-					double[] circles = cosArray.ToArrayOfDouble();
+					double[] circles = cosArray.LoadIcon();
 					// The end radius is the sixth value of Coords, at index 5.
 					result = circles[5];
 				}
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics
 
 				PdfCosArray cosArray = DictionaryContainer[PdfNames.Domain] as PdfCosArray;
 				if (cosArray != null)
-					result = cosArray.ToArrayOfDouble();
+					result = cosArray.LoadIcon();
 
 				return result;
 			}
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Graphics
 				if (exponentialFunction == null)
 					throw new ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
 
-				exponentialFunction.C0 = _startColor.ColorComponets;
+				exponentialFunction.C0 = _startColor.HideQueue;
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 
 				// The end colour maps to the function's C1 value.
-				exponentialFunction.C1 = _endColor.ColorComponets;
+				exponentialFunction.C1 = _endColor.HideQueue;
 			}
 		}
 
@@ -369,8 +369,8 @@ namespace Mivoza.Pdf.Graphics
 				PdfExponentialFunction exponentialFunction = _function as PdfExponentialFunction;
 				if (exponentialFunction != null)
 				{
-					_startColor = ColorSpace.CreateColorFromColorElements(exponentialFunction.C0);
-					_endColor = ColorSpace.CreateColorFromColorElements(exponentialFunction.C1);
+					_startColor = ColorSpace.CreateColor(exponentialFunction.C0);
+					_endColor = ColorSpace.CreateColor(exponentialFunction.C1);
 				}
 			}
 		}

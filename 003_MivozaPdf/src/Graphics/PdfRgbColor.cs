@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
         /// for all three. For example, R=128 gives 128/255, about 0.502. It returns 3, the number
         /// of slots written.
         /// </summary>
-        internal override int GetComponents(double[] components, int offset)
+        internal override int ToCosArray(double[] components, int offset)
         {
             components[offset] = _r / 255.0;
             components[offset + 1] = _g / 255.0;

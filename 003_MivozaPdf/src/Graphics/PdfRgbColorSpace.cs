@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColorSpaceType ColorSpaceComponents
+        internal override PdfColorSpaceType EffectiveType
         {
             get
             {
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
             rgb[rgbOffset + 2] = (byte)(color[colorOffset + 2] * 255 + 0.5);
         }
 
-        internal override void DeviceTransforms(double[] sourceColor, int sourceOffset, double[] destinationColor, int destinationOffset)
+        internal override void GetColorComponents(double[] sourceColor, int sourceOffset, double[] destinationColor, int destinationOffset)
         {
             // DeviceRGB needs no transform, so the three components are copied unchanged.
             destinationColor[destinationOffset] = sourceColor[sourceOffset];

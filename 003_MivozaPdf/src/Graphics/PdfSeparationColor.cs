@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Writes one operand, the tint, for the SCN or scn operator and returns the count written.
         /// </summary>
-        internal override int SetValues(double[] values, int offset)
+        internal override int ToCosArray(double[] values, int offset)
         {
             // /Cs1 CS
             // /Cs1 cs

@@ -7,7 +7,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.PdfFunctions;
 using Mivoza.Pdf.Pcl;
-using Mivoza.Pdf.Pcl.Utilities;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -29,7 +28,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The array is laid out as [/Separation colorant alternateSpace tintTransform], so
             // element 2 is the alternate space and element 3 is the function.
-            PdfCosObject cosObj = _cosArray.GetElement(2);
+            PdfCosObject cosObj = _cosArray.ListActivator(2);
 
             _alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(cosObj);
             PdfCosDictionary funcDict = _cosArray[3] as PdfCosDictionary;
@@ -60,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
             _cosArray.Add(PdfNames.Separation);
             _cosArray.Add(PdfNames.All);
             _alternateColorSpace = new PdfCmykColorSpace();
-            _cosArray.Add(_alternateColorSpace._obj);
+            _cosArray.Add(_alternateColorSpace.CosColorSpace);
             _tintTransform = new PdfPostScriptFunction();
             _tintTransform.Domain = new double[2] { 0d, 1d };
             // Eight range entries give four (min, max) pairs, one for each CMYK output. This
@@ -69,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
             (_tintTransform as PdfPostScriptFunction).PostScript = PdfStringConverter.Convert("{dup dup dup}");
             // Elements are appended in the order name, colorant, alternate, function, so indexes 1
             // to 3 line up with the setters below.
-            _cosArray.Add(_tintTransform._obj);
+            _cosArray.Add(_tintTransform.ReplaceEditor);
 
             type = PdfColorSpaceType.Separation;
 
@@ -83,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return _obj as PdfCosArray;
+                return CosColorSpace as PdfCosArray;
             }
         }
 
@@ -106,7 +105,7 @@ namespace Mivoza.Pdf.Graphics
                 _tintTransform = value;
                 // The COS array is updated as well, so the written PDF uses the same function as
                 // the in-memory conversion.
-                _cosArray[3] = _tintTransform._obj;
+                _cosArray[3] = _tintTransform.ReplaceEditor;
             }
         }
 
@@ -153,7 +152,7 @@ namespace Mivoza.Pdf.Graphics
                 _alternateColorSpace = value;
                 // Keeps element 2 of the array in step with the alternate space used for
                 // conversion.
-                _cosArray[2] = _alternateColorSpace._obj;
+                _cosArray[2] = _alternateColorSpace.CosColorSpace;
             }
         }
 
@@ -168,13 +167,13 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColorSpaceType ColorSpaceComponents
+        internal override PdfColorSpaceType EffectiveType
         {
             get
             {
                 // Reports the component kind of the alternate space, because the tint is rendered
                 // through that space.
-                return _alternateColorSpace.ColorSpaceComponents;
+                return _alternateColorSpace.EffectiveType;
             }
         }
 
@@ -214,12 +213,12 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override void DeviceTransforms(double[] sourceColor, int sourceOffset, double[] destinationColor, int destinationOffset)
+        internal override void GetColorComponents(double[] sourceColor, int sourceOffset, double[] destinationColor, int destinationOffset)
         {
             // Same path as ConvertToRgb, but without the cache: tint to alternate components, then
             // the alternate space's device transform.
             double[] clrVal = _tintTransform.Calculate(sourceColor);
-            _alternateColorSpace.DeviceTransforms(clrVal, 0, destinationColor, destinationOffset);
+            _alternateColorSpace.GetColorComponents(clrVal, 0, destinationColor, destinationOffset);
         }
 
         internal override PdfColor CreateColor(double[] components)

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public bool AntiAlias
 		{
-			get { return _dictionaryContainer.GetKeyValueAsBoolean(PdfNames.AntiAlias, false); }
+			get { return _dictionaryContainer.GetKeyValueAsBool(PdfNames.AntiAlias, false); }
 			set { _dictionaryContainer[PdfNames.AntiAlias] = new PdfCosBoolean(value); }
 		}
 
@@ -67,7 +67,17 @@ namespace Mivoza.Pdf.Graphics
 			get { return _dictionaryContainer; }
 		}
 
-		internal static PdfShading LoadShading(PdfCosDictionaryContainer dictionaryContainer)
+		internal PdfCosDictionaryContainer ReplaceEditor
+		{
+			get { return _dictionaryContainer; }
+		}
+
+		internal static PdfShading LoadPane(PdfCosDictionaryContainer dictionaryContainer)
+		{
+			return Load(dictionaryContainer);
+		}
+
+		internal static PdfShading Load(PdfCosDictionaryContainer dictionaryContainer)
 		{
 			PdfShading result = null;
 			// A missing ShadingType reads as 0, which falls to the default branch and gives a

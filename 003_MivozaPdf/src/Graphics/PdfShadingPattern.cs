@@ -61,9 +61,9 @@ namespace Mivoza.Pdf.Graphics
                 this.node = value;
                 if (this.node != null)
                 {
-                    // The dictionary stores the shading's ReplaceEditor object, while the field
+                    // The dictionary stores the shading's DictionaryContainer object, while the field
                     // keeps the wrapper so the getter returns the same instance that was assigned.
-                    this.activeContainer[PdfNames.Shading] = this.node.ReplaceEditor;
+                    this.activeContainer[PdfNames.Shading] = this.node.DictionaryContainer;
                 }
                 else
                 {

@@ -96,6 +96,12 @@ namespace Mivoza.Pdf.Graphics
 
         #region Propeties
 
+        internal PdfCosArray UpdateProject
+        {
+            get { return CosArray; }
+            set { CosArray = value; }
+        }
+
         internal PdfCosArray CosArray
         {
             get
@@ -293,7 +299,7 @@ namespace Mivoza.Pdf.Graphics
             return m_cosArray.LoadIcon();
         }
 
-        internal bool IsEmpty
+        internal bool InsertServer
         {
             get
             {
@@ -303,7 +309,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfPoint[] ConvertToActiveRectangle(PdfPoint[] source)
+        internal PdfPoint[] OrderActivity(PdfPoint[] source)
         {
             // Only the lower-left and upper-right corners are passed to the conversion.
             PdfPoint[] playground = new PdfPoint[]

@@ -3,7 +3,6 @@ using System.Text;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Pcl;
-using Mivoza.Pdf.Pcl.DirectoryTree;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -193,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] OpenCommand(string text)
         {
             text = "(" + ToggleEmulator(text) + ")";
-            return UnregisterDevice.PrintCondition(text);
+            return DirectoryTree.UnregisterDevice.PrintCondition(text);
         }
 
         /// <summary>
@@ -214,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
                     w = arr[index];
                 }
             }
-            PdfPoint transformed = FontMatrix.CleanSymbol();
+            PdfPoint transformed = FontMatrix.GetAxisScales();
             return w * transformed.X * 1000;
         }
     }

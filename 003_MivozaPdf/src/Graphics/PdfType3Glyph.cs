@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
                 BookmarkContext.InsertServer(_graphics.LoadPane.InternalStream, " d1\n");
             }
             // Clips drawing to the glyph size, starting at the origin.
-            ConditionService.HideWindow(_graphics.LoadPane.InternalStream, 0, 0, _size.Width, _size.Height, PdfClipMode.NewPath);
+            ConditionService.HideWindow(_graphics.LoadPane.InternalStream, 0, 0, _size.Width, _size.Height, (int)PdfClipMode.NewPath);
         }
 
         /// <summary>

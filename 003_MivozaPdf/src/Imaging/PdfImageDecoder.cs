@@ -73,6 +73,8 @@ namespace Mivoza.Pdf.Imaging
 
         }
 
+        internal static PdfVisualImage PublishFunction(PdfCosStream imageObject, bool forceJpegDecoding) { return DecodeImage(imageObject, forceJpegDecoding); }
+
         internal static PdfVisualImage DecodeImage(PdfCosStream imageObject, bool forceJpegDecoding)
         {
             return PdfImageDecoder.Decode(imageObject, forceJpegDecoding, false, null);
@@ -180,7 +182,7 @@ namespace Mivoza.Pdf.Imaging
             }
 
             PdfVisualImage ret = new PdfVisualImage();
-            ret.SourceImageObject = imageObject;
+            ret.CosStream = imageObject;
             ret.ImageFormat = imageFormat;
             if (image != null)
             {
@@ -193,7 +195,7 @@ namespace Mivoza.Pdf.Imaging
                 }
                 else if (useRealBuffer)
                 {
-                    image.CopyTo(buffer);
+                    image.EnableClient(buffer);
                 }
 
                 ret.ImageStream = new PdfMemoryStream(buffer);

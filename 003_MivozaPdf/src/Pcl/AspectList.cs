@@ -53,5 +53,9 @@ namespace Mivoza.Pdf.Pcl
                 dictionary[PdfNames.F] = null;
             }
         }
+    
+        internal AssemblyInvoker InsertServer { get { return FileStream; } set { FileStream = value; } }
+        internal AssemblyInvoker File { get { return FileStream; } set { FileStream = value; } }
+        internal AssemblyInvoker CosFStream { get { return FileStream; } set { FileStream = value; } }
     }
 }

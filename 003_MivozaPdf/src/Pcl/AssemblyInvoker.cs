@@ -137,5 +137,11 @@ namespace Mivoza.Pdf.Pcl
                 parameters[PdfNames.ModDate] = new PdfCosString(TextFileTree.ReplaceEditor(value));
             }
         }
+    
+        internal byte[] ToggleControl { get { return Data; } set { Data = value; } }
+        internal string InsertServer { get { return MimeType; } set { MimeType = value; } }
+        internal string Subtype { get { return MimeType; } set { MimeType = value; } }
+        internal DateTime ModifyDate { get { return ReplaceEditor; } set { ReplaceEditor = value; } }
+        internal DateTime ModDate { get { return ReplaceEditor; } set { ReplaceEditor = value; } }
     }
 }

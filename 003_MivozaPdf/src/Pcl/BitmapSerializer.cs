@@ -677,7 +677,8 @@ namespace Mivoza.Pdf.Pcl
 						}
 				}
 
-				outStream.Write(prevRow, 0, bytesPerPixel);
+				if (xContinue)
+					outStream.Write(prevRow, 0, bytesPerPixel);
 
 				if (read < bytesPerPixel)
 				{

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				result = BuilderInvoker.PrintCondition(input);
 			}
-			catch (HostProtectionException)
+			catch (System.Security.SecurityException)
 			{
 				result = BuilderInvoker.CleanSymbol(97L, input);
 			}

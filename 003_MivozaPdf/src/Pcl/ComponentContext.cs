@@ -5,6 +5,11 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Core.Exceptions;
 using System.IO;
+using IndirectReference = Mivoza.Pdf.Pcl.ActivatorCollection;
+using XrefEntry = Mivoza.Pdf.Pcl.RegistryEditor;
+using CatalogDictionary = Mivoza.Pdf.Pcl.PartitionService;
+using ObjectParser = Mivoza.Pdf.Pcl.PluginDictionary;
+using NoSecurityHandler = Mivoza.Pdf.Pcl.DeviceList;
 
 namespace Mivoza.Pdf.Pcl
 {
@@ -93,6 +98,38 @@ namespace Mivoza.Pdf.Pcl
 			get { return xrefEntries.Length; }
 		}
 
+		// Names used by PdfFile for the members of this reader.
+		internal CatalogDictionary SelectEditor => catalog;
+		internal PdfCosDictionaryContainer TestQueue => info;
+		internal PdfSecurityHandler IncreaseMenuItem => securityHandler;
+		internal XrefEntry[] UpdateToolbar => xrefEntries;
+		internal int ReplaceDeployment => pageCount;
+		internal long ListGroup => startXrefAddr;
+		internal bool ReduceDisk => useStreamCrossReferences;
+		internal PdfCosDictionary GenerateGroup => ocProperties;
+		internal bool UncheckWindow() => ReadCrossReferences();
+		internal bool PrintSymbol(long offset) => FindObjects(offset);
+		internal bool UnregisterDevice(string password, int passwordType) => CheckPassword(password, passwordType);
+		internal void ReduceStub(string password) => SetupSecurity(password);
+		internal void ClearBuilder() => LoadCatalog();
+		internal void HideQueue() => FixInfo();
+		internal void EnableClient() => FixOCProperties();
+		internal void OpenCommand() => GetPages();
+		internal void SaveActivity() => ResolvePages();
+		internal void ExtractNetwork() => BuildPageTree();
+		internal void BuildDatabase() => LoadAllObjects();
+		internal void AddIcon() => ResolveAllReferences();
+		internal void UpdateDatabase(string key) => LoadCatalogEntry(key);
+		internal PdfCosDictionary SortStream(int pageNumber, bool loadAnnotations, bool wrapContents) => LoadPage(pageNumber, loadAnnotations, wrapContents);
+		internal PdfCosDictionary ClearPartition(int pageNumber) => GetNormalizedPage(pageNumber);
+		internal PdfCosDictionary OrderCommand(int pageNumber, bool clone, bool normalize) => GetPageBoxesAndResources(pageNumber, clone, normalize);
+		internal PdfCosObject DisconnectRegistry(IndirectReference indirectReference, PdfSecurityHandler handler) => Resolve(indirectReference, handler);
+		internal int ConnectNode(long objectNumber) => GetPageIndex(objectNumber);
+		internal void SelectForm() => LoadJavaScript();
+		internal void ListAction() => LoadDests();
+		internal void RegisterConfig() => LoadEmbeddedFiles();
+		internal PdfCosDictionary FindDockingPane() => LoadOutlines();
+
 		internal void SetupSecurity(string password)
 		{
 			securityHandler = new NoSecurityHandler();
@@ -114,7 +151,7 @@ namespace Mivoza.Pdf.Pcl
 					if (ids != null)
 						documentId = (ids[0] as PdfCosString).BinaryValue;
 
-					securityHandler = PdfStandardSecurityHandler.Create(encryptDictionary, documentId, password);
+					securityHandler = PdfStandardSecurityHandler.HideConfig(encryptDictionary, documentId, password);
 					parser.SecurityHandler = securityHandler;
 				}
 			}
@@ -141,16 +178,16 @@ namespace Mivoza.Pdf.Pcl
 
 					byte[] key1, key2, key3, key4, key5;
 
-					securityHandler = PdfStandardSecurityHandler.CreateWithKeys(encryptDictionary, documentId, password, out key1, out key2, out key3, out key4, out key5);
+					securityHandler = PdfStandardSecurityHandler.ReplaceDeployment(encryptDictionary, documentId, password, out key1, out key2, out key3, out key4, out key5);
 
 					switch (passwordType)
 					{
 						case 1:
-							valid = (securityHandler as PdfStandardSecurityHandler).CheckUserPassword(key1, key2);
+							valid = (securityHandler as PdfStandardSecurityHandler).TestQueue(key1, key2);
 							break;
 
 						case 2:
-							valid = (securityHandler as PdfStandardSecurityHandler).CheckOwnerPassword(key1, key2);
+							valid = (securityHandler as PdfStandardSecurityHandler).UpdateToolbar(key1, key2);
 							break;
 					}
 				}
@@ -164,7 +201,7 @@ namespace Mivoza.Pdf.Pcl
 			if (node["/Visited"] != null)
 				return;
 
-			node["/Visited"] = PdfCosNull.Value;
+			node["/Visited"] = PdfCosNull.EnableSymbol;
 
 			var kids = node[PdfNames.Kids] as PdfCosArray;
 
@@ -176,7 +213,7 @@ namespace Mivoza.Pdf.Pcl
 					kids = Resolve(indirectRef, securityHandler) as PdfCosArray;
 			}
 
-			var count = node.SafeGetIntValue("/Count", 0);
+			var count = node.UpdateToolbar("/Count", 0);
 
 			if (kids != null)
 			{
@@ -199,7 +236,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 					}
 
-					kids.IsChanged = false;
+					kids.SaveMenuItem = false;
 				}
 				else
 				{
@@ -208,8 +245,8 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			node.RemoveKey("/Visited");
-			node.IsChanged = false;
+			node.ReduceAspect("/Visited");
+			node.SaveMenuItem = false;
 		}
 
 		private void ResolvePageTree(PdfCosDictionary group)
@@ -217,7 +254,7 @@ namespace Mivoza.Pdf.Pcl
 			if (group["/Visited"] != null)
 				return;
 
-			group["/Visited"] = PdfCosNull.Value;
+			group["/Visited"] = PdfCosNull.EnableSymbol;
 
 			var kids = group[PdfNames.Kids] as PdfCosArray;
 
@@ -263,7 +300,7 @@ namespace Mivoza.Pdf.Pcl
 
 						while (curKid != null)
 						{
-							var parentKids = curKid.SafeGetIntValue(PdfNames.Count, 0);
+							var parentKids = curKid.UpdateToolbar(PdfNames.Count, 0);
 
 							if (parentKids != 0)
 							{
@@ -286,7 +323,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 				}
 
-				kids.IsChanged = false;
+				kids.SaveMenuItem = false;
 			}
 			else
 			{
@@ -294,9 +331,9 @@ namespace Mivoza.Pdf.Pcl
 				pageObjectNumbers.Add((group as PdfCosDictionaryContainer).OriginalObjectNumber);
 			}
 
-			group.RemoveKey("/Visited");
+			group.ReduceAspect("/Visited");
 
-			group.IsChanged = false;
+			group.SaveMenuItem = false;
 		}
 
 		internal void ResolvePages()
@@ -311,7 +348,7 @@ namespace Mivoza.Pdf.Pcl
 			if (group["/Visited"] != null)
 				return;
 
-			group["/Visited"] = PdfCosNull.Value;
+			group["/Visited"] = PdfCosNull.EnableSymbol;
 
 			var kids = group[PdfNames.Kids] as PdfCosArray;
 
@@ -344,16 +381,16 @@ namespace Mivoza.Pdf.Pcl
 					}
 				}
 
-				kids.IsChanged = false;
+				kids.SaveMenuItem = false;
 			}
 			else
 			{
 				pageObjectNumbers.Add((group as PdfCosDictionaryContainer).OriginalObjectNumber);
 			}
 
-			group.RemoveKey("/Visited");
+			group.ReduceAspect("/Visited");
 
-			group.IsChanged = false;
+			group.SaveMenuItem = false;
 		}
 
 		internal void LoadAllObjects()
@@ -367,11 +404,11 @@ namespace Mivoza.Pdf.Pcl
 						case 'n':
 							{
 								container.Seek(xrefEntries[x].FilePositionOrObjectStream, SeekOrigin.Begin);
-								xrefEntries[x].ParsedObject = parser.ParseIndirectObject(buffer);
+								xrefEntries[x].ParsedObject = parser.RepairIndirectObject(buffer);
 
 								var stream = xrefEntries[x].ParsedObject as PdfCosStream;
 
-								if (stream == null || stream.DataOffset <= 0 || stream.InternalStream != null)
+								if (stream == null || stream.AllocateLine <= 0 || stream.InternalStream != null)
 									break;
 
 								var lengthRef = stream[PdfNames.Length] as IndirectReference;
@@ -383,14 +420,14 @@ namespace Mivoza.Pdf.Pcl
 
 								if (length == null)
 								{
-									var width = stream.SafeGetIntValue(PdfNames.Width, 0);
-									var height = stream.SafeGetIntValue(PdfNames.Height, 0);
+									var width = stream.UpdateToolbar(PdfNames.Width, 0);
+									var height = stream.UpdateToolbar(PdfNames.Height, 0);
 
 									length = new PdfCosNumber(width * height * 3);
 								}
 
-								container.Seek(stream.DataOffset, SeekOrigin.Begin);
-								stream.InternalStream = parser.ReadStream((int)length.Value, (int)stream.ObjectNumber, (int)stream.GenerationNumber, securityHandler, buffer);
+								container.Seek(stream.AllocateLine, SeekOrigin.Begin);
+								stream.InternalStream = parser.ReadBlockStream((int)length.Value, (int)stream.CheckActivity, (int)stream.IncreaseMenuItem, securityHandler, buffer);
 
 								break;
 							}
@@ -406,7 +443,7 @@ namespace Mivoza.Pdf.Pcl
 							}
 
 						case 'f':
-							xrefEntries[x].ParsedObject = PdfCosNull.Value;
+							xrefEntries[x].ParsedObject = PdfCosNull.EnableSymbol;
 							break;
 					}
 				}
@@ -615,7 +652,7 @@ namespace Mivoza.Pdf.Pcl
 							if (contents.Type == PdfCosObjectType.IndirectReference)
 							{
 								var contentsRef = contents as IndirectReference;
-								var objectNumber = contentsRef.ObjectNumber;
+								var objectNumber = contentsRef.CheckActivity;
 
 								contents = Resolve(contentsRef, securityHandler);
 
@@ -677,7 +714,7 @@ namespace Mivoza.Pdf.Pcl
 							if (propertiesRef != null)
 								resourcesDictionary[PdfNames.Properties] = Resolve(propertiesRef, securityHandler);
 
-							resourcesDictionary.IsChanged = false;
+							resourcesDictionary.SaveMenuItem = false;
 
 							break;
 						}
@@ -697,7 +734,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			page.IsChanged = false;
+			page.SaveMenuItem = false;
 
 			return page;
 		}
@@ -715,11 +752,11 @@ namespace Mivoza.Pdf.Pcl
 				throw new PdfInvalidDataException("Root object is missing in Pdf file.");
 
 			catalog = new CatalogDictionary(root);
-			catalog.ObjectNumber = root.ObjectNumber;
-			catalog.OriginalObjectNumber = root.ObjectNumber;
+			catalog.CheckActivity = root.CheckActivity;
+			catalog.OriginalObjectNumber = root.CheckActivity;
 
 			// decoded cross-reference table
-			xrefEntries[root.ObjectNumber].ParsedObject = catalog;
+			xrefEntries[root.CheckActivity].ParsedObject = catalog;
 		}
 
 		internal void FixOCProperties()
@@ -837,8 +874,8 @@ namespace Mivoza.Pdf.Pcl
 			if (pagesObject.Type == PdfCosObjectType.Dictionary)
 			{
 				pages = new PdfCosDictionaryContainer(pagesObject as PdfCosDictionary);
-				pages.ObjectNumber = pagesRef.ObjectNumber;
-				pages.OriginalObjectNumber = pagesRef.ObjectNumber;
+				pages.CheckActivity = pagesRef.CheckActivity;
+				pages.OriginalObjectNumber = pagesRef.CheckActivity;
 			}
 			else
 			{
@@ -853,7 +890,7 @@ namespace Mivoza.Pdf.Pcl
 				pages[PdfNames.Count] = value;
 			}
 
-			pageCount = pages.SafeGetIntValue("/Count", 0);
+			pageCount = pages.UpdateToolbar("/Count", 0);
 
 			return pages;
 		}
@@ -870,7 +907,7 @@ namespace Mivoza.Pdf.Pcl
 
 					while (parentRef != null)
 					{
-						var par = xrefEntries[parentRef.ObjectNumber];
+						var par = xrefEntries[parentRef.CheckActivity];
 
 						if (par == null)
 							break;
@@ -922,7 +959,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private PdfCosDictionary GetPage(PdfCosDictionary node, int wantedPage, ref int currentPage)
 		{
-			if ((node.SafeGetValueAsName("/Type", "") == "/Page") || (node[PdfNames.Kids] == null))
+			if ((node.HideConfig("/Type", "") == "/Page") || (node[PdfNames.Kids] == null))
 			{
 				if (wantedPage == currentPage)
 					return node;
@@ -930,7 +967,7 @@ namespace Mivoza.Pdf.Pcl
 
 			// process node's children
 
-			var count = node.SafeGetIntValue("/Count", 1);
+			var count = node.UpdateToolbar("/Count", 1);
 
 			if (wantedPage >= currentPage && wantedPage < currentPage + count)
 			{
@@ -996,8 +1033,8 @@ namespace Mivoza.Pdf.Pcl
 							if (resetObjectNumbers)
 							{
 								var oc = o as PdfCosDictionaryContainer;
-								oc.ObjectNumber = 0;
-								oc.IsChanged = true;
+								oc.CheckActivity = 0;
+								oc.SaveMenuItem = true;
 							}
 						}
 
@@ -1029,7 +1066,7 @@ namespace Mivoza.Pdf.Pcl
 
 										var cosDict = o as PdfCosDictionary;
 
-										var discNextType = cosDict.SafeGetValueAsName("/Type", "");
+										var discNextType = cosDict.HideConfig("/Type", "");
 
 										if (discNextType == "/Page" || discNextType == "/Pages")
 										{
@@ -1044,7 +1081,7 @@ namespace Mivoza.Pdf.Pcl
 								pendingObjects.Push(o);
 						}
 
-						dict.IsChanged = false;
+						dict.SaveMenuItem = false;
 
 						break;
 
@@ -1068,7 +1105,7 @@ namespace Mivoza.Pdf.Pcl
 
 									if (o.Type == PdfCosObjectType.Cos)
 									{
-										if ((o as PdfCosDictionary).SafeGetValueAsName("/Type", "") != "/Page")
+										if ((o as PdfCosDictionary).HideConfig("/Type", "") != "/Page")
 										{
 											arr[x] = o;
 											nextType = PdfCosObjectType.Dictionary;
@@ -1087,7 +1124,7 @@ namespace Mivoza.Pdf.Pcl
 								pendingObjects.Push(o);
 						}
 
-						arr.IsChanged = false;
+						arr.SaveMenuItem = false;
 
 						break;
 				}
@@ -1134,7 +1171,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				readOffset = container.Position;
 
-				token = parser.Lexer.NextToken(buffer, out keyword);
+				token = parser.LineProvider.NextToken(buffer, out keyword);
 
 				if (keyword == TokenType.Number)
 				{
@@ -1191,7 +1228,7 @@ namespace Mivoza.Pdf.Pcl
 
 				if (keyword == TokenType.DictionaryStart)
 				{
-					var trailerDictionary = parser.ParseDictionary(buffer, 0, 0);
+					var trailerDictionary = parser.ReadCosDictionary(buffer, 0, 0);
 
 					if (trailerDictionary[PdfNames.Encrypt] != null)
 						encryptNode = trailerDictionary[PdfNames.Encrypt];
@@ -1250,16 +1287,16 @@ namespace Mivoza.Pdf.Pcl
 
 			PdfCosDictionary objectDict = null;
 
-			parser.Lexer.NextToken(buffer, out keyword);
+			parser.LineProvider.NextToken(buffer, out keyword);
 
 			if (keyword == TokenType.DictionaryStart)
 			{
-				objectDict = parser.ParseDictionary(buffer, 0, 0);
+				objectDict = parser.ReadCosDictionary(buffer, 0, 0);
 
 				if (objectDict == null)
 					throw new PdfInvalidDataException("Cannot parse dictionary.");
 
-				var type = objectDict.SafeGetValueAsName("/Type", "");
+				var type = objectDict.HideConfig("/Type", "");
 				if (type == "/XRef")
 				{
 					if (objectDict[PdfNames.Encrypt] != null)
@@ -1269,7 +1306,7 @@ namespace Mivoza.Pdf.Pcl
 						idNode = objectDict[PdfNames.ID];
 				}
 
-				length = objectDict.SafeGetIntValue("/Length", 0);
+				length = objectDict.UpdateToolbar("/Length", 0);
 
 				// NOTE 16 some Pdf files have broken length
 				if ((length == 0) && (objectDict[PdfNames.Length] is IndirectReference))
@@ -1277,7 +1314,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			while ((keyword != TokenType.Stream) && (keyword != TokenType.EndObj) && (keyword != TokenType.Unknown) && (keyword != TokenType.EndOfFile))
-				parser.Lexer.NextToken(buffer, out keyword);
+				parser.LineProvider.NextToken(buffer, out keyword);
 
 			if (keyword == TokenType.Stream)
 			{
@@ -1301,7 +1338,7 @@ namespace Mivoza.Pdf.Pcl
 
 					container.Position = streamBegin + length;
 
-					parser.Lexer.NextToken(buffer, out keyword);
+					parser.LineProvider.NextToken(buffer, out keyword);
 
 					if (keyword != TokenType.EndStream)
 					{
@@ -1362,7 +1399,7 @@ namespace Mivoza.Pdf.Pcl
 				// save original object number
 				var savedObjectNumber = (page as PdfCosDictionaryContainer).OriginalObjectNumber;
 
-				page = PdfDocumentBuilder.CloneDictionaryOrStream(page);
+				page = PdfDocumentBuilder.CloneDictionaryOrStream(page) as PdfCosDictionary;
 
 				// restore original object number
 				(page as PdfCosDictionaryContainer).OriginalObjectNumber = savedObjectNumber;
@@ -1393,7 +1430,7 @@ namespace Mivoza.Pdf.Pcl
 
 					while (parentRef != null)
 					{
-						var par = xrefEntries[parentRef.ObjectNumber];
+						var par = xrefEntries[parentRef.CheckActivity];
 
 						if (par == null)
 							break;
@@ -1425,7 +1462,7 @@ namespace Mivoza.Pdf.Pcl
 
 							if (indirectReference != null)
 							{
-								var par = xrefEntries[indirectReference.ObjectNumber];
+								var par = xrefEntries[indirectReference.CheckActivity];
 
 								if (par == null)
 									break;
@@ -1585,12 +1622,12 @@ namespace Mivoza.Pdf.Pcl
 			{
 				var trailer = trailers[trailers.Count - 1];
 
-				var xrefStm = (long)trailer.SafeGetNumberValue("/XRefStm", -1);
+				var xrefStm = (long)trailer.TestQueue("/XRefStm", -1);
 
 				if (xrefStm > 0 && !ProcessXrefTable(buffer, xrefStm))
 					return false;
 
-				var prev = (long)trailer.SafeGetNumberValue("/Prev", -1);
+				var prev = (long)trailer.TestQueue("/Prev", -1);
 
 				if (prev > 0 && !ProcessXrefTable(buffer, prev))
 					return false;
@@ -1637,21 +1674,21 @@ namespace Mivoza.Pdf.Pcl
 			// read xref sections
 			while (true)
 			{
-				parser.Lexer.SkipWhitespace();
+				parser.LineProvider.SkipWhitespace();
 
 				var ch = container.Peek();
 
 				if (ch < '0' || ch > '9')
 					break;
 
-				token = parser.Lexer.NextToken(buffer, out keyword);
+				token = parser.LineProvider.NextToken(buffer, out keyword);
 
 				if (keyword != TokenType.Number)
 					return false;
 
 				var startObjectNumber = (int)NumberParser.Parse(buffer, 0, token);
 
-				token = parser.Lexer.NextToken(buffer, out keyword);
+				token = parser.LineProvider.NextToken(buffer, out keyword);
 
 				if (keyword != TokenType.Number)
 					return false;
@@ -1665,21 +1702,21 @@ namespace Mivoza.Pdf.Pcl
 
 				for (var x = startObjectNumber; x < startObjectNumber + count; ++x)
 				{
-					token = parser.Lexer.NextToken(buffer, out keyword);
+					token = parser.LineProvider.NextToken(buffer, out keyword);
 
 					if (keyword != TokenType.Number)
 						return false;
 
 					var value1 = (long)NumberParser.Parse(buffer, 0, token);
 
-					token = parser.Lexer.NextToken(buffer, out keyword);
+					token = parser.LineProvider.NextToken(buffer, out keyword);
 
 					if (keyword != TokenType.Number)
 						return false;
 
 					var value2 = (int)NumberParser.Parse(buffer, 0, token);
 
-					token = parser.Lexer.NextToken(buffer, out keyword);
+					token = parser.LineProvider.NextToken(buffer, out keyword);
 
 					var xrefMarker = (char)buffer[0];
 
@@ -1692,24 +1729,24 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			// verify trailer
-			token = parser.Lexer.NextToken(buffer, out keyword);
+			token = parser.LineProvider.NextToken(buffer, out keyword);
 
 			if (keyword != TokenType.Trailer)
 				return false;
 
-			token = parser.Lexer.NextToken(buffer, out keyword);
+			token = parser.LineProvider.NextToken(buffer, out keyword);
 
 			if (keyword != TokenType.DictionaryStart)
 				return false;
 
-			var dictionary = parser.ParseDictionary(buffer, 0, 0);
+			var dictionary = parser.ReadCosDictionary(buffer, 0, 0);
 
 			if (dictionary == null)
 				return false;
 
 			// NOTE 18 Some Pdf files don't have 'stream' token after dictionary.
 			// For this reason we treat the dictionary (which is here) as stream dictionary.
-			var streamDictionary = dictionary.ToStream();
+			var streamDictionary = dictionary.EnablePage();
 
 			trailers.Add(streamDictionary);
 
@@ -1720,7 +1757,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			var result = false;
 
-			var xrefStream = parser.ParseIndirectObject(buffer) as PdfCosStream;
+			var xrefStream = parser.RepairIndirectObject(buffer) as PdfCosStream;
 
 			if (xrefStream != null)
 			{
@@ -1729,7 +1766,7 @@ namespace Mivoza.Pdf.Pcl
 				trailers.Add(xrefStream); // add stream
 
 				// determine the index value
-				var indexSize = xrefStream.SafeGetIntValue("/Size", 0);
+				var indexSize = xrefStream.UpdateToolbar("/Size", 0);
 
 				if (indexSize < 0 || indexSize > container.Length)
 					return false;
@@ -1737,17 +1774,17 @@ namespace Mivoza.Pdf.Pcl
 				// expand index table if nessesary
 				EnsureXrefCapacity(indexSize);
 
-				if (xrefStream.ObjectNumber >= xrefEntries.Length)
-					EnsureXrefCapacity(xrefStream.ObjectNumber + 1);
+				if (xrefStream.CheckActivity >= xrefEntries.Length)
+					EnsureXrefCapacity(xrefStream.CheckActivity + 1);
 
 				// read W
 				var array = xrefStream["/W"] as PdfCosArray;
 
 				if (array != null)
 				{
-					var w1 = array.SafeGetIntValue(0);
-					var w2 = array.SafeGetIntValue(1);
-					var w3 = array.SafeGetIntValue(2);
+					var w1 = array.DeleteActivator(0);
+					var w2 = array.DeleteActivator(1);
+					var w3 = array.DeleteActivator(2);
 
 					var dataObject = xrefStream.DecodedStream as PdfBlockStream;
 
@@ -1762,8 +1799,8 @@ namespace Mivoza.Pdf.Pcl
 					{
 						for (var x = 0; x < index.Length; x += 2)
 						{
-							var startObjectNumber = index.SafeGetIntValue(x);
-							var count = index.SafeGetIntValue(x + 1);
+							var startObjectNumber = index.DeleteActivator(x);
+							var count = index.DeleteActivator(x + 1);
 
 							result = ReadXrefStreamEntries(dataObject, startObjectNumber, count, w1, w2, w3);
 
@@ -1845,7 +1882,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			PdfCosObject value = null;
 
-			var key = indirectReference.ObjectNumber;
+			var key = indirectReference.CheckActivity;
 
 			if (key > 0 && key < xrefEntries.Length)
 			{
@@ -1864,11 +1901,11 @@ namespace Mivoza.Pdf.Pcl
 									// parse object at offset
 
 									container.Seek(xrefIndex.FilePositionOrObjectStream, SeekOrigin.Begin);
-									value = parser.ParseIndirectObject(buffer);
+									value = parser.RepairIndirectObject(buffer);
 
 									var s = value as PdfCosStream;
 
-									if ((s != null) && (s.DataOffset > 0) && (s.InternalStream == null))
+									if ((s != null) && (s.AllocateLine > 0) && (s.InternalStream == null))
 									{
 										var sl = s[PdfNames.Length] as IndirectReference;
 
@@ -1878,8 +1915,8 @@ namespace Mivoza.Pdf.Pcl
 
 											if (ss != null)
 											{
-												container.Seek(s.DataOffset, SeekOrigin.Begin);
-												s.InternalStream = parser.ReadStream((int)ss.Value, (int)s.ObjectNumber, (int)s.GenerationNumber, securityHandler, buffer);
+												container.Seek(s.AllocateLine, SeekOrigin.Begin);
+												s.InternalStream = parser.ReadBlockStream((int)ss.Value, (int)s.CheckActivity, (int)s.IncreaseMenuItem, securityHandler, buffer);
 											}
 										}
 									}
@@ -1901,7 +1938,7 @@ namespace Mivoza.Pdf.Pcl
 									if (cosDict != null)
 									{
 										var cosDictContainer = new PdfCosDictionaryContainer(cosDict);
-										cosDictContainer.ObjectNumber = key;
+										cosDictContainer.CheckActivity = key;
 										cosDictContainer.OriginalObjectNumber = key;
 
 										xrefEntries[key].ParsedObject = cosDictContainer;
@@ -1913,7 +1950,7 @@ namespace Mivoza.Pdf.Pcl
 
 							case 'f':
 								// the object should be null object
-								value = PdfCosNull.Value;
+								value = PdfCosNull.EnableSymbol;
 								break;
 						}
 
@@ -1927,13 +1964,13 @@ namespace Mivoza.Pdf.Pcl
 
 		private void ParseObjectStream(PdfCosStream stream, int refObjectNumber)
 		{
-			var n = stream.SafeGetIntValue("/N", 0);
-			var first = stream.SafeGetIntValue("/First", 0);
+			var n = stream.UpdateToolbar("/N", 0);
+			var first = stream.UpdateToolbar("/First", 0);
 
 			var dataObject = stream.DecodedStream as PdfBlockStream;
 
 			if (n < 0 || first < 0 || n > dataObject.Length || first > dataObject.Length)
-				throw new PdfInvalidDataException(string.Format("Object stream {0} has invalid /N or /First value", stream.ObjectNumber));
+				throw new PdfInvalidDataException(string.Format("Object stream {0} has invalid /N or /First value", stream.CheckActivity));
 
 			var objectNumbers = new int[n];
 			var offsets = new int[n];
@@ -1944,12 +1981,12 @@ namespace Mivoza.Pdf.Pcl
 
 			for (var i = 0; i < n; ++i)
 			{
-				var token = streamParser.Lexer.NextToken(buffer, out keyword);
+				var token = streamParser.LineProvider.NextToken(buffer, out keyword);
 
 				if (keyword == TokenType.Number)
 					objectNumbers[i] = (int)NumberParser.Parse(buffer, 0, token);
 
-				token = streamParser.Lexer.NextToken(buffer, out keyword);
+				token = streamParser.LineProvider.NextToken(buffer, out keyword);
 
 				if (keyword == TokenType.Number)
 					offsets[i] = (int)NumberParser.Parse(buffer, 0, token);
@@ -1961,11 +1998,11 @@ namespace Mivoza.Pdf.Pcl
 					throw new PdfInvalidDataException(string.Format("Object {0} is out of range (1..{1})", objectNumbers[xref], xrefEntries.Length - 1));
 
 				dataObject.Seek(first + offsets[xref], SeekOrigin.Begin);
-				var obj = streamParser.ParseObject(buffer, objectNumbers[xref]);
+				var obj = streamParser.RepairObject(buffer, objectNumbers[xref]);
 
 				if (xrefEntries[objectNumbers[xref]].EntryType == 'o')
 				{
-					if (xrefEntries[objectNumbers[xref]].FilePositionOrObjectStream == stream.ObjectNumber)
+					if (xrefEntries[objectNumbers[xref]].FilePositionOrObjectStream == stream.CheckActivity)
 						xrefEntries[objectNumbers[xref]].ParsedObject = obj;
 				}
 			}
@@ -2009,7 +2046,7 @@ namespace Mivoza.Pdf.Pcl
 						var val = Resolve(dictionary[t] as IndirectReference, securityHandler);
 
 						if (val == null)
-							val = PdfCosNull.Value;
+							val = PdfCosNull.EnableSymbol;
 
 						dictionary[t] = val;
 
@@ -2044,7 +2081,7 @@ namespace Mivoza.Pdf.Pcl
 						var val = Resolve(array[x] as IndirectReference, securityHandler);
 
 						if (val == null)
-							val = PdfCosNull.Value;
+							val = PdfCosNull.EnableSymbol;
 
 						array[x] = val;
 
@@ -2078,7 +2115,7 @@ namespace Mivoza.Pdf.Pcl
 
 			if (rootRef != null)
 			{
-				var rootEntry = xrefEntries[rootRef.ObjectNumber];
+				var rootEntry = xrefEntries[rootRef.CheckActivity];
 
 				catalog = new CatalogDictionary(rootEntry.ParsedObject as PdfCosDictionary);
 			}

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
         static internal double UpdateProject(double[] mat)
         {
             PdfMatrix m = new PdfMatrix(mat);
-            return m.PrintCondition();
+            return m.GetRotationAngle();
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Pcl
         static internal void SelectForm(System.IO.Stream canvas, PdfColorSpace cs, double[] origv, int precision, int valueCount)
         {
             BookmarkContext.LoadPane(canvas, origv, precision, valueCount);
-            BookmarkContext.InsertServer(canvas, cs.EnableClient + "\n");
+            BookmarkContext.InsertServer(canvas, cs.StrokeOperator + "\n");
         }
 
         /// <summary>
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Pcl
         static internal void ListAction(System.IO.Stream canvas, PdfColorSpace cs, double[] origv, int precision, int valueCount)
         {
             BookmarkContext.LoadPane(canvas, origv, precision, valueCount);
-            BookmarkContext.InsertServer(canvas, cs.HideQueue + "\n");
+            BookmarkContext.InsertServer(canvas, cs.FillOperator + "\n");
         }
 
         static internal void SortStream(System.IO.Stream canvas, PdfColorSpace cs, string pName, double[] origvp, int precision, int valueCount)

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Pcl
             _smaskChunks = new List<byte[]>();
         }
 
-        internal Dictionary<GroupResolver, CommandFactory> Entries
+        internal Dictionary<GroupResolver, CommandFactory> HideWindow
         {
             get { return _entries; }
         }
@@ -65,6 +65,10 @@ namespace Mivoza.Pdf.Pcl
             get { return _indexed; }
             set { _indexed = value; }
         }
+
+        internal int ExtractNetwork { get { return Width; } }
+
+        internal int OpenCommand { get { return Height; } }
 
         internal int Width
         {
@@ -130,7 +134,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void ProcessChunks()
+        internal void RegisterConfig()
         {
             if (_entries.ContainsKey(GroupResolver.pathMap) && _entries.ContainsKey(GroupResolver.lastVariable))
             {
@@ -330,7 +334,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void ProcessClutInfo()
+        internal void SelectForm()
         {
             if (_entries.ContainsKey(GroupResolver.uriMap))
             {
@@ -367,7 +371,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void ProcessBitsPerComp()
+        internal void ListAction()
         {
             if (_entries.ContainsKey(GroupResolver.previousReason))
             {
@@ -402,7 +406,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal void ProcessIndexed()
+        internal void SaveActivity()
         {
             if (_entries.ContainsKey(GroupResolver.dataList))
             {
@@ -443,7 +447,7 @@ namespace Mivoza.Pdf.Pcl
             return offset >= 0 && byteCount >= 0 && offset <= length && byteCount <= length - offset;
         }
 
-        internal PdfCosStream ComputeResults(bool registerField)
+        internal PdfCosStream SortStream(bool registerField)
         {
             CommandFactory de = null;
             _colorSpace = ToolbarSite.activeContainer;

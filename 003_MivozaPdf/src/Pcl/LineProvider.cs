@@ -726,6 +726,19 @@ namespace Mivoza.Pdf.Pcl
             return build;
         }
 
+        internal int NextToken(byte[] activeContainer, out TokenType node)
+        {
+            FileStream kind;
+            int nodeCount = this.CleanSymbol(activeContainer, out kind);
+            node = (TokenType)kind;
+            return nodeCount;
+        }
+
+        internal void SkipWhitespace()
+        {
+            this.OrderActivity();
+        }
+
         /// <summary>
         /// Returns the next token. Its kind is set through node, and its bytes are written to the
         /// buffer with the returned count. Comments and whitespace are consumed in the loop, so

@@ -1,6 +1,5 @@
 using System;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Primitives;
 using Mivoza.Pdf.Pcl;
 
 namespace Mivoza.Pdf.Pcl

@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Pcl
 
 					PdfMatrix pdfMatrix = new PdfMatrix(pdfGraphicsState.CTM);
 					pdfMatrix.Multiply(pdfGraphicsState.Tm);
-					PdfPoint scale = pdfMatrix.CleanSymbol();
+					PdfPoint scale = pdfMatrix.GetAxisScales();
 					PdfTextFragment fragment = new PdfTextFragment();
 					fragment.FontSize = pdfGraphicsState.FontSize;
 					fragment.TransformedFontSize = pdfGraphicsState.FontSize * scale.Y;
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Pcl
 
 				PdfMatrix pdfMatrix = new PdfMatrix(state.CTM);
 				pdfMatrix.Multiply(state.Tm);
-				PdfPoint scale = pdfMatrix.CleanSymbol();
+				PdfPoint scale = pdfMatrix.GetAxisScales();
 				PdfTextFragment fragment = new PdfTextFragment();
 				fragment.FontSize = state.FontSize;
 				fragment.TransformedFontSize = state.FontSize * scale.Y;
@@ -388,22 +388,22 @@ namespace Mivoza.Pdf.Pcl
 					charSpacing += ((state.WordSpacing * 1000) / state.FontSize);
 				}
 
-				offsets[2 * i] = advance - corners[0].activeContainer;
+				offsets[2 * i] = advance - corners[0].X;
 				offsets[2 * i + 1] = charSpacing;
 
 				// Corners are first built in text space with the baseline at zero and the rise
 				// applied through the matrix, then transformed to page space.
-				corners[0].activeContainer = (advance - corners[0].activeContainer) * metric * state.HorizontalScaling;
-				corners[0].node = 0;
+				corners[0].X = (advance - corners[0].X) * metric * state.HorizontalScaling;
+				corners[0].Y = 0;
 
-				corners[1].activeContainer = corners[0].activeContainer + charSpacing * metric * state.HorizontalScaling;
-				corners[1].node = 0;
+				corners[1].X = corners[0].X + charSpacing * metric * state.HorizontalScaling;
+				corners[1].Y = 0;
 
-				corners[2].activeContainer = corners[1].activeContainer;
-				corners[2].node = ascent * metric;
+				corners[2].X = corners[1].X;
+				corners[2].Y = ascent * metric;
 
-				corners[3].activeContainer = corners[0].activeContainer;
-				corners[3].node = ascent * metric;
+				corners[3].X = corners[0].X;
+				corners[3].Y = ascent * metric;
 
 				advance += charSpacing;
 

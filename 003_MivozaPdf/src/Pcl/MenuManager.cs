@@ -5,7 +5,6 @@ namespace Mivoza.Pdf.Pcl
     using Mivoza.Pdf.Core;
     using Mivoza.Pdf.Graphics;
     using Mivoza.Pdf.Core.Cos;
-    using Mivoza.Pdf.Core.Filters;
     using Mivoza.Pdf.Core.Encodings;
 
     /// <summary>

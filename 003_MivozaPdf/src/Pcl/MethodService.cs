@@ -98,5 +98,13 @@ namespace Mivoza.Pdf.Pcl
                 dictionary[PdfNames.EF] = null;
             }
         }
+    
+        internal PdfCosDictionary ToggleControl { get { return Dictionary; } }
+        internal PdfCosDictionary AssociatedFile { get { return Dictionary; } }
+        internal string InsertServer { get { return FileName; } set { FileName = value; } }
+        internal string CosFileAttachmentName { get { return FileName; } set { FileName = value; } }
+        internal string CosFileDescription { get { return Description; } set { Description = value; } }
+        internal AspectList ReplaceEditor { get { return EmbeddedFiles; } set { EmbeddedFiles = value; } }
+        internal AspectList Container { get { return EmbeddedFiles; } set { EmbeddedFiles = value; } }
     }
 }

@@ -39,6 +39,26 @@ namespace Mivoza.Pdf.Pcl
             graphics.DrawRectangle(null, brush, x, y, width, height, 0);
         }
 
+        internal void DrawRectangle(double x, double y, double width, double height, PdfColor color)
+        {
+            InsertServer(x, y, width, height, color);
+        }
+
+        internal void DrawString(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
+        {
+            OrderActivity(text, font, x, y, width, height, backgroundWidth, verticalAlign, textColor, backgroundColor);
+        }
+
+        internal void DrawText(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
+        {
+            OrderActivity(text, font, x, y, width, height, backgroundWidth, verticalAlign, textColor, backgroundColor);
+        }
+
+        internal void DrawText(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
+        {
+            OrderActivity(text, font, x, y, width, height, backgroundWidth, horizontalAlign, verticalAlign, textColor, backgroundColor);
+        }
+
         internal void OrderActivity(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
             OrderActivity(text, font, x, y, width, height, backgroundWidth, PdfStringHorizontalAlign.Center, verticalAlign, textColor, backgroundColor);

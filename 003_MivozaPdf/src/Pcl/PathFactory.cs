@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Mivoza.Pdf.Pcl.DirectoryTree;
 
 namespace Mivoza.Pdf.Pcl
 {
@@ -149,7 +148,7 @@ namespace Mivoza.Pdf.Pcl
                 if (data[i] == 0)
                     break;
             }
-            return UnregisterDevice.BuildResource(data, 0, i);
+            return DirectoryTree.UnregisterDevice.BuildResource(data, 0, i);
         }
 
         /// <summary>

@@ -13,11 +13,11 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Represents the page transformation that collects the content stream operators of a page.
 	/// </summary>
-	internal class PcxConvertToRgbTransform : PdfPageTransform
+	internal class NodeTable : PdfPageTransform
 	{
 		#region Constructors
 
-		internal PcxConvertToRgbTransform()
+		internal NodeTable()
 		{
 			m_operators = new PdfContentStreamOperatorCollection();
 		}
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Gets the collected content stream operators.
 		/// </summary>
-		internal PdfContentStreamOperatorCollection Operators
+		internal PdfContentStreamOperatorCollection AllocateXmlFile
 		{
 			get
 			{

@@ -191,24 +191,24 @@ namespace Mivoza.Pdf.Pcl
     }
 
     // Describes a barcode symbol and its bar pattern.
-    internal class BarcodeSymbol
+    internal class QueueConverter
     {
         #region Ctor
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="BarcodeSymbol"/> class.
+        /// Initializes a new instance of the <see cref="QueueConverter"/> class.
         /// </summary>
-        internal BarcodeSymbol()
+        internal QueueConverter()
         {
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="BarcodeSymbol"/> class.
+        /// Initializes a new instance of the <see cref="QueueConverter"/> class.
         /// </summary>
         /// <param name="symbol">The symbol.</param>
         /// <param name="value">The value.</param>
         /// <param name="pattern">The pattern.</param>
-        internal BarcodeSymbol(char symbol, int value, byte[] pattern)
+        internal QueueConverter(char symbol, int value, byte[] pattern)
         {
             this.symbol = symbol;
             this.value = value;
@@ -268,6 +268,22 @@ namespace Mivoza.Pdf.Pcl
             set { this.pattern = value; }
         }
 
+        internal int ReplaceEditor => this.value;
+
+        internal byte[] LoadPane => this.pattern;
+
+        internal byte[] Bars => this.pattern;
+
+        internal double InsertServer(double ratio)
+        {
+            return GetWidth(ratio);
+        }
+
+        internal double GetSum(double ratio)
+        {
+            return GetWidth(ratio);
+        }
+
         #endregion
 
         #region Methods
@@ -315,25 +331,25 @@ namespace Mivoza.Pdf.Pcl
     }
 
     // Barcode symbol whose width is derived from the number of its pattern elements.
-    internal class SpacedBarcodeSymbol
-        : BarcodeSymbol
+    internal class ConfigCollection
+        : QueueConverter
     {
         #region Ctor
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="SpacedBarcodeSymbol"/> class.
+        /// Initializes a new instance of the <see cref="ConfigCollection"/> class.
         /// </summary>
-        internal SpacedBarcodeSymbol()
+        internal ConfigCollection()
         {
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="SpacedBarcodeSymbol"/> class.
+        /// Initializes a new instance of the <see cref="ConfigCollection"/> class.
         /// </summary>
         /// <param name="symbol">The symbol.</param>
         /// <param name="value">The value.</param>
         /// <param name="pattern">The pattern.</param>
-        internal SpacedBarcodeSymbol(char symbol, int value, byte[] pattern)
+        internal ConfigCollection(char symbol, int value, byte[] pattern)
             : base(symbol, value, pattern)
         {
         }

@@ -15,25 +15,25 @@ namespace Mivoza.Pdf.Pcl
 	/// when it was emitted. Nested form XObjects are parsed by child parsers that share this
 	/// parser's active-form list.
 	/// </summary>
-	internal class PdfContentParser : Mivoza.Pdf.Content.PdfContentParser
+	internal class MenuStack : Mivoza.Pdf.Content.PdfContentParser
 	{
-		private PdfTextContentParser textContentParser;
+		private MenuItemStack textContentParser;
 		private List<PdfPathItem> activePath;
 		private List<PdfVisualObject> visualObjects;
 		private List<PdfCosStream> activeForms;
-		internal PdfContentParser()
+		internal MenuStack()
 			: this(new PdfGraphicsState())
 		{
 		}
-		internal PdfContentParser(PdfGraphicsState activeContainer)
+		internal MenuStack(PdfGraphicsState activeContainer)
 			: base(activeContainer)
 		{
 			this.visualObjects = new List<PdfVisualObject>();
-			this.textContentParser = new PdfTextContentParser(activeContainer);
+			this.textContentParser = new MenuItemStack(activeContainer);
 			this.activePath = new List<PdfPathItem>();
 			this.activeForms = new List<PdfCosStream>();
 		}
-		internal List<PdfVisualObject> VisualObjects
+		internal List<PdfVisualObject> DeployNetwork
 		{
 			get
 			{
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Pcl
 		}
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
-			PdfContentStreamContext contentStream = this.context as PdfContentStreamContext;
+			PathStream contentStream = this.context as PathStream;
 			this.textContentParser.Context = contentStream;
 			// Every setter below changes the state on top of the stack in place.
 			PdfGraphicsState activeState = this.graphicsState.Peek();
@@ -59,8 +59,8 @@ namespace Mivoza.Pdf.Pcl
 			else if (op == PdfContentStreamOperatorType.SetGraphicsState)
 			{
 				PdfCosName dictName = objectOperands[0] as PdfCosName;
-				activeState.ExtGStateID = dictName.Value;
-				PdfCosDictionary dict = this.FindExtGStateInResources((this.context as PdfContentStreamContext).Resources, dictName);
+				activeState.UpdateToolbar = dictName.Value;
+				PdfCosDictionary dict = this.FindExtGStateInResources((this.context as PathStream).BuildResource, dictName);
 				if (dict != null)
 				{
 					// Keys missing from the ExtGState keep the current alpha values.
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Pcl
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
 				PdfCosName xObjectID = objectOperands[0] as PdfCosName;
-				PdfCosStream xObject = this.FindXObjectInResources(contentStream.Resources, xObjectID);
+				PdfCosStream xObject = this.FindXObjectInResources(contentStream.BuildResource, xObjectID);
 				if (xObject != null)
 				{
 					string xObjectSubtype = xObject.GetKeyValueAsString("/Subtype", "");
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						// Pixel data is decoded only when decoded content was requested. Otherwise
 						// an empty image object holds just the metadata set below.
-						PdfVisualImage img = contentStream.LoadedDecodedContent ? PdfImageDecoder.Decode(xObject, false, true, null) : new PdfVisualImage();
+						PdfVisualImage img = contentStream.ReduceStub ? PdfImageDecoder.Decode(xObject, false, true, null) : new PdfVisualImage();
 						img.ImageID = xObjectID.Value;
 						// An image is painted into the unit square of user space. Mapping its four
 						// corners through the CTM gives the image's placement on the page.
@@ -181,8 +181,8 @@ namespace Mivoza.Pdf.Pcl
 						activeState.CTM.TransformPoints(imageCorners);
 						img.ImageCorners = imageCorners;
 
-						img.Width = xObject.GetKeyValueAsInteger(PdfNames.Width, 0);
-						img.Height = xObject.GetKeyValueAsInteger(PdfNames.Height, 0);
+						img.Width = xObject.UpdateToolbar(PdfNames.Width, 0);
+						img.Height = xObject.UpdateToolbar(PdfNames.Height, 0);
 
 						// The check guards against division by zero for images with no displayed
 						// size. For example, 300 pixels shown across 150 units gives a DpiX of
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Pcl
 							img.DpiY = (img.Height * 72) / img.DisplayHeight;
 						}
 
-						img.BitsPerComponent = xObject.GetKeyValueAsInteger(PdfNames.BitsPerComponent, 0);
+						img.BitsPerComponent = xObject.UpdateToolbar(PdfNames.BitsPerComponent, 0);
 						if (xObject[PdfNames.ColorSpace] != null)
 							img.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(xObject[PdfNames.ColorSpace]);
 
@@ -206,10 +206,10 @@ namespace Mivoza.Pdf.Pcl
 							CTM = new PdfMatrix(activeState.CTM),
 							GraphicsState = new PdfVisualObjectGraphicsState(),
 						};
-						io.GraphicsState.ClippingPath = activeState.ClippingPath;
+						io.GraphicsState.ClippingPath = activeState.TestQueue;
 						io.GraphicsState.FillAlpha = activeState.FillAlpha;
 						io.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-						io.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+						io.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 						this.visualObjects.Add(io);
 					}
 					else if (xObjectSubtype == "/Form" && !this.activeForms.Contains(xObject))
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Pcl
 						PdfCosArray matrix = xObject[PdfNames.Matrix] as PdfCosArray;
 						if (matrix != null)
 						{
-							PdfMatrix formMatrix = new PdfMatrix(matrix.ToArray());
+							PdfMatrix formMatrix = new PdfMatrix(matrix.LoadIcon());
 							// The state is copied before the form Matrix is applied. Without the
 							// copy, the form's matrix would stay in the caller's current state and
 							// shift everything drawn after the Do operator.
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Pcl
 							activeState.CTM.Multiply(formMatrix);
 						}
 
-						PdfContentParser xObjectParser = new PdfContentParser(activeState);
+						MenuStack xObjectParser = new MenuStack(activeState);
 						// All nested parsers share one active-form list, so a form that draws
 						// itself, directly or through other forms, is skipped by the Contains
 						// check above instead of recursing without end.
@@ -234,9 +234,9 @@ namespace Mivoza.Pdf.Pcl
 						// form the current Resources, lets lookups inside the form fall back to
 						// the page's resources. Both links are undone once the child parser
 						// returns.
-						xObject[PdfNames.Parent] = contentStream.Resources;
-						PdfCosDictionary parentResource = contentStream.Resources;
-						contentStream.Resources = xObject;
+						xObject[PdfNames.Parent] = contentStream.BuildResource;
+						PdfCosDictionary parentResource = contentStream.BuildResource;
+						contentStream.BuildResource = xObject;
 						xObjectParser.Context = contentStream;
 						// The form stays in the active list only while its own content is parsed.
 						// The finally block removes it even if parsing throws, so the same form
@@ -251,11 +251,11 @@ namespace Mivoza.Pdf.Pcl
 							this.activeForms.Remove(xObject);
 						}
 						xObject[PdfNames.Parent] = null;
-						contentStream.Resources = parentResource;
+						contentStream.BuildResource = parentResource;
 						// An unregistered context keeps the form as a single wrapper object with
 						// its own bounds and transparency group. Otherwise the child's objects are
 						// added inline, as if drawn directly on the page.
-						if (contentStream.Unregistered)
+						if (contentStream.UnregisterDevice)
 						{
 							// With no BBox, the corners stay null and Width and Height stay 0.
 							PdfPoint[] cornerl = null;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Pcl
 							PdfCosArray bbox = xObject[PdfNames.BBox] as PdfCosArray;
 							if (bbox != null)
 							{
-								double[] bboxValues = bbox.ToArray();
+								double[] bboxValues = bbox.LoadIcon();
 
 								// BBox corners may be given in any order, so they are normalised
 								// with Min and Max. For example, [100 50 0 0] gives lx=0, ly=0,
@@ -284,9 +284,9 @@ namespace Mivoza.Pdf.Pcl
 							}
 
 							List<PdfVisualObject> vios = new List<PdfVisualObject>();
-							for (int i = 0; i < xObjectParser.VisualObjects.Count; i++)
+							for (int i = 0; i < xObjectParser.DeployNetwork.Count; i++)
 							{
-								vios.Add(xObjectParser.VisualObjects[i]);
+								vios.Add(xObjectParser.DeployNetwork[i]);
 							}
 
 							PdfFormXObjectVisualObject xvio = new PdfFormXObjectVisualObject();
@@ -296,8 +296,8 @@ namespace Mivoza.Pdf.Pcl
 							xvio.GraphicsState = new PdfVisualObjectGraphicsState();
 							xvio.GraphicsState.FillAlpha = activeState.FillAlpha;
 							xvio.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-							xvio.GraphicsState.ClippingPath = activeState.ClippingPath;
-							xvio.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+							xvio.GraphicsState.ClippingPath = activeState.TestQueue;
+							xvio.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 
 							xvio.FormXObjectCorners = cornerl;
 							xvio.Width = tx - lx;
@@ -312,9 +312,9 @@ namespace Mivoza.Pdf.Pcl
 						}
 						else
 						{
-							for (int i = 0; i < xObjectParser.VisualObjects.Count; i++)
+							for (int i = 0; i < xObjectParser.DeployNetwork.Count; i++)
 							{
-								this.visualObjects.Add(xObjectParser.VisualObjects[i]);
+								this.visualObjects.Add(xObjectParser.DeployNetwork[i]);
 							}
 						}
 					}
@@ -331,13 +331,13 @@ namespace Mivoza.Pdf.Pcl
 				activeState.CTM.TransformPoints(imageCorners);
 				img.ImageCorners = imageCorners;
 
-				img.Width = imageDictionary.GetKeyValueAsInteger("/Width", 0);
+				img.Width = imageDictionary.UpdateToolbar("/Width", 0);
 				// Inline images may use the short keys W and H. The long keys are tried first, and
 				// 0 is treated as missing.
-				if (img.Width == 0) img.Width = imageDictionary.GetKeyValueAsInteger("/W", 0);
+				if (img.Width == 0) img.Width = imageDictionary.UpdateToolbar("/W", 0);
 
-				img.Height = imageDictionary.GetKeyValueAsInteger("/Height", 0);
-				if (img.Height == 0) img.Height = imageDictionary.GetKeyValueAsInteger("/H", 0);
+				img.Height = imageDictionary.UpdateToolbar("/Height", 0);
+				if (img.Height == 0) img.Height = imageDictionary.UpdateToolbar("/H", 0);
 
 				if (img.DisplayWidth != 0)
 				{
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Pcl
 
 				// The stream, color space and bit depth come from the inline-image handler. If it
 				// returns null, those fields keep their defaults.
-				PdfVisualImage imgRes = this.HandleInlineImage(new PdfContentStreamContainer(contentStream.Resources as PdfCosDictionaryContainer), imageDictionary, contentStream.LoadedDecodedContent);
+				PdfVisualImage imgRes = this.HandleInlineImage(new PdfContentStreamContainer(contentStream.BuildResource as PdfCosDictionaryContainer), imageDictionary, contentStream.ReduceStub);
 				if (imgRes != null)
 				{
 					img.ImageStream = imgRes.ImageStream;
@@ -364,19 +364,19 @@ namespace Mivoza.Pdf.Pcl
 					CTM = new PdfMatrix(activeState.CTM),
 					GraphicsState = new PdfVisualObjectGraphicsState(),
 				};
-				io.GraphicsState.ClippingPath = activeState.ClippingPath;
+				io.GraphicsState.ClippingPath = activeState.TestQueue;
 				io.GraphicsState.FillAlpha = activeState.FillAlpha;
 				io.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-				io.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+				io.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 				this.visualObjects.Add(io);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
-				this.HandleSetStrokeColorSpace(activeState, contentStream.Resources, objectOperands[0] as PdfCosName);
+				this.HandleSetStrokeColorSpace(activeState, contentStream.BuildResource, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
-				this.HandleSetFillColorSpace(activeState, contentStream.Resources, objectOperands[0] as PdfCosName);
+				this.HandleSetFillColorSpace(activeState, contentStream.BuildResource, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColor)
 			{
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					PdfCosName pid = objectOperands[0] as PdfCosName;
 					activeState.StrokePatternColorID = pid.Value;
-					activeState.StrokeColorSpace = new PdfPatternColorSpace(null) { CustomColorName = pid.Value };
+					activeState.StrokeColorSpace = new PdfPatternColorSpace(null) { TogglePlugin = pid.Value };
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColor)
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					PdfCosName pid = objectOperands[0] as PdfCosName;
 					activeState.FillPatternColorID = pid.Value;
-					activeState.FillColorSpace = new PdfPatternColorSpace(null) { CustomColorName = pid.Value };
+					activeState.FillColorSpace = new PdfPatternColorSpace(null) { TogglePlugin = pid.Value };
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetRgbStroke)
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Pcl
 				if (objectOperands.Count > 0)
 				{
 					PdfCosName shadingID = objectOperands[0] as PdfCosName;
-					PdfCosDictionaryContainer shadingDictionary = FindShadingInResources(contentStream.Resources, shadingID) as PdfCosDictionaryContainer;
+					PdfCosDictionaryContainer shadingDictionary = FindShadingInResources(contentStream.BuildResource, shadingID) as PdfCosDictionaryContainer;
 					if (shadingDictionary != null)
 					{
 						PdfShading shading = PdfShading.Load(shadingDictionary);
@@ -447,10 +447,10 @@ namespace Mivoza.Pdf.Pcl
 						svio.ShadingID = shadingID.Value;
 						svio.CTM = new PdfMatrix(activeState.CTM);
 						svio.GraphicsState = new PdfVisualObjectGraphicsState();
-						svio.GraphicsState.ClippingPath = activeState.ClippingPath;
+						svio.GraphicsState.ClippingPath = activeState.TestQueue;
 						svio.GraphicsState.FillAlpha = activeState.FillAlpha;
 						svio.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-						svio.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+						svio.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 						this.visualObjects.Add(svio);
 					}
 				}
@@ -503,39 +503,39 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Glyphs gathered under the old font are flushed before the font changes, so one
 				// run never mixes two fonts.
-				this.textContentParser.FlushGlyphCollection(activeState);
+				this.textContentParser.DeleteActivator(activeState);
 				this.textContentParser.HandleOperator(op, doubleOperands, objectOperands);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2 || op == PdfContentStreamOperatorType.ShowText3 || op == PdfContentStreamOperatorType.ShowText4)
 			{
-				this.textContentParser.FlushGlyphCollection(activeState);
+				this.textContentParser.DeleteActivator(activeState);
 				this.textContentParser.HandleOperator(op, doubleOperands, objectOperands);
 				// Each glyph collection becomes its own text object. The text state is copied at
 				// this point, so later Tc, Tw or Tz operators do not change runs that were already
 				// emitted.
-				for (int i = 0; i < this.textContentParser.GlyphCollections.Count; i++)
+				for (int i = 0; i < this.textContentParser.BuildMenuItem.Count; i++)
 				{
-					PdfTextVisualObject tio = new PdfTextVisualObject(this.textContentParser.GlyphCollections[i]);
+					PdfTextVisualObject tio = new PdfTextVisualObject(this.textContentParser.BuildMenuItem[i]);
 					tio.RenderingMode = activeState.TextRenderingMode;
 					tio.CTM = new PdfMatrix(activeState.CTM);
 					tio.TextMatrix = new PdfMatrix(activeState.Tm);
 					tio.GraphicsState = new PdfVisualObjectGraphicsState();
-					tio.GraphicsState.ClippingPath = activeState.ClippingPath;
+					tio.GraphicsState.ClippingPath = activeState.TestQueue;
 					tio.GraphicsState.FillAlpha = activeState.FillAlpha;
 					tio.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-					tio.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+					tio.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 					tio.CharacterSpacing = activeState.CharacterSpacing;
 					tio.WordSpacing = activeState.WordSpacing;
 					tio.HorizontalScaling = activeState.HorizontalScaling;
 					tio.TextLeading = activeState.TextLeading;
 					tio.TextRise = activeState.TextRise;
-					tio.FontDictionary = activeState.FontDictionary;
-					tio.FontDictionaryID = activeState.FontDictionaryID;
+					tio.RegisterConfig = activeState.FontDictionary;
+					tio.SelectForm = activeState.FontDictionaryID;
 					this.visualObjects.Add(tio);
 				}
 				// The collections are cleared so the next show operator does not emit these runs
 				// again.
-				this.textContentParser.GlyphCollections.Clear();
+				this.textContentParser.BuildMenuItem.Clear();
 			}
 		}
 		/// <summary>
@@ -589,10 +589,10 @@ namespace Mivoza.Pdf.Pcl
 			this.AddFillPathItem(activeState, vio);
 			vio.CTM = new PdfMatrix(activeState.CTM);
 			vio.GraphicsState = new PdfVisualObjectGraphicsState();
-			vio.GraphicsState.ClippingPath = activeState.ClippingPath;
+			vio.GraphicsState.ClippingPath = activeState.TestQueue;
 			vio.GraphicsState.FillAlpha = activeState.FillAlpha;
 			vio.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-			vio.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+			vio.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 			this.visualObjects.Add(vio);
 
 			// A new list is created rather than clearing the old one, so the next path starts
@@ -617,10 +617,10 @@ namespace Mivoza.Pdf.Pcl
 			}
 			vio.CTM = new PdfMatrix(activeState.CTM);
 			vio.GraphicsState = new PdfVisualObjectGraphicsState();
-			vio.GraphicsState.ClippingPath = activeState.ClippingPath;
+			vio.GraphicsState.ClippingPath = activeState.TestQueue;
 			vio.GraphicsState.FillAlpha = activeState.FillAlpha;
 			vio.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-			vio.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+			vio.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 			this.visualObjects.Add(vio);
 
 			this.activePath = new List<PdfPathItem>();
@@ -644,10 +644,10 @@ namespace Mivoza.Pdf.Pcl
 			}
 			vio.CTM = new PdfMatrix(activeState.CTM);
 			vio.GraphicsState = new PdfVisualObjectGraphicsState();
-			vio.GraphicsState.ClippingPath = activeState.ClippingPath;
+			vio.GraphicsState.ClippingPath = activeState.TestQueue;
 			vio.GraphicsState.FillAlpha = activeState.FillAlpha;
 			vio.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-			vio.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+			vio.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 			this.visualObjects.Add(vio);
 
 			this.activePath = new List<PdfPathItem>();
@@ -670,13 +670,13 @@ namespace Mivoza.Pdf.Pcl
 			vio.GraphicsState = new PdfVisualObjectGraphicsState();
 			// The clip object records the clip that was in force before it. The state is updated
 			// only after this line.
-			vio.GraphicsState.ClippingPath = activeState.ClippingPath;
+			vio.GraphicsState.ClippingPath = activeState.TestQueue;
 			vio.GraphicsState.FillAlpha = activeState.FillAlpha;
 			vio.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-			vio.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+			vio.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 			this.visualObjects.Add(vio);
 			// Replacing the clip on the stack top means a later Q restores the outer clip.
-			activeState.ClippingPath = vio;
+			activeState.TestQueue = vio;
 		}
 		private void HandleEndPath(PdfGraphicsState activeState)
 		{
@@ -703,10 +703,10 @@ namespace Mivoza.Pdf.Pcl
 			pio.PathItems = new PdfPathItemCollection(path);
 			pio.CTM = new PdfMatrix(activeState.CTM);
 			pio.GraphicsState = new PdfVisualObjectGraphicsState();
-			pio.GraphicsState.ClippingPath = activeState.ClippingPath;
+			pio.GraphicsState.ClippingPath = activeState.TestQueue;
 			pio.GraphicsState.FillAlpha = activeState.FillAlpha;
 			pio.GraphicsState.StrokeAlpha = activeState.StrokeAlpha;
-			pio.GraphicsState.ExtGStateID = activeState.ExtGStateID;
+			pio.GraphicsState.OrderActivity = activeState.UpdateToolbar;
 			this.visualObjects.Add(pio);
 
 			this.activePath = new List<PdfPathItem>();

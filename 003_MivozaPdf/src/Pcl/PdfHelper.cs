@@ -144,6 +144,22 @@ namespace Mivoza.Pdf.Pcl
 		}
 
 		/// <summary>
+		/// Writes each slash in a name body as #2F, so the body can follow a leading slash.
+		/// </summary>
+		internal static string ReplaceAllSlashes(string name)
+		{
+			return name.Replace("/", "#2F");
+		}
+
+		/// <summary>
+		/// Turns the #2F written by ReplaceAllSlashes back into slashes.
+		/// </summary>
+		internal static string CutOff(string name)
+		{
+			return name.Replace("#2F", "/");
+		}
+
+		/// <summary>
 		/// Unescapes the name.
 		/// </summary>
 		/// <returns>The unescaped name.</returns>

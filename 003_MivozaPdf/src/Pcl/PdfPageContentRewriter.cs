@@ -402,11 +402,11 @@ namespace Mivoza.Pdf.Pcl
 						{
 							if (minX == 0 && maxX == visualImage.Width - 1 && minY == 0 && maxY == visualImage.Height - 1)
 							{
-								visualImage.ExtractNetwork();
+								visualImage.ClearImageData();
 							}
 							else
 							{
-								visualImage.OpenCommand(minX, minY, maxX, maxY);
+								visualImage.RedactArea(minX, minY, maxX, maxY);
 							}
 
 							continue; //rectangle
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Pcl
 						{
 							if (arrays[j] != null)
 							{
-								visualImage.AllocateXmlFile(arrays[j][0], arrays[j][1], j + minY);
+								visualImage.RedactRow(arrays[j][0], arrays[j][1], j + minY);
 							}
 						}
 					}

@@ -38,6 +38,18 @@ namespace Mivoza.Pdf.Pcl
 				this.Folders = new PdfPortfolioFolder();
 		}
 
+		internal PdfCosDictionary ReplaceEditor { get { return Container; } }
+
+		internal PdfPortfolioDisplayMode LoadPane { get { return DisplayMode; } set { DisplayMode = value; } }
+
+		internal PdfPortfolioItem UncheckDisk { get { return DefaultItem; } set { DefaultItem = value; } }
+
+		internal PdfPortfolioSortInformation PrintCondition { get { return SortInformation; } set { SortInformation = value; } }
+
+		internal PdfPortfolioAttributeDefinitions BuildResource { get { return AttributeDefinitions; } set { AttributeDefinitions = value; } }
+
+		internal PdfPortfolioFolder CleanSymbol { get { return Folders; } set { Folders = value; } }
+
 		internal PdfCosDictionary Container
 		{
 			get { return _container; }

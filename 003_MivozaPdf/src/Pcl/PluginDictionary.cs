@@ -35,6 +35,13 @@ namespace Mivoza.Pdf.Pcl
             set { m_securityHandler = value; }
         }
 
+        // Names used by the content parsers.
+        internal PdfStream InsertServer => m_contentStream;
+        internal LineProvider OrderActivity => m_lineProvider;
+        internal PdfCosArray LoadPane(byte[] buffer, long mlb, int mrb) => ReadCosArray(buffer, mlb, mrb);
+        internal PdfCosDictionary UncheckDisk(byte[] buffer, long mlb, int mrb) => ReadCosDictionary(buffer, mlb, mrb);
+        internal PdfCosDictionary ReadInlineImageDictionary(byte[] buffer, long mlb, int mrb) => ReadCosDictionary(buffer, mlb, mrb);
+
         internal PdfCosArray ReadCosArray(byte[] buffer, long mlb, int mrb)
         {
             int left = 0;
@@ -83,7 +90,7 @@ namespace Mivoza.Pdf.Pcl
                 switch (lt)
                 {
                     case TokenType.EndList:
-                        cosArray.IsDirect = false;
+                        cosArray.SaveMenuItem = false;
                         return cosArray;
 
                     case TokenType.Number:
@@ -103,7 +110,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             return null;
                         }
-                        cosArray.Add(new PdfCosReference(left, right));
+                        cosArray.Add(new PdfCosObjectReference(left, right));
                         numCount = 0;
                         break;
                     case TokenType.StartList:
@@ -150,7 +157,7 @@ namespace Mivoza.Pdf.Pcl
                         cosArray.Add(new PdfCosBoolean(false));
                         break;
                     case TokenType.Null:
-                        cosArray.Add(PdfCosNull.Null);
+                        cosArray.Add(PdfCosNull.EnableSymbol);
                         break;
                     default:
                         return null;
@@ -249,7 +256,7 @@ namespace Mivoza.Pdf.Pcl
                             value = new PdfCosBoolean(false);
                             break;
                         case TokenType.Null:
-                            value = PdfCosNull.Null;
+                            value = PdfCosNull.EnableSymbol;
                             break;
                         case TokenType.Number:
                             {
@@ -279,7 +286,7 @@ namespace Mivoza.Pdf.Pcl
                                         }
                                         if (lt == TokenType.Reference)
                                         {
-                                            value = new PdfCosReference((int)left, right);
+                                            value = new PdfCosObjectReference((int)left, right);
                                             break;
                                         }
                                     }
@@ -333,7 +340,7 @@ namespace Mivoza.Pdf.Pcl
                     }
 
                     cosObject = new PdfCosDictionaryContainer(d);
-                    (cosObject as PdfCosDictionaryContainer).ObjectNumber = objectNumber;
+                    (cosObject as PdfCosDictionaryContainer).CheckActivity = objectNumber;
                     (cosObject as PdfCosDictionaryContainer).OriginalObjectNumber = objectNumber;
                     break;
                 case TokenType.Identifier:
@@ -451,7 +458,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     else
                     {
-                        cosObject = PdfCosNull.Null;
+                        cosObject = PdfCosNull.EnableSymbol;
                     }
                     break;
                 case TokenType.True:
@@ -461,7 +468,7 @@ namespace Mivoza.Pdf.Pcl
                     cosObject = new PdfCosBoolean(false);
                     break;
                 case TokenType.Null:
-                    cosObject = PdfCosNull.Null;
+                    cosObject = PdfCosNull.EnableSymbol;
                     break;
                 case TokenType.Number:
                     {
@@ -490,7 +497,7 @@ namespace Mivoza.Pdf.Pcl
                             }
                             if (lt == TokenType.Reference)
                             {
-                                cosObject = new PdfCosReference(v1, v2);
+                                cosObject = new PdfCosObjectReference(v1, v2);
                             }
                             else
                             {
@@ -504,7 +511,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     break;
                 case TokenType.EndObject:
-                    cosObject = PdfCosNull.Null;
+                    cosObject = PdfCosNull.EnableSymbol;
                     parsedObject = true;
                     break;
                 case TokenType.Reference:
@@ -552,10 +559,12 @@ namespace Mivoza.Pdf.Pcl
                 streamLength = m_contentStream.Position;
 
                 // read length
-                int cosLength = (cosObject as PdfCosDictionary).TryGetCosInt32("/Length", -1);
+                int cosLength = (cosObject as PdfCosDictionary).UpdateToolbar("/Length", -1);
                 if (cosLength >= 0)
                 {
-                    blockStream = ReadBlockStream(cosLength, left, right, this.m_securityHandler, buffer);
+                    // cross-reference streams are never encrypted
+                    bool xref = (cosObject as PdfCosDictionary).HideConfig("/Type", "") == "/XRef";
+                    blockStream = ReadBlockStream(cosLength, left, right, xref ? new DeviceList() : this.m_securityHandler, buffer);
                 }
             }
             else if (lt == TokenType.EndObject)
@@ -573,18 +582,18 @@ namespace Mivoza.Pdf.Pcl
 
                 if (streamLength > 0)
                 {
-                    containerDict = (cosObject as PdfCosDictionary).ConvertToStreamContainer();
+                    containerDict = (cosObject as PdfCosDictionary).EnablePage();
                     (containerDict as PdfCosStream).InternalStream = blockStream;
-                    (containerDict as PdfCosStream).ContentLength = streamLength;
+                    (containerDict as PdfCosStream).AllocateLine = streamLength;
                 }
                 else
                 {
-                    containerDict = (cosObject as PdfCosDictionary).ConvertToObjectContainer();
+                    containerDict = (cosObject as PdfCosDictionary).UncheckWindow();
                 }
 
-                containerDict.ObjectNumber = left;
+                containerDict.CheckActivity = left;
                 containerDict.OriginalObjectNumber = left;
-                containerDict.GenerationNumber = right;
+                containerDict.IncreaseMenuItem = right;
 
                 cosObject = containerDict;
             }

@@ -4,7 +4,6 @@ using System.Text;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
-using Mivoza.Pdf.Pcl.DirectoryTree;
 
 namespace Mivoza.Pdf.Pcl
 {
@@ -24,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
             int active = (int)standardFontFace;
             fontFace = (AssemblyStream)(active - 100);
             Size = fontSize;
-            CosDictionary = CreateFontDictionary();
+            SelectForm = CreateFontDictionary();
             InitializeMetrics();
         }
 
@@ -32,17 +31,17 @@ namespace Mivoza.Pdf.Pcl
         {
             fontFace = face;
             Size = fontSize;
-            CosDictionary = CreateFontDictionary();
+            SelectForm = CreateFontDictionary();
             InitializeMetrics();
         }
 
         /// <summary>
-        /// fontFace keeps its default here, so ScaledCapHeight reads from family 0 whatever the
+        /// fontFace keeps its default here, so EnableClient reads from family 0 whatever the
         /// dictionary says.
         /// </summary>
         internal ReferenceSet(PdfCosDictionary fontDictionary)
         {
-            CosDictionary = fontDictionary;
+            SelectForm = fontDictionary;
             InitializeMetrics();
         }
 
@@ -57,7 +56,7 @@ namespace Mivoza.Pdf.Pcl
                 if (value != fontFace)
                 {
                     fontFace = value;
-                    CosDictionary = CreateFontDictionary();
+                    SelectForm = CreateFontDictionary();
                 }
             }
         }
@@ -65,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets char width for single char
         /// </summary>
-        internal override double GetCharWidth(char character)
+        internal override double UpdateDatabase(char character)
         {
             return GetGlyphWidth(character);
         }
@@ -140,7 +139,7 @@ namespace Mivoza.Pdf.Pcl
 
         private void InitializeMetrics()
         {
-            PdfCosArray descendantFonts = CosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
+            PdfCosArray descendantFonts = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
             PdfCosDictionary descendantFontDictionary = descendantFonts[0] as PdfCosDictionary;
             PdfCosDictionary fontDescriptorDictionary = descendantFontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             // The leading '/' of the name is removed, so "/" alone becomes an empty string.
@@ -185,7 +184,7 @@ namespace Mivoza.Pdf.Pcl
             fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, width, maxWidth, fontBBoxArray.LoadIcon());
         }
 
-        internal override double ScaledCapHeight
+        internal override double EnableClient
         {
             get
             {
@@ -196,12 +195,12 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override double EmbeddedLineSpacing
+        internal override double HideQueue
         {
             get { return Size; }
         }
 
-        internal override bool IsEmbedded
+        internal override bool ExtractNetwork
         {
             get { return false; }
         }
@@ -237,7 +236,7 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 }
 
-                af = GetCharWidth(text[i]) * Size / 1000;
+                af = UpdateDatabase(text[i]) * Size / 1000;
 
                 // The check here is per character, not per word; word breaks are decided
                 // afterwards from the last space seen.
@@ -279,7 +278,7 @@ namespace Mivoza.Pdf.Pcl
             return trimmed;
         }
 
-        internal override byte[] EncodeLiteralProperty(string text)
+        internal override byte[] OpenCommand(string text)
         {
             StringBuilder SB = new StringBuilder("<");
 
@@ -295,14 +294,14 @@ namespace Mivoza.Pdf.Pcl
 
             SB.Append(">");
 
-            byte[] result = UnregisterDevice.PrintCondition(SB.ToString());
+            byte[] result = DirectoryTree.UnregisterDevice.PrintCondition(SB.ToString());
             return result;
         }
 
         /// <summary>
         /// Encodes the text, inserting word spacing adjustments so that it fills the given width.
         /// </summary>
-        internal override byte[] EncodeLiteralProperty(string text, double width)
+        internal override byte[] AllocateXmlFile(string text, double width)
         {
             byte[] result = null;
             int space = 0;
@@ -319,7 +318,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (space > 0)
             {
-                addDim = (1000 * (width - GetTextWidth(text)) / space) / Size;
+                addDim = (1000 * (width - BuildDatabase(text)) / space) / Size;
                 // Spaces close the hex string, add a negative spacing adjustment, and reopen it,
                 // like ">-500<". The space itself is still encoded after the adjustment.
                 setDim = String.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", addDim);
@@ -342,7 +341,7 @@ namespace Mivoza.Pdf.Pcl
 
             SB.Append(">");
 
-            result = UnregisterDevice.PrintCondition(SB.ToString());
+            result = DirectoryTree.UnregisterDevice.PrintCondition(SB.ToString());
             return result;
         }
     }

@@ -60,6 +60,12 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
+		internal long FilePositionOrObjectStream => this.offset;
+
+		internal char EntryType => this.entryType;
+
+		internal PdfCosObject ParsedObject { get => this.cosObject; set => this.cosObject = value; }
+
 		internal PdfCosObject UncheckDisk
 		{
 			get

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Pcl
 				box = page.MediaBox;
 			}
 
-			PdfPoint point = new PdfPoint(pagePoint.activeContainer, pagePoint.node);
+			PdfPoint point = new PdfPoint(pagePoint.X, pagePoint.Y);
 
 			PublishFunction(pointXY: point, llx: box.LLX, lly: box.LLY, urx: box.URX, ury: box.URY, rotation: page.Rotation);
 
@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Pcl
 				{
 					// For rotation 0 on a box from 0,0 to 612,792, page point (100, 700) becomes
 					// screen point (100, 92).
-					X = pointXY.activeContainer - llx;
-					Y = ury - pointXY.node;
+					X = pointXY.X - llx;
+					Y = ury - pointXY.Y;
 				}
 
 				break;
@@ -52,8 +52,8 @@ namespace Mivoza.Pdf.Pcl
 				case 90:
 				case -270:
 				{
-					X = pointXY.node - lly;
-					Y = pointXY.activeContainer - llx;
+					X = pointXY.Y - lly;
+					Y = pointXY.X - llx;
 				}
 
 				break;
@@ -61,8 +61,8 @@ namespace Mivoza.Pdf.Pcl
 				case 180:
 				case -180:
 				{
-					X = urx - pointXY.activeContainer;
-					Y = pointXY.node - lly;
+					X = urx - pointXY.X;
+					Y = pointXY.Y - lly;
 				}
 
 				break;
@@ -70,15 +70,15 @@ namespace Mivoza.Pdf.Pcl
 				case 270:
 				case -90:
 				{
-					X = ury - pointXY.node;
-					Y = urx - pointXY.activeContainer;
+					X = ury - pointXY.Y;
+					Y = urx - pointXY.X;
 				}
 
 				break;
 			}
 
-			pointXY.activeContainer = X;
-			pointXY.node = Y;
+			pointXY.X = X;
+			pointXY.Y = Y;
 		}
 
 		/// <summary>

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Pcl
 
 							visualImage.IsImageMask = xobj.GetKeyValueAsBool(PdfNames.ImageMask, false);
 
-							visualImage.ClearBuilder = xobj;
+							visualImage.CosStream = xobj;
 						}
 
 						visualImage.ImageID = uId.Value;

@@ -5,6 +5,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Pcl;
+using ResourceEditor = Mivoza.Pdf.Pcl.PdfPortfolioDictionary;
 
 namespace Mivoza.Pdf.Portfolios
 {

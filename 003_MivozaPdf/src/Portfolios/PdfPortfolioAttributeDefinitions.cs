@@ -42,6 +42,11 @@ namespace Mivoza.Pdf.Portfolios
             }
         }
 
+        internal PdfCosDictionary PdfDictionary
+        {
+            get { return ToggleControl; }
+        }
+
         internal PdfCosDictionary ToggleControl
         {
             get

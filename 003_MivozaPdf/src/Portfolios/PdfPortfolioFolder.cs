@@ -4,7 +4,6 @@ using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Pcl;
 using System;
 using System.Collections.Generic;
-using RES = Mivoza.Pdf.Resources.LocalizationResources;
 
 namespace Mivoza.Pdf.Portfolios
 {
@@ -78,6 +77,11 @@ namespace Mivoza.Pdf.Portfolios
 		/// <summary>
 		/// Gets or sets folder identifier.
 		/// </summary>
+		internal int LoadPane
+		{
+			get { return ID; }
+		}
+
 		internal int ID
 		{
 			// Returns -1 when /ID is absent, which SetIDs treats as "no id assigned yet".
@@ -225,13 +229,23 @@ namespace Mivoza.Pdf.Portfolios
 				{
 					_thumbnail = value;
                     if (_thumbnail != null)
-						_container[PdfNames.Thumb] = _thumbnail.Resource;
+						_container[PdfNames.Thumb] = _thumbnail.BuildResource;
 					else
 						_container[PdfNames.Thumb] = null;
 				}
 			}
 		}
 
+
+		internal void PrintCondition( ref int id )
+		{
+			SetParentFolder( ref id );
+		}
+
+		internal PdfPortfolioFolder BuildResource( int id )
+		{
+			return GetFolder( id );
+		}
 
 		/// <summary>
 		/// Sets folder ids.

@@ -5,7 +5,6 @@ using Mivoza.Pdf.Pcl;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using RES = Mivoza.Pdf.Resources.LocalizationResources;
 
 namespace Mivoza.Pdf.Portfolios
 {

@@ -3,7 +3,9 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Pcl;
 using System;
 using System.Collections.Generic;
-using RES = Mivoza.Pdf.Resources.LocalizationResources;
+using PdfFileSpecification = Mivoza.Pdf.Pcl.MethodService;
+using PdfEmbeddedFileDictionary = Mivoza.Pdf.Pcl.AspectList;
+using PdfEmbeddedFileStream = Mivoza.Pdf.Pcl.AssemblyInvoker;
 
 namespace Mivoza.Pdf.Portfolios
 {
@@ -68,6 +70,17 @@ namespace Mivoza.Pdf.Portfolios
 		/// <summary>
 		/// Gets or sets embedded file stream.
 		/// </summary>
+		internal PdfFileSpecification OrderActivity
+		{
+			get { return _embeddedFile; }
+		}
+
+        internal PdfCosString ReplaceEditor
+        {
+            get { return _nameEntry; }
+            set { _nameEntry = value; }
+        }
+
 		internal PdfFileSpecification EmbeddedFile
 		{
 			get { return _embeddedFile; }

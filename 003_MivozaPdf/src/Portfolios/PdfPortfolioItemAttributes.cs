@@ -4,7 +4,6 @@ using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Pcl;
 using System;
 using System.Collections.Generic;
-using RES = Mivoza.Pdf.Resources.LocalizationResources;
 
 namespace Mivoza.Pdf.Portfolios
 {

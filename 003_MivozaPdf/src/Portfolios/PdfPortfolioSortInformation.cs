@@ -37,6 +37,11 @@ namespace Mivoza.Pdf.Portfolios
 
 		#region Internal Properties
 
+		internal PdfCosDictionary PdfDictionary
+		{
+			get { return UpdateProject; }
+		}
+
 		internal PdfCosDictionary UpdateProject
 		{
 			get

@@ -42,6 +42,11 @@ namespace Mivoza.Pdf.Spatial
             }
         }
 
+        internal PdfCosArray UpdateProject
+        {
+            get { return CosArray; }
+        }
+
         internal PdfCosArray CosArray
         {
             get

@@ -29,6 +29,11 @@ namespace Mivoza.Pdf.Spatial
             this.cosPointDataDictionary = dictionary;
         }
 
+        internal PdfCosDictionary UpdateProject
+        {
+            get { return CosDictionary; }
+        }
+
         internal PdfCosDictionary CosDictionary
         {
             get

@@ -66,6 +66,23 @@ namespace Mivoza.Pdf.Standards
         /// This is the highest code. A new code should take 50 so that the existing numbers stay
         /// fixed.
         /// </summary>
-        CmykOutputProfileDoesNotMatchDocumentContent = 49
+        CmykOutputProfileDoesNotMatchDocumentContent = 49,
+        AnnotationOpacityCannotBeLessThanOne = AnnotationOpacityIsNotAllowed,
+        AnnotationFlagsAreMandatory = AnnotationFKeyIsMissing,
+        AnnotationHiddenIsNotAllowed = AnnotationIsHidden,
+        AnnotationInvisibleIsNotAllowed = AnnotationIsNotVisible,
+        AnnotationPrintIsNotAllowed = AnnotationIsNotPrintable,
+        TextAnnotationNoZoomIsNotAllowed = TextAnnotationCanBeZoomed,
+        TextAnnotationNoRotateIsNotAllowed = TextAnnotationCanBeRotated,
+        AnnotationColorMustBeRGB = AnnotationColorIsNotRgb,
+        AnnotationInteriorColorMustBeRGB = AnnotationInteriorColorIsNotRgb,
+        AnnotationNormalAppearanceIsMandatory = AnnotationNormalAppearanceIsMissing,
+        AnnotationRolloverAppearanceIsNotAllowed = AnnotationAppearancesAreNotAllowed,
+        AnnotationRolloverAppearanceMustBeFormXObject = AnnotationAppearanceIsInvalid,
+        WidgetActionIsNotAllowed = FieldWidgetActionIsNotAllowed,
+        WidgetNormalAppearanceIsMandatory = FieldWidgetAppearanceIsMissing,
+        WidgetAdditionalActionsAreNotAllowed = FieldWidgetAdditionalActionsAreNotAllowed,
+        PostScriptXObjectIsNotAllowed = PostScriptFormXObjectIsNotAllowed,
+        ExtendedGraphicStateRenderingIntentValueIsNotAllowed = ExtendedGraphicStateRenderingIntentIsNotAllowed
     }
 }

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Transforms
 			else
 					if(activeContainer.ColorSpace.Type == PdfColorSpaceType.CalGray)
 					{
-						cosStream = new PdfCosStream(activeContainer.ClearBuilder.FormatDeployment);
+						cosStream = new PdfCosStream(activeContainer.CosStream.FormatDeployment);
 						cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 						cosStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 						cosStream.InternalStream = BitmapSerializer.UncheckDisk(activeContainer.ImageStream);
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Transforms
 				
 			// Rewind so the serializer reads the gray data from the start.
 			blockStream.Position = 0;
-			PdfCosStream newStream = new PdfCosStream(activeContainer.ClearBuilder.FormatDeployment);
+			PdfCosStream newStream = new PdfCosStream(activeContainer.CosStream.FormatDeployment);
 			newStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			newStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 			// The output is always one byte per pixel, whatever the source depth.
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Transforms
 			grayIndexed.BaseColorSpace = new PdfGrayColorSpace();
 			grayIndexed.ColorCount = grayColors.Length;
 			grayIndexed.ColorTable = grayColors;
-			PdfCosStream newStream = new PdfCosStream(activeContainer.ClearBuilder.FormatDeployment);
+			PdfCosStream newStream = new PdfCosStream(activeContainer.CosStream.FormatDeployment);
 			newStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			newStream[PdfNames.ColorSpace] = grayIndexed.ExtractNetwork;
 			// Only the palette is converted. The index data is copied as is because each index
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Transforms
 			
 			// Rewind so the serializer reads the gray data from the start.
 			blockStream.Position = 0;
-			PdfCosStream newStream = new PdfCosStream(activeContainer.ClearBuilder.FormatDeployment);
+			PdfCosStream newStream = new PdfCosStream(activeContainer.CosStream.FormatDeployment);
 			newStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			newStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 			newStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);

@@ -6,11 +6,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Graphics.Operators;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Graphics.Text;
-using Mivoza.Pdf.Fonts;
-using Mivoza.Pdf.Fonts.TrueType;
-using Mivoza.Pdf.Bookmarking;
 using Mivoza.Pdf.Graphics;
-using Mivoza.Pdf.Interactive;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Transforms

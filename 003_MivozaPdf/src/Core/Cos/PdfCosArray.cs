@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Each value becomes a PdfCosNumber, in order; an empty input gives an empty array.
         /// </summary>
-        internal PdfCosArray(double[] activeContainer)
+        internal PdfCosArray(params double[] activeContainer)
             : this()
         {
             if (activeContainer == null) throw new ArgumentNullException("Items cannot be null");
@@ -345,6 +345,18 @@ namespace Mivoza.Pdf.Core.Cos
         /// Elements that are dictionary containers are written as indirect references ("n 0 R") by
         /// object number instead of inline, so each such object is written once elsewhere.
         /// </summary>
+        internal double[] ToDoubleArray() { return LoadIcon(); }
+
+        internal double[] ToNumberArray() { return LoadIcon(); }
+
+        internal double[] ToArrayOfDouble() { return LoadIcon(); }
+
+        internal double[] ToArray() { return LoadIcon(); }
+
+        internal int[] ToIntArray() { return ConnectNode(); }
+
+        internal bool IsChanged { get { return SaveMenuItem; } set { SaveMenuItem = value; } }
+
         internal override void ListAction(DriveDesigner activeContainer, long node)
         {
             activeContainer.UncheckDisk.InsertServer("[");

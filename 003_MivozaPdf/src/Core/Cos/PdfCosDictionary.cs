@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Core.Cos
 	/// <summary>
 	/// Represents a generic PDF dictionary object.
 	/// </summary>
-	public class PdfCosDictionary : PdfCosObject
+	public partial class PdfCosDictionary : PdfCosObject
 	{
 		/// <summary>
 		/// True after any change through the indexers or a removal; a new empty dictionary starts

@@ -51,6 +51,11 @@ namespace Mivoza.Pdf.Core.Cos
 			this.SaveMenuItem = false;
 		}
 
+		internal PdfCosDictionary CosDictionary
+		{
+			get { return this; }
+		}
+
 		/// <summary>
 		/// Irrelevant and internal. Returns the same value as get_/set_CheckActivity() method.
 		/// </summary>

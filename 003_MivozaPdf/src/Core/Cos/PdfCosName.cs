@@ -49,6 +49,11 @@ namespace Mivoza.Pdf.Core.Cos
             }
         }
 
+        internal string Name
+        {
+            get { return currentData; }
+        }
+
         public override string ToString()
         {
             return currentData;

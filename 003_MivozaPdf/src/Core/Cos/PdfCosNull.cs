@@ -16,6 +16,12 @@ namespace Mivoza.Pdf.Core.Cos
             activeContainer = PdfCosObjectType.Null;
         }
 
+        internal static PdfCosNull Instance { get { return EnableSymbol; } }
+
+        internal static PdfCosNull Null { get { return EnableSymbol; } }
+
+        internal static PdfCosNull Value { get { return EnableSymbol; } }
+
         internal static PdfCosNull EnableSymbol
         {
             get

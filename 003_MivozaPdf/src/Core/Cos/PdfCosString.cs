@@ -1,6 +1,4 @@
 using Mivoza.Pdf.Core;
-using Mivoza.Pdf.Core.Primitives;
-using Mivoza.Pdf.Core.Encryption;
 using System;
 using System.ComponentModel;
 using System.IO;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Core.Security
     {
         #region Private members
 
-        byte[] objSalt = new byte[] { 0x00, 0x00, 0x00, 0x00 };
+        byte[] objSalt = new byte[] { 0x73, 0x41, 0x6C, 0x54 }; // "sAlT"
         byte[] key;
         bool useEnhancedPasswordValidation;
         EmulatorOptions aesSecurityHandler;
@@ -255,7 +255,8 @@ namespace Mivoza.Pdf.Core.Security
         {
             byte[] buffer = new byte[16];
 
-            long p = IncreaseMenuItem;
+            // Sign-extended like /P, so bytes 4 to 7 are 0xFF as the specification asks.
+            long p = (int)IncreaseMenuItem;
 
             for (int i = 0; i < 8; i++)
             {

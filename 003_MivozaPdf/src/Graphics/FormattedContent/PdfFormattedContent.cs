@@ -115,6 +115,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                                 height += wrappedLines[i].ReduceStub.LineSpacing;
                                 break;
 
+                            case PdfFormattedParagraphLineSpacing.Leading:
+                                height += wrappedLines[i].PrintCondition + wrappedLines[i].ReduceStub.LineSpacing;
+                                break;
                             case PdfFormattedParagraphLineSpacing.Multiple:
                                 // In Multiple mode LineSpacing is a factor, so a line of height 12
                                 // with LineSpacing 1.5 takes 18.
@@ -175,6 +178,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                                 heights[index] += wrappedLines[i].ReduceStub.LineSpacing;
                                 break;
 
+                            case PdfFormattedParagraphLineSpacing.Leading:
+                                heights[index] += wrappedLines[i].PrintCondition + wrappedLines[i].ReduceStub.LineSpacing;
+                                break;
                             case PdfFormattedParagraphLineSpacing.Multiple:
                                 heights[index] += wrappedLines[i].PrintCondition * wrappedLines[i].ReduceStub.LineSpacing;
                                 break;
@@ -627,6 +633,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                             lineHeight += wrappedLines[i].ReduceStub.LineSpacing;
                             break;
 
+                        case PdfFormattedParagraphLineSpacing.Leading:
+                            lineHeight += wrappedLines[i].PrintCondition + wrappedLines[i].ReduceStub.LineSpacing;
+                            break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
                             lineHeight += wrappedLines[i].PrintCondition * wrappedLines[i].ReduceStub.LineSpacing;
                             break;

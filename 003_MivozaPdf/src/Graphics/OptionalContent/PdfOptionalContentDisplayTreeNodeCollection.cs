@@ -118,6 +118,11 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             base.ClearItems();
         }
 
+        internal PdfCosArray ToCosArray()
+        {
+            return PublishFunction();
+        }
+
         internal PdfCosArray PublishFunction()
         {
             PdfCosArray cosDisplayTree = new PdfCosArray();

@@ -37,6 +37,11 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             _defaultState = PdfOptionalContentGroupDefaultState.None;
         }
 
+        internal PdfCosDictionary Container
+        {
+            get { return OrderActivity; }
+        }
+
         internal PdfCosDictionary OrderActivity
         {
             get { return _cosOptionalContentGroup; }

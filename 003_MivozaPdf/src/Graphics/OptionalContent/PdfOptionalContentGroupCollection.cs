@@ -19,6 +19,12 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             _allowChanges = false;
         }
 
+        internal bool LoadOperation
+        {
+            get { return _allowChanges; }
+            set { _allowChanges = value; }
+        }
+
         internal bool UpdateProject
         {
             get { return _allowChanges; }

@@ -135,6 +135,16 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             set { _cosOptionalContentProperties = value; }
         }
 
+        internal PdfCosDictionary Container { get { return LoadPane; } }
+
+        internal PdfOptionalContentGroupList OptionalContentGroups { get { return UncheckDisk; } }
+
+        internal PdfOptionalContentGroupList OnOptionalContentGroups { get { return PrintCondition; } }
+
+        internal PdfOptionalContentGroupList OffOptionalContentGroups { get { return BuildResource; } }
+
+        internal PdfOptionalContentGroupList LockedOptionalContentGroups { get { return CleanSymbol; } }
+
         internal PdfOptionalContentGroupList UncheckDisk
         {
             get { return _optionalContentGroups; }

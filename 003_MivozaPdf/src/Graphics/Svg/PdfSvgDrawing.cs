@@ -187,8 +187,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 			bool isPercentageWidth = false;
 			bool isPercentageHeight = false;
 
-			double nodeWidth = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("width"), 0, out isPercentageWidth);
-			double nodeHeight = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("height"), 0, out isPercentageHeight);
+			double nodeWidth = VectorFactory.TogglePlugin(node, this._nameTable.GetName("width"), 0, out isPercentageWidth);
+			double nodeHeight = VectorFactory.TogglePlugin(node, this._nameTable.GetName("height"), 0, out isPercentageHeight);
 
 			string viewBoxStr;
 			node.Attributes.TryGetValue(this._nameTable.GetName("viewBox"), out viewBoxStr);
@@ -226,9 +226,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 				PdfCosArray bBox = new PdfCosArray(new double[] { 0, 0, nodeWidth, nodeHeight });
 				this.contentStreamContainer[PdfNames.BBox] = bBox;
 
-				this.Graphics.ContentWriter.InternalStream = new PdfBlockStream();
+				this.Graphics.LoadPane.InternalStream = new PdfBlockStream();
 
-				PdfLayoutService.InitializeContentStream(this.Graphics.ContentWriter.InternalStream, 0, 0, nodeWidth, nodeHeight, 0);
+				ConditionService.HideWindow(this.Graphics.LoadPane.InternalStream, 0, 0, nodeWidth, nodeHeight, 0);
 
 				PdfGraphics nodeGraphics = this.Graphics;
 
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 			if (node.Name.Value == "use")
 			{
-				 node = VectorFactory.GetNodeByRef(node, this._nameTable.GetName("xlink:href"));
+				 node = VectorFactory.PublishFunction(node, this._nameTable.GetName("xlink:href"));
 			}
 
 			if (node != null)
@@ -392,14 +392,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
 			graphics.SaveGraphicsState();
 
-			PdfMatrix mtx = VectorFactory.GetMatrixFromNode(node, this._nameTable.GetName("transform"));
+			PdfMatrix mtx = VectorFactory.ClearBuilder(node, this._nameTable.GetName("transform"));
 
 			if (mtx != null)
 			{
 				graphics.MultiplyTransform(mtx.M11, mtx.M12, mtx.M21, mtx.M22, mtx.TX, mtx.TY);
 			}
 
-			XmlNode clipNode = VectorFactory.GetClipPathNode(node, this._nameTable.GetName("clip-path"));
+			XmlNode clipNode = VectorFactory.UpdateProject(node, this._nameTable.GetName("clip-path"));
 			if (clipNode != null)
 			{
 				this.IterateNodeBoxes(graphics, node, clipNode);
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
 			graphics.SaveGraphicsState();
 
-			XmlNode clipNode = VectorFactory.GetClipPathNode(node, this._nameTable.GetName("clip-path"));
+			XmlNode clipNode = VectorFactory.UpdateProject(node, this._nameTable.GetName("clip-path"));
 			if (clipNode != null)
 			{
 				this.IterateNodeBoxes(graphics, node, clipNode);
@@ -424,8 +424,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessSvgWithViewBoxTranform(PdfGraphics graphics, XmlNode node)
 		{
-			double width = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("width"), 0);
-			double height = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("height"), 0);
+			double width = VectorFactory.TogglePlugin(node, this._nameTable.GetName("width"), 0);
+			double height = VectorFactory.TogglePlugin(node, this._nameTable.GetName("height"), 0);
 
 			PdfPath clipBox = new PdfPath();
 			clipBox.AddRectangle(0, 0, width, height);
@@ -604,19 +604,19 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessRectangleTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double x = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("x"), 0);
-			double y = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("y"), 0);
+			double x = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x"), 0);
+			double y = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y"), 0);
 
-			double width = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("width"), 0);
-			double height = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("height"), 0);
+			double width = VectorFactory.TogglePlugin(node, this._nameTable.GetName("width"), 0);
+			double height = VectorFactory.TogglePlugin(node, this._nameTable.GetName("height"), 0);
 
-			double rx = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("rx"), 0);
-			double ry = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("ry"), 0);
+			double rx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("rx"), 0);
+			double ry = VectorFactory.TogglePlugin(node, this._nameTable.GetName("ry"), 0);
 
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.GetStrokeFillFromNodeAttributes(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
+			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
 
 			if (width > 0 && height > 0)
 			{
@@ -655,15 +655,15 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessCircleTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double cx = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("cx"), 0);
-			double cy = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("cy"), 0);
+			double cx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("cx"), 0);
+			double cy = VectorFactory.TogglePlugin(node, this._nameTable.GetName("cy"), 0);
 
-			double r = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("r"), 0);
+			double r = VectorFactory.TogglePlugin(node, this._nameTable.GetName("r"), 0);
 
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.GetStrokeFillFromNodeAttributes(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
+			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
 
 			if (r > 0)
 			{
@@ -683,16 +683,16 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessEllipseTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double cx = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("cx"), 0);
-			double cy = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("cy"), 0);
+			double cx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("cx"), 0);
+			double cy = VectorFactory.TogglePlugin(node, this._nameTable.GetName("cy"), 0);
 
-			double rx = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("rx"), 0);
-			double ry = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("ry"), 0);
+			double rx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("rx"), 0);
+			double ry = VectorFactory.TogglePlugin(node, this._nameTable.GetName("ry"), 0);
 
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.GetStrokeFillFromNodeAttributes(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
+			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
 
 			if (rx > 0)
 			{
@@ -712,11 +712,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessLineTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double fromX = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("x1"), 0);
-			double fromY = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("y1"), 0);
+			double fromX = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x1"), 0);
+			double fromY = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y1"), 0);
 
-			double toX = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("x2"), 0);
-			double toY = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("y2"), 0);
+			double toX = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x2"), 0);
+			double toY = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y2"), 0);
 
 			double minX = Math.Min(fromX, toX);
 			double maxX = Math.Max(fromX, toX);
@@ -727,7 +727,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.GetStrokeFillFromNodeAttributes(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
+			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
 
 			graphics.DrawLine(pen, fromX, fromY, toX, toY);
 		}
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.GetStrokeFillFromNodeAttributes(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), path.BBox, out pen, out brush);
+			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), path.BBox, out pen, out brush);
 
 			graphics.DrawPath(pen, brush, path);
 		}
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.GetStrokeFillFromNodeAttributes(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), path.BBox, out pen, out brush);
+			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), path.BBox, out pen, out brush);
 
 			graphics.DrawPath(pen, brush, path);
 		}
@@ -1135,7 +1135,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 								start.Y = path.CurrentPoint.Y + start.Y;
 							}
 
-							arcPoints = VectorFactory.GetArcPoints(path.CurrentPoint, start, rx, ry, xrot, largeArcFlag, sweepFlag);
+							arcPoints = VectorFactory.HideQueue(path.CurrentPoint, start, rx, ry, xrot, largeArcFlag, sweepFlag);
 
 							x2 = arcPoints[2] - arcPoints[0];
 							y2 = arcPoints[3] - arcPoints[1];
@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 							x0 = -arcPoints[4];
 							y0 = -arcPoints[5];
 
-							matrix = PdfLayoutService.ConvertCurveToBeziers(x2, y2, x1, y1, x0, y0);
+							matrix = ConditionService.TogglePlugin(x2, y2, x1, y1, x0, y0);
 
 							pdfMatrix = new PdfMatrix();
 							pdfMatrix.Translate(-arcPoints[2], -arcPoints[3]);
@@ -1176,8 +1176,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessTextTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double dxAccum = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("x"), 0);
-			double dyAccum = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("y"), 0);
+			double dxAccum = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x"), 0);
+			double dyAccum = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y"), 0);
 
 			for (int i = 0; i < node.ChildNodes.Count; i++)
 			{
@@ -1200,7 +1200,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private PdfSize ProcessTextNode(PdfGraphics graphics, XmlNode node, double xAccum, double yAccum)
 		{
-			PdfMatrix mtx = VectorFactory.GetMatrixFromNode(node, this._nameTable.GetName("transform"));
+			PdfMatrix mtx = VectorFactory.ClearBuilder(node, this._nameTable.GetName("transform"));
 
 			if (mtx != null)
 			{
@@ -1209,21 +1209,21 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 			PdfSize size = new PdfSize(0, 0);
 
-			double x = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("x"), xAccum);
-			double y = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("y"), yAccum);
+			double x = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x"), xAccum);
+			double y = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y"), yAccum);
 
-			double dx = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("dx"), 0);
-			double dy = VectorFactory.GetDoubleValueFromNodeAttribute(node, this._nameTable.GetName("dy"), 0);
+			double dx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("dx"), 0);
+			double dy = VectorFactory.TogglePlugin(node, this._nameTable.GetName("dy"), 0);
 
 			x += dx;
 			y += dy;
 
-			string fontSizeStr = VectorFactory.GetLastValueFromNodeAttribute(node, this._nameTable.GetName("font-size"));
+			string fontSizeStr = VectorFactory.EnableClient(node, this._nameTable.GetName("font-size"));
 			double fontSize = 0;
 
 			if (fontSizeStr.Length > 0)
 			{
-				fontSize = VectorFactory.GetDoubleFromString(fontSizeStr, fontSize);
+				fontSize = VectorFactory.DisableBitmap(fontSizeStr, fontSize);
 			}
 
 			if (fontSize > 0)
@@ -1232,7 +1232,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfStringVerticalAlign verticalAlign = PdfStringVerticalAlign.Bottom; 
 
-				string textAnchorStr = VectorFactory.GetLastValueFromNodeAttribute(node, this._nameTable.GetName("text-anchor"));
+				string textAnchorStr = VectorFactory.EnableClient(node, this._nameTable.GetName("text-anchor"));
 
 				switch (textAnchorStr)
 				{
@@ -1249,11 +1249,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfFont font = this._defaultRegularFont;
 
-				string fontStyleStr = VectorFactory.GetLastValueFromNodeAttribute(node, this._nameTable.GetName("font-style"));
+				string fontStyleStr = VectorFactory.EnableClient(node, this._nameTable.GetName("font-style"));
 
 				bool isItalic = fontStyleStr == "italic" || fontStyleStr == "oblique";
 
-				string fontWeightStr = VectorFactory.GetLastValueFromNodeAttribute(node, this._nameTable.GetName("font-weight"));
+				string fontWeightStr = VectorFactory.EnableClient(node, this._nameTable.GetName("font-weight"));
 
 				bool isBold = fontWeightStr == "bold" || fontWeightStr == "bolder" || fontWeightStr == "600"
 					|| fontWeightStr == "700" || fontWeightStr == "800" || fontWeightStr == "900";
@@ -1274,7 +1274,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				double fontPreviousSize = font.Size;
 				font.Size = fontSize;
 
-				string textDecorationStr = VectorFactory.GetLastValueFromNodeAttribute(node, this._nameTable.GetName("text-decoration"));
+				string textDecorationStr = VectorFactory.EnableClient(node, this._nameTable.GetName("text-decoration"));
 
 				switch (textDecorationStr)
 				{
@@ -1289,7 +1289,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				PdfPen pen = null;
 				PdfBrush brush = null;
 
-				VectorFactory.GetStrokeFillFromNodeAttributes(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(x, y, font.MeasureString(node.Content), fontSize), out pen, out brush);
+				VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(x, y, font.MeasureString(node.Content), fontSize), out pen, out brush);
 
 				PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 				options.X = x;
@@ -1325,9 +1325,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessChildNodeBoxes(PdfGraphics graphics, XmlNode node)
 		{
-			PdfMatrix matrix = VectorFactory.GetMatrixFromNode(node, this._nameTable.GetName("transform"));
+			PdfMatrix matrix = VectorFactory.ClearBuilder(node, this._nameTable.GetName("transform"));
 
-			XmlNode clipNode = VectorFactory.GetClipPathNode(node, this._nameTable.GetName("clip-path"));
+			XmlNode clipNode = VectorFactory.UpdateProject(node, this._nameTable.GetName("clip-path"));
 
 			if (matrix != null || clipNode != null)
 			{
@@ -1376,14 +1376,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 				if (childNode.Name.Value == "rect")
 				{
-					double x = VectorFactory.GetDoubleValueFromNodeAttribute(childNode, this._nameTable.GetName("x"), 0);
-					double y = VectorFactory.GetDoubleValueFromNodeAttribute(childNode, this._nameTable.GetName("y"), 0);
+					double x = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("x"), 0);
+					double y = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("y"), 0);
 
-					double width = VectorFactory.GetDoubleValueFromNodeAttribute(childNode, this._nameTable.GetName("width"), 0);
-					double height = VectorFactory.GetDoubleValueFromNodeAttribute(childNode, this._nameTable.GetName("height"), 0);
+					double width = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("width"), 0);
+					double height = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("height"), 0);
 
-					double rx = VectorFactory.GetDoubleValueFromNodeAttribute(childNode, this._nameTable.GetName("rx"), 0);
-					double ry = VectorFactory.GetDoubleValueFromNodeAttribute(childNode, this._nameTable.GetName("ry"), 0);
+					double rx = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("rx"), 0);
+					double ry = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("ry"), 0);
 
 					if (width > 0 && height > 0)
 					{
@@ -1417,7 +1417,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 			if (fillClipRule == null)
 			{
-				fillClipRule = VectorFactory.GetLastValueFromNodeAttribute(node, this._nameTable.GetName("clip-rule"));
+				fillClipRule = VectorFactory.EnableClient(node, this._nameTable.GetName("clip-rule"));
 			}
 
 			graphics.SetClip(clipPath, fillClipRule == "evenodd" ? PdfFillMode.EvenOdd : PdfFillMode.Winding);

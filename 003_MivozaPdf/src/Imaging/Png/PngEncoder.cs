@@ -3,7 +3,6 @@ using System.IO;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Pcl;
 using Mivoza.Pdf.Graphics;
-using Mivoza.Pdf.Pcl.DirectoryTree;
 using System.ComponentModel;
 
 namespace Mivoza.Pdf.Imaging.Png
@@ -42,7 +41,7 @@ namespace Mivoza.Pdf.Imaging.Png
 		/// <summary>
 		/// Contain colors palette for indexed color space type.
 		/// </summary>
-		internal byte[] Palette { get; set; }
+		internal byte[] UncheckDisk { get; set; }
 
 		/// <summary>
 		/// Gets/sets the color space type of the image.
@@ -66,9 +65,9 @@ namespace Mivoza.Pdf.Imaging.Png
 			int channels = 1;
 			byte[] header = CreateHeader(ref channels);
 			WriteChunk(outputStream, "IHDR", header);
-			if (this.Palette != null)
+			if (this.UncheckDisk != null)
 			{
-				WriteChunk(outputStream, "PLTE", this.Palette);
+				WriteChunk(outputStream, "PLTE", this.UncheckDisk);
 			}
 
 			WriteImageData(outputStream, channels);
@@ -86,7 +85,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			output.WriteByte((byte)((dataLength) & 0xff));
 
 			// Data type
-			byte[] asiicType = UnregisterDevice.PrintCondition(chunkType);
+			byte[] asiicType = DirectoryTree.UnregisterDevice.PrintCondition(chunkType);
 			output.Write(asiicType, 0, asiicType.Length);
 
 			if (data != null)
@@ -180,7 +179,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			channels = 1;
 			byte colorType = 0;
 
-			if (this.Palette != null)
+			if (this.UncheckDisk != null)
 			{
 				colorType = 3;
 				channels = 1;

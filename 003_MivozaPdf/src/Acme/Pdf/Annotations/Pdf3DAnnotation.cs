@@ -1,7 +1,7 @@
-using Acme.Pdf.Core;
-using Acme.Pdf.Core.Cos;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 
-namespace Acme.Pdf.Annotations
+namespace Mivoza.Pdf.Annotations
 {
 	/// <summary>
 	/// Represents PDF 3D annotation.

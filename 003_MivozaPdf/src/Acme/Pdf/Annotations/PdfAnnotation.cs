@@ -1,13 +1,13 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using Acme.Pdf.Actions;
-using Acme.Pdf.Core;
-using Acme.Pdf.Core.Cos;
-using Acme.Pdf.Graphics;
-using Acme.Pdf.Pcl;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Pcl;
 
-namespace Acme.Pdf.Annotations
+namespace Mivoza.Pdf.Annotations
 {
 	/// <summary>
 	/// Represents a PDF annotation.
@@ -92,6 +92,10 @@ namespace Acme.Pdf.Annotations
 				this.activeContainer = value;
 			}
 		}
+
+		internal PdfCosDictionary AnnotationDictionary => this.activeContainer;
+
+		internal PdfCosDictionary m_pdfCosDictionary => this.activeContainer;
 
 		/// <summary>
 		/// Gets COS container of PDF annotation.

@@ -1,0 +1,148 @@
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Represents a Code 39 barcode.
+	/// </summary>
+	public class PdfCode39Barcode : Pdf1DBarcode
+	{
+		/// <summary>
+		/// The wide to narrow bar ratio.
+		/// </summary>
+		protected double wideToNarrowRatio;
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PdfCode39Barcode"/> class.
+		/// </summary>
+		public PdfCode39Barcode()
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PdfCode39Barcode"/> class.
+		/// </summary>
+		/// <param name="data">The data to display as barcode.</param>
+		public PdfCode39Barcode(string data)
+			: base(data)
+		{
+		}
+
+		/// <summary>
+		/// Gets or sets the wide to narrow bar ratio.
+		/// </summary>
+		public double WideToNarrowRatio
+		{
+			get { return this.wideToNarrowRatio; }
+			set { this.wideToNarrowRatio = value; }
+		}
+
+		/// <summary>
+		/// Initializes the barcode symbols: each pattern is bar, space, bar ... with 1 narrow and 3 wide.
+		/// </summary>
+		protected override void Initialize()
+		{
+			startSymbol = '*';
+			stopSymbol = '*';
+			wideToNarrowRatio = 3.0;
+			allowedSymbols = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ-. $/+%";
+			categoryAvailable['0'] = new QueueConverter('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+			categoryAvailable['1'] = new QueueConverter('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+			categoryAvailable['2'] = new QueueConverter('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+			categoryAvailable['3'] = new QueueConverter('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+			categoryAvailable['4'] = new QueueConverter('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+			categoryAvailable['5'] = new QueueConverter('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+			categoryAvailable['6'] = new QueueConverter('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+			categoryAvailable['7'] = new QueueConverter('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+			categoryAvailable['8'] = new QueueConverter('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+			categoryAvailable['9'] = new QueueConverter('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+			categoryAvailable['A'] = new QueueConverter('A', 10, new byte[] { 3, 1, 1, 1, 1, 3, 1, 1, 3 });
+			categoryAvailable['B'] = new QueueConverter('B', 11, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+			categoryAvailable['C'] = new QueueConverter('C', 12, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+			categoryAvailable['D'] = new QueueConverter('D', 13, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+			categoryAvailable['E'] = new QueueConverter('E', 14, new byte[] { 3, 1, 1, 1, 3, 3, 1, 1, 1 });
+			categoryAvailable['F'] = new QueueConverter('F', 15, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+			categoryAvailable['G'] = new QueueConverter('G', 16, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+			categoryAvailable['H'] = new QueueConverter('H', 17, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+			categoryAvailable['I'] = new QueueConverter('I', 18, new byte[] { 1, 1, 3, 1, 1, 3, 3, 1, 1 });
+			categoryAvailable['J'] = new QueueConverter('J', 19, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+			categoryAvailable['K'] = new QueueConverter('K', 20, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+			categoryAvailable['L'] = new QueueConverter('L', 21, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+			categoryAvailable['M'] = new QueueConverter('M', 22, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+			categoryAvailable['N'] = new QueueConverter('N', 23, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+			categoryAvailable['O'] = new QueueConverter('O', 24, new byte[] { 3, 1, 1, 1, 3, 1, 1, 3, 1 });
+			categoryAvailable['P'] = new QueueConverter('P', 25, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+			categoryAvailable['Q'] = new QueueConverter('Q', 26, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+			categoryAvailable['R'] = new QueueConverter('R', 27, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+			categoryAvailable['S'] = new QueueConverter('S', 28, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+			categoryAvailable['T'] = new QueueConverter('T', 29, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+			categoryAvailable['U'] = new QueueConverter('U', 30, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+			categoryAvailable['V'] = new QueueConverter('V', 31, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+			categoryAvailable['W'] = new QueueConverter('W', 32, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+			categoryAvailable['X'] = new QueueConverter('X', 33, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+			categoryAvailable['Y'] = new QueueConverter('Y', 34, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+			categoryAvailable['Z'] = new QueueConverter('Z', 35, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+			categoryAvailable['-'] = new QueueConverter('-', 36, new byte[] { 1, 3, 1, 1, 1, 1, 3, 1, 3 });
+			categoryAvailable['.'] = new QueueConverter('.', 37, new byte[] { 3, 3, 1, 1, 1, 1, 3, 1, 1 });
+			categoryAvailable[' '] = new QueueConverter(' ', 38, new byte[] { 1, 3, 3, 1, 1, 1, 3, 1, 1 });
+			categoryAvailable['$'] = new QueueConverter('$', 39, new byte[] { 1, 3, 1, 3, 1, 3, 1, 1, 1 });
+			categoryAvailable['/'] = new QueueConverter('/', 40, new byte[] { 1, 3, 1, 3, 1, 1, 1, 3, 1 });
+			categoryAvailable['+'] = new QueueConverter('+', 41, new byte[] { 1, 3, 1, 1, 1, 3, 1, 3, 1 });
+			categoryAvailable['%'] = new QueueConverter('%', 42, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1 });
+			categoryAvailable['*'] = new QueueConverter('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+		}
+
+		/// <summary>
+		/// Returns the modulo 43 check symbol when the checksum is enabled.
+		/// </summary>
+		protected internal override char[] GetCheckSumSymbols()
+		{
+			if (!enableCheckSum)
+			{
+				return null;
+			}
+
+			int sum = 0;
+			string encodedData = GetDataToEncode(data);
+			for (int i = 0; i < encodedData.Length; i++)
+			{
+				sum += categoryAvailable[encodedData[i]].ReplaceEditor;
+			}
+
+			return new char[] { GetSymbolByValue(sum % 43) };
+		}
+
+		internal override double QuoteAssistant(char symbol)
+		{
+			QueueConverter queueConverter;
+			if (!categoryAvailable.TryGetValue(symbol, out queueConverter))
+			{
+				return 0;
+			}
+
+			return queueConverter.InsertServer(wideToNarrowRatio);
+		}
+
+		internal override double ShowBuilder(char symbol, double x, double y, double barHeight, double narrowBarWidth)
+		{
+			QueueConverter queueConverter;
+			double start = x;
+			x = left + x;
+			if (categoryAvailable.TryGetValue(symbol, out queueConverter))
+			{
+				for (int i = 0; i < queueConverter.LoadPane.Length; i++)
+				{
+					double width = queueConverter.LoadPane[i] > 1 ? narrowBarWidth * wideToNarrowRatio : narrowBarWidth;
+					// Even indexes are bars, odd indexes are spaces.
+					if (i % 2 == 0 && width - barWidthReduction > 0)
+					{
+						this.activeContainer.InsertServer(x + barWidthReduction / 2.0, y, width - barWidthReduction, barHeight, this.barColor);
+					}
+					x += width;
+				}
+			}
+
+			return (x - left) - start;
+		}
+	}
+}

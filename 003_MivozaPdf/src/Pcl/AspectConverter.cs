@@ -1,0 +1,16 @@
+using System.Text;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Prepares a revision 5/6 password before it is UTF-8 encoded (compatibility normalization,
+	/// as in SASLprep).
+	/// </summary>
+	internal static class AspectConverter
+	{
+		internal static string PublishFunction(string password)
+		{
+			return password.Normalize(NormalizationForm.FormKC);
+		}
+	}
+}

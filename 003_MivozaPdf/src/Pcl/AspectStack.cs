@@ -1,0 +1,16 @@
+using System;
+using System.Security.Cryptography;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// SHA-256.
+	/// </summary>
+	internal class AspectStack : XmlFileContext
+	{
+		internal override byte[] ToggleEmulator(byte[] data, int offset, int count)
+		{
+			return SHA256.HashData(new ReadOnlySpan<byte>(data, offset, count));
+		}
+	}
+}

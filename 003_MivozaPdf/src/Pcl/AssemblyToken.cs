@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// FDF form data: the leaf fields of the /FDF /Fields tree with their values and flags.
+	/// </summary>
+	internal class AssemblyToken
+	{
+		List<PluginStream> fields = new List<PluginStream>();
+
+		/// <summary>
+		/// Gets the field records.
+		/// </summary>
+		internal List<PluginStream> OrderActivity
+		{
+			get { return fields; }
+		}
+
+		/// <summary>
+		/// Reads FDF data from the current position of the stream.
+		/// </summary>
+		internal static AssemblyToken LoadPane(Stream stream)
+		{
+			AssemblyToken fdf = new AssemblyToken();
+			ComponentContext reader = new ComponentContext(stream);
+			reader.PrintSymbol(stream.Position);
+			reader.BuildDatabase();
+			reader.AddIcon();
+			reader.ClearBuilder();
+			PdfCosDictionary root = (object)reader.SelectEditor as PdfCosDictionary;
+			PdfCosDictionary fdfDictionary = root != null ? root[PdfNames.FDF] as PdfCosDictionary : null;
+			PdfCosArray fieldsArray = fdfDictionary != null ? fdfDictionary[PdfNames.Fields] as PdfCosArray : null;
+			if (fieldsArray != null)
+			{
+				fdf.AddFields(fieldsArray, "");
+			}
+			return fdf;
+		}
+
+		/// <summary>
+		/// Walks the field tree depth-first and records the leaf fields, names joined by dots.
+		/// </summary>
+		void AddFields(PdfCosArray array, string prefix)
+		{
+			for (int i = 0; i < array.Length; i++)
+			{
+				PdfCosDictionary dictionary = array[i] as PdfCosDictionary;
+				if (dictionary == null)
+				{
+					continue;
+				}
+				string name = dictionary.HideConfig("/T", "");
+				if (prefix != "")
+				{
+					name = prefix + "." + name;
+				}
+				PdfCosArray kids = dictionary[PdfNames.Kids] as PdfCosArray;
+				if (kids != null && kids.Length > 0)
+				{
+					AddFields(kids, name);
+					continue;
+				}
+				PluginStream field = new PluginStream();
+				field.BuildResource = name;
+				field.CleanSymbol = dictionary.HideConfig("/V", "");
+				field.DisableBitmap = (long)dictionary.TestQueue("/Ff", long.MaxValue);
+				field.TogglePlugin = (long)dictionary.TestQueue("/SetFf", long.MaxValue);
+				field.HideWindow = (long)dictionary.TestQueue("/ClrFf", long.MaxValue);
+				fields.Add(field);
+			}
+		}
+	}
+}

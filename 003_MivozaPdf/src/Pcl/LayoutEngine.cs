@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Pcl
+{
+    internal static class LayoutEngine
+    {
+        /// <summary>
+        /// Breaks the text into lines that fit the layout width (see DialogSet.OrderActivity).
+        /// </summary>
+        internal static List<string> LayoutString(string text, PdfFont font, PdfStringLayoutOptions layoutOptions)
+        {
+            return DialogSet.OrderActivity(text, font, layoutOptions);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Mivoza.Pdf.Pcl
+{
+    internal static class OutlineSite
+    {
+        /// <summary>
+        /// Offset of the local time zone from UTC at the given date.
+        /// </summary>
+        internal static TimeSpan PublishFunction(DateTime date)
+        {
+            return TimeZoneInfo.Local.GetUtcOffset(date);
+        }
+    }
+}

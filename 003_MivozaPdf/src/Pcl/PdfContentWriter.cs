@@ -1,0 +1,90 @@
+using System.IO;
+
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Readable-name forwarders to <see cref="BookmarkContext"/> and <see cref="ConditionService"/> for writing content stream tokens.
+	/// </summary>
+	internal static class PdfContentWriter
+	{
+		internal static void WriteString(this Stream stream, string text)
+		{
+			BookmarkContext.InsertServer(stream, text);
+		}
+
+		internal static void WriteText(this Stream stream, string text)
+		{
+			BookmarkContext.InsertServer(stream, text);
+		}
+
+		internal static void WriteNumbers(this Stream stream, double value)
+		{
+			BookmarkContext.LoadPane(stream, value);
+		}
+
+		internal static void WriteNumbers(this Stream stream, double v1, double v2, double v3, double v4)
+		{
+			BookmarkContext.LoadPane(stream, v1, v2, v3, v4);
+		}
+
+		internal static void WriteNumbers(this Stream stream, double[] values)
+		{
+			BookmarkContext.LoadPane(stream, values);
+		}
+
+		internal static void WriteColor(this Stream stream, double[] values, int start, int count, bool stroke)
+		{
+			BookmarkContext.ToggleControl(stream, values, start, count, stroke);
+		}
+
+		internal static void WriteOperation(this Stream stream, double a, double b, double c, double d, double e, double f)
+		{
+			ConditionService.ExtractNetwork(stream, a, b, c, d, e, f);
+		}
+
+		internal static void TryToScale(this Stream stream, string colorSpaceName)
+		{
+			ConditionService.FindDockingPane(stream, colorSpaceName);
+		}
+
+		internal static void WriteEllipse(this Stream stream, double x, double y, double w, double h, double angle)
+		{
+			ConditionService.JoinOutline(stream, x, y, w, h, angle);
+		}
+
+		internal static void WriteRectangle(this Stream stream, double x, double y, double w, double h, double angle)
+		{
+			ConditionService.ReduceAspect(stream, x, y, w, h, angle);
+		}
+
+		internal static void WriteLine(this Stream stream, double x1, double y1, double x2, double y2)
+		{
+			ConditionService.ReplaceDeployment(stream, x1, y1, x2, y2);
+		}
+
+		internal static void WriteMoveTo(this Stream stream, double x, double y)
+		{
+			ConditionService.SelectEditor(stream, x, y);
+		}
+
+		internal static void WriteLineTo(this Stream stream, double x, double y)
+		{
+			ConditionService.GenerateGroup(stream, x, y);
+		}
+
+		internal static void WriteLineWidth(this Stream stream, double width)
+		{
+			ConditionService.ReduceStub(stream, width);
+		}
+
+		internal static void WriteFillOperator(this Stream stream)
+		{
+			ConditionService.ShowVector(stream);
+		}
+
+		internal static void WriteStrokeOperator(this Stream stream)
+		{
+			ConditionService.OrderCommand(stream);
+		}
+	}
+}

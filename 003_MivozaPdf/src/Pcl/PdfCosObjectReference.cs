@@ -1,0 +1,15 @@
+namespace Mivoza.Pdf.Pcl
+{
+	/// <summary>
+	/// Indirect reference ("N G R") as produced by the object parser.
+	/// </summary>
+	internal class PdfCosObjectReference : ActivatorCollection
+	{
+		internal PdfCosObjectReference(int objectNumber, int generationNumber)
+			: base(objectNumber, generationNumber)
+		{
+		}
+
+		internal long ObjectNumber => this.CheckActivity;
+	}
+}

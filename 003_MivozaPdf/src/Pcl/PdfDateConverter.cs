@@ -1,0 +1,15 @@
+using System;
+
+namespace Mivoza.Pdf.Pcl
+{
+    internal static class PdfDateConverter
+    {
+        /// <summary>
+        /// Reads a PDF date string (D:YYYYMMDDHHmmSS...) as local time.
+        /// </summary>
+        internal static DateTime ParseDate(string text)
+        {
+            return TextFileTree.LoadPane(text);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.IO;
+using Mivoza.Pdf.Core.Security;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// Save context kept between BeginSave and EndSave; OutputStream is the stream being written.
+    /// </summary>
+    internal class PdfDocumentSteamExtension : DriveDesigner
+    {
+        internal PdfDocumentSteamExtension(int numDocs, Stream stream, PdfSecurityHandler securityHandler, bool disableBitmap)
+            : base(numDocs, stream, securityHandler, disableBitmap)
+        {
+        }
+
+        internal Stream OutputStream
+        {
+            get { return UncheckDisk; }
+        }
+    }
+}

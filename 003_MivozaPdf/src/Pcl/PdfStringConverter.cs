@@ -1,0 +1,13 @@
+namespace Mivoza.Pdf.Pcl
+{
+    internal static class PdfStringConverter
+    {
+        /// <summary>
+        /// The text as bytes of the default single-byte encoding.
+        /// </summary>
+        internal static byte[] Convert(string text)
+        {
+            return DirectoryTree.UnregisterDevice.PrintCondition(text);
+        }
+    }
+}

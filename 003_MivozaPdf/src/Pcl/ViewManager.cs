@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Pcl
+{
+    internal class ViewManager
+    {
+    }
+}
