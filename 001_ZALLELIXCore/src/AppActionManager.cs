@@ -220,7 +220,6 @@ namespace ZALLELIX.Core
 
                     WebApp.Container.Resolve<IFileService>().CreateEmptyFile(filePath);
 
-#if !NOPDF
                     if (pdfArgs.Template.Equals("productsheet"))
                     {
                         await Task.Run(() =>
@@ -253,7 +252,6 @@ namespace ZALLELIX.Core
                     {
                         tResponse.Error = true;
                     }
-#endif
                     
                 }
                 else if (request.Action == "compose_mail")

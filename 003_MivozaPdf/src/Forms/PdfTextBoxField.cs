@@ -362,11 +362,11 @@ namespace Mivoza.Pdf.Forms
             }
             if (properties.HideWindow != long.MaxValue)
             {
-                Multiline = !((properties.DisableBitmap & 4096) == 4096);
-                Password = !((properties.DisableBitmap & 8192) == 8192);
-                SpellCheck = ((properties.DisableBitmap & 4194304) == 4194304);
-                Scroll = ((properties.DisableBitmap & 8388608) == 8388608);
-                Comb = !((properties.DisableBitmap & 16777216) == 16777216);
+                Multiline = !((properties.HideWindow & 4096) == 4096);
+                Password = !((properties.HideWindow & 8192) == 8192);
+                SpellCheck = ((properties.HideWindow & 4194304) == 4194304);
+                Scroll = ((properties.HideWindow & 8388608) == 8388608);
+                Comb = !((properties.HideWindow & 16777216) == 16777216);
             }
         }
 

@@ -19,15 +19,5 @@ namespace Mivoza.Pdf.Pcl
         {
             return page.ConvertVisualPointToStandardPoint(point);
         }
-
-        internal static PdfPoint TransformPointUsingRotation(this PdfPoint point, PdfPage page)
-        {
-            return PdfPointToPagePoint(point, page);
-        }
-
-        internal static PdfPoint InverseTransformPointUsingRotation(this PdfPoint point, PdfPage page)
-        {
-            return PagePointToPdfPoint(point, page);
-        }
     }
 }

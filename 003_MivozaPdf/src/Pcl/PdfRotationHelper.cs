@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Pcl
 {
     internal static class PdfRotationHelper
     {
-        internal static double[] GetRotationMatrix(this double[] box, int rotation)
+        internal static double[] GetRotationMatrix(double[] box, int rotation)
         {
             return ConditionService.ToggleControl(box, rotation);
         }

@@ -1,0 +1,146 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Mivoza.Pdf;
+using Mivoza.Pdf.FlowDocument;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
+using Mivoza.Pdf.Imaging.Png;
+using SkiaSharp;
+using Xunit;
+
+namespace ZALLELIX.Tests
+{
+    /// <summary>
+    /// The PDF library's write path: fixed and flow documents saved to a stream, checked with qpdf and poppler.
+    /// </summary>
+    public class PdfWriteTests
+    {
+        static Stream Font(string name, [CallerFilePath] string file = "") =>
+            File.OpenRead(Path.Combine(Path.GetDirectoryName(file), "..", "..", "002_ZALLELIXAndroid", "Assets", name + ".ttf"));
+
+        static MemoryStream Image(SKEncodedImageFormat format)
+        {
+            using (var bitmap = new SKBitmap(new SKImageInfo(40, 20, SKColorType.Rgba8888, SKAlphaType.Opaque)))
+            {
+                bitmap.Erase(SKColors.SteelBlue);
+                using (var data = bitmap.Encode(format, 90))
+                    return new MemoryStream(data.ToArray());
+            }
+        }
+
+        /// <summary>Runs a qpdf or poppler tool on the file and returns what it prints; it has to succeed.</summary>
+        static string Run(string tool, string options, byte[] pdf)
+        {
+            string source = Path.GetTempFileName();
+            File.WriteAllBytes(source, pdf);
+            using (var process = Process.Start(new ProcessStartInfo(tool, $"{options} {source} {(tool == "pdftotext" ? "-" : "")}") { RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                string output = process.StandardOutput.ReadToEnd(), error = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                File.Delete(source);
+                Assert.True(process.ExitCode == 0, output + error);
+                return output;
+            }
+        }
+
+        static string CheckedText(byte[] pdf, string pages = "")
+        {
+            Run("qpdf", "--check", pdf);
+            return Run("pdftotext", pages, pdf);
+        }
+
+        [Fact]
+        public void FixedDocumentHoldsTextFontsImagesAndShapes()
+        {
+            var document = new PdfFixedDocument();
+            var graphics = document.Pages.Add().Graphics;
+            var black = new PdfBrush(PdfRgbColor.Black);
+            graphics.DrawString("Standard Helvetica text", new PdfStandardFont(PdfStandardFontFace.Helvetica, 14), black, 50, 50);
+            using (var font = Font("OpenSans-Regular"))
+                graphics.DrawString("Open Sans TrueType Grüße", new PdfAnsiTrueTypeFont(font, 12, true), black, 50, 80);
+            graphics.DrawImage(new PdfJpegImage(Image(SKEncodedImageFormat.Jpeg)), 50, 120, 80, 40);
+            graphics.DrawImage(new PdfPngImage(Image(SKEncodedImageFormat.Png)), 150, 120, 80, 40);
+            graphics.DrawLine(new PdfPen(PdfRgbColor.Blue, 2), 50, 200, 300, 200);
+            graphics.DrawRectangle(new PdfPen(PdfRgbColor.Red, 1), new PdfBrush(PdfRgbColor.LightGray), 50, 220, 200, 60);
+            var stream = new MemoryStream();
+            document.Save(stream);
+
+            var text = CheckedText(stream.ToArray());
+            Assert.Contains("Standard Helvetica text", text);
+            Assert.Contains("Open Sans TrueType Grüße", text);
+            Assert.Contains("OpenSans", Run("pdffonts", "", stream.ToArray()));
+            var images = Run("pdfimages", "-list", stream.ToArray());
+            Assert.Contains(" jpeg ", images);
+            Assert.Equal(2, images.Split('\n').Count(l => l.Contains(" image ")));
+        }
+
+        [Fact]
+        public void FlowDocumentTableWithHeaderAndFooterSpansTwoPages()
+        {
+            var defaults = new PdfFlowDocumentDefaults();
+            defaults.PageDefaults.Width = 595;
+            defaults.PageDefaults.Height = 842;
+            var document = new PdfFlowDocument(defaults);
+            PdfFont font;
+            using (var stream = Font("OpenSans-Regular"))
+                font = new PdfAnsiTrueTypeFont(stream, 9, true);
+
+            var paragraph = new PdfFormattedParagraph();
+            paragraph.Blocks.Add(new PdfFormattedTextBlock("Article list header", font));
+            var headerText = new PdfFormattedContent();
+            headerText.Paragraphs.Add(paragraph);
+            var header = new PdfFlowDocumentHeader() { TopMargin = 30 };
+            header.Content.Add(new PdfFlowTextContent(headerText));
+            document.HeadersFooters.MainHeader = header;
+            var footerTable = new PdfFlowTableContent(1);
+            footerTable.Rows.Add().Cells.Add(new PdfFlowTableStringCell("Article list footer") { Font = font });
+            var footer = new PdfFlowDocumentFooter() { BottomMargin = 30 };
+            footer.Content.Add(footerTable);
+            document.HeadersFooters.MainFooter = footer;
+
+            var table = new PdfFlowTableContent(new[] { new PdfFlowTableColumn(80, false), new PdfFlowTableColumn(300, false) });
+            var headerRow = table.HeaderRows.Add();
+            headerRow.Cells.Add(new PdfFlowTableStringCell("Number") { Font = font });
+            headerRow.Cells.Add(new PdfFlowTableStringCell("Article") { Font = font });
+            for (int i = 1; i <= 45; i++)
+            {
+                var row = table.Rows.Add();
+                row.MinHeight = 20;
+                row.Cells.Add(new PdfFlowTableStringCell("No " + i) { Font = font });
+                row.Cells.Add(new PdfFlowTableStringCell("Article " + i) { Font = font });
+            }
+            document.AddContent(table);
+            var output = new MemoryStream();
+            document.Save(output, true);
+
+            var pdf = output.ToArray();
+            var pages = new[] { CheckedText(pdf, "-f 1 -l 1"), CheckedText(pdf, "-f 2 -l 2") };
+            Assert.Matches(@"Pages:\s+2\s", Run("pdfinfo", "", pdf));
+            Assert.All(pages, page => Assert.Contains("Article list header", page));
+            Assert.All(pages, page => Assert.Contains("Article list footer", page));
+            Assert.All(pages, page => Assert.Contains("Number", page));
+            Assert.Contains("Article 1\n", pages[0]);
+            Assert.Contains("Article 45\n", pages[1]);
+        }
+
+        [Fact]
+        public void WritePathRefusesWrongInput()
+        {
+            var junk = new MemoryStream(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16 });
+            Assert.Throws<ArgumentException>(() => new PdfAnsiTrueTypeFont(junk, 10, true));
+            junk.Position = 0;
+            Assert.Throws<ArgumentException>(() => new PdfUnicodeTrueTypeFont(junk, 10, true));
+            junk.Position = 0;
+            Assert.Throws<PngDecodeException>(() => new PdfPngImage(junk));
+            junk.Position = 0;
+            Assert.ThrowsAny<Exception>(() => new PdfJpegImage(junk));
+            var document = new PdfFixedDocument();
+            var graphics = document.Pages.Add().Graphics;
+            Assert.Throws<ArgumentNullException>(() => graphics.DrawString(null, new PdfStandardFont(PdfStandardFontFace.Helvetica, 10), new PdfBrush(PdfRgbColor.Black), 10, 10));
+            Assert.Throws<NotSupportedException>(() => document.Save(new MemoryStream(new byte[16], false)));
+        }
+    }
+}
