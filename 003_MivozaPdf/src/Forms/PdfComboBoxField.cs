@@ -137,18 +137,18 @@ namespace Mivoza.Pdf.Forms
             }
             if (data.TogglePlugin != long.MaxValue)
             {
-                Editable = (data.DisableBitmap & (1 << 18)) == (1 << 18);
-                Sort = (data.DisableBitmap & (1 << 19)) == (1 << 19);
-                EnableSpellCheck = (data.DisableBitmap & (1 << 22)) != (1 << 22);
-                CommitOnSelectionChange = (data.DisableBitmap & (1 << 26)) == (1 << 26);
+                Editable = (data.TogglePlugin & (1 << 18)) == (1 << 18);
+                Sort = (data.TogglePlugin & (1 << 19)) == (1 << 19);
+                EnableSpellCheck = (data.TogglePlugin & (1 << 22)) != (1 << 22);
+                CommitOnSelectionChange = (data.TogglePlugin & (1 << 26)) == (1 << 26);
             }
             if (data.HideWindow != long.MaxValue)
             {
                 // This branch sets each property to the complement of the matching bit.
-                Editable = (data.DisableBitmap & (1 << 18)) != (1 << 18);
-                Sort = (data.DisableBitmap & (1 << 19)) != (1 << 19);
-                EnableSpellCheck = (data.DisableBitmap & (1 << 22)) == (1 << 22);
-                CommitOnSelectionChange = (data.DisableBitmap & (1 << 26)) != (1 << 26);
+                Editable = (data.HideWindow & (1 << 18)) != (1 << 18);
+                Sort = (data.HideWindow & (1 << 19)) != (1 << 19);
+                EnableSpellCheck = (data.HideWindow & (1 << 22)) == (1 << 22);
+                CommitOnSelectionChange = (data.HideWindow & (1 << 26)) != (1 << 26);
             }
         }
     }

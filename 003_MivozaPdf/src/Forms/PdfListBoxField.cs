@@ -127,16 +127,16 @@ namespace Mivoza.Pdf.Forms
 				// this else they compare against long.MaxValue.
 				if (xfdfActivity.TogglePlugin != long.MaxValue)
 				{
-					Sort = (xfdfActivity.DisableBitmap & 0x80000) == 0x80000;
+					Sort = (xfdfActivity.TogglePlugin & 0x80000) == 0x80000;
 
-					CommitOnSelectionChange = (xfdfActivity.DisableBitmap & 0x04000000) == 0x04000000;
+					CommitOnSelectionChange = (xfdfActivity.TogglePlugin & 0x04000000) == 0x04000000;
 				}
 				
 				if (xfdfActivity.HideWindow != long.MaxValue)
 				{
-					Sort = (xfdfActivity.DisableBitmap & 0x80000) != 0x80000;
+					Sort = (xfdfActivity.HideWindow & 0x80000) != 0x80000;
 					
-					CommitOnSelectionChange = (xfdfActivity.DisableBitmap & 0x04000000) != 0x04000000;
+					CommitOnSelectionChange = (xfdfActivity.HideWindow & 0x04000000) != 0x04000000;
 				}
 			}
 		}

@@ -1,0 +1,122 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.DigitalSignatures;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Operators;
+using Xunit;
+
+namespace ZALLELIX.Tests
+{
+    /// <summary>
+    /// The PDF library's interactive parts written on a page and read back with its own reader.
+    /// </summary>
+    public class PdfInteractiveTests
+    {
+        static PdfFixedDocument Reload(PdfFixedDocument document)
+        {
+            var stream = new MemoryStream();
+            document.Save(stream);
+            return new PdfFixedDocument(new MemoryStream(stream.ToArray()));
+        }
+
+        static PdfFixedDocument OnePage(out PdfPage page)
+        {
+            var document = new PdfFixedDocument();
+            page = document.Pages.Add();
+            return document;
+        }
+
+        [Fact]
+        public void LinkKeepsItsUriAction()
+        {
+            var document = OnePage(out var page);
+            var link = new PdfLinkAnnotation();
+            page.Annotations.Add(link);
+            link.VisualRectangle = new PdfVisualRectangle(50, 50, 200, 30);
+            link.Action = new PdfUriAction("https://example.com/a?b=1");
+
+            var read = Reload(document).Pages[0].Annotations.OfType<PdfLinkAnnotation>().Single();
+            Assert.Equal("https://example.com/a?b=1", Assert.IsType<PdfUriAction>(read.Action).URI);
+            Assert.Equal(200, read.VisualRectangle.Width, 3);
+        }
+
+        [Fact]
+        public void FilledTextFieldFlattensIntoPageText()
+        {
+            var document = OnePage(out var page);
+            var field = new PdfTextBoxField("name");
+            page.Fields.Add(field);
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 100, 200, 30);
+            field.Text = "Filled Value";
+
+            var read = Reload(document);
+            Assert.Equal("Filled Value", Assert.IsType<PdfTextBoxField>(read.Form.Fields["name"]).Text);
+            read.Form.FlattenFields();
+
+            var flat = Reload(read);
+            Assert.Empty(flat.Form.Fields);
+            Assert.DoesNotContain(flat.Pages[0].Annotations, a => a is PdfFieldWidget);
+            Assert.Contains("Filled Value", new PdfContentExtractor(flat.Pages[0]).ExtractText());
+        }
+
+        [Theory]
+        [InlineData("code39", "ABC123", "ABC123", 1 + 8 * 5 + 1)]         // background, *ABC123* as 8 symbols of 5 bars, text background
+        [InlineData("ean13", "590123412345", "5 901234 123457", 1 + 30)]  // background, guards 3 x 2 bars + 12 digits x 2 bars; check digit 7
+        public void BarcodesDrawTheirBarsAndText(string kind, string data, string text, int fills)
+        {
+            var document = OnePage(out var page);
+            page.Graphics.DrawBarcode(kind == "code39" ? new PdfCode39Barcode(data) : new PdfEan13Barcode(data), 50, 50);
+
+            var read = Reload(document).Pages[0];
+            var extractor = new PdfContentExtractor(read);
+            Assert.Equal(text, string.Join(" ", extractor.ExtractText().Split(new[] { ' ', '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries)));
+            Assert.Equal(fills, extractor.ExtractContentStreamOperators().Count(o => o.Type == PdfContentStreamOperatorType.FillNonZero));
+        }
+
+        [Fact]
+        public void FileAttachmentKeepsNameAndPayload()
+        {
+            var document = OnePage(out var page);
+            var attachment = new PdfFileAttachmentAnnotation("notes.txt", Encoding.ASCII.GetBytes("payload"));
+            page.Annotations.Add(attachment);
+            attachment.VisualRectangle = new PdfVisualRectangle(300, 50, 20, 20);
+
+            var read = Reload(document).Pages[0].Annotations.OfType<PdfFileAttachmentAnnotation>().Single();
+            Assert.Equal("notes.txt", read.FileName);
+            Assert.Equal("payload", Encoding.ASCII.GetString(read.Payload));
+        }
+
+        [Fact]
+        public void SecurityStoreAndSignatureDictionaryReadBack()
+        {
+            var document = OnePage(out var page);
+            var store = new PdfDocumentSecurityStore { Certificates = new PdfDocumentSecurityStoreItemCollection() };
+            store.Certificates.Add(new PdfDocumentSecurityStoreItem(new byte[] { 1, 2, 3 }));
+            document.DocumentSecurityStore = store;
+
+            var field = new PdfSignatureField("sig");
+            page.Fields.Add(field);
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(300, 300, 150, 50);
+            var signature = new PdfCosDictionary();
+            signature["/Type"] = new PdfCosName("/Sig");
+            signature["/Name"] = new PdfCosString("Jane Doe");
+            signature["/Reason"] = new PdfCosString("Approval");
+            signature["/Location"] = new PdfCosString("Berlin");
+            field.Widgets[0].CosDictionary["/V"] = signature;
+
+            var read = Reload(document);
+            var data = new MemoryStream();
+            read.DocumentSecurityStore.Certificates.Single().Data.CopyTo(data);
+            Assert.Equal(new byte[] { 1, 2, 3 }, data.ToArray());
+            var readSignature = Assert.IsType<PdfSignatureField>(read.Form.Fields["sig"]).Signature;
+            Assert.Equal(("Jane Doe", "Approval", "Berlin"), (readSignature.Name, readSignature.Reason, readSignature.Location));
+        }
+    }
+}
