@@ -1,21 +1,16 @@
-using System;
-using System.Diagnostics.CodeAnalysis;
-using System.IO;
-using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Pcl;
 
 namespace Mivoza.Pdf.Graphics.Operators
 {
     /// <summary>
-    /// Represents the &quot;BDC&quot; content stream operator.
+    /// Represents the &quot;BDC&quot; content stream operator: a tag and a property list, written like &quot;DP&quot;.
     /// </summary>
-    public class PdfBeginMarkedContentPropertyListOperator : PdfContentStreamOperator
+    public class PdfBeginMarkedContentPropertyListOperator : PdfDefineMarkedContentPropertyListOperator
     {
         /// <summary>
         ///   Initializes a new instance of the <see cref="PdfBeginMarkedContentPropertyListOperator" /> class.
         /// </summary>
-        public PdfBeginMarkedContentPropertyListOperator() : base(PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
+        public PdfBeginMarkedContentPropertyListOperator() : base(PdfContentStreamOperatorType.BeginMarkedContentPropertyList, null, null)
         {
         }
 
@@ -25,73 +20,8 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <param name="tag"></param>
         /// <param name="properties"></param>
         public PdfBeginMarkedContentPropertyListOperator(PdfCosName tag, PdfCosObject properties) :
-            base(PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
+            base(PdfContentStreamOperatorType.BeginMarkedContentPropertyList, tag, properties)
         {
-            _tag = tag;
-            _properties = properties;
-        }
-
-        PdfCosName _tag;
-        /// <summary>
-        /// Gets or sets the tag.
-        /// </summary>
-        public PdfCosName Tag
-        {
-            get { return _tag; }
-            set
-            {
-                if (value == null)
-                {
-                    throw new ArgumentNullException("Tag");
-                }
-                _tag = value;
-            }
-        }
-
-        PdfCosObject _properties;
-        /// <summary>
-        /// Gets or sets the properties.
-        /// </summary>
-        public PdfCosObject Properties
-        {
-            get { return _properties; }
-            set
-            {
-                if (value == null)
-                {
-                    throw new ArgumentNullException("Properties");
-                }
-                // Only a name (a reference into the resource dictionary) or an inline dictionary
-                // is accepted; any other COS type is refused here, though the constructor does not
-                // check it.
-                if (value.Type != PdfCosObjectType.Name && value.Type != PdfCosObjectType.Dictionary)
-                {
-                    throw new ArgumentOutOfRangeException("Properties",
-                        "Properties must be either a COS name or a COS dictionary.");
-                }
-                _properties = value;
-            }
-        }
-
-        internal override void BuildMenuItem(Stream cosStream)
-        {
-            // Operands go out as tag, then properties, then the operator name; each operand is
-            // followed by one space.
-            if (_tag != null)
-            {
-                BookmarkContext.InsertServer(cosStream, _tag.Value);
-                cosStream.WriteByte((byte)' ');
-            }
-
-            if (_properties != null)
-            {
-                // A fresh serializer is built for each write and writes the properties object
-                // straight into the same stream.
-                DriveDesigner ser = new DriveDesigner(0, cosStream, new DeviceList(), false);
-                _properties.ListAction(ser, 0);
-                cosStream.WriteByte((byte)' ');
-            }
-            base.BuildMenuItem(cosStream);
         }
     }
 }

@@ -21,6 +21,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         }
 
         /// <summary>
+        ///   Initializes an operator of the given type with a tag (the base of &quot;BMC&quot;).
+        /// </summary>
+        protected PdfDefineMarkedContentOperator(PdfContentStreamOperatorType type, PdfCosName tag) : base(type)
+        {
+            _tag = tag;
+        }
+
+        /// <summary>
         ///   Initializes a new instance of the <see cref="PdfDefineMarkedContentOperator" /> class.
         /// </summary>
         /// <param name="tag"></param>

@@ -8,7 +8,7 @@ using Mivoza.Pdf.Pcl;
 namespace Mivoza.Pdf.Graphics.Operators
 {
     /// <summary>
-    /// Represents the &quot;BDC&quot; content stream operator.
+    /// Represents the &quot;DP&quot; content stream operator.
     /// </summary>
     public class PdfDefineMarkedContentPropertyListOperator : PdfContentStreamOperator
     {
@@ -26,6 +26,16 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <param name="properties"></param>
         public PdfDefineMarkedContentPropertyListOperator(PdfCosName tag, PdfCosObject properties) :
             base(PdfContentStreamOperatorType.DefineMarkedContentPropertyList)
+        {
+            _tag = tag;
+            _properties = properties;
+        }
+
+        /// <summary>
+        ///   Initializes an operator of the given type with a tag and a property list (the base of &quot;BDC&quot;).
+        /// </summary>
+        protected PdfDefineMarkedContentPropertyListOperator(PdfContentStreamOperatorType type, PdfCosName tag, PdfCosObject properties) :
+            base(type)
         {
             _tag = tag;
             _properties = properties;
