@@ -26,6 +26,11 @@ namespace ZALLELIX.Core
         public static string PendingPath = string.Empty;
 
         /// <summary>
+        /// The PDF generators keep their document in static fields, so one PDF is built at a time.
+        /// </summary>
+        private static readonly object pdfLock = new object();
+
+        /// <summary>
         /// The id of the transaction
         /// </summary>
         public static int PendingId = 0;
@@ -224,6 +229,7 @@ namespace ZALLELIX.Core
                     {
                         await Task.Run(() =>
                             {
+                                lock (pdfLock)
                                 return tResponse.Error = !Services.ProductSheetPDFGenerator.GeneratePDF(pdfArgs, filePath);
                             });
                     }
@@ -231,6 +237,7 @@ namespace ZALLELIX.Core
                     {
                         await Task.Run(() =>
                             {
+                                lock (pdfLock)
                                 return tResponse.Error = !Services.ArticleListPDFGenerator.GeneratePDF(pdfArgs, filePath, true);
                             });
                     }
@@ -238,6 +245,7 @@ namespace ZALLELIX.Core
                     {
                         await Task.Run(() =>
                             {
+                                lock (pdfLock)
                                 return tResponse.Error = !Services.ProductListPDFGenerator.GeneratePDF(pdfArgs, filePath);
                             });
                     }
@@ -245,6 +253,7 @@ namespace ZALLELIX.Core
                     {
                         await Task.Run(() =>
                         {
+                            lock (pdfLock)
                             return tResponse.Error = !Services.ProductImpressionPDFGenerator.GeneratePDF(pdfArgs, filePath);
                         });
                     }
