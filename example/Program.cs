@@ -48,6 +48,7 @@ static class Program
             CloseFinished();
             if (idle) settled.Set(); // the next input line waits until the app has settled
         }
+        AndroidHost.RunUntilIdle(1000); // replies still on their way
         foreach (var activity in Enumerable.Reverse(stack.ToList())) Close(activity);
         app.OnTerminate();
         return 0;
