@@ -14,11 +14,10 @@ using Android.Webkit;
 
 static class Program
 {
-    static readonly List<Activity> stack = new List<Activity>();
     static bool quit;
     static readonly ManualResetEventSlim settled = new ManualResetEventSlim();
 
-    static Activity Current => stack.LastOrDefault();
+    static Activity Current => AndroidHost.CurrentActivity;
 
     static int Main(string[] args)
     {
@@ -38,18 +37,19 @@ static class Program
         var launcher = AndroidHost.LauncherActivity() ?? throw new InvalidOperationException("no launcher activity");
         var main = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
         main.Component = launcher;
-        Launch(launcher, main);
+        AndroidHost.Launch(launcher, main);
 
         new Thread(ReadInput) { IsBackground = true }.Start();
         while (!quit)
         {
             bool idle = AndroidHost.RunPending(100) == 0 && AndroidHost.StartedActivities.IsEmpty;
-            FollowStarts();
-            CloseFinished();
+            AndroidHost.FollowStarts();
+            AndroidHost.CloseFinished();
+            if (AndroidHost.Activities.Count == 0) quit = true;
             if (idle) settled.Set(); // the next input line waits until the app has settled
         }
         AndroidHost.RunUntilIdle(1000); // replies still on their way
-        foreach (var activity in Enumerable.Reverse(stack.ToList())) Close(activity);
+        foreach (var activity in AndroidHost.Activities.Reverse().ToList()) AndroidHost.Close(activity);
         app.OnTerminate();
         return 0;
     }
@@ -116,7 +116,7 @@ static class Program
                     var type = AndroidHost.ResolveActivity(intent);
                     if (type == null) Console.WriteLine("[host] no activity of the app takes " + intent);
                     else if (Current?.GetType() == type) Current.PerformNewIntent(intent);
-                    else Launch(type, intent);
+                    else AndroidHost.Launch(type, intent);
                     break;
                 case "result":
                     var r = rest.Split(' ', 2);
@@ -159,76 +159,5 @@ static class Program
         if (view is Android.Views.ViewGroup group)
             for (int i = 0; i < group.ChildCount; i++)
                 foreach (var child in Shown(group.GetChildAt(i))) yield return child;
-    }
-
-    /// <summary>Starts the activities the app asked for, when they are the app's own; other intents are only printed.</summary>
-    static void FollowStarts()
-    {
-        while (AndroidHost.StartedActivities.TryDequeue(out var start))
-        {
-            if (start.RequestCode == -2)
-            {
-                // re-created (theme change): a new instance replaces the old one
-                Close(start.From);
-                Launch(start.Intent.Component, start.Intent);
-                continue;
-            }
-            var type = AndroidHost.ResolveActivity(start.Intent);
-            if (type == null) continue;
-            var existing = stack.LastOrDefault(a => a.GetType() == type);
-            if (existing != null && IsSingle(type))
-            {
-                while (Current != existing) Close(Current);
-                existing.PerformNewIntent(start.Intent);
-                if (existing.LifecycleState != "Resumed") { existing.PerformRestart(); existing.PerformStart(); existing.PerformResume(); }
-            }
-            else Launch(type, start.Intent);
-        }
-    }
-
-    static bool IsSingle(Type type)
-    {
-        System.Xml.Linq.XNamespace a = "http://schemas.android.com/apk/res/android";
-        var mode = (string)System.Xml.Linq.XDocument.Load(Path.Combine(AndroidHost.AppDir, "Properties", "AndroidManifest.xml"))
-            .Descendants("activity").FirstOrDefault(e => (string)e.Attribute(a + "name") == type.FullName)?.Attribute(a + "launchMode");
-        return mode == "singleTask" || mode == "singleTop" || mode == "singleInstance";
-    }
-
-    static void Launch(Type type, Intent intent)
-    {
-        Console.WriteLine("[host] start " + type.FullName);
-        var previous = Current;
-        if (previous?.LifecycleState == "Resumed") previous.PerformPause();
-        var activity = AndroidHost.CreateActivity(type, intent);
-        stack.Add(activity);
-        activity.PerformCreate(null);
-        activity.PerformStart();
-        activity.PerformResume();
-        if (previous?.LifecycleState == "Paused" && !previous.IsFinishing) previous.PerformStop();
-    }
-
-    static void CloseFinished()
-    {
-        foreach (var activity in stack.Where(a => a.IsFinishing).ToList())
-        {
-            bool wasCurrent = activity == Current;
-            Close(activity);
-            if (wasCurrent && Current != null)
-            {
-                Current.PerformRestart();
-                Current.PerformStart();
-                Current.PerformResume();
-            }
-        }
-        if (stack.Count == 0) quit = true;
-    }
-
-    static void Close(Activity activity)
-    {
-        if (activity.LifecycleState == "Resumed") activity.PerformPause();
-        if (activity.LifecycleState == "Paused" || activity.LifecycleState == "Started") activity.PerformStop();
-        if (!activity.IsDestroyed) activity.PerformDestroy();
-        stack.Remove(activity);
-        Console.WriteLine("[host] closed " + activity.GetType().FullName);
     }
 }

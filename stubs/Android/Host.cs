@@ -210,6 +210,88 @@ namespace Android.Runtime
             return null;
         }
 
+        // ---- the host's back stack ----
+
+        private static readonly List<Activity> stack = new List<Activity>();
+
+        /// <summary>The activities the host runs, the top one last. Used on the UI thread only.</summary>
+        public static IReadOnlyList<Activity> Activities => stack;
+
+        public static Activity CurrentActivity => stack.LastOrDefault();
+
+        /// <summary>Creates, starts and resumes an activity on top of the stack; the one below is paused and stopped.</summary>
+        public static void Launch(Type type, Intent intent)
+        {
+            Report("host", "start " + type.FullName);
+            var previous = CurrentActivity;
+            if (previous?.LifecycleState == "Resumed") previous.PerformPause();
+            var activity = CreateActivity(type, intent);
+            stack.Add(activity);
+            activity.PerformCreate(null);
+            activity.PerformStart();
+            activity.PerformResume();
+            if (previous?.LifecycleState == "Paused" && !previous.IsFinishing) previous.PerformStop();
+        }
+
+        /// <summary>Starts the activities the app asked for, when they are the app's own; other intents are only reported.</summary>
+        public static void FollowStarts()
+        {
+            while (StartedActivities.TryDequeue(out var start))
+            {
+                if (start.RequestCode == -2)
+                {
+                    // re-created (theme change): a new instance replaces the old one
+                    Close(start.From);
+                    Launch(start.Intent.Component, start.Intent);
+                    continue;
+                }
+                var type = ResolveActivity(start.Intent);
+                if (type == null) continue;
+                var existing = stack.LastOrDefault(a => a.GetType() == type);
+                if (existing != null && IsSingle(type))
+                {
+                    while (CurrentActivity != existing) Close(CurrentActivity);
+                    existing.PerformNewIntent(start.Intent);
+                    if (existing.LifecycleState != "Resumed") { existing.PerformRestart(); existing.PerformStart(); existing.PerformResume(); }
+                }
+                else Launch(type, start.Intent);
+            }
+        }
+
+        /// <summary>Closes the activities that called Finish; the one that comes back on top is resumed.</summary>
+        public static void CloseFinished()
+        {
+            foreach (var activity in stack.Where(a => a.IsFinishing).ToList())
+            {
+                bool wasCurrent = activity == CurrentActivity;
+                Close(activity);
+                if (wasCurrent && CurrentActivity != null)
+                {
+                    CurrentActivity.PerformRestart();
+                    CurrentActivity.PerformStart();
+                    CurrentActivity.PerformResume();
+                }
+            }
+        }
+
+        /// <summary>Pauses, stops and destroys an activity and takes it off the stack.</summary>
+        public static void Close(Activity activity)
+        {
+            if (activity.LifecycleState == "Resumed") activity.PerformPause();
+            if (activity.LifecycleState == "Paused" || activity.LifecycleState == "Started") activity.PerformStop();
+            if (!activity.IsDestroyed) activity.PerformDestroy();
+            stack.Remove(activity);
+            Report("host", "closed " + activity.GetType().FullName);
+        }
+
+        private static bool IsSingle(Type type)
+        {
+            XNamespace a = "http://schemas.android.com/apk/res/android";
+            var mode = (string)Manifest?.Descendants("activity")
+                .FirstOrDefault(e => (string)e.Attribute(a + "name") == type.FullName)?.Attribute(a + "launchMode");
+            return mode == "singleTask" || mode == "singleTop" || mode == "singleInstance";
+        }
+
         // ---- manifest ----
 
         private static XDocument manifest;

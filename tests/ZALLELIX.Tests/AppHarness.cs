@@ -30,13 +30,12 @@ namespace ZALLELIX.Tests
         const string Prefix = "window.postMessage(", Suffix = ", '*');";
 
         readonly List<(string Kind, string Text)> outputs = new List<(string, string)>();
-        readonly List<Activity> stack = new List<Activity>();
         readonly Thread ui;
         volatile bool quit;
 
         public static AppHarness Instance { get { lock (sync) return instance ??= new AppHarness(); } }
         public Application App { get; private set; }
-        public Activity Current => Thread.CurrentThread == ui ? stack.LastOrDefault() : OnUi(() => stack.LastOrDefault());
+        public Activity Current => Thread.CurrentThread == ui ? AndroidHost.CurrentActivity : OnUi(() => AndroidHost.CurrentActivity);
         public string DataDir => AndroidHost.DataDir;
 
         public AppHarness() : this(null) { }
@@ -45,7 +44,7 @@ namespace ZALLELIX.Tests
         {
             lock (sync)
             {
-                if (instance != null) { ui = instance.ui; outputs = instance.outputs; stack = instance.stack; App = instance.App; return; }
+                if (instance != null) { ui = instance.ui; outputs = instance.outputs; App = instance.App; return; }
                 instance = this;
             }
             var dataDir = AndroidHost.DataDir = Directory.CreateTempSubdirectory("zallelix-tests-").FullName;
@@ -65,12 +64,12 @@ namespace ZALLELIX.Tests
                 var launcher = AndroidHost.LauncherActivity();
                 var main = new Intent(global::Android.Content.Intent.ActionMain).AddCategory(global::Android.Content.Intent.CategoryLauncher);
                 main.Component = launcher;
-                Launch(launcher, main);
+                AndroidHost.Launch(launcher, main);
                 while (!quit)
                 {
                     AndroidHost.RunPending(20);
-                    FollowStarts();
-                    CloseFinished();
+                    AndroidHost.FollowStarts();
+                    AndroidHost.CloseFinished();
                     if (!started.IsSet && Current is ZALLELIX.Android.MainActivity && PageView() != null) started.Set();
                 }
             }) { IsBackground = true, Name = "ui" };
@@ -183,7 +182,7 @@ namespace ZALLELIX.Tests
                 var type = AndroidHost.ResolveActivity(intent);
                 Assert.True(type != null, "no activity of the app takes " + intent);
                 if (Current?.GetType() == type) Current.PerformNewIntent(intent);
-                else Launch(type, intent);
+                else AndroidHost.Launch(type, intent);
             });
         }
 
@@ -197,68 +196,5 @@ namespace ZALLELIX.Tests
 
         /// <summary>Waits until the UI queue has run everything queued before this call.</summary>
         public void Settle() => OnUi(() => { });
-
-        // ---- the host's activity stack (as example/Program.cs) ----
-
-        void FollowStarts()
-        {
-            while (AndroidHost.StartedActivities.TryDequeue(out var start))
-            {
-                if (start.RequestCode == -2)
-                {
-                    Close(start.From);
-                    Launch(start.Intent.Component, start.Intent);
-                    continue;
-                }
-                var type = AndroidHost.ResolveActivity(start.Intent);
-                if (type == null) continue;
-                var existing = stack.LastOrDefault(a => a.GetType() == type);
-                if (existing != null && IsSingle(type))
-                {
-                    while (Current != existing) Close(Current);
-                    existing.PerformNewIntent(start.Intent);
-                    if (existing.LifecycleState != "Resumed") { existing.PerformRestart(); existing.PerformStart(); existing.PerformResume(); }
-                }
-                else Launch(type, start.Intent);
-            }
-        }
-
-        static bool IsSingle(Type type)
-        {
-            System.Xml.Linq.XNamespace a = "http://schemas.android.com/apk/res/android";
-            var mode = (string)System.Xml.Linq.XDocument.Load(Path.Combine(AndroidHost.AppDir, "Properties", "AndroidManifest.xml"))
-                .Descendants("activity").FirstOrDefault(e => (string)e.Attribute(a + "name") == type.FullName)?.Attribute(a + "launchMode");
-            return mode == "singleTask" || mode == "singleTop" || mode == "singleInstance";
-        }
-
-        void Launch(Type type, Intent intent)
-        {
-            var previous = Current;
-            if (previous?.LifecycleState == "Resumed") previous.PerformPause();
-            var activity = AndroidHost.CreateActivity(type, intent);
-            stack.Add(activity);
-            activity.PerformCreate(null);
-            activity.PerformStart();
-            activity.PerformResume();
-            if (previous?.LifecycleState == "Paused" && !previous.IsFinishing) previous.PerformStop();
-        }
-
-        void CloseFinished()
-        {
-            foreach (var activity in stack.Where(a => a.IsFinishing).ToList())
-            {
-                bool wasCurrent = activity == Current;
-                Close(activity);
-                if (wasCurrent && Current != null) { Current.PerformRestart(); Current.PerformStart(); Current.PerformResume(); }
-            }
-        }
-
-        void Close(Activity activity)
-        {
-            if (activity.LifecycleState == "Resumed") activity.PerformPause();
-            if (activity.LifecycleState == "Paused" || activity.LifecycleState == "Started") activity.PerformStop();
-            if (!activity.IsDestroyed) activity.PerformDestroy();
-            stack.Remove(activity);
-        }
     }
 }
