@@ -320,12 +320,35 @@ namespace Java.Util.Zip
         public bool IsDirectory => Name.EndsWith("/", StringComparison.Ordinal);
     }
 
-    /// <summary>Reads the entries of a zip one after the other (over System.IO.Compression).</summary>
-    public class ZipInputStream : Java.Lang.Object
+    /// <summary>What java.util.zip's ZipInputStream and ZipOutputStream share here: one archive, one open entry.</summary>
+    public abstract class ZipEntryStream : Java.Lang.Object
     {
-        private readonly ZipArchive archive;
+        protected ZipArchive archive;
+        protected Stream current;
+
+        public void CloseEntry()
+        {
+            current?.Dispose();
+            current = null;
+        }
+
+        public void Close()
+        {
+            CloseEntry();
+            archive.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) Close();
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>Reads the entries of a zip one after the other (over System.IO.Compression).</summary>
+    public class ZipInputStream : ZipEntryStream
+    {
         private readonly IEnumerator<ZipArchiveEntry> entries;
-        private Stream current;
 
         public ZipInputStream(Stream input)
         {
@@ -353,31 +376,10 @@ namespace Java.Util.Zip
             int n = current.Read(buffer, offset, length);
             return n == 0 ? -1 : n;
         }
-
-        public void CloseEntry()
-        {
-            current?.Dispose();
-            current = null;
-        }
-
-        public void Close()
-        {
-            CloseEntry();
-            archive.Dispose();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing) Close();
-            base.Dispose(disposing);
-        }
     }
 
-    public class ZipOutputStream : Java.Lang.Object
+    public class ZipOutputStream : ZipEntryStream
     {
-        private readonly ZipArchive archive;
-        private Stream current;
-
         public ZipOutputStream(Stream output) { archive = new ZipArchive(output, ZipArchiveMode.Create, false); }
 
         public void PutNextEntry(ZipEntry entry)
@@ -387,24 +389,6 @@ namespace Java.Util.Zip
         }
 
         public void Write(byte[] buffer, int offset, int count) => current.Write(buffer, offset, count);
-
-        public void CloseEntry()
-        {
-            current?.Dispose();
-            current = null;
-        }
-
-        public void Close()
-        {
-            CloseEntry();
-            archive.Dispose();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing) Close();
-            base.Dispose(disposing);
-        }
     }
 }
 
