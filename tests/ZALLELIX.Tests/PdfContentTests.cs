@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Graphics;
@@ -33,6 +35,22 @@ namespace ZALLELIX.Tests
             page.Graphics.DrawString("Secret Line", font, new PdfBrush(PdfRgbColor.Black), 100, 200);
             return Reload(document);
         }
+
+        /// <summary>A page whose red text uses the given font dictionary (as object 5), written by hand.</summary>
+        static PdfFixedDocument HandWritten(string font, string text)
+        {
+            string content = "BT /F1 12 Tf /DeviceRGB cs 1 0 0 sc 10 50 Td " + text + " Tj ET";
+            var objects = new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]/Resources<</Font<</F1 5 0 R>>>>/Contents 4 0 R>>",
+                "<</Length " + content.Length + ">>stream\n" + content + "\nendstream", font };
+            var pdf = new StringBuilder("%PDF-1.4\n");
+            var offsets = objects.Select((o, i) => { int at = pdf.Length; pdf.Append(i + 1 + " 0 obj" + o + "\nendobj\n"); return at; }).ToList();
+            pdf.Append("xref\n0 6\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
+            pdf.Append("trailer<</Size 6/Root 1 0 R>>\nstartxref\n" + pdf.ToString().IndexOf("xref") + "\n%%EOF");
+            return new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+        }
+
+        static string Source([CallerFilePath] string file = "") => file;
 
         static PdfContentStreamOperatorCollection Operators(PdfPage page) => new PdfContentExtractor(page).ExtractContentStreamOperators();
 
@@ -81,6 +99,27 @@ namespace ZALLELIX.Tests
             Assert.Equal(new[] { 0.21, 0.07, 0 }, operators.OfType<PdfSetFillColorOperator>().Select(o => o.ColorComponents.Single()));
             Assert.DoesNotContain(operators, o => o.Type == PdfContentStreamOperatorType.SetRgbFill);
             Assert.Contains("Hello World", new PdfContentExtractor(page).ExtractText());
+        }
+
+        [Fact]
+        public void PagesWithUnicodeType1AndCjkFontsParseAndTurnGray()
+        {
+            var document = new PdfFixedDocument();
+            using (var font = File.OpenRead(Path.Combine(Path.GetDirectoryName(Source()), "..", "..", "002_ZALLELIXAndroid", "Assets", "OpenSans-Regular.ttf")))
+                document.Pages.Add().Graphics.DrawString("Hi", new PdfUnicodeTrueTypeFont(font, 12, true), new PdfBrush(new PdfRgbColor(255, 0, 0)), 10, 50);
+            var documents = new[] { Reload(document),
+                HandWritten("<</Type/Font/Subtype/Type1/BaseFont/Helvetica/FontDescriptor<</Type/FontDescriptor/FontName/Helvetica/Flags 32>>>>", "(Hi)"),
+                HandWritten("<</Type/Font/Subtype/Type0/BaseFont/STSong-Light/Encoding/UniGB-UCS2-H/DescendantFonts[<</Type/Font/Subtype/CIDFontType0" +
+                    "/BaseFont/STSong-Light/CIDSystemInfo<</Registry(Adobe)/Ordering(GB1)/Supplement 2>>/FontDescriptor<</Type/FontDescriptor" +
+                    "/FontName/STSong-Light/Flags 6>>>>]>>", "<00480069>") };
+            foreach (var pdf in documents)
+            {
+                Assert.Contains(Operators(pdf.Pages[0]), o => o.Type == PdfContentStreamOperatorType.ShowText || o.Type == PdfContentStreamOperatorType.ShowText2);
+                new PdfPageTransformer(pdf.Pages[0]).ApplyTransform(new PdfConvertToGrayTransform());
+                var page = Reload(pdf).Pages[0];
+                Assert.Equal(0.21, Operators(page).OfType<PdfSetFillColorOperator>().Single().ColorComponents.Single());
+                Assert.Equal("Hi", new PdfContentExtractor(page).ExtractText().Trim());
+            }
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public class PdfStandardFont : PdfFont
     {
-        private static readonly string[] baseFonts = { "Helvetica", "Helvetica-Bold", "Helvetica-Oblique", "Helvetica-BoldOblique",
+        internal static readonly string[] baseFonts = { "Helvetica", "Helvetica-Bold", "Helvetica-Oblique", "Helvetica-BoldOblique",
             "Times-Roman", "Times-Bold", "Times-Italic", "Times-BoldItalic", "Courier", "Courier-Bold", "Courier-Oblique",
             "Courier-BoldOblique", "Symbol", "ZapfDingbats" };
 

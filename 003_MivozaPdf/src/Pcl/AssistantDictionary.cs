@@ -1,8 +1,10 @@
+using System;
+using Mivoza.Pdf.Graphics;
+
 namespace Mivoza.Pdf.Pcl {
 internal class AssistantDictionary {
   /// <summary>
-  /// Standard font name table. The static field has no initializer, so it stays null until
-  /// assigned elsewhere.
+  /// The 14 standard font names as /BaseFont reads them, with the leading slash.
   /// </summary>
-  internal static string[] activeContainer ;
+  internal static string[] activeContainer = Array.ConvertAll(PdfStandardFont.baseFonts, name => "/" + name);
  } }
