@@ -66,6 +66,24 @@ namespace ZALLELIX.Tests
             Assert.Contains("Filled Value", new PdfContentExtractor(flat.Pages[0]).ExtractText());
         }
 
+        [Fact]
+        public void CheckedBoxDrawsItsMarkAndFlattensIt()
+        {
+            var document = OnePage(out var page);
+            var field = new PdfCheckBoxField("agree");
+            page.Fields.Add(field);
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 100, 20, 20);
+            field.Widgets[0].BorderColor = new PdfRgbColor(0, 0, 0);   // rebuilds the appearances at the box's size
+            field.Checked = true;
+
+            var read = Reload(document);
+            read.Form.FlattenFields();
+            var flat = Reload(read).Pages[0];
+            var mark = new PdfContentExtractor(flat).ExtractContentStreamOperators().OfType<PdfDisplayFormXObjectOperator>().Single();
+            var drawn = new StreamReader(flat.GetXObjectResource(mark.FormXObjectID).DecodedStream).ReadToEnd();
+            Assert.EndsWith(" c f", drawn.TrimEnd());   // the check path is filled after the border is stroked
+        }
+
         [Theory]
         [InlineData("code39", "ABC123", "ABC123", 1 + 8 * 5 + 1)]         // background, *ABC123* as 8 symbols of 5 bars, text background
         [InlineData("ean13", "590123412345", "5 901234 123457", 1 + 30)]  // background, guards 3 x 2 bars + 12 digits x 2 bars; check digit 7

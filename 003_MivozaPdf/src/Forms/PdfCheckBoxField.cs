@@ -63,6 +63,8 @@ namespace Mivoza.Pdf.Forms
 
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
+			// A new box draws the Check style, ZapfDingbats "4" in /MK /CA.
+			(Widgets[0] as PdfCheckBoxWidget).CheckStyle = PdfCheckStyle.Check;
 
 			(Widgets[0] as PdfCheckBoxWidget).CheckedStateNormalAppearance = new Mivoza.Pdf.Annotations.PdfAnnotationAppearance(1, 1);
 			(Widgets[0] as PdfCheckBoxWidget).UncheckedStateNormalAppearance = new Mivoza.Pdf.Annotations.PdfAnnotationAppearance(1, 1);
