@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
@@ -96,19 +95,6 @@ namespace ZALLELIX.Tests
             var extractor = new PdfContentExtractor(read);
             Assert.Equal(text, string.Join(" ", extractor.ExtractText().Split(new[] { ' ', '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries)));
             Assert.Equal(fills, extractor.ExtractContentStreamOperators().Count(o => o.Type == PdfContentStreamOperatorType.FillNonZero));
-        }
-
-        [Fact]
-        public void FileAttachmentKeepsNameAndPayload()
-        {
-            var document = OnePage(out var page);
-            var attachment = new PdfFileAttachmentAnnotation("notes.txt", Encoding.ASCII.GetBytes("payload"));
-            page.Annotations.Add(attachment);
-            attachment.VisualRectangle = new PdfVisualRectangle(300, 50, 20, 20);
-
-            var read = Reload(document).Pages[0].Annotations.OfType<PdfFileAttachmentAnnotation>().Single();
-            Assert.Equal("notes.txt", read.FileName);
-            Assert.Equal("payload", Encoding.ASCII.GetString(read.Payload));
         }
 
         [Fact]

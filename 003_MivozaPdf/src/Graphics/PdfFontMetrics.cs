@@ -19,7 +19,6 @@ namespace Mivoza.Pdf.Graphics
         private double xHeight;
         private double stemV;
         private double stemH;
-        private double avgWidth;
         private double maxWidth;
         private PdfStandardRectangle boundingBox;
         private Dictionary<int, double> widths = new Dictionary<int, double>();
@@ -36,7 +35,6 @@ namespace Mivoza.Pdf.Graphics
             this.xHeight = xHeight;
             this.stemV = stemV;
             this.stemH = stemH;
-            this.avgWidth = avgWidth;
             this.maxWidth = maxWidth;
             this.boundingBox = boundingBox != null && boundingBox.Length >= 4 ?
                 new PdfStandardRectangle(boundingBox[0], boundingBox[1], boundingBox[2], boundingBox[3]) : new PdfStandardRectangle(0, 0, 0, 0);
@@ -50,7 +48,6 @@ namespace Mivoza.Pdf.Graphics
         public double XHeight { get { return xHeight; } }
         public double StemV { get { return stemV; } }
         public double StemH { get { return stemH; } }
-        public double AverageWidth { get { return avgWidth; } }
         public double MaxWidth { get { return maxWidth; } }
         public PdfStandardRectangle BoundingBox { get { return boundingBox; } }
 

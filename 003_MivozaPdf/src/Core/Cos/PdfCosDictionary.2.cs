@@ -7,8 +7,6 @@ namespace Mivoza.Pdf.Core.Cos
 	{
 		internal bool DisableIndirect { get { return this.SaveMenuItem; } set { this.SaveMenuItem = value; } }
 
-		internal bool IsChanged { get { return this.SaveMenuItem; } set { this.SaveMenuItem = value; } }
-
 		internal string TryGetPropertyNameValue(string key, string defaultValue) { return this.HideConfig(key, defaultValue); }
 
 		internal string GetKeyValueAsString(string key, string defaultValue) { return this.HideConfig(key, defaultValue); }
@@ -27,21 +25,11 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal string GetElementAsString(string key, string defaultValue) { return this.HideConfig(key, defaultValue); }
 
-		internal string SafeGetValueAsName(string key, string defaultValue) { return this.HideConfig(key, defaultValue); }
-
 		internal int GetIntOrDefault(string key, int defaultValue) { return this.UpdateToolbar(key, defaultValue); }
 
 		internal int GetInteger(string key, int defaultValue) { return this.UpdateToolbar(key, defaultValue); }
 
 		internal int GetIntValue(string key, int defaultValue) { return this.UpdateToolbar(key, defaultValue); }
-
-		internal int SafeGetIntValue(string key, int defaultValue) { return this.UpdateToolbar(key, defaultValue); }
-
-		internal int SafeGetIntValue(PdfCosName key, int defaultValue) { return this.UpdateToolbar(key, defaultValue); }
-
-		internal int GetKeyValueAsInteger(PdfCosName key, int defaultValue) { return this.UpdateToolbar(key, defaultValue); }
-
-		internal int GetKeyValueAsInteger(string key, int defaultValue) { return this.UpdateToolbar(key, defaultValue); }
 
 		internal int GetKeyValueAsInt(PdfCosName key, int defaultValue) { return this.UpdateToolbar(key, defaultValue); }
 
@@ -50,8 +38,6 @@ namespace Mivoza.Pdf.Core.Cos
 		internal double GetNumberValue(string key, double defaultValue) { return this.TestQueue(key, defaultValue); }
 
 		internal PdfCosArray GetArray(string key, PdfCosArray defaultValue) { return this.SelectEditor(key, defaultValue); }
-
-		internal void RemoveKey(string key) { this.ReduceAspect(key); }
 
 		internal void RemoveElement(string key) { this.ReduceAspect(key); }
 
