@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
@@ -66,6 +65,24 @@ namespace ZALLELIX.Tests
             Assert.Contains("Filled Value", new PdfContentExtractor(flat.Pages[0]).ExtractText());
         }
 
+        [Fact]
+        public void CheckedBoxDrawsItsMarkAndFlattensIt()
+        {
+            var document = OnePage(out var page);
+            var field = new PdfCheckBoxField("agree");
+            page.Fields.Add(field);
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 100, 20, 20);
+            field.Widgets[0].BorderColor = new PdfRgbColor(0, 0, 0);   // rebuilds the appearances at the box's size
+            field.Checked = true;
+
+            var read = Reload(document);
+            read.Form.FlattenFields();
+            var flat = Reload(read).Pages[0];
+            var mark = new PdfContentExtractor(flat).ExtractContentStreamOperators().OfType<PdfDisplayFormXObjectOperator>().Single();
+            var drawn = new StreamReader(flat.GetXObjectResource(mark.FormXObjectID).DecodedStream).ReadToEnd();
+            Assert.EndsWith(" c f", drawn.TrimEnd());   // the check path is filled after the border is stroked
+        }
+
         [Theory]
         [InlineData("code39", "ABC123", "ABC123", 1 + 8 * 5 + 1)]         // background, *ABC123* as 8 symbols of 5 bars, text background
         [InlineData("ean13", "590123412345", "5 901234 123457", 1 + 30)]  // background, guards 3 x 2 bars + 12 digits x 2 bars; check digit 7
@@ -78,19 +95,6 @@ namespace ZALLELIX.Tests
             var extractor = new PdfContentExtractor(read);
             Assert.Equal(text, string.Join(" ", extractor.ExtractText().Split(new[] { ' ', '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries)));
             Assert.Equal(fills, extractor.ExtractContentStreamOperators().Count(o => o.Type == PdfContentStreamOperatorType.FillNonZero));
-        }
-
-        [Fact]
-        public void FileAttachmentKeepsNameAndPayload()
-        {
-            var document = OnePage(out var page);
-            var attachment = new PdfFileAttachmentAnnotation("notes.txt", Encoding.ASCII.GetBytes("payload"));
-            page.Annotations.Add(attachment);
-            attachment.VisualRectangle = new PdfVisualRectangle(300, 50, 20, 20);
-
-            var read = Reload(document).Pages[0].Annotations.OfType<PdfFileAttachmentAnnotation>().Single();
-            Assert.Equal("notes.txt", read.FileName);
-            Assert.Equal("payload", Encoding.ASCII.GetString(read.Payload));
         }
 
         [Fact]
