@@ -1227,5 +1227,104 @@ namespace Mivoza.Pdf.Pcl
 		private static readonly byte[] lastVariable;
 
 		private static readonly byte[] linePosition;
+
+		/// <summary>
+		/// Builds the lookup tables from the code words of ITU-T T.4, which T.6 shares, each written
+		/// with its first bit leftmost. Bits are read from the low end, so a code of n bits fills
+		/// every entry whose low n bits hold the code reversed; 0001 (pass) fills entries 8, 24,
+		/// 40 and so on. Kinds as the decoders read them: 1 pass, 2 horizontal, 3 V0, 4 VR, 5 VL,
+		/// 6 extension, 7 and 8 white and black terminating, 9 and 10 white and black makeup, 11
+		/// the extended makeup both colours share, 12 EOL; 0 is no code.
+		/// </summary>
+		static PackageTree()
+		{
+			windowPosition = new int[128 * 3];
+			activeNames = new int[4096 * 3];
+			propStoreID = new int[8192 * 3];
+			string extended =
+				"00000001000 00000001100 00000001101 000000010010 000000010011 000000010100 000000010101 " +
+				"000000010110 000000010111 000000011100 000000011101 000000011110 000000011111";
+
+			FillCodes(windowPosition, 1, 0, 0, "0001");
+			FillCodes(windowPosition, 2, 0, 0, "001");
+			FillCodes(windowPosition, 3, 0, 0, "1");
+			FillCodes(windowPosition, 4, 1, 1, "011 000011 0000011");
+			FillCodes(windowPosition, 5, 1, 1, "010 000010 0000010");
+			FillCodes(windowPosition, 6, 0, 0, "0000001");
+			FillCodes(windowPosition, 12, 0, 0, "0000000");
+			FillCodes(activeNames, 7, 0, 1,
+				"00110101 000111 0111 1000 1011 1100 1110 1111 10011 10100 00111 01000 001000 000011 " +
+				"110100 110101 101010 101011 0100111 0001100 0001000 0010111 0000011 0000100 0101000 " +
+				"0101011 0010011 0100100 0011000 00000010 00000011 00011010 00011011 00010010 00010011 " +
+				"00010100 00010101 00010110 00010111 00101000 00101001 00101010 00101011 00101100 " +
+				"00101101 00000100 00000101 00001010 00001011 01010010 01010011 01010100 01010101 " +
+				"00100100 00100101 01011000 01011001 01011010 01011011 01001010 01001011 00110010 " +
+				"00110011 00110100");
+			FillCodes(activeNames, 9, 64, 64,
+				"11011 10010 010111 0110111 00110110 00110111 01100100 01100101 01101000 01100111 " +
+				"011001100 011001101 011010010 011010011 011010100 011010101 011010110 011010111 " +
+				"011011000 011011001 011011010 011011011 010011000 010011001 010011010 011000 010011011");
+			FillCodes(activeNames, 11, 1792, 64, extended);
+			FillCodes(activeNames, 12, 0, 0, "00000000000");
+			FillCodes(propStoreID, 8, 0, 1,
+				"0000110111 010 11 10 011 0011 0010 00011 000101 000100 0000100 0000101 0000111 00000100 " +
+				"00000111 000011000 0000010111 0000011000 0000001000 00001100111 00001101000 00001101100 " +
+				"00000110111 00000101000 00000010111 00000011000 000011001010 000011001011 000011001100 " +
+				"000011001101 000001101000 000001101001 000001101010 000001101011 000011010010 " +
+				"000011010011 000011010100 000011010101 000011010110 000011010111 000001101100 " +
+				"000001101101 000011011010 000011011011 000001010100 000001010101 000001010110 " +
+				"000001010111 000001100100 000001100101 000001010010 000001010011 000000100100 " +
+				"000000110111 000000111000 000000100111 000000101000 000001011000 000001011001 " +
+				"000000101011 000000101100 000001011010 000001100110 000001100111");
+			FillCodes(propStoreID, 10, 64, 64,
+				"0000001111 000011001000 000011001001 000001011011 000000110011 000000110100 000000110101 " +
+				"0000001101100 0000001101101 0000001001010 0000001001011 0000001001100 0000001001101 " +
+				"0000001110010 0000001110011 0000001110100 0000001110101 0000001110110 0000001110111 " +
+				"0000001010010 0000001010011 0000001010100 0000001010101 0000001011010 0000001011011 " +
+				"0000001100100 0000001100101");
+			FillCodes(propStoreID, 11, 1792, 64, extended);
+			FillCodes(propStoreID, 12, 0, 0, "00000000000");
+
+			// pathMap[n] has the n leading bits set; lastVariable reverses the bits of a byte for
+			// fill order 1, linePosition keeps them for fill order 2.
+			pathMap = new byte[9];
+			lastVariable = new byte[256];
+			linePosition = new byte[256];
+			for (int i = 0; i < 256; i++)
+			{
+				linePosition[i] = (byte)i;
+				for (int bit = 0; bit < 8; bit++)
+				{
+					lastVariable[i] |= (byte)((i >> bit & 1) << (7 - bit));
+				}
+				if (i < pathMap.Length)
+				{
+					pathMap[i] = (byte)(0xFF00 >> i);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Enters each code of the space-separated list with its kind and run; the run starts at
+		/// run and grows by step from one code to the next.
+		/// </summary>
+		private static void FillCodes(int[] table, int kind, int run, int step, string codes)
+		{
+			foreach (string code in codes.Split(' '))
+			{
+				int reversed = 0;
+				for (int i = 0; i < code.Length; i++)
+				{
+					reversed |= (code[i] - '0') << i;
+				}
+				for (int entry = reversed; entry < table.Length / 3; entry += 1 << code.Length)
+				{
+					table[entry * 3] = kind;
+					table[entry * 3 + 1] = code.Length;
+					table[entry * 3 + 2] = run;
+				}
+				run += step;
+			}
+		}
 	}
 }
