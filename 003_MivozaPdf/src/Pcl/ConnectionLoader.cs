@@ -521,6 +521,8 @@ namespace Mivoza.Pdf.Pcl
         private PdfCosStream MetricList(ServerQueue compressionType, int predictor, ToolbarSite colorSpace, bool registerField)
         {
             PdfCosStream imgXobj = null;
+            // The delayed writer has no CCITT case; such strips are decoded and coded again below.
+            _smaskField &= compressionType < ServerQueue.node || compressionType > ServerQueue.previousAddress;
 
             if (!_smaskField)
             {
@@ -718,7 +720,10 @@ namespace Mivoza.Pdf.Pcl
 
                     imgXobj[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
                     ccittParams[PdfNames.K] = new PdfCosNumber(-1);
-                    ccittParams[PdfNames.BlackIs1] = new PdfCosBoolean(false);
+                    // CcittEncoder codes a 1 bit as white. The rows hold 1 for black, except that
+                    // PackageTree's 1 is a black code, a white pixel when 0 means black; BlackIs1
+                    // swaps the colours back wherever 1 is black.
+                    ccittParams[PdfNames.BlackIs1] = new PdfCosBoolean(colorSpace == 0 || compressionType != ServerQueue.previousAddress);
                     imgXobj[PdfNames.DecodeParms] = ccittParams;
                     break;
             }
