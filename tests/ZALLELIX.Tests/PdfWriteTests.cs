@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using BitMiracle.LibTiff.Classic;
 using Mivoza.Pdf;
 using Mivoza.Pdf.FlowDocument;
 using Mivoza.Pdf.Graphics;
@@ -32,11 +33,11 @@ namespace ZALLELIX.Tests
         }
 
         /// <summary>Runs a qpdf or poppler tool on the file and returns what it prints; it has to succeed.</summary>
-        static string Run(string tool, string options, byte[] pdf)
+        static string Run(string tool, string options, byte[] pdf, string target = null)
         {
             string source = Path.GetTempFileName();
             File.WriteAllBytes(source, pdf);
-            using (var process = Process.Start(new ProcessStartInfo(tool, $"{options} {source} {(tool == "pdftotext" ? "-" : "")}") { RedirectStandardOutput = true, RedirectStandardError = true }))
+            using (var process = Process.Start(new ProcessStartInfo(tool, $"{options} {source} {target ?? (tool == "pdftotext" ? "-" : "")}") { RedirectStandardOutput = true, RedirectStandardError = true }))
             {
                 string output = process.StandardOutput.ReadToEnd(), error = process.StandardError.ReadToEnd();
                 process.WaitForExit();
@@ -124,6 +125,53 @@ namespace ZALLELIX.Tests
             Assert.All(pages, page => Assert.Contains("Number", page));
             Assert.Contains("Article 1\n", pages[0]);
             Assert.Contains("Article 45\n", pages[1]);
+        }
+
+        [Fact]
+        public void Group4TiffOfSeveralStripsKeepsItsPixels()
+        {
+            const int width = 300, height = 70;
+            Func<int, int, bool> black = (x, y) => (x - 150) * (x - 150) + (y - 35) * (y - 35) < 900 || x % 97 < y % 5 || y == 64;
+            var photometrics = new[] { Photometric.MINISWHITE, Photometric.MINISBLACK };
+            var document = new PdfFixedDocument();
+            var graphics = document.Pages.Add().Graphics;
+            foreach (var photometric in photometrics)
+            {
+                var tiffData = new MemoryStream();
+                using (var tiff = Tiff.ClientOpen("strips", "w", tiffData, new TiffStream()))
+                {
+                    tiff.SetField(TiffTag.IMAGEWIDTH, width);
+                    tiff.SetField(TiffTag.IMAGELENGTH, height);
+                    tiff.SetField(TiffTag.BITSPERSAMPLE, 1);
+                    tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+                    tiff.SetField(TiffTag.PHOTOMETRIC, photometric);
+                    tiff.SetField(TiffTag.COMPRESSION, Compression.CCITTFAX4);
+                    tiff.SetField(TiffTag.ROWSPERSTRIP, 16);
+                    for (int y = 0; y < height; y++)
+                    {
+                        var row = new byte[(width + 7) / 8];
+                        for (int x = 0; x < width; x++)
+                            if (black(x, y) == (photometric == Photometric.MINISWHITE))
+                                row[x / 8] |= (byte)(0x80 >> x % 8);
+                        tiff.WriteScanline(row, y);
+                    }
+                }
+                graphics.DrawImage(new PdfXLTiffImage(new MemoryStream(tiffData.ToArray())), 50, 50 + 100 * (int)photometric, width, height);
+            }
+            var pdf = new MemoryStream();
+            document.Save(pdf);
+
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Run("pdfimages", "-png", pdf.ToArray(), root);
+            foreach (var photometric in photometrics)
+                using (var image = SKBitmap.Decode($"{root}-00{(int)photometric}.png"))
+                {
+                    File.Delete($"{root}-00{(int)photometric}.png");
+                    Assert.Equal((width, height), (image.Width, image.Height));
+                    for (int y = 0; y < height; y++)
+                        for (int x = 0; x < width; x++)
+                            Assert.True(black(x, y) == image.GetPixel(x, y).Red < 128, $"{photometric} pixel {x},{y}");
+                }
         }
 
         [Fact]
