@@ -386,6 +386,7 @@ namespace ZALLELIX.Android
                         keepAliveTimer.Start();
 
                         var md5 = new MD5CryptoServiceProvider();
+                        var uploads = new List<Action>();
 
                         foreach (var file in files)
                         {
@@ -406,39 +407,48 @@ namespace ZALLELIX.Android
                                     var stringResult = System.Text.Encoding.UTF8.GetString(args.Result);
                                     ConsoleMessagesHelper.PrintMessage($"Updload finished for {file.Path} - {stringResult}");
                                 }
-                                if (collectReplies)
-                                    taskResultCodes.Add(200);
-
-                                if (UploadingWebClients.ContainsKey(requestId))
+                                lock (UploadingWebClients)
                                 {
-                                    ConsoleMessagesHelper.PrintMessage($"Disposing task for upload task for ${file.Path}");
-                                    UploadingWebClients[requestId].Remove(wc);
-                                    wc.Dispose();
-                                    if (UploadingWebClients[requestId].Count == 0)
+                                    // the status the server answered, 0 when no response came back
+                                    if (collectReplies)
+                                        taskResultCodes.Add(args.Error == null ? 200 : (int)(((args.Error as WebException)?.Response as HttpWebResponse)?.StatusCode ?? 0));
+
+                                    if (UploadingWebClients.ContainsKey(requestId))
                                     {
-                                        ConsoleMessagesHelper.PrintMessage($"Last upload finished, terminating upload task");
-                                        UploadingWebClients.Remove(requestId);
-                                        keepAliveTimer.Stop();
-                                        tcs.SetResult(taskResultCodes);
-                                    }
-                                    else
-                                    {
-                                        ConsoleMessagesHelper.PrintMessage($"{UploadingWebClients[requestId].Count} tasks remaining");
+                                        ConsoleMessagesHelper.PrintMessage($"Disposing task for upload task for ${file.Path}");
+                                        UploadingWebClients[requestId].Remove(wc);
+                                        wc.Dispose();
+                                        if (UploadingWebClients[requestId].Count == 0)
+                                        {
+                                            ConsoleMessagesHelper.PrintMessage($"Last upload finished, terminating upload task");
+                                            UploadingWebClients.Remove(requestId);
+                                            keepAliveTimer.Stop();
+                                            tcs.SetResult(taskResultCodes);
+                                        }
+                                        else
+                                        {
+                                            ConsoleMessagesHelper.PrintMessage($"{UploadingWebClients[requestId].Count} tasks remaining");
+                                        }
                                     }
                                 }
                             };
-                            if (!UploadingWebClients.ContainsKey(requestId))
+                            lock (UploadingWebClients)
                             {
-                                ConsoleMessagesHelper.PrintMessage($"Creating upload worker queue for requestId: {requestId}");
-                                UploadingWebClients[requestId] = new List<WebClient>();
+                                if (!UploadingWebClients.ContainsKey(requestId))
+                                {
+                                    ConsoleMessagesHelper.PrintMessage($"Creating upload worker queue for requestId: {requestId}");
+                                    UploadingWebClients[requestId] = new List<WebClient>();
+                                }
+                                UploadingWebClients[requestId].Add(wc);
                             }
-                            UploadingWebClients[requestId].Add(wc);
-                            wc.UploadFileAsync(
+                            // started once every file's client is registered, so no upload can finish the request early
+                            uploads.Add(() => wc.UploadFileAsync(
                                 new global::System.Uri(file.UploadUrl),
                                 method,
                                 fileUrl.Replace("file://", string.Empty)
-                            );
+                            ));
                         }
+                        uploads.ForEach(upload => upload());
                     }
                     catch (System.Exception)
                     {

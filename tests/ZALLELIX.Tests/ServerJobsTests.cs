@@ -127,6 +127,22 @@ namespace ZALLELIX.Tests
             Assert.Equal(Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("upload me"))), md5, ignoreCase: true);
         }
 
+        [Fact]
+        public void UploadOfSeveralFilesRepliesTheStatusOfEach()
+        {
+            using var server = new LoopbackServer { Status = { ["/fail"] = 500 } };
+            Directory.CreateDirectory(Path.Combine(Files.GetFilesExternalStorageFolder(), "up"));
+            File.WriteAllText(Path.Combine(Files.GetFilesExternalStorageFolder(), "up", "small.txt"), "small");
+            File.WriteAllBytes(Path.Combine(Files.GetFilesExternalStorageFolder(), "up", "big.bin"), new byte[16 << 20]);
+            string Upload(string file, string to) => $"{{\"path\":\"/up/{file}\",\"url\":\"{server.Url}{to}\"}}";
+            foreach (var (content, codes) in new[] { (Upload("small.txt", "in") + "," + Upload("big.bin", "fail"), new[] { 200, 500 }),
+                                                     (Upload("big.bin", "in") + "," + Upload("small.txt", "fail") + "," + Upload("small.txt", "in"), new[] { 200, 200, 500 }) })
+            {
+                var reply = app.Post(Msg(322, "appaction", "upload_files", "{\"method\":\"POST\",\"content\":[" + content + "],\"collect_replies\":true,\"send_md5_hash\":true}"), 30000);
+                Assert.Equal(codes, reply["data"].ToObject<int[]>().Order());
+            }
+        }
+
         [Theory]
         [InlineData("doc.pdf", "application/pdf", "doc")]
         [InlineData("pic.png", "image/png", "pic")]
@@ -262,12 +278,14 @@ namespace ZALLELIX.Tests
         }
 
         /// <summary>An HTTP server on loopback (the OS picks the port): serves Files (GET, HEAD), keeps what is posted,
+        /// answers an upload with its path's Status (else 200),
         /// and on request stalls a body after its first kilobyte until Release, or delays the reply to an upload.</summary>
         sealed class LoopbackServer : IDisposable
         {
             readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
             public readonly List<(string Method, string Path, byte[] Body, string Md5)> Received = new List<(string, string, byte[], string)>();
+            public readonly Dictionary<string, int> Status = new Dictionary<string, int>();
             public readonly ManualResetEventSlim Release = new ManualResetEventSlim();
             public string Stall { get; set; }
             public int ReplyDelayMs { get; set; }
@@ -300,7 +318,7 @@ namespace ZALLELIX.Tests
                     for (int n = 0; n < body.Length;) n += stream.Read(body, n, body.Length - n);
                     lock (Received) Received.Add((method, path, body, Header("content-md5")));
                     Thread.Sleep(ReplyDelayMs);
-                    Reply(stream, 201, Encoding.UTF8.GetBytes("ok"), true);
+                    Reply(stream, Status.GetValueOrDefault(path, 200), Encoding.UTF8.GetBytes("ok"), true);
                     return;
                 }
                 Files.TryGetValue(path.TrimStart('/').Split('?')[0], out var content);
