@@ -266,8 +266,8 @@ namespace ZALLELIX.Android
             try {
                 var activity = MainActivity.Instance;
                 var intent = new Intent(Application.Context, typeof(PDFViewerActivity));
-                intent.PutExtra("dataUrls", files[0].Item2);
-                intent.PutExtra("dataTitles", files[0].Item1);
+                intent.PutExtra("dataUrls", files[index].Item2);
+                intent.PutExtra("dataTitles", files[index].Item1);
                 activity.StartActivity(intent);
             }
             catch (Exception) { }

@@ -164,6 +164,19 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
+        public void PreviewShowsTheFileAtTheIndexFirst()
+        {
+            using var server = new LoopbackServer();
+            server.Files["one.pdf"] = server.Files["two.pdf"] = Encoding.UTF8.GetBytes("%PDF");
+            int mark = app.Mark();
+            app.Post(Msg(331, "appaction", "preview", "{\"index\":1,\"files\":[{\"url\":\"" + server.Url + "one.pdf\",\"mimetype\":\"application/pdf\",\"title\":\"one\"},{\"url\":\"" + server.Url + "two.pdf\",\"mimetype\":\"application/pdf\",\"title\":\"two\"}]}"));
+            Expect(mark, "intent", "component=ZALLELIX.Android.PDFViewerActivity dataUrls=" + Path.Combine(Files.GetPDFCacheExternalStorageFolder(), "two.pdf"));
+            Assert.True(SpinWait.SpinUntil(() => app.OnUi(() => app.Current is PDFViewerActivity), 5000));
+            app.Back();
+            Assert.True(SpinWait.SpinUntil(() => app.OnUi(() => app.Current is MainActivity && app.Current.LifecycleState == "Resumed"), 5000));
+        }
+
+        [Fact]
         public void ImportBringsPickedCapturedAndSentFilesToThePage()
         {
             var picked = Path.Combine(app.DataDir, "picked.jpg");
