@@ -727,9 +727,7 @@ namespace ZALLELIX.Android
                                     break;
                             }
 
-                            // File.OpenWrite does not truncate. If the existing target file is
-                            // longer than the new output, its trailing bytes remain.
-                            using (var outputStream = File.OpenWrite(
+                            using (var outputStream = File.Create(
                                 PathInFolder(WebApp.Container.Resolve<IFileService>().GetFilesExternalStorageFolder()
                                     , args.Target.Substring(1))))
                             {
@@ -815,7 +813,7 @@ namespace ZALLELIX.Android
                     {
                         // A quality of 0 means 100. Negative values are passed through unchanged.
                         int quality = args.Quality != 0 ? args.Quality : 100;
-                        using (var outputStream = File.OpenWrite(targetPath))
+                        using (var outputStream = File.Create(targetPath))
                         {
                             cb.Compress(compressFormat, quality, outputStream);
                         }

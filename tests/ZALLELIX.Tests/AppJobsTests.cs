@@ -153,6 +153,25 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
+        public void MergeAndCropOverALargerTargetLeaveOnlyTheNewPicture()
+        {
+            Png(Path.Combine(Root, "img", "a.png"), 40, 20);
+            Png(Path.Combine(Root, "img", "b.png"), 30, 15);
+            byte[] Write(string action, string args, string target)
+            {
+                Assert.False((bool)app.Post(Msg(141, "appaction", action, args.Replace("TARGET", target)))["error"]);
+                return File.ReadAllBytes(Path.Combine(Root, "img", target));
+            }
+            foreach (var (action, args) in new[] { ("merge_images", "{\"paths\":[\"/img/a.png\",\"/img/b.png\"],\"target\":\"/img/TARGET\"}"),
+                                                   ("crop_image", "{\"source\":\"/img/a.png\",\"destination\":\"/img/TARGET\",\"margins\":{\"top\":2,\"bottom\":3,\"left\":4,\"right\":6}}") })
+            {
+                File.Delete(Path.Combine(Root, "img", "new.png"));
+                File.WriteAllBytes(Path.Combine(Root, "img", "old.png"), new byte[100000]);
+                Assert.Equal(Write(action, args, "new.png"), Write(action, args, "old.png"));
+            }
+        }
+
+        [Fact]
         public void ExcelEditingInsertsTheImage()
         {
             var path = Path.Combine(Root, "x", "book.xlsx");
