@@ -257,10 +257,6 @@ namespace ZALLELIX.Core
                             return tResponse.Error = !Services.ProductImpressionPDFGenerator.GeneratePDF(pdfArgs, filePath);
                         });
                     }
-                    else
-                    {
-                        tResponse.Error = true;
-                    }
                     
                 }
                 else if (request.Action == "compose_mail")

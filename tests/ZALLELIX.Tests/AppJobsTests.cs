@@ -15,7 +15,7 @@ using ZALLELIX.Core;
 
 namespace ZALLELIX.Tests
 {
-    /// <summary>The jobs of PLAN.md driven through the app on the Android stand-in, as the host does.</summary>
+    /// <summary>The app's jobs driven through the app on the Android stand-in, as the host does.</summary>
     [Collection("app")]
     public class AppJobsTests
     {

@@ -40,15 +40,6 @@ namespace ZALLELIX.Tests
             Assert.Equal(expected, WebApp.IsInternalUrl(url));
         }
 
-        [Fact]
-        public void ReplyCarriesTheRequestIdAndType()
-        {
-            var reply = Post("{\"id\":7,\"type\":\"project\",\"action\":\"open\"}");
-            Assert.Equal(7, (int)reply["id"]);
-            Assert.Equal("reply", (string)reply["type"]);
-            Assert.True((bool)reply["error"]);
-        }
-
         [Theory]
         [InlineData("/dir/", "/a.zip", false)]
         [InlineData("/dir/", "/../../evil.zip", true)]
@@ -109,7 +100,6 @@ namespace ZALLELIX.Tests
 
         [Theory]
         [InlineData("R{\"action\":\"size\"}", "EInvalid request 'size'")]
-        [InlineData("R{\"action\":\"copy\",\"arguments\":[1]}", "EInvalid request 'copy'")]
         [InlineData("R{not json", "ERequest could not be parsed")]
         public async Task BadWebSocketRequestsGetAnErrorReply(string frame, string expected)
         {

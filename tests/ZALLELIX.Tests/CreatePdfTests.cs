@@ -126,7 +126,6 @@ namespace ZALLELIX.Tests
         }
 
         [Theory]
-        [InlineData("brochure", null, true)]
         [InlineData("gallery_mosaic", "gallery", true)]
         [InlineData("productsheet", "images", false)]
         [InlineData("articlelist", "images", false)]

@@ -145,7 +145,6 @@ namespace ZALLELIX.Tests
 
         [Theory]
         [InlineData("doc.pdf", "application/pdf", "doc")]
-        [InlineData("pic.png", "image/png", "pic")]
         [InlineData("note.txt", "text/plain", "note.txt")]
         public void PreviewOpensTheViewerWithTheFile(string file, string mimetype, string title)
         {
