@@ -15,7 +15,7 @@ using ZALLELIX.Core;
 
 namespace ZALLELIX.Tests
 {
-    /// <summary>The jobs of PLAN.md driven through the app on the Android stand-in, as the host does.</summary>
+    /// <summary>The app's jobs driven through the app on the Android stand-in, as the host does.</summary>
     [Collection("app")]
     public class AppJobsTests
     {
@@ -150,6 +150,25 @@ namespace ZALLELIX.Tests
             using var result = SKBitmap.Decode(Path.Combine(Root, "img", target));
             Assert.Equal((width, height), (result.Width, result.Height));
             if (action != "merge_images") Assert.Equal(width, (int)reply["data"]["result_size"]["width"]);
+        }
+
+        [Fact]
+        public void MergeAndCropOverALargerTargetLeaveOnlyTheNewPicture()
+        {
+            Png(Path.Combine(Root, "img", "a.png"), 40, 20);
+            Png(Path.Combine(Root, "img", "b.png"), 30, 15);
+            byte[] Write(string action, string args, string target)
+            {
+                Assert.False((bool)app.Post(Msg(141, "appaction", action, args.Replace("TARGET", target)))["error"]);
+                return File.ReadAllBytes(Path.Combine(Root, "img", target));
+            }
+            foreach (var (action, args) in new[] { ("merge_images", "{\"paths\":[\"/img/a.png\",\"/img/b.png\"],\"target\":\"/img/TARGET\"}"),
+                                                   ("crop_image", "{\"source\":\"/img/a.png\",\"destination\":\"/img/TARGET\",\"margins\":{\"top\":2,\"bottom\":3,\"left\":4,\"right\":6}}") })
+            {
+                File.Delete(Path.Combine(Root, "img", "new.png"));
+                File.WriteAllBytes(Path.Combine(Root, "img", "old.png"), new byte[100000]);
+                Assert.Equal(Write(action, args, "new.png"), Write(action, args, "old.png"));
+            }
         }
 
         [Fact]
