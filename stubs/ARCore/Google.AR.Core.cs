@@ -20,16 +20,11 @@ namespace Google.AR.Core
         public sealed class Availability : Java.Lang.Object
         {
             private readonly string name;
-            private Availability(string name, bool unsupported, bool supported, bool transient)
-            {
-                this.name = name; IsUnsupported = unsupported; IsSupported = supported; IsTransient = transient;
-            }
+            private Availability(string name, bool unsupported) { this.name = name; IsUnsupported = unsupported; }
 
             public bool IsUnsupported { get; }
-            public bool IsSupported { get; }
-            public bool IsTransient { get; }
 
-            public static Availability UnsupportedDeviceNotCapable { get; } = new Availability("UNSUPPORTED_DEVICE_NOT_CAPABLE", true, false, false);
+            public static Availability UnsupportedDeviceNotCapable { get; } = new Availability("UNSUPPORTED_DEVICE_NOT_CAPABLE", true);
 
             public override string ToString() => name;
         }
@@ -54,7 +49,6 @@ namespace Google.AR.Core
         public void SetCameraTextureName(int textureId) { }
         public void Pause() { }
         public void Resume() { }
-        public void Close() { }
     }
 
     public class Pose : Java.Lang.Object

@@ -98,9 +98,8 @@ namespace CMCKiesel.PConAR.Droid
             IsSessionRunning = true;
         }
 
-        /// <summary>The aperture of the back camera; 0 when the device has none.</summary>
-        public float GetCameraAperture(Android.Hardware.Camera2.CameraManager cameraManager)
-            => cameraManager == null || cameraManager.GetCameraIdList().Length == 0 ? 0f : 1.8f;
+        /// <summary>The aperture of the back camera: 0, the stand-in device has no camera.</summary>
+        public float GetCameraAperture(Android.Hardware.Camera2.CameraManager cameraManager) => 0f;
 
         public void SendARData(ARDataARCore data) => LastData = data;
 

@@ -17,29 +17,16 @@ namespace Android.App
 {
     public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
 
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
-
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
-        public string Name { get; set; }
-        public string Label { get; set; }
         public string Icon { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
-        public LaunchMode LaunchMode { get; set; }
-        public ConfigChanges ConfigurationChanges { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ApplicationAttribute : Attribute
-    {
-        public string Name { get; set; }
-        public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
-    }
+    public sealed class ApplicationAttribute : Attribute { }
 
     /// <summary>The application object. Application.Context is the one made (set by the constructor).</summary>
     public class Application : ContextWrapper
@@ -111,7 +98,6 @@ namespace Android.App
     {
         private Window window;
         private ScreenOrientation requestedOrientation = ScreenOrientation.Unspecified;
-        private IMenu optionsMenu;
 
         public Activity() { }
         protected Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
@@ -249,20 +235,6 @@ namespace Android.App
         {
             DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
             DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
-        }
-
-        /// <summary>The options menu as the app builds it (OnCreateOptionsMenu).</summary>
-        public IMenu PerformCreateOptionsMenu()
-        {
-            var menu = new Menu();
-            optionsMenu = OnCreateOptionsMenu(menu) ? menu : null;
-            return optionsMenu;
-        }
-
-        public bool PerformOptionsItemSelected(int itemId)
-        {
-            var item = (optionsMenu ?? PerformCreateOptionsMenu())?.FindItem(itemId);
-            return item != null && OnOptionsItemSelected(item);
         }
     }
 

@@ -409,13 +409,6 @@ namespace Android.Content
             return File.OpenRead(path);
         }
 
-        public Stream OpenOutputStream(Android.Net.Uri uri)
-        {
-            var path = PathOf(uri);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            return File.Create(path);
-        }
-
         /// <summary>A new row in a media collection: an empty image file under external Pictures.</summary>
         public Android.Net.Uri Insert(Android.Net.Uri url, ContentValues values)
         {
@@ -459,13 +452,6 @@ namespace Android.Content.PM
     {
         Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Behind = 3, Sensor = 4, Nosensor = 5,
         SensorLandscape = 6, SensorPortrait = 7, FullSensor = 10, Locked = 14,
-    }
-
-    [Flags]
-    public enum ConfigChanges
-    {
-        Keyboard = 16, KeyboardHidden = 32, Locale = 4, Orientation = 128, ScreenLayout = 256, UiMode = 512, ScreenSize = 1024,
-        SmallestScreenSize = 2048, Density = 4096, LayoutDirection = 8192,
     }
 
     public class PackageInfo : Java.Lang.Object

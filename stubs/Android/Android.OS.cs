@@ -57,13 +57,10 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Model => "Android stand-in";
-
         public static class VERSION
         {
             /// <summary>The stand-in plays an Android 10 device.</summary>
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
-            public static string Release => "10";
         }
     }
 
@@ -72,7 +69,6 @@ namespace Android.OS
     {
         public const string DirectoryDownloads = "Download";
         public const string DirectoryPictures = "Pictures";
-        public const string MediaMounted = "mounted";
 
         public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(Android.Content.Context.ExternalRoot);
 
@@ -94,16 +90,12 @@ namespace Android.OS
 
 
         public bool IsCurrentThread => Thread.CurrentThread == AndroidHost.UiThread;
-
-        public Thread Thread => AndroidHost.UiThread;
     }
 
     public class Handler : Java.Lang.Object
     {
         public Handler() : this(Looper.MainLooper) { }
-        public Handler(Looper looper) { Looper = looper; }
-
-        public Looper Looper { get; }
+        public Handler(Looper looper) { }
 
         public bool Post(Action action)
         {
@@ -160,7 +152,6 @@ namespace Android.OS
     {
         public bool HasVibrator => true;
         public void Vibrate(VibrationEffect effect) => AndroidHost.Report("vibrate", effect?.ToString() ?? "");
-        public void Vibrate(long milliseconds) => AndroidHost.Report("vibrate", "one-shot " + milliseconds + "ms");
         public void Cancel() { }
     }
 }
@@ -230,34 +221,10 @@ namespace Android.Net
             }
         }
 
-        public int Port
-        {
-            get
-            {
-                var a = EncodedAuthority;
-                int colon = a?.LastIndexOf(':') ?? -1;
-                return colon >= 0 && int.TryParse(a.Substring(colon + 1), out var port) ? port : -1;
-            }
-        }
-
         public IList<string> PathSegments
             => (EncodedPath ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Decode).ToList();
 
         public string LastPathSegment => PathSegments.LastOrDefault();
-
-        public string GetQueryParameter(string key)
-        {
-            if (EncodedQuery == null) return null;
-            foreach (var pair in EncodedQuery.Split('&'))
-            {
-                var kv = pair.Split('=', 2);
-                if (Decode(kv[0]) == key) return kv.Length > 1 ? Decode(kv[1].Replace('+', ' ')) : "";
-            }
-            return null;
-        }
-
-        public ICollection<string> QueryParameterNames
-            => EncodedQuery == null ? new List<string>() : EncodedQuery.Split('&').Select(p => Decode(p.Split('=', 2)[0])).Distinct().ToList();
 
         private static string Decode(string s) => s == null ? null : System.Uri.UnescapeDataString(s);
 
@@ -376,7 +343,6 @@ namespace Android.Util
     /// <summary>android.util.Log: written to the host's output ("log").</summary>
     public static class Log
     {
-        public static int Debug(string tag, string msg) { AndroidHost.Report("log", "D/" + tag + ": " + msg); return 0; }
         public static int Info(string tag, string msg) { AndroidHost.Report("log", "I/" + tag + ": " + msg); return 0; }
         public static int Error(string tag, string msg) { AndroidHost.Report("log", "E/" + tag + ": " + msg); return 0; }
     }
@@ -420,10 +386,8 @@ namespace Android.Database
     {
         int Count { get; }
         bool MoveToFirst();
-        bool MoveToNext();
         int GetColumnIndex(string columnName);
         string GetString(int columnIndex);
-        long GetLong(int columnIndex);
         void Close();
     }
 
@@ -438,10 +402,8 @@ namespace Android.Database
 
         public int Count => 1;
         public bool MoveToFirst() { position = 0; return true; }
-        public bool MoveToNext() { position++; return position == 0; }
         public int GetColumnIndex(string columnName) => Array.IndexOf(columns, columnName);
         public string GetString(int columnIndex) => position == 0 ? row[columnIndex]?.ToString() : throw new InvalidOperationException("Index " + position + " requested, with a size of 1");
-        public long GetLong(int columnIndex) => Convert.ToInt64(row[columnIndex]);
         public void Close() { }
     }
 }
@@ -451,6 +413,5 @@ namespace Android.Hardware.Camera2
     /// <summary>The stand-in device has no camera.</summary>
     public class CameraManager : Java.Lang.Object
     {
-        public string[] GetCameraIdList() => Array.Empty<string>();
     }
 }

@@ -306,11 +306,6 @@ namespace Android.Views
             void OnSystemUiVisibilityChange(StatusBarVisibility visibility);
         }
 
-        public interface IOnClickListener
-        {
-            void OnClick(View v);
-        }
-
         public static class MeasureSpec
         {
             public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3fffffff) | (int)mode;
@@ -681,9 +676,8 @@ namespace Android.Animation
     {
         public long StartDelay { get; set; }
         public event EventHandler AnimationEnd;
-        public event EventHandler AnimationCancel;
+        public event EventHandler AnimationCancel; // not raised: nothing cancels an animation here
         protected void RaiseEnd() => AnimationEnd?.Invoke(this, EventArgs.Empty);
-        protected void RaiseCancel() => AnimationCancel?.Invoke(this, EventArgs.Empty);
     }
 
     /// <summary>Sets the property to its last value when the animation ends (StartDelay + Duration later on the UI queue).</summary>
@@ -713,7 +707,5 @@ namespace Android.Animation
                 RaiseEnd();
             }, StartDelay + Duration);
         }
-
-        public void Cancel() => RaiseCancel();
     }
 }

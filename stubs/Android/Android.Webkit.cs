@@ -151,11 +151,7 @@ namespace Android.Webkit
             void OnCustomViewHidden();
         }
 
-        public abstract class FileChooserParams : Java.Lang.Object
-        {
-            public abstract string[] GetAcceptTypes();
-            public abstract bool IsCaptureEnabled { get; }
-        }
+        public abstract class FileChooserParams : Java.Lang.Object { }
     }
 
     /// <summary>The WebView: loads are recorded and run through the client; scripts are recorded and answered on the UI
@@ -355,18 +351,6 @@ namespace Android.Webkit
         {
             var host = url.Contains("://") ? Android.Net.Uri.Parse(url).Host : url;
             return host ?? url;
-        }
-
-        public void SetCookie(string url, string value)
-        {
-            if (!AcceptCookie) return;
-            var pair = value.Split(';')[0].Split('=', 2);
-            lock (jar)
-            {
-                var host = HostOf(url);
-                if (!jar.TryGetValue(host, out var cookies)) jar[host] = cookies = new Dictionary<string, string>();
-                cookies[pair[0].Trim()] = pair.Length > 1 ? pair[1].Trim() : "";
-            }
         }
 
         public string GetCookie(string url)

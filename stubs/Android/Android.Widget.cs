@@ -271,9 +271,6 @@ namespace Android.Widget
         public void SetTitleTextColor(Color color) => TitleTextColor = color;
         public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
 
-        /// <summary>A tap on the navigation (up) button.</summary>
-        public void PerformNavigationClick() => NavigationOnClick?.Invoke(this, new NavigationClickEventArgs(this));
-
         public class NavigationClickEventArgs : EventArgs
         {
             public NavigationClickEventArgs(View view) { View = view; }

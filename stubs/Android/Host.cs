@@ -179,10 +179,6 @@ namespace Android.Runtime
             return AppTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
         }
 
-        /// <summary>The app's Application subclass (the one with [Application]).</summary>
-        public static Type ApplicationClass()
-            => AppTypes().FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
-
         internal static IEnumerable<Type> AppTypes()
         {
             var asm = ResourceIndex.AppAssemblyOrNull();

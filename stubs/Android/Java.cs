@@ -130,13 +130,6 @@ namespace Java.IO
             try { Directory.CreateDirectory(Path); return true; } catch (System.Exception) { return false; }
         }
 
-        public bool Mkdir()
-        {
-            if (IsDirectory || !Directory.Exists(Parent)) return false;
-            Directory.CreateDirectory(Path);
-            return true;
-        }
-
         public string[] List() => IsDirectory ? Directory.EnumerateFileSystemEntries(Path).Select(System.IO.Path.GetFileName).ToArray() : null;
 
         public File[] ListFiles() => IsDirectory ? Directory.EnumerateFileSystemEntries(Path).Select(p => new File(p)).ToArray() : null;
@@ -154,12 +147,7 @@ namespace Java.IO
         public override string ToString() => Path;
     }
 
-    public sealed class FileDescriptor : Java.Lang.Object
-    {
-        internal FileDescriptor(FileStream stream) { Stream = stream; }
-        internal FileStream Stream { get; }
-        public bool Valid() => Stream.SafeFileHandle != null && !Stream.SafeFileHandle.IsClosed;
-    }
+    public sealed class FileDescriptor : Java.Lang.Object { }
 
     /// <summary>java.io.FileInputStream. Read returns -1 at the end, as Java does.</summary>
     public class FileInputStream : Java.Lang.Object
@@ -170,7 +158,7 @@ namespace Java.IO
         {
             if (!System.IO.File.Exists(name)) throw new FileNotFoundException(name + " (No such file or directory)");
             stream = new FileStream(name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            FD = new FileDescriptor(stream);
+            FD = new FileDescriptor();
             Channel = new Java.Nio.Channels.FileChannel(stream);
         }
 
@@ -214,7 +202,7 @@ namespace Java.IO
             {
                 throw new FileNotFoundException(name + " (" + e.Message + ")");
             }
-            FD = new FileDescriptor(stream);
+            FD = new FileDescriptor();
         }
 
         public FileOutputStream(File file) : this(file.Path, false) { }

@@ -20,13 +20,10 @@ namespace Fleck
         public WebSocketServer(string location, bool supportDualStack = true)
         {
             var uri = new Uri(location);
-            Location = location;
             Port = uri.Port;
             address = uri.Host == "localhost" ? IPAddress.Loopback : IPAddress.Parse(uri.HostNameType == UriHostNameType.IPv6 ? uri.Host.Trim('[', ']') : uri.Host);
             this.supportDualStack = supportDualStack;
         }
-
-        public string Location { get; }
 
         /// <summary>
         /// The listening port; for port 0 the one the system chose, known once Start has run.
