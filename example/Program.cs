@@ -16,6 +16,7 @@ static class Program
 {
     static bool quit;
     static readonly ManualResetEventSlim settled = new ManualResetEventSlim();
+    static Task call = Task.CompletedTask; // the page's last call to a JS interface
 
     static Activity Current => AndroidHost.CurrentActivity;
 
@@ -42,11 +43,12 @@ static class Program
         new Thread(ReadInput) { IsBackground = true }.Start();
         while (!quit)
         {
+            bool returned = call.IsCompleted;
             bool idle = AndroidHost.RunPending(100) == 0 && AndroidHost.StartedActivities.IsEmpty;
             AndroidHost.FollowStarts();
             AndroidHost.CloseFinished();
             if (AndroidHost.Activities.Count == 0) quit = true;
-            if (idle) settled.Set(); // the next input line waits until the app has settled
+            if (idle && returned) settled.Set(); // the next input line waits until the app has settled and the call has returned
         }
         AndroidHost.RunUntilIdle(1000); // replies still on their way
         foreach (var activity in AndroidHost.Activities.Reverse().ToList()) AndroidHost.Close(activity);
@@ -91,7 +93,7 @@ static class Program
                 case "call": // call <interface> <method> [argument]: the page calls another JS interface (e.g. Native)
                     var c = rest.Split(' ', 3);
                     var target = WebView.All.First(w => w.JavascriptInterfaces.ContainsKey(c[0]));
-                    target.CallJavascriptInterface(c[0], c[1], c.Skip(2).ToArray())
+                    call = target.CallJavascriptInterface(c[0], c[1], c.Skip(2).ToArray())
                         .ContinueWith(t => Console.WriteLine("[host] call failed: " + t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
                     break;
                 case "back":
@@ -139,8 +141,8 @@ static class Program
                 default:
                     if (line.StartsWith("{") || line.StartsWith("["))
                     {
-                        var call = PageView().CallJavascriptInterface("droid", "postMessage", line);
-                        call.ContinueWith(t => Console.WriteLine("[host] postMessage failed: " + t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
+                        call = PageView().CallJavascriptInterface("droid", "postMessage", line)
+                            .ContinueWith(t => Console.WriteLine("[host] postMessage failed: " + t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
                     }
                     else Console.WriteLine("[host] unknown command: " + line);
                     break;

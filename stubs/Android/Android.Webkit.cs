@@ -3,6 +3,7 @@
 // evaluates (reported to the host as "load" and "script"), keeps its JavaScript interfaces for the host to call by name,
 // and hands navigations and resource requests to its WebViewClient.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -285,8 +286,8 @@ namespace Android.Webkit
             return WebChromeClient?.OnCreateWindow(this, false, true, new Android.OS.Message()) ?? false;
         }
 
-        /// <summary>Host: the page calls window.&lt;interfaceName&gt;.&lt;method&gt;(args). Runs on a bridge thread as on Android;
-        /// only methods marked [JavascriptInterface] are reachable, by their [Export] name or their own.</summary>
+        /// <summary>Host: the page calls window.&lt;interfaceName&gt;.&lt;method&gt;(args). Runs on the one bridge thread as on Android,
+        /// after the calls made before it; only methods marked [JavascriptInterface] are reachable, by their [Export] name or their own.</summary>
         public Task<object> CallJavascriptInterface(string interfaceName, string method, params string[] args)
         {
             if (!interfaces.TryGetValue(interfaceName, out var target))
@@ -297,11 +298,23 @@ namespace Android.Webkit
                 mi.GetParameters().Length == args.Length);
             if (m == null) throw new MissingMethodException(interfaceName, method);
             var values = m.GetParameters().Select((p, i) => p.ParameterType == typeof(string) ? args[i] : Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-            return Task.Run(() =>
+            var call = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+            bridge.Add(() =>
             {
-                try { return m.Invoke(target, values); }
-                catch (TargetInvocationException e) when (e.InnerException != null) { throw e.InnerException; }
+                try { call.SetResult(m.Invoke(target, values)); }
+                catch (TargetInvocationException e) { call.SetException(e.InnerException); }
             });
+            return call.Task;
+        }
+
+        /// <summary>The one bridge thread: the page's calls run on it one after the other, in the order made.</summary>
+        private static readonly BlockingCollection<Action> bridge = StartBridge();
+
+        private static BlockingCollection<Action> StartBridge()
+        {
+            var calls = new BlockingCollection<Action>();
+            new System.Threading.Thread(() => { foreach (var call in calls.GetConsumingEnumerable()) call(); }) { IsBackground = true, Name = "JavaBridge" }.Start();
+            return calls;
         }
 
         /// <summary>Records the script; its value reaches the callback later on the UI queue, as JSON: the user agent for

@@ -86,6 +86,18 @@ namespace ZALLELIX.Tests
             Assert.False(File.Exists(Path.Combine(Root, "fa", "b.txt")));
         }
 
+        [Fact]
+        public void PageMessagesPostedTogetherRunInTheirOrder()
+        {
+            int mark = app.Mark();
+            var view = app.OnUi(app.PageView);
+            view.CallJavascriptInterface("droid", "postMessage", Msg(111, "fs", "write_file", "{\"path\":\"/order.txt\",\"data\":\"hello\"}"));
+            view.CallJavascriptInterface("droid", "postMessage", Msg(112, "fs", "write_file", "{\"path\":\"/order.txt\",\"data\":\" world\",\"mode\":\"a\"}"));
+            view.CallJavascriptInterface("droid", "postMessage", Msg(113, "fs", "read_file", "{\"path\":\"/order.txt\"}"));
+            Assert.Equal("hello world", (string)app.WaitMessage(mark, m => (int?)m["id"] == 113)?["data"]);
+            Assert.Equal(new int?[] { 111, 112, 113 }, app.Outputs(mark, "script").Select(o => (int?)AppHarness.Message(o.Text)?["id"]).Where(id => id is >= 111 and <= 113));
+        }
+
         [Theory]
         [InlineData("post", "{\"content\":\"B64\",\"filename\":\"s.pdf\",\"mimetype\":\"application/pdf\"}", "intent", "SEND type=application/pdf android.intent.extra.STREAM=content://")]
         [InlineData("message", "{\"content\":\"hi there\"}", "intent", "SEND type=text/plain flags=NewTask android.intent.extra.TEXT=hi there")]
