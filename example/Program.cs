@@ -1,7 +1,6 @@
 // The start: plays the Android device for the app (on the Android stand-in in stubs/Android) and plays the page from
 // standard input. It prints what the app does: scripts evaluated, URLs loaded, intents, dialogs, toasts, vibrations...
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -70,10 +69,6 @@ static class Program
         AndroidHost.Post(() => quit = true);
     }
 
-    /// <summary>The WebView of the current activity that carries the page's "droid" interface.</summary>
-    static WebView PageView() => WebView.All.FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey("droid") && w.Context == Current)
-                                 ?? WebView.All.FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey("droid"));
-
     static void Run(string line)
     {
         var word = line.Split(' ', 2)[0];
@@ -83,12 +78,12 @@ static class Program
             switch (word)
             {
                 case "url": // a page shown over the app's page (the login view) takes what the user does there
-                    var view = WebView.All.LastOrDefault(w => !w.JavascriptInterfaces.ContainsKey("droid") && w.Context == Current && w.Visibility == Android.Views.ViewStates.Visible) ?? PageView();
+                    var view = WebView.All.LastOrDefault(w => !w.JavascriptInterfaces.ContainsKey("droid") && w.Context == Current && w.Visibility == Android.Views.ViewStates.Visible) ?? AndroidHost.PageView();
                     if (view.HostShouldOverride(rest)) Console.WriteLine("[host] taken by the app: " + rest);
                     else if (view.HostRequest(rest) == null) Console.WriteLine("[host] not intercepted: " + rest);
                     break;
                 case "window":
-                    PageView().HostOpenWindow(rest);
+                    AndroidHost.PageView().HostOpenWindow(rest);
                     break;
                 case "call": // call <interface> <method> [argument]: the page calls another JS interface (e.g. Native)
                     var c = rest.Split(' ', 3);
@@ -110,15 +105,7 @@ static class Program
                     break;
                 case "intent":
                     var parts = rest.Split(' ', 2);
-                    var intent = new Intent(parts[0]);
-                    var uri = parts.Length > 1 ? Android.Net.Uri.Parse(parts[1]) : null;
-                    if (intent.Action == Intent.ActionSend) // the sending app names the type of what it sends
-                        intent.SetType(MimeTypeMap.Singleton.GetMimeTypeFromExtension(MimeTypeMap.GetFileExtensionFromUrl(parts[1])) ?? "application/octet-stream").PutExtra(Intent.ExtraStream, uri);
-                    else intent.Data = uri;
-                    var type = AndroidHost.ResolveActivity(intent);
-                    if (type == null) Console.WriteLine("[host] no activity of the app takes " + intent);
-                    else if (Current?.GetType() == type) Current.PerformNewIntent(intent);
-                    else AndroidHost.Launch(type, intent);
+                    AndroidHost.DeliverIntent(parts[0], parts.Length > 1 ? parts[1] : null);
                     break;
                 case "result":
                     var r = rest.Split(' ', 2);
@@ -126,10 +113,7 @@ static class Program
                     Current?.PerformActivityResult(int.Parse(r[0]), Result.Ok, data);
                     break;
                 case "tap": // the user taps the row or button that shows this text: on the dialog on top, else on the screen
-                    var roots = Dialog.Showing.Select(d => d.ContentView).Reverse().Append(Current?.Window.DecorView).Where(r => r != null);
-                    Android.Views.View tapped = roots.Select(r => Shown(r).OfType<Android.Widget.TextView>().LastOrDefault(t => t.Text == rest)).FirstOrDefault(t => t != null);
-                    while (tapped != null && !tapped.PerformClick()) tapped = tapped.Parent as Android.Views.View;
-                    if (tapped == null) Console.WriteLine("[host] nothing to tap: " + rest);
+                    if (!AndroidHost.Tap(rest)) Console.WriteLine("[host] nothing to tap: " + rest);
                     break;
                 case "button":
                     var dialog = Dialog.Showing.OfType<AlertDialog>().Last();
@@ -141,7 +125,7 @@ static class Program
                 default:
                     if (line.StartsWith("{") || line.StartsWith("["))
                     {
-                        call = PageView().CallJavascriptInterface("droid", "postMessage", line)
+                        call = AndroidHost.PageView().CallJavascriptInterface("droid", "postMessage", line)
                             .ContinueWith(t => Console.WriteLine("[host] postMessage failed: " + t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
                     }
                     else Console.WriteLine("[host] unknown command: " + line);
@@ -152,14 +136,5 @@ static class Program
         {
             Console.WriteLine("[host] " + word + " failed: " + e.Message);
         }
-    }
-
-    static IEnumerable<Android.Views.View> Shown(Android.Views.View view)
-    {
-        if (view.Visibility != Android.Views.ViewStates.Visible) yield break;
-        yield return view;
-        if (view is Android.Views.ViewGroup group)
-            for (int i = 0; i < group.ChildCount; i++)
-                foreach (var child in Shown(group.GetChildAt(i))) yield return child;
     }
 }

@@ -1,7 +1,7 @@
 // Host side of the Android stand-in (no Android here; this is not part of Mono.Android): what the program that plays
 // the device sets and drives. The data folder, the asset and resource folders, the one output hook that reports what
-// the app did (dialogs, toasts, intents, loaded URLs, scripts...), the UI queue with its main looper and the
-// activities the app asked to start.
+// the app did (dialogs, toasts, intents, loaded URLs, scripts...), the UI queue with its main looper, the
+// activities the app asked to start, and what the user and other apps do (intents, taps).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -12,6 +12,9 @@ using System.Threading;
 using System.Xml.Linq;
 using Android.App;
 using Android.Content;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
 
 namespace Android.Runtime
 {
@@ -286,6 +289,49 @@ namespace Android.Runtime
             var mode = (string)Manifest?.Descendants("activity")
                 .FirstOrDefault(e => (string)e.Attribute(a + "name") == type.FullName)?.Attribute(a + "launchMode");
             return mode == "singleTask" || mode == "singleTop" || mode == "singleInstance";
+        }
+
+        // ---- what the user and other apps do ----
+
+        /// <summary>The WebView that carries the page's "droid" interface: the current activity's, else any.</summary>
+        public static WebView PageView() => WebView.All.FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey("droid") && w.Context == CurrentActivity)
+                                            ?? WebView.All.FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey("droid"));
+
+        /// <summary>An intent from another app: a deep link, or with ACTION_SEND a file (the sending app names its type). The
+        /// app's activity that takes it gets it: the current one when of that class, else a new one. False (and reported)
+        /// when no activity of the app takes it.</summary>
+        public static bool DeliverIntent(string action, string uri)
+        {
+            var intent = new Intent(action);
+            var data = uri != null ? Android.Net.Uri.Parse(uri) : null;
+            if (intent.Action == Intent.ActionSend)
+                intent.SetType(MimeTypeMap.Singleton.GetMimeTypeFromExtension(MimeTypeMap.GetFileExtensionFromUrl(uri)) ?? "application/octet-stream").PutExtra(Intent.ExtraStream, data);
+            else intent.Data = data;
+            var type = ResolveActivity(intent);
+            if (type == null) Report("host", "no activity of the app takes " + intent);
+            else if (CurrentActivity?.GetType() == type) CurrentActivity.PerformNewIntent(intent);
+            else Launch(type, intent);
+            return type != null;
+        }
+
+        /// <summary>The user taps the row or button that shows this text, on the dialog on top, else on the screen; the tap
+        /// goes to the first of it and its parents that takes clicks. False when none does.</summary>
+        public static bool Tap(string text)
+        {
+            var roots = Dialog.Showing.Select(d => d.ContentView).Reverse().Append(CurrentActivity?.Window.DecorView).Where(r => r != null);
+            View tapped = roots.Select(r => Tree(r, true).OfType<TextView>().LastOrDefault(t => t.Text == text)).FirstOrDefault(t => t != null);
+            while (tapped != null && !tapped.PerformClick()) tapped = tapped.Parent as View;
+            return tapped != null;
+        }
+
+        /// <summary>A view and the views under it; with shownOnly none that is hidden or under a hidden one.</summary>
+        private static IEnumerable<View> Tree(View view, bool shownOnly)
+        {
+            if (shownOnly && view.Visibility != ViewStates.Visible) yield break;
+            yield return view;
+            if (view is ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    foreach (var child in Tree(group.GetChildAt(i), shownOnly)) yield return child;
         }
 
         // ---- manifest ----

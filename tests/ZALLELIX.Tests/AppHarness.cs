@@ -97,8 +97,7 @@ namespace ZALLELIX.Tests
 
         public void OnUi(Action action) => OnUi(() => { action(); return 0; });
 
-        public WebView PageView() => WebView.All.FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey("droid") && w.Context == Current)
-                                     ?? WebView.All.FirstOrDefault(w => w.JavascriptInterfaces.ContainsKey("droid"));
+        public WebView PageView() => AndroidHost.PageView();
 
         /// <summary>Index into the outputs; pass it to the Wait* calls to look only at what came after.</summary>
         public int Mark() { lock (outputs) return outputs.Count; }
@@ -170,21 +169,7 @@ namespace ZALLELIX.Tests
         public void Resume() => OnUi(() => { Current?.PerformRestart(); Current?.PerformStart(); Current?.PerformResume(); });
 
         /// <summary>An intent from another app (deep link, or a file with ACTION_SEND), as the host's "intent" command.</summary>
-        public void Intent(string action, string uri)
-        {
-            OnUi(() =>
-            {
-                var intent = new Intent(action);
-                var data = uri != null ? global::Android.Net.Uri.Parse(uri) : null;
-                if (intent.Action == global::Android.Content.Intent.ActionSend) // the sending app names the type of what it sends
-                    intent.SetType(MimeTypeMap.Singleton.GetMimeTypeFromExtension(MimeTypeMap.GetFileExtensionFromUrl(uri)) ?? "application/octet-stream").PutExtra(global::Android.Content.Intent.ExtraStream, data);
-                else intent.Data = data;
-                var type = AndroidHost.ResolveActivity(intent);
-                Assert.True(type != null, "no activity of the app takes " + intent);
-                if (Current?.GetType() == type) Current.PerformNewIntent(intent);
-                else AndroidHost.Launch(type, intent);
-            });
-        }
+        public void Intent(string action, string uri) => Assert.True(OnUi(() => AndroidHost.DeliverIntent(action, uri)), "no activity of the app takes " + action + " " + uri);
 
         /// <summary>What a picker or camera returns to the current activity.</summary>
         public void Result(int requestCode, string uri, Result code = global::Android.App.Result.Ok)

@@ -44,22 +44,7 @@ namespace ZALLELIX.Tests
         static string Text(global::Android.Webkit.WebResourceResponse response) => new StreamReader(response.Data).ReadToEnd();
 
         /// <summary>The user taps the row or button that shows this text (on a dialog on top, else on the screen).</summary>
-        void Tap(string text) => app.OnUi(() =>
-        {
-            var roots = global::Android.App.Dialog.Showing.Select(d => d.ContentView).Reverse().Append(app.Current.Window.DecorView).Where(r => r != null);
-            global::Android.Views.View view = roots.Select(r => Shown(r).OfType<global::Android.Widget.TextView>().LastOrDefault(t => t.Text == text)).FirstOrDefault(t => t != null);
-            Assert.True(view != null, "nothing shows " + text);
-            while (view != null && !view.PerformClick()) view = view.Parent as global::Android.Views.View;
-        });
-
-        static IEnumerable<global::Android.Views.View> Shown(global::Android.Views.View view)
-        {
-            if (view.Visibility != global::Android.Views.ViewStates.Visible) yield break;
-            yield return view;
-            if (view is global::Android.Views.ViewGroup group)
-                for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var child in Shown(group.GetChildAt(i))) yield return child;
-        }
+        void Tap(string text) => Assert.True(app.OnUi(() => global::Android.Runtime.AndroidHost.Tap(text)), "nothing to tap: " + text);
 
         [Fact]
         public void LocalCacheFetchesTheWebAppAndServesIt()
