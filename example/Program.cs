@@ -115,6 +115,9 @@ static class Program
                 case "tap": // the user taps the row or button that shows this text: on the dialog on top, else on the screen
                     if (!AndroidHost.Tap(rest)) Console.WriteLine("[host] nothing to tap: " + rest);
                     break;
+                case "keyboard": // keyboard <height in pixels>|hide: the soft keyboard shows or hides
+                    AndroidHost.Keyboard(rest == "hide" ? 0 : int.Parse(rest));
+                    break;
                 case "button":
                     var dialog = Dialog.Showing.OfType<AlertDialog>().Last();
                     dialog.PerformButton(Enum.Parse<DialogButtonType>(rest, true));

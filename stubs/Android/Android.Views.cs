@@ -263,8 +263,8 @@ namespace Android.Views
         public bool Post(Action action) { AndroidHost.Post(action); return true; }
         public bool PostDelayed(Action action, long delayMillis) { AndroidHost.PostDelayed(action, delayMillis); return true; }
 
-        /// <summary>The visible part of the window: the whole screen (no keyboard shows here).</summary>
-        public void GetWindowVisibleDisplayFrame(Rect outRect) => outRect.Set(0, 0, ScreenWidth, ScreenHeight);
+        /// <summary>The visible part of the window: the screen above the soft keyboard (AndroidHost.Keyboard).</summary>
+        public void GetWindowVisibleDisplayFrame(Rect outRect) => outRect.Set(0, 0, ScreenWidth, ScreenHeight - AndroidHost.KeyboardHeight);
 
         public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
 

@@ -1,7 +1,7 @@
 // Host side of the Android stand-in (no Android here; this is not part of Mono.Android): what the program that plays
 // the device sets and drives. The data folder, the asset and resource folders, the one output hook that reports what
 // the app did (dialogs, toasts, intents, loaded URLs, scripts...), the UI queue with its main looper, the
-// activities the app asked to start, and what the user and other apps do (intents, taps).
+// activities the app asked to start, and what the user and other apps do (intents, taps, the soft keyboard).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -322,6 +322,17 @@ namespace Android.Runtime
             View tapped = roots.Select(r => Tree(r, true).OfType<TextView>().LastOrDefault(t => t.Text == text)).FirstOrDefault(t => t != null);
             while (tapped != null && !tapped.PerformClick()) tapped = tapped.Parent as View;
             return tapped != null;
+        }
+
+        /// <summary>Height in pixels of the soft keyboard shown; 0 when hidden.</summary>
+        internal static int KeyboardHeight { get; private set; }
+
+        /// <summary>The soft keyboard shows (its height in pixels) or hides (0): the visible display frame ends above it and
+        /// the current activity's window is laid out again, its views get the global layout event.</summary>
+        public static void Keyboard(int height)
+        {
+            KeyboardHeight = height;
+            foreach (var view in Tree(CurrentActivity.Window.DecorView, false)) view.ViewTreeObserver.DispatchGlobalLayout();
         }
 
         /// <summary>A view and the views under it; with shownOnly none that is hidden or under a hidden one.</summary>

@@ -239,6 +239,19 @@ namespace ZALLELIX.Tests
             keyboard.Enabled = false;
         }
 
+        [Fact]
+        public void KeyboardShownAsksThePageWhereTheFocusedInputIsAndHiddenDoesNot()
+        {
+            void Keyboard(int height) => app.OnUi(() => global::Android.Runtime.AndroidHost.Keyboard(height));
+            Expect(() => Keyboard(800), "script", "document.activeElement");
+            int mark = app.Mark();
+            Keyboard(0);
+            app.Settle();
+            Assert.DoesNotContain(app.Outputs(mark, "script"), o => o.Text.Contains("document.activeElement"));
+            Expect(() => Keyboard(800), "script", "document.activeElement"); // shown again after the hide
+            Keyboard(0);
+        }
+
         [Theory]
         [InlineData("url", "external://https%3A%2F%2Fexample.org%2Fext", "load", "https://example.org/ext")]
         [InlineData("window", "tel:123", "intent", "VIEW data=tel:123")]
