@@ -263,8 +263,8 @@ namespace Android.Views
         public bool Post(Action action) { AndroidHost.Post(action); return true; }
         public bool PostDelayed(Action action, long delayMillis) { AndroidHost.PostDelayed(action, delayMillis); return true; }
 
-        /// <summary>The visible part of the window: the whole screen (no keyboard shows here).</summary>
-        public void GetWindowVisibleDisplayFrame(Rect outRect) => outRect.Set(0, 0, ScreenWidth, ScreenHeight);
+        /// <summary>The visible part of the window: the screen above the soft keyboard (AndroidHost.Keyboard).</summary>
+        public void GetWindowVisibleDisplayFrame(Rect outRect) => outRect.Set(0, 0, ScreenWidth, ScreenHeight - AndroidHost.KeyboardHeight);
 
         public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
 
@@ -304,11 +304,6 @@ namespace Android.Views
         public interface IOnSystemUiVisibilityChangeListener
         {
             void OnSystemUiVisibilityChange(StatusBarVisibility visibility);
-        }
-
-        public interface IOnClickListener
-        {
-            void OnClick(View v);
         }
 
         public static class MeasureSpec
@@ -681,9 +676,8 @@ namespace Android.Animation
     {
         public long StartDelay { get; set; }
         public event EventHandler AnimationEnd;
-        public event EventHandler AnimationCancel;
+        public event EventHandler AnimationCancel; // not raised: nothing cancels an animation here
         protected void RaiseEnd() => AnimationEnd?.Invoke(this, EventArgs.Empty);
-        protected void RaiseCancel() => AnimationCancel?.Invoke(this, EventArgs.Empty);
     }
 
     /// <summary>Sets the property to its last value when the animation ends (StartDelay + Duration later on the UI queue).</summary>
@@ -713,7 +707,5 @@ namespace Android.Animation
                 RaiseEnd();
             }, StartDelay + Duration);
         }
-
-        public void Cancel() => RaiseCancel();
     }
 }

@@ -3,6 +3,7 @@
 // evaluates (reported to the host as "load" and "script"), keeps its JavaScript interfaces for the host to call by name,
 // and hands navigations and resource requests to its WebViewClient.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -151,11 +152,7 @@ namespace Android.Webkit
             void OnCustomViewHidden();
         }
 
-        public abstract class FileChooserParams : Java.Lang.Object
-        {
-            public abstract string[] GetAcceptTypes();
-            public abstract bool IsCaptureEnabled { get; }
-        }
+        public abstract class FileChooserParams : Java.Lang.Object { }
     }
 
     /// <summary>The WebView: loads are recorded and run through the client; scripts are recorded and answered on the UI
@@ -289,8 +286,8 @@ namespace Android.Webkit
             return WebChromeClient?.OnCreateWindow(this, false, true, new Android.OS.Message()) ?? false;
         }
 
-        /// <summary>Host: the page calls window.&lt;interfaceName&gt;.&lt;method&gt;(args). Runs on a bridge thread as on Android;
-        /// only methods marked [JavascriptInterface] are reachable, by their [Export] name or their own.</summary>
+        /// <summary>Host: the page calls window.&lt;interfaceName&gt;.&lt;method&gt;(args). Runs on the one bridge thread as on Android,
+        /// after the calls made before it; only methods marked [JavascriptInterface] are reachable, by their [Export] name or their own.</summary>
         public Task<object> CallJavascriptInterface(string interfaceName, string method, params string[] args)
         {
             if (!interfaces.TryGetValue(interfaceName, out var target))
@@ -301,11 +298,23 @@ namespace Android.Webkit
                 mi.GetParameters().Length == args.Length);
             if (m == null) throw new MissingMethodException(interfaceName, method);
             var values = m.GetParameters().Select((p, i) => p.ParameterType == typeof(string) ? args[i] : Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-            return Task.Run(() =>
+            var call = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+            bridge.Add(() =>
             {
-                try { return m.Invoke(target, values); }
-                catch (TargetInvocationException e) when (e.InnerException != null) { throw e.InnerException; }
+                try { call.SetResult(m.Invoke(target, values)); }
+                catch (TargetInvocationException e) { call.SetException(e.InnerException); }
             });
+            return call.Task;
+        }
+
+        /// <summary>The one bridge thread: the page's calls run on it one after the other, in the order made.</summary>
+        private static readonly BlockingCollection<Action> bridge = StartBridge();
+
+        private static BlockingCollection<Action> StartBridge()
+        {
+            var calls = new BlockingCollection<Action>();
+            new System.Threading.Thread(() => { foreach (var call in calls.GetConsumingEnumerable()) call(); }) { IsBackground = true, Name = "JavaBridge" }.Start();
+            return calls;
         }
 
         /// <summary>Records the script; its value reaches the callback later on the UI queue, as JSON: the user agent for
@@ -355,18 +364,6 @@ namespace Android.Webkit
         {
             var host = url.Contains("://") ? Android.Net.Uri.Parse(url).Host : url;
             return host ?? url;
-        }
-
-        public void SetCookie(string url, string value)
-        {
-            if (!AcceptCookie) return;
-            var pair = value.Split(';')[0].Split('=', 2);
-            lock (jar)
-            {
-                var host = HostOf(url);
-                if (!jar.TryGetValue(host, out var cookies)) jar[host] = cookies = new Dictionary<string, string>();
-                cookies[pair[0].Trim()] = pair.Length > 1 ? pair[1].Trim() : "";
-            }
         }
 
         public string GetCookie(string url)

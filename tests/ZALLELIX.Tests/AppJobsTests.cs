@@ -86,6 +86,18 @@ namespace ZALLELIX.Tests
             Assert.False(File.Exists(Path.Combine(Root, "fa", "b.txt")));
         }
 
+        [Fact]
+        public void PageMessagesPostedTogetherRunInTheirOrder()
+        {
+            int mark = app.Mark();
+            var view = app.OnUi(app.PageView);
+            view.CallJavascriptInterface("droid", "postMessage", Msg(111, "fs", "write_file", "{\"path\":\"/order.txt\",\"data\":\"hello\"}"));
+            view.CallJavascriptInterface("droid", "postMessage", Msg(112, "fs", "write_file", "{\"path\":\"/order.txt\",\"data\":\" world\",\"mode\":\"a\"}"));
+            view.CallJavascriptInterface("droid", "postMessage", Msg(113, "fs", "read_file", "{\"path\":\"/order.txt\"}"));
+            Assert.Equal("hello world", (string)app.WaitMessage(mark, m => (int?)m["id"] == 113)?["data"]);
+            Assert.Equal(new int?[] { 111, 112, 113 }, app.Outputs(mark, "script").Select(o => (int?)AppHarness.Message(o.Text)?["id"]).Where(id => id is >= 111 and <= 113));
+        }
+
         [Theory]
         [InlineData("post", "{\"content\":\"B64\",\"filename\":\"s.pdf\",\"mimetype\":\"application/pdf\"}", "intent", "SEND type=application/pdf android.intent.extra.STREAM=content://")]
         [InlineData("message", "{\"content\":\"hi there\"}", "intent", "SEND type=text/plain flags=NewTask android.intent.extra.TEXT=hi there")]
@@ -244,6 +256,19 @@ namespace ZALLELIX.Tests
             Assert.Equal("OK", ((global::Android.Widget.Button)button).Text);
             Assert.Contains("accessory_button:ok-tag", Expect(() => app.OnUi(() => button.PerformClick()), "script", "accessory_button"));
             keyboard.Enabled = false;
+        }
+
+        [Fact]
+        public void KeyboardShownAsksThePageWhereTheFocusedInputIsAndHiddenDoesNot()
+        {
+            void Keyboard(int height) => app.OnUi(() => global::Android.Runtime.AndroidHost.Keyboard(height));
+            Expect(() => Keyboard(800), "script", "document.activeElement");
+            int mark = app.Mark();
+            Keyboard(0);
+            app.Settle();
+            Assert.DoesNotContain(app.Outputs(mark, "script"), o => o.Text.Contains("document.activeElement"));
+            Expect(() => Keyboard(800), "script", "document.activeElement"); // shown again after the hide
+            Keyboard(0);
         }
 
         [Theory]
