@@ -346,11 +346,9 @@ namespace Android.Webkit
         }
     }
 
-    /// <summary>Cookies kept in memory per host.</summary>
+    /// <summary>The cookie store. The stand-in's WebView loads no page that sets a cookie, so the store stays empty.</summary>
     public class CookieManager : Java.Lang.Object
     {
-        private readonly Dictionary<string, Dictionary<string, string>> jar = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
-
         public static CookieManager Instance { get; } = new CookieManager();
 
         public bool AcceptCookie { get; private set; } = true;
@@ -360,28 +358,12 @@ namespace Android.Webkit
         public static void SetAcceptFileSchemeCookies(bool accept) => AllowFileSchemeCookies = accept;
         public void SetAcceptThirdPartyCookies(WebView webview, bool accept) { }
 
-        private static string HostOf(string url)
-        {
-            var host = url.Contains("://") ? Android.Net.Uri.Parse(url).Host : url;
-            return host ?? url;
-        }
+        public string GetCookie(string url) => null;
 
-        public string GetCookie(string url)
-        {
-            lock (jar)
-            {
-                var host = HostOf(url);
-                var hits = jar.Where(kv => host.Equals(kv.Key, StringComparison.OrdinalIgnoreCase) || host.EndsWith("." + kv.Key.TrimStart('.'), StringComparison.OrdinalIgnoreCase))
-                              .SelectMany(kv => kv.Value).Select(c => c.Key + "=" + c.Value).ToList();
-                return hits.Count == 0 ? null : string.Join("; ", hits);
-            }
-        }
-
+        /// <summary>The callback hears whether any cookie was removed: none, the store is empty.</summary>
         public void RemoveAllCookies(IValueCallback callback)
         {
-            bool had;
-            lock (jar) { had = jar.Count > 0; jar.Clear(); }
-            if (callback != null) AndroidHost.Post(() => callback.OnReceiveValue(new Java.Lang.JavaString(had ? "true" : "false")));
+            if (callback != null) AndroidHost.Post(() => callback.OnReceiveValue(new Java.Lang.JavaString("false")));
         }
 
         public void Flush() { }
