@@ -117,7 +117,8 @@ namespace ZALLELIX.Tests
         {
             int mark = app.Mark(), first = nextId;
             var templates = new[] { "articlelist_mosaic", "productsheet", "articlelist", "productsheet" };
-            foreach (var template in templates) app.PostOnly(Message(nextId, Arguments(template, $"/pdf/once{nextId++}.pdf")));
+            var messages = templates.Select(template => Message(nextId, Arguments(template, $"/pdf/once{nextId++}.pdf"))).ToList();
+            foreach (var message in messages) app.PostOnly(message);
             for (int id = first; id < nextId; id++)
             {
                 Assert.False((bool)app.WaitMessage(mark, m => (string)m["type"] == "reply" && (int?)m["id"] == id, 60000)["error"]);
