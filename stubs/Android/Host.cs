@@ -315,13 +315,17 @@ namespace Android.Runtime
         }
 
         /// <summary>The user taps the row or button that shows this text, on the dialog on top, else on the screen; the tap
-        /// goes to the first of it and its parents that takes clicks. False when none does.</summary>
+        /// goes to the first of it and its parents that takes clicks. Else the item of the current activity's options menu
+        /// (built by OnCreateOptionsMenu) with this title goes to OnOptionsItemSelected. False when none does.</summary>
         public static bool Tap(string text)
         {
             var roots = Dialog.Showing.Select(d => d.ContentView).Reverse().Append(CurrentActivity?.Window.DecorView).Where(r => r != null);
             View tapped = roots.Select(r => Tree(r, true).OfType<TextView>().LastOrDefault(t => t.Text == text)).FirstOrDefault(t => t != null);
             while (tapped != null && !tapped.PerformClick()) tapped = tapped.Parent as View;
-            return tapped != null;
+            var menu = new Menu();
+            var item = tapped == null && CurrentActivity?.OnCreateOptionsMenu(menu) == true ? menu.Items.FirstOrDefault(i => i.TitleFormatted == text) : null;
+            if (item != null) CurrentActivity.OnOptionsItemSelected(item);
+            return tapped != null || item != null;
         }
 
         /// <summary>Height in pixels of the soft keyboard shown; 0 when hidden.</summary>
