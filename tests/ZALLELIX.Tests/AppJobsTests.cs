@@ -125,6 +125,20 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
+        public void PdfViewerSharesTheShownFileFromItsMenu()
+        {
+            File.WriteAllText(Path.Combine(Root, "menu.pdf"), "%PDF");
+            app.Post(Msg(125, "appaction", "preview", "{\"index\":0,\"files\":[{\"url\":\"/menu.pdf\",\"mimetype\":\"application/pdf\",\"title\":\"menu\"}]}"));
+            Assert.True(SpinWait.SpinUntil(() => app.OnUi(() => app.Current is ZALLELIX.Android.PDFViewerActivity), 5000));
+            var file = Path.Combine(WebApp.Container.Resolve<IFileService>().GetPDFCacheExternalStorageFolder(), "menu.pdf");
+            var intent = Expect(() => Assert.True(app.OnUi(() => global::Android.Runtime.AndroidHost.Tap("Share with"))), "intent", "CHOOSER");
+            Assert.Contains("INTENT=Intent { android.intent.action.SEND type=application/pdf android.intent.extra.STREAM=content://", intent);
+            Assert.Contains(file + " }", intent);
+            app.Back();
+            Assert.True(SpinWait.SpinUntil(() => app.OnUi(() => app.Current is ZALLELIX.Android.MainActivity && app.Current.LifecycleState == "Resumed"), 5000));
+        }
+
+        [Fact]
         public void MailComposesFromMessageLinkPackageAndMailto()
         {
             File.WriteAllText(Path.Combine(Root, "m.txt"), "att");
