@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Mivoza.Pdf;
@@ -30,6 +31,23 @@ namespace ZALLELIX.Tests
             var document = new PdfFixedDocument();
             page = document.Pages.Add();
             return document;
+        }
+
+        /// <summary>Dark pixels pdftoppm draws at 72 dpi in a box of the first page, taken from its top left as a visual rectangle is.</summary>
+        static int DarkPixels(PdfFixedDocument document, int x, int y, int width, int height)
+        {
+            string source = Path.GetTempFileName();
+            var stream = new MemoryStream();
+            document.Save(stream);
+            File.WriteAllBytes(source, stream.ToArray());
+            using (var process = Process.Start(new ProcessStartInfo("pdftoppm", $"-gray -r 72 -x {x} -y {y} -W {width} -H {height} {source}") { RedirectStandardOutput = true }))
+            {
+                var pgm = new MemoryStream();
+                process.StandardOutput.BaseStream.CopyTo(pgm);
+                process.WaitForExit();
+                File.Delete(source);
+                return pgm.ToArray().Skip((int)pgm.Length - width * height).Count(b => b < 128);
+            }
         }
 
         [Fact]
@@ -72,15 +90,27 @@ namespace ZALLELIX.Tests
             var field = new PdfCheckBoxField("agree");
             page.Fields.Add(field);
             field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 100, 20, 20);
-            field.Widgets[0].BorderColor = new PdfRgbColor(0, 0, 0);   // rebuilds the appearances at the box's size
             field.Checked = true;
+            Assert.True(DarkPixels(document, 50, 100, 20, 20) > 20);
 
             var read = Reload(document);
             read.Form.FlattenFields();
             var flat = Reload(read).Pages[0];
             var mark = new PdfContentExtractor(flat).ExtractContentStreamOperators().OfType<PdfDisplayFormXObjectOperator>().Single();
             var drawn = new StreamReader(flat.GetXObjectResource(mark.FormXObjectID).DecodedStream).ReadToEnd();
-            Assert.EndsWith(" c f", drawn.TrimEnd());   // the check path is filled after the border is stroked
+            Assert.EndsWith(" c f", drawn.TrimEnd());   // the check path is filled
+        }
+
+        [Fact]
+        public void TextSetBeforeTheRectangleShowsWhole()
+        {
+            var document = OnePage(out var page);
+            var field = new PdfTextBoxField("name");
+            page.Fields.Add(field);
+            field.Text = "WWWWWWWW";
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 100, 200, 30);
+
+            Assert.True(DarkPixels(document, 62, 100, 150, 30) > 100);   // the letters past the first W
         }
 
         [Theory]

@@ -445,6 +445,19 @@ namespace Mivoza.Pdf.Forms
 			set { appearanceFont = value; }
 		}
 
+		internal override PdfStandardRectangle DeleteActivator
+		{
+			get
+			{
+				return base.DeleteActivator;
+			}
+			set
+			{
+				base.DeleteActivator = value;
+				LoadIcon();
+			}
+		}
+
 		/// <summary>
 		/// Gets or sets widget visibility.
 		/// </summary>
