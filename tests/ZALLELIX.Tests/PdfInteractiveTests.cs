@@ -113,6 +113,28 @@ namespace ZALLELIX.Tests
             Assert.True(DarkPixels(document, 62, 100, 150, 30) > 100);   // the letters past the first W
         }
 
+        [Fact]
+        public void RadioGroupMarksTheSelectedButtonAndFlattensIt()
+        {
+            var document = OnePage(out var page);
+            var field = new PdfRadioButtonField("size");
+            foreach (var value in new[] { "S", "M", "L" })
+                field.Widgets.Add(new PdfRadioButtonWidget { ExportValue = value });
+            page.Fields.Add(field);
+            for (int i = 0; i < 3; i++)
+                field.Widgets[i].VisualRectangle = new PdfVisualRectangle(50 + 40 * i, 100, 20, 20);
+            field.SelectedIndex = 1;
+
+            // inside each button's ring only the second holds a dot
+            Assert.Equal(new[] { 0, 1, 0 }, new[] { 50, 90, 130 }.Select(x => System.Math.Sign(DarkPixels(document, x + 4, 104, 12, 12))));
+            var read = Reload(document);
+            Assert.Equal(1, Assert.IsType<PdfRadioButtonField>(read.Form.Fields["size"]).SelectedIndex);
+            read.Form.FlattenFields();
+            var flat = Reload(read);
+            Assert.Empty(flat.Form.Fields);
+            Assert.True(DarkPixels(flat, 94, 104, 12, 12) > 20);
+        }
+
         [Theory]
         [InlineData("code39", "ABC123", "ABC123", 1 + 8 * 5 + 1)]         // background, *ABC123* as 8 symbols of 5 bars, text background
         [InlineData("ean13", "590123412345", "5 901234 123457", 1 + 30)]  // background, guards 3 x 2 bars + 12 digits x 2 bars; check digit 7

@@ -597,11 +597,12 @@ namespace Mivoza.Pdf.Forms
 
         /// <summary>
         /// Appearances are not rebuilt while the field itself is generating appearances, so the
-        /// check-mark is not regenerated from inside that process.
+        /// check-mark is not regenerated from inside that process, nor before the widget has a
+        /// field.
         /// </summary>
         internal override void LoadIcon()
         {
-            if (Field.ExtractNetwork)
+            if (Field == null || Field.ExtractNetwork)
             {
                 return;
             }

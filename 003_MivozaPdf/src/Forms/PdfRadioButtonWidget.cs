@@ -35,6 +35,8 @@ namespace Mivoza.Pdf.Forms
 
             Font = new PdfStandardFont(PdfStandardFontFace.ZapfDingbats, 1);
             TextColor = new PdfRgbColor(0, 0, 0);
+            // A new button draws the Circle style, ZapfDingbats "l" in /MK /CA.
+            CheckStyle = PdfCheckStyle.Circle;
 
             CheckedStateNormalAppearance = new PdfAnnotationAppearance(1, 1);
             UncheckedStateNormalAppearance = new PdfAnnotationAppearance(1, 1);
