@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Mivoza.Pdf;
@@ -36,18 +35,14 @@ namespace ZALLELIX.Tests
         /// <summary>Dark pixels pdftoppm draws at 72 dpi in a box of the first page, taken from its top left as a visual rectangle is.</summary>
         static int DarkPixels(PdfFixedDocument document, int x, int y, int width, int height)
         {
-            string source = Path.GetTempFileName();
+            string target = Path.GetTempFileName();
             var stream = new MemoryStream();
             document.Save(stream);
-            File.WriteAllBytes(source, stream.ToArray());
-            using (var process = Process.Start(new ProcessStartInfo("pdftoppm", $"-gray -r 72 -x {x} -y {y} -W {width} -H {height} {source}") { RedirectStandardOutput = true }))
-            {
-                var pgm = new MemoryStream();
-                process.StandardOutput.BaseStream.CopyTo(pgm);
-                process.WaitForExit();
-                File.Delete(source);
-                return pgm.ToArray().Skip((int)pgm.Length - width * height).Count(b => b < 128);
-            }
+            PdfWriteTests.Run("pdftoppm", $"-gray -singlefile -r 72 -x {x} -y {y} -W {width} -H {height}", stream.ToArray(), target);
+            var pgm = File.ReadAllBytes(target + ".pgm");
+            File.Delete(target);
+            File.Delete(target + ".pgm");
+            return pgm.Skip(pgm.Length - width * height).Count(b => b < 128);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -39,15 +38,8 @@ namespace ZALLELIX.Tests
         /// <summary>Runs qpdf on the file; with --check it only has to pass, else the file it writes is returned.</summary>
         static byte[] Qpdf(byte[] pdf, string options)
         {
-            string source = Path.GetTempFileName(), target = options.Contains("--check") ? "" : source + ".out.pdf";
-            File.WriteAllBytes(source, pdf);
-            using (var process = Process.Start(new ProcessStartInfo("qpdf", $"{options} {source} {target}") { RedirectStandardOutput = true, RedirectStandardError = true }))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, output);
-            }
-            File.Delete(source);
+            string target = options.Contains("--check") ? "" : Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");
+            PdfWriteTests.Run("qpdf", options, pdf, target);
             if (target == "")
                 return null;
             var result = File.ReadAllBytes(target);

@@ -33,7 +33,7 @@ namespace ZALLELIX.Tests
         }
 
         /// <summary>Runs a qpdf or poppler tool on the file and returns what it prints; it has to succeed.</summary>
-        static string Run(string tool, string options, byte[] pdf, string target = null)
+        internal static string Run(string tool, string options, byte[] pdf, string target = null)
         {
             string source = Path.GetTempFileName();
             File.WriteAllBytes(source, pdf);
