@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Content
 				// suppresses HandleEndParsing below.
 				if (this.stopRequested)
 					break;
-				FileStream nextToken;
+				TokenKind nextToken;
 				readed = this.activeContainer.OrderActivity.CleanSymbol(this.workBuffer, out nextToken);
 				// A negative length means the token could not be read; no operator after it is
 				// handled.
@@ -120,28 +120,28 @@ namespace Mivoza.Pdf.Content
 				{
 					// Either of these tokens ends parsing normally, so any operands collected
 					// after the last operator are not passed to a handler.
-					case FileStream.keywordsID: //end
-					case FileStream.urlDisposed:
+					case TokenKind.EndStream: //end
+					case TokenKind.EndOfFile:
 						end = true;
 						continue;
 
-					case FileStream.logCollection:
+					case TokenKind.ArrayStart:
 						obj = activeContainer.LoadPane(this.workBuffer, 0, 0);
 						objectOperandList.Add(obj);
 						continue;
 
-					case FileStream.nodeAvailable: //inline image dictionary
+					case TokenKind.DictionaryStart: //inline image dictionary
 						obj = activeContainer.UncheckDisk(this.workBuffer, 0, 0);
 						objectOperandList.Add(obj);
 						continue;
 
-					case FileStream.versionLength:
+					case TokenKind.Name:
 						obj = PdfNames.GetMatchingName("/" + DirectoryTree.UnregisterDevice.BuildResource(this.workBuffer, 0, readed));
 						objectOperandList.Add(obj);
 						continue;
 
-					case FileStream.activeContainer: //numeric constant
-					case FileStream.node:
+					case TokenKind.Integer: //numeric constant
+					case TokenKind.Real:
 						{
 							// The new operand goes one slot past the current count. When that
 							// index reaches the array length, the array doubles (65 becomes 130)
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Content
 							continue;
 						}
 
-					case FileStream.url: //string constant
+					case TokenKind.String: //string constant
 						{
 							// The token is copied out because the work buffer is reused for the
 							// next token.
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Content
 							continue;
 						}
 
-					case FileStream.optionsCount: //operator token
+					case TokenKind.Operator: //operator token
 						{
 							// The previous operator's end becomes this operator's start, so the
 							// span includes the operands before it. The end is the stream position

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Pcl
         /// Maps a bare word to its keyword kind by comparing length and then each byte. Any word
         /// that does not match, including an empty one, maps to the default kind.
         /// </summary>
-        internal static FileStream InsertServer(byte[] activeContainer, int node)
+        internal static TokenKind InsertServer(byte[] activeContainer, int node)
         {
             if (node > 0)
             {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (node == 1 && activeContainer[0] == 82)
                             {
-                                return FileStream.pathID;
+                                return TokenKind.Reference;
                             }
                         }
                         break;
@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (node == 6 && activeContainer[0] == 101 && activeContainer[1] == 110 && activeContainer[2] == 100 && activeContainer[3] == 111 && activeContainer[4] == 98 && activeContainer[5] == 106)
                             {
-                                return FileStream.firstData;
+                                return TokenKind.EndObj;
                             }
                             if (node == 9 && activeContainer[0] == 101 && activeContainer[1] == 110 && activeContainer[2] == 100 && activeContainer[3] == 115 && activeContainer[4] == 116 && activeContainer[5] == 114 && activeContainer[6] == 101 && activeContainer[7] == 97 && activeContainer[8] == 109)
                             {
-                                return FileStream.keywordsID;
+                                return TokenKind.EndStream;
                             }
                         }
                         break;
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (node == 5 && activeContainer[0] == 102 && activeContainer[1] == 97 && activeContainer[2] == 108 && activeContainer[3] == 115 && activeContainer[4] == 101)
                             {
-                                return FileStream.previousReason;
+                                return TokenKind.False;
                             }
                         }
                         break;
@@ -94,11 +94,11 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (node == 4 && activeContainer[0] == 116 && activeContainer[1] == 114 && activeContainer[2] == 117 && activeContainer[3] == 101)
                             {
-                                return FileStream.previousAddress;
+                                return TokenKind.True;
                             }
                             if (node == 7 && activeContainer[0] == 116 && activeContainer[1] == 114 && activeContainer[2] == 97 && activeContainer[3] == 105 && activeContainer[4] == 108 && activeContainer[5] == 101 && activeContainer[6] == 114)
                             {
-                                return FileStream.lockInstance;
+                                return TokenKind.Trailer;
                             }
                         }
                         break;
@@ -107,11 +107,11 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (node == 6 && activeContainer[0] == 115 && activeContainer[1] == 116 && activeContainer[2] == 114 && activeContainer[3] == 101 && activeContainer[4] == 97 && activeContainer[5] == 109)
                             {
-                                return FileStream.dataInstance;
+                                return TokenKind.Stream;
                             }
                             if (node == 9 && activeContainer[0] == 115 && activeContainer[1] == 116 && activeContainer[2] == 97 && activeContainer[3] == 114 && activeContainer[4] == 116 && activeContainer[5] == 120 && activeContainer[6] == 114 && activeContainer[7] == 101 && activeContainer[8] == 102)
                             {
-                                return FileStream.categoryList;
+                                return TokenKind.StartXref;
                             }
                         }
                         break;
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (node == 3 && activeContainer[0] == 111 && activeContainer[1] == 98 && activeContainer[2] == 106)
                             {
-                                return FileStream.addressCount;
+                                return TokenKind.Obj;
                             }
                         }
                         break;
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (node == 4 && activeContainer[0] == 120 && activeContainer[1] == 114 && activeContainer[2] == 101 && activeContainer[3] == 102)
                             {
-                                return FileStream.firstLock;
+                                return TokenKind.Xref;
                             }
                         }
                         break;
@@ -138,13 +138,13 @@ namespace Mivoza.Pdf.Pcl
                         {
                             if (node == 4 && activeContainer[0] == 110 && activeContainer[1] == 117 && activeContainer[2] == 108 && activeContainer[3] == 108)
                             {
-                                return FileStream.fontList;
+                                return TokenKind.Null;
                             }
                         }
                         break;
                 }
             }
-            return FileStream.optionsCount;
+            return TokenKind.Operator;
         }
 
         /// <summary>
@@ -187,12 +187,12 @@ namespace Mivoza.Pdf.Pcl
         /// or a real. The first byte must be a sign, a digit or a point. Anything else is pushed
         /// back and zero bytes are returned.
         /// </summary>
-        internal int LoadPane(byte[] activeContainer, out FileStream node)
+        internal int LoadPane(byte[] activeContainer, out TokenKind node)
         {
             int nodeCount = 0;
 
             // Defaults to the integer kind. It changes only when a decimal point is seen.
-            node = FileStream.activeContainer;
+            node = TokenKind.Integer;
             bool error = false;
             bool position = false;
             int renderLine = this.activeContainer.ReadByte();
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Pcl
                 case 46:
                     {
                         activeContainer[nodeCount++] = (byte)renderLine;
-                        node = FileStream.node;
+                        node = TokenKind.Real;
                         // A leading point goes straight to collecting fraction digits and skips
                         // the integer-part loop.
                         error = true;
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Pcl
                         case 46:
                             {
                                 activeContainer[nodeCount++] = (byte)renderLine;
-                                node = FileStream.node;
+                                node = TokenKind.Real;
                                 error = true;
                                 status = true;
                             }
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal int NextToken(byte[] activeContainer, out TokenType node)
         {
-            FileStream kind;
+            TokenKind kind;
             int nodeCount = this.CleanSymbol(activeContainer, out kind);
             node = (TokenType)kind;
             return nodeCount;
@@ -744,7 +744,7 @@ namespace Mivoza.Pdf.Pcl
         /// buffer with the returned count. Comments and whitespace are consumed in the loop, so
         /// each call yields one real token or end of stream.
         /// </summary>
-        internal int CleanSymbol(byte[] activeContainer, out FileStream node)
+        internal int CleanSymbol(byte[] activeContainer, out TokenKind node)
         {
             int nodeCount = 0;
             int renderLine = 0;
@@ -767,14 +767,14 @@ namespace Mivoza.Pdf.Pcl
                     case 47:
                         {
                             nodeCount = this.UncheckDisk(activeContainer);
-                            node = FileStream.versionLength;
+                            node = TokenKind.Name;
                             return nodeCount;
                         }
 
                     case 40:
                         {
                             nodeCount = this.PrintCondition(activeContainer);
-                            node = FileStream.url;
+                            node = TokenKind.String;
                             return nodeCount;
                         }
 
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             // A closing parenthesis outside a string is not a valid token start.
                             // It ends the loop and falls through to the error result below.
-                            node = FileStream.idToken;
+                            node = TokenKind.Invalid;
                             recent = false;
                         }
                         break;
@@ -796,13 +796,13 @@ namespace Mivoza.Pdf.Pcl
 
                             if (renderLine == 60)
                             {
-                                node = FileStream.nodeAvailable;
+                                node = TokenKind.DictionaryStart;
                             }
                             else
                             {
                                 this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
                                 nodeCount = this.BuildResource(activeContainer);
-                                node = FileStream.url;
+                                node = TokenKind.String;
                             }
 
                             return nodeCount;
@@ -816,36 +816,36 @@ namespace Mivoza.Pdf.Pcl
 
                             if (renderLine == 62)
                             {
-                                node = FileStream.currentData;
+                                node = TokenKind.DictionaryEnd;
                                 return nodeCount;
                             }
 
-                            node = FileStream.idToken;
+                            node = TokenKind.Invalid;
                             recent = false;
                         }
                         break;
 
                     case 91:
                         {
-                            node = FileStream.logCollection;
+                            node = TokenKind.ArrayStart;
                             return nodeCount;
                         }
 
                     case 93:
                         {
-                            node = FileStream.currentVariable;
+                            node = TokenKind.ArrayEnd;
                             return nodeCount;
                         }
 
                     case 123:
                         {
-                            node = FileStream.outputToken;
+                            node = TokenKind.ProcedureStart;
                             return nodeCount;
                         }
 
                     case 125:
                         {
-                            node = FileStream.lineEnabled;
+                            node = TokenKind.ProcedureEnd;
                             return nodeCount;
                         }
 
@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.Pcl
                     // End of stream is reported as its own kind with a count of zero.
                     case -1:
                         {
-                            node = FileStream.urlDisposed;
+                            node = TokenKind.EndOfFile;
                             return nodeCount;
                         }
 
@@ -902,7 +902,7 @@ namespace Mivoza.Pdf.Pcl
 
             // Reached only after a stray closing delimiter. The result of -1 marks the token as
             // invalid rather than empty.
-            node = FileStream.idToken;
+            node = TokenKind.Invalid;
             return -1;
         }
     }

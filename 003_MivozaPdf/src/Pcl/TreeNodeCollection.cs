@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Pcl
             var stream = toUnicode.DecodedStream as PdfBlockStream;
             var eof = false;
             var length = 0;
-            FileStream type;
+            TokenKind type;
             var parser = new ObjectParser(stream);
             while (!eof)
             {
@@ -303,15 +303,15 @@ namespace Mivoza.Pdf.Pcl
 
                 switch (type)
                 {
-                    case FileStream.keywordsID:
-                    case FileStream.urlDisposed:
+                    case TokenKind.EndStream:
+                    case TokenKind.EndOfFile:
                         eof = true;
                         continue;
 
-                    case FileStream.logCollection:
+                    case TokenKind.ArrayStart:
                         break;
 
-                    case FileStream.url:
+                    case TokenKind.String:
                         buf1 = EnsureCapacity(buf1, indexbuf1 + (2 * length) + 2);
                         buf1[indexbuf1++] = (byte) '<';
                         for (var i = 0; i < length; i++)
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         continue;
 
-                    case FileStream.optionsCount:
+                    case TokenKind.Operator:
                         var keyw = DirectoryTree.UnregisterDevice.BuildResource(buf, 0, length);
                         if (keyw == "beginbfchar")
                         {
@@ -370,25 +370,25 @@ namespace Mivoza.Pdf.Pcl
                         }
                         continue;
 
-                    case FileStream.categoryList:
+                    case TokenKind.StartXref:
                         continue;
 
-                    case FileStream.firstLock:
+                    case TokenKind.Xref:
                         continue;
 
                     default:
                         continue;
                 }
 
-                while (type != FileStream.currentVariable && type != FileStream.keywordsID && type != FileStream.urlDisposed)
+                while (type != TokenKind.ArrayEnd && type != TokenKind.EndStream && type != TokenKind.EndOfFile)
                 {
-                    if (type == FileStream.logCollection)
+                    if (type == TokenKind.ArrayStart)
                     {
                         buf1 = EnsureCapacity(buf1, indexbuf1 + length);
                         Array.Copy(buf, 0, buf1, indexbuf1, length);
                         indexbuf1 += length;
                     }
-                    else if (type == FileStream.url)
+                    else if (type == TokenKind.String)
                     {
                         buf1 = EnsureCapacity(buf1, indexbuf1 + (2 * length) + 2);
                         buf1[indexbuf1++] = (byte) '<';
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Pcl
                     length = parser.OrderActivity.CleanSymbol(buf, out type);
                 }
 
-                if (type == FileStream.currentVariable)
+                if (type == TokenKind.ArrayEnd)
                 {
                     buf1 = EnsureCapacity(buf1, indexbuf1 + length);
                     Array.Copy(buf, 0, buf1, indexbuf1, length);

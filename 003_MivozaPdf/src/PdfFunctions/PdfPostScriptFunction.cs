@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			bool ok = true;
 
 			int length = 0; // Token length
-			Pcl.FileStream tokenType = Pcl.FileStream.fontList; // Token type
+			Pcl.TokenKind tokenType = Pcl.TokenKind.Null; // Token type
 			Instruction instruction = null;
 
 			int blockStart = -1;
@@ -216,12 +216,12 @@ namespace Mivoza.Pdf.PdfFunctions
 
 				switch (tokenType)
 				{
-					case Pcl.FileStream.urlDisposed: // End of chunk
+					case Pcl.TokenKind.EndOfFile: // End of chunk
 						ok = false;
 						break;
 
-					case Pcl.FileStream.activeContainer: // Integer.
-					case Pcl.FileStream.node: // Double.
+					case Pcl.TokenKind.Integer: // Integer.
+					case Pcl.TokenKind.Real: // Double.
 						{
 							double number = Pcl.TextFileTree.InsertServer(buffer, 0, length);
 
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.PdfFunctions
 						}
 						break;
 
-					case Pcl.FileStream.outputToken: // '{' Open shortcut of block. 
+					case Pcl.TokenKind.ProcedureStart: // '{' Open shortcut of block. 
 						{
 							secondBlock = -1;
 
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.PdfFunctions
 								}
 								else
 								{
-									if (tokenType == Pcl.FileStream.outputToken)
+									if (tokenType == Pcl.TokenKind.ProcedureStart)
 									{
 										secondBlock = instructions.Count;
 
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.PdfFunctions
 										}
 									}
 
-									if (tokenType == Pcl.FileStream.optionsCount)
+									if (tokenType == Pcl.TokenKind.Operator)
 									{
 										string name = Pcl.DirectoryTree.UnregisterDevice.BuildResource(buffer, 0, length);
 
@@ -329,14 +329,14 @@ namespace Mivoza.Pdf.PdfFunctions
 						}
 						break;
 
-					case Pcl.FileStream.lineEnabled: // '}' Close of code block.
+					case Pcl.TokenKind.ProcedureEnd: // '}' Close of code block.
 						instruction = new Instruction();
 						instruction.Code = InstructionType.Operator;
 						instruction.Operand = Array.IndexOf<string>(Operators, "return");
 						instructions.Add(instruction);
 						return true;
 
-					case Pcl.FileStream.optionsCount: // Command
+					case Pcl.TokenKind.Operator: // Command
 						{
 							string name = Pcl.DirectoryTree.UnregisterDevice.BuildResource(buffer, 0, length);
 							int index = Array.IndexOf<string>(Operators, name);
