@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             // The cached instance keeps the size of the first font that created
                             // it; later callers with other sizes receive that same instance.
-                            font = new ReferenceSet(AssemblyStream.firstLock, activeContainer.Size);
+                            font = new ReferenceSet(CjkStandardFontFace.HanyangSystemsGothicMedium, activeContainer.Size);
                             pathID["Font:HanyangSystemsGothicMedium"] = font;
                         }
 
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         else
                         {
-                            font = new ReferenceSet(AssemblyStream.cancelDisposed, activeContainer.Size);
+                            font = new ReferenceSet(CjkStandardFontFace.SinoTypeSongLight, activeContainer.Size);
                             pathID["Font:SinoTypeSongLight"] = font;
                         }
 
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         else
                         {
-                            font = new ReferenceSet(AssemblyStream.fontList, activeContainer.Size);
+                            font = new ReferenceSet(CjkStandardFontFace.KozMinProVIRegular, activeContainer.Size);
                             pathID["Font:KozMinProVIRegular"] = font;
                         }
 

@@ -18,16 +18,16 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal ReferenceSet(PdfStandardFontFace standardFontFace, double fontSize)
         {
-            // Standard font face values for these fonts are offset by 100 from the AssemblyStream
+            // Standard font face values for these fonts are offset by 100 from the CjkStandardFontFace
             // values.
             int active = (int)standardFontFace;
-            fontFace = (AssemblyStream)(active - 100);
+            fontFace = (CjkStandardFontFace)(active - 100);
             Size = fontSize;
             SelectForm = CreateFontDictionary();
             InitializeMetrics();
         }
 
-        internal ReferenceSet(AssemblyStream face, double fontSize)
+        internal ReferenceSet(CjkStandardFontFace face, double fontSize)
         {
             fontFace = face;
             Size = fontSize;
@@ -45,8 +45,8 @@ namespace Mivoza.Pdf.Pcl
             InitializeMetrics();
         }
 
-        private AssemblyStream fontFace;
-        internal AssemblyStream FontFace
+        private CjkStandardFontFace fontFace;
+        internal CjkStandardFontFace FontFace
         {
             get { return fontFace; }
             set
