@@ -2378,7 +2378,7 @@ namespace Mivoza.Pdf.Pcl
 	/// Delegate type. Any method with this exact parameter list (a Stream, a DriveDesigner and a
 	/// long) and a void return can be assigned to it.
 	/// </summary>
-	delegate void ActivatorScope(System.IO.Stream sourceStream, DriveDesigner saveContext, long objectNumber);
+	delegate void WriteContentHandler(System.IO.Stream sourceStream, DriveDesigner saveContext, long objectNumber);
 
 #pragma warning disable CS1591
 	/// <summary>

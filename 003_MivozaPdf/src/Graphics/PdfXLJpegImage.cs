@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosStreamLazyLoad cosStreamLazyLoad = new PdfCosStreamLazyLoad(stream, disposeStream);
 			// The stream data is not copied now. LoadLazyData fills the target from the stream
 			// when the content is requested.
-			cosStreamLazyLoad.WriteContent += new ActivatorScope(LoadLazyData);
+			cosStreamLazyLoad.WriteContent += new WriteContentHandler(LoadLazyData);
 			ImageStream = cosStreamLazyLoad;
 
 			ImageStream[PdfNames.Subtype] = PdfNames.Image;

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Pcl
 	{
 		protected Stream sourceStream; private bool disposeStream;
 
-		internal ActivatorScope WriteContent;
+		internal WriteContentHandler WriteContent;
 
 		internal PdfCosStreamLazyLoad(Stream stream, bool disposeStream)
 		{
