@@ -100,16 +100,16 @@ namespace Mivoza.Pdf.Pcl
 		/// A row that is null or shorter than the width is replaced, so callers must use the
 		/// returned array. Words are copied whole.
 		/// </summary>
-		internal WindowStack CleanSymbol(int y, WindowStack row)
+		internal BitArray CleanSymbol(int y, BitArray row)
 		{
-			if (row == null || row.InsertServer() < activeContainer)
+			if (row == null || row.GetSize() < activeContainer)
 			{
-				row = new WindowStack(activeContainer);
+				row = new BitArray(activeContainer);
 			}
 			int offset = y * pathID;
 			for (int i = 0; i < pathID; i++)
 			{
-				row.UncheckDisk(i << 5, previousAddress[offset + i]);
+				row.SetBulk(i << 5, previousAddress[offset + i]);
 			}
 			return row;
 		}

@@ -6,62 +6,62 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Bit array packing 32 bits per int. Bit i lives in word i&gt;&gt;5 at bit position i&amp;31.
 	/// </summary>
-	internal sealed class WindowStack
+	internal sealed class BitArray
 	{
-		internal int[] activeContainer;
+		internal int[] bits;
 
-		internal int node;
+		internal int bitCount;
 
-		internal WindowStack(int size)
+		internal BitArray(int size)
 		{
 			// A size of 1 is accepted.
 			if (size < 1)
 			{
 				throw new ArgumentException("Array size must be greater than 1.");
 			}
-			node = size;
-			activeContainer = CreateArray(size);
+			bitCount = size;
+			bits = CreateArray(size);
 		}
 
-		internal int InsertServer()
+		internal int GetSize()
 		{
-			return node;
+			return bitCount;
 		}
 
-		internal bool OrderActivity(int index)
+		internal bool Get(int index)
 		{
-			return (activeContainer[index >> 5] & (1 << (index & 0x1F))) != 0;
+			return (bits[index >> 5] & (1 << (index & 0x1F))) != 0;
 		}
 
 		/// <summary>
 		/// Sets the bit.
 		/// </summary>
-		internal void ReplaceEditor(int index)
+		internal void Set(int index)
 		{
-			activeContainer[index >> 5] |= 1 << (index & 0x1F);
+			bits[index >> 5] |= 1 << (index & 0x1F);
 		}
 
 		/// <summary>
 		/// Flips the bit.
 		/// </summary>
-		internal void LoadPane(int index)
+		internal void Flip(int index)
 		{
-			activeContainer[index >> 5] ^= 1 << (index & 0x1F);
+			bits[index >> 5] ^= 1 << (index & 0x1F);
 		}
 
 		/// <summary>
 		/// Overwrites the whole 32-bit word containing index.
 		/// </summary>
-		internal void UncheckDisk(int index, int bits)
+		internal void SetBulk(int index, int newBits)
 		{
-			activeContainer[index >> 5] = bits;
+			bits[index >> 5] = newBits;
 		}
 
-		internal void PrintCondition()
+		internal void Clear()
 		{
-			for (int length = activeContainer.Length, i = 0; i < length; i++)
+			for (int length = bits.Length, i = 0; i < length; i++)
 			{
-				activeContainer[i] = 0;
+				bits[i] = 0;
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Pcl
 		/// True when every bit in [start, end) equals value. An empty range is true, and end &lt;
 		/// start throws.
 		/// </summary>
-		internal bool BuildResource(int start, int end, bool value)
+		internal bool IsRange(int start, int end, bool value)
 		{
 			if (end < start)
 			{
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
 						mask |= 1 << bit;
 					}
 				}
-				if ((activeContainer[i] & mask) != (value ? mask : 0))
+				if ((bits[i] & mask) != (value ? mask : 0))
 				{
 					return false;
 				}
@@ -107,25 +107,25 @@ namespace Mivoza.Pdf.Pcl
 			return true;
 		}
 
-		internal int[] CleanSymbol()
+		internal int[] GetBitArray()
 		{
-			return activeContainer;
+			return bits;
 		}
 
 		/// <summary>
 		/// Reverses the first size bits. Example with size 3: bits 0,1,2 become 2,1,0.
 		/// </summary>
-		internal void DisableBitmap()
+		internal void Reverse()
 		{
-			int[] reversed = new int[activeContainer.Length];
-			for (int size = node, i = 0; i < size; i++)
+			int[] reversed = new int[bits.Length];
+			for (int size = bitCount, i = 0; i < size; i++)
 			{
-				if (OrderActivity(size - i - 1))
+				if (Get(size - i - 1))
 				{
 					reversed[i >> 5] |= 1 << (i & 0x1F);
 				}
 			}
-			activeContainer = reversed;
+			bits = reversed;
 		}
 
 		/// <summary>
@@ -143,15 +143,15 @@ namespace Mivoza.Pdf.Pcl
 
 		public string ToggleControl()
 		{
-			StringBuilder stringBuilder = new StringBuilder(node);
-			for (int i = 0; i < node; i++)
+			StringBuilder stringBuilder = new StringBuilder(bitCount);
+			for (int i = 0; i < bitCount; i++)
 			{
 				// Each group of 8 bits is preceded by a space.
 				if ((i & 7) == 0)
 				{
 					stringBuilder.Append(' ');
 				}
-				stringBuilder.Append(OrderActivity(i) ? 'X' : '.');
+				stringBuilder.Append(Get(i) ? 'X' : '.');
 			}
 			return stringBuilder.ToString();
 		}
