@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
                     glyphs.Add(glyph);
                 }
             }
-            else if (_encoding is ToolboxFactory)
+            else if (_encoding is CustomEncoding)
             {
                 for (var i = 0; i < data.Length; i++)
                 {
@@ -55,20 +55,20 @@ namespace Mivoza.Pdf.Pcl
                     glyphs.Add(glyph);
                 }
             }
-            else if (_encoding is ToolbarScope)
+            else if (_encoding is ToUnicodeEncoding)
             {
-                var edc = _encoding as ToolbarScope;
+                var edc = _encoding as ToUnicodeEncoding;
                 for (var i = 0; i < data.Length; i++)
                 {
                     var glyph = new PdfTextGlyph();
-                    if (edc.ClearBuilder(data[i]))
+                    if (edc.IsSingleByteCode(data[i]))
                     {
                         glyph.OrderActivity = data[i];
                     }
                     if (i + 1 < data.Length)
                     {
                         var code = (data[i]*0x100) + data[i + 1];
-                        if (edc.EnableClient(code))
+                        if (edc.IsTwoByteCode(code))
                         {
                             i++;
                             glyph.OrderActivity = code;
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Pcl
             var unicode = font[PdfNames.ToUnicode] as PdfCosStream;
             if (unicode != null)
             {
-                _encoding = new ToolbarScope();
+                _encoding = new ToUnicodeEncoding();
                 ParseToUnicode(unicode);
             }
             return _encoding;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Pcl
             }
             else if (name.Value == "/PdfDocEncoding")
             {
-                _encoding = createNew ? new VectorProvider() : VectorProvider.UnregisterDevice;
+                _encoding = createNew ? new PdfDocEncoding() : PdfDocEncoding.UnregisterDevice;
             }
             else if (name.Value == "/MacRomanEncoding")
             {
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     var ch = new string(current.ToArray());
                     _encoding.ReplaceEditor(i, ch);
-                    (_encoding as ToolbarScope).HideQueue(i, glyphs[0]);
+                    (_encoding as ToUnicodeEncoding).SetCodeKind(i, glyphs[0]);
                     i1++;
                     current[current.Count - 1] = (char) i1;
                 }
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Pcl
                     ld = chars[i - start[0]];
                     var ch = new string(ld.ToArray());
                     _encoding.ReplaceEditor(i, ch);
-                    (_encoding as ToolbarScope).HideQueue(i, glyphs[0]);
+                    (_encoding as ToUnicodeEncoding).SetCodeKind(i, glyphs[0]);
                 }
             }
         }
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 var ch = new string(chars[0].ToArray());
                 _encoding.ReplaceEditor(start[0], ch);
-                (_encoding as ToolbarScope).HideQueue(start[0], glyphs[0]);
+                (_encoding as ToUnicodeEncoding).SetCodeKind(start[0], glyphs[0]);
             }
         }
     }

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Core.Encodings
         {
             // The stored layout is the base encoding name up to a '\n', then 4-byte records, each
             // a big-endian code followed by a big-endian UTF-16 unit.
-            ToolboxFactory encoding = new ToolboxFactory();
+            CustomEncoding encoding = new CustomEncoding();
 
             // read first line - base encoding name
             byte[] buffer = new byte[32];

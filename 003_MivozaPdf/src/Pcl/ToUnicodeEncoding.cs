@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class ToolbarScope : PaneType
+    internal class ToUnicodeEncoding : PaneType
     {
-        internal ToolbarScope()
+        internal ToUnicodeEncoding()
         {
             differences = new Dictionary<int, string>();
             codeKinds = new Dictionary<int, int>();
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Pcl
         /// A code with no recorded kind gives false. Kind 1 alone is enough, while any other kind
         /// also needs a differences entry.
         /// </summary>
-        internal bool ClearBuilder(int code)
+        internal bool IsSingleByteCode(int code)
         {
             bool exists = false;
 
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True only for codes recorded with kind 2.
         /// </summary>
-        internal bool EnableClient(int code)
+        internal bool IsTwoByteCode(int code)
         {
             bool exists = false;
 
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Pcl
             return exists;
         }
 
-        internal void HideQueue(int code, int kind)
+        internal void SetCodeKind(int code, int kind)
         {
             codeKinds[code] = kind;
         }

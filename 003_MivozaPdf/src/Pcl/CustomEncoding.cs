@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class ToolboxFactory : PaneType
+    internal class CustomEncoding : PaneType
     {
-        internal ToolboxFactory()
+        internal CustomEncoding()
         {
             differences = new Dictionary<int, string>();
         }
