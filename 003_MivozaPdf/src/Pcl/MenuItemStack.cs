@@ -189,12 +189,12 @@ namespace Mivoza.Pdf.Pcl
 					// and its forms, so each font is set up once.
 					if (!processContext.CleanSymbol.ContainsKey(pdfGraphicsState.FontDictionary))
 					{
-						processContext.CleanSymbol[pdfGraphicsState.FontDictionary] = new TreeNodeCollection(pdfGraphicsState.FontDictionary, processContext.TogglePlugin);
+						processContext.CleanSymbol[pdfGraphicsState.FontDictionary] = new FontDecoder(pdfGraphicsState.FontDictionary, processContext.TogglePlugin);
 					}
 
 					if (!processContext.DisableBitmap.ContainsKey(pdfGraphicsState.FontDictionary))
 					{
-						PdfFontMetrics metrics = PdfFontMetrics.ReduceStub(pdfGraphicsState.FontDictionary, processContext.CleanSymbol[pdfGraphicsState.FontDictionary].UpdateProject);
+						PdfFontMetrics metrics = PdfFontMetrics.ReduceStub(pdfGraphicsState.FontDictionary, processContext.CleanSymbol[pdfGraphicsState.FontDictionary].Encoding);
 						// A font without metrics still gets text decoded, but its glyphs keep no
 						// positions because SaveTemplate is skipped.
 						if (metrics != null)
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Pcl
 				if ((pdfGraphicsState.FontDictionary != null) && processContext.CleanSymbol.ContainsKey(pdfGraphicsState.FontDictionary))
 				{
 					List<PdfTextGlyph> the_glyphs = new List<PdfTextGlyph>();
-					TreeNodeCollection decoder = processContext.CleanSymbol[pdfGraphicsState.FontDictionary];
+					FontDecoder decoder = processContext.CleanSymbol[pdfGraphicsState.FontDictionary];
 
 					// Numbers in the array are in thousandths of a text unit and are subtracted
 					// from the advance, so a value of 250 moves the following glyphs left by a
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Pcl
 						PdfCosString arrayString = array[i] as PdfCosString;
 						if (arrayString != null)
 						{
-							List<PdfTextGlyph> glyphList = decoder.ToggleControl(arrayString.BinaryValue);
+							List<PdfTextGlyph> glyphList = decoder.Decode(arrayString.BinaryValue);
 							for (int j = 0; j < glyphList.Count; j++)
 							{
 								// Each glyph's first corner X carries the running adjustment into
@@ -315,8 +315,8 @@ namespace Mivoza.Pdf.Pcl
 
 			if ((state.FontDictionary != null) && processContext.CleanSymbol.ContainsKey(state.FontDictionary))
 			{
-				TreeNodeCollection decoder = processContext.CleanSymbol[state.FontDictionary];
-				List<PdfTextGlyph> glyphList = decoder.ToggleControl(textBytes);
+				FontDecoder decoder = processContext.CleanSymbol[state.FontDictionary];
+				List<PdfTextGlyph> glyphList = decoder.Decode(textBytes);
 
 				PdfMatrix pdfMatrix = new PdfMatrix(state.CTM);
 				pdfMatrix.Multiply(state.Tm);

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Keyed by font dictionary object, so the same font reached through different resource
 		/// names shares one decoder.
 		/// </summary>
-		Dictionary<PdfCosDictionary, TreeNodeCollection> fontDecoders;
+		Dictionary<PdfCosDictionary, FontDecoder> fontDecoders;
 		Dictionary<PdfCosDictionary, PdfFontMetrics> fontMetrics;
 		PdfEncodingCollection encodings;
 		PdfTextExtractionOptions extractionOptions;
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
 		internal ProcessContext(PdfCosDictionary resources)
 		{
 			this.resources = resources;
-			fontDecoders = new Dictionary<PdfCosDictionary, TreeNodeCollection>();
+			fontDecoders = new Dictionary<PdfCosDictionary, FontDecoder>();
 			fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
 			activeForms = new HashSet<PdfCosStream>();
 		}
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Dictionary<PdfCosDictionary, TreeNodeCollection> CleanSymbol
+		internal Dictionary<PdfCosDictionary, FontDecoder> CleanSymbol
 		{
 			get
 			{

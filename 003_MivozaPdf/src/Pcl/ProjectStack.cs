@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
 	{
 		private PdfPageTransform pageTransform;
 
-		private TreeNodeCollection currentFontInfo;
+		private FontDecoder currentFontInfo;
 
 		/// <summary>
 		/// Creates a new instance of the ProjectStack class.
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Pcl
 																																																			fontAndSizeOperator.Context = context as PdfContentStreamContainer;
 																																																			if (fontInfoRecord != null)
 																																																			{
-																																																				currentFontInfo = new TreeNodeCollection(fontInfoRecord.SelectForm, null);
+																																																				currentFontInfo = new FontDecoder(fontInfoRecord.SelectForm, null);
 																																																			}
 																																																			else
 																																																			{

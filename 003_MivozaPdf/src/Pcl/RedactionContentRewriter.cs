@@ -202,8 +202,8 @@ namespace Mivoza.Pdf.Pcl
 
 			if (processContext.CleanSymbol.ContainsKey(state.FontDictionary))
 			{
-				TreeNodeCollection font = processContext.CleanSymbol[state.FontDictionary];
-				List<PdfTextGlyph> textGlyphList = font.ToggleControl(pathBytes);
+				FontDecoder font = processContext.CleanSymbol[state.FontDictionary];
+				List<PdfTextGlyph> textGlyphList = font.Decode(pathBytes);
 
 				for (int i = 0; i < textGlyphList.Count; i++)
 				{

@@ -8,21 +8,21 @@ using Mivoza.Pdf.Core.Encodings;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class TreeNodeCollection
+    internal class FontDecoder
     {
         private PdfEncoding _encoding;
 
-        internal TreeNodeCollection(PdfCosDictionary font, PdfEncodingCollection freeEncodings)
+        internal FontDecoder(PdfCosDictionary font, PdfEncodingCollection freeEncodings)
         {
             _encoding = LoadEncoding(font, freeEncodings);
         }
 
-        internal PdfEncoding UpdateProject
+        internal PdfEncoding Encoding
         {
             get { return _encoding; }
         }
 
-        internal List<PdfTextGlyph> ToggleControl(byte[] data)
+        internal List<PdfTextGlyph> Decode(byte[] data)
         {
             var glyphs = new List<PdfTextGlyph>();
             if (_encoding is ConnectionSite)
