@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 	/// </summary>
 	public class PdfDigitalSignature : PdfCosObject
 	{
-		private TreeNodeProvider cosSignatureDict;
+		private SignatureDictionary cosSignatureDict;
 		/// <summary>
 		/// Starts at 4 until set.
 		/// </summary>
@@ -18,22 +18,22 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		internal PdfDigitalSignature(PdfCosDictionary cosSignatureDictionary)
 		{
-			cosSignatureDict = new TreeNodeProvider(cosSignatureDictionary);
+			cosSignatureDict = new SignatureDictionary(cosSignatureDictionary);
 			// Turned off for every signature dictionary wrapped here.
 			cosSignatureDict.IsModified = false;
 		}
 
-		internal TreeNodeProvider CosSignatureDictionary { get { return cosSignatureDict; } }
+		internal SignatureDictionary CosSignatureDictionary { get { return cosSignatureDict; } }
 
-		internal TreeNodeProvider Core { get { return cosSignatureDict; } }
+		internal SignatureDictionary Core { get { return cosSignatureDict; } }
 
 		internal int CertificationLevel { get { return certificationLevel; } set { certificationLevel = value; } }
 
-		internal long PrintSymbol { get { return cosSignatureDict.PrintSymbol; } }
+		internal long PrintSymbol { get { return cosSignatureDict.ContentsStart; } }
 
-		internal long SortFile { get { return cosSignatureDict.SortFile; } }
+		internal long SortFile { get { return cosSignatureDict.ContentsEnd; } }
 
-		internal long FindProject { get { return cosSignatureDict.FindProject; } }
+		internal long FindProject { get { return cosSignatureDict.ByteRangeStart; } }
 
 		public string Location { get { return cosSignatureDict.GetKeyValueAsString(PdfNames.Location, ""); } set { cosSignatureDict[PdfNames.Location] = value != null ? new PdfCosString(value) : null; } }
 

@@ -8,32 +8,32 @@ namespace Mivoza.Pdf.Pcl
     /// Dictionary container for a signature. It records stream positions while it is written so
     /// that Contents and ByteRange can be filled in later.
     /// </summary>
-    internal class TreeNodeProvider : PdfCosDictionaryContainer
+    internal class SignatureDictionary : PdfCosDictionaryContainer
     {
-        private PdfDigitalSignature lineEnabled;
-        private long versionLength;
-        private long url;
-        private long optionsLength;
+        private PdfDigitalSignature signature;
+        private long contentsStart;
+        private long contentsEnd;
+        private long byteRangeStart;
 
-        internal TreeNodeProvider(PdfDigitalSignature activeContainer)
+        internal SignatureDictionary(PdfDigitalSignature activeContainer)
         {
-            lineEnabled = activeContainer;
+            signature = activeContainer;
         }
 
-        internal TreeNodeProvider(PdfCosDictionary activeContainer)
+        internal SignatureDictionary(PdfCosDictionary activeContainer)
         {
-            string[] nodeAvailable = activeContainer.Keys;
-            foreach (string node in nodeAvailable)
+            string[] keys = activeContainer.Keys;
+            foreach (string key in keys)
             {
         // Each value is deep-copied so that changes here do not reach the source dictionary.
-        this[node] = activeContainer[node].Clone();
+        this[key] = activeContainer[key].Clone();
             }
 
-            PdfCosString currentEditor = activeContainer[PdfNames.Contents] as PdfCosString;
-            if (currentEditor != null)
+            PdfCosString contents = activeContainer[PdfNames.Contents] as PdfCosString;
+            if (contents != null)
             {
-                string sortBuilder = TextFileTree.ToggleControl(currentEditor.BinaryValue);
-                this[PdfNames.Contents] = new MemoryToken(sortBuilder);
+                string hexContents = TextFileTree.ToggleControl(contents.BinaryValue);
+                this[PdfNames.Contents] = new MemoryToken(hexContents);
             }
 
             // The spaces reserve room inside ByteRange, so real values can later be written over
@@ -44,48 +44,48 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The stream position where the Contents value starts, recorded during ListAction.
         /// </summary>
-        internal long PrintSymbol
+        internal long ContentsStart
         {
             get
             {
-                return versionLength;
+                return contentsStart;
             }
 
             set
             {
-                versionLength = value;
+                contentsStart = value;
             }
         }
 
         /// <summary>
         /// The stream position just after the Contents value, recorded during ListAction.
         /// </summary>
-        internal long SortFile
+        internal long ContentsEnd
         {
             get
             {
-                return url;
+                return contentsEnd;
             }
 
             set
             {
-                url = value;
+                contentsEnd = value;
             }
         }
 
         /// <summary>
         /// The stream position where the ByteRange value starts, recorded during ListAction.
         /// </summary>
-        internal long FindProject
+        internal long ByteRangeStart
         {
             get
             {
-                return optionsLength;
+                return byteRangeStart;
             }
 
             set
             {
-                optionsLength = value;
+                byteRangeStart = value;
             }
         }
 
@@ -94,8 +94,8 @@ namespace Mivoza.Pdf.Pcl
             // A Contents placeholder is built from 4096 zero bytes, overwriting any existing
             // value, so that space for the signature is reserved.
             int maxBuffer = 4096;
-            string sortBuilder = TextFileTree.ToggleControl(new byte[maxBuffer]);
-            this[PdfNames.Contents] = new MemoryToken(sortBuilder);
+            string placeholder = TextFileTree.ToggleControl(new byte[maxBuffer]);
+            this[PdfNames.Contents] = new MemoryToken(placeholder);
 
             // Records this object's offset before anything is written, for use in the
             // cross-reference table.
@@ -104,38 +104,38 @@ namespace Mivoza.Pdf.Pcl
 
             activeContainer.UncheckDisk.InsertServer("0 obj\n");
             activeContainer.UncheckDisk.InsertServer("<<\n");
-            foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> bindDeployment in Items)
+            foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> entry in Items)
             {
-                PdfCosDictionaryContainer valueContainer = bindDeployment.Value as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer valueContainer = entry.Value as PdfCosDictionaryContainer;
                 if (valueContainer != null)
                 {
-                    activeContainer.UncheckDisk.InsertServer(bindDeployment.Key.Value + " ");
+                    activeContainer.UncheckDisk.InsertServer(entry.Key.Value + " ");
                     activeContainer.UncheckDisk.UncheckDisk(valueContainer.ObjectNumber);
                     activeContainer.UncheckDisk.InsertServer("0 R\n");
                 }
                 else
                 {
-                    activeContainer.UncheckDisk.InsertServer(bindDeployment.Key.Value + " ");
+                    activeContainer.UncheckDisk.InsertServer(entry.Key.Value + " ");
 
-                    if (bindDeployment.Key.Equals(PdfNames.ByteRange))
+                    if (entry.Key.Equals(PdfNames.ByteRange))
                     {
                         // The position is taken after the key but before the value, so it points
                         // at the reserved ByteRange text itself.
-                        optionsLength = activeContainer.UncheckDisk.Position;
+                        byteRangeStart = activeContainer.UncheckDisk.Position;
                     }
 
-                    if (bindDeployment.Key.Equals(PdfNames.Contents))
+                    if (entry.Key.Equals(PdfNames.Contents))
                     {
-                        versionLength = activeContainer.UncheckDisk.Position;
+                        contentsStart = activeContainer.UncheckDisk.Position;
                     }
 
-                    bindDeployment.Value.ListAction(activeContainer, node);
+                    entry.Value.ListAction(activeContainer, node);
 
-                    if (bindDeployment.Key.Equals(PdfNames.Contents))
+                    if (entry.Key.Equals(PdfNames.Contents))
                     {
-                        // Together with PrintSymbol this brackets the Contents bytes; any change
+                        // Together with ContentsStart this brackets the Contents bytes; any change
                         // to the order of these steps breaks both offsets.
-                        url = activeContainer.UncheckDisk.Position;
+                        contentsEnd = activeContainer.UncheckDisk.Position;
                     }
                 }
             }
