@@ -223,8 +223,8 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contentArray = _page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (contentArray != null)
             {
-                VectorTable imagesLoader = new VectorTable();
-                imagesLoader.FindProject = includeImageData;
+                ImageExtractionParser imagesLoader = new ImageExtractionParser();
+                imagesLoader.IncludeImageData = includeImageData;
                 imagesLoader.Context = _page.ContentStreamContainer;
                 for (int i = 0; i < contentArray.Length; i++)
                 {
@@ -237,14 +237,14 @@ namespace Mivoza.Pdf.Content
                     }
                 }
                 imagesLoader.HandleEndParsing();
-                for (int i = 0; i < imagesLoader.GenerateActivator.Count; i++)
+                for (int i = 0; i < imagesLoader.Images.Count; i++)
                 {
-                    for (int j = 0; j < imagesLoader.GenerateActivator[i].ImageCorners.Length; j++)
+                    for (int j = 0; j < imagesLoader.Images[i].ImageCorners.Length; j++)
                     {
-                        imagesLoader.GenerateActivator[i].ImageCorners[j] = RegistryInvoker.PublishFunction(imagesLoader.GenerateActivator[i].ImageCorners[j], _page);
+                        imagesLoader.Images[i].ImageCorners[j] = RegistryInvoker.PublishFunction(imagesLoader.Images[i].ImageCorners[j], _page);
                     }
                 }
-                imageCollection = new PdfVisualImageCollection(imagesLoader.GenerateActivator);
+                imageCollection = new PdfVisualImageCollection(imagesLoader.Images);
             }
             return imageCollection;
         }

@@ -8,42 +8,42 @@ using Mivoza.Pdf.Graphics.Operators;
 
 namespace Mivoza.Pdf.Pcl
 {
-	class VectorTable : PdfContentParser
+	class ImageExtractionParser : PdfContentParser
 	{
-		bool keywordsID = false;
-		List<PdfVisualImage> categoryList;
+		bool includeImageData = false;
+		List<PdfVisualImage> images;
 		List<object> openForms = new List<object>();
 
-		internal VectorTable()
+		internal ImageExtractionParser()
 		{
 			// Each parser owns its own result list; results from nested form parsers are copied
 			// into it after they finish.
-			categoryList = new List<PdfVisualImage>();
+			images = new List<PdfVisualImage>();
 		}
 
-		internal VectorTable(PdfGraphicsState activeContainer)
-			: base(activeContainer)
+		internal ImageExtractionParser(PdfGraphicsState initialGraphicsState)
+			: base(initialGraphicsState)
 		{
-			categoryList = new List<PdfVisualImage>();
+			images = new List<PdfVisualImage>();
 		}
 
-		internal bool FindProject
+		internal bool IncludeImageData
 		{
 			get
 			{
-				return keywordsID;
+				return includeImageData;
 			}
 			set
 			{
-				keywordsID = value;
+				includeImageData = value;
 			}
 		}
 
-		internal List<PdfVisualImage> GenerateActivator
+		internal List<PdfVisualImage> Images
 		{
 			get
 			{
-				return categoryList;
+				return images;
 			}
 		}
 
@@ -67,9 +67,9 @@ namespace Mivoza.Pdf.Pcl
 		{
 			if (op == PdfContentStreamOperatorType.SaveGraphicsState)
 			{
-				PdfGraphicsState outline = graphicsState.Peek();
+				PdfGraphicsState state = graphicsState.Peek();
 
-				graphicsState.Push(new PdfGraphicsState(outline));
+				graphicsState.Push(new PdfGraphicsState(state));
 			}
 			else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
 			{
@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
 			{
-				PdfMatrix buffOffset = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4],
+				PdfMatrix matrix = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4],
 					doubleOperands[5], doubleOperands[6]);
 
 				PdfGraphicsState currentState = graphicsState.Peek();
-				currentState.CTM.Multiply(buffOffset);
+				currentState.CTM.Multiply(matrix);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						PdfVisualImage visualImage = null;
 
-						if (keywordsID)
+						if (includeImageData)
 						{
 							visualImage = PdfImageDecoder.Decode(xobj, false, true, null);
 						}
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Pcl
 							visualImage.DpiY = (visualImage.Height * 72) / visualImage.DisplayHeight;
 						}
 
-						this.categoryList.Add(visualImage);
+						this.images.Add(visualImage);
 
 					}
 					else if (subType == "/Form" && !IsFormOpen(xobj))
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Pcl
 							gState.CTM.Multiply(m);
 						}
 
-						var parser = new VectorTable(gState);
+						var parser = new ImageExtractionParser(gState);
 						// The child shares this list rather than a copy, so the open-form check
 						// covers the whole chain of nesting.
 						parser.openForms = openForms;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Pcl
 							xobj[PdfNames.Parent] = this.context as PdfCosDictionary;
 							parser.Context = xobj;
 
-							parser.FindProject = keywordsID;
+							parser.IncludeImageData = includeImageData;
 							parser.ParseContent(xobj.DecodedStream, false, true);
 
 							xobj[PdfNames.Parent] = null;
@@ -188,9 +188,9 @@ namespace Mivoza.Pdf.Pcl
 							openForms.RemoveAt(openForms.Count - 1);
 						}
 
-						for (int i = 0; i < parser.GenerateActivator.Count; i++)
+						for (int i = 0; i < parser.Images.Count; i++)
 						{
-							this.categoryList.Add(parser.GenerateActivator[i]);
+							this.images.Add(parser.Images[i]);
 						}
 					}
 				}
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 				}
 
-				var img = this.HandleInlineImage(new PdfContentStreamContainer(this.context as PdfCosDictionaryContainer), inlineParams, keywordsID);
+				var img = this.HandleInlineImage(new PdfContentStreamContainer(this.context as PdfCosDictionaryContainer), inlineParams, includeImageData);
 
 				if (img != null)
 				{
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Pcl
 						image.BitsPerComponent = inlineParams.GetEntryAsInt("/BPC", 0);
 					}
 				}
-				categoryList.Add(image);
+				images.Add(image);
 			}
 		}
 
