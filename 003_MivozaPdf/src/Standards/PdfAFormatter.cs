@@ -405,9 +405,9 @@ namespace Mivoza.Pdf.Standards
 			usesCmyk = false;
 			usesGray = false;
 
-			ViewInfo parser;
+			ColorSpaceUsageScanner parser;
 
-			parser = new ViewInfo();
+			parser = new ColorSpaceUsageScanner();
 			parser.Context = page;
 
 			for (int i = 0; i < contents.Length; i += 1)
@@ -425,9 +425,9 @@ namespace Mivoza.Pdf.Standards
 
 				// The color flags are OR-ed across all content streams. One stream using RGB is
 				// enough to mark the whole page.
-				usesRgb = usesRgb || parser.UncheckMenuItem;
-				usesCmyk = usesCmyk || parser.FindAssistant;
-				usesGray = usesGray || parser.ViewPane;
+				usesRgb = usesRgb || parser.UsesRgb;
+				usesCmyk = usesCmyk || parser.UsesCmyk;
+				usesGray = usesGray || parser.UsesGray;
 			}
 
 			parser.HandleEndParsing();

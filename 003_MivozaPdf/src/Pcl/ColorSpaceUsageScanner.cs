@@ -10,16 +10,16 @@ namespace Mivoza.Pdf.Pcl
     /// Scans a content stream and nested forms, recording whether the DeviceRGB, DeviceCMYK or
     /// DeviceGray color spaces are used.
     /// </summary>
-    internal class ViewInfo : PdfContentParser
+    internal class ColorSpaceUsageScanner : PdfContentParser
     {
-        internal ViewInfo()
+        internal ColorSpaceUsageScanner()
         {
         }
 
         /// <summary>
         /// Gets whether Rgb color space was used
         /// </summary>
-        internal bool UncheckMenuItem
+        internal bool UsesRgb
         {
             get { return this.usesRgb; }
         }
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets whether Cmyk color space was used
         /// </summary>
-        internal bool FindAssistant
+        internal bool UsesCmyk
         {
             get { return this.usesCmyk; }
         }
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets whether Gray color space was used
         /// </summary>
-        internal bool ViewPane
+        internal bool UsesGray
         {
             get { return this.usesGray; }
         }
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Pcl
                     // endless recursion when forms refer to themselves.
                     if (formType == "/Form" && !this.openForms.Contains(form))
                     {
-                        ViewInfo scanner = new ViewInfo();
+                        ColorSpaceUsageScanner scanner = new ColorSpaceUsageScanner();
 
                         // The child gets the full chain of enclosing forms plus this form, so
                         // cycles are detected at any depth.
@@ -80,9 +80,9 @@ namespace Mivoza.Pdf.Pcl
 
                         // Results combine with OR, so a color space used anywhere in a nested form
                         // counts for the caller.
-                        this.usesRgb = this.usesRgb || scanner.UncheckMenuItem;
-                        this.usesCmyk = this.usesCmyk || scanner.FindAssistant;
-                        this.usesGray = this.usesGray || scanner.ViewPane;
+                        this.usesRgb = this.usesRgb || scanner.UsesRgb;
+                        this.usesCmyk = this.usesCmyk || scanner.UsesCmyk;
+                        this.usesGray = this.usesGray || scanner.UsesGray;
                     }
                 }
             }
