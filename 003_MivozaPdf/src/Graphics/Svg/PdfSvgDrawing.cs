@@ -187,8 +187,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 			bool isPercentageWidth = false;
 			bool isPercentageHeight = false;
 
-			double nodeWidth = VectorFactory.TogglePlugin(node, this._nameTable.GetName("width"), 0, out isPercentageWidth);
-			double nodeHeight = VectorFactory.TogglePlugin(node, this._nameTable.GetName("height"), 0, out isPercentageHeight);
+			double nodeWidth = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("width"), 0, out isPercentageWidth);
+			double nodeHeight = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("height"), 0, out isPercentageHeight);
 
 			string viewBoxStr;
 			node.Attributes.TryGetValue(this._nameTable.GetName("viewBox"), out viewBoxStr);
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 			if (node.Name.Value == "use")
 			{
-				 node = VectorFactory.PublishFunction(node, this._nameTable.GetName("xlink:href"));
+				 node = SvgHelper.FindReferencedElement(node, this._nameTable.GetName("xlink:href"));
 			}
 
 			if (node != null)
@@ -393,14 +393,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
 			graphics.SaveGraphicsState();
 
-			PdfMatrix mtx = VectorFactory.ClearBuilder(node, this._nameTable.GetName("transform"));
+			PdfMatrix mtx = SvgHelper.ParseTransform(node, this._nameTable.GetName("transform"));
 
 			if (mtx != null)
 			{
 				graphics.MultiplyTransform(mtx.M11, mtx.M12, mtx.M21, mtx.M22, mtx.TX, mtx.TY);
 			}
 
-			XmlNode clipNode = VectorFactory.UpdateProject(node, this._nameTable.GetName("clip-path"));
+			XmlNode clipNode = SvgHelper.FindClipPath(node, this._nameTable.GetName("clip-path"));
 			if (clipNode != null)
 			{
 				this.IterateNodeBoxes(graphics, node, clipNode);
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
 			graphics.SaveGraphicsState();
 
-			XmlNode clipNode = VectorFactory.UpdateProject(node, this._nameTable.GetName("clip-path"));
+			XmlNode clipNode = SvgHelper.FindClipPath(node, this._nameTable.GetName("clip-path"));
 			if (clipNode != null)
 			{
 				this.IterateNodeBoxes(graphics, node, clipNode);
@@ -425,8 +425,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessSvgWithViewBoxTranform(PdfGraphics graphics, XmlNode node)
 		{
-			double width = VectorFactory.TogglePlugin(node, this._nameTable.GetName("width"), 0);
-			double height = VectorFactory.TogglePlugin(node, this._nameTable.GetName("height"), 0);
+			double width = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("width"), 0);
+			double height = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("height"), 0);
 
 			PdfPath clipBox = new PdfPath();
 			clipBox.AddRectangle(0, 0, width, height);
@@ -607,19 +607,19 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessRectangleTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double x = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x"), 0);
-			double y = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y"), 0);
+			double x = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("x"), 0);
+			double y = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("y"), 0);
 
-			double width = VectorFactory.TogglePlugin(node, this._nameTable.GetName("width"), 0);
-			double height = VectorFactory.TogglePlugin(node, this._nameTable.GetName("height"), 0);
+			double width = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("width"), 0);
+			double height = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("height"), 0);
 
-			double rx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("rx"), 0);
-			double ry = VectorFactory.TogglePlugin(node, this._nameTable.GetName("ry"), 0);
+			double rx = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("rx"), 0);
+			double ry = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("ry"), 0);
 
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
+			SvgHelper.GetPenAndBrush(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
 
 			if (width > 0 && height > 0)
 			{
@@ -658,15 +658,15 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessCircleTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double cx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("cx"), 0);
-			double cy = VectorFactory.TogglePlugin(node, this._nameTable.GetName("cy"), 0);
+			double cx = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("cx"), 0);
+			double cy = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("cy"), 0);
 
-			double r = VectorFactory.TogglePlugin(node, this._nameTable.GetName("r"), 0);
+			double r = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("r"), 0);
 
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
+			SvgHelper.GetPenAndBrush(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
 
 			if (r > 0)
 			{
@@ -686,16 +686,16 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessEllipseTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double cx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("cx"), 0);
-			double cy = VectorFactory.TogglePlugin(node, this._nameTable.GetName("cy"), 0);
+			double cx = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("cx"), 0);
+			double cy = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("cy"), 0);
 
-			double rx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("rx"), 0);
-			double ry = VectorFactory.TogglePlugin(node, this._nameTable.GetName("ry"), 0);
+			double rx = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("rx"), 0);
+			double ry = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("ry"), 0);
 
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
+			SvgHelper.GetPenAndBrush(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
 
 			if (rx > 0)
 			{
@@ -715,11 +715,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessLineTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double fromX = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x1"), 0);
-			double fromY = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y1"), 0);
+			double fromX = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("x1"), 0);
+			double fromY = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("y1"), 0);
 
-			double toX = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x2"), 0);
-			double toY = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y2"), 0);
+			double toX = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("x2"), 0);
+			double toY = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("y2"), 0);
 
 			double minX = Math.Min(fromX, toX);
 			double maxX = Math.Max(fromX, toX);
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
+			SvgHelper.GetPenAndBrush(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
 
 			graphics.DrawLine(pen, fromX, fromY, toX, toY);
 		}
@@ -790,7 +790,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), path.BBox, out pen, out brush);
+			SvgHelper.GetPenAndBrush(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), path.BBox, out pen, out brush);
 
 			graphics.DrawPath(pen, brush, path);
 		}
@@ -823,7 +823,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			PdfPen pen = null;
 			PdfBrush brush = null;
 
-			VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), path.BBox, out pen, out brush);
+			SvgHelper.GetPenAndBrush(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), path.BBox, out pen, out brush);
 
 			graphics.DrawPath(pen, brush, path);
 		}
@@ -1136,7 +1136,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 								start.Y = path.CurrentPoint.Y + start.Y;
 							}
 
-							arcPoints = VectorFactory.HideQueue(path.CurrentPoint, start, rx, ry, xrot, largeArcFlag, sweepFlag);
+							arcPoints = SvgHelper.ArcToCenter(path.CurrentPoint, start, rx, ry, xrot, largeArcFlag, sweepFlag);
 
 							x2 = arcPoints[2] - arcPoints[0];
 							y2 = arcPoints[3] - arcPoints[1];
@@ -1177,8 +1177,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessTextTransform(PdfGraphics graphics, XmlNode node)
 		{
-			double dxAccum = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x"), 0);
-			double dyAccum = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y"), 0);
+			double dxAccum = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("x"), 0);
+			double dyAccum = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("y"), 0);
 
 			for (int i = 0; i < node.ChildNodes.Count; i++)
 			{
@@ -1201,7 +1201,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private PdfSize ProcessTextNode(PdfGraphics graphics, XmlNode node, double xAccum, double yAccum)
 		{
-			PdfMatrix mtx = VectorFactory.ClearBuilder(node, this._nameTable.GetName("transform"));
+			PdfMatrix mtx = SvgHelper.ParseTransform(node, this._nameTable.GetName("transform"));
 
 			if (mtx != null)
 			{
@@ -1210,21 +1210,21 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 			PdfSize size = new PdfSize(0, 0);
 
-			double x = VectorFactory.TogglePlugin(node, this._nameTable.GetName("x"), xAccum);
-			double y = VectorFactory.TogglePlugin(node, this._nameTable.GetName("y"), yAccum);
+			double x = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("x"), xAccum);
+			double y = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("y"), yAccum);
 
-			double dx = VectorFactory.TogglePlugin(node, this._nameTable.GetName("dx"), 0);
-			double dy = VectorFactory.TogglePlugin(node, this._nameTable.GetName("dy"), 0);
+			double dx = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("dx"), 0);
+			double dy = SvgHelper.ReadLengthAttribute(node, this._nameTable.GetName("dy"), 0);
 
 			x += dx;
 			y += dy;
 
-			string fontSizeStr = VectorFactory.EnableClient(node, this._nameTable.GetName("font-size"));
+			string fontSizeStr = SvgHelper.GetStyleValue(node, this._nameTable.GetName("font-size"));
 			double fontSize = 0;
 
 			if (fontSizeStr.Length > 0)
 			{
-				fontSize = VectorFactory.DisableBitmap(fontSizeStr, fontSize);
+				fontSize = SvgHelper.ParseLength(fontSizeStr, fontSize);
 			}
 
 			if (fontSize > 0)
@@ -1233,7 +1233,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfStringVerticalAlign verticalAlign = PdfStringVerticalAlign.Bottom; 
 
-				string textAnchorStr = VectorFactory.EnableClient(node, this._nameTable.GetName("text-anchor"));
+				string textAnchorStr = SvgHelper.GetStyleValue(node, this._nameTable.GetName("text-anchor"));
 
 				switch (textAnchorStr)
 				{
@@ -1250,11 +1250,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfFont font = this._defaultRegularFont;
 
-				string fontStyleStr = VectorFactory.EnableClient(node, this._nameTable.GetName("font-style"));
+				string fontStyleStr = SvgHelper.GetStyleValue(node, this._nameTable.GetName("font-style"));
 
 				bool isItalic = fontStyleStr == "italic" || fontStyleStr == "oblique";
 
-				string fontWeightStr = VectorFactory.EnableClient(node, this._nameTable.GetName("font-weight"));
+				string fontWeightStr = SvgHelper.GetStyleValue(node, this._nameTable.GetName("font-weight"));
 
 				bool isBold = fontWeightStr == "bold" || fontWeightStr == "bolder" || fontWeightStr == "600"
 					|| fontWeightStr == "700" || fontWeightStr == "800" || fontWeightStr == "900";
@@ -1275,7 +1275,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				double fontPreviousSize = font.Size;
 				font.Size = fontSize;
 
-				string textDecorationStr = VectorFactory.EnableClient(node, this._nameTable.GetName("text-decoration"));
+				string textDecorationStr = SvgHelper.GetStyleValue(node, this._nameTable.GetName("text-decoration"));
 
 				switch (textDecorationStr)
 				{
@@ -1290,7 +1290,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				PdfPen pen = null;
 				PdfBrush brush = null;
 
-				VectorFactory.PrintCondition(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(x, y, font.MeasureString(node.Content), fontSize), out pen, out brush);
+				SvgHelper.GetPenAndBrush(node, this._nameTable.GetName("stroke"), this._nameTable.GetName("fill"), new PdfVisualRectangle(x, y, font.MeasureString(node.Content), fontSize), out pen, out brush);
 
 				PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 				options.X = x;
@@ -1326,9 +1326,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ProcessChildNodeBoxes(PdfGraphics graphics, XmlNode node)
 		{
-			PdfMatrix matrix = VectorFactory.ClearBuilder(node, this._nameTable.GetName("transform"));
+			PdfMatrix matrix = SvgHelper.ParseTransform(node, this._nameTable.GetName("transform"));
 
-			XmlNode clipNode = VectorFactory.UpdateProject(node, this._nameTable.GetName("clip-path"));
+			XmlNode clipNode = SvgHelper.FindClipPath(node, this._nameTable.GetName("clip-path"));
 
 			if (matrix != null || clipNode != null)
 			{
@@ -1377,14 +1377,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 				if (childNode.Name.Value == "rect")
 				{
-					double x = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("x"), 0);
-					double y = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("y"), 0);
+					double x = SvgHelper.ReadLengthAttribute(childNode, this._nameTable.GetName("x"), 0);
+					double y = SvgHelper.ReadLengthAttribute(childNode, this._nameTable.GetName("y"), 0);
 
-					double width = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("width"), 0);
-					double height = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("height"), 0);
+					double width = SvgHelper.ReadLengthAttribute(childNode, this._nameTable.GetName("width"), 0);
+					double height = SvgHelper.ReadLengthAttribute(childNode, this._nameTable.GetName("height"), 0);
 
-					double rx = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("rx"), 0);
-					double ry = VectorFactory.TogglePlugin(childNode, this._nameTable.GetName("ry"), 0);
+					double rx = SvgHelper.ReadLengthAttribute(childNode, this._nameTable.GetName("rx"), 0);
+					double ry = SvgHelper.ReadLengthAttribute(childNode, this._nameTable.GetName("ry"), 0);
 
 					if (width > 0 && height > 0)
 					{
@@ -1418,7 +1418,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 			if (fillClipRule == null)
 			{
-				fillClipRule = VectorFactory.EnableClient(node, this._nameTable.GetName("clip-rule"));
+				fillClipRule = SvgHelper.GetStyleValue(node, this._nameTable.GetName("clip-rule"));
 			}
 
 			graphics.SetClip(clipPath, fillClipRule == "evenodd" ? PdfFillMode.EvenOdd : PdfFillMode.Winding);

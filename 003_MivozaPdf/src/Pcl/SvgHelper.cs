@@ -8,14 +8,14 @@ using System.Globalization;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class VectorFactory
+    internal class SvgHelper
     {
         /// <summary>
         /// Resolves a reference such as "url(#id)" or "#id" to the first child with that id, in a
         /// "defs" element of the nearest ancestor that has a match. Any element type is accepted.
         /// Returns null when the attribute is missing or nothing matches.
         /// </summary>
-        internal static XmlNode PublishFunction(XmlNode element, XmlName attributeName)
+        internal static XmlNode FindReferencedElement(XmlNode element, XmlName attributeName)
         {
             XmlNode result = null;
             XmlName ID = new XmlName("id");
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Same lookup as above, restricted to clipPath elements. These may be direct children of
 		/// an ancestor or children of one of its "defs" elements.
 		/// </summary>
-		internal static XmlNode UpdateProject(XmlNode element, XmlName attributeName)
+		internal static XmlNode FindClipPath(XmlNode element, XmlName attributeName)
 		{
 			XmlNode result = null;
 			XmlName ID = new XmlName("id");
@@ -148,12 +148,12 @@ namespace Mivoza.Pdf.Pcl
         /// Finds the gradient a paint reference points to and follows its xlink:href chain. The
         /// visited set returns null on a reference cycle instead of recursing forever.
         /// </summary>
-        internal static XmlNode ToggleControl(XmlNode element, XmlName attributeName)
+        internal static XmlNode FindGradient(XmlNode element, XmlName attributeName)
         {
-            return ToggleControl(element, attributeName, new HashSet<XmlNode>());
+            return FindGradient(element, attributeName, new HashSet<XmlNode>());
         }
 
-        private static XmlNode ToggleControl(XmlNode element, XmlName attributeName, HashSet<XmlNode> visited)
+        private static XmlNode FindGradient(XmlNode element, XmlName attributeName, HashSet<XmlNode> visited)
         {
             XmlNode result = null;
             XmlName ID = new XmlName("id");
@@ -232,10 +232,10 @@ namespace Mivoza.Pdf.Pcl
                     // The referencing gradient's geometry attributes are copied onto the node it
                     // references, and that node is returned. Stops are taken from the end of the
                     // chain, and the referenced node's attributes are changed in place.
-                    XmlNode node1 = ToggleControl(result, hrefTag, visited);
+                    XmlNode node1 = FindGradient(result, hrefTag, visited);
                     if (node1 != null)
                     {
-                        InsertServer(result, node1, new string[] {"gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
+                        CopyAttributes(result, node1, new string[] {"gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
                     }
                     // If the href cannot be resolved, the result becomes null even though a
                     // gradient was found.
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Pcl
         /// Copies each named attribute that exists on source onto target, overwriting target's
         /// value; missing ones are left alone.
         /// </summary>
-        private static void InsertServer(XmlNode source, XmlNode target, string[] attributeNames)
+        private static void CopyAttributes(XmlNode source, XmlNode target, string[] attributeNames)
         {
             for (int i = 0; i < attributeNames.Length; i++)
             {
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Pcl
         private static double ReadGradientCoordinate(XmlNode gradientNode, XmlName attributeName, double defaultValue)
         {
             bool isPercentage = false;
-            double value = TogglePlugin(gradientNode, attributeName, defaultValue, out isPercentage);
+            double value = ReadLengthAttribute(gradientNode, attributeName, defaultValue, out isPercentage);
             return isPercentage ? value / 100.0 : value;
         }
 
@@ -276,19 +276,19 @@ namespace Mivoza.Pdf.Pcl
         /// Turns a url() paint reference into a shading pattern colour. The default is returned
         /// when no linear or radial gradient with stops is found.
         /// </summary>
-        internal static PdfColor OrderActivity(XmlNode element, XmlName attributeName, PdfVisualRectangle bounds, PdfColor defaultColor)
+        internal static PdfColor GetGradientColor(XmlNode element, XmlName attributeName, PdfVisualRectangle bounds, PdfColor defaultColor)
         {
             PdfColor result = defaultColor;
-            XmlNode styleNode = ToggleControl(element, attributeName);
-            if (styleNode != null && styleNode.ChildNodes.Count > 0)
+            XmlNode gradientNode = FindGradient(element, attributeName);
+            if (gradientNode != null && gradientNode.ChildNodes.Count > 0)
             {
-                if (styleNode.Name.Value == "linearGradient")
+                if (gradientNode.Name.Value == "linearGradient")
                 {
-                    result = ReplaceEditor(styleNode, bounds);
+                    result = CreateLinearGradientColor(gradientNode, bounds);
                 }
-                if (styleNode.Name.Value == "radialGradient")
+                if (gradientNode.Name.Value == "radialGradient")
                 {
-                    result = LoadPane(styleNode, bounds);
+                    result = CreateRadialGradientColor(gradientNode, bounds);
                 }
             }
             return result;
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Pcl
         /// Builds an axial shading for a linear gradient. Both ends extend, so colours past the end
         /// stops continue flat.
         /// </summary>
-        private static PdfColor ReplaceEditor(XmlNode gradientNode, PdfVisualRectangle bounds)
+        private static PdfColor CreateLinearGradientColor(XmlNode gradientNode, PdfVisualRectangle bounds)
         {
             double x1 = ReadGradientCoordinate(gradientNode, new XmlName("x1"), 0.0f);
             double y1 = ReadGradientCoordinate(gradientNode, new XmlName("y1"), 0.0f);
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Pcl
                 y2 = bounds.Top + bounds.Height * y2;
             }
 
-            PdfFunction function = UncheckDisk(gradientNode);
+            PdfFunction function = CreateGradientFunction(gradientNode);
             PdfAxialShading shading = new PdfAxialShading();
             shading.ExtendStart = true;
             shading.ExtendEnd = true;
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Pcl
         /// Builds a radial shading whose start circle has zero radius at the focus (fx, fy) and
         /// whose end circle is (cx, cy) with radius r.
         /// </summary>
-        private static PdfColor LoadPane(XmlNode gradientNode, PdfVisualRectangle bounds)
+        private static PdfColor CreateRadialGradientColor(XmlNode gradientNode, PdfVisualRectangle bounds)
         {
             double cx = ReadGradientCoordinate(gradientNode, new XmlName("cx"), 0.0f);
             double cy = ReadGradientCoordinate(gradientNode, new XmlName("cy"), 0.0f);
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Pcl
             }
 
 
-            PdfFunction function = UncheckDisk(gradientNode);
+            PdfFunction function = CreateGradientFunction(gradientNode);
             PdfRadialShading shading = new PdfRadialShading();
             shading.ExtendStart = true;
             shading.ExtendEnd = true;
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Pcl
         /// are padded to offsets 0 and 1 so the domain [0,1] is covered. For example, stops at 0.2
         /// and 0.8 become 0, 0.2, 0.8, 1 with the end colours repeated.
         /// </summary>
-        private static PdfFunction UncheckDisk(XmlNode gradientNode)
+        private static PdfFunction CreateGradientFunction(XmlNode gradientNode)
         {
             PdfFunction fn = null;
             List<double> bounds = new List<double>();
@@ -399,12 +399,12 @@ namespace Mivoza.Pdf.Pcl
             for (int i = 0; i < gradientNode.ChildNodes.Count; i++)
             {
                 XmlNode child = gradientNode.ChildNodes[i];
-                double offset = TogglePlugin(child, new XmlName("offset"), 0, out isPercentage);
+                double offset = ReadLengthAttribute(child, new XmlName("offset"), 0, out isPercentage);
                 // Percent offsets are scaled to fractions: "50%" gives 0.5.
                 if (isPercentage) offset /= 100.0;
                 bounds.Add(offset);
 
-                PdfColor clr = HideWindow(child, new XmlName("stop-color"), PdfRgbColor.Black);
+                PdfColor clr = ReadColorAttribute(child, new XmlName("stop-color"), PdfRgbColor.Black);
                 colors.Add(clr);
             }
 
@@ -471,48 +471,48 @@ namespace Mivoza.Pdf.Pcl
         /// output is null when its paint is "none"; the pen is also null when the stroke is unset
         /// or its width is 0. The fill defaults to black, the stroke to nothing.
         /// </summary>
-        internal static void PrintCondition(XmlNode element, XmlName strokeName, XmlName fillName, PdfVisualRectangle bounds, out PdfPen strokePen, out PdfBrush fillBrush)
+        internal static void GetPenAndBrush(XmlNode element, XmlName strokeName, XmlName fillName, PdfVisualRectangle bounds, out PdfPen strokePen, out PdfBrush fillBrush)
         {
             PdfColor pen = null;
-            String strokeString = EnableClient(element, strokeName);
+            String strokeString = GetStyleValue(element, strokeName);
             if (strokeString.StartsWith("url"))
             {
-                pen = OrderActivity(element, strokeName, bounds, null);
+                pen = GetGradientColor(element, strokeName, bounds, null);
             }
             else
             {
-                pen = ReduceStub(strokeString, null);
+                pen = ParseColor(strokeString, null);
             }
 
-            String strokeWidthString = EnableClient(element, new XmlName("stroke-width"));
+            String strokeWidthString = GetStyleValue(element, new XmlName("stroke-width"));
             double strokeWidth = 1.0f;
             if (strokeWidthString.Length > 0)
             {
-				strokeWidth = DisableBitmap(strokeWidthString, strokeWidth);
+				strokeWidth = ParseLength(strokeWidthString, strokeWidth);
             }
 
-            String linecapString = EnableClient(element, new XmlName("stroke-linecap"));
+            String linecapString = GetStyleValue(element, new XmlName("stroke-linecap"));
             PdfLineCap linecap = PdfLineCap.Flat;
             if (linecapString.Length > 0)
             {
-                linecap = BuildResource(linecapString, linecap);
+                linecap = ParseLineCap(linecapString, linecap);
             }
 
-            String linejoinString = EnableClient(element, new XmlName("stroke-linejoin"));
+            String linejoinString = GetStyleValue(element, new XmlName("stroke-linejoin"));
             PdfLineJoin linejoin = PdfLineJoin.Miter;
             if (linejoinString.Length > 0)
             {
-                linejoin = CleanSymbol(linejoinString, linejoin);
+                linejoin = ParseLineJoin(linejoinString, linejoin);
             }
 
-            String offsetString = EnableClient(element, new XmlName("stroke-dashoffset"));
+            String offsetString = GetStyleValue(element, new XmlName("stroke-dashoffset"));
             double offset = 0.0f;
             if (offsetString.Length > 0)
             {
                 double.TryParse(offsetString, NumberStyles.Float, CultureInfo.InvariantCulture, out offset);
             }
 
-            String dashPatternString = EnableClient(element, new XmlName("stroke-dasharray"));
+            String dashPatternString = GetStyleValue(element, new XmlName("stroke-dasharray"));
             double[] dashPattern = null;
             if (dashPatternString.Length > 0)
             {
@@ -532,17 +532,17 @@ namespace Mivoza.Pdf.Pcl
             }
 
             PdfColor color = PdfRgbColor.Black;
-            String colorString = EnableClient(element, fillName);
+            String colorString = GetStyleValue(element, fillName);
             if (colorString.StartsWith("url"))
             {
-                color = OrderActivity(element, fillName, bounds, null);
+                color = GetGradientColor(element, fillName, bounds, null);
             }
             else
             {
-                color = ReduceStub(colorString, PdfRgbColor.Black);
+                color = ParseColor(colorString, PdfRgbColor.Black);
             }
 
-            String colorOpacityString = EnableClient(element, new XmlName("fill-opacity"));
+            String colorOpacityString = GetStyleValue(element, new XmlName("fill-opacity"));
             double colorOpacity = 1.0f;
             if (colorOpacityString.Length > 0 && 
                 !double.TryParse(colorOpacityString, NumberStyles.Float, CultureInfo.InvariantCulture, out colorOpacity))
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Pcl
         /// Maps stroke-linecap names to line caps. Unknown names, and "butt", keep the caller's
         /// value.
         /// </summary>
-        internal static PdfLineCap BuildResource(string value, PdfLineCap lineCap)
+        internal static PdfLineCap ParseLineCap(string value, PdfLineCap lineCap)
         {
             switch (value)
             {
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Pcl
         /// Maps stroke-linejoin names to joins. Unknown names, and "miter", keep the caller's
         /// value.
         /// </summary>
-        internal static PdfLineJoin CleanSymbol(string value, PdfLineJoin lineJoin)
+        internal static PdfLineJoin ParseLineJoin(string value, PdfLineJoin lineJoin)
         {
             switch (value)
             {
@@ -615,10 +615,10 @@ namespace Mivoza.Pdf.Pcl
         /// The default argument is not passed on, so an unparseable value returns 0, not
         /// defaultValue.
         /// </summary>
-        internal static double DisableBitmap(string value, double defaultValue)
+        internal static double ParseLength(string value, double defaultValue)
         {
             bool temp = false;
-            return DisableBitmap(value, 0.0f, out temp);
+            return ParseLength(value, 0.0f, out temp);
         }
 
         /// <summary>
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Pcl
         /// only stripped and flagged, not divided. On a parse failure TryParse sets 0, so 0 is
         /// returned, not the passed value.
         /// </summary>
-        internal static double DisableBitmap(string value, double result, out bool isPercentage)
+        internal static double ParseLength(string value, double result, out bool isPercentage)
         {
             isPercentage = false;
             double parsed = result;
@@ -661,35 +661,35 @@ namespace Mivoza.Pdf.Pcl
             return parsed * scale;
         }
 
-        internal static double TogglePlugin(XmlNode element, XmlName attributeName, double defaultValue)
+        internal static double ReadLengthAttribute(XmlNode element, XmlName attributeName, double defaultValue)
         {
             bool temp = false;
-            return TogglePlugin(element, attributeName, defaultValue, out temp);
+            return ReadLengthAttribute(element, attributeName, defaultValue, out temp);
         }
 
         /// <summary>
         /// Reads a numeric attribute. The default applies only when the attribute is absent; a
         /// present but unparseable value gives 0.
         /// </summary>
-        internal static double TogglePlugin(XmlNode element, XmlName attributeName, double defaultValue, out bool isPercentage)
+        internal static double ReadLengthAttribute(XmlNode element, XmlName attributeName, double defaultValue, out bool isPercentage)
         {
             isPercentage = false;
             double result = defaultValue;
-            String pathString = null;
-            if (element.Attributes.TryGetValue(attributeName, out pathString))
+            String valueString = null;
+            if (element.Attributes.TryGetValue(attributeName, out valueString))
             {
-                result = DisableBitmap(pathString, defaultValue, out isPercentage);
+                result = ParseLength(valueString, defaultValue, out isPercentage);
             }
             return result;
         }
 
-        internal static PdfColor HideWindow(XmlNode element, XmlName attributeName, PdfColor defaultColor)
+        internal static PdfColor ReadColorAttribute(XmlNode element, XmlName attributeName, PdfColor defaultColor)
         {
             PdfColor result = defaultColor;
             String colorString = null;
             if (element.Attributes.TryGetValue(attributeName, out colorString))
             {
-                result = ReduceStub(colorString, result);
+                result = ParseColor(colorString, result);
             }
             return result;
         }
@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Pcl
         /// an empty or unrecognised string returns the caller's value. Names are matched
         /// case-sensitively after trimming.
         /// </summary>
-        internal static PdfColor ReduceStub(string styleStr, PdfColor result)
+        internal static PdfColor ParseColor(string styleStr, PdfColor result)
         {
             PdfColor clr = result;
 
@@ -909,25 +909,25 @@ namespace Mivoza.Pdf.Pcl
         /// and values are trimmed and later duplicates overwrite earlier ones. Empty segments from
         /// a trailing ';' are skipped because their name is empty.
         /// </summary>
-        internal static Dictionary<string, string> UnregisterDevice(string style)
+        internal static Dictionary<string, string> ParseStyle(string style)
         {
-            Dictionary<string, string> structure = new Dictionary<string, string>();
-			String[] effects = style.Split(new char[] { ';' });
-            String nameIndex = "";
-            for (int i = 0; i < effects.Length; i++)
+            Dictionary<string, string> properties = new Dictionary<string, string>();
+			String[] declarations = style.Split(new char[] { ';' });
+            String name = "";
+            for (int i = 0; i < declarations.Length; i++)
             {
-                String[] workActivity = effects[i].Split(new char[] { ':' });
-                nameIndex = workActivity[0].Trim();
-                if (nameIndex != "")
+                String[] parts = declarations[i].Split(new char[] { ':' });
+                name = parts[0].Trim();
+                if (name != "")
                 {
                     // A segment with a name but no ':' has no second element, so this index
                     // throws.
-                    structure[nameIndex] = workActivity[1].Trim();
+                    properties[name] = parts[1].Trim();
                 }
             }
 
 
-            return structure;
+            return properties;
         }
 
         #region position
@@ -937,22 +937,22 @@ namespace Mivoza.Pdf.Pcl
 		/// split on parentheses into name/argument pairs and applied in order. Returns null when
 		/// the attribute is absent.
 		/// </summary>
-		internal static PdfMatrix ClearBuilder(XmlNode element, XmlName attributeName)
+		internal static PdfMatrix ParseTransform(XmlNode element, XmlName attributeName)
 		{
 			PdfMatrix result = null;
 
-			String matrixArray = null;
-			if (element.Attributes.TryGetValue(attributeName, out matrixArray))
+			String transformList = null;
+			if (element.Attributes.TryGetValue(attributeName, out transformList))
 			{
 				result = new PdfMatrix();
-				String[] processList = matrixArray.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
-				for (int i = 0; i < processList.Length - 1; i += 2)
+				String[] parts = transformList.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
+				for (int i = 0; i < parts.Length - 1; i += 2)
 				{
-					String token = processList[i].Trim();
+					String token = parts[i].Trim();
 
 					if (token == "translate")
 					{
-						String[] arr = processList[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+						String[] arr = parts[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 						double tx = 0;
 						double.TryParse(arr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out tx);
 						double ty = 0;
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.Pcl
 					else if (token == "rotate")
 					{
 						double angle = 0;
-						String[] rotateArgs = processList[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+						String[] rotateArgs = parts[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 						if (rotateArgs.Length > 0)
 						{
 							double.TryParse(rotateArgs[0], NumberStyles.Float, CultureInfo.InvariantCulture, out angle);
@@ -988,7 +988,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					else if (token == "scale")
 					{
-						String[] arr = processList[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+						String[] arr = parts[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 						double sx = 0;
 						double.TryParse(arr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out sx);
 						// A single scale argument scales both axes equally.
@@ -1002,7 +1002,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					else if (token == "matrix")
 					{
-						String[] arr = processList[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+						String[] arr = parts[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 						double m11 = 0;
 						double.TryParse(arr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out m11);
 						double m21 = 0;
@@ -1039,7 +1039,7 @@ namespace Mivoza.Pdf.Pcl
         /// because later ones only fill keys not yet set. Returns "" when nothing is found, never
         /// null.
         /// </summary>
-        internal static String EnableClient(XmlNode element, XmlName styleName)
+        internal static String GetStyleValue(XmlNode element, XmlName styleName)
         {
             String result = "";
             Dictionary<String, String> styleStack = new Dictionary<String, String>();
@@ -1054,10 +1054,10 @@ namespace Mivoza.Pdf.Pcl
                     styleStack[styleName.Value] = attributeValue;
                 }
 
-                Dictionary<String, String> styleNode = node1.Style;
-                if (styleNode != null)
+                Dictionary<String, String> inlineStyle = node1.Style;
+                if (inlineStyle != null)
                 {
-                    foreach (KeyValuePair<String, String> kvp in styleNode)
+                    foreach (KeyValuePair<String, String> kvp in inlineStyle)
                     {
                         if (!styleStack.ContainsKey(kvp.Key))
                         {
@@ -1115,7 +1115,7 @@ namespace Mivoza.Pdf.Pcl
         /// large-arc and sweep flags) to centre form. Returns [rx, ry, cx, cy, startAngle,
         /// extentAngle] with angles in degrees; the radii may come back larger than passed in.
         /// </summary>
-        internal static double[] HideQueue(PdfPoint startPoint, PdfPoint endPoint, double rx, double ry, double angle, bool largeArc, bool sweep)
+        internal static double[] ArcToCenter(PdfPoint startPoint, PdfPoint endPoint, double rx, double ry, double angle, bool largeArc, bool sweep)
         {
             double[] result = new double[6];
 
