@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.PdfFunctions
             for (index = 0; index < inputCount; index++)
             {
                 value = input[index] > domain[2 * index + 1] ? domain[2 * index + 1] : (input[index] < domain[2 * index] ? domain[2 * index] : input[index]);
-                value = VectorManager.UpdateProject(value, domain[2 * index], domain[2 * index + 1], encode[2 * index], encode[2 * index + 1]);
+                value = MathHelper.Interpolate(value, domain[2 * index], domain[2 * index + 1], encode[2 * index], encode[2 * index + 1]);
                 value = value > size[index] - 1 ? size[index] - 1 : (value < 0 ? 0 : value);
                 lowerIndex[index] = (int)Math.Floor(value);
                 upperIndex[index] = (int)Math.Ceiling(value);
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     double low = sampleValues[lowerIndex[0] * outputCount + index];
                     double high = sampleValues[upperIndex[0] * outputCount + index];
                     double interpolated = low + (high - low) * fractions[0];
-                    output[index] = VectorManager.UpdateProject(interpolated, 0, 1, decode[2 * index], decode[2 * index + 1]);
+                    output[index] = MathHelper.Interpolate(interpolated, 0, 1, decode[2 * index], decode[2 * index + 1]);
                     output[index] = output[index] > range[2 * index + 1] ? range[2 * index + 1] : (output[index] < range[2 * index] ? range[2 * index] : output[index]);
                 }
                 else if (inputCount == 2)
@@ -290,13 +290,13 @@ namespace Mivoza.Pdf.PdfFunctions
                     double lowRow = lowLow + (highLow - lowLow) * fractions[0];
                     double highRow = lowHigh + (highHigh - lowHigh) * fractions[0];
                     double interpolated = lowRow + (highRow - lowRow) * fractions[1];
-                    output[index] = VectorManager.UpdateProject(interpolated, 0, 1, decode[2 * index], decode[2 * index + 1]);
+                    output[index] = MathHelper.Interpolate(interpolated, 0, 1, decode[2 * index], decode[2 * index + 1]);
                     output[index] = output[index] > range[2 * index + 1] ? range[2 * index + 1] : (output[index] < range[2 * index] ? range[2 * index] : output[index]);
                 }
                 else
                 {
                     value = InterpolateSamples(sampleValues, strides, lowerIndex, upperIndex, fractions, inputCount - 1, index);
-                    output[index] = VectorManager.UpdateProject(value, 0, 1, decode[2 * index], decode[2 * index + 1]);
+                    output[index] = MathHelper.Interpolate(value, 0, 1, decode[2 * index], decode[2 * index + 1]);
                     output[index] = output[index] > range[2 * index + 1] ? range[2 * index + 1] : (output[index] < range[2 * index] ? range[2 * index] : output[index]);
                 }
             }

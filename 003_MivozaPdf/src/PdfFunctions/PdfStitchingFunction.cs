@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 intervalEnd = bounds[i];
             }
 
-            input[0] = VectorManager.UpdateProject(input[0], intervalStart, intervalEnd, encode[2 * i], encode[2 * i + 1]);
+            input[0] = MathHelper.Interpolate(input[0], intervalStart, intervalEnd, encode[2 * i], encode[2 * i + 1]);
             return functions[i].Calculate(input);
         }
     }

@@ -1,12 +1,12 @@
 namespace Mivoza.Pdf.Pcl
 {
-	internal class VectorManager
+	internal class MathHelper
 	{
 		/// <summary>
 		/// Approximates first * second / 255 with rounding, for 0..255 channel values. For 255 *
 		/// 255: 65153, plus 254, shifted right by 8 gives 255.
 		/// </summary>
-		internal static int PublishFunction(int first, int second)
+		internal static int MultiplyDiv255(int first, int second)
 		{
 			int product = first * second + 128;
 			product += product >> 8;
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
 		/// y0 and avoids dividing by zero. With 5 in [0, 10] mapped to [100, 200], the result is
 		/// 150.
 		/// </summary>
-		internal static double UpdateProject(double x, double x0, double x1, double y0, double y1)
+		internal static double Interpolate(double x, double x0, double x1, double y0, double y1)
 		{
 			if (x0 == x1)
 			{
