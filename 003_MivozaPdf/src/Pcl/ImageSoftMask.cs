@@ -3,14 +3,14 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class ViewFactory
+	internal class ImageSoftMask
 	{
 		/// <summary>
 		/// Gives an image a soft mask at the given opacity. With no /SMask, a uniform 8-bit gray
 		/// mask of one byte per pixel is built. An existing mask has its nonzero bytes replaced, so
 		/// fully masked pixels stay masked. Opacity 0.5 gives (byte)(127.5 + 0.5) = 128.
 		/// </summary>
-		internal static void PublishFunction(PdfCosStream imageStream, double opacity)
+		internal static void SetOpacity(PdfCosStream imageStream, double opacity)
 		{
 			int width = imageStream.GetEntryAsInt("/Width", 0);
 			int height = imageStream.GetEntryAsInt("/Height", 0);
