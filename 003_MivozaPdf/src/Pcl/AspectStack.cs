@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// SHA-256.
 	/// </summary>
-	internal class AspectStack : XmlFileContext
+	internal class AspectStack : PasswordHashAlgorithm
 	{
-		internal override byte[] ToggleEmulator(byte[] data, int offset, int count)
+		internal override byte[] ComputeHash(byte[] data, int offset, int count)
 		{
 			return SHA256.HashData(new ReadOnlySpan<byte>(data, offset, count));
 		}

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// SHA-384 or SHA-512, chosen by the digest size in bits.
 	/// </summary>
-	internal class ContextDesigner : XmlFileContext
+	internal class ContextDesigner : PasswordHashAlgorithm
 	{
 		private int bits;
 
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
 			this.bits = bits;
 		}
 
-		internal override byte[] ToggleEmulator(byte[] data, int offset, int count)
+		internal override byte[] ComputeHash(byte[] data, int offset, int count)
 		{
 			ReadOnlySpan<byte> span = new ReadOnlySpan<byte>(data, offset, count);
 			return this.bits == 384 ? SHA384.HashData(span) : SHA512.HashData(span);

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Core.Security
 
             AspectStack hashAlgorithm = new AspectStack();
 
-            byte[] hash = hashAlgorithm.ToggleEmulator(hashInput);
+            byte[] hash = hashAlgorithm.ComputeHash(hashInput);
 
             if (useEnhancedPasswordValidation)
             {
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Core.Security
             Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
             Array.Copy(salt, 8, hashInput, passwordLength, 8);
 
-            hash = hashAlgorithm.ToggleEmulator(hashInput);
+            hash = hashAlgorithm.ComputeHash(hashInput);
 
             if (useEnhancedPasswordValidation)
             {
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Core.Security
 
             AspectStack hashAlgorithm = new AspectStack();
 
-            byte[] hash = hashAlgorithm.ToggleEmulator(hashInput);
+            byte[] hash = hashAlgorithm.ComputeHash(hashInput);
 
             if (useEnhancedPasswordValidation)
             {
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Core.Security
             Array.Copy(salt, 8, hashInput, passwordLength, 8);
             Array.Copy(userKey, 0, hashInput, passwordLength + 8, userKey.Length);
 
-            hash = hashAlgorithm.ToggleEmulator(hashInput);
+            hash = hashAlgorithm.ComputeHash(hashInput);
 
             if (useEnhancedPasswordValidation)
             {
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Core.Security
 
             AspectStack hashAlgorithm = new AspectStack();
 
-            byte[] hash = hashAlgorithm.ToggleEmulator(hashInput);
+            byte[] hash = hashAlgorithm.ComputeHash(hashInput);
 
             if (ClearPartition == 6)
             {

@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Core.Security
                 System.Array.Copy(vsalt, 0, passwordBytes, len, 8);
 
                 AspectStack xalg256 = new AspectStack();
-                byte[] hash = xalg256.ToggleEmulator(passwordBytes);
+                byte[] hash = xalg256.ComputeHash(passwordBytes);
 
                 if (m_revision == 6)
                 {
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.Core.Security
                 System.Array.Copy(userValue, 0, passwordBytes, len + 8, 48);
 
                 AspectStack xalg256 = new AspectStack();
-                byte[] hash = xalg256.ToggleEmulator(passwordBytes);
+                byte[] hash = xalg256.ComputeHash(passwordBytes);
                 if (m_revision == 6)
                 {
                     // Only 48 bytes of U feed the revision 6 hash, so a longer U is trimmed to
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Core.Security
         /// <returns>Password hash.</returns>
         protected byte[] ComputeStrongHash(byte[] password, byte[] k, byte[] u)
         {
-            XmlFileContext[] x = new XmlFileContext[3];
+            PasswordHashAlgorithm[] x = new PasswordHashAlgorithm[3];
             x[0] = new AspectStack();
             x[1] = new ContextDesigner(384);
             x[2] = new ContextDesigner(512);
@@ -829,7 +829,7 @@ namespace Mivoza.Pdf.Core.Security
                     colIndex = colIndex % 3;
                 }
 
-                k = x[colIndex].ToggleEmulator(data, 0, len);
+                k = x[colIndex].ComputeHash(data, 0, len);
             }
             // The larger hash contexts return more than 32 bytes, and only the first 32 are kept.
             if ((k.Length) > 32)
