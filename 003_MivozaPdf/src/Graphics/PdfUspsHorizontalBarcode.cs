@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
             }
             if (backgroundColor != null)
             {
-                activeContainer.InsertServer(left, topPosition, ydim, xdim, backgroundColor);
+                activeContainer.FillRectangle(left, topPosition, ydim, xdim, backgroundColor);
             }
             xdim -= (TopQuietZone + BottomQuietZone) * xDimension;
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < barcodeSymbols.Length; i++)
             {
-                activeContainer.InsertServer(ytemp, xpos, yDimension, xDimension, barColor);
+                activeContainer.FillRectangle(ytemp, xpos, yDimension, xDimension, barColor);
                 // Each step covers one bar and one gap, matching the two-element pattern of symbol
                 // 1.
                 xpos += 2 * xDimension;
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
                 PdfStringVerticalAlign verticalAlign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                activeContainer.OrderActivity(text, font, left, topPosition + (TopQuietZone * xDimension), actualHeight, xdim, textlen, verticalAlign, textColor, backgroundColor);
+                activeContainer.DrawTextCore(text, font, left, topPosition + (TopQuietZone * xDimension), actualHeight, xdim, textlen, verticalAlign, textColor, backgroundColor);
             }
         }
 

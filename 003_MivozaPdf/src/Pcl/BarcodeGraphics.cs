@@ -3,14 +3,14 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-    class NodeAttribute
+    class BarcodeGraphics
     {
-        internal NodeAttribute()
+        internal BarcodeGraphics()
         {
         }
         
         private PdfGraphics graphics;
-        internal PdfGraphics UpdateProject
+        internal PdfGraphics Graphics
         {
             get
             {
@@ -22,13 +22,13 @@ namespace Mivoza.Pdf.Pcl
             }
         }
         
-        internal void ToggleControl(double x1, double y1, double x2, double y2, PdfColor color)
+        internal void DrawLine(double x1, double y1, double x2, double y2, PdfColor color)
         {
             var pen = new PdfPen(color, 0.3f);
             graphics.DrawLine(pen, x1, y1, x2, y2);
         }
 
-        internal void InsertServer(double x, double y, double width, double height, PdfColor color)
+        internal void FillRectangle(double x, double y, double width, double height, PdfColor color)
         {
             if (width == 0)
             {
@@ -41,30 +41,30 @@ namespace Mivoza.Pdf.Pcl
 
         internal void DrawRectangle(double x, double y, double width, double height, PdfColor color)
         {
-            InsertServer(x, y, width, height, color);
+            FillRectangle(x, y, width, height, color);
         }
 
         internal void DrawString(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
-            OrderActivity(text, font, x, y, width, height, backgroundWidth, verticalAlign, textColor, backgroundColor);
+            DrawTextCore(text, font, x, y, width, height, backgroundWidth, verticalAlign, textColor, backgroundColor);
         }
 
         internal void DrawText(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
-            OrderActivity(text, font, x, y, width, height, backgroundWidth, verticalAlign, textColor, backgroundColor);
+            DrawTextCore(text, font, x, y, width, height, backgroundWidth, verticalAlign, textColor, backgroundColor);
         }
 
         internal void DrawText(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
-            OrderActivity(text, font, x, y, width, height, backgroundWidth, horizontalAlign, verticalAlign, textColor, backgroundColor);
+            DrawTextCore(text, font, x, y, width, height, backgroundWidth, horizontalAlign, verticalAlign, textColor, backgroundColor);
         }
 
-        internal void OrderActivity(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
+        internal void DrawTextCore(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
-            OrderActivity(text, font, x, y, width, height, backgroundWidth, PdfStringHorizontalAlign.Center, verticalAlign, textColor, backgroundColor);
+            DrawTextCore(text, font, x, y, width, height, backgroundWidth, PdfStringHorizontalAlign.Center, verticalAlign, textColor, backgroundColor);
         }
         
-        internal void OrderActivity(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
+        internal void DrawTextCore(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
             var textBrush = new PdfBrush(textColor);
             PdfBrush backgroundBrush = null;
