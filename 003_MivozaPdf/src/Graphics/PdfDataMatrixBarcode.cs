@@ -179,19 +179,19 @@ namespace Mivoza.Pdf.Graphics
 			return encoding;
 		}
 
-		private Mivoza.Pdf.Pcl.DockingPaneOptions CreateEncoder(DataMatrixEncoding encoding)
+		private Mivoza.Pdf.Pcl.DataMatrixEncoder CreateEncoder(DataMatrixEncoding encoding)
 		{
-			Mivoza.Pdf.Pcl.DockingPaneOptions encoder = null;
+			Mivoza.Pdf.Pcl.DataMatrixEncoder encoder = null;
 			switch (encoding)
 			{
 			case DataMatrixEncoding.Numeric:
-				encoder = new Mivoza.Pdf.Pcl.LineTree();
+				encoder = new Mivoza.Pdf.Pcl.DataMatrixNumericEncoder();
 				break;
 			case DataMatrixEncoding.Base256:
-				encoder = new Mivoza.Pdf.Pcl.PluginTree();
+				encoder = new Mivoza.Pdf.Pcl.DataMatrixBase256Encoder();
 				break;
 			default:
-				encoder = new Mivoza.Pdf.Pcl.DockingPaneLayout();
+				encoder = new Mivoza.Pdf.Pcl.DataMatrixAsciiEncoder();
 				break;
 			}
 			return encoder;
@@ -200,9 +200,9 @@ namespace Mivoza.Pdf.Graphics
 		private byte[] EncodeData()
 		{
 			DataMatrixEncoding encoding = DetectEncoding();
-			Mivoza.Pdf.Pcl.DockingPaneOptions encoder = CreateEncoder(encoding);
+			Mivoza.Pdf.Pcl.DataMatrixEncoder encoder = CreateEncoder(encoding);
 			byte[] data = GetData();
-			return encoder.PublishFunction(data);
+			return encoder.Encode(data);
 		}
 
 		private Mivoza.Pdf.Pcl.PageDictionary FindSymbolSize(byte[] codewords)

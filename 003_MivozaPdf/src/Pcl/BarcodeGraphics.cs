@@ -109,25 +109,25 @@ namespace Mivoza.Pdf.Pcl
         }
     }
     
-    class DockingPaneOptions
+    class DataMatrixEncoder
     {
-        public DockingPaneOptions()
+        public DataMatrixEncoder()
         {
         }
         
-        internal virtual byte[] PublishFunction(byte[] data)
+        internal virtual byte[] Encode(byte[] data)
         {
             return null;
         }
     }
     
-    class DockingPaneLayout : DockingPaneOptions
+    class DataMatrixAsciiEncoder : DataMatrixEncoder
     {
-        internal DockingPaneLayout()
+        internal DataMatrixAsciiEncoder()
         {
         }
         
-        internal override byte[] PublishFunction(byte[] data)
+        internal override byte[] Encode(byte[] data)
         {
             if (data == null)
             {
@@ -166,9 +166,9 @@ namespace Mivoza.Pdf.Pcl
         }
     }
     
-    class PluginTree : DockingPaneOptions
+    class DataMatrixBase256Encoder : DataMatrixEncoder
     {
-        internal PluginTree()
+        internal DataMatrixBase256Encoder()
         {
         }
         
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
         
-        internal override byte[] PublishFunction(byte[] data)
+        internal override byte[] Encode(byte[] data)
         {
             if (data == null)
             {
@@ -396,13 +396,13 @@ namespace Mivoza.Pdf.Pcl
         }
     }
     
-    class LineTree : DockingPaneOptions
+    class DataMatrixNumericEncoder : DataMatrixEncoder
     {
-        internal LineTree()
+        internal DataMatrixNumericEncoder()
         {
         }
         
-        internal override byte[] PublishFunction(byte[] data)
+        internal override byte[] Encode(byte[] data)
         {
             if (data == null)
             {
