@@ -329,10 +329,10 @@ namespace Mivoza.Pdf.Graphics
 				throw new PdfBarcodeException("The data can not be encoded as a DataMatrix barcode.");
 			}
 			byte[] codewords = AddErrorCorrection(dataCodewords, symbol);
-			Mivoza.Pdf.Pcl.DirectoryScope placement = new Mivoza.Pdf.Pcl.DirectoryScope();
+			Mivoza.Pdf.Pcl.DataMatrixPlacement placement = new Mivoza.Pdf.Pcl.DataMatrixPlacement();
 			// One int per module. 0 means light and 1 means a fixed dark module. Any other value
 			// is codeword*10+bit, counted from 1.
-			int[] modules = placement.BuildResource(symbol.ReduceStub, symbol.UnregisterDevice);
+			int[] modules = placement.BuildModules(symbol.ReduceStub, symbol.UnregisterDevice);
 			double moduleWidth = xDimension;
 			double moduleHeight = xDimension;
 			double x = left;

@@ -224,9 +224,9 @@ namespace Mivoza.Pdf.Pcl
         }
     }
     
-    class DirectoryScope
+    class DataMatrixPlacement
     {
-        internal DirectoryScope()
+        internal DataMatrixPlacement()
         {
         }
         
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Pcl
             PlaceModule(1, columns - 1, position, 8);
         }
         
-        internal int[] BuildResource(int rows, int columns)
+        internal int[] BuildModules(int rows, int columns)
         {
             this.rows = rows;
             this.columns = columns;
