@@ -20,38 +20,38 @@ namespace Mivoza.Pdf.Graphics
 		/// match the enum's numbering. In Auto mode the first entry that fits wins, so order also
 		/// sets preference.
 		/// </summary>
-		private static Mivoza.Pdf.Pcl.PageDictionary[] symbolSizes = new Mivoza.Pdf.Pcl.PageDictionary[30]
+		private static Mivoza.Pdf.Pcl.DataMatrixSymbolSize[] symbolSizes = new Mivoza.Pdf.Pcl.DataMatrixSymbolSize[30]
 		{
-			new Mivoza.Pdf.Pcl.PageDictionary(10, 10, 1, 1, 3, 5, 1, 3),
-			new Mivoza.Pdf.Pcl.PageDictionary(12, 12, 1, 1, 5, 7, 1, 5),
-			new Mivoza.Pdf.Pcl.PageDictionary(14, 14, 1, 1, 8, 10, 1, 8),
-			new Mivoza.Pdf.Pcl.PageDictionary(16, 16, 1, 1, 12, 12, 1, 12),
-			new Mivoza.Pdf.Pcl.PageDictionary(18, 18, 1, 1, 18, 14, 1, 18),
-			new Mivoza.Pdf.Pcl.PageDictionary(20, 20, 1, 1, 22, 18, 1, 22),
-			new Mivoza.Pdf.Pcl.PageDictionary(22, 22, 1, 1, 30, 20, 1, 30),
-			new Mivoza.Pdf.Pcl.PageDictionary(24, 24, 1, 1, 36, 24, 1, 32),
-			new Mivoza.Pdf.Pcl.PageDictionary(26, 26, 1, 1, 44, 28, 1, 44),
-			new Mivoza.Pdf.Pcl.PageDictionary(32, 32, 2, 2, 62, 36, 1, 62),
-			new Mivoza.Pdf.Pcl.PageDictionary(36, 36, 2, 2, 86, 42, 1, 86),
-			new Mivoza.Pdf.Pcl.PageDictionary(40, 40, 2, 2, 114, 48, 1, 114),
-			new Mivoza.Pdf.Pcl.PageDictionary(44, 44, 2, 2, 144, 56, 1, 144),
-			new Mivoza.Pdf.Pcl.PageDictionary(48, 48, 2, 2, 174, 68, 1, 174),
-			new Mivoza.Pdf.Pcl.PageDictionary(52, 52, 2, 2, 204, 84, 2, 102),
-			new Mivoza.Pdf.Pcl.PageDictionary(64, 64, 4, 4, 280, 112, 2, 140),
-			new Mivoza.Pdf.Pcl.PageDictionary(72, 72, 4, 4, 368, 144, 4, 92),
-			new Mivoza.Pdf.Pcl.PageDictionary(80, 80, 4, 4, 456, 192, 4, 114),
-			new Mivoza.Pdf.Pcl.PageDictionary(88, 88, 4, 4, 576, 224, 4, 144),
-			new Mivoza.Pdf.Pcl.PageDictionary(96, 96, 4, 4, 696, 272, 4, 174),
-			new Mivoza.Pdf.Pcl.PageDictionary(104, 104, 4, 4, 816, 336, 6, 136),
-			new Mivoza.Pdf.Pcl.PageDictionary(120, 120, 6, 6, 1050, 408, 6, 175),
-			new Mivoza.Pdf.Pcl.PageDictionary(132, 132, 6, 6, 1304, 496, 8, 163),
-			new Mivoza.Pdf.Pcl.PageDictionary(144, 144, 6, 6, 1558, 620, 10, 156),
-			new Mivoza.Pdf.Pcl.PageDictionary(8, 18, 1, 1, 5, 7, 1, 5),
-			new Mivoza.Pdf.Pcl.PageDictionary(8, 32, 2, 1, 10, 11, 1, 10),
-			new Mivoza.Pdf.Pcl.PageDictionary(12, 26, 1, 1, 16, 14, 1, 16),
-			new Mivoza.Pdf.Pcl.PageDictionary(12, 36, 2, 1, 22, 18, 1, 22),
-			new Mivoza.Pdf.Pcl.PageDictionary(16, 36, 2, 1, 32, 24, 1, 32),
-			new Mivoza.Pdf.Pcl.PageDictionary(16, 48, 2, 1, 49, 28, 1, 49)
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(10, 10, 1, 1, 3, 5, 1, 3),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(12, 12, 1, 1, 5, 7, 1, 5),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(14, 14, 1, 1, 8, 10, 1, 8),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(16, 16, 1, 1, 12, 12, 1, 12),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(18, 18, 1, 1, 18, 14, 1, 18),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(20, 20, 1, 1, 22, 18, 1, 22),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(22, 22, 1, 1, 30, 20, 1, 30),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(24, 24, 1, 1, 36, 24, 1, 32),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(26, 26, 1, 1, 44, 28, 1, 44),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(32, 32, 2, 2, 62, 36, 1, 62),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(36, 36, 2, 2, 86, 42, 1, 86),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(40, 40, 2, 2, 114, 48, 1, 114),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(44, 44, 2, 2, 144, 56, 1, 144),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(48, 48, 2, 2, 174, 68, 1, 174),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(52, 52, 2, 2, 204, 84, 2, 102),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(64, 64, 4, 4, 280, 112, 2, 140),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(72, 72, 4, 4, 368, 144, 4, 92),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(80, 80, 4, 4, 456, 192, 4, 114),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(88, 88, 4, 4, 576, 224, 4, 144),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(96, 96, 4, 4, 696, 272, 4, 174),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(104, 104, 4, 4, 816, 336, 6, 136),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(120, 120, 6, 6, 1050, 408, 6, 175),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(132, 132, 6, 6, 1304, 496, 8, 163),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(144, 144, 6, 6, 1558, 620, 10, 156),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(8, 18, 1, 1, 5, 7, 1, 5),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(8, 32, 2, 1, 10, 11, 1, 10),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(12, 26, 1, 1, 16, 14, 1, 16),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(12, 36, 2, 1, 22, 18, 1, 22),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(16, 36, 2, 1, 32, 24, 1, 32),
+			new Mivoza.Pdf.Pcl.DataMatrixSymbolSize(16, 48, 2, 1, 49, 28, 1, 49)
 		};
 
 		public DataMatrixBarcodeSize BarcodeSize
@@ -91,12 +91,12 @@ namespace Mivoza.Pdf.Graphics
 		{
 			double width = 0.0;
 			byte[] codewords = EncodeData();
-			Mivoza.Pdf.Pcl.PageDictionary symbol = FindSymbolSize(codewords);
+			Mivoza.Pdf.Pcl.DataMatrixSymbolSize symbol = FindSymbolSize(codewords);
 			if (symbol != null)
 			{
 				// Symbol columns plus the left and right margins, all scaled by xDimension. The
 				// width is zero when no size fits the data.
-				width = symbol.BuildResource * xDimension + (LeftQuietZone + RightQuietZone) * xDimension;
+				width = symbol.Columns * xDimension + (LeftQuietZone + RightQuietZone) * xDimension;
 			}
 			return width;
 		}
@@ -105,10 +105,10 @@ namespace Mivoza.Pdf.Graphics
 		{
 			double height = 0.0;
 			byte[] codewords = EncodeData();
-			Mivoza.Pdf.Pcl.PageDictionary symbol = FindSymbolSize(codewords);
+			Mivoza.Pdf.Pcl.DataMatrixSymbolSize symbol = FindSymbolSize(codewords);
 			if (symbol != null)
 			{
-				height = symbol.PrintCondition * xDimension + (TopQuietZone + BottomQuietZone) * xDimension;
+				height = symbol.Rows * xDimension + (TopQuietZone + BottomQuietZone) * xDimension;
 			}
 			return height;
 		}
@@ -205,14 +205,14 @@ namespace Mivoza.Pdf.Graphics
 			return encoder.Encode(data);
 		}
 
-		private Mivoza.Pdf.Pcl.PageDictionary FindSymbolSize(byte[] codewords)
+		private Mivoza.Pdf.Pcl.DataMatrixSymbolSize FindSymbolSize(byte[] codewords)
 		{
-			Mivoza.Pdf.Pcl.PageDictionary symbol = null;
+			Mivoza.Pdf.Pcl.DataMatrixSymbolSize symbol = null;
 			// A fixed size that is too small yields null, and Render then throws.
 			if (barcodeSize != DataMatrixBarcodeSize.Auto)
 			{
 				symbol = symbolSizes[(int)barcodeSize];
-				if (codewords.Length > symbol.ClearBuilder)
+				if (codewords.Length > symbol.DataCodewords)
 				{
 					symbol = null;
 				}
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				for (int i = 0; i < symbolSizes.Length; i++)
 				{
-					if (codewords.Length <= symbolSizes[i].ClearBuilder)
+					if (codewords.Length <= symbolSizes[i].DataCodewords)
 					{
 						symbol = symbolSizes[i];
 						break;
@@ -231,14 +231,14 @@ namespace Mivoza.Pdf.Graphics
 			return symbol;
 		}
 
-		private byte[] PadCodewords(byte[] codewords, Mivoza.Pdf.Pcl.PageDictionary symbol)
+		private byte[] PadCodewords(byte[] codewords, Mivoza.Pdf.Pcl.DataMatrixSymbolSize symbol)
 		{
 			byte[] padded = codewords;
 			// The first pad is a plain 129 and later pads are randomised. Example: 3 codewords in
 			// a 5-codeword symbol give [.., .., .., 129, 115].
-			if (codewords.Length < symbol.ClearBuilder)
+			if (codewords.Length < symbol.DataCodewords)
 			{
-				padded = new byte[symbol.ClearBuilder];
+				padded = new byte[symbol.DataCodewords];
 				Array.Copy(codewords, 0, padded, 0, codewords.Length);
 				for (int i = codewords.Length; i < padded.Length; i++)
 				{
@@ -255,13 +255,13 @@ namespace Mivoza.Pdf.Graphics
 			return padded;
 		}
 
-		private byte[] AddErrorCorrection(byte[] codewords, Mivoza.Pdf.Pcl.PageDictionary symbol)
+		private byte[] AddErrorCorrection(byte[] codewords, Mivoza.Pdf.Pcl.DataMatrixSymbolSize symbol)
 		{
 			byte[] result = null;
 			byte[] padded = PadCodewords(codewords, symbol);
-			if (symbol.HideQueue == 1)
+			if (symbol.BlockCount == 1)
 			{
-				byte[] errorCodewords = ConditionInvoker.UpdateProject(padded, symbol.EnableClient, 256, FieldPolynomial);
+				byte[] errorCodewords = ConditionInvoker.UpdateProject(padded, symbol.CorrectionCodewords, 256, FieldPolynomial);
 				result = new byte[padded.Length + errorCodewords.Length - 1];
 				Array.Copy(padded, 0, result, 0, padded.Length);
 				Array.Copy(errorCodewords, 0, result, padded.Length, errorCodewords.Length - 1);
@@ -270,12 +270,12 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// In the 144x144 symbol the last two blocks encode one fewer data codeword than
 				// the others.
-				bool isLargestSquare = symbol.PrintCondition == 144 && symbol.BuildResource == 144;
-				byte[][] blocks = new byte[symbol.HideQueue][];
-				byte[][] blockErrors = new byte[symbol.HideQueue][];
-				int blockLength = symbol.ExtractNetwork;
-				int errorsPerBlock = symbol.EnableClient / symbol.HideQueue;
-				for (int i = 0; i < symbol.HideQueue; i++)
+				bool isLargestSquare = symbol.Rows == 144 && symbol.Columns == 144;
+				byte[][] blocks = new byte[symbol.BlockCount][];
+				byte[][] blockErrors = new byte[symbol.BlockCount][];
+				int blockLength = symbol.BlockDataCodewords;
+				int errorsPerBlock = symbol.CorrectionCodewords / symbol.BlockCount;
+				for (int i = 0; i < symbol.BlockCount; i++)
 				{
 					blocks[i] = new byte[blockLength];
 				}
@@ -283,32 +283,32 @@ namespace Mivoza.Pdf.Graphics
 				// with 2 blocks block 0 gets 0,2,4… Slots past the padded data stay zero.
 				for (int j = 0; j < blockLength; j++)
 				{
-					for (int k = 0; k < symbol.HideQueue; k++)
+					for (int k = 0; k < symbol.BlockCount; k++)
 					{
-						int index = j * symbol.HideQueue + k;
+						int index = j * symbol.BlockCount + k;
 						if (index < padded.Length)
 						{
 							blocks[k][j] = padded[index];
 						}
 					}
 				}
-				for (int i = 0; i < symbol.HideQueue; i++)
+				for (int i = 0; i < symbol.BlockCount; i++)
 				{
 					int length = blocks[i].Length;
-					if (isLargestSquare && i >= symbol.HideQueue - 2)
+					if (isLargestSquare && i >= symbol.BlockCount - 2)
 					{
 						length--;
 					}
 					blockErrors[i] = ConditionInvoker.UpdateProject(blocks[i], length, errorsPerBlock, 256, FieldPolynomial);
 				}
-				byte[] interleaved = new byte[symbol.EnableClient];
+				byte[] interleaved = new byte[symbol.CorrectionCodewords];
 				// Error codewords are interleaved the same way: error l of block m goes to
 				// l*blocks+m.
 				for (int l = 0; l < errorsPerBlock; l++)
 				{
-					for (int m = 0; m < symbol.HideQueue; m++)
+					for (int m = 0; m < symbol.BlockCount; m++)
 					{
-						interleaved[l * symbol.HideQueue + m] = blockErrors[m][l];
+						interleaved[l * symbol.BlockCount + m] = blockErrors[m][l];
 					}
 				}
 				// Data codewords keep their original order, followed by the interleaved error
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Graphics
 		protected internal override void Render()
 		{
 			byte[] dataCodewords = EncodeData();
-			Mivoza.Pdf.Pcl.PageDictionary symbol = FindSymbolSize(dataCodewords);
+			Mivoza.Pdf.Pcl.DataMatrixSymbolSize symbol = FindSymbolSize(dataCodewords);
 			if (symbol == null)
 			{
 				throw new PdfBarcodeException("The data can not be encoded as a DataMatrix barcode.");
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Graphics
 			Mivoza.Pdf.Pcl.DataMatrixPlacement placement = new Mivoza.Pdf.Pcl.DataMatrixPlacement();
 			// One int per module. 0 means light and 1 means a fixed dark module. Any other value
 			// is codeword*10+bit, counted from 1.
-			int[] modules = placement.BuildModules(symbol.ReduceStub, symbol.UnregisterDevice);
+			int[] modules = placement.BuildModules(symbol.MappingRows, symbol.MappingColumns);
 			double moduleWidth = xDimension;
 			double moduleHeight = xDimension;
 			double x = left;
@@ -344,16 +344,16 @@ namespace Mivoza.Pdf.Graphics
 			x += LeftQuietZone * xDimension;
 			y += TopQuietZone * xDimension;
 			// Each data region plus its one-module border on both sides.
-			double regionWidth = (symbol.DisableBitmap + 2) * moduleWidth;
-			double regionHeight = (symbol.CleanSymbol + 2) * moduleHeight;
-			for (int row = 0; row < symbol.HideWindow; row++)
+			double regionWidth = (symbol.RegionColumns + 2) * moduleWidth;
+			double regionHeight = (symbol.RegionRows + 2) * moduleHeight;
+			for (int row = 0; row < symbol.VerticalRegions; row++)
 			{
-				for (int column = 0; column < symbol.TogglePlugin; column++)
+				for (int column = 0; column < symbol.HorizontalRegions; column++)
 				{
 					// Solid left column and bottom row of each region.
 					activeContainer.FillRectangle(x + column * regionWidth, y + row * regionHeight, moduleWidth, regionHeight, barColor);
 					activeContainer.FillRectangle(x + column * regionWidth, y + row * regionHeight + regionHeight - moduleHeight, regionWidth, moduleHeight, barColor);
-					for (int k = 0; k < symbol.DisableBitmap; k++)
+					for (int k = 0; k < symbol.RegionColumns; k++)
 					{
 						if (k % 2 == 1)
 						{
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Graphics
 							activeContainer.FillRectangle(x + column * regionWidth + moduleWidth + k * moduleWidth, y + row * regionHeight, moduleWidth, moduleHeight, barColor);
 						}
 					}
-					for (int l = 0; l < symbol.CleanSymbol; l++)
+					for (int l = 0; l < symbol.RegionRows; l++)
 					{
 						if (l % 2 == 1)
 						{
@@ -374,11 +374,11 @@ namespace Mivoza.Pdf.Graphics
 			// Data modules start inside the quiet zone and the first region's border.
 			x = left + LeftQuietZone * xDimension + moduleWidth;
 			y = topPosition + TopQuietZone * xDimension + moduleHeight;
-			for (int m = 0; m < symbol.ReduceStub; m++)
+			for (int m = 0; m < symbol.MappingRows; m++)
 			{
-				for (int n = 0; n < symbol.UnregisterDevice; n++)
+				for (int n = 0; n < symbol.MappingColumns; n++)
 				{
-					int module = modules[m * symbol.UnregisterDevice + n];
+					int module = modules[m * symbol.MappingColumns + n];
 					if (module == 0)
 					{
 						continue;
@@ -387,8 +387,8 @@ namespace Mivoza.Pdf.Graphics
 					double moduleY = y + m * moduleHeight;
 					// After every full region width or height, skip the 2 border modules between
 					// regions. Example: with 14-wide regions, column 14 shifts right by 2 modules.
-					moduleX += n / symbol.DisableBitmap * 2 * moduleWidth;
-					moduleY += m / symbol.CleanSymbol * 2 * moduleHeight;
+					moduleX += n / symbol.RegionColumns * 2 * moduleWidth;
+					moduleY += m / symbol.RegionRows * 2 * moduleHeight;
 					if (module == 1)
 					{
 						activeContainer.FillRectangle(moduleX, moduleY, moduleWidth, moduleHeight, barColor);

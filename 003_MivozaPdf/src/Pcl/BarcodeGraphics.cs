@@ -440,22 +440,22 @@ namespace Mivoza.Pdf.Pcl
         }
     }
     
-    class PageDictionary
+    class DataMatrixSymbolSize
     {
-        internal PageDictionary(int rows, int columns, int regionWidth, int regionHeight, int dataCodewords, int correctionCodewords, int blockCount, int blockCorrection)
+        internal DataMatrixSymbolSize(int rows, int columns, int horizontalRegions, int verticalRegions, int dataCodewords, int correctionCodewords, int blockCount, int blockDataCodewords)
         {
             this.rows = rows;
             this.columns = columns;
-            this.regionWidth = regionWidth;
-            this.regionHeight = regionHeight;
+            this.horizontalRegions = horizontalRegions;
+            this.verticalRegions = verticalRegions;
             this.dataCodewords = dataCodewords;
             this.correctionCodewords = correctionCodewords;
             this.blockCount = blockCount;
-            this.blockCorrection = blockCorrection;
+            this.blockDataCodewords = blockDataCodewords;
         }
 
         private int rows;
-        internal int PrintCondition
+        internal int Rows
         {
             get
             {
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         private int columns;
-        internal int BuildResource
+        internal int Columns
         {
             get
             {
@@ -472,58 +472,58 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal int CleanSymbol
+        internal int RegionRows
         {
             get
             {
-                return (rows - 2 * regionHeight) / regionHeight;
+                return (rows - 2 * verticalRegions) / verticalRegions;
             }
         }
 
-        internal int DisableBitmap
+        internal int RegionColumns
         {
             get
             {
-                return (columns - 2 * regionWidth) / regionWidth;
+                return (columns - 2 * horizontalRegions) / horizontalRegions;
             }
         }
 
-        private int regionWidth;
-        internal int TogglePlugin
+        private int horizontalRegions;
+        internal int HorizontalRegions
         {
             get
             {
-                return regionWidth;
+                return horizontalRegions;
             }
         }
 
-        private int regionHeight;
-        internal int HideWindow
+        private int verticalRegions;
+        internal int VerticalRegions
         {
             get
             {
-                return regionHeight;
+                return verticalRegions;
             }
         }
 
-        internal int ReduceStub
+        internal int MappingRows
         {
             get
             {
-                return CleanSymbol * regionHeight;
+                return RegionRows * verticalRegions;
             }
         }
 
-        internal int UnregisterDevice
+        internal int MappingColumns
         {
             get
             {
-                return DisableBitmap * regionWidth;
+                return RegionColumns * horizontalRegions;
             }
         }
 
         private int dataCodewords;
-        internal int ClearBuilder
+        internal int DataCodewords
         {
             get
             {
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         private int correctionCodewords;
-        internal int EnableClient
+        internal int CorrectionCodewords
         {
             get
             {
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         private int blockCount;
-        internal int HideQueue
+        internal int BlockCount
         {
             get
             {
@@ -549,12 +549,12 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        private int blockCorrection;
-        internal int ExtractNetwork
+        private int blockDataCodewords;
+        internal int BlockDataCodewords
         {
             get
             {
-                return blockCorrection;
+                return blockDataCodewords;
             }
         }
     }
