@@ -1151,8 +1151,8 @@ namespace Mivoza.Pdf.Core
 			string idString = string.Format(CultureInfo.InvariantCulture, "<{0:X02}{1:X02}{2:X02}{3:X02}{4:X02}{5:X02}{6:X02}{7:X02}{8:X02}{9:X02}{10:X02}{11:X02}{12:X02}{13:X02}{14:X02}{15:X02}>", fileID[0], fileID[1], fileID[2], fileID[3], fileID[4], fileID[5], fileID[6], fileID[7], fileID[8], fileID[9], fileID[10], fileID[11], fileID[12], fileID[13], fileID[14], fileID[15]);
 
 			PdfCosArray id = new PdfCosArray();
-			id.Add(new MemoryToken(idString));
-			id.Add(new MemoryToken(idString));
+			id.Add(new PdfCosRawToken(idString));
+			id.Add(new PdfCosRawToken(idString));
 
 			// A classic trailer dictionary is written only for table-based output. Any negative
 			// prevOffset, meaning a previous xref stream, or a full 1.5 write leads to a

@@ -708,7 +708,7 @@ namespace Mivoza.Pdf.Forms
 			
 			// origin document id
 			PdfCosArray fileIDArray = new PdfCosArray();
-			MemoryToken fileID = new MemoryToken(TextFileTree.ToggleControl(document.ID));
+			PdfCosRawToken fileID = new PdfCosRawToken(TextFileTree.ToggleControl(document.ID));
 			// The same ID goes in both slots, so original and modified IDs always match.
 			fileIDArray.Add(fileID);
 			fileIDArray.Add(fileID);

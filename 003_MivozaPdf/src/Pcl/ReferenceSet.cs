@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Pcl
             fontDescriptorDictionary[PdfNames.Type] = PdfNames.FontDescriptor;
             fontDescriptorDictionary[PdfNames.FontName] = new PdfCosName(BuilderToken.activeContainer[faceIndex]);
             fontDescriptorDictionary[PdfNames.Flags] = new PdfCosNumber(BuilderToken.previousReason[familyIndex]);
-            fontDescriptorDictionary[PdfNames.FontBBox] = new MemoryToken(BuilderToken.lockInstance[familyIndex]);
+            fontDescriptorDictionary[PdfNames.FontBBox] = new PdfCosRawToken(BuilderToken.lockInstance[familyIndex]);
             fontDescriptorDictionary[PdfNames.ItalicAngle] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][0]);
             fontDescriptorDictionary[PdfNames.Ascent] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][1]);
             fontDescriptorDictionary[PdfNames.Descent] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][2]);
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionary cidSystemInfoDictionary = new PdfCosDictionary();
             cidSystemInfoDictionary[PdfNames.Registry] = new PdfCosString(BuilderToken.node[familyIndex][0]);
             cidSystemInfoDictionary[PdfNames.Ordering] = new PdfCosString(BuilderToken.node[familyIndex][1]);
-            cidSystemInfoDictionary[PdfNames.Supplement] = new MemoryToken(BuilderToken.node[familyIndex][2]);
+            cidSystemInfoDictionary[PdfNames.Supplement] = new PdfCosRawToken(BuilderToken.node[familyIndex][2]);
 
             PdfCosDictionaryContainer descendantFontDictionary = new PdfCosDictionaryContainer();
             descendantFontDictionary[PdfNames.Type] = PdfNames.Font;
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Pcl
             descendantFontDictionary[PdfNames.BaseFont] = new PdfCosName(BuilderToken.activeContainer[faceIndex]);
             descendantFontDictionary[PdfNames.CIDSystemInfo] = cidSystemInfoDictionary;
             descendantFontDictionary[PdfNames.FontDescriptor] = fontDescriptorDictionary;
-            descendantFontDictionary[PdfNames.W] = new MemoryToken(BuilderToken.previousAddress[familyIndex]);
+            descendantFontDictionary[PdfNames.W] = new PdfCosRawToken(BuilderToken.previousAddress[familyIndex]);
             descendantFontDictionary[PdfNames.DW] = new PdfCosNumber(1000);
 
             PdfCosDictionaryContainer fontDictionary = new PdfCosDictionaryContainer();
@@ -149,10 +149,10 @@ namespace Mivoza.Pdf.Pcl
             // CreateFontDictionary; text is parsed only when it has exactly four numbers.
             if (fontBBoxArray == null)
             {
-                MemoryToken FontBBoxObj = fontDescriptorDictionary[PdfNames.FontBBox] as MemoryToken;
+                PdfCosRawToken FontBBoxObj = fontDescriptorDictionary[PdfNames.FontBBox] as PdfCosRawToken;
                 if (FontBBoxObj != null)
                 {
-                    string[] bounds = FontBBoxObj.ToggleDockingPane.Split(new char[] { ' ', '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] bounds = FontBBoxObj.Value.Split(new char[] { ' ', '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
                     if (bounds.Length == 4)
                     {
                         fontBBoxArray = new PdfCosArray();

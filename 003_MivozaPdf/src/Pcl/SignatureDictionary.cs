@@ -33,12 +33,12 @@ namespace Mivoza.Pdf.Pcl
             if (contents != null)
             {
                 string hexContents = TextFileTree.ToggleControl(contents.BinaryValue);
-                this[PdfNames.Contents] = new MemoryToken(hexContents);
+                this[PdfNames.Contents] = new PdfCosRawToken(hexContents);
             }
 
             // The spaces reserve room inside ByteRange, so real values can later be written over
             // this span without moving any bytes.
-            this[PdfNames.ByteRange] = new MemoryToken("[                                ]");
+            this[PdfNames.ByteRange] = new PdfCosRawToken("[                                ]");
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Pcl
             // value, so that space for the signature is reserved.
             int maxBuffer = 4096;
             string placeholder = TextFileTree.ToggleControl(new byte[maxBuffer]);
-            this[PdfNames.Contents] = new MemoryToken(placeholder);
+            this[PdfNames.Contents] = new PdfCosRawToken(placeholder);
 
             // Records this object's offset before anything is written, for use in the
             // cross-reference table.

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Represents PDF operator class.
 	/// </summary>
-	internal class MemoryToken : PdfCosObject
+	internal class PdfCosRawToken : PdfCosObject
 	{
 		#region Fields
 
@@ -18,19 +18,19 @@ namespace Mivoza.Pdf.Pcl
 		#region Constructors
 
 		/// <summary>
-		/// Initializes a new instance of the MemoryToken class.
+		/// Initializes a new instance of the PdfCosRawToken class.
 		/// </summary>
-		internal MemoryToken()
+		internal PdfCosRawToken()
 		{
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the MemoryToken class.
+		/// Initializes a new instance of the PdfCosRawToken class.
 		/// </summary>
-		/// <param name="activeContainer">Operator to construct class from.</param>
-		internal MemoryToken(string activeContainer)
+		/// <param name="value">Operator to construct class from.</param>
+		internal PdfCosRawToken(string value)
 		{
-			ToggleDockingPane = activeContainer;
+			Value = value;
 		}
 
 		#endregion
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Gets or sets token string.
 		/// </summary>
-		internal string ToggleDockingPane
+		internal string Value
 		{
 			get
 			{
@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.Pcl
 		/// Determines whether the specified System.Object is equal to the current System.Object.
 		/// <para />Note: important method returns true only if specified System.Object logically matches to the current System.Object.
 		/// </summary>
-		/// <param name="objectToMatch">The object with which to compare this MemoryToken object.</param>
+		/// <param name="objectToMatch">The object with which to compare this PdfCosRawToken object.</param>
 		/// <returns>true if specified System.Object logically matches to the current System.Object; otherwise, false.</returns>
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
 		{
-			MemoryToken token = objectToMatch as MemoryToken;
+			PdfCosRawToken token = objectToMatch as PdfCosRawToken;
 			if (token == null)
 			{
 				return false;
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Pcl
 
 			// Compares by ordinal string value, so two tokens with the same operator text match
 			// even if they are different instances.
-			return token.ToggleDockingPane == this.ToggleDockingPane;
+			return token.Value == this.Value;
 		}
 		#endregion
 	}
