@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Security
         internal void ReduceAspect(byte[] key)
         {
             this.key = key;
-            keywordsID = new OptionsToken();
+            keywordsID = new Md5Hash();
         }
 
         internal override void ShowVector(byte[] password)
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Core.Security
             }
             else
             {
-                keywordsID = new OptionsToken();
+                keywordsID = new Md5Hash();
 
                 this.key = new byte[32];
 
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Core.Security
 
             #endregion Concatenate memoryBytes and ticksBytes
 
-            dataBytes = keywordsID.ReplaceDeployment(dataBytes); // encrypt the initialization vector
+            dataBytes = keywordsID.ComputeHash(dataBytes); // encrypt the initialization vector
 
             byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
 
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Core.Security
 
             #endregion Concatenate memoryBytes and ticksBytes
 
-            dataBytes = keywordsID.ReplaceDeployment(dataBytes); // encrypt the initialization vector
+            dataBytes = keywordsID.ComputeHash(dataBytes); // encrypt the initialization vector
 
             byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
 
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Core.Security
 
             #endregion Concatenate memoryBytes and ticksBytes
 
-            dataBytes = keywordsID.ReplaceDeployment(dataBytes); // encrypt the initialization vector
+            dataBytes = keywordsID.ComputeHash(dataBytes); // encrypt the initialization vector
 
             byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
 

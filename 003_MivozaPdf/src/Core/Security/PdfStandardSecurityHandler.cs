@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Core.Security
         private byte[] m_objectKey;
         private int m_objectKeyLength;
 
-        internal OptionsToken keywordsID;
+        internal Md5Hash keywordsID;
 
         private byte[] m_userPasswordBytes;
 
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Core.Security
             // padded first, because the owner key encrypts the padded user password. The owner key
             // is then computed before the encryption key, because O is hashed into it. The user
             // key comes last, because it is encrypted with the encryption key.
-            keywordsID = new OptionsToken();
+            keywordsID = new Md5Hash();
 
             PadPasswords();
             ComputeOwnerKey(key);
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Core.Security
                 stream.WriteByte(0xff);
             }
 
-            byte[] hash = keywordsID.ReplaceDeployment(stream.ToArray());
+            byte[] hash = keywordsID.ComputeHash(stream.ToArray());
             Array.Copy(hash, 0, m_objectKey, 0, m_objectKey.Length);
             // For 128-bit keys or revision 3, the first n key bytes are re-hashed 50 times. Only
             // those n bytes are fed back in each time.
@@ -399,8 +399,8 @@ namespace Mivoza.Pdf.Core.Security
             {
                 for (int k = 0; k < 50; ++k)
                 {
-                    Array.Copy(keywordsID.ReplaceDeployment(m_objectKey), 0, m_objectKey, 0, m_objectKey.Length);
-                    keywordsID.SortStream();
+                    Array.Copy(keywordsID.ComputeHash(m_objectKey), 0, m_objectKey, 0, m_objectKey.Length);
+                    keywordsID.Reset();
                 }
             }
         }
@@ -409,12 +409,12 @@ namespace Mivoza.Pdf.Core.Security
         {
             if (key == null)
             {
-                byte[] digest = keywordsID.ReplaceDeployment(m_paddedOwnerPassword);
+                byte[] digest = keywordsID.ComputeHash(m_paddedOwnerPassword);
                 if (m_keySize == 128 || m_revision == 3)
                 {
                     for (int k = 0; k < 50; ++k)
                     {
-                        digest = keywordsID.ReplaceDeployment(digest);
+                        digest = keywordsID.ComputeHash(digest);
                     }
                 }
                 byte[] key2 = new byte[m_keySize == 128 ? 16 : 5];
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Core.Security
                 md5.Write(m_padding, 0, m_padding.Length);
                 if (documentID != null)
                     md5.Write(documentID, 0, documentID.Length);
-                byte[] digest = keywordsID.ReplaceDeployment(md5.ToArray());
+                byte[] digest = keywordsID.ComputeHash(md5.ToArray());
                 Array.Copy(digest, 0, userKey, 0, 16);
 
                 SetupRC4(m_objectKey, 0, m_objectKey.Length);
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Core.Security
             if (salt != null)
                 stream.Write(salt, 0, salt.Length);
 
-            byte[] key = keywordsID.ReplaceDeployment(stream.ToArray());
+            byte[] key = keywordsID.ComputeHash(stream.ToArray());
             byte[] result = new byte[m_objectKeyLength];
             Array.Copy(key, 0, result, 0, m_objectKeyLength);
 
@@ -710,16 +710,16 @@ namespace Mivoza.Pdf.Core.Security
             }
             else
             {
-                keywordsID = new OptionsToken();
+                keywordsID = new Md5Hash();
 
                 PadPasswords();
-                byte[] digest = keywordsID.ReplaceDeployment(m_paddedOwnerPassword);
+                byte[] digest = keywordsID.ComputeHash(m_paddedOwnerPassword);
 
                 if (m_keySize == 128 || m_revision == 3)
                 {
                     for (int k = 0; k < 50; ++k)
                     {
-                        digest = keywordsID.ReplaceDeployment(digest);
+                        digest = keywordsID.ComputeHash(digest);
                     }
                 }
 
