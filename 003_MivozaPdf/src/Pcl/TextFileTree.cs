@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Pcl
                 activeContainer = DateTime.Now;
 
             System.String retVal = activeContainer.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
-            TimeSpan tz = OutlineSite.PublishFunction(activeContainer);
+            TimeSpan tz = LocalTimeZone.GetUtcOffset(activeContainer);
             // The sign comes from Ticks because for a negative offset Hours and Minutes are each
             // negative. They are then printed as absolute values, so -5:30 becomes "-05:30".
             string sign = (tz.Ticks < 0) ? "-" : "+";
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Pcl
 
             // PDF date form "D:yyyyMMddHHmmss+hh'mm'".
             var retVal = "D:" + activeContainer.ToString("yyyyMMddHHmmss");
-            System.TimeSpan tz = OutlineSite.PublishFunction(activeContainer);
+            System.TimeSpan tz = LocalTimeZone.GetUtcOffset(activeContainer);
             string sign = (tz.Ticks < 0) ? "-" : "+";
             var hr = (tz.Hours < 0) ? -tz.Hours : tz.Hours;
             var min = (tz.Minutes < 0) ? -tz.Minutes : tz.Minutes;
