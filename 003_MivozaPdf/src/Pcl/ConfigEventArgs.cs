@@ -531,10 +531,10 @@ namespace Mivoza.Pdf.Pcl
                         break;
 
                     case 2:
-                        // A font whose FindDockingPane is a Menu is kept as it is, so no cached
+                        // A font whose FindDockingPane is a Ucs2Encoding is kept as it is, so no cached
                         // replacement is used for it. This same rule applies to the matching
                         // branches in cases 3 and 4.
-                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Menu)
+                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Ucs2Encoding)
                         {
                             font = activeContainer;
                         }
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Pcl
                         break;
 
                     case 3:
-                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Menu)
+                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Ucs2Encoding)
                         {
                             font = activeContainer;
                         }
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Pcl
                         break;
 
                     case 4:
-                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Menu)
+                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Ucs2Encoding)
                         {
                             font = activeContainer;
                         }

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
                     glyphs.Add(glyph);
                 }
             }
-            else if (_encoding is PaneType || _encoding is Menu)
+            else if (_encoding is PaneType || _encoding is Ucs2Encoding)
             {
                 for (var i = 0; i < (data.Length/2); i++)
                 {
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Pcl
             }
             else if (name.Value == "/MacRomanEncoding")
             {
-                _encoding = createNew ? new PageAttribute() : PageAttribute.UnregisterDevice;
+                _encoding = createNew ? new MacRomanEncoding() : MacRomanEncoding.UnregisterDevice;
             }
             else if (name.Value == "/UniGB-UCS2-H" ||
                      name.Value == "/UniGB-UCS2-V" ||
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Pcl
                      name.Value == "/Identity-H" ||
                      name.Value == "/Identity-V")
             {
-                _encoding = Menu.UnregisterDevice;
+                _encoding = Ucs2Encoding.Instance;
             }
         }
 

@@ -168,9 +168,9 @@ namespace Mivoza.Pdf.Core.Encodings
                     // this is same as default encoding
                     break;
                 case "/MacRomanEncoding":
-                    encoding = new PageAttribute();
+                    encoding = new MacRomanEncoding();
                     break;
-                // These names select Menu, which writes each character as two big-endian bytes.
+                // These names select Ucs2Encoding, which writes each character as two big-endian bytes.
                 case "/Identity-H":
                 case "/UniJIS-UCS2-H":
                 case "/UniJIS-UTF16-H":
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Core.Encodings
                 case "/UniCNS-UCS2-H":
                 case "/UniGB-UCS2-H":
                     // this encodings are pointing to unicode characters
-                    encoding = new Menu();
+                    encoding = new Ucs2Encoding();
                     break;
             }
 

@@ -3,16 +3,16 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// MacRomanEncoding (code page 10000).
     /// </summary>
-    internal class PageAttribute : DirectoryTree
+    internal class MacRomanEncoding : DirectoryTree
     {
-        private static PageAttribute instance = new PageAttribute();
+        private static MacRomanEncoding instance = new MacRomanEncoding();
 
-        internal PageAttribute()
+        internal MacRomanEncoding()
             : base(10000)
         {
         }
 
-        internal static new PageAttribute UnregisterDevice
+        internal static new MacRomanEncoding UnregisterDevice
         {
             get { return instance; }
         }

@@ -1,14 +1,14 @@
 namespace Mivoza.Pdf.Pcl
 {
-    internal class Menu : PaneType
+    internal class Ucs2Encoding : PaneType
     {
-        public Menu()
+        public Ucs2Encoding()
         {
         }
 
         #region members
 
-        private static Menu instance = new Menu();
+        private static Ucs2Encoding instance = new Ucs2Encoding();
 
         #endregion
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Pcl
             return null;
         }
 
-        internal static Menu UnregisterDevice
+        internal static Ucs2Encoding Instance
         {
             get { return instance; }
         }
