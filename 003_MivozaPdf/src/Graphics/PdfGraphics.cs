@@ -2723,20 +2723,20 @@ namespace Mivoza.Pdf.Graphics
                     // character. For a width of 500, x of 100, blockWidth of 50 and a character 6
                     // wide: the gap is 350, the count is 58, a move of 2 is made first, and 348
                     // worth of characters are drawn.
-                    var componentBlock = block as MenuLoader;
+                    var componentBlock = block as PdfFormattedLeaderBlock;
                     if (componentBlock != null)
                     {
                         var spaceWidth = width - x - blockWidth;
-                        if (componentBlock.BuildDatabase != 0)
+                        if (componentBlock.LeaderCharacter != 0)
                         {
-                            var componentBlockWidth = block.Font.BuildDatabase(componentBlock.BuildDatabase.ToString());
+                            var componentBlockWidth = block.Font.BuildDatabase(componentBlock.LeaderCharacter.ToString());
                             // A zero character width would make this division infinite. The
                             // integer cast then gives an undefined count.
                             var countOfComponentBlock = (int)(spaceWidth / componentBlockWidth);
                             if (countOfComponentBlock > 0)
                             {
                                 ConditionService.ConnectNode(this.contentStream.InternalStream, spaceWidth - countOfComponentBlock * componentBlockWidth, 0);
-                                string componentString = "".PadLeft(countOfComponentBlock, componentBlock.BuildDatabase);
+                                string componentString = "".PadLeft(countOfComponentBlock, componentBlock.LeaderCharacter);
                                 var componentCos = componentBlock.Font.OpenCommand(componentString);
                                 ConditionService.ListActivator(this.contentStream.InternalStream, componentCos);
                                 spaceWidth = countOfComponentBlock * componentBlockWidth;
@@ -3044,7 +3044,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (block.Action != null)
                     {
-                        var componentBlock = block as MenuLoader;
+                        var componentBlock = block as PdfFormattedLeaderBlock;
                         if (componentBlock != null)
                         {
                             // For the character-filling block type, the link covers everything

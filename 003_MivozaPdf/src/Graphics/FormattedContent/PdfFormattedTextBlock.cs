@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
 
             // Blocks of this subclass are never merged with the block before them.
-            if (block is MenuLoader)
+            if (block is PdfFormattedLeaderBlock)
             {
                 isEqual = false;
             }

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Represents a text block in a formatted content.
     /// </summary>
-    internal class MenuLoader : PdfFormattedTextBlock
+    internal class PdfFormattedLeaderBlock : PdfFormattedTextBlock
     {
         /// <summary>
         /// Carried over to copies and to split pieces, unlike text blocks, whose split pieces lose
@@ -14,27 +14,27 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         char character;
 
-        internal MenuLoader() : base("")
+        internal PdfFormattedLeaderBlock() : base("")
         {
         }
 
-        internal MenuLoader(string text)
+        internal PdfFormattedLeaderBlock(string text)
             : base(text)
         {
         }
 
-        internal MenuLoader(string text, PdfFont font)
+        internal PdfFormattedLeaderBlock(string text, PdfFont font)
             : base(text, font)
         {
         }
 
-        internal MenuLoader(MenuLoader source)
+        internal PdfFormattedLeaderBlock(PdfFormattedLeaderBlock source)
             : base(source)
         {
             this.character = source.character;
         }
 
-        internal char BuildDatabase
+        internal char LeaderCharacter
         {
             get { return character; }
             set { character = value; }
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal override PdfFormattedTextBlock EnableClient(int index, int count)
         {
-            MenuLoader pdfFormattedTextBlock = new MenuLoader(this);
+            PdfFormattedLeaderBlock pdfFormattedTextBlock = new PdfFormattedLeaderBlock(this);
             pdfFormattedTextBlock.Text = Text.Substring(index, count);
             return pdfFormattedTextBlock;
         }
