@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Content {
 		public PdfTextExtractionOptions TextExtractionOptions {
 			// Options live on the process context, so setting them here changes what ToggleControl
 			// uses.
-			get { return this.viewModel.HideWindow; }
-			set { this.viewModel.HideWindow = value; }
+			get { return this.viewModel.ExtractionOptions; }
+			set { this.viewModel.ExtractionOptions = value; }
 		}
 
 		internal PathStream InsertServer {

@@ -107,8 +107,8 @@ namespace Mivoza.Pdf.Content
                 // first of all combine all content strings into one pdf stream and parse it
                 // for efficient string combining
                 VisualObjectParser visualObjectsLoader = new VisualObjectParser();
-                context.InsertServer.BuildResource = _page.ContentStreamContainer;
-                context.InsertServer.TogglePlugin = _encodings;
+                context.InsertServer.Resources = _page.ContentStreamContainer;
+                context.InsertServer.Encodings = _encodings;
                 context.InsertServer.ReduceStub = includeImageData;
                 context.InsertServer.UnregisterDevice = keepGraphicContainers;
                 visualObjectsLoader.Context = context.InsertServer;
@@ -329,14 +329,14 @@ namespace Mivoza.Pdf.Content
             {
                 // Extraction bounds are turned into the loader's coordinate space once, before
                 // parsing.
-                if (context.ToggleControl.HideWindow != null && context.ToggleControl.HideWindow.VisualExtractionBounds != null)
+                if (context.ToggleControl.ExtractionOptions != null && context.ToggleControl.ExtractionOptions.VisualExtractionBounds != null)
                 {
-                    context.ToggleControl.HideWindow.InsertServer =
-                        RegistryInvoker.InsertServer(context.ToggleControl.HideWindow.VisualExtractionBounds, this._page);
+                    context.ToggleControl.ExtractionOptions.InsertServer =
+                        RegistryInvoker.InsertServer(context.ToggleControl.ExtractionOptions.VisualExtractionBounds, this._page);
                 }
                 T textLoader = new T();
-                context.ToggleControl.BuildResource = _page.ContentStreamContainer; 
-                context.ToggleControl.TogglePlugin = _encodings;
+                context.ToggleControl.Resources = _page.ContentStreamContainer; 
+                context.ToggleControl.Encodings = _encodings;
                 textLoader.Context = context.ToggleControl;
 
                 // first of all combine all content strings into one pdf stream and parse it
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Content
                 // Only with bounds set, fragments that lost every glyph to the bounds filter are
                 // dropped. The list is walked backwards so RemoveAt does not shift entries still
                 // to be checked.
-                if (context.ToggleControl.HideWindow != null && context.ToggleControl.HideWindow.VisualExtractionBounds != null)
+                if (context.ToggleControl.ExtractionOptions != null && context.ToggleControl.ExtractionOptions.VisualExtractionBounds != null)
                 {
                     // remove empty text fragments
                     for (int i = textLoader.BuildMenuItem.Count - 1; i >= 0; i--)

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
-				HandleInlineImage(new PdfContentStreamContainer(processContext.BuildResource as PdfCosDictionaryContainer), null, false);
+				HandleInlineImage(new PdfContentStreamContainer(processContext.Resources as PdfCosDictionaryContainer), null, false);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Pcl
 
 				processContext = context as ProcessContext;
 
-				PdfCosDictionary resources = processContext.BuildResource;
+				PdfCosDictionary resources = processContext.Resources;
 
 				PdfCosName resourceName = objectOperands[0] as PdfCosName;
 				PdfCosStream pdfCosStream = FindXObjectInResources(resources, resourceName);
@@ -148,14 +148,14 @@ namespace Mivoza.Pdf.Pcl
 
 						PaneProvider paneProvider = new PaneProvider(pdfGraphicsState);
 						// The form's own resources are searched first and Parent links back to the
-						// caller's; both the link and BuildResource are put back afterwards so
+						// caller's; both the link and Resources are put back afterwards so
 						// later lookups see the outer resources again.
 						pdfCosStream[PdfNames.Parent] = resources;
-						processContext.BuildResource = pdfCosStream;
+						processContext.Resources = pdfCosStream;
 						paneProvider.Context = processContext;
 						paneProvider.ParseContent(pdfCosStream.DecodedStream, true, true);
 						pdfCosStream[PdfNames.Parent] = null;
-						processContext.BuildResource = resources;
+						processContext.Resources = resources;
 						// Removing the form after parsing lets the same form be drawn again later
 						// on the page; only nesting within itself is blocked.
 						processContext.ActiveForms.Remove(pdfCosStream);
@@ -181,25 +181,25 @@ namespace Mivoza.Pdf.Pcl
 				// gets a null key.
 				pdfGraphicsState.FontDictionaryID = (key != null) ? key.Value : "";
 
-				pdfGraphicsState.FontDictionary = FindFontInResources(processContext.BuildResource, key);
+				pdfGraphicsState.FontDictionary = FindFontInResources(processContext.Resources, key);
 
 				if (pdfGraphicsState.FontDictionary != null)
 				{
 					// Decoders and metrics are cached per font dictionary across the whole page
 					// and its forms, so each font is set up once.
-					if (!processContext.CleanSymbol.ContainsKey(pdfGraphicsState.FontDictionary))
+					if (!processContext.FontDecoders.ContainsKey(pdfGraphicsState.FontDictionary))
 					{
-						processContext.CleanSymbol[pdfGraphicsState.FontDictionary] = new FontDecoder(pdfGraphicsState.FontDictionary, processContext.TogglePlugin);
+						processContext.FontDecoders[pdfGraphicsState.FontDictionary] = new FontDecoder(pdfGraphicsState.FontDictionary, processContext.Encodings);
 					}
 
-					if (!processContext.DisableBitmap.ContainsKey(pdfGraphicsState.FontDictionary))
+					if (!processContext.FontMetrics.ContainsKey(pdfGraphicsState.FontDictionary))
 					{
-						PdfFontMetrics metrics = PdfFontMetrics.ReduceStub(pdfGraphicsState.FontDictionary, processContext.CleanSymbol[pdfGraphicsState.FontDictionary].Encoding);
+						PdfFontMetrics metrics = PdfFontMetrics.ReduceStub(pdfGraphicsState.FontDictionary, processContext.FontDecoders[pdfGraphicsState.FontDictionary].Encoding);
 						// A font without metrics still gets text decoded, but its glyphs keep no
 						// positions because SaveTemplate is skipped.
 						if (metrics != null)
 						{
-							processContext.DisableBitmap[pdfGraphicsState.FontDictionary] = metrics;
+							processContext.FontMetrics[pdfGraphicsState.FontDictionary] = metrics;
 						}
 					}
 				}
@@ -233,10 +233,10 @@ namespace Mivoza.Pdf.Pcl
 
 				processContext = context as ProcessContext;
 
-				if ((pdfGraphicsState.FontDictionary != null) && processContext.CleanSymbol.ContainsKey(pdfGraphicsState.FontDictionary))
+				if ((pdfGraphicsState.FontDictionary != null) && processContext.FontDecoders.ContainsKey(pdfGraphicsState.FontDictionary))
 				{
 					List<PdfTextGlyph> the_glyphs = new List<PdfTextGlyph>();
-					FontDecoder decoder = processContext.CleanSymbol[pdfGraphicsState.FontDictionary];
+					FontDecoder decoder = processContext.FontDecoders[pdfGraphicsState.FontDictionary];
 
 					// Numbers in the array are in thousandths of a text unit and are subtracted
 					// from the advance, so a value of 250 moves the following glyphs left by a
@@ -287,10 +287,10 @@ namespace Mivoza.Pdf.Pcl
 
 					ListActivator(fragment, pdfGraphicsState);
 
-					if (processContext.DisableBitmap.ContainsKey(pdfGraphicsState.FontDictionary))
+					if (processContext.FontMetrics.ContainsKey(pdfGraphicsState.FontDictionary))
 					{
-						PdfFontMetrics fontMetrics = processContext.DisableBitmap[pdfGraphicsState.FontDictionary];
-						SaveTemplate(fragment, pdfGraphicsState, fontMetrics, processContext.HideWindow);
+						PdfFontMetrics fontMetrics = processContext.FontMetrics[pdfGraphicsState.FontDictionary];
+						SaveTemplate(fragment, pdfGraphicsState, fontMetrics, processContext.ExtractionOptions);
 					}
 
 					// Any trailing adjustment still has to move the line matrix. For example, 500
@@ -313,9 +313,9 @@ namespace Mivoza.Pdf.Pcl
 		{
 			byte[] textBytes = text.BinaryValue;
 
-			if ((state.FontDictionary != null) && processContext.CleanSymbol.ContainsKey(state.FontDictionary))
+			if ((state.FontDictionary != null) && processContext.FontDecoders.ContainsKey(state.FontDictionary))
 			{
-				FontDecoder decoder = processContext.CleanSymbol[state.FontDictionary];
+				FontDecoder decoder = processContext.FontDecoders[state.FontDictionary];
 				List<PdfTextGlyph> glyphList = decoder.Decode(textBytes);
 
 				PdfMatrix pdfMatrix = new PdfMatrix(state.CTM);
@@ -333,10 +333,10 @@ namespace Mivoza.Pdf.Pcl
 
 				ListActivator(fragment, state);
 
-				if (processContext.DisableBitmap.ContainsKey(state.FontDictionary))
+				if (processContext.FontMetrics.ContainsKey(state.FontDictionary))
 				{
-					PdfFontMetrics fontMetrics = processContext.DisableBitmap[state.FontDictionary];
-					SaveTemplate(fragment, state, fontMetrics, processContext.HideWindow);
+					PdfFontMetrics fontMetrics = processContext.FontMetrics[state.FontDictionary];
+					SaveTemplate(fragment, state, fontMetrics, processContext.ExtractionOptions);
 				}
 			}
 		}

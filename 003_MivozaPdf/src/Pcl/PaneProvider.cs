@@ -31,11 +31,11 @@ namespace Mivoza.Pdf.Pcl
 
 			if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
-				HandleSetStrokeColorSpace(pdfGraphicsState, processContext.BuildResource, objectOperands[0] as PdfCosName);
+				HandleSetStrokeColorSpace(pdfGraphicsState, processContext.Resources, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
-				HandleSetFillColorSpace(pdfGraphicsState, processContext.BuildResource, objectOperands[0] as PdfCosName);
+				HandleSetFillColorSpace(pdfGraphicsState, processContext.Resources, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColor || op == PdfContentStreamOperatorType.SetStrokeColorN)
 			{

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Changed while a form is parsed, then restored by the caller.
 		/// </summary>
-		internal PdfCosDictionary BuildResource
+		internal PdfCosDictionary Resources
 		{
 			get
 			{
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Dictionary<PdfCosDictionary, FontDecoder> CleanSymbol
+		internal Dictionary<PdfCosDictionary, FontDecoder> FontDecoders
 		{
 			get
 			{
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal Dictionary<PdfCosDictionary, PdfFontMetrics> DisableBitmap
+		internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetrics
 		{
 			get
 			{
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal PdfEncodingCollection TogglePlugin
+		internal PdfEncodingCollection Encodings
 		{
 			get
 			{
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal PdfTextExtractionOptions HideWindow
+		internal PdfTextExtractionOptions ExtractionOptions
 		{
 			get
 			{

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Pcl
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
 				ProcessContext mc = this.context as ProcessContext;
-				PdfCosDictionary resources = mc.BuildResource;
+				PdfCosDictionary resources = mc.Resources;
 				PdfCosName name = objectOperands[0] as PdfCosName;
 				PdfCosStream xObject = FindXObjectInResources(resources, name);
 
@@ -200,9 +200,9 @@ namespace Mivoza.Pdf.Pcl
 
 			RedactionProcessContext mc = processContext as RedactionProcessContext;
 
-			if (processContext.CleanSymbol.ContainsKey(state.FontDictionary))
+			if (processContext.FontDecoders.ContainsKey(state.FontDictionary))
 			{
-				FontDecoder font = processContext.CleanSymbol[state.FontDictionary];
+				FontDecoder font = processContext.FontDecoders[state.FontDictionary];
 				List<PdfTextGlyph> textGlyphList = font.Decode(pathBytes);
 
 				for (int i = 0; i < textGlyphList.Count; i++)
@@ -214,9 +214,9 @@ namespace Mivoza.Pdf.Pcl
 				parsedFragment.FontSize = state.FontSize;
 				parsedFragment.Glyphs = new PdfTextGlyphCollection(textGlyphList);
 
-				if (processContext.DisableBitmap.ContainsKey(state.FontDictionary))
+				if (processContext.FontMetrics.ContainsKey(state.FontDictionary))
 				{
-					PdfFontMetrics fontMetrics = processContext.DisableBitmap[state.FontDictionary];
+					PdfFontMetrics fontMetrics = processContext.FontMetrics[state.FontDictionary];
 
 					SaveTemplate(parsedFragment, state, fontMetrics, null);
 
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Pcl
 			: base(dictionary)
 		{
 			redactAreas = new List<PdfStandardRectangle>();
-			TogglePlugin = new PdfEncodingCollection();
+			Encodings = new PdfEncodingCollection();
 			redactTypes = new List<PdfContentRedactType>();
 		}
 

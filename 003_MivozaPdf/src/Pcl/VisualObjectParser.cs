@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				PdfCosName dictName = objectOperands[0] as PdfCosName;
 				activeState.ExtGStateName = dictName.Value;
-				PdfCosDictionary dict = this.FindExtGStateInResources((this.context as PathStream).BuildResource, dictName);
+				PdfCosDictionary dict = this.FindExtGStateInResources((this.context as PathStream).Resources, dictName);
 				if (dict != null)
 				{
 					// Keys missing from the ExtGState keep the current alpha values.
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Pcl
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
 				PdfCosName xObjectID = objectOperands[0] as PdfCosName;
-				PdfCosStream xObject = this.FindXObjectInResources(contentStream.BuildResource, xObjectID);
+				PdfCosStream xObject = this.FindXObjectInResources(contentStream.Resources, xObjectID);
 				if (xObject != null)
 				{
 					string xObjectSubtype = xObject.GetKeyValueAsString("/Subtype", "");
@@ -234,9 +234,9 @@ namespace Mivoza.Pdf.Pcl
 						// form the current Resources, lets lookups inside the form fall back to
 						// the page's resources. Both links are undone once the child parser
 						// returns.
-						xObject[PdfNames.Parent] = contentStream.BuildResource;
-						PdfCosDictionary parentResource = contentStream.BuildResource;
-						contentStream.BuildResource = xObject;
+						xObject[PdfNames.Parent] = contentStream.Resources;
+						PdfCosDictionary parentResource = contentStream.Resources;
+						contentStream.Resources = xObject;
 						xObjectParser.Context = contentStream;
 						// The form stays in the active list only while its own content is parsed.
 						// The finally block removes it even if parsing throws, so the same form
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Pcl
 							this.activeForms.Remove(xObject);
 						}
 						xObject[PdfNames.Parent] = null;
-						contentStream.BuildResource = parentResource;
+						contentStream.Resources = parentResource;
 						// An unregistered context keeps the form as a single wrapper object with
 						// its own bounds and transparency group. Otherwise the child's objects are
 						// added inline, as if drawn directly on the page.
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Pcl
 
 				// The stream, color space and bit depth come from the inline-image handler. If it
 				// returns null, those fields keep their defaults.
-				PdfVisualImage imgRes = this.HandleInlineImage(new PdfContentStreamContainer(contentStream.BuildResource as PdfCosDictionaryContainer), imageDictionary, contentStream.ReduceStub);
+				PdfVisualImage imgRes = this.HandleInlineImage(new PdfContentStreamContainer(contentStream.Resources as PdfCosDictionaryContainer), imageDictionary, contentStream.ReduceStub);
 				if (imgRes != null)
 				{
 					img.ImageStream = imgRes.ImageStream;
@@ -372,11 +372,11 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
-				this.HandleSetStrokeColorSpace(activeState, contentStream.BuildResource, objectOperands[0] as PdfCosName);
+				this.HandleSetStrokeColorSpace(activeState, contentStream.Resources, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
-				this.HandleSetFillColorSpace(activeState, contentStream.BuildResource, objectOperands[0] as PdfCosName);
+				this.HandleSetFillColorSpace(activeState, contentStream.Resources, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColor)
 			{
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Pcl
 				if (objectOperands.Count > 0)
 				{
 					PdfCosName shadingID = objectOperands[0] as PdfCosName;
-					PdfCosDictionaryContainer shadingDictionary = FindShadingInResources(contentStream.BuildResource, shadingID) as PdfCosDictionaryContainer;
+					PdfCosDictionaryContainer shadingDictionary = FindShadingInResources(contentStream.Resources, shadingID) as PdfCosDictionaryContainer;
 					if (shadingDictionary != null)
 					{
 						PdfShading shading = PdfShading.Load(shadingDictionary);
