@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Content {
 	public class PdfContentExtractionContext {
 
 		private ProcessContext viewModel;
-		private PathStream view;
+		private VisualObjectProcessContext view;
 
 		/// <summary>
 		/// Creates an instance of PdfContentExtractionContext.
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Content {
 			// Both helpers are created once per context and reused for every extraction that
 			// shares it.
 			this.viewModel = new ProcessContext( null );
-			this.view = new PathStream( null );
+			this.view = new VisualObjectProcessContext( null );
 		}
 
 		internal ProcessContext ToggleControl {
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Content {
 			set { this.viewModel.ExtractionOptions = value; }
 		}
 
-		internal PathStream InsertServer {
+		internal VisualObjectProcessContext InsertServer {
 			get { return this.view; }
 		}
 	}

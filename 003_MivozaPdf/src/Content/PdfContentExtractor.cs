@@ -109,8 +109,8 @@ namespace Mivoza.Pdf.Content
                 VisualObjectParser visualObjectsLoader = new VisualObjectParser();
                 context.InsertServer.Resources = _page.ContentStreamContainer;
                 context.InsertServer.Encodings = _encodings;
-                context.InsertServer.ReduceStub = includeImageData;
-                context.InsertServer.UnregisterDevice = keepGraphicContainers;
+                context.InsertServer.IncludeImageData = includeImageData;
+                context.InsertServer.KeepGraphicContainers = keepGraphicContainers;
                 visualObjectsLoader.Context = context.InsertServer;
 
                 PdfBlockStream combinedStream = new PdfBlockStream(); 

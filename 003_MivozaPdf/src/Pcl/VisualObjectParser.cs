@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Pcl
 		}
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
-			PathStream contentStream = this.context as PathStream;
+			VisualObjectProcessContext contentStream = this.context as VisualObjectProcessContext;
 			this.textContentParser.Context = contentStream;
 			// Every setter below changes the state on top of the stack in place.
 			PdfGraphicsState activeState = this.graphicsState.Peek();
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				PdfCosName dictName = objectOperands[0] as PdfCosName;
 				activeState.ExtGStateName = dictName.Value;
-				PdfCosDictionary dict = this.FindExtGStateInResources((this.context as PathStream).Resources, dictName);
+				PdfCosDictionary dict = this.FindExtGStateInResources((this.context as VisualObjectProcessContext).Resources, dictName);
 				if (dict != null)
 				{
 					// Keys missing from the ExtGState keep the current alpha values.
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						// Pixel data is decoded only when decoded content was requested. Otherwise
 						// an empty image object holds just the metadata set below.
-						PdfVisualImage img = contentStream.ReduceStub ? PdfImageDecoder.Decode(xObject, false, true, null) : new PdfVisualImage();
+						PdfVisualImage img = contentStream.IncludeImageData ? PdfImageDecoder.Decode(xObject, false, true, null) : new PdfVisualImage();
 						img.ImageID = xObjectID.Value;
 						// An image is painted into the unit square of user space. Mapping its four
 						// corners through the CTM gives the image's placement on the page.
@@ -252,10 +252,10 @@ namespace Mivoza.Pdf.Pcl
 						}
 						xObject[PdfNames.Parent] = null;
 						contentStream.Resources = parentResource;
-						// An unregistered context keeps the form as a single wrapper object with
+						// With KeepGraphicContainers set, the form is kept as a single wrapper object with
 						// its own bounds and transparency group. Otherwise the child's objects are
 						// added inline, as if drawn directly on the page.
-						if (contentStream.UnregisterDevice)
+						if (contentStream.KeepGraphicContainers)
 						{
 							// With no BBox, the corners stay null and Width and Height stay 0.
 							PdfPoint[] cornerl = null;
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Pcl
 
 				// The stream, color space and bit depth come from the inline-image handler. If it
 				// returns null, those fields keep their defaults.
-				PdfVisualImage imgRes = this.HandleInlineImage(new PdfContentStreamContainer(contentStream.Resources as PdfCosDictionaryContainer), imageDictionary, contentStream.ReduceStub);
+				PdfVisualImage imgRes = this.HandleInlineImage(new PdfContentStreamContainer(contentStream.Resources as PdfCosDictionaryContainer), imageDictionary, contentStream.IncludeImageData);
 				if (imgRes != null)
 				{
 					img.ImageStream = imgRes.ImageStream;
