@@ -318,10 +318,10 @@ namespace Mivoza.Pdf.Content
             {
                 throw new ArgumentNullException("context");
             }
-            return LoadTextFragments<PaneProvider>(context);
+            return LoadTextFragments<ColoredTextFragmentParser>(context);
         }
 
-        private PdfTextFragmentCollection LoadTextFragments<T>(PdfContentExtractionContext context) where T : MenuItemStack, new()
+        private PdfTextFragmentCollection LoadTextFragments<T>(PdfContentExtractionContext context) where T : TextFragmentParser, new()
         {
             PdfTextFragmentCollection textFragments = new PdfTextFragmentCollection(new List<PdfTextFragment>());
             PdfCosArray contentArray = _page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
@@ -361,15 +361,15 @@ namespace Mivoza.Pdf.Content
                 if (context.ToggleControl.ExtractionOptions != null && context.ToggleControl.ExtractionOptions.VisualExtractionBounds != null)
                 {
                     // remove empty text fragments
-                    for (int i = textLoader.BuildMenuItem.Count - 1; i >= 0; i--)
+                    for (int i = textLoader.TextFragments.Count - 1; i >= 0; i--)
                     {
-                        if (textLoader.BuildMenuItem[i].Glyphs.Count == 0)
+                        if (textLoader.TextFragments[i].Glyphs.Count == 0)
                         {
-                            textLoader.BuildMenuItem.RemoveAt(i);
+                            textLoader.TextFragments.RemoveAt(i);
                         }
                     }
                 }
-                textFragments = new PdfTextFragmentCollection(textLoader.BuildMenuItem);
+                textFragments = new PdfTextFragmentCollection(textLoader.TextFragments);
                 // apply transform to calculated bounds
                 PdfStandardRectangle pageRectangle = _page.CropBox;
                 if (pageRectangle == null)
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Content
                 throw new ArgumentNullException("context");
             }
             StringBuilder text = new StringBuilder();
-            PdfTextFragmentCollection textFragments = LoadTextFragments<MenuItemStack>(context);
+            PdfTextFragmentCollection textFragments = LoadTextFragments<TextFragmentParser>(context);
             for (int i = 0; i < textFragments.Count; i++)
             {
                 if (i > 0)

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl
 
 	using Mivoza.Pdf.Redaction;
 
-	internal class RedactionContentRewriter : PaneProvider
+	internal class RedactionContentRewriter : ColoredTextFragmentParser
 	{
 		#region Private Fields
 
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Pcl
 
 		#region Protected Internal Methods
 
-		protected internal override void AddIcon(PdfGraphicsState state, ProcessContext processContext,
+		protected internal override void HandleShowText(PdfGraphicsState state, ProcessContext processContext,
 			PdfCosString text, PdfContentStreamOperatorType previousOperator)
 		{
 			PdfCosArray componentList = RedactTextString(state, processContext, text, 0.0);
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					PdfFontMetrics fontMetrics = processContext.FontMetrics[state.FontDictionary];
 
-					SaveTemplate(parsedFragment, state, fontMetrics, null);
+					LayoutGlyphs(parsedFragment, state, fontMetrics, null);
 
 					for (int i = parsedFragment.Glyphs.Count - 1; i >= 0; i--)
 					{

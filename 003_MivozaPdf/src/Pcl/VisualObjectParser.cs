@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class VisualObjectParser : Mivoza.Pdf.Content.PdfContentParser
 	{
-		private MenuItemStack textContentParser;
+		private TextFragmentParser textContentParser;
 		private List<PdfPathItem> activePath;
 		private List<PdfVisualObject> visualObjects;
 		private List<PdfCosStream> activeForms;
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
 			: base(initialState)
 		{
 			this.visualObjects = new List<PdfVisualObject>();
-			this.textContentParser = new MenuItemStack(initialState);
+			this.textContentParser = new TextFragmentParser(initialState);
 			this.activePath = new List<PdfPathItem>();
 			this.activeForms = new List<PdfCosStream>();
 		}
@@ -513,9 +513,9 @@ namespace Mivoza.Pdf.Pcl
 				// Each glyph collection becomes its own text object. The text state is copied at
 				// this point, so later Tc, Tw or Tz operators do not change runs that were already
 				// emitted.
-				for (int i = 0; i < this.textContentParser.BuildMenuItem.Count; i++)
+				for (int i = 0; i < this.textContentParser.TextFragments.Count; i++)
 				{
-					PdfTextVisualObject tio = new PdfTextVisualObject(this.textContentParser.BuildMenuItem[i]);
+					PdfTextVisualObject tio = new PdfTextVisualObject(this.textContentParser.TextFragments[i]);
 					tio.RenderingMode = activeState.TextRenderingMode;
 					tio.CTM = new PdfMatrix(activeState.CTM);
 					tio.TextMatrix = new PdfMatrix(activeState.Tm);
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 				// The collections are cleared so the next show operator does not emit these runs
 				// again.
-				this.textContentParser.BuildMenuItem.Clear();
+				this.textContentParser.TextFragments.Clear();
 			}
 		}
 		/// <summary>

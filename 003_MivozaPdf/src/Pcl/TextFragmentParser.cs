@@ -10,34 +10,34 @@ namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
 	/// Walks a content stream and turns each text-showing operator into a PdfTextFragment collected
-	/// in nextOptions; colour and line state are left to subclasses.
+	/// in textFragments; colour and line state are left to subclasses.
 	/// </summary>
-	internal class MenuItemStack : PdfContentParser
+	internal class TextFragmentParser : PdfContentParser
 	{
-		protected List<PdfTextFragment> nextOptions;
+		protected List<PdfTextFragment> textFragments;
 
 		PdfContentStreamOperatorType lastOperator;
 
-		public MenuItemStack()
+		public TextFragmentParser()
 		{
-			this.nextOptions = new List<PdfTextFragment>();
+			this.textFragments = new List<PdfTextFragment>();
 
 			// Starts as a non-text operator; it is updated after every handled operator.
 			this.lastOperator = PdfContentStreamOperatorType.Stroke;
 		}
 
-		internal MenuItemStack(PdfGraphicsState initialState) : base(initialState)
+		internal TextFragmentParser(PdfGraphicsState initialState) : base(initialState)
 		{
-			this.nextOptions = new List<PdfTextFragment>();
+			this.textFragments = new List<PdfTextFragment>();
 
 			this.lastOperator = PdfContentStreamOperatorType.Stroke;
 		}
 
-		internal List<PdfTextFragment> BuildMenuItem
+		internal List<PdfTextFragment> TextFragments
 		{
 			get
 			{
-				return nextOptions;
+				return textFragments;
 			}
 		}
 
@@ -146,14 +146,14 @@ namespace Mivoza.Pdf.Pcl
 							pdfGraphicsState.CTM.Multiply(streamMatrix);
 						}
 
-						PaneProvider paneProvider = new PaneProvider(pdfGraphicsState);
+						ColoredTextFragmentParser formParser = new ColoredTextFragmentParser(pdfGraphicsState);
 						// The form's own resources are searched first and Parent links back to the
 						// caller's; both the link and Resources are put back afterwards so
 						// later lookups see the outer resources again.
 						pdfCosStream[PdfNames.Parent] = resources;
 						processContext.Resources = pdfCosStream;
-						paneProvider.Context = processContext;
-						paneProvider.ParseContent(pdfCosStream.DecodedStream, true, true);
+						formParser.Context = processContext;
+						formParser.ParseContent(pdfCosStream.DecodedStream, true, true);
 						pdfCosStream[PdfNames.Parent] = null;
 						processContext.Resources = resources;
 						// Removing the form after parsing lets the same form be drawn again later
@@ -162,9 +162,9 @@ namespace Mivoza.Pdf.Pcl
 
 						// Fragments from the nested form are appended in drawing order after those
 						// already collected.
-						for (int i = 0; i < paneProvider.BuildMenuItem.Count; i++)
+						for (int i = 0; i < formParser.TextFragments.Count; i++)
 						{
-							nextOptions.Add(paneProvider.BuildMenuItem[i]);
+							textFragments.Add(formParser.TextFragments[i]);
 						}
 					}
 				}
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						PdfFontMetrics metrics = PdfFontMetrics.ReduceStub(pdfGraphicsState.FontDictionary, processContext.FontDecoders[pdfGraphicsState.FontDictionary].Encoding);
 						// A font without metrics still gets text decoded, but its glyphs keep no
-						// positions because SaveTemplate is skipped.
+						// positions because LayoutGlyphs is skipped.
 						if (metrics != null)
 						{
 							processContext.FontMetrics[pdfGraphicsState.FontDictionary] = metrics;
@@ -207,14 +207,14 @@ namespace Mivoza.Pdf.Pcl
 			else if (op == PdfContentStreamOperatorType.ShowText)
 			{
 				PdfCosString pdfCosString = objectOperands[0] as PdfCosString;
-				AddIcon(pdfGraphicsState, context as ProcessContext, pdfCosString, op);
+				HandleShowText(pdfGraphicsState, context as ProcessContext, pdfCosString, op);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText3)
 			{
 				// The text moves to the next line before the string is shown.
 				HandleMoveStartNextTextLine(pdfGraphicsState);
 				PdfCosString pdfCosString = objectOperands[0] as PdfCosString;
-				AddIcon(pdfGraphicsState, context as ProcessContext, pdfCosString, op);
+				HandleShowText(pdfGraphicsState, context as ProcessContext, pdfCosString, op);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText4)
 			{
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Pcl
 				HandleMoveStartNextTextLine(pdfGraphicsState);
 
 				PdfCosString pdfCosString = objectOperands[0] as PdfCosString;
-				AddIcon(pdfGraphicsState, context as ProcessContext, pdfCosString, op);
+				HandleShowText(pdfGraphicsState, context as ProcessContext, pdfCosString, op);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText2)
 			{
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Pcl
 							for (int j = 0; j < glyphList.Count; j++)
 							{
 								// Each glyph's first corner X carries the running adjustment into
-								// SaveTemplate, which subtracts it from the advance.
+								// LayoutGlyphs, which subtracts it from the advance.
 								glyphList[j].GlyphCorners[0].X = position;
 							}
 
@@ -283,14 +283,14 @@ namespace Mivoza.Pdf.Pcl
 					fragment.BuildResource = pdfGraphicsState.FontDictionary;
 
 					fragment.Glyphs = new PdfTextGlyphCollection(the_glyphs);
-					nextOptions.Add(fragment);
+					textFragments.Add(fragment);
 
-					ListActivator(fragment, pdfGraphicsState);
+					SetBrushAndPen(fragment, pdfGraphicsState);
 
 					if (processContext.FontMetrics.ContainsKey(pdfGraphicsState.FontDictionary))
 					{
 						PdfFontMetrics fontMetrics = processContext.FontMetrics[pdfGraphicsState.FontDictionary];
-						SaveTemplate(fragment, pdfGraphicsState, fontMetrics, processContext.ExtractionOptions);
+						LayoutGlyphs(fragment, pdfGraphicsState, fontMetrics, processContext.ExtractionOptions);
 					}
 
 					// Any trailing adjustment still has to move the line matrix. For example, 500
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Decodes one string with the current font; nothing is recorded when the font is unknown
 		/// or has no decoder.
 		/// </summary>
-		protected internal virtual void AddIcon(PdfGraphicsState state, ProcessContext processContext, PdfCosString text, PdfContentStreamOperatorType op)
+		protected internal virtual void HandleShowText(PdfGraphicsState state, ProcessContext processContext, PdfCosString text, PdfContentStreamOperatorType op)
 		{
 			byte[] textBytes = text.BinaryValue;
 
@@ -329,14 +329,14 @@ namespace Mivoza.Pdf.Pcl
 
 				fragment.Glyphs = new PdfTextGlyphCollection(glyphList);
 
-				nextOptions.Add(fragment);
+				textFragments.Add(fragment);
 
-				ListActivator(fragment, state);
+				SetBrushAndPen(fragment, state);
 
 				if (processContext.FontMetrics.ContainsKey(state.FontDictionary))
 				{
 					PdfFontMetrics fontMetrics = processContext.FontMetrics[state.FontDictionary];
-					SaveTemplate(fragment, state, fontMetrics, processContext.ExtractionOptions);
+					LayoutGlyphs(fragment, state, fontMetrics, processContext.ExtractionOptions);
 				}
 			}
 		}
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Hook for subclasses to attach fill or stroke colours; the base class does nothing here.
 		/// </summary>
-		protected virtual void ListActivator(PdfTextFragment fragment, PdfGraphicsState state)
+		protected virtual void SetBrushAndPen(PdfTextFragment fragment, PdfGraphicsState state)
 		{
 		}
 
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Pcl
 		/// run, clips the run to the area in the options, and builds the text with spaces inserted
 		/// at gaps.
 		/// </summary>
-		protected void SaveTemplate(PdfTextFragment fragment, PdfGraphicsState state, PdfFontMetrics metrics, PdfTextExtractionOptions options)
+		protected void LayoutGlyphs(PdfTextFragment fragment, PdfGraphicsState state, PdfFontMetrics metrics, PdfTextExtractionOptions options)
 		{
 			PdfTextGlyphCollection theGlyphs = fragment.Glyphs;
 
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Clipping is done after the line matrix moves, so glyphs that are dropped still
 				// advance the text position.
-				offsets = GenerateOptions(theGlyphs, options.InsertServer, options.IncludePartialMatches, offsets);
+				offsets = ClipGlyphs(theGlyphs, options.InsertServer, options.IncludePartialMatches, offsets);
 			}
 
 			StringBuilder text = new StringBuilder();
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Each inserted space shifts the later indices by one, so the loop counter is
 				// added to every stored index.
-				OrderFunction(theGlyphs, spaceIndices[i] + i);
+				InsertSpaceGlyph(theGlyphs, spaceIndices[i] + i);
 			}
 
 			fragment.Text = text.ToString();
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Adds a synthetic space glyph that fills the gap between the glyph before it and the
 		/// glyph at the index.
 		/// </summary>
-		private void OrderFunction(PdfTextGlyphCollection glyphs, int index)
+		private void InsertSpaceGlyph(PdfTextGlyphCollection glyphs, int index)
 		{
 			var spaceGlyph = new PdfTextGlyph { Text = " ", OrderActivity = 0, ReplaceEditor = 1, GlyphCorners = new PdfPoint[] { new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint() } };
 
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Walks the glyphs backwards so removing one does not shift the indices still to be
 		/// visited, and inserting at the front keeps the offsets in order.
 		/// </summary>
-		private double[] GenerateOptions(PdfTextGlyphCollection glyphs, PdfStandardRectangle rect, bool includePartial, double[] offsets)
+		private double[] ClipGlyphs(PdfTextGlyphCollection glyphs, PdfStandardRectangle rect, bool includePartial, double[] offsets)
 		{
 			int i, j;
 			int cornersInside = 0;

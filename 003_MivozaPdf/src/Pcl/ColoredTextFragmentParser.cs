@@ -11,13 +11,13 @@ namespace Mivoza.Pdf.Pcl
 	/// Adds colour-space, colour and line operators on top of the text handling, and records the
 	/// brush and pen used for each fragment.
 	/// </summary>
-	internal class PaneProvider : MenuItemStack
+	internal class ColoredTextFragmentParser : TextFragmentParser
 	{
-		public PaneProvider()
+		public ColoredTextFragmentParser()
 		{
 		}
 
-		internal PaneProvider(PdfGraphicsState initialState) : base(initialState) { }
+		internal ColoredTextFragmentParser(PdfGraphicsState initialState) : base(initialState) { }
 
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		protected override void ListActivator(PdfTextFragment fragment, PdfGraphicsState state)
+		protected override void SetBrushAndPen(PdfTextFragment fragment, PdfGraphicsState state)
 		{
 			// The brush is set only for rendering modes that fill; invisible or clip-only text
 			// gets neither a brush nor a pen.
