@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Graphics
                                 if (subtype == "/CIDFontType2")
                                     font = new PdfTrueTypeFont(fontDictionary, false);
                                 else
-                                    font = new MenuManager(fontDictionary);
+                                    font = new PdfCidType0Font(fontDictionary);
                             }
                         }
                         break;

@@ -11,12 +11,12 @@ namespace Mivoza.Pdf.Pcl
     /// Font read from a dictionary that has a DescendantFonts array; widths come from the first
     /// descendant's W array, with DW as the fallback for codes it does not list.
     /// </summary>
-    internal class MenuManager : PdfFont
+    internal class PdfCidType0Font : PdfFont
     {
         /// <summary>
         /// Single-code widths from the list form of W ("start [w1 w2 ...]"), keyed by code.
         /// </summary>
-        private Dictionary<int, int> keywordsID;
+        private Dictionary<int, int> codeWidths;
         /// <summary>
         /// Range widths from the "first last width" form of W, stored as {first, last, width}.
         /// </summary>
@@ -24,15 +24,15 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Default width, 1000 unless the descendant font gives DW.
         /// </summary>
-        private int categoryList;
+        private int defaultWidth;
         
-        internal MenuManager(PdfCosDictionary activeContainer)
+        internal PdfCidType0Font(PdfCosDictionary fontDictionary)
         {
-            SelectForm = activeContainer;
-            keywordsID = new Dictionary<int, int>();
+            SelectForm = fontDictionary;
+            codeWidths = new Dictionary<int, int>();
             widthRanges = new List<int[]>();
-            categoryList = 1000;
-            ClearPartition();
+            defaultWidth = 1000;
+            LoadWidthsAndMetrics();
 
         }
         
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Pcl
             get { return false  ;}
         }
 
-        private void ClearPartition()
+        private void LoadWidthsAndMetrics()
         {
          
             PdfCosDictionary fontDescriptor = null;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     // DW must be read before W is parsed so codes not covered by W fall back to
                     // it.
-                    categoryList = descendantFont.GetEntryAsInt(PdfNames.DW, 1000);
+                    defaultWidth = descendantFont.GetEntryAsInt(PdfNames.DW, 1000);
 
                     PdfCosArray w = descendantFont[PdfNames.W] as PdfCosArray;
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Pcl
                                 {
                                     glyphWidth = (int)widths.GetElementAsNumber(j);
                                     // A later entry for the same code overwrites an earlier one.
-                                    keywordsID[startChar + j] = glyphWidth;
+                                    codeWidths[startChar + j] = glyphWidth;
                                 }
 
                                 i += 2;
@@ -190,12 +190,12 @@ namespace Mivoza.Pdf.Pcl
 
         internal override double UpdateDatabase(char activeContainer)
         {
-            int id = categoryList;
+            int width = defaultWidth;
 
             // Single-code widths take priority over ranges.
-            if (!keywordsID.TryGetValue((int)activeContainer, out id))
+            if (!codeWidths.TryGetValue((int)activeContainer, out width))
             {
-                id = categoryList;
+                width = defaultWidth;
 
                 int code = (int)activeContainer;
 
@@ -207,13 +207,13 @@ namespace Mivoza.Pdf.Pcl
 
                     if (code >= range[0] && code <= range[1])
                     {
-                        id = range[2];
+                        width = range[2];
                         break;
                     }
                 }
             }
 
-            return id;
+            return width;
         }
     }
 }
