@@ -197,18 +197,18 @@ namespace Mivoza.Pdf.Forms
 		}
 		#endregion
 		#region INTERNAL METHODS
-		internal override void TogglePlugin(PluginStream activeContainer)
+		internal override void TogglePlugin(FdfField activeContainer)
 		{
 			bool readOnly = ReadOnly;
 			// Read-only is lifted while the value is applied and then restored, and the imported
 			// flags are applied afterwards.
 			ReadOnly = false;
 
-			if (activeContainer.CleanSymbol.Length > 0)
+			if (activeContainer.Value.Length > 0)
 			{
 				// A leading slash is dropped, so "/Yes" is matched as "Yes".
-				int offset = activeContainer.CleanSymbol.StartsWith("/") ? 1 : 0;
-				Value = activeContainer.CleanSymbol.Substring(offset);
+				int offset = activeContainer.Value.StartsWith("/") ? 1 : 0;
+				Value = activeContainer.Value.Substring(offset);
 			}
 
 			ReadOnly = readOnly;

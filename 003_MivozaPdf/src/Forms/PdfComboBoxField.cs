@@ -116,42 +116,42 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void TogglePlugin(PluginStream data)
+        internal override void TogglePlugin(FdfField data)
         {
             var flag = ReadOnly;
             ReadOnly = false;
             // The value is applied first, while ReadOnly is temporarily cleared, and the flags are
             // applied afterwards.
-            SelectForm = data.CleanSymbol;
+            SelectForm = data.Value;
             ReadOnly = flag;
             base.TogglePlugin(data);
             // long.MaxValue acts as the marker for "not supplied". Every branch below reads its
-            // bits from DisableBitmap.
-            if (data.DisableBitmap != long.MaxValue)
+            // bits from FieldFlags.
+            if (data.FieldFlags != long.MaxValue)
             {
-                Editable = (data.DisableBitmap & (1 << 18)) == (1 << 18);
-                Sort = (data.DisableBitmap & (1 << 19)) == (1 << 19);
-                EnableSpellCheck = (data.DisableBitmap & (1 << 22)) != (1 << 22);
-                CommitOnSelectionChange = (data.DisableBitmap & (1 << 26)) == (1 << 26);
+                Editable = (data.FieldFlags & (1 << 18)) == (1 << 18);
+                Sort = (data.FieldFlags & (1 << 19)) == (1 << 19);
+                EnableSpellCheck = (data.FieldFlags & (1 << 22)) != (1 << 22);
+                CommitOnSelectionChange = (data.FieldFlags & (1 << 26)) == (1 << 26);
                 return;
             }
-            if (data.TogglePlugin != long.MaxValue)
+            if (data.SetFieldFlags != long.MaxValue)
             {
-                Editable = (data.TogglePlugin & (1 << 18)) == (1 << 18);
-                Sort = (data.TogglePlugin & (1 << 19)) == (1 << 19);
-                EnableSpellCheck = (data.TogglePlugin & (1 << 22)) != (1 << 22);
-                CommitOnSelectionChange = (data.TogglePlugin & (1 << 26)) == (1 << 26);
+                Editable = (data.SetFieldFlags & (1 << 18)) == (1 << 18);
+                Sort = (data.SetFieldFlags & (1 << 19)) == (1 << 19);
+                EnableSpellCheck = (data.SetFieldFlags & (1 << 22)) != (1 << 22);
+                CommitOnSelectionChange = (data.SetFieldFlags & (1 << 26)) == (1 << 26);
             }
-            if (data.HideWindow != long.MaxValue)
+            if (data.ClearFieldFlags != long.MaxValue)
             {
                 // A bit present in the clear mask clears its flag; absent bits leave it unchanged.
-                if ((data.HideWindow & (1 << 18)) == (1 << 18))
+                if ((data.ClearFieldFlags & (1 << 18)) == (1 << 18))
                     Editable = false;
-                if ((data.HideWindow & (1 << 19)) == (1 << 19))
+                if ((data.ClearFieldFlags & (1 << 19)) == (1 << 19))
                     Sort = false;
-                if ((data.HideWindow & (1 << 22)) == (1 << 22))
+                if ((data.ClearFieldFlags & (1 << 22)) == (1 << 22))
                     EnableSpellCheck = true;
-                if ((data.HideWindow & (1 << 26)) == (1 << 26))
+                if ((data.ClearFieldFlags & (1 << 26)) == (1 << 26))
                     CommitOnSelectionChange = false;
             }
         }

@@ -759,35 +759,35 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal virtual void TogglePlugin(PluginStream activeContainer)
+		internal virtual void TogglePlugin(FdfField activeContainer)
 		{
-			// long.MaxValue marks an unset mask. Flags from DisableBitmap take priority and end
-			// processing; otherwise TogglePlugin's flags apply, and HideWindow can override them.
-			if (activeContainer.DisableBitmap != long.MaxValue)
+			// long.MaxValue marks an unset mask. Flags from FieldFlags take priority and end
+			// processing; otherwise the SetFieldFlags flags apply, and ClearFieldFlags can override them.
+			if (activeContainer.FieldFlags != long.MaxValue)
 			{
-				ReadOnly = ((activeContainer.DisableBitmap & 1) == 1);
-				Required = ((activeContainer.DisableBitmap & 2) == 2);
+				ReadOnly = ((activeContainer.FieldFlags & 1) == 1);
+				Required = ((activeContainer.FieldFlags & 2) == 2);
 				// Here a set bit 4 turns Export on, the opposite of the Ff no-export bit.
-				Export = ((activeContainer.DisableBitmap & 4) == 4);
+				Export = ((activeContainer.FieldFlags & 4) == 4);
 
 				return;
 			}
 			else
 			{
-				if (activeContainer.TogglePlugin != long.MaxValue)
+				if (activeContainer.SetFieldFlags != long.MaxValue)
 				{
-					ReadOnly = ((activeContainer.TogglePlugin & 1) == 1);
-					Required = ((activeContainer.TogglePlugin & 2) == 2);
-					Export = ((activeContainer.TogglePlugin & 4) == 4);
+					ReadOnly = ((activeContainer.SetFieldFlags & 1) == 1);
+					Required = ((activeContainer.SetFieldFlags & 2) == 2);
+					Export = ((activeContainer.SetFieldFlags & 4) == 4);
 				}
 			}
 
-			if (activeContainer.HideWindow != long.MaxValue)
+			if (activeContainer.ClearFieldFlags != long.MaxValue)
 			{
-				// HideWindow bits are inverted: a set bit clears the matching property.
-				ReadOnly = !((activeContainer.HideWindow & 1) == 1);
-				Required = !((activeContainer.HideWindow & 2) == 2);
-				Export = !((activeContainer.HideWindow & 4) == 4);
+				// ClearFieldFlags bits are inverted: a set bit clears the matching property.
+				ReadOnly = !((activeContainer.ClearFieldFlags & 1) == 1);
+				Required = !((activeContainer.ClearFieldFlags & 2) == 2);
+				Export = !((activeContainer.ClearFieldFlags & 4) == 4);
 			}
 		}
 

@@ -523,11 +523,11 @@ namespace Mivoza.Pdf.Forms
 			for (int i = 0; i < fdf.OrderActivity.Count; i++)
 			{
 				// read field record
-				PluginStream field = fdf.OrderActivity[i];
+				FdfField field = fdf.OrderActivity[i];
 				
 				// only the fields that are present in the document
 				// are updated, no new fields are created
-				PdfField eachField = fields[field.BuildResource];
+				PdfField eachField = fields[field.Name];
 				
 				// Names without a matching field are skipped, so import never creates fields.
 				if (eachField != null)

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Forms
 		/// Updates the field from the specified FDF field data.
 		/// </summary>
 		/// <param name="xfdfActivity">Object that holds field data.</param>
-		internal override void TogglePlugin(PluginStream xfdfActivity)
+		internal override void TogglePlugin(FdfField xfdfActivity)
 		{
 			bool readOnly = ReadOnly;
 			
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Forms
 			ReadOnly = false;
 			
 			// Update most common parameters
-			SelectForm = xfdfActivity.CleanSymbol;
+			SelectForm = xfdfActivity.Value;
 				
 			ReadOnly = readOnly;
 
@@ -115,28 +115,28 @@ namespace Mivoza.Pdf.Forms
 			base.TogglePlugin(xfdfActivity);
 			
 			// update list box field flags
-			if (xfdfActivity.DisableBitmap != long.MaxValue)
+			if (xfdfActivity.FieldFlags != long.MaxValue)
 			{
-				Sort = (xfdfActivity.DisableBitmap & 0x80000) == 0x80000;
+				Sort = (xfdfActivity.FieldFlags & 0x80000) == 0x80000;
 				
-				CommitOnSelectionChange = (xfdfActivity.DisableBitmap & 0x04000000) == 0x04000000;
+				CommitOnSelectionChange = (xfdfActivity.FieldFlags & 0x04000000) == 0x04000000;
 			}
 			else
 			{
-				// Both branches below test DisableBitmap, not the values they checked, so under
+				// Both branches below test FieldFlags, not the values they checked, so under
 				// this else they compare against long.MaxValue.
-				if (xfdfActivity.TogglePlugin != long.MaxValue)
+				if (xfdfActivity.SetFieldFlags != long.MaxValue)
 				{
-					Sort = (xfdfActivity.TogglePlugin & 0x80000) == 0x80000;
+					Sort = (xfdfActivity.SetFieldFlags & 0x80000) == 0x80000;
 
-					CommitOnSelectionChange = (xfdfActivity.TogglePlugin & 0x04000000) == 0x04000000;
+					CommitOnSelectionChange = (xfdfActivity.SetFieldFlags & 0x04000000) == 0x04000000;
 				}
 				
-				if (xfdfActivity.HideWindow != long.MaxValue)
+				if (xfdfActivity.ClearFieldFlags != long.MaxValue)
 				{
-					Sort = (xfdfActivity.HideWindow & 0x80000) != 0x80000;
+					Sort = (xfdfActivity.ClearFieldFlags & 0x80000) != 0x80000;
 					
-					CommitOnSelectionChange = (xfdfActivity.HideWindow & 0x04000000) != 0x04000000;
+					CommitOnSelectionChange = (xfdfActivity.ClearFieldFlags & 0x04000000) != 0x04000000;
 				}
 			}
 		}

@@ -273,32 +273,32 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is lifted only for the value assignment and then restored, before the base call
         /// applies the remaining data.
         /// </summary>
-        internal override void TogglePlugin(PluginStream data)
+        internal override void TogglePlugin(FdfField data)
         {
             bool wasReadOnly = ReadOnly;
             ReadOnly = false;
-            if (data.CleanSymbol.Length > 0)
+            if (data.Value.Length > 0)
             {
                 // Imported values may carry the PDF name slash, e.g. "/Yes" is matched as "Yes".
-                int skipCount = data.CleanSymbol.StartsWith("/") ? 1 : 0;
-                SelectForm = data.CleanSymbol.Substring(skipCount);
+                int skipCount = data.Value.StartsWith("/") ? 1 : 0;
+                SelectForm = data.Value.Substring(skipCount);
             }
             ReadOnly = wasReadOnly;
             base.TogglePlugin(data);
 
             // A full flag set wins over set and clear masks; otherwise a clear mask that is read
             // last overrides a set mask.
-            if (data.DisableBitmap != long.MaxValue)
+            if (data.FieldFlags != long.MaxValue)
             {
-                NoToggleToOff = (data.DisableBitmap & (1 << 14)) == (1 << 14);
+                NoToggleToOff = (data.FieldFlags & (1 << 14)) == (1 << 14);
             }
             else
             {
-                if (data.TogglePlugin != long.MaxValue)
+                if (data.SetFieldFlags != long.MaxValue)
                 {
-                    NoToggleToOff = (data.TogglePlugin & (1 << 14)) == (1 << 14);
+                    NoToggleToOff = (data.SetFieldFlags & (1 << 14)) == (1 << 14);
                 }
-                if (data.HideWindow != long.MaxValue && (data.HideWindow & (1 << 14)) == (1 << 14))
+                if (data.ClearFieldFlags != long.MaxValue && (data.ClearFieldFlags & (1 << 14)) == (1 << 14))
                 {
                     // Here the bit being present means the flag is cleared.
                     NoToggleToOff = false;

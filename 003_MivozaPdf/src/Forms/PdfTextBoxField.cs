@@ -330,43 +330,43 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void TogglePlugin(PluginStream properties)
+        internal override void TogglePlugin(FdfField properties)
         {
             // ReadOnly is lifted so the value can be written, then restored to what it was.
             bool readOnly = ReadOnly;
             ReadOnly = false;
-            Value = properties.CleanSymbol;
-            Text = properties.CleanSymbol;
+            Value = properties.Value;
+            Text = properties.Value;
             ReadOnly = readOnly;
 
             base.TogglePlugin(properties);
 
-            // long.MaxValue means "not supplied". DisableBitmap takes priority and returns before
-            // TogglePlugin and HideWindow are looked at.
-            if (properties.DisableBitmap != long.MaxValue)
+            // long.MaxValue means "not supplied". FieldFlags takes priority and returns before
+            // SetFieldFlags and ClearFieldFlags are looked at.
+            if (properties.FieldFlags != long.MaxValue)
             {
-                Multiline = ((properties.DisableBitmap & 4096) == 4096);
-                Password = ((properties.DisableBitmap & 8192) == 8192);
-                SpellCheck = !((properties.DisableBitmap & 4194304) == 4194304);
-                Scroll = !((properties.DisableBitmap & 8388608) == 8388608);
-                Comb = ((properties.DisableBitmap & 16777216) == 16777216);
+                Multiline = ((properties.FieldFlags & 4096) == 4096);
+                Password = ((properties.FieldFlags & 8192) == 8192);
+                SpellCheck = !((properties.FieldFlags & 4194304) == 4194304);
+                Scroll = !((properties.FieldFlags & 8388608) == 8388608);
+                Comb = ((properties.FieldFlags & 16777216) == 16777216);
                 return;
             }
-            if (properties.TogglePlugin != long.MaxValue)
+            if (properties.SetFieldFlags != long.MaxValue)
             {
-                Multiline = ((properties.TogglePlugin & 4096) == 4096);
-                Password = ((properties.TogglePlugin & 8192) == 8192);
-                SpellCheck = !((properties.TogglePlugin & 4194304) == 4194304);
-                Scroll = !((properties.TogglePlugin & 8388608) == 8388608);
-                Comb = ((properties.TogglePlugin & 16777216) == 16777216);
+                Multiline = ((properties.SetFieldFlags & 4096) == 4096);
+                Password = ((properties.SetFieldFlags & 8192) == 8192);
+                SpellCheck = !((properties.SetFieldFlags & 4194304) == 4194304);
+                Scroll = !((properties.SetFieldFlags & 8388608) == 8388608);
+                Comb = ((properties.SetFieldFlags & 16777216) == 16777216);
             }
-            if (properties.HideWindow != long.MaxValue)
+            if (properties.ClearFieldFlags != long.MaxValue)
             {
-                Multiline = !((properties.HideWindow & 4096) == 4096);
-                Password = !((properties.HideWindow & 8192) == 8192);
-                SpellCheck = ((properties.HideWindow & 4194304) == 4194304);
-                Scroll = ((properties.HideWindow & 8388608) == 8388608);
-                Comb = !((properties.HideWindow & 16777216) == 16777216);
+                Multiline = !((properties.ClearFieldFlags & 4096) == 4096);
+                Password = !((properties.ClearFieldFlags & 8192) == 8192);
+                SpellCheck = ((properties.ClearFieldFlags & 4194304) == 4194304);
+                Scroll = ((properties.ClearFieldFlags & 8388608) == 8388608);
+                Comb = !((properties.ClearFieldFlags & 16777216) == 16777216);
             }
         }
 

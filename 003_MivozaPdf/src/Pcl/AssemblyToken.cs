@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.Pcl
 	/// </summary>
 	internal class AssemblyToken
 	{
-		List<PluginStream> fields = new List<PluginStream>();
+		List<FdfField> fields = new List<FdfField>();
 
 		/// <summary>
 		/// Gets the field records.
 		/// </summary>
-		internal List<PluginStream> OrderActivity
+		internal List<FdfField> OrderActivity
 		{
 			get { return fields; }
 		}
@@ -64,12 +64,12 @@ namespace Mivoza.Pdf.Pcl
 					AddFields(kids, name);
 					continue;
 				}
-				PluginStream field = new PluginStream();
-				field.BuildResource = name;
-				field.CleanSymbol = dictionary.GetEntryAsString("/V", "");
-				field.DisableBitmap = (long)dictionary.GetEntryAsNumber("/Ff", long.MaxValue);
-				field.TogglePlugin = (long)dictionary.GetEntryAsNumber("/SetFf", long.MaxValue);
-				field.HideWindow = (long)dictionary.GetEntryAsNumber("/ClrFf", long.MaxValue);
+				FdfField field = new FdfField();
+				field.Name = name;
+				field.Value = dictionary.GetEntryAsString("/V", "");
+				field.FieldFlags = (long)dictionary.GetEntryAsNumber("/Ff", long.MaxValue);
+				field.SetFieldFlags = (long)dictionary.GetEntryAsNumber("/SetFf", long.MaxValue);
+				field.ClearFieldFlags = (long)dictionary.GetEntryAsNumber("/ClrFf", long.MaxValue);
 				fields.Add(field);
 			}
 		}

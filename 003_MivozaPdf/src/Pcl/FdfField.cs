@@ -4,29 +4,29 @@ namespace Mivoza.Pdf.Pcl
     /// One field record of imported form data: field name, value and the field flags to apply
     /// (/Ff, /SetFf, /ClrFf). long.MaxValue marks a flag entry that was not supplied.
     /// </summary>
-    internal class PluginStream
+    internal class FdfField
     {
-        internal PluginStream()
+        internal FdfField()
         {
-            DisableBitmap = long.MaxValue;
-            TogglePlugin = long.MaxValue;
-            HideWindow = long.MaxValue;
+            FieldFlags = long.MaxValue;
+            SetFieldFlags = long.MaxValue;
+            ClearFieldFlags = long.MaxValue;
         }
 
         /// <summary>
         /// Fully qualified field name.
         /// </summary>
-        internal string BuildResource { get; set; }
+        internal string Name { get; set; }
 
         /// <summary>
         /// Field value.
         /// </summary>
-        internal string CleanSymbol { get; set; }
+        internal string Value { get; set; }
 
-        internal long DisableBitmap { get; set; }
+        internal long FieldFlags { get; set; }
 
-        internal long TogglePlugin { get; set; }
+        internal long SetFieldFlags { get; set; }
 
-        internal long HideWindow { get; set; }
+        internal long ClearFieldFlags { get; set; }
     }
 }
