@@ -1,8 +1,8 @@
 namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
-	/// Base of the JPEG 2000 wavelet lifting filters: the irreversible 9/7 filter (OutlineAttribute)
-	/// and the reversible 5/3 filter (OptionsSite).
+	/// Base of the JPEG 2000 wavelet lifting filters: the irreversible 9/7 filter (WaveletSynthesisFilter9x7)
+	/// and the reversible 5/3 filter (WaveletSynthesisFilter5x3).
 	/// </summary>
 	internal abstract class StubDictionary
 	{

@@ -1,14 +1,14 @@
 namespace Mivoza.Pdf.Pcl
 {
-    internal class OutlineAttribute : StubDictionary
+    internal class WaveletSynthesisFilter9x7 : StubDictionary
     {
         #region constants
-        internal const double previousAddress = -1.5861343145370483;
-        internal const double previousReason = -0.05298011749982834;
-        internal const double lockInstance = 0.4435068666934967;
-        internal const double addressCount = 0.8829110860824585;
-        internal const double firstData = 1.2301740646362305;
-        internal const double fontList = 0.8128930926322937;
+        internal const double alpha = -1.5861343145370483;
+        internal const double beta = -0.05298011749982834;
+        internal const double delta = 0.4435068666934967;
+        internal const double gamma = 0.8829110860824585;
+        internal const double highScale = 1.2301740646362305;
+        internal const double lowScale = 0.8128930926322937;
         #endregion
 
         internal override int EnableClient
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Pcl
             int l1 = firstLow;
             if (even > 1)
             {
-                lowPass[l1] = activeContainer[n1] / OutlineAttribute.fontList - 2 * OutlineAttribute.lockInstance * highPass[sa1] / OutlineAttribute.firstData;
+                lowPass[l1] = activeContainer[n1] / WaveletSynthesisFilter9x7.lowScale - 2 * WaveletSynthesisFilter9x7.delta * highPass[sa1] / WaveletSynthesisFilter9x7.highScale;
             }
             else
             {
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Pcl
 
             for (i = 2; i < even - 1; i += 2)
             {
-                lowPass[l1] = activeContainer[n1] / OutlineAttribute.fontList - OutlineAttribute.lockInstance * (highPass[sa1 - n] + highPass[sa1]) / OutlineAttribute.firstData;
+                lowPass[l1] = activeContainer[n1] / WaveletSynthesisFilter9x7.lowScale - WaveletSynthesisFilter9x7.delta * (highPass[sa1 - n] + highPass[sa1]) / WaveletSynthesisFilter9x7.highScale;
                 l1 += k2;
                 n1 += count;
                 sa1 += n;
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (even%2 == 1 && even > 2)
             {
-                lowPass[l1] = activeContainer[n1] / OutlineAttribute.fontList - 2 * OutlineAttribute.lockInstance * highPass[sa1 - n] / OutlineAttribute.firstData;
+                lowPass[l1] = activeContainer[n1] / WaveletSynthesisFilter9x7.lowScale - 2 * WaveletSynthesisFilter9x7.delta * highPass[sa1 - n] / WaveletSynthesisFilter9x7.highScale;
             }
 
             n1 = offset;
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Pcl
             l1 = firstLow + k;
             for (i = 1; i < even - 1; i += 2)
             {
-                lowPass[l1] = highPass[sa1] / OutlineAttribute.firstData - OutlineAttribute.addressCount * (lowPass[l1 - k] + lowPass[l1 + k]);
+                lowPass[l1] = highPass[sa1] / WaveletSynthesisFilter9x7.highScale - WaveletSynthesisFilter9x7.gamma * (lowPass[l1 - k] + lowPass[l1 + k]);
                 l1 += k2;
                 sa1 += n;
                 n1 += count;
@@ -114,37 +114,37 @@ namespace Mivoza.Pdf.Pcl
 
             if (even%2 == 0)
             {
-                lowPass[l1] = highPass[sa1] / OutlineAttribute.firstData - 2 * OutlineAttribute.addressCount * lowPass[l1 - k];
+                lowPass[l1] = highPass[sa1] / WaveletSynthesisFilter9x7.highScale - 2 * WaveletSynthesisFilter9x7.gamma * lowPass[l1 - k];
             }
 
             l1 = firstLow;
             if (even > 1)
             {
-                lowPass[l1] -= 2 * OutlineAttribute.previousReason * lowPass[l1 + k];
+                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.beta * lowPass[l1 + k];
             }
 
             l1 += k2;
             for (i = 2; i < even - 1; i += 2)
             {
-                lowPass[l1] -= OutlineAttribute.previousReason * (lowPass[l1 - k] + lowPass[l1 + k]);
+                lowPass[l1] -= WaveletSynthesisFilter9x7.beta * (lowPass[l1 - k] + lowPass[l1 + k]);
                 l1 += k2;
             }
 
             if (even%2 == 1 && even > 2)
             {
-                lowPass[l1] -= 2 * OutlineAttribute.previousReason * lowPass[l1 - k];
+                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.beta * lowPass[l1 - k];
             }
 
             l1 = firstLow + k;
             for (i = 1; i < even - 1; i += 2)
             {
-                lowPass[l1] -= OutlineAttribute.previousAddress * (lowPass[l1 - k] + lowPass[l1 + k]);
+                lowPass[l1] -= WaveletSynthesisFilter9x7.alpha * (lowPass[l1 - k] + lowPass[l1 + k]);
                 l1 += k2;
             }
 
             if (even%2 == 0)
             {
-                lowPass[l1] -= 2 * OutlineAttribute.previousAddress * lowPass[l1 - k];
+                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * lowPass[l1 - k];
             }
         }
 
@@ -161,15 +161,15 @@ namespace Mivoza.Pdf.Pcl
             {
                 for (i = 0, even = even2 >> 1; i < even; i++)
                 {
-                    activeContainer[n1] /= OutlineAttribute.fontList;
-                    highPass[sa1] /= OutlineAttribute.firstData;
+                    activeContainer[n1] /= WaveletSynthesisFilter9x7.lowScale;
+                    highPass[sa1] /= WaveletSynthesisFilter9x7.highScale;
 
                     n1 += count;
                     sa1 += n;
                 }
                 if (even2%2 == 1)
                 {
-                    highPass[sa1] /= OutlineAttribute.firstData;
+                    highPass[sa1] /= WaveletSynthesisFilter9x7.highScale;
                 }
             }
             else
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Pcl
             
             for (i = 1; i < even2 - 1; i += 2)
             {
-                lowPass[l1] = activeContainer[n1] - OutlineAttribute.lockInstance * (highPass[sa1] + highPass[sa1 + n]);
+                lowPass[l1] = activeContainer[n1] - WaveletSynthesisFilter9x7.delta * (highPass[sa1] + highPass[sa1 + n]);
                 l1 += k2;
                 n1 += count;
                 sa1 += n;
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (even2%2 == 0 && even2 > 1)
             {
-                lowPass[l1] = activeContainer[n1] - 2 * OutlineAttribute.lockInstance * highPass[sa1];
+                lowPass[l1] = activeContainer[n1] - 2 * WaveletSynthesisFilter9x7.delta * highPass[sa1];
             }
 
             sa1 = stage;
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Pcl
             l1 = firstLow;
             if (even2 > 1)
             {
-                lowPass[l1] = highPass[sa1] - 2 * OutlineAttribute.addressCount * lowPass[l1 + k];
+                lowPass[l1] = highPass[sa1] - 2 * WaveletSynthesisFilter9x7.gamma * lowPass[l1 + k];
             }
             else
             {
@@ -212,44 +212,44 @@ namespace Mivoza.Pdf.Pcl
 
             for (i = 2; i < even2 - 1; i += 2)
             {
-                lowPass[l1] = highPass[sa1] - OutlineAttribute.addressCount * (lowPass[l1 - k] + lowPass[l1 + k]);
+                lowPass[l1] = highPass[sa1] - WaveletSynthesisFilter9x7.gamma * (lowPass[l1 - k] + lowPass[l1 + k]);
                 l1 += k2;
                 sa1 += n;
             }
 
             if (even2%2 == 1 && even2 > 1)
             {
-                lowPass[l1] = highPass[sa1] - 2 * OutlineAttribute.addressCount * lowPass[l1 - k];
+                lowPass[l1] = highPass[sa1] - 2 * WaveletSynthesisFilter9x7.gamma * lowPass[l1 - k];
             }
 
             l1 = firstLow + k;
             for (i = 1; i < even2 - 1; i += 2)
             {
-                lowPass[l1] -= OutlineAttribute.previousReason * (lowPass[l1 - k] + lowPass[l1 + k]);
+                lowPass[l1] -= WaveletSynthesisFilter9x7.beta * (lowPass[l1 - k] + lowPass[l1 + k]);
                 l1 += k2;
             }
 
             if (even2%2 == 0 && even2 > 1)
             {
-                lowPass[l1] -= 2 * OutlineAttribute.previousReason * lowPass[l1 - k];
+                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.beta * lowPass[l1 - k];
             }
 
             l1 = firstLow;
             if (even2 > 1)
             {
-                lowPass[l1] -= 2 * OutlineAttribute.previousAddress * lowPass[l1 + k];
+                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * lowPass[l1 + k];
             }
 
             l1 += k2;
             for (i = 2; i < even2 - 1; i += 2)
             {
-                lowPass[l1] -= OutlineAttribute.previousAddress * (lowPass[l1 - k] + lowPass[l1 + k]);
+                lowPass[l1] -= WaveletSynthesisFilter9x7.alpha * (lowPass[l1 - k] + lowPass[l1 + k]);
                 l1 += k2;
             }
 
             if (even2%2 == 1 && even2 > 1)
             {
-                lowPass[l1] -= 2 * OutlineAttribute.previousAddress * lowPass[l1 - k];
+                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * lowPass[l1 - k];
             }
 
         }

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Pcl
 {
-    internal class OptionsSite : StubDictionary
+    internal class WaveletSynthesisFilter5x3 : StubDictionary
     {
         internal override int CleanSymbol
         {
