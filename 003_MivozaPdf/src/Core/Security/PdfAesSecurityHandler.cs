@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Core.Security
 
         void SetUpUserKey(byte[] key)
         {
-            string password = AspectConverter.PublishFunction(UserPassword ?? "");
+            string password = SaslPrep.Prepare(UserPassword ?? "");
             byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(password);
 
             int passwordLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Core.Security
 
         void SetUpOwnerKey(byte[] key)
         {
-            string password = AspectConverter.PublishFunction(OwnerPassword ?? "");
+            string password = SaslPrep.Prepare(OwnerPassword ?? "");
             byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(password);
 
             int passwordLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Core.Security
                 password = "";
             }
 
-            string encodedPassword = AspectConverter.PublishFunction(password);
+            string encodedPassword = SaslPrep.Prepare(password);
             byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(encodedPassword);
 
             int passwordLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;

@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Core.Security
                 Array.Copy(userValue, 40, ksalt, 0, 8);
 
                 string pass = m_userPassword ?? "";
-                string pass2 = AspectConverter.PublishFunction(pass);
+                string pass2 = SaslPrep.Prepare(pass);
                 byte[] bb = System.Text.Encoding.UTF8.GetBytes(pass2);
                 // The password is capped at 127 bytes before hashing. A longer password that
                 // shares the same first 127 bytes validates the same way.
@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.Core.Security
                 Array.Copy(ownerValue, 40, ksalt, 0, 8);
 
                 string pass = m_ownerPassword ?? "";
-                string pass2 = AspectConverter.PublishFunction(pass);
+                string pass2 = SaslPrep.Prepare(pass);
                 byte[] bb = System.Text.Encoding.UTF8.GetBytes(pass2);
                 int len = bb.Length > 127 ? 127 : bb.Length;
                 byte[] passwordBytes = new byte[len + 8 + 48];

@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Pcl
 	/// Prepares a revision 5/6 password before it is UTF-8 encoded (compatibility normalization,
 	/// as in SASLprep).
 	/// </summary>
-	internal static class AspectConverter
+	internal static class SaslPrep
 	{
-		internal static string PublishFunction(string password)
+		internal static string Prepare(string password)
 		{
 			return password.Normalize(NormalizationForm.FormKC);
 		}
