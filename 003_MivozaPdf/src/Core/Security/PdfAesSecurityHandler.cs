@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Core.Security
             Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
             Array.Copy(salt, 0, hashInput, passwordLength, 8);
 
-            AspectStack hashAlgorithm = new AspectStack();
+            Sha256Hash hashAlgorithm = new Sha256Hash();
 
             byte[] hash = hashAlgorithm.ComputeHash(hashInput);
 
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Core.Security
             Array.Copy(salt, 0, hashInput, passwordLength, 8);
             Array.Copy(userKey, 0, hashInput, passwordLength + 8, userKey.Length);
 
-            AspectStack hashAlgorithm = new AspectStack();
+            Sha256Hash hashAlgorithm = new Sha256Hash();
 
             byte[] hash = hashAlgorithm.ComputeHash(hashInput);
 
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.Core.Security
                 Array.Copy(userValue, 0, hashInput, passwordLength + 8, 48);
             }
 
-            AspectStack hashAlgorithm = new AspectStack();
+            Sha256Hash hashAlgorithm = new Sha256Hash();
 
             byte[] hash = hashAlgorithm.ComputeHash(hashInput);
 

@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.Core.Security
                 System.Array.Copy(bb, 0, passwordBytes, 0, len);
                 System.Array.Copy(vsalt, 0, passwordBytes, len, 8);
 
-                AspectStack xalg256 = new AspectStack();
+                Sha256Hash xalg256 = new Sha256Hash();
                 byte[] hash = xalg256.ComputeHash(passwordBytes);
 
                 if (m_revision == 6)
@@ -676,7 +676,7 @@ namespace Mivoza.Pdf.Core.Security
                 // bytes long.
                 System.Array.Copy(userValue, 0, passwordBytes, len + 8, 48);
 
-                AspectStack xalg256 = new AspectStack();
+                Sha256Hash xalg256 = new Sha256Hash();
                 byte[] hash = xalg256.ComputeHash(passwordBytes);
                 if (m_revision == 6)
                 {
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.Core.Security
         protected byte[] ComputeStrongHash(byte[] password, byte[] k, byte[] u)
         {
             PasswordHashAlgorithm[] x = new PasswordHashAlgorithm[3];
-            x[0] = new AspectStack();
+            x[0] = new Sha256Hash();
             x[1] = new ContextDesigner(384);
             x[2] = new ContextDesigner(512);
 

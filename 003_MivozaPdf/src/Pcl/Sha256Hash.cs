@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// SHA-256.
 	/// </summary>
-	internal class AspectStack : PasswordHashAlgorithm
+	internal class Sha256Hash : PasswordHashAlgorithm
 	{
 		internal override byte[] ComputeHash(byte[] data, int offset, int count)
 		{
