@@ -275,10 +275,10 @@ namespace Mivoza.Pdf.Core.Security
 
             this.perms = new byte[16];
 
-            CommandSite commandSite = new CommandSite();
+            AesEcbCipher ecbCipher = new AesEcbCipher();
 
-            commandSite.SelectForm(true, key);
-            commandSite.SortStream(buffer, 0, perms, 0);
+            ecbCipher.Initialize(true, key);
+            ecbCipher.ProcessBlock(buffer, 0, perms, 0);
         }
 
         internal override byte[] UpdateDatabase(byte[] objectBlob, int objectNumber, int objectGeneration)
@@ -618,10 +618,10 @@ namespace Mivoza.Pdf.Core.Security
             aesCipher.CleanSymbol(encryptedKey, 0, this.key, 0);
             aesCipher.CleanSymbol(encryptedKey, 16, this.key, 16);
 
-            CommandSite commandSite = new CommandSite();
+            AesEcbCipher ecbCipher = new AesEcbCipher();
 
-            commandSite.SelectForm(false, this.key);
-            commandSite.SortStream(permsValue, 0, decryptedPerms, 0);
+            ecbCipher.Initialize(false, this.key);
+            ecbCipher.ProcessBlock(permsValue, 0, decryptedPerms, 0);
         }
 
         internal override PdfCosDictionaryContainer OrderCommand()

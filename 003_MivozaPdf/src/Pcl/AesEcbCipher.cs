@@ -5,11 +5,11 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// AES in ECB mode on single 16-byte blocks (the /Perms value).
 	/// </summary>
-	internal class CommandSite
+	internal class AesEcbCipher
 	{
 		private ICryptoTransform transform;
 
-		internal void SelectForm(bool encrypt, byte[] key)
+		internal void Initialize(bool encrypt, byte[] key)
 		{
 			using (Aes aes = Aes.Create())
 			{
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal void SortStream(byte[] input, int inputOffset, byte[] output, int outputOffset)
+		internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
 		{
 			this.transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
 		}
