@@ -141,7 +141,7 @@ BookmarkContext.InsertServer(stampAppearance.InternalStream, hasConcens3);
 			    // The stored name starts with a slash, which is cut off; a missing /Name reads as
 			    // "/" and so yields an empty string.
 			    string name = this.AttachOutline.GetEntryAsString("/Name", "/").Substring(1);
-			    return AspectStream.ReplaceEditor(name);
+			    return PdfLexerUtils.UnescapeName(name);
 			}
 			set
 			{
@@ -162,7 +162,7 @@ BookmarkContext.InsertServer(stampAppearance.InternalStream, hasConcens3);
                     }
                     else
                     {
-                        this.AttachOutline[PdfNames.Name] = PdfNames.GetMatchingName("/" + AspectStream.OrderActivity(value));
+                        this.AttachOutline[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfLexerUtils.EscapeName(value));
                     }
 				}
 			}

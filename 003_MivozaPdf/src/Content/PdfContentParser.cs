@@ -983,9 +983,9 @@ namespace Mivoza.Pdf.Content
 				if (peek == 69) // 'E'
 				{
 					peek = this.activeContainer.InsertServer.ReadByte();
-					if (peek == 73 && AspectStream.ToggleControl(this.activeContainer.InsertServer.Peek())) // 'I'
+					if (peek == 73 && PdfLexerUtils.IsWhiteSpace(this.activeContainer.InsertServer.Peek())) // 'I'
 					{
-						if (AspectStream.ToggleControl(prev) || prev == '>' || prev == '~')
+						if (PdfLexerUtils.IsWhiteSpace(prev) || prev == '>' || prev == '~')
 							break;
 					}
 				}

@@ -907,7 +907,7 @@ namespace Mivoza.Pdf.Forms
 					if (value1.StartsWith("/"))
 					{
 						value1 = value1.Substring(1);
-						value1 = AspectStream.ReplaceEditor(value1);
+						value1 = PdfLexerUtils.UnescapeName(value1);
 					}
 
 					xmlWriter.WriteString(value1);
@@ -1008,7 +1008,7 @@ namespace Mivoza.Pdf.Forms
 					if (value1.StartsWith("/"))
 					{
 						value1 = value1.Substring(1);
-						value1 = AspectStream.ReplaceEditor(value1);
+						value1 = PdfLexerUtils.UnescapeName(value1);
 					}
 					
 					xmlWriter.WriteString(value1);

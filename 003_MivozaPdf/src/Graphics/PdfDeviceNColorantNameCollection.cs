@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // Substring(1) removes the leading slash of the stored name before it is
                     // converted to text.
-                    string val = AspectStream.ReplaceEditor(name.Value.Substring(1));
+                    string val = PdfLexerUtils.UnescapeName(name.Value.Substring(1));
                     base.InsertItem(ipos, val);
                     ipos++;
                 }
@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.Graphics
             base.InsertItem(index, newItem);            
             // Names are written back with a leading slash, the reverse of the conversion done when
             // loading.
-            net.Insert(index, new PdfCosName("/" + AspectStream.OrderActivity(newItem)));
+            net.Insert(index, new PdfCosName("/" + PdfLexerUtils.EscapeName(newItem)));
         }
 
         protected override void SetItem(int index, string newItem)
         {
             base.SetItem(index, newItem);
-            net[index] = new PdfCosName("/" + AspectStream.OrderActivity(newItem));
+            net[index] = new PdfCosName("/" + PdfLexerUtils.EscapeName(newItem));
         }
 
         protected override void RemoveItem(int index)

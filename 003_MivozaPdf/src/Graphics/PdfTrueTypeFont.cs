@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontDescriptor != null)
             {
-                String fontName = AspectStream.ReplaceEditor(fontDescriptor.GetEntryAsString("/FontName", "/").Substring(1));
+                String fontName = PdfLexerUtils.UnescapeName(fontDescriptor.GetEntryAsString("/FontName", "/").Substring(1));
 
                 PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics
 
             var descriptor = new PdfCosDictionaryContainer();
             descriptor[PdfNames.Type] = PdfNames.FontDescriptor;
-            descriptor[PdfNames.FontName] = new PdfCosName("/" + AspectStream.OrderActivity(metrics.FontName));
+            descriptor[PdfNames.FontName] = new PdfCosName("/" + PdfLexerUtils.EscapeName(metrics.FontName));
             descriptor[PdfNames.CapHeight] = new PdfCosNumber(metrics.CapHeight);
             descriptor[PdfNames.Ascent] = new PdfCosNumber(metrics.Ascender);
             descriptor[PdfNames.Descent] = new PdfCosNumber(metrics.Descender);
@@ -108,8 +108,8 @@ namespace Mivoza.Pdf.Graphics
             var font = new PdfCosDictionaryContainer();
             font[PdfNames.Type] = PdfNames.Font;
             font[PdfNames.Subtype] = PdfNames.Type1;
-            font[PdfNames.BaseFont] = new PdfCosName("/" + AspectStream.OrderActivity(metrics.FontName));
-            font[PdfNames.Name] = new PdfCosName("/" + AspectStream.OrderActivity(metrics.FontName));
+            font[PdfNames.BaseFont] = new PdfCosName("/" + PdfLexerUtils.EscapeName(metrics.FontName));
+            font[PdfNames.Name] = new PdfCosName("/" + PdfLexerUtils.EscapeName(metrics.FontName));
             font[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
             font[PdfNames.FirstChar] = new PdfCosNumber(0);
             font[PdfNames.LastChar] = new PdfCosNumber(255);
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
             if (descriptor != null)
             {
                 var fontName = descriptor.GetEntryAsString("/FontName", "/").Substring(1);
-                fontName = AspectStream.ReplaceEditor(fontName);
+                fontName = PdfLexerUtils.UnescapeName(fontName);
                 var bbox = descriptor[PdfNames.FontBBox] as PdfCosArray;
                 if (bbox == null)
                 {

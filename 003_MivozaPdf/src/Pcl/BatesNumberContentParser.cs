@@ -131,14 +131,14 @@ namespace Mivoza.Pdf.Pcl
 					{
 						current = base.activeContainer.InsertServer.ReadByte();
 						// 0x45 followed by 0x49 is "EI". It only ends the image when a byte
-						// passing ToggleControl comes after it, so the same bytes inside image
+						// passing IsWhiteSpace comes after it, so the same bytes inside image
 						// data are not taken as the end.
-						if ((current == 0x49) && AspectStream.ToggleControl(base.activeContainer.InsertServer.Peek()))
+						if ((current == 0x49) && PdfLexerUtils.IsWhiteSpace(base.activeContainer.InsertServer.Peek()))
 						{
-							// The byte before "EI" must also pass ToggleControl or be '>' (0x3e)
+							// The byte before "EI" must also pass IsWhiteSpace or be '>' (0x3e)
 							// or '~' (0x7e), the last bytes of hex and ASCII85 data. Otherwise
 							// scanning goes on.
-							if (AspectStream.ToggleControl(previous) || (previous == 0x3e))
+							if (PdfLexerUtils.IsWhiteSpace(previous) || (previous == 0x3e))
 							{
 								return;
 							}

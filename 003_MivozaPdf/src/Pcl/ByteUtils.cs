@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static int IndexOf(byte[] buffer, int start, byte[] needle)
         {
-            return AspectStream.PublishFunction(buffer, start, needle);
+            return PdfLexerUtils.IndexOf(buffer, start, needle);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal static bool IsWhiteSpace(int b)
         {
-            return AspectStream.ToggleControl(b);
+            return PdfLexerUtils.IsWhiteSpace(b);
         }
     }
 }

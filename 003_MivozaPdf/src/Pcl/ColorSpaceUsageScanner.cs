@@ -110,9 +110,9 @@ namespace Mivoza.Pdf.Pcl
                         // EI counts only when it is followed by a delimiter and preceded by a
                         // delimiter or '>', which makes a false match inside binary data less
                         // likely.
-                        if (b == 'I' && AspectStream.ToggleControl(this.activeContainer.InsertServer.Peek()))
+                        if (b == 'I' && PdfLexerUtils.IsWhiteSpace(this.activeContainer.InsertServer.Peek()))
                         {
-                            if ((AspectStream.ToggleControl(last) || last == '>'))
+                            if ((PdfLexerUtils.IsWhiteSpace(last) || last == '>'))
                             {
                                 break;
                             }

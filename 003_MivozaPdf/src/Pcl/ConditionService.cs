@@ -1001,13 +1001,13 @@ namespace Mivoza.Pdf.Pcl
         {
             // Names that already start with '/' are passed through as names; others are formatted
             // by the helper.
-            string s = AspectStream.OrderActivity(name, name.StartsWith("/"));
+            string s = PdfLexerUtils.EscapeName(name, name.StartsWith("/"));
             BookmarkContext.InsertServer(canvas, s + " BMC\n");
         }
 
         static internal void FindProject(System.IO.Stream canvas, string name, PdfCosDictionary properties)
         {
-            string s = AspectStream.OrderActivity(name, name.StartsWith("/"));
+            string s = PdfLexerUtils.EscapeName(name, name.StartsWith("/"));
             BookmarkContext.InsertServer(canvas, s + " ");
             // Writes the properties dictionary straight after the tag in the content stream, with
             // no object wrapper.

@@ -373,12 +373,12 @@ namespace Mivoza.Pdf.Pcl
 							nodeAvailable.WriteByte((byte)v);
 						}
 
-						if (v == 0x49 && AspectStream.ToggleControl(activeContainer.InsertServer.Peek()))
+						if (v == 0x49 && PdfLexerUtils.IsWhiteSpace(activeContainer.InsertServer.Peek()))
 						{
 							// Accepts EI only after white space or after '>' or '~', which end hex
 							// and ASCII85 data; any other preceding byte is treated as image data
 							// and the scan goes on.
-							if (AspectStream.ToggleControl(previous) || previous == 0x3E || previous == 0x7E)
+							if (PdfLexerUtils.IsWhiteSpace(previous) || previous == 0x3E || previous == 0x7E)
 							{
 								//	NOTE: Sometimes EI tag is not preceeded by white-space, so just detect unambigous case ('>' or '~').
 

@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Pcl
             int length;
             while ((length = stream.HideQueue(buf)) > 0)
             {
-                if (AspectStream.PublishFunction(buf, 0, bfrangeTok) >= 0)
+                if (PdfLexerUtils.IndexOf(buf, 0, bfrangeTok) >= 0)
                 {
                     bfrange = true;
                 }
@@ -253,20 +253,20 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (bfrange)
                     {
-                        if (AspectStream.PublishFunction(buf, 0, endbfrangeTok) >= 0)
+                        if (PdfLexerUtils.IndexOf(buf, 0, endbfrangeTok) >= 0)
                         {
                             bfrange = false;
                             continue;
                         }
                         ParseRange(buf, length);
                     }
-                    if (AspectStream.PublishFunction(buf, 0, bfcharTok) >= 0)
+                    if (PdfLexerUtils.IndexOf(buf, 0, bfcharTok) >= 0)
                     {
                         bfchar = true;
                     }
                     else if (bfchar)
                     {
-                        if (AspectStream.PublishFunction(buf, 0, endbfcharTok) >= 0)
+                        if (PdfLexerUtils.IndexOf(buf, 0, endbfcharTok) >= 0)
                         {
                             bfchar = false;
                         }

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Pcl
             do
             {
                 activeContainer = this.activeContainer.ReadByte();
-            } while (AspectStream.ToggleControl(activeContainer));
+            } while (PdfLexerUtils.IsWhiteSpace(activeContainer));
 
             // There is nothing to push back at end of stream, and seeking back would reposition
             // onto the last real byte.

@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // The leading slash of the name is stripped; with no FontName the default "/"
                 // leaves an empty string.
-                String fontName = AspectStream.ReplaceEditor(fontDescriptor.GetEntryAsString("/FontName", "/").Substring(1));
+                String fontName = PdfLexerUtils.UnescapeName(fontDescriptor.GetEntryAsString("/FontName", "/").Substring(1));
                 
                 PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 

@@ -69,14 +69,14 @@ namespace Mivoza.Pdf.Pcl
                 string subtype = stream.GetEntryAsString("/Subtype", "");
                 if (subtype.Length > 0)
                 {
-                    subtype = AspectStream.ReplaceEditor(subtype.Substring(1));
+                    subtype = PdfLexerUtils.UnescapeName(subtype.Substring(1));
                 }
                 return subtype;
             }
             set
             {
                 // The value is passed through a check before being written as a "/"-prefixed name.
-                AspectStream.OrderActivity(value);
+                PdfLexerUtils.EscapeName(value);
                 stream[PdfNames.Subtype] = new PdfCosName("/" + value);
             }
         }

@@ -1,18 +1,18 @@
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// Name body escaping (#xx), through AspectStream.
+    /// Name body escaping (#xx), through PdfLexerUtils.
     /// </summary>
     internal static class PdfNameEncoder
     {
         internal static string Encode(string name)
         {
-            return AspectStream.OrderActivity(name);
+            return PdfLexerUtils.EscapeName(name);
         }
 
         internal static string Decode(string name)
         {
-            return AspectStream.ReplaceEditor(name);
+            return PdfLexerUtils.UnescapeName(name);
         }
     }
 }

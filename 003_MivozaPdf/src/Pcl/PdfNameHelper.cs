@@ -4,12 +4,12 @@ namespace Mivoza.Pdf.Pcl
     {
         internal static string EncodeName(string name)
         {
-            return AspectStream.OrderActivity(name);
+            return PdfLexerUtils.EscapeName(name);
         }
 
         internal static string DecodeName(string name)
         {
-            return AspectStream.ReplaceEditor(name);
+            return PdfLexerUtils.UnescapeName(name);
         }
     }
 }

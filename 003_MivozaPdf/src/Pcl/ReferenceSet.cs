@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosDictionary descendantFontDictionary = descendantFonts[0] as PdfCosDictionary;
             PdfCosDictionary fontDescriptorDictionary = descendantFontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             // The leading '/' of the name is removed, so "/" alone becomes an empty string.
-            string fontName = AspectStream.ReplaceEditor(fontDescriptorDictionary.GetEntryAsString("/FontName", "/").Substring(1));
+            string fontName = PdfLexerUtils.UnescapeName(fontDescriptorDictionary.GetEntryAsString("/FontName", "/").Substring(1));
             PdfCosArray fontBBoxArray = fontDescriptorDictionary[PdfNames.FontBBox] as PdfCosArray;
             // /FontBBox can be a real array or text that holds the array, as built by
             // CreateFontDictionary; text is parsed only when it has exactly four numbers.

@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Pcl
 						dest.WriteByte((byte)tmpOut);
 						break;
 					}
-					if (!AspectStream.ToggleControl(val))
+					if (!PdfLexerUtils.IsWhiteSpace(val))
 						break;
 				}
 			}
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					break;
 				}
-				else if (!AspectStream.ToggleControl(val))
+				else if (!PdfLexerUtils.IsWhiteSpace(val))
 					break;
 			}
 

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Keys are encoded and given a leading slash to match the stored name form, so
                 // lookups by plain name find loaded entries.
-                key = "/" + AspectStream.OrderActivity(key);
+                key = "/" + PdfLexerUtils.EscapeName(key);
 
                 if (m_Dict.ContainsKey(key))
                 {
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentException("key", "'Type' is a reserved key.");
                 }
 
-                key = "/" + AspectStream.OrderActivity(key);
+                key = "/" + PdfLexerUtils.EscapeName(key);
 
                 if (value != null)
                 {
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // The leading slash is dropped and the name decoded, reversing the encoding in
                     // the indexer.
-                    keys[i] = AspectStream.ReplaceEditor(keys[i].Substring(1));
+                    keys[i] = PdfLexerUtils.UnescapeName(keys[i].Substring(1));
                 }
 
                 return keys;

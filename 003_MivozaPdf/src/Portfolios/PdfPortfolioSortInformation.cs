@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Portfolios
 						{
 							fieldName = fieldName.Substring(1);
 						}
-						fieldName = Pcl.AspectStream.ReplaceEditor(fieldName);
+						fieldName = Pcl.PdfLexerUtils.UnescapeName(fieldName);
 						fields[i] = fieldName;
 					}
 				}
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Portfolios
                 PdfCosArray fieldsArray = new PdfCosArray();
                 for (int i = 0; i < value.Length; i++)
                 {
-					string fieldName = "/" + Pcl.AspectStream.OrderActivity(value[i]);
+					string fieldName = "/" + Pcl.PdfLexerUtils.EscapeName(value[i]);
                     fieldsArray.Add(new PdfCosName(fieldName));
                 }
                 sortDictionary[PdfNames.S] = fieldsArray;

@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in this.items)
 			{
-                BookmarkContext.InsertServer(saveContext.UncheckDisk, AspectStream.OrderActivity(pair.Key.Value, true));
+                BookmarkContext.InsertServer(saveContext.UncheckDisk, PdfLexerUtils.EscapeName(pair.Key.Value, true));
 				saveContext.UncheckDisk.WriteByte((byte)' ');
 
 				// Numbered objects are written as "N 0 R" references, so they must be numbered

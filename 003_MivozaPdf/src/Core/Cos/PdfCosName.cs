@@ -61,9 +61,9 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void ListAction(DriveDesigner activeContainer, long node)
         {
-            // Writes the escaped form from AspectStream.OrderActivity, while ToString returns the
+            // Writes the escaped form from PdfLexerUtils.EscapeName, while ToString returns the
             // raw stored text.
-            activeContainer.UncheckDisk.InsertServer(AspectStream.OrderActivity(currentData, true));
+            activeContainer.UncheckDisk.InsertServer(PdfLexerUtils.EscapeName(currentData, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

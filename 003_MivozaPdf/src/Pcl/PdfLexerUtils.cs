@@ -5,20 +5,20 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// PDF name escaping (#xx) and byte-level lexer helpers.
     /// </summary>
-    internal static class AspectStream
+    internal static class PdfLexerUtils
     {
         /// <summary>
         /// Escapes a name body. A '#' already followed by two hex digits is kept as an escape.
         /// </summary>
-        internal static string OrderActivity(string name)
+        internal static string EscapeName(string name)
         {
-            return OrderActivity(name, false);
+            return EscapeName(name, false);
         }
 
         /// <summary>
         /// Escapes a name; with hasSlash the leading '/' is written as is.
         /// </summary>
-        internal static string OrderActivity(string name, bool hasSlash)
+        internal static string EscapeName(string name, bool hasSlash)
         {
             if (name == null)
                 return null;
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Decodes the #xx escapes of a name body.
         /// </summary>
-        internal static string ReplaceEditor(string name)
+        internal static string UnescapeName(string name)
         {
             if (name == null || name.IndexOf('#') < 0)
                 return name;
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True for the PDF white-space bytes.
         /// </summary>
-        internal static bool ToggleControl(int c)
+        internal static bool IsWhiteSpace(int c)
         {
             return c == 0x20 || c == 0x0A || c == 0x0D || c == 0x09 || c == 0x0C || c == 0x00;
         }
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Position of token in buffer at or after start, or -1.
         /// </summary>
-        internal static int PublishFunction(byte[] buffer, int start, byte[] token)
+        internal static int IndexOf(byte[] buffer, int start, byte[] token)
         {
             for (int i = start; i <= buffer.Length - token.Length; i++)
             {
