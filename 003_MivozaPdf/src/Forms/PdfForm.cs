@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Forms
 			if (dataFormat == PdfFormDataFormat.FDF)
 			{
 				// create an FDF instance
-				AssemblyToken fdf = AssemblyToken.LoadPane(stream);
+				FdfDocument fdf = FdfDocument.Load(stream);
 				
 				// import data from the FDF instance
 				ImportFieldValues(fdf);
@@ -517,13 +517,13 @@ namespace Mivoza.Pdf.Forms
 		/// Imports form field data from the specified FDF instance. 
 		/// </summary>
 		/// <param name="fdf">An object that contains FDF form field data.</param>
-		internal void ImportFieldValues(AssemblyToken fdf)
+		internal void ImportFieldValues(FdfDocument fdf)
 		{			
 			// iterate the fields
-			for (int i = 0; i < fdf.OrderActivity.Count; i++)
+			for (int i = 0; i < fdf.Fields.Count; i++)
 			{
 				// read field record
-				FdfField field = fdf.OrderActivity[i];
+				FdfField field = fdf.Fields[i];
 				
 				// only the fields that are present in the document
 				// are updated, no new fields are created

@@ -8,14 +8,14 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// FDF form data: the leaf fields of the /FDF /Fields tree with their values and flags.
 	/// </summary>
-	internal class AssemblyToken
+	internal class FdfDocument
 	{
 		List<FdfField> fields = new List<FdfField>();
 
 		/// <summary>
 		/// Gets the field records.
 		/// </summary>
-		internal List<FdfField> OrderActivity
+		internal List<FdfField> Fields
 		{
 			get { return fields; }
 		}
@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Reads FDF data from the current position of the stream.
 		/// </summary>
-		internal static AssemblyToken LoadPane(Stream stream)
+		internal static FdfDocument Load(Stream stream)
 		{
-			AssemblyToken fdf = new AssemblyToken();
+			FdfDocument fdf = new FdfDocument();
 			ComponentContext reader = new ComponentContext(stream);
 			reader.PrintSymbol(stream.Position);
 			reader.BuildDatabase();
