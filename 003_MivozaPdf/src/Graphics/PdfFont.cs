@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                         else
                         {
-                            int standardFontIndex = Array.IndexOf(AssistantDictionary.activeContainer, baseFont);
+                            int standardFontIndex = Array.IndexOf(StandardFontNames.baseFonts, baseFont);
                             // A base font found in the standard-font table is still treated as
                             // standard only when the dictionary gives no /Widths of its own.
                             if (standardFontIndex != -1 && fontDictionary[PdfNames.Widths] == null)
