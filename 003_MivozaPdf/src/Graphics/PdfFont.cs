@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // The lookup uses > 0, so a match at index 0 of the table does not select
                         // the predefined font.
-                        if (Array.IndexOf(BuilderToken.activeContainer, baseFont) > 0)
+                        if (Array.IndexOf(PredefinedCjkFonts.baseFonts, baseFont) > 0)
                             font = new ReferenceSet(fontDictionary);
                         else
                         {

@@ -90,45 +90,45 @@ namespace Mivoza.Pdf.Pcl
             int familyIndex = faceIndex / 4;
 
             PdfCosDictionary styleDictionary = new PdfCosDictionary();
-            styleDictionary[PdfNames.Panose] = new PdfCosString(BuilderToken.node[familyIndex][3]);
+            styleDictionary[PdfNames.Panose] = new PdfCosString(PredefinedCjkFonts.cidSystemInfo[familyIndex][3]);
 
             PdfCosDictionaryContainer fontDescriptorDictionary = new PdfCosDictionaryContainer();
             fontDescriptorDictionary[PdfNames.Type] = PdfNames.FontDescriptor;
-            fontDescriptorDictionary[PdfNames.FontName] = new PdfCosName(BuilderToken.activeContainer[faceIndex]);
-            fontDescriptorDictionary[PdfNames.Flags] = new PdfCosNumber(BuilderToken.previousReason[familyIndex]);
-            fontDescriptorDictionary[PdfNames.FontBBox] = new PdfCosRawToken(BuilderToken.lockInstance[familyIndex]);
-            fontDescriptorDictionary[PdfNames.ItalicAngle] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][0]);
-            fontDescriptorDictionary[PdfNames.Ascent] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][1]);
-            fontDescriptorDictionary[PdfNames.Descent] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][2]);
-            fontDescriptorDictionary[PdfNames.Leading] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][3]);
-            fontDescriptorDictionary[PdfNames.CapHeight] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][4]);
-            fontDescriptorDictionary[PdfNames.XHeight] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][5]);
-            fontDescriptorDictionary[PdfNames.StemV] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][6]);
-            fontDescriptorDictionary[PdfNames.StemH] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][7]);
-            fontDescriptorDictionary[PdfNames.AvgWidth] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][8]);
-            fontDescriptorDictionary[PdfNames.MaxWidth] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][9]);
-            fontDescriptorDictionary[PdfNames.MissingWidth] = new PdfCosNumber(BuilderToken.addressCount[familyIndex][10]);
+            fontDescriptorDictionary[PdfNames.FontName] = new PdfCosName(PredefinedCjkFonts.baseFonts[faceIndex]);
+            fontDescriptorDictionary[PdfNames.Flags] = new PdfCosNumber(PredefinedCjkFonts.flags[familyIndex]);
+            fontDescriptorDictionary[PdfNames.FontBBox] = new PdfCosRawToken(PredefinedCjkFonts.fontBBoxes[familyIndex]);
+            fontDescriptorDictionary[PdfNames.ItalicAngle] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][0]);
+            fontDescriptorDictionary[PdfNames.Ascent] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][1]);
+            fontDescriptorDictionary[PdfNames.Descent] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][2]);
+            fontDescriptorDictionary[PdfNames.Leading] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][3]);
+            fontDescriptorDictionary[PdfNames.CapHeight] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][4]);
+            fontDescriptorDictionary[PdfNames.XHeight] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][5]);
+            fontDescriptorDictionary[PdfNames.StemV] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][6]);
+            fontDescriptorDictionary[PdfNames.StemH] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][7]);
+            fontDescriptorDictionary[PdfNames.AvgWidth] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][8]);
+            fontDescriptorDictionary[PdfNames.MaxWidth] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][9]);
+            fontDescriptorDictionary[PdfNames.MissingWidth] = new PdfCosNumber(PredefinedCjkFonts.metrics[familyIndex][10]);
             fontDescriptorDictionary[PdfNames.Style] = styleDictionary;
 
             PdfCosDictionary cidSystemInfoDictionary = new PdfCosDictionary();
-            cidSystemInfoDictionary[PdfNames.Registry] = new PdfCosString(BuilderToken.node[familyIndex][0]);
-            cidSystemInfoDictionary[PdfNames.Ordering] = new PdfCosString(BuilderToken.node[familyIndex][1]);
-            cidSystemInfoDictionary[PdfNames.Supplement] = new PdfCosRawToken(BuilderToken.node[familyIndex][2]);
+            cidSystemInfoDictionary[PdfNames.Registry] = new PdfCosString(PredefinedCjkFonts.cidSystemInfo[familyIndex][0]);
+            cidSystemInfoDictionary[PdfNames.Ordering] = new PdfCosString(PredefinedCjkFonts.cidSystemInfo[familyIndex][1]);
+            cidSystemInfoDictionary[PdfNames.Supplement] = new PdfCosRawToken(PredefinedCjkFonts.cidSystemInfo[familyIndex][2]);
 
             PdfCosDictionaryContainer descendantFontDictionary = new PdfCosDictionaryContainer();
             descendantFontDictionary[PdfNames.Type] = PdfNames.Font;
             descendantFontDictionary[PdfNames.Subtype] = PdfNames.CIDFontType2;
-            descendantFontDictionary[PdfNames.BaseFont] = new PdfCosName(BuilderToken.activeContainer[faceIndex]);
+            descendantFontDictionary[PdfNames.BaseFont] = new PdfCosName(PredefinedCjkFonts.baseFonts[faceIndex]);
             descendantFontDictionary[PdfNames.CIDSystemInfo] = cidSystemInfoDictionary;
             descendantFontDictionary[PdfNames.FontDescriptor] = fontDescriptorDictionary;
-            descendantFontDictionary[PdfNames.W] = new PdfCosRawToken(BuilderToken.previousAddress[familyIndex]);
+            descendantFontDictionary[PdfNames.W] = new PdfCosRawToken(PredefinedCjkFonts.widths[familyIndex]);
             descendantFontDictionary[PdfNames.DW] = new PdfCosNumber(1000);
 
             PdfCosDictionaryContainer fontDictionary = new PdfCosDictionaryContainer();
             fontDictionary[PdfNames.Type] = PdfNames.Font;
             fontDictionary[PdfNames.Subtype] = PdfNames.Type0;
-            fontDictionary[PdfNames.Encoding] = new PdfCosName(BuilderToken.pathID[familyIndex]);
-            fontDictionary[PdfNames.BaseFont] = new PdfCosName(BuilderToken.activeContainer[faceIndex]);
+            fontDictionary[PdfNames.Encoding] = new PdfCosName(PredefinedCjkFonts.encodings[familyIndex]);
+            fontDictionary[PdfNames.BaseFont] = new PdfCosName(PredefinedCjkFonts.baseFonts[faceIndex]);
 
             PdfCosArray descendantFonts = new PdfCosArray();
             descendantFonts.Add(descendantFontDictionary);
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Pcl
                 int familyIndex = (int)fontFace / 4;
                 // The cap height is in thousandths of the font size; for example, 700 at size 10
                 // gives 7.
-                return Size * BuilderToken.addressCount[familyIndex][4] / 1000;
+                return Size * PredefinedCjkFonts.metrics[familyIndex][4] / 1000;
             }
         }
 
