@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Pcl
                     for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                     {
                         str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
-                        var imgTiffMemStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+                        var imgTiffMemStream = new SubStream(str, _stripByteCounts[stripIndex]);
 
                         read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
 
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Pcl
                     for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                     {
                         str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
-                        var imgTiffMemStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+                        var imgTiffMemStream = new SubStream(str, _stripByteCounts[stripIndex]);
 
                         read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
 
@@ -1019,7 +1019,7 @@ namespace Mivoza.Pdf.Pcl
                                 decoder.Reset();
 
                                 str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
-                                var imcStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+                                var imcStream = new SubStream(str, _stripByteCounts[stripIndex]);
 
                                 read = imcStream.Read(chunk, 0, chunk.Length);
 
@@ -1126,7 +1126,7 @@ namespace Mivoza.Pdf.Pcl
                     for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                     {
                         str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
-                        var imgTiffMemStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+                        var imgTiffMemStream = new SubStream(str, _stripByteCounts[stripIndex]);
 
                         read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
 
@@ -1166,7 +1166,7 @@ namespace Mivoza.Pdf.Pcl
                     for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                     {
                         str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
-                        var imgTiffMemStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+                        var imgTiffMemStream = new SubStream(str, _stripByteCounts[stripIndex]);
 
                         read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
 
@@ -1247,7 +1247,7 @@ namespace Mivoza.Pdf.Pcl
                                 decoder.Reset();
 
                                 str.Seek(_stripOffsets[stripIndex], SeekOrigin.Begin);
-                                var imcStream = new BitmapLayout(str, _stripByteCounts[stripIndex]);
+                                var imcStream = new SubStream(str, _stripByteCounts[stripIndex]);
 
                                 read = imcStream.Read(chunk, 0, chunk.Length);
 

@@ -3,65 +3,65 @@ using System.IO;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// Exposes previousAddress bytes of the source, starting at the source's position when created.
+    /// Exposes length bytes of the source, starting at the source's position when created.
     /// Positions are relative to that start.
     /// </summary>
-    internal class BitmapLayout : Stream
+    internal class SubStream : Stream
     {
-        private Stream activeContainer;
-        private long node;
-        private long pathID;
-        private long previousAddress;
+        private Stream source;
+        private long position;
+        private long start;
+        private long length;
 
-        internal BitmapLayout(Stream activeContainer, long node)
+        internal SubStream(Stream source, long length)
         {
-            this.activeContainer = activeContainer;
-            this.previousAddress = node;
-            this.node = 0;
-            this.pathID = activeContainer.Position;
+            this.source = source;
+            this.length = length;
+            this.position = 0;
+            this.start = source.Position;
         }
 
         public override long Length
         {
-            get { return previousAddress; }
+            get { return length; }
         }
 
         public override long Position
         {
             get
-            { return node; }
+            { return position; }
             set
             {
                 // Values past Length are ignored; Position can be set to the end.
-                if (value != Position && value <= previousAddress)
+                if (value != Position && value <= length)
                 {
-                    node = value;
-                    activeContainer.Seek(pathID + node, SeekOrigin.Begin);
+                    position = value;
+                    source.Seek(start + position, SeekOrigin.Begin);
                 }
             }
         }
 
-        public override bool CanRead { get { return activeContainer.CanRead; } }
-        public override bool CanWrite { get { return activeContainer.CanWrite; } }
-        public override bool CanSeek { get { return activeContainer.CanSeek; } }
+        public override bool CanRead { get { return source.CanRead; } }
+        public override bool CanWrite { get { return source.CanWrite; } }
+        public override bool CanSeek { get { return source.CanSeek; } }
 
         public override int Read(byte[] buffer, int offset, int count)
         {
             // Reads are cut at the window end; at the end, count becomes 0.
-            if (node + count > previousAddress)
-                count = (int)(previousAddress - node);
-            var lastError = activeContainer.Read(buffer, offset, count);
-            node += lastError;
-            return lastError;
+            if (position + count > length)
+                count = (int)(length - position);
+            var bytesRead = source.Read(buffer, offset, count);
+            position += bytesRead;
+            return bytesRead;
         }
 
         public override int ReadByte()
         {
-            if (node < previousAddress)
+            if (position < length)
             {
                 // The position advances even when the source returns -1.
-                ++node;
-                return activeContainer.ReadByte();
+                ++position;
+                return source.ReadByte();
             }
 
             return -1;
@@ -70,23 +70,23 @@ namespace Mivoza.Pdf.Pcl
         public override void Write(byte[] buffer, int offset, int count)
         {
             // Writes pass through and do not move the window position.
-            activeContainer.Write(buffer, offset, count);
+            source.Write(buffer, offset, count);
         }
 
         public override void WriteByte(byte value)
         {
-            activeContainer.WriteByte(value);
+            source.WriteByte(value);
         }
 
         public override void SetLength(long value)
         {
             // Only the window length changes; the source is not resized.
-            previousAddress = value;
+            length = value;
         }
 
         public override void Flush()
         {
-            activeContainer.Flush();
+            source.Flush();
         }
 
         public override long Seek(long offset, SeekOrigin origin)
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Pcl
 
                 case SeekOrigin.End:
                     // From End, a negative offset counts back from the end.
-                    Position = (previousAddress + offset);
+                    Position = (length + offset);
                     break;
 
             }
