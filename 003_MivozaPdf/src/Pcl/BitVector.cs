@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Growable bit buffer that fills each byte from its most significant bit.
 	/// </summary>
-	internal sealed class ComponentSettings
+	internal sealed class BitVector
 	{
 		private const int DefaultCapacity = 32;
 
@@ -14,13 +14,13 @@ namespace Mivoza.Pdf.Pcl
 
 		private byte[] bytes;
 
-		internal ComponentSettings()
+		internal BitVector()
 		{
 			sizeInBits = 0;
 			bytes = new byte[DefaultCapacity];
 		}
 
-		internal int OrderActivity(int index)
+		internal int GetBit(int index)
 		{
 			if (index < 0 || index >= sizeInBits)
 			{
@@ -30,18 +30,18 @@ namespace Mivoza.Pdf.Pcl
 			return (value >> 7 - (index & 7)) & 1;
 		}
 
-		internal int ReplaceEditor()
+		internal int Size()
 		{
 			return sizeInBits;
 		}
 
-		internal int LoadPane()
+		internal int SizeInBytes()
 		{
 			// Bytes in use, rounded up. Example: 9 bits need 2.
 			return sizeInBits + 7 >> 3;
 		}
 
-		internal void UncheckDisk(int bit)
+		internal void AppendBit(int bit)
 		{
 			if (bit != 0 && bit != 1)
 			{
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Appends the low numberOfBits of value, most significant first. Whole bytes are written
 		/// directly when aligned. Example: 5 with 3 bits appends 1,0,1.
 		/// </summary>
-		internal void PrintCondition(int value, int numberOfBits)
+		internal void AppendBits(int value, int numberOfBits)
 		{
 			if (numberOfBits < 0 || numberOfBits > DefaultCapacity)
 			{
@@ -81,18 +81,18 @@ namespace Mivoza.Pdf.Pcl
 				else
 				{
 					int bit = (value >> remaining - 1) & 1;
-					UncheckDisk(bit);
+					AppendBit(bit);
 					remaining--;
 				}
 			}
 		}
 
-		internal void BuildResource(ComponentSettings other)
+		internal void AppendBitVector(BitVector other)
 		{
-			int otherSize = other.ReplaceEditor();
+			int otherSize = other.Size();
 			for (int i = 0; i < otherSize; i++)
 			{
-				UncheckDisk(other.OrderActivity(i));
+				AppendBit(other.GetBit(i));
 			}
 		}
 
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Pcl
 		/// XORs byte by byte over this buffer's used length. other must have at least that many
 		/// bytes.
 		/// </summary>
-		internal void CleanSymbol(ComponentSettings other)
+		internal void Xor(BitVector other)
 		{
 			for (int length = sizeInBits + 7 >> 3, i = 0; i < length; i++)
 			{
@@ -108,16 +108,16 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		public string InsertServer()
+		public string ToBitString()
 		{
 			StringBuilder stringBuilder = new StringBuilder(sizeInBits);
 			for (int i = 0; i < sizeInBits; i++)
 			{
-				if (OrderActivity(i) == 0)
+				if (GetBit(i) == 0)
 				{
 					stringBuilder.Append('0');
 				}
-				else if (OrderActivity(i) == 1)
+				else if (GetBit(i) == 1)
 				{
 					stringBuilder.Append('1');
 				}
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Pcl
 			return stringBuilder.ToString();
 		}
 
-		internal byte[] DisableBitmap()
+		internal byte[] GetArray()
 		{
 			return bytes;
 		}
