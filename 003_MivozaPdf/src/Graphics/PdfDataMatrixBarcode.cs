@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Graphics
 			byte[] padded = PadCodewords(codewords, symbol);
 			if (symbol.BlockCount == 1)
 			{
-				byte[] errorCodewords = ConditionInvoker.UpdateProject(padded, symbol.CorrectionCodewords, 256, FieldPolynomial);
+				byte[] errorCodewords = DataMatrixReedSolomon.GetErrorCodewords(padded, symbol.CorrectionCodewords, 256, FieldPolynomial);
 				result = new byte[padded.Length + errorCodewords.Length - 1];
 				Array.Copy(padded, 0, result, 0, padded.Length);
 				Array.Copy(errorCodewords, 0, result, padded.Length, errorCodewords.Length - 1);
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						length--;
 					}
-					blockErrors[i] = ConditionInvoker.UpdateProject(blocks[i], length, errorsPerBlock, 256, FieldPolynomial);
+					blockErrors[i] = DataMatrixReedSolomon.GetErrorCodewords(blocks[i], length, errorsPerBlock, 256, FieldPolynomial);
 				}
 				byte[] interleaved = new byte[symbol.CorrectionCodewords];
 				// Error codewords are interleaved the same way: error l of block m goes to

@@ -3,18 +3,18 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Reed-Solomon error correction codewords, under the name the DataMatrix encoder uses.
     /// </summary>
-    internal class ConditionInvoker : ReedSolomon
+    internal class DataMatrixReedSolomon : ReedSolomon
     {
-        private ConditionInvoker()
+        private DataMatrixReedSolomon()
         {
         }
 
-        internal static byte[] UpdateProject(byte[] data, int eccLength, int fieldSize, int primitive)
+        internal static byte[] GetErrorCodewords(byte[] data, int eccLength, int fieldSize, int primitive)
         {
             return Encode(data, eccLength, fieldSize, primitive);
         }
 
-        internal static byte[] UpdateProject(byte[] data, int dataLength, int eccLength, int fieldSize, int primitive)
+        internal static byte[] GetErrorCodewords(byte[] data, int dataLength, int eccLength, int fieldSize, int primitive)
         {
             return Encode(data, dataLength, eccLength, fieldSize, primitive);
         }
