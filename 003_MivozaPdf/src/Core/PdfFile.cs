@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core
 		private PdfCosDictionaryContainer infoDictionary;
 		private PdfCosDictionaryContainer encryptDictionary;
 		private PdfSecurityHandler documentSecurityHandler;
-		private ComponentContext parser;
+		private PdfFileParser parser;
 
 		/// <summary>
 		/// Initializes a new instance of the PdfFile class based on the specified stream.
@@ -115,41 +115,41 @@ namespace Mivoza.Pdf.Core
 			// The position is saved and restored so the caller's stream is left where it was. This
 			// lets the static probes below run before the same stream is opened as a document.
 			long position = stream.Position;
-			ComponentContext cComponentContext = new ComponentContext(stream);
+			PdfFileParser fileParser = new PdfFileParser(stream);
 
 			// If the first attempt fails, PrintSymbol is tried from the original stream position.
-			bool success = cComponentContext.UncheckWindow();
+			bool success = fileParser.UncheckWindow();
 			if (!success)
 			{
-				success = cComponentContext.PrintSymbol(position);
+				success = fileParser.PrintSymbol(position);
 			}
 
 			if (success)
 			{
 				// The empty password with type 0 only makes the parser set up the security
 				// handler. The result is not used; only the handler's type is inspected.
-				cComponentContext.UnregisterDevice(string.Empty, 0);
+				fileParser.UnregisterDevice(string.Empty, 0);
 			}
 
 			stream.Position = position;
 
-			if (cComponentContext.IncreaseMenuItem != null)
+			if (fileParser.IncreaseMenuItem != null)
 			{
 				// A NoSecurityHandler means no encryption, so it maps to None rather than
 				// Unknown.
-				if (cComponentContext.IncreaseMenuItem is NoSecurityHandler)
+				if (fileParser.IncreaseMenuItem is NoSecurityHandler)
 				{
 					result = PdfEncryptionAlgorithm.None;
 				}
-				else if (cComponentContext.IncreaseMenuItem is PdfRc4SecurityHandler)
+				else if (fileParser.IncreaseMenuItem is PdfRc4SecurityHandler)
 				{
 					result = PdfEncryptionAlgorithm.RC4;
-					keySize = (cComponentContext.IncreaseMenuItem as PdfRc4SecurityHandler).KeySize;
+					keySize = (fileParser.IncreaseMenuItem as PdfRc4SecurityHandler).KeySize;
 				}
-				else if (cComponentContext.IncreaseMenuItem is PdfAesSecurityHandler)
+				else if (fileParser.IncreaseMenuItem is PdfAesSecurityHandler)
 				{
 					result = PdfEncryptionAlgorithm.AES;
-					keySize = (cComponentContext.IncreaseMenuItem as PdfAesSecurityHandler).KeySize;
+					keySize = (fileParser.IncreaseMenuItem as PdfAesSecurityHandler).KeySize;
 				}
 				else
 				{
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Core
 		{
 			bool result = false;
 			long position = stream.Position;
-			ComponentContext context = new ComponentContext(stream);
+			PdfFileParser context = new PdfFileParser(stream);
 
 			bool success = context.UncheckWindow();
 			if (!success)
@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.Core
 			set { this.infoDictionary = value; }
 		}
 
-		internal ComponentContext PdfXrefTable
+		internal PdfFileParser PdfXrefTable
 		{
 			get { return this.parser; }
 		}
@@ -800,7 +800,7 @@ namespace Mivoza.Pdf.Core
 			this.UpdateDatabase(stream, fileID);
 		}
 
-		internal ComponentContext ReduceStub
+		internal PdfFileParser ReduceStub
 		{
 			get
 			{
@@ -861,7 +861,7 @@ namespace Mivoza.Pdf.Core
 		private void LoadDocument(Stream stream, string userPassword)
 		{
 			long position = stream.Position;
-			this.parser = new ComponentContext(stream);
+			this.parser = new PdfFileParser(stream);
 			bool success = this.parser.UncheckWindow();
 			if (!success)
 			{
@@ -884,7 +884,7 @@ namespace Mivoza.Pdf.Core
 		private long LoadDocumentFeatures(Stream stream, string userPassword, PdfDocumentFeatures features)
 		{
 			long position = stream.Position;
-			this.parser = new ComponentContext(stream);
+			this.parser = new PdfFileParser(stream);
 
 			long startXRefPosition = 0;
 

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
 		internal static FdfDocument Load(Stream stream)
 		{
 			FdfDocument fdf = new FdfDocument();
-			ComponentContext reader = new ComponentContext(stream);
+			PdfFileParser reader = new PdfFileParser(stream);
 			reader.PrintSymbol(stream.Position);
 			reader.BuildDatabase();
 			reader.AddIcon();

@@ -8,9 +8,9 @@ using System.IO;
 
 namespace Mivoza.Pdf.Pcl
 {
-	#region ComponentContext
+	#region PdfFileParser
 
-	internal class ComponentContext
+	internal class PdfFileParser
 	{
 		private ParserStream container;
 		private ObjectParser parser;
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl
 		private byte[] buffer = new byte[1048576];
 		private HashSet<long> visitedXrefOffsets = new HashSet<long>();
 
-		internal ComponentContext(Stream container)
+		internal PdfFileParser(Stream container)
 		{
 			this.container = new ParserStream(container);
 
