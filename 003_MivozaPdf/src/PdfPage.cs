@@ -326,7 +326,7 @@ namespace Mivoza.Pdf
 			// content, the closing " Q" stream, then the foreground streams. The q/Q pair keeps
 			// any graphics state the existing content leaves behind from reaching what is drawn
 			// later through the foreground graphics.
-			BookmarkContext.InsertServer(initContentStream.InternalStream," q\n");
+			PdfTokenWriter.WriteAscii(initContentStream.InternalStream," q\n");
 			// Inserted at index 0 before the background streams, which are then inserted at 0 to 2
 			// and push this stream to index 3. Reordering these calls changes which layer ends up
 			// inside the q/Q pair.
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf
 
 			PdfCosStream finishContentStream = new PdfCosStream();
             finishContentStream.InternalStream = new PdfBlockStream();
-			BookmarkContext.InsertServer(finishContentStream.InternalStream, " Q\n");
+			PdfTokenWriter.WriteAscii(finishContentStream.InternalStream, " Q\n");
 			contents.Add(finishContentStream);
 
 			// Background streams go in front of everything, so whatever is drawn through them is

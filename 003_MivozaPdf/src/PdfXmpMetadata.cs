@@ -419,7 +419,7 @@ namespace Mivoza.Pdf
                 this.metadataStream.InternalStream.SetLength(0);
                 // The packet header must come before the XML. The writer below appends after it
                 // because the same stream is used without resetting.
-                BookmarkContext.InsertServer(this.metadataStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
+                PdfTokenWriter.WriteAscii(this.metadataStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
 
                 //create writer.
                 XmlWriterSettings writerSettings = new XmlWriterSettings();
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf
                 writer.Flush();
 
                 //finalize stream.
-                BookmarkContext.InsertServer(this.metadataStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
+                PdfTokenWriter.WriteAscii(this.metadataStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
 
             }
             catch

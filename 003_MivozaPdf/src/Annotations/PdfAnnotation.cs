@@ -990,16 +990,16 @@ namespace Mivoza.Pdf.Annotations
 				stream.Seek(0, SeekOrigin.End);
 				// q/Q isolate the clip and cm so they do not leak into later content; re W n clips
 				// drawing to Rect.
-				BookmarkContext.InsertServer(stream, " q\n");
-				BookmarkContext.LoadPane(stream, new double[] { X, Y, width, height });
-				BookmarkContext.InsertServer(stream, " re W n\n");
-				BookmarkContext.LoadPane(stream, new double[] { scaleWidth, 0.0, 0.0, scaleHeight, translationX, translationY });
-				BookmarkContext.InsertServer(stream, " cm\n");
+				PdfTokenWriter.WriteAscii(stream, " q\n");
+				PdfTokenWriter.WriteNumber(stream, new double[] { X, Y, width, height });
+				PdfTokenWriter.WriteAscii(stream, " re W n\n");
+				PdfTokenWriter.WriteNumber(stream, new double[] { scaleWidth, 0.0, 0.0, scaleHeight, translationX, translationY });
+				PdfTokenWriter.WriteAscii(stream, " cm\n");
 				// A fresh GUID name for each call avoids clashes with existing XObject names on
 				// the page.
 				string id = "/" + Guid.NewGuid().ToString().ToUpperInvariant();
-				BookmarkContext.InsertServer(stream, id + " Do\n");
-				BookmarkContext.InsertServer(stream, " Q\n");
+				PdfTokenWriter.WriteAscii(stream, id + " Do\n");
+				PdfTokenWriter.WriteAscii(stream, " Q\n");
 
 				// register resource
 				PdfCosDictionary resources = this.Page.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

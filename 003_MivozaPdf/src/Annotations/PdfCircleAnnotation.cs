@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
 
 			normal.InternalStream = new PdfBlockStream();
 
-			BookmarkContext.InsertServer(normal.InternalStream, gs);
+			PdfTokenWriter.WriteAscii(normal.InternalStream, gs);
 
 			double penWidth = BorderWidth;
 
@@ -240,22 +240,22 @@ namespace Mivoza.Pdf.Annotations
 			if (BorderColor != null && penWidth > 0)//Stroke
 			{
 				int colorOperatorIndex = BorderColor.EnableClient(doubleBuffer, 0);
-				BookmarkContext.ToggleControl(normal.InternalStream, doubleBuffer, 0, colorOperatorIndex, true);
+				PdfTokenWriter.WriteDeviceColor(normal.InternalStream, doubleBuffer, 0, colorOperatorIndex, true);
 				index = 2;
 			}
 
 			if (InteriorColor != null)//Fill
 			{
 				int colorOperatorIndex = InteriorColor.EnableClient(doubleBuffer, 0);
-				BookmarkContext.ToggleControl(normal.InternalStream, doubleBuffer, 0, colorOperatorIndex, false);
+				PdfTokenWriter.WriteDeviceColor(normal.InternalStream, doubleBuffer, 0, colorOperatorIndex, false);
 				index++;
 			}
 
 			// The line width is written only for a positive pen width.
 			if (penWidth > 0)
 			{
-				BookmarkContext.LoadPane(normal.InternalStream, new double[] { penWidth });
-				BookmarkContext.InsertServer(normal.InternalStream, "w\n");
+				PdfTokenWriter.WriteNumber(normal.InternalStream, new double[] { penWidth });
+				PdfTokenWriter.WriteAscii(normal.InternalStream, "w\n");
 			}
 
 			// Bezier control factor for a quarter ellipse; four curves approximate the whole
@@ -267,17 +267,17 @@ namespace Mivoza.Pdf.Annotations
 			// box; e.g. width 20, pen 2 gives dw 8.
 			double dw = (width - penWidth) / 2 - 1;
 			double dh = (height - penWidth) / 2 - 1;
-			BookmarkContext.LoadPane(normal.InternalStream, new double[] { hw + dw, hh });
-			BookmarkContext.InsertServer(normal.InternalStream, "m\n");
-			BookmarkContext.LoadPane(normal.InternalStream, new double[] { hw + dw, hh + dh * k, hw + dw * k, hh + dh, hw, hh + dh });
-			BookmarkContext.InsertServer(normal.InternalStream, "c\n");
-			BookmarkContext.LoadPane(normal.InternalStream, new double[] { hw - dw * k, hh + dh, hw - dw, hh + dh * k, hw - dw, hh });
-			BookmarkContext.InsertServer(normal.InternalStream, "c\n");
-			BookmarkContext.LoadPane(normal.InternalStream, new double[] { hw - dw, hh - dh * k, hw - dw * k, hh - dh, hw, hh - dh });
-			BookmarkContext.InsertServer(normal.InternalStream, "c\n");
-			BookmarkContext.LoadPane(normal.InternalStream, new double[] { hw + dw * k, hh - dh, hw + dw, hh - dh * k, hw + dw, hh });
-			BookmarkContext.InsertServer(normal.InternalStream, "c\n");
-			BookmarkContext.InsertServer(normal.InternalStream, postfix[index] + "\n");
+			PdfTokenWriter.WriteNumber(normal.InternalStream, new double[] { hw + dw, hh });
+			PdfTokenWriter.WriteAscii(normal.InternalStream, "m\n");
+			PdfTokenWriter.WriteNumber(normal.InternalStream, new double[] { hw + dw, hh + dh * k, hw + dw * k, hh + dh, hw, hh + dh });
+			PdfTokenWriter.WriteAscii(normal.InternalStream, "c\n");
+			PdfTokenWriter.WriteNumber(normal.InternalStream, new double[] { hw - dw * k, hh + dh, hw - dw, hh + dh * k, hw - dw, hh });
+			PdfTokenWriter.WriteAscii(normal.InternalStream, "c\n");
+			PdfTokenWriter.WriteNumber(normal.InternalStream, new double[] { hw - dw, hh - dh * k, hw - dw * k, hh - dh, hw, hh - dh });
+			PdfTokenWriter.WriteAscii(normal.InternalStream, "c\n");
+			PdfTokenWriter.WriteNumber(normal.InternalStream, new double[] { hw + dw * k, hh - dh, hw + dw, hh - dh * k, hw + dw, hh });
+			PdfTokenWriter.WriteAscii(normal.InternalStream, "c\n");
+			PdfTokenWriter.WriteAscii(normal.InternalStream, postfix[index] + "\n");
 
 			// The content is compressed, and the FlateDecode filter entry must match it.
 			normal.InternalStream = StreamFilters.FlateCompress(normal.InternalStream);

@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Annotations
                 // after it.
                 states["/Opacity"] = graphicsState;
                 resources[PdfNames.ExtGState] = states;
-                BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "/Opacity gs\r\n");
+                PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Opacity gs\r\n");
             }
 
             // Draws border
@@ -558,12 +558,12 @@ namespace Mivoza.Pdf.Annotations
 
             // The text is wrapped in a /Tx marked-content section and a BT/ET text object. The
             // closing ET and EMC written after the loop must stay paired with these.
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
             string fontActiovityString = this.GetDefaultAppearance(resourceFont, this.TextColor);
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, fontActiovityString);
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, fontActiovityString);
 
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "\n");
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "\n");
 
             List<string> lines = null;
             double maxHeight = 0;
@@ -601,10 +601,10 @@ namespace Mivoza.Pdf.Annotations
                 // margin and up to the first baseline. Every later line moves right by margin -
                 // prevMargin, which is 0 while the margin is constant, and down by one line
                 // height.
-                BookmarkContext.LoadPane(appearance.Graphics.ContentStream.InternalStream, new double[] { margin - prevMargin, firstStep });
-                BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+                PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, new double[] { margin - prevMargin, firstStep });
+                PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
                 appearance.Graphics.ContentStream.InternalStream.Write(line, 0, line.Length);
-                BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+                PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                 prevMargin = margin;
                 // Each later line drops by the font size times 1.2. A 12-point font gives a step
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Annotations
                 firstStep = -resourceFont.Size * lineSpacingMultiplier;
             }
 
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
             appearance.Graphics.CompressAndClose();
         }
 

@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Annotations
             aps[PdfNames.Resources] = resources;
             aps.InternalStream = new PdfBlockStream();
 
-            BookmarkContext.InsertServer(aps.InternalStream, control);
+            PdfTokenWriter.WriteAscii(aps.InternalStream, control);
 
             PdfStandardRectangle rect = this.StandardRectangle;
             double rectWidth = rect.Width;
@@ -533,8 +533,8 @@ namespace Mivoza.Pdf.Annotations
                 rectWidth = rectSwap;
                 double rateX = rect.Width / rectSwap;
                 double rateY = rect.Height / rectHeight;
-                BookmarkContext.LoadPane(aps.InternalStream, new double[] { rateY, 0, 0, rateX });
-                BookmarkContext.InsertServer(aps.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.WriteNumber(aps.InternalStream, new double[] { rateY, 0, 0, rateX });
+                PdfTokenWriter.WriteAscii(aps.InternalStream, "0 0 cm\n");
             }
 
             double[] bbox = new double[] { 0, 0, rectWidth, rectHeight };
@@ -553,21 +553,21 @@ namespace Mivoza.Pdf.Annotations
             if (this.LineColor != null && lineWidth > 0.0)
             {
                 int b = this.LineColor.EnableClient(doubleBuffer, 0);
-                BookmarkContext.ToggleControl(aps.InternalStream, doubleBuffer, 0, b, true);
+                PdfTokenWriter.WriteDeviceColor(aps.InternalStream, doubleBuffer, 0, b, true);
                 opIndex = 2;
             }
 
             if (this.InteriorColor != null)
             {
                 int b = this.InteriorColor.EnableClient(doubleBuffer, 0);
-                BookmarkContext.ToggleControl(aps.InternalStream, doubleBuffer, 0, b, false);
+                PdfTokenWriter.WriteDeviceColor(aps.InternalStream, doubleBuffer, 0, b, false);
                 opIndex++;
             }
 
             if (lineWidth > 0.0)
             {
-                BookmarkContext.LoadPane(aps.InternalStream, new double[] { lineWidth });
-                BookmarkContext.InsertServer(aps.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumber(aps.InternalStream, new double[] { lineWidth });
+                PdfTokenWriter.WriteAscii(aps.InternalStream, "w\n");
             }
 
             PdfCosArray lArray = this.AttachOutline[PdfNames.L] as PdfCosArray;
@@ -584,12 +584,12 @@ namespace Mivoza.Pdf.Annotations
                 // The arguments are passed as (start, end) in both calls. The end helper swaps
                 // them itself so that its symbol points back along the line.
                 PdfPoint newEnd = this.DrawEndSymbol(aps.InternalStream, start, end);
-                BookmarkContext.LoadPane(aps.InternalStream, new double[] { newStart.X, newStart.Y });
-                BookmarkContext.InsertServer(aps.InternalStream, "m\n");
-                BookmarkContext.LoadPane(aps.InternalStream, new double[] { newEnd.X, newEnd.Y });
+                PdfTokenWriter.WriteNumber(aps.InternalStream, new double[] { newStart.X, newStart.Y });
+                PdfTokenWriter.WriteAscii(aps.InternalStream, "m\n");
+                PdfTokenWriter.WriteNumber(aps.InternalStream, new double[] { newEnd.X, newEnd.Y });
                 // The paint operator is chosen from opIndex. With no line colour and no interior
                 // colour the path is written but never painted.
-                BookmarkContext.InsertServer(aps.InternalStream, "l " + ops[opIndex] + "\n");
+                PdfTokenWriter.WriteAscii(aps.InternalStream, "l " + ops[opIndex] + "\n");
             }
 
             // The stream content is compressed first and /FlateDecode is set afterwards, so the
@@ -658,17 +658,17 @@ namespace Mivoza.Pdf.Annotations
             double leftY = cornerY - relSize / 2 * Math.Cos(arcT);
             double rightX = cornerX + relSize / 2 * Math.Sin(arcT);
             double rightY = cornerY + relSize / 2 * Math.Cos(arcT);
-            BookmarkContext.LoadPane(stream, new double[] { leftX, leftY });
-            BookmarkContext.InsertServer(stream, "m ");
-            BookmarkContext.LoadPane(stream, new double[] { start.X, start.Y });
-            BookmarkContext.InsertServer(stream, "l ");
-            BookmarkContext.LoadPane(stream, new double[] { rightX, rightY });
-            BookmarkContext.InsertServer(stream, "l ");
+            PdfTokenWriter.WriteNumber(stream, new double[] { leftX, leftY });
+            PdfTokenWriter.WriteAscii(stream, "m ");
+            PdfTokenWriter.WriteNumber(stream, new double[] { start.X, start.Y });
+            PdfTokenWriter.WriteAscii(stream, "l ");
+            PdfTokenWriter.WriteNumber(stream, new double[] { rightX, rightY });
+            PdfTokenWriter.WriteAscii(stream, "l ");
             // Only a closed arrow gets "h", which closes the triangle so that fill operators have
             // an outline to fill.
             if (!isOpen)
             {
-                BookmarkContext.InsertServer(stream, "h ");
+                PdfTokenWriter.WriteAscii(stream, "h ");
             }
             // An open arrow hands back the tip, so the line runs all the way into the point. A
             // closed arrow hands back the base point, so the line stops where the triangle starts.
@@ -690,16 +690,16 @@ namespace Mivoza.Pdf.Annotations
             double cornerY = start.Y - relSize * Math.Sin(arcT);
             // The circle starts at its rightmost point and is drawn as four quarter curves running
             // counter-clockwise around the end point.
-            BookmarkContext.LoadPane(stream, new double[] { start.X + relSize, start.Y });
-            BookmarkContext.InsertServer(stream, "m\n");
-            BookmarkContext.LoadPane(stream, new double[] { start.X + relSize, start.Y + relSize * magk, start.X + relSize * magk, start.Y + relSize, start.X, start.Y + relSize });
-            BookmarkContext.InsertServer(stream, "c\n");
-            BookmarkContext.LoadPane(stream, new double[] { start.X - relSize * magk, start.Y + relSize, start.X - relSize, start.Y + relSize * magk, start.X - relSize, start.Y });
-            BookmarkContext.InsertServer(stream, "c\n");
-            BookmarkContext.LoadPane(stream, new double[] { start.X - relSize, start.Y - relSize * magk, start.X - relSize * magk, start.Y - relSize, start.X, start.Y - relSize });
-            BookmarkContext.InsertServer(stream, "c\n");
-            BookmarkContext.LoadPane(stream, new double[] { start.X + relSize * magk, start.Y - relSize, start.X + relSize, start.Y - relSize * magk, start.X + relSize, start.Y });
-            BookmarkContext.InsertServer(stream, "c\n");
+            PdfTokenWriter.WriteNumber(stream, new double[] { start.X + relSize, start.Y });
+            PdfTokenWriter.WriteAscii(stream, "m\n");
+            PdfTokenWriter.WriteNumber(stream, new double[] { start.X + relSize, start.Y + relSize * magk, start.X + relSize * magk, start.Y + relSize, start.X, start.Y + relSize });
+            PdfTokenWriter.WriteAscii(stream, "c\n");
+            PdfTokenWriter.WriteNumber(stream, new double[] { start.X - relSize * magk, start.Y + relSize, start.X - relSize, start.Y + relSize * magk, start.X - relSize, start.Y });
+            PdfTokenWriter.WriteAscii(stream, "c\n");
+            PdfTokenWriter.WriteNumber(stream, new double[] { start.X - relSize, start.Y - relSize * magk, start.X - relSize * magk, start.Y - relSize, start.X, start.Y - relSize });
+            PdfTokenWriter.WriteAscii(stream, "c\n");
+            PdfTokenWriter.WriteNumber(stream, new double[] { start.X + relSize * magk, start.Y - relSize, start.X + relSize, start.Y - relSize * magk, start.X + relSize, start.Y });
+            PdfTokenWriter.WriteAscii(stream, "c\n");
             // The line begins on the circle edge, one radius along the line, rather than at its
             // centre.
             PdfPoint newStart = new PdfPoint(cornerX, cornerY);

@@ -292,13 +292,13 @@ namespace Mivoza.Pdf.Annotations
 			if (BorderColor != null && num > 0.0)
 			{
 				int num2 = BorderColor.EnableClient(doubleBuffer, 0);
-				BookmarkContext.ToggleControl(pdfCosStream.InternalStream, doubleBuffer, 0, num2, true);
-				BookmarkContext.LoadPane(pdfCosStream.InternalStream, new double[] { num });
-				BookmarkContext.InsertServer(pdfCosStream.InternalStream, "w\n");
+				PdfTokenWriter.WriteDeviceColor(pdfCosStream.InternalStream, doubleBuffer, 0, num2, true);
+				PdfTokenWriter.WriteNumber(pdfCosStream.InternalStream, new double[] { num });
+				PdfTokenWriter.WriteAscii(pdfCosStream.InternalStream, "w\n");
 				// The rectangle is inset by half the line width so the stroke stays inside the
 				// box, e.g. width 2 on 100x20 strokes 1,1,98,18.
-				BookmarkContext.LoadPane(pdfCosStream.InternalStream, new double[] { num / 2.0, num / 2.0, width - num, height - num });
-				BookmarkContext.InsertServer(pdfCosStream.InternalStream, "re S\n");
+				PdfTokenWriter.WriteNumber(pdfCosStream.InternalStream, new double[] { num / 2.0, num / 2.0, width - num, height - num });
+				PdfTokenWriter.WriteAscii(pdfCosStream.InternalStream, "re S\n");
 			}
 			pdfCosStream.InternalStream = StreamFilters.FlateCompress(pdfCosStream.InternalStream);
 			pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Annotations
 
             contentStream.InternalStream = new PdfBlockStream();
 
-            BookmarkContext.InsertServer(contentStream.InternalStream, opacityScript);
+            PdfTokenWriter.WriteAscii(contentStream.InternalStream, opacityScript);
 
             var borderWidth = this.BorderWidth;
             // The paint operator is chosen by index: none, fill, stroke, or fill and stroke. The
@@ -312,21 +312,21 @@ namespace Mivoza.Pdf.Annotations
             if (this.BorderColor != null && borderWidth > 0)
             {
                 var colorStr = this.BorderColor.EnableClient(doubleBuffer,0);
-                BookmarkContext.ToggleControl(contentStream.InternalStream, doubleBuffer, 0, colorStr, true);
+                PdfTokenWriter.WriteDeviceColor(contentStream.InternalStream, doubleBuffer, 0, colorStr, true);
                 iccItemIndex = 2;
             }
 
             if (borderWidth > 0)
             {
-                BookmarkContext.LoadPane(contentStream.InternalStream, borderWidth);
-                BookmarkContext.InsertServer(contentStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumber(contentStream.InternalStream, borderWidth);
+                PdfTokenWriter.WriteAscii(contentStream.InternalStream, "w\n");
             }
 
             // The rectangle is inset by half the border width, so the stroke stays inside the
             // bounding box. For example, with width 2 on a 100x50 box the rectangle is 1,1,98,48.
-            BookmarkContext.LoadPane(contentStream.InternalStream, borderWidth / 2, borderWidth / 2, icon_hSize - borderWidth, icon_vSize - borderWidth);
-            BookmarkContext.InsertServer(contentStream.InternalStream, "re\n");
-            BookmarkContext.InsertServer(contentStream.InternalStream, (iccFlags[iccItemIndex]) + "\n");
+            PdfTokenWriter.WriteNumber(contentStream.InternalStream, borderWidth / 2, borderWidth / 2, icon_hSize - borderWidth, icon_vSize - borderWidth);
+            PdfTokenWriter.WriteAscii(contentStream.InternalStream, "re\n");
+            PdfTokenWriter.WriteAscii(contentStream.InternalStream, (iccFlags[iccItemIndex]) + "\n");
 
 
             // The stream is compressed before the Flate filter entry is set, so the filter always
@@ -396,8 +396,8 @@ namespace Mivoza.Pdf.Annotations
                 // The overlay form is scaled to fill the box; for example, a 50x20 form in a
                 // 100x40 box is scaled by 2 on both axes. A form with zero width or height gives
                 // an infinite scale.
-                BookmarkContext.LoadPane(cloneStream.InternalStream, icon_hSize / this.overlayAppearance.Width, 0, 0, icon_vSize / this.overlayAppearance.Height, 0, 0);
-                BookmarkContext.InsertServer(cloneStream.InternalStream, " cm\n/OverlayAppearance Do");
+                PdfTokenWriter.WriteNumber(cloneStream.InternalStream, icon_hSize / this.overlayAppearance.Width, 0, 0, icon_vSize / this.overlayAppearance.Height, 0, 0);
+                PdfTokenWriter.WriteAscii(cloneStream.InternalStream, " cm\n/OverlayAppearance Do");
             }
             else
             {
@@ -411,13 +411,13 @@ namespace Mivoza.Pdf.Annotations
                 if (this.OverlayInteriorColor != null)
                 {
                     var colorStr = this.OverlayInteriorColor.EnableClient(doubleBuffer,0);
-                    BookmarkContext.ToggleControl(cloneStream.InternalStream, doubleBuffer, 0, colorStr, false);
+                    PdfTokenWriter.WriteDeviceColor(cloneStream.InternalStream, doubleBuffer, 0, colorStr, false);
                     iccItemIndex++;
                 }
 
-                BookmarkContext.LoadPane(cloneStream.InternalStream, borderWidth / 2, borderWidth / 2, icon_hSize - borderWidth, icon_vSize - borderWidth);
-                BookmarkContext.InsertServer(cloneStream.InternalStream, "re\n");
-                BookmarkContext.InsertServer(cloneStream.InternalStream, (iccFlags[iccItemIndex]) + "\n");
+                PdfTokenWriter.WriteNumber(cloneStream.InternalStream, borderWidth / 2, borderWidth / 2, icon_hSize - borderWidth, icon_vSize - borderWidth);
+                PdfTokenWriter.WriteAscii(cloneStream.InternalStream, "re\n");
+                PdfTokenWriter.WriteAscii(cloneStream.InternalStream, (iccFlags[iccItemIndex]) + "\n");
             }
 
             cloneStream.InternalStream = StreamFilters.FlateCompress(cloneStream.InternalStream);

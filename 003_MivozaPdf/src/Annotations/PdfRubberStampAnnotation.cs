@@ -83,7 +83,7 @@ hasConcens3 = "/Opacity gs\r\n";
 }
 			stampAppearance[PdfNames.Resources] = cosdtReceivedA;
 			stampAppearance.InternalStream = new PdfBlockStream();
-BookmarkContext.InsertServer(stampAppearance.InternalStream, hasConcens3);
+PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 			// BBox starts at the origin and takes only the rectangle's size; for a rect of 100,200
 			// to 250,260 it is [0 0 150 60].
 			double[] rectangleValues = this.StandardRectangle.ToDoubleArray();

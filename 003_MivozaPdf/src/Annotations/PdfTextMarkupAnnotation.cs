@@ -217,7 +217,7 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 		iconDictionary.InternalStream = new PdfBlockStream();
 		// The graphics state must be selected before any colour or path, so that it applies to the
 		// whole mark.
-		BookmarkContext.InsertServer(iconDictionary.InternalStream, opacitySettings);
+		PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, opacitySettings);
 		PdfColor markupColor = TextMarkupColor;
 		if (markupColor != null)
 		{
@@ -228,40 +228,40 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 					{
 						// The last argument is false for highlight, which fills, and true for the
 						// other three, which stroke.
-						BookmarkContext.ToggleControl(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, false);
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "0 0 ");
+						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, false);
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0 0 ");
 						// This writes "0 0 w h re f", a rectangle filling the whole box.
-						BookmarkContext.LoadPane(iconDictionary.InternalStream, [width, height]);
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "re f");
+						PdfTokenWriter.WriteNumber(iconDictionary.InternalStream, [width, height]);
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "re f");
 						break;
 					}
 				case PdfTextMarkupAnnotationType.Underline:
 					{
 						// A 1-unit line drawn at y=0.5 sits fully inside the box, with its lower
 						// edge at 0.
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "1 w ");
-						BookmarkContext.ToggleControl(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "0 0.5 m ");
-						BookmarkContext.LoadPane(iconDictionary.InternalStream, [width]);
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "0.5 l S");
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "1 w ");
+						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0 0.5 m ");
+						PdfTokenWriter.WriteNumber(iconDictionary.InternalStream, [width]);
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0.5 l S");
 						break;
 					}
 				case PdfTextMarkupAnnotationType.StrikeOut:
 					{
-						BookmarkContext.ToggleControl(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "0 ");
+						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0 ");
 						// The strike-out line runs through the vertical middle of the box. For
 						// example, a height of 20 puts it at y=10.
-						BookmarkContext.LoadPane(iconDictionary.InternalStream, [height / 2.0]);
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "m ");
-						BookmarkContext.LoadPane(iconDictionary.InternalStream, [width, height / 2.0]);
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, " l S");
+						PdfTokenWriter.WriteNumber(iconDictionary.InternalStream, [height / 2.0]);
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "m ");
+						PdfTokenWriter.WriteNumber(iconDictionary.InternalStream, [width, height / 2.0]);
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, " l S");
 						break;
 					}
 				case PdfTextMarkupAnnotationType.Squiggly:
 					{
-						BookmarkContext.ToggleControl(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "0 0 m ");
+						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0 0 m ");
 						bool up = true;
 						double height2 = 2.0;
 						// The zigzag moves in 2-unit steps between y=2 and y=0. For example, a
@@ -270,11 +270,11 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 						// segments.
 						for (double x = 2.0; x < width; x += 2.0)
 						{
-							BookmarkContext.LoadPane(iconDictionary.InternalStream, [x, up ? height2 : 0.0]);
-							BookmarkContext.InsertServer(iconDictionary.InternalStream, "l ");
+							PdfTokenWriter.WriteNumber(iconDictionary.InternalStream, [x, up ? height2 : 0.0]);
+							PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "l ");
 							up = !up;
 						}
-						BookmarkContext.InsertServer(iconDictionary.InternalStream, "S");
+						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "S");
 						break;
 					}
 			}

@@ -1018,7 +1018,7 @@ namespace Mivoza.Pdf.Core
 			// The version is stored as a PDF name, such as "/1.4". The leading slash is removed
 			// before it is written in the header.
 			version = version.Substring(1);
-			BookmarkContext.PublishFunction(stream, version);
+			PdfTokenWriter.WriteHeader(stream, version);
 		}
 
 		private DriveDesigner WriteBody(Stream stream, PdfSecurityHandler securityHandler, bool useObjectStreams)
@@ -1129,16 +1129,16 @@ namespace Mivoza.Pdf.Core
 
 			// /Size and the table count both equal the slot count, including free entry 0.
 			string output2 = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", output.BuildResource.Length);
-			BookmarkContext.InsertServer(output.UncheckDisk, output2);
+			PdfTokenWriter.WriteAscii(output.UncheckDisk, output2);
 
 			// Entry 0 is the free-list head with generation 65535. Every entry is exactly 20
 			// bytes, ending in CR LF.
-			BookmarkContext.InsertServer(output.UncheckDisk, "0000000000 65535 f\r\n");
+			PdfTokenWriter.WriteAscii(output.UncheckDisk, "0000000000 65535 f\r\n");
 
 			for (int i = 1; i < output.BuildResource.Length; i++)
 			{
 				string position = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", output.BuildResource[i]);
-				BookmarkContext.InsertServer(output.UncheckDisk, position);
+				PdfTokenWriter.WriteAscii(output.UncheckDisk, position);
 			}
 
 			return result;
@@ -1159,7 +1159,7 @@ namespace Mivoza.Pdf.Core
 			// cross-reference stream instead.
 			if (prevOffset >= 0 && !xReferenceStream1_5)
 			{
-				BookmarkContext.InsertServer(output.UncheckDisk, "trailer\r\n");
+				PdfTokenWriter.WriteAscii(output.UncheckDisk, "trailer\r\n");
 
 				PdfCosDictionary xReferenceStreamDict = new PdfCosDictionary();
 				xReferenceStreamDict[PdfNames.Size] = new PdfCosNumber(output.BuildResource.Length);
@@ -1217,10 +1217,10 @@ namespace Mivoza.Pdf.Core
 				xReferenceStream.ListAction(output, 0);
 			}
 
-			BookmarkContext.InsertServer(output.UncheckDisk, "\r\nstartxref\r\n");
+			PdfTokenWriter.WriteAscii(output.UncheckDisk, "\r\nstartxref\r\n");
 			// The startxref offset is written as a number, followed by the end-of-file marker.
-			BookmarkContext.LoadPane(output.UncheckDisk, new double[] { startXRefPosition });
-			BookmarkContext.InsertServer(output.UncheckDisk, "\r\n%%EOF\r\n");
+			PdfTokenWriter.WriteNumber(output.UncheckDisk, new double[] { startXRefPosition });
+			PdfTokenWriter.WriteAscii(output.UncheckDisk, "\r\n%%EOF\r\n");
 		}
 
 		internal DriveDesigner BuildDatabase(Stream output, PdfSecurityHandler securityHandler, long totalIndirectObejctCount)
@@ -1393,7 +1393,7 @@ namespace Mivoza.Pdf.Core
 			// WriteTrailer will write the stream.
 			if (!xReferenceStream1_5)
 			{
-				BookmarkContext.InsertServer(output.UncheckDisk, "xref\n");
+				PdfTokenWriter.WriteAscii(output.UncheckDisk, "xref\n");
 
 				for (int i = 1; i < output.BuildResource.Length; i++)
 				{
@@ -1407,11 +1407,11 @@ namespace Mivoza.Pdf.Core
 						}
 
 						string subSection = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", i, subCount);
-						BookmarkContext.InsertServer(output.UncheckDisk, subSection);
+						PdfTokenWriter.WriteAscii(output.UncheckDisk, subSection);
 						for (int j = i; j < i + subCount; j++)
 						{
 							string position = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", output.BuildResource[j]);
-							BookmarkContext.InsertServer(output.UncheckDisk, position);
+							PdfTokenWriter.WriteAscii(output.UncheckDisk, position);
 						}
 						// Together with the loop's i++, this also skips the zero slot that ended
 						// the run.
@@ -1423,7 +1423,7 @@ namespace Mivoza.Pdf.Core
 				// subsection keeps the table well formed.
 				if ((output.UncheckDisk.Position - result) <= 5)
 				{
-					BookmarkContext.InsertServer(output.UncheckDisk, "0 0\n");
+					PdfTokenWriter.WriteAscii(output.UncheckDisk, "0 0\n");
 				}
 			}
 			return result;

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Forms
             pdfCosArray1.Add(PdfNames.ImageB);
             pdfCosArray1.Add(PdfNames.ImageI);
             pdfCosDictionary2[PdfNames.ProcSet] = pdfCosArray1;
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
             var str = SortFile(Font, TextColor);
             // A size of 0 means auto size. A size of 10 is written into the DA string for this
             // stream only, and then 0 is restored.
@@ -114,8 +114,8 @@ namespace Mivoza.Pdf.Forms
                 str = SortFile(Font, TextColor);
                 Font.Size = 0;
             }
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, str);
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "\n");
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, str);
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "\n");
             // Centres the baseline vertically. If the font is taller than the box, a fixed offset
             // of 1 is used instead of a negative one.
             var y = (height - Font.EnableClient) / 2;
@@ -125,12 +125,12 @@ namespace Mivoza.Pdf.Forms
             }
             // The left inset is twice the border width, but at least 2 units.
             var num = Math.Max(widgetProperties[0] * 2, 2);
-            BookmarkContext.LoadPane(appearance.Graphics.ContentStream.InternalStream, new double[] { num, y });
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+            PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, new double[] { num, y });
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
             var buffer = Font.OpenCommand(UncheckMenuItem.SelectedItem.Name);
             appearance.Graphics.ContentStream.InternalStream.Write(buffer, 0, buffer.Length);
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
-            BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
             appearance.Graphics.CompressAndClose();
         }
     }

@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.Forms
 			fdfDocument.BuildResource = new long[2];
 
 			// write FDF version
-			BookmarkContext.InsertServer(stream, "%FDF-1.2\n");
+			PdfTokenWriter.WriteAscii(stream, "%FDF-1.2\n");
 			
 			// create root dictionary
 			PdfCosDictionaryContainer fdf = new PdfCosDictionaryContainer();
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Forms
 			// The root is written after fdfData and fdfFields are filled.
 			fdf.ListAction(fdfDocument, 1);
 			
-			BookmarkContext.InsertServer(stream, "trailer\n<</Root 1 0 R>>\n");
+			PdfTokenWriter.WriteAscii(stream, "trailer\n<</Root 1 0 R>>\n");
 
 			// flush the underlying stream
 			stream.Flush();

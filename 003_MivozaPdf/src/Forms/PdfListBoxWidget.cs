@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
                 }
 
                 // Marked.
-                BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
+                PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
 
                 // Convert selected index to visible index and draw selection rectangle.
                 if (FindAssistant.SelectedIndex != -1)
@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.Forms
                 }
 
 
-                BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "BT\n");
+                PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
                 string bf = SortFile(Font, TextColor);
-                BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, bf);
-                BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "\n");
+                PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, bf);
+                PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "\n");
 
                 double shh = textTop;
                 // The first Td sets an absolute start; later ones are relative moves straight down
@@ -177,21 +177,21 @@ namespace Mivoza.Pdf.Forms
                 double shw = System.Math.Max(area[0] * 2.0, 2.0);
                 for (int index = startVisible; index <= lastVisible; index++)
                 {
-                    BookmarkContext.LoadPane(appearance.Graphics.ContentStream.InternalStream, shw, shh);
-                    BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+                    PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, shw, shh);
+                    PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                     // The name, not the value, is shown; the font encodes it into the bytes the Tj
                     // operator expects.
                     byte[] BA = Font.OpenCommand(FindAssistant.Items[index].Name); // Convert value of field to show correctly chars in pdf document.
                     appearance.Graphics.ContentStream.InternalStream.Write(BA, 0, BA.Length);
 
-                    BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+                    PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                     shw = 0.0;
                     shh = -Font.Size * ratio;
                 }
 
-                BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
+                PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
                 appearance.Graphics.CompressAndClose();
             }
         }

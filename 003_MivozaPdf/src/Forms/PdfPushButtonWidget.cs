@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Forms
                 procsetArray.Add(PdfNames.ImageI);
                 resourcesDictionary[PdfNames.ProcSet] = procsetArray;
 
-                BookmarkContext.InsertServer(targetAppearance.Graphics.ContentStream.InternalStream, "BT\n");
+                PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, "BT\n");
 
                 string tmpSetting = SortFile(tmpFont, TextColor);
 
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Forms
                     tmpSetting = SortFile(tmpFont, TextColor);
                 }
 
-                BookmarkContext.InsertServer(targetAppearance.Graphics.ContentStream.InternalStream, tmpSetting + "\n");
+                PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, tmpSetting + "\n");
 
                 // startX holds the vertical baseline and startY the horizontal offset, as they are
                 // written to Td in that order. E.g. height 20 with a 10-unit line gives a baseline
@@ -601,9 +601,9 @@ namespace Mivoza.Pdf.Forms
                     textPosition[0] = startY;
                     textPosition[1] = startX;
                     // Writes the "x y" operands; the Td operator follows as a separate write.
-                    BookmarkContext.LoadPane(contentStream, textPosition);
+                    PdfTokenWriter.WriteNumber(contentStream, textPosition);
 
-                    BookmarkContext.InsertServer(targetAppearance.Graphics.ContentStream.InternalStream, "Td\n");
+                    PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                     // The caption is encoded by the font used for the text settings, which may be
                     // the appearance font rather than Font.
@@ -611,8 +611,8 @@ namespace Mivoza.Pdf.Forms
 
                     targetAppearance.Graphics.ContentStream.InternalStream.Write(tmpBuffer, 0, tmpBuffer.Length);
 
-                    BookmarkContext.InsertServer(targetAppearance.Graphics.ContentStream.InternalStream, " Tj\n");
-                    BookmarkContext.InsertServer(targetAppearance.Graphics.ContentStream.InternalStream, "ET\n");
+                    PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, " Tj\n");
+                    PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, "ET\n");
                 }
 
                 // The stream is compressed and closed here only when a caption is drawn; with no

@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Forms
 			appearanceResourcesDictionary[PdfNames.ProcSet] = procSetArray;
 
 			// Begin marked content and text object.
-			BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
+			PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
 			// Font selection for the appearance stream.
 			string appearanceFontString = SortFile(appearanceFont, TextColor);
@@ -277,8 +277,8 @@ namespace Mivoza.Pdf.Forms
 				appearanceFontString = SortFile(appearanceFont, TextColor);
 			}
 
-			BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, appearanceFontString);
-			BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "\n");
+			PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, appearanceFontString);
+			PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "\n");
 
 			// A form that has an XFA entry switches multiline text to the tighter top offset used
 			// below.
@@ -351,11 +351,11 @@ namespace Mivoza.Pdf.Forms
 					// Td moves relative to the previous line start, so the x shift is the new
 					// padding minus the last one, and the y shift after the first line is one line
 					// down.
-					BookmarkContext.LoadPane(appearance.Graphics.ContentStream.InternalStream, new double[2] { horizontalPadding - last, fdash });
-					BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+					PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, new double[2] { horizontalPadding - last, fdash });
+					PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 					byte[] toRenderCommand = appearanceFont.OpenCommand(lines[j].TrimEnd(new char[] { '\r', '\n' }));
 					appearance.Graphics.ContentStream.InternalStream.Write(toRenderCommand, 0, toRenderCommand.Length);
-					BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+					PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 					last = horizontalPadding;
 					fdash = -appearanceFont.Size * lineHeightMultiplier;
 				}
@@ -388,11 +388,11 @@ namespace Mivoza.Pdf.Forms
 					double x = (localHorizontalPadding + i) * cellWidth + (cellWidth - charWidth) / 2;
 
 					double tdx = x - lastX;
-					BookmarkContext.LoadPane(appearance.Graphics.ContentStream.InternalStream, new double[2] { tdx, fdash });
-					BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+					PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, new double[2] { tdx, fdash });
+					PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 					byte[] toRenderCommand = appearanceFont.OpenCommand(text.Substring(i, 1));
 					appearance.Graphics.ContentStream.InternalStream.Write(toRenderCommand, 0, toRenderCommand.Length);
-					BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+					PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 					lastX = x;
 					// Every comb character sits on the first baseline, so only the first Td moves
 					// vertically.
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// Closes the text object and the /Tx marked content opened above.
-			BookmarkContext.InsertServer(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
+			PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 			appearance.Graphics.CompressAndClose();
 		}
 

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
             m_epilogueStream.IsWrittenByGraphics = true;
 
             // The ending stream's " Q\n" balances the " q\n" written by WritePrologue.
-            BookmarkContext.InsertServer(m_epilogueStream.InternalStream, " Q\n");
+            PdfTokenWriter.WriteAscii(m_epilogueStream.InternalStream, " Q\n");
         }
 
         #region Properties
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
             // prologue instead of appending a second " q".
             m_prologueStream.InternalStream.Position = 0;
             m_prologueStream.InternalStream.SetLength(0);
-            BookmarkContext.InsertServer(m_prologueStream.InternalStream, " q\n");
+            PdfTokenWriter.WriteAscii(m_prologueStream.InternalStream, " q\n");
 
             // The page rotation is passed along with the media box to the routine that writes the
             // prologue.

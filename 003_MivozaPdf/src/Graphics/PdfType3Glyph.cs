@@ -72,13 +72,13 @@ namespace Mivoza.Pdf.Graphics
             // colors; otherwise d1 gives the width and box, and colors in the stream are ignored.
             if (coloredGlyph)
             {
-                BookmarkContext.LoadPane(_graphics.ContentStream.InternalStream, new double[] { _size.Width });
-                BookmarkContext.InsertServer(_graphics.ContentStream.InternalStream, " 0 d0\n");
+                PdfTokenWriter.WriteNumber(_graphics.ContentStream.InternalStream, new double[] { _size.Width });
+                PdfTokenWriter.WriteAscii(_graphics.ContentStream.InternalStream, " 0 d0\n");
             }
             else
             {
-                BookmarkContext.LoadPane(_graphics.ContentStream.InternalStream, new double[] { _size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
-                BookmarkContext.InsertServer(_graphics.ContentStream.InternalStream, " d1\n");
+                PdfTokenWriter.WriteNumber(_graphics.ContentStream.InternalStream, new double[] { _size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
+                PdfTokenWriter.WriteAscii(_graphics.ContentStream.InternalStream, " d1\n");
             }
             // Clips drawing to the glyph size, starting at the origin.
             ConditionService.HideWindow(_graphics.ContentStream.InternalStream, 0, 0, _size.Width, _size.Height, (int)PdfClipMode.NewPath);

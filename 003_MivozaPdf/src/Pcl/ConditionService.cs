@@ -318,58 +318,58 @@ namespace Mivoza.Pdf.Pcl
         {
             if (computer == 0)
             {
-                BookmarkContext.InsertServer(Value, "1 0 0 1 ");
-                BookmarkContext.LoadPane(Value, x, h);
-                BookmarkContext.InsertServer(Value, "cm\n");
-                BookmarkContext.InsertServer(Value, "1 0 0 -1 0 0 cm\n");
+                PdfTokenWriter.WriteAscii(Value, "1 0 0 1 ");
+                PdfTokenWriter.WriteNumber(Value, x, h);
+                PdfTokenWriter.WriteAscii(Value, "cm\n");
+                PdfTokenWriter.WriteAscii(Value, "1 0 0 -1 0 0 cm\n");
             }
             if (computer == 90)
             {
-                BookmarkContext.InsertServer(Value, "1 0 0 1 ");
-                BookmarkContext.LoadPane(Value, x, y);
-                BookmarkContext.InsertServer(Value, "cm\n");
-                BookmarkContext.InsertServer(Value, "0 1 -1 0 0 0 cm\n");
-                BookmarkContext.InsertServer(Value, "1 0 0 -1 0 0 cm\n");
+                PdfTokenWriter.WriteAscii(Value, "1 0 0 1 ");
+                PdfTokenWriter.WriteNumber(Value, x, y);
+                PdfTokenWriter.WriteAscii(Value, "cm\n");
+                PdfTokenWriter.WriteAscii(Value, "0 1 -1 0 0 0 cm\n");
+                PdfTokenWriter.WriteAscii(Value, "1 0 0 -1 0 0 cm\n");
             }
             if (computer == 180)
             {
-                BookmarkContext.InsertServer(Value, "1 0 0 1 ");
-                BookmarkContext.LoadPane(Value, w, y);
-                BookmarkContext.InsertServer(Value, "cm\n");
-                BookmarkContext.InsertServer(Value, "-1 0 0 1 0 0 cm\n");
+                PdfTokenWriter.WriteAscii(Value, "1 0 0 1 ");
+                PdfTokenWriter.WriteNumber(Value, w, y);
+                PdfTokenWriter.WriteAscii(Value, "cm\n");
+                PdfTokenWriter.WriteAscii(Value, "-1 0 0 1 0 0 cm\n");
             }
             if (computer == 270 || computer == -90)
             {
-                BookmarkContext.InsertServer(Value, "1 0 0 1 ");
-                BookmarkContext.LoadPane(Value, w, h);
-                BookmarkContext.InsertServer(Value, "cm\n");
-                BookmarkContext.InsertServer(Value, "0 -1 1 0 0 0 cm\n");
-                BookmarkContext.InsertServer(Value, "1 0 0 -1 0 0 cm\n");
+                PdfTokenWriter.WriteAscii(Value, "1 0 0 1 ");
+                PdfTokenWriter.WriteNumber(Value, w, h);
+                PdfTokenWriter.WriteAscii(Value, "cm\n");
+                PdfTokenWriter.WriteAscii(Value, "0 -1 1 0 0 0 cm\n");
+                PdfTokenWriter.WriteAscii(Value, "1 0 0 -1 0 0 cm\n");
             }
         }
 
         static internal void ReduceStub(System.IO.Stream canvas, double width)
         {
-            BookmarkContext.LoadPane(canvas, width);
-            BookmarkContext.InsertServer(canvas, "w\n");
+            PdfTokenWriter.WriteNumber(canvas, width);
+            PdfTokenWriter.WriteAscii(canvas, "w\n");
         }
 
         static internal void UnregisterDevice(System.IO.Stream canvas, double limit)
         {
-            BookmarkContext.LoadPane(canvas, limit);
-            BookmarkContext.InsertServer(canvas, "M\n");
+            PdfTokenWriter.WriteNumber(canvas, limit);
+            PdfTokenWriter.WriteAscii(canvas, "M\n");
         }
 
         static internal void ClearBuilder(System.IO.Stream canvas, int capStyle)
         {
-            BookmarkContext.LoadPane(canvas, capStyle);
-            BookmarkContext.InsertServer(canvas, "J\n");
+            PdfTokenWriter.WriteNumber(canvas, capStyle);
+            PdfTokenWriter.WriteAscii(canvas, "J\n");
         }
 
         static internal void EnableClient(System.IO.Stream canvas, int joinStyle)
         {
-            BookmarkContext.LoadPane(canvas, joinStyle);
-            BookmarkContext.InsertServer(canvas, "j\n");
+            PdfTokenWriter.WriteNumber(canvas, joinStyle);
+            PdfTokenWriter.WriteAscii(canvas, "j\n");
         }
 
         /// <summary>
@@ -379,64 +379,64 @@ namespace Mivoza.Pdf.Pcl
         {
             if (dashvalues == null)
             {
-                BookmarkContext.InsertServer(canvas, "[] 0 d\n");
+                PdfTokenWriter.WriteAscii(canvas, "[] 0 d\n");
                 return;
             }
-            BookmarkContext.InsertServer(canvas, "[");
-            BookmarkContext.LoadPane(canvas, dashvalues);
-            BookmarkContext.InsertServer(canvas, "] ");
-            BookmarkContext.LoadPane(canvas, dashphase);
-            BookmarkContext.InsertServer(canvas, "d\n");
+            PdfTokenWriter.WriteAscii(canvas, "[");
+            PdfTokenWriter.WriteNumber(canvas, dashvalues);
+            PdfTokenWriter.WriteAscii(canvas, "] ");
+            PdfTokenWriter.WriteNumber(canvas, dashphase);
+            PdfTokenWriter.WriteAscii(canvas, "d\n");
         }
 
         static internal void ExtractNetwork(System.IO.Stream canvas, double x1, double y1, double x2, double y2, double x3, double y3)
         {
-            BookmarkContext.LoadPane(canvas, x1, y1, x2, y2, x3, y3);
-            BookmarkContext.InsertServer(canvas, "cm\n");
+            PdfTokenWriter.WriteNumber(canvas, x1, y1, x2, y2, x3, y3);
+            PdfTokenWriter.WriteAscii(canvas, "cm\n");
         }
 
         static internal void OpenCommand(System.IO.Stream canvas, string name)
         {
-            BookmarkContext.InsertServer(canvas, name);
-            BookmarkContext.InsertServer(canvas, " gs\n");
+            PdfTokenWriter.WriteAscii(canvas, name);
+            PdfTokenWriter.WriteAscii(canvas, " gs\n");
         }
 
         static internal void AllocateXmlFile(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "q\n");
+            PdfTokenWriter.WriteAscii(canvas, "q\n");
         }
 
         static internal void ToggleEmulator(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "Q\n");
+            PdfTokenWriter.WriteAscii(canvas, "Q\n");
         }
 
         static internal void SaveActivity(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "W\nn\n");
+            PdfTokenWriter.WriteAscii(canvas, "W\nn\n");
         }
 
         static internal void BuildDatabase(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "W*\nn\n");
+            PdfTokenWriter.WriteAscii(canvas, "W*\nn\n");
         }
 
         static internal void UpdateDatabase(System.IO.Stream canvas, string crName)
         {
-            BookmarkContext.InsertServer(canvas, crName);
-            BookmarkContext.InsertServer(canvas, " CS\n");
+            PdfTokenWriter.WriteAscii(canvas, crName);
+            PdfTokenWriter.WriteAscii(canvas, " CS\n");
         }
 
         static internal void FindDockingPane(System.IO.Stream canvas, string crName)
         {
-            BookmarkContext.InsertServer(canvas, crName);
-            BookmarkContext.InsertServer(canvas, " cs\n");
+            PdfTokenWriter.WriteAscii(canvas, crName);
+            PdfTokenWriter.WriteAscii(canvas, " cs\n");
         }
 
         static internal void SelectForm(System.IO.Stream canvas, PdfColorSpace cs, double[] origv, int precision, int valueCount)
         {
-            BookmarkContext.LoadPane(canvas, origv, precision, valueCount);
-            BookmarkContext.InsertServer(canvas, cs.StrokeOperator + "\n");
+            PdfTokenWriter.WriteNumber(canvas, origv, precision, valueCount);
+            PdfTokenWriter.WriteAscii(canvas, cs.StrokeOperator + "\n");
         }
 
         /// <summary>
@@ -447,103 +447,103 @@ namespace Mivoza.Pdf.Pcl
         {
             if (origvp != null)
             {
-                BookmarkContext.LoadPane(canvas, origvp, precision, valueCount);
+                PdfTokenWriter.WriteNumber(canvas, origvp, precision, valueCount);
             }
             if (pName != null)
             {
-                BookmarkContext.InsertServer(canvas, pName + " ");
+                PdfTokenWriter.WriteAscii(canvas, pName + " ");
             }
-            BookmarkContext.InsertServer(canvas, "SCN\n");
+            PdfTokenWriter.WriteAscii(canvas, "SCN\n");
         }
 
         static internal void ListAction(System.IO.Stream canvas, PdfColorSpace cs, double[] origv, int precision, int valueCount)
         {
-            BookmarkContext.LoadPane(canvas, origv, precision, valueCount);
-            BookmarkContext.InsertServer(canvas, cs.FillOperator + "\n");
+            PdfTokenWriter.WriteNumber(canvas, origv, precision, valueCount);
+            PdfTokenWriter.WriteAscii(canvas, cs.FillOperator + "\n");
         }
 
         static internal void SortStream(System.IO.Stream canvas, PdfColorSpace cs, string pName, double[] origvp, int precision, int valueCount)
         {
             if (origvp != null)
             {
-                BookmarkContext.LoadPane(canvas, origvp, precision, valueCount);
+                PdfTokenWriter.WriteNumber(canvas, origvp, precision, valueCount);
             }
             if (pName != null)
             {
-                BookmarkContext.InsertServer(canvas, pName + " ");
+                PdfTokenWriter.WriteAscii(canvas, pName + " ");
             }
-            BookmarkContext.InsertServer(canvas, "scn\n");
+            PdfTokenWriter.WriteAscii(canvas, "scn\n");
         }
 
         static internal void OrderCommand(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "S\n");
+            PdfTokenWriter.WriteAscii(canvas, "S\n");
         }
 
         static internal void ShowVector(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "f\n");
+            PdfTokenWriter.WriteAscii(canvas, "f\n");
         }
 
         static internal void CheckView(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "f*\n");
+            PdfTokenWriter.WriteAscii(canvas, "f*\n");
         }
 
         static internal void ClearPartition(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "B\n");
+            PdfTokenWriter.WriteAscii(canvas, "B\n");
         }
 
         static internal void CheckActivity(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "B*\n");
+            PdfTokenWriter.WriteAscii(canvas, "B*\n");
         }
 
         static internal void IncreaseMenuItem(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "n\n");
+            PdfTokenWriter.WriteAscii(canvas, "n\n");
         }
 
         static internal void ListGroup(System.IO.Stream canvas, string sName)
         {
-            BookmarkContext.InsertServer(canvas, sName);
-            BookmarkContext.InsertServer(canvas, " sh\n");
+            PdfTokenWriter.WriteAscii(canvas, sName);
+            PdfTokenWriter.WriteAscii(canvas, " sh\n");
         }
 
         static internal void ReduceDisk(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "h\n");
+            PdfTokenWriter.WriteAscii(canvas, "h\n");
         }
 
         static internal void SelectEditor(System.IO.Stream canvas, double x, double y)
         {
-            BookmarkContext.LoadPane(canvas, x, y);
-            BookmarkContext.InsertServer(canvas, "m\n");
+            PdfTokenWriter.WriteNumber(canvas, x, y);
+            PdfTokenWriter.WriteAscii(canvas, "m\n");
         }
 
         static internal void GenerateGroup(System.IO.Stream canvas, double x, double y)
         {
-            BookmarkContext.LoadPane(canvas, x, y);
-            BookmarkContext.InsertServer(canvas, "l\n");
+            PdfTokenWriter.WriteNumber(canvas, x, y);
+            PdfTokenWriter.WriteAscii(canvas, "l\n");
         }
 
         static internal void TestQueue(System.IO.Stream canvas, double x1, double y1, double x2, double y2, double x3, double y3)
         {
-            BookmarkContext.LoadPane(canvas, x1, y1, x2, y2, x3, y3);
-            BookmarkContext.InsertServer(canvas, "c\n");
+            PdfTokenWriter.WriteNumber(canvas, x1, y1, x2, y2, x3, y3);
+            PdfTokenWriter.WriteAscii(canvas, "c\n");
         }
 
         static internal void UpdateToolbar(System.IO.Stream canvas, double x1, double y1, double x2, double y2)
         {
-            BookmarkContext.LoadPane(canvas, x1, y1, x2, y2);
-            BookmarkContext.InsertServer(canvas, "v\n");
+            PdfTokenWriter.WriteNumber(canvas, x1, y1, x2, y2);
+            PdfTokenWriter.WriteAscii(canvas, "v\n");
         }
 
         static internal void HideConfig(System.IO.Stream canvas, double x1, double y1, double x2, double y2)
         {
-            BookmarkContext.LoadPane(canvas, x1, y1, x2, y2);
-            BookmarkContext.InsertServer(canvas, "y\n");
+            PdfTokenWriter.WriteNumber(canvas, x1, y1, x2, y2);
+            PdfTokenWriter.WriteAscii(canvas, "y\n");
         }
 
         /// <summary>
@@ -909,14 +909,14 @@ namespace Mivoza.Pdf.Pcl
             {
                 PublishFunction(x, y, x + w, y + h, -a, out xf, out yf);
             }
-            BookmarkContext.InsertServer(canvas, "q\n");
-            BookmarkContext.LoadPane(canvas, cb, sb, -sb, cb, xf, yf);
-            BookmarkContext.InsertServer(canvas, "cm\n");
+            PdfTokenWriter.WriteAscii(canvas, "q\n");
+            PdfTokenWriter.WriteNumber(canvas, cb, sb, -sb, cb, xf, yf);
+            PdfTokenWriter.WriteAscii(canvas, "cm\n");
             // The second matrix scales by the box size (ry wide, rx high) and flips y, so the
             // image draws upright.
-            BookmarkContext.LoadPane(canvas, ry * prefix, 0, 0, -rx * italic, 0, 0);
-            BookmarkContext.InsertServer(canvas, "cm\n");
-            BookmarkContext.InsertServer(canvas, name + " Do\nQ\n");
+            PdfTokenWriter.WriteNumber(canvas, ry * prefix, 0, 0, -rx * italic, 0, 0);
+            PdfTokenWriter.WriteAscii(canvas, "cm\n");
+            PdfTokenWriter.WriteAscii(canvas, name + " Do\nQ\n");
         }
 
         static internal void DisconnectRegistry(System.IO.Stream canvas, byte[] commands, string fName, double fSize, int charSpacing, double h, double rx, double ry)
@@ -938,16 +938,16 @@ namespace Mivoza.Pdf.Pcl
             double beta_rad = Math.PI * ry / 180;
             double sb = Math.Sin(beta_rad);
             double cb = Math.Cos(beta_rad);
-            BookmarkContext.InsertServer(canvas, "BT\n");
-            BookmarkContext.LoadPane(canvas, cb, sb, sb, -cb, h, rx);
-            BookmarkContext.InsertServer(canvas, "Tm\n");
-            BookmarkContext.InsertServer(canvas, iHorzAligment + " Tr\n");
+            PdfTokenWriter.WriteAscii(canvas, "BT\n");
+            PdfTokenWriter.WriteNumber(canvas, cb, sb, sb, -cb, h, rx);
+            PdfTokenWriter.WriteAscii(canvas, "Tm\n");
+            PdfTokenWriter.WriteAscii(canvas, iHorzAligment + " Tr\n");
         }
 
         static internal void AddIcon(System.IO.Stream canvas, int renderingMode)
         {
-            BookmarkContext.UncheckDisk(canvas, renderingMode);
-            BookmarkContext.InsertServer(canvas, "Tr\n");
+            PdfTokenWriter.WriteInteger(canvas, renderingMode);
+            PdfTokenWriter.WriteAscii(canvas, "Tr\n");
         }
 
         /// <summary>
@@ -958,43 +958,43 @@ namespace Mivoza.Pdf.Pcl
         {
             canvas.WriteByte(0x5B);
             canvas.Write(characters, 0, characters.Length);
-            BookmarkContext.InsertServer(canvas, "] TJ\n");
+            PdfTokenWriter.WriteAscii(canvas, "] TJ\n");
         }
 
         static internal void DeleteActivator(System.IO.Stream canvas, double wSpace)
         {
-            BookmarkContext.LoadPane(canvas, wSpace);
-            BookmarkContext.InsertServer(canvas, "Tw\n");
+            PdfTokenWriter.WriteNumber(canvas, wSpace);
+            PdfTokenWriter.WriteAscii(canvas, "Tw\n");
         }
 
         static internal void ConnectNode(System.IO.Stream canvas, double l, double t)
         {
-            BookmarkContext.LoadPane(canvas, l, t);
-            BookmarkContext.InsertServer(canvas, "Td\n");
+            PdfTokenWriter.WriteNumber(canvas, l, t);
+            PdfTokenWriter.WriteAscii(canvas, "Td\n");
         }
 
         static internal void LoadIcon(System.IO.Stream canvas, string name, double size)
         {
-            BookmarkContext.InsertServer(canvas, name + " ");
-            BookmarkContext.LoadPane(canvas, size);
-            BookmarkContext.InsertServer(canvas, "Tf\n");
+            PdfTokenWriter.WriteAscii(canvas, name + " ");
+            PdfTokenWriter.WriteNumber(canvas, size);
+            PdfTokenWriter.WriteAscii(canvas, "Tf\n");
         }
 
         static internal void QuoteDeployment(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "ET\n");
+            PdfTokenWriter.WriteAscii(canvas, "ET\n");
         }
 
         static internal void PrintSymbol(System.IO.Stream canvas, double charSpacing)
         {
-            BookmarkContext.LoadPane(canvas, charSpacing);
-            BookmarkContext.InsertServer(canvas, "Tc\n");
+            PdfTokenWriter.WriteNumber(canvas, charSpacing);
+            PdfTokenWriter.WriteAscii(canvas, "Tc\n");
         }
 
         static internal void SortFile(System.IO.Stream canvas, double horizontalScale)
         {
-            BookmarkContext.LoadPane(canvas, horizontalScale);
-            BookmarkContext.InsertServer(canvas, "Tz\n");
+            PdfTokenWriter.WriteNumber(canvas, horizontalScale);
+            PdfTokenWriter.WriteAscii(canvas, "Tz\n");
         }
 
         static internal void FindProject(System.IO.Stream canvas, string name)
@@ -1002,28 +1002,28 @@ namespace Mivoza.Pdf.Pcl
             // Names that already start with '/' are passed through as names; others are formatted
             // by the helper.
             string s = PdfLexerUtils.EscapeName(name, name.StartsWith("/"));
-            BookmarkContext.InsertServer(canvas, s + " BMC\n");
+            PdfTokenWriter.WriteAscii(canvas, s + " BMC\n");
         }
 
         static internal void FindProject(System.IO.Stream canvas, string name, PdfCosDictionary properties)
         {
             string s = PdfLexerUtils.EscapeName(name, name.StartsWith("/"));
-            BookmarkContext.InsertServer(canvas, s + " ");
+            PdfTokenWriter.WriteAscii(canvas, s + " ");
             // Writes the properties dictionary straight after the tag in the content stream, with
             // no object wrapper.
             DriveDesigner v = new DriveDesigner(0, canvas, new NoSecurityHandler(), false);
             properties.ListAction(v, 0L);
-            BookmarkContext.InsertServer(canvas, " BDC\n");
+            PdfTokenWriter.WriteAscii(canvas, " BDC\n");
         }
 
         static internal void GenerateActivator(System.IO.Stream canvas, string name)
         {
-            BookmarkContext.InsertServer(canvas, "/OC " + name + " BDC\n");
+            PdfTokenWriter.WriteAscii(canvas, "/OC " + name + " BDC\n");
         }
 
         static internal void AttachOutline(System.IO.Stream canvas)
         {
-            BookmarkContext.InsertServer(canvas, "EMC\n");
+            PdfTokenWriter.WriteAscii(canvas, "EMC\n");
         }
     }
 }

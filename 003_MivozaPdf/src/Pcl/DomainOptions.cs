@@ -244,11 +244,11 @@ namespace Mivoza.Pdf.Pcl
 
 				if (optionsCount > 0)
 				{
-					BookmarkContext.InsertServer(nodeAvailable, "\nBI\n");
+					PdfTokenWriter.WriteAscii(nodeAvailable, "\nBI\n");
 
 					imageDictionary.WriteEntries(idToken, 0L);
 
-					BookmarkContext.InsertServer(nodeAvailable, "\nID");
+					PdfTokenWriter.WriteAscii(nodeAvailable, "\nID");
 				}
 
 				// Reads the single white space after ID; a CR LF pair is consumed as one separator
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Pcl
 						// "Q" operators in the layer balance against the same nesting depth.
 						if (optionsCount == 0)
 						{
-							BookmarkContext.InsertServer(nodeAvailable, "\n");
+							PdfTokenWriter.WriteAscii(nodeAvailable, "\n");
 
 							int graphicsStateCount;
 							List<PdfGraphicsState> graphicsStateStack;
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Pcl
 
 								this.CloneComponent(nodeAvailable, graphicsStateStack[i]);
 
-								BookmarkContext.InsertServer(nodeAvailable, "q\n");
+								PdfTokenWriter.WriteAscii(nodeAvailable, "q\n");
 							}
 
 							for (int i = 0; i < graphicsStateStack.Count; i++)
@@ -547,20 +547,20 @@ namespace Mivoza.Pdf.Pcl
 							// valid text context.
 							if (urlDisposed)
 							{
-								BookmarkContext.InsertServer(nodeAvailable, "BT\n");
+								PdfTokenWriter.WriteAscii(nodeAvailable, "BT\n");
 
 								if (!String.IsNullOrEmpty(gs.FontDictionaryID))
 								{
-									BookmarkContext.InsertServer(nodeAvailable, gs.FontDictionaryID + " ");
-									BookmarkContext.LoadPane(nodeAvailable, new double[] { gs.FontSize });
-									BookmarkContext.InsertServer(nodeAvailable, "Tf\n");
+									PdfTokenWriter.WriteAscii(nodeAvailable, gs.FontDictionaryID + " ");
+									PdfTokenWriter.WriteNumber(nodeAvailable, new double[] { gs.FontSize });
+									PdfTokenWriter.WriteAscii(nodeAvailable, "Tf\n");
 								}
 
-								BookmarkContext.UncheckDisk(nodeAvailable, new long[] { (int)gs.TextRenderingMode });
-								BookmarkContext.InsertServer(nodeAvailable, "Tr\n");
+								PdfTokenWriter.WriteInteger(nodeAvailable, new long[] { (int)gs.TextRenderingMode });
+								PdfTokenWriter.WriteAscii(nodeAvailable, "Tr\n");
 
-								BookmarkContext.LoadPane(nodeAvailable, new double[] { gs.Tm.M11, gs.Tm.M12, gs.Tm.M21, gs.Tm.M22, gs.Tm.TX, gs.Tm.TY });
-								BookmarkContext.InsertServer(nodeAvailable, "Tm\n");
+								PdfTokenWriter.WriteNumber(nodeAvailable, new double[] { gs.Tm.M11, gs.Tm.M12, gs.Tm.M21, gs.Tm.M22, gs.Tm.TX, gs.Tm.TY });
+								PdfTokenWriter.WriteAscii(nodeAvailable, "Tm\n");
 							}
 						}
 					}
@@ -594,16 +594,16 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (urlDisposed)
 					{
-						BookmarkContext.InsertServer(nodeAvailable, "ET\n");
+						PdfTokenWriter.WriteAscii(nodeAvailable, "ET\n");
 					}
 
-					BookmarkContext.InsertServer(nodeAvailable, "\nEMC\n");
+					PdfTokenWriter.WriteAscii(nodeAvailable, "\nEMC\n");
 
 					// Uses the stack depth at the closing EMC, so this matches the entry count
 					// only when the layer's own q and Q operators are balanced.
 					for (int i = 0; i < graphicsState.Count - 1; i++)
 					{
-						BookmarkContext.InsertServer(nodeAvailable, "Q\n");
+						PdfTokenWriter.WriteAscii(nodeAvailable, "Q\n");
 					}
 				}
 
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (doubleOperands[0] > 0)
 					{
-						BookmarkContext.LoadPane(nodeAvailable, doubleOperands, 1, (int)doubleOperands[0]);
+						PdfTokenWriter.WriteNumber(nodeAvailable, doubleOperands, 1, (int)doubleOperands[0]);
 					}
 
 					for (int i = 0; i < objectOperands.Count; ++i)
@@ -648,13 +648,13 @@ namespace Mivoza.Pdf.Pcl
 
 					if (doubleOperands[0] > 0)
 					{
-						BookmarkContext.LoadPane(nodeAvailable, doubleOperands, 1, (int)doubleOperands[0]);
+						PdfTokenWriter.WriteNumber(nodeAvailable, doubleOperands, 1, (int)doubleOperands[0]);
 					}
 				}
 
 				String operatorName = PdfContentStreamOperator.OrderFunction(op);
 
-				BookmarkContext.InsertServer(nodeAvailable, operatorName + "\n");
+				PdfTokenWriter.WriteAscii(nodeAvailable, operatorName + "\n");
 			}
 		}
 
@@ -723,22 +723,22 @@ namespace Mivoza.Pdf.Pcl
 
 			ConditionService.HideQueue(activeContainer, node.DashPattern, node.DashPhase);
 
-			BookmarkContext.InsertServer(activeContainer, "BT\n");
+			PdfTokenWriter.WriteAscii(activeContainer, "BT\n");
 
 			if (!String.IsNullOrEmpty(node.FontDictionaryID))
 			{
-				BookmarkContext.InsertServer(activeContainer, node.FontDictionaryID + " ");
-				BookmarkContext.LoadPane(activeContainer, new double[] { node.FontSize });
-				BookmarkContext.InsertServer(activeContainer, "Tf\n");
+				PdfTokenWriter.WriteAscii(activeContainer, node.FontDictionaryID + " ");
+				PdfTokenWriter.WriteNumber(activeContainer, new double[] { node.FontSize });
+				PdfTokenWriter.WriteAscii(activeContainer, "Tf\n");
 			}
 
-			BookmarkContext.UncheckDisk(activeContainer, new long[] { (Int32)node.TextRenderingMode });
-			BookmarkContext.InsertServer(activeContainer, "Tr\n");
+			PdfTokenWriter.WriteInteger(activeContainer, new long[] { (Int32)node.TextRenderingMode });
+			PdfTokenWriter.WriteAscii(activeContainer, "Tr\n");
 
-			BookmarkContext.LoadPane(activeContainer, new double[] { node.Tm.M11, node.Tm.M12, node.Tm.M21, node.Tm.M22, node.Tm.TX, node.Tm.TY });
-			BookmarkContext.InsertServer(activeContainer, "Tm\n");
+			PdfTokenWriter.WriteNumber(activeContainer, new double[] { node.Tm.M11, node.Tm.M12, node.Tm.M21, node.Tm.M22, node.Tm.TX, node.Tm.TY });
+			PdfTokenWriter.WriteAscii(activeContainer, "Tm\n");
 
-			BookmarkContext.InsertServer(activeContainer, "ET\n");
+			PdfTokenWriter.WriteAscii(activeContainer, "ET\n");
 		}
 	}
 }

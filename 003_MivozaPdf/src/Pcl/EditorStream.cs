@@ -110,12 +110,12 @@ namespace Mivoza.Pdf.Pcl
 				// Records the byte offset where this object starts, before anything is written for
 				// it.
 				saveContext.BuildResource[this.number] = saveContext.UncheckDisk.Position;
-                BookmarkContext.UncheckDisk(saveContext.UncheckDisk, this.number);
-                BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 obj\n");
+                PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, this.number);
+                PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 obj\n");
 				// The wrapped value is written inside the obj block with this wrapper's own
 				// number.
 				this.ClearPartition.ListAction(saveContext, this.number);
-                BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendobj\n");
+                PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendobj\n");
 			}
 		}
 		/// <summary>

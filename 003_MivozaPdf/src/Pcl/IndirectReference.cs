@@ -66,8 +66,8 @@ namespace Mivoza.Pdf.Pcl
 
         internal override void ListAction(DriveDesigner activeContainer, long node)
         {
-            activeContainer.UncheckDisk.UncheckDisk(Number, Generation);
-            activeContainer.UncheckDisk.InsertServer("R");
+            activeContainer.UncheckDisk.WriteInteger(Number, Generation);
+            activeContainer.UncheckDisk.WriteAscii("R");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -3,38 +3,38 @@ using System.IO;
 namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
-	/// Readable-name forwarders to <see cref="BookmarkContext"/> and <see cref="ConditionService"/> for writing content stream tokens.
+	/// Readable-name forwarders to <see cref="PdfTokenWriter"/> and <see cref="ConditionService"/> for writing content stream tokens.
 	/// </summary>
 	internal static class PdfContentWriter
 	{
 		internal static void WriteString(this Stream stream, string text)
 		{
-			BookmarkContext.InsertServer(stream, text);
+			PdfTokenWriter.WriteAscii(stream, text);
 		}
 
 		internal static void WriteText(this Stream stream, string text)
 		{
-			BookmarkContext.InsertServer(stream, text);
+			PdfTokenWriter.WriteAscii(stream, text);
 		}
 
 		internal static void WriteNumbers(this Stream stream, double value)
 		{
-			BookmarkContext.LoadPane(stream, value);
+			PdfTokenWriter.WriteNumber(stream, value);
 		}
 
 		internal static void WriteNumbers(this Stream stream, double v1, double v2, double v3, double v4)
 		{
-			BookmarkContext.LoadPane(stream, v1, v2, v3, v4);
+			PdfTokenWriter.WriteNumber(stream, v1, v2, v3, v4);
 		}
 
 		internal static void WriteNumbers(this Stream stream, double[] values)
 		{
-			BookmarkContext.LoadPane(stream, values);
+			PdfTokenWriter.WriteNumber(stream, values);
 		}
 
 		internal static void WriteColor(this Stream stream, double[] values, int start, int count, bool stroke)
 		{
-			BookmarkContext.ToggleControl(stream, values, start, count, stroke);
+			PdfTokenWriter.WriteDeviceColor(stream, values, start, count, stroke);
 		}
 
 		internal static void WriteOperation(this Stream stream, double a, double b, double c, double d, double e, double f)

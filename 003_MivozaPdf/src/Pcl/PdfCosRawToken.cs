@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			// The token is written raw, with no delimiters, escaping or encryption, unlike a
 			// string object.
-			BookmarkContext.InsertServer(activeContainer.UncheckDisk, ToString());
+			PdfTokenWriter.WriteAscii(activeContainer.UncheckDisk, ToString());
 		}
 
 		/// <summary>

@@ -39,12 +39,12 @@ namespace Mivoza.Pdf.Pcl
 				{
 					this.saveContextID = saveContext.LoadPane;
 					saveContext.BuildResource[this.ObjectNumber] = saveContext.UncheckDisk.Position;
-                    BookmarkContext.UncheckDisk(saveContext.UncheckDisk, this.ObjectNumber);
-                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 obj\n");
+                    PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, this.ObjectNumber);
+                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 obj\n");
 
 					this.WriteDictionary(saveContext, this.ObjectNumber);
 
-					BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nstream\n");
+					PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nstream\n");
 
 					// Length is measured from the output position between the stream keywords,
 					// e.g. start 1000, end 1350, giving 350.
@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.Pcl
 
 					long end = saveContext.UncheckDisk.Position;
 
-					BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendstream");
-					BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendobj\n");
+					PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendstream");
+					PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendobj\n");
 
 					// The length object is written later as its own object, so setting its value
 					// after this point still reaches the output.

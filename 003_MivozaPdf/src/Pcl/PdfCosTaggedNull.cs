@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal override void ListAction(DriveDesigner activeContainer, long node)
         {
-            activeContainer.UncheckDisk.InsertServer("null");
+            activeContainer.UncheckDisk.WriteAscii("null");
         }
     }
 }

@@ -82,12 +82,12 @@ namespace Mivoza.Pdf.Pcl
 					if (type == "/Image")
 					{
 						RedactImage(this.graphicsState.Peek(), this.context as RedactionProcessContext, xObject);
-						BookmarkContext.InsertServer(this.outputStream, name.Value + " Do\n");
+						PdfTokenWriter.WriteAscii(this.outputStream, name.Value + " Do\n");
 					}
 					else if (type == "/Form")
 					{
 						RedactForm(this.graphicsState.Peek(), this.context as RedactionProcessContext, xObject);
-						BookmarkContext.InsertServer(this.outputStream, name.Value + " Do\n");
+						PdfTokenWriter.WriteAscii(this.outputStream, name.Value + " Do\n");
 					}
 				}
 			}
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Pcl
 				DriveDesigner pdfTextArrayOperatorTokeziner = new DriveDesigner(0, this.outputStream, new NoSecurityHandler(), false);
 				componentList.ListAction(pdfTextArrayOperatorTokeziner, 0L);
 
-				BookmarkContext.InsertServer(this.outputStream, "TJ\n");
+				PdfTokenWriter.WriteAscii(this.outputStream, "TJ\n");
 			}
 			else
 			{
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Pcl
 		private void RewriteTextArray(
 			PdfGraphicsState state, ProcessContext processContext, PdfCosArray textArray)
 		{
-			BookmarkContext.InsertServer(this.outputStream, "\n");
+			PdfTokenWriter.WriteAscii(this.outputStream, "\n");
 
 			PdfCosArray parsedArray = new PdfCosArray();
 			double width = 0;
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Pcl
 			DriveDesigner pdfTextArrayOperatorTokeziner = new DriveDesigner(0, this.outputStream, new NoSecurityHandler(), false);
 			parsedArray.ListAction(pdfTextArrayOperatorTokeziner, 0L);
 
-			BookmarkContext.InsertServer(this.outputStream, "TJ\n");
+			PdfTokenWriter.WriteAscii(this.outputStream, "TJ\n");
 		}
 
 		private PdfCosArray RedactTextString(

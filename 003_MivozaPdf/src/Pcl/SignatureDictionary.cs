@@ -100,22 +100,22 @@ namespace Mivoza.Pdf.Pcl
             // Records this object's offset before anything is written, for use in the
             // cross-reference table.
             activeContainer.BuildResource[ObjectNumber] = activeContainer.UncheckDisk.Position;
-            activeContainer.UncheckDisk.UncheckDisk(ObjectNumber);
+            activeContainer.UncheckDisk.WriteInteger(ObjectNumber);
 
-            activeContainer.UncheckDisk.InsertServer("0 obj\n");
-            activeContainer.UncheckDisk.InsertServer("<<\n");
+            activeContainer.UncheckDisk.WriteAscii("0 obj\n");
+            activeContainer.UncheckDisk.WriteAscii("<<\n");
             foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> entry in Items)
             {
                 PdfCosDictionaryContainer valueContainer = entry.Value as PdfCosDictionaryContainer;
                 if (valueContainer != null)
                 {
-                    activeContainer.UncheckDisk.InsertServer(entry.Key.Value + " ");
-                    activeContainer.UncheckDisk.UncheckDisk(valueContainer.ObjectNumber);
-                    activeContainer.UncheckDisk.InsertServer("0 R\n");
+                    activeContainer.UncheckDisk.WriteAscii(entry.Key.Value + " ");
+                    activeContainer.UncheckDisk.WriteInteger(valueContainer.ObjectNumber);
+                    activeContainer.UncheckDisk.WriteAscii("0 R\n");
                 }
                 else
                 {
-                    activeContainer.UncheckDisk.InsertServer(entry.Key.Value + " ");
+                    activeContainer.UncheckDisk.WriteAscii(entry.Key.Value + " ");
 
                     if (entry.Key.Equals(PdfNames.ByteRange))
                     {
@@ -140,8 +140,8 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            activeContainer.UncheckDisk.InsertServer(">>");
-            activeContainer.UncheckDisk.InsertServer("\nendobj\r\n");
+            activeContainer.UncheckDisk.WriteAscii(">>");
+            activeContainer.UncheckDisk.WriteAscii("\nendobj\r\n");
         }
     }
 }

@@ -360,24 +360,24 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void ListAction(DriveDesigner activeContainer, long node)
         {
-            activeContainer.UncheckDisk.InsertServer("[");
+            activeContainer.UncheckDisk.WriteAscii("[");
 
             for (int i = 0; i < items.Count; ++i)
             {
                 PdfCosDictionaryContainer container = items[i] as PdfCosDictionaryContainer;
                 if (container != null)
                 {
-                    activeContainer.UncheckDisk.UncheckDisk(container.ObjectNumber);
-                    activeContainer.UncheckDisk.InsertServer("0 R ");
+                    activeContainer.UncheckDisk.WriteInteger(container.ObjectNumber);
+                    activeContainer.UncheckDisk.WriteAscii("0 R ");
                 }
                 else
                 {
                     items[i].ListAction(activeContainer, node);
-                    activeContainer.UncheckDisk.InsertServer(" ");
+                    activeContainer.UncheckDisk.WriteAscii(" ");
                 }
             }
 
-            activeContainer.UncheckDisk.InsertServer("]");
+            activeContainer.UncheckDisk.WriteAscii("]");
         }
 
         /// <summary>

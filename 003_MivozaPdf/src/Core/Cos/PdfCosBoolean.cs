@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void ListAction(DriveDesigner activeContainer, long node)
         {
-            activeContainer.UncheckDisk.InsertServer(currentData ? "true" : "false");
+            activeContainer.UncheckDisk.WriteAscii(currentData ? "true" : "false");
         }
 
         /// <summary>

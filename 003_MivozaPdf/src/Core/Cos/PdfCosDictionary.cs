@@ -408,18 +408,18 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal void WriteDictionary(DriveDesigner saveContext, long objectNumber)
 		{
-            BookmarkContext.InsertServer(saveContext.UncheckDisk, "<<");
+            PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "<<");
 
 			this.WriteEntries(saveContext, objectNumber);
 
-            BookmarkContext.InsertServer(saveContext.UncheckDisk, ">>");
+            PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, ">>");
 		}
 
 		internal void WriteEntries(DriveDesigner saveContext, long objectNumber)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in this.items)
 			{
-                BookmarkContext.InsertServer(saveContext.UncheckDisk, PdfLexerUtils.EscapeName(pair.Key.Value, true));
+                PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, PdfLexerUtils.EscapeName(pair.Key.Value, true));
 				saveContext.UncheckDisk.WriteByte((byte)' ');
 
 				// Numbered objects are written as "N 0 R" references, so they must be numbered
@@ -428,8 +428,8 @@ namespace Mivoza.Pdf.Core.Cos
 
 				if (helper != null)
 				{
-                    BookmarkContext.UncheckDisk(saveContext.UncheckDisk, helper.Number);
-                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 R");
+                    PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, helper.Number);
+                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 R");
 				}
 				else
 				{

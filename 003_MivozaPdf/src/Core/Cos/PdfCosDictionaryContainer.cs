@@ -178,13 +178,13 @@ namespace Mivoza.Pdf.Core.Cos
 					this.saveContextID = saveContext.LoadPane;
 
 					saveContext.BuildResource[this.number] = saveContext.UncheckDisk.Position;
-                    BookmarkContext.UncheckDisk(saveContext.UncheckDisk, this.number);
-                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 obj\n");
+                    PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, this.number);
+                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 obj\n");
 
 					// The base call writes only the bracketed entries; the numbered header and
 					// trailer come from this method.
 					base.ListAction(saveContext, this.number);
-                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendobj\r\n");
+                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendobj\r\n");
 				}
 			}
 		}

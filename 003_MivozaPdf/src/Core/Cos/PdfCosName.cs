@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Writes the escaped form from PdfLexerUtils.EscapeName, while ToString returns the
             // raw stored text.
-            activeContainer.UncheckDisk.InsertServer(PdfLexerUtils.EscapeName(currentData, true));
+            activeContainer.UncheckDisk.WriteAscii(PdfLexerUtils.EscapeName(currentData, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void ListAction(DriveDesigner activeContainer, long node)
         {
-            activeContainer.UncheckDisk.InsertServer("null");
+            activeContainer.UncheckDisk.WriteAscii("null");
         }
 
         /// <summary>

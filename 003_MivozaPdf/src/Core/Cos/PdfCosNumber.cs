@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void ListAction(DriveDesigner activeContainer, long node)
         {
-            activeContainer.UncheckDisk.LoadPane(currentData);
+            activeContainer.UncheckDisk.WriteNumber(currentData);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -184,19 +184,19 @@ namespace Mivoza.Pdf.Core.Cos
 
 					// Offset recorded before the header, as for every numbered object.
 					saveContext.BuildResource[this.ObjectNumber] = saveContext.UncheckDisk.Position;
-                    BookmarkContext.UncheckDisk(saveContext.UncheckDisk, this.ObjectNumber);
-                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "0 obj\n");
+                    PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, this.ObjectNumber);
+                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 obj\n");
 
 					this.WriteDictionary(saveContext, this.ObjectNumber);
 
 					if (outputStream != null)
 					{
-						BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nstream\n");
+						PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nstream\n");
 						outputStream.WriteTo(saveContext.UncheckDisk);
-                        BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendstream");
+                        PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendstream");
 					}
 
-                    BookmarkContext.InsertServer(saveContext.UncheckDisk, "\nendobj\r\n");
+                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendobj\r\n");
 				}
 			}
 		}

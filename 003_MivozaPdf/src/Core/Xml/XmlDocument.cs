@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Core.Xml
 		/// <param name="stream">Stream.</param>
 		internal void Save(Stream stream)
 		{
-			BookmarkContext.InsertServer(stream, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
+			PdfTokenWriter.WriteAscii(stream, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
 
 			System.Xml.XmlWriterSettings settings = new XmlWriterSettings();
 			settings.Encoding = System.Text.Encoding.UTF8;

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
-			BookmarkContext.InsertServer(activeContainer, "BI\n");
+			PdfTokenWriter.WriteAscii(activeContainer, "BI\n");
 			if (imageDictionary != null)
 			{
 				imageDictionary.WriteEntries(new DriveDesigner(0, activeContainer, new NoSecurityHandler(), false), 0);
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				activeContainer.Write(imageData, 0, imageData.Length);
 			}
-			BookmarkContext.InsertServer(activeContainer, "\nEI");
+			PdfTokenWriter.WriteAscii(activeContainer, "\nEI");
 		}
 	}
 }

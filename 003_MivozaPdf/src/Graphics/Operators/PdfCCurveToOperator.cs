@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
-			BookmarkContext.LoadPane(activeContainer, new double[] { controlX1, controlY1, controlX2, controlY2, endX3, endY3 });
+			PdfTokenWriter.WriteNumber(activeContainer, new double[] { controlX1, controlY1, controlX2, controlY2, endX3, endY3 });
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // Operands are written in this fixed order before the operator name, which the base
             // call appends; swapping the order changes the transform.
-            BookmarkContext.LoadPane(cosStream, new double[] { _m11, _m12, _m21, _m22, _dx, _dy });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _m11, _m12, _m21, _m22, _dx, _dy });
             base.BuildMenuItem(cosStream);
         }
     }

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		internal virtual void BuildMenuItem(Stream activeContainer)
 		{
-			BookmarkContext.InsertServer(activeContainer, OrderFunction(operatorType));
+			PdfTokenWriter.WriteAscii(activeContainer, OrderFunction(operatorType));
 		}
 
 		/// <summary>

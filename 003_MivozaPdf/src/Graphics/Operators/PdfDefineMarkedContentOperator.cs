@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no tag only the operator name is written, giving an operator with no operand.
             if (_tag != null)
             {
-                BookmarkContext.InsertServer(cosStream, _tag.Value);
+                PdfTokenWriter.WriteAscii(cosStream, _tag.Value);
                 // A space separates the name operand from the operator name the base call writes
                 // next.
                 cosStream.WriteByte((byte)' ');

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // followed by one space.
             if (_tag != null)
             {
-                BookmarkContext.InsertServer(cosStream, _tag.Value);
+                PdfTokenWriter.WriteAscii(cosStream, _tag.Value);
                 cosStream.WriteByte((byte)' ');
             }
 

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // Without an ID nothing at all is written, not even the operator name.
             if (_formXObjectID != null)
             {
-                BookmarkContext.InsertServer(cosStream, _formXObjectID.Value);
+                PdfTokenWriter.WriteAscii(cosStream, _formXObjectID.Value);
                 cosStream.WriteByte((byte)' ');
                 base.BuildMenuItem(cosStream);
             }

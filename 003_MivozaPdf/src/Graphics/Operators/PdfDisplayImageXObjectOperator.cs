@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // silently.
             if (_imageID != null)
             {
-                BookmarkContext.InsertServer(cosStream, _imageID.Value);
+                PdfTokenWriter.WriteAscii(cosStream, _imageID.Value);
                 cosStream.WriteByte((byte)' ');
                 base.BuildMenuItem(cosStream);
             }

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void BuildMenuItem(Stream cosStream)
         {
             // Writes x then y, followed by the operator name.
-            BookmarkContext.LoadPane(cosStream, new double[] { _x, _y });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _x, _y });
             base.BuildMenuItem(cosStream);
         }
     }

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void BuildMenuItem(Stream cosStream)
         {
             // Writes tx then ty before the operator name.
-            BookmarkContext.LoadPane(cosStream, new double[] { _tx, _ty });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _tx, _ty });
             base.BuildMenuItem(cosStream);
         }
     }

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The operand order x, y, width, height must match what readers expect for this
             // operator.
-            BookmarkContext.LoadPane(cosStream, new double[] { _x, _y, _width, _height });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _x, _y, _width, _height });
             base.BuildMenuItem(cosStream);
         }
     }

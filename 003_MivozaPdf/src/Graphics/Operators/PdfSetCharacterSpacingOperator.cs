@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void BuildMenuItem(Stream cosStream)
         {
             // One operand followed by the operator name.
-            BookmarkContext.LoadPane(cosStream, new double[] { _characterSpacing });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _characterSpacing });
             base.BuildMenuItem(cosStream);
         }
     }

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void BuildMenuItem(Stream cosStream)
         {
             // Writes c, m, y, k in that order before the operator name.
-            BookmarkContext.LoadPane(cosStream, new double[] { _c, _m, _y, _k });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _c, _m, _y, _k });
             base.BuildMenuItem(cosStream);
         }
     }

@@ -59,11 +59,11 @@ namespace Mivoza.Pdf.Graphics.Operators
             // operands take.
             if (_colorComponents != null)
             {
-                BookmarkContext.LoadPane(cosStream, _colorComponents);
+                PdfTokenWriter.WriteNumber(cosStream, _colorComponents);
             }
             if (_patternID != null)
             {
-                BookmarkContext.InsertServer(cosStream, _patternID.Value);
+                PdfTokenWriter.WriteAscii(cosStream, _patternID.Value);
                 cosStream.WriteByte((byte)' ');
             }
             base.BuildMenuItem(cosStream);

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The array is passed straight through with no null check; the constructor may have
             // stored null.
-            BookmarkContext.LoadPane(cosStream, _colorComponents);
+            PdfTokenWriter.WriteNumber(cosStream, _colorComponents);
             base.BuildMenuItem(cosStream);
         }
     }

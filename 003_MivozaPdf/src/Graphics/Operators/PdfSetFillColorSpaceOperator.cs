@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // Without an ID nothing is written and the resources are left untouched.
             if (_colorSpaceID != null)
             {
-                BookmarkContext.InsertServer(cosStream, _colorSpaceID.Value);
+                PdfTokenWriter.WriteAscii(cosStream, _colorSpaceID.Value);
                 cosStream.WriteByte((byte)' ');
                 base.BuildMenuItem(cosStream);
                 // The resource update runs after the operator bytes are written and needs Context;

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void BuildMenuItem(Stream cosStream)
         {
-            BookmarkContext.LoadPane(cosStream, new double[] { _i });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _i });
             base.BuildMenuItem(cosStream);
         }
     }

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // Without a graphics state ID nothing is written, not even the operator name.
             if (_graphicsStateID != null)
             {
-                BookmarkContext.InsertServer(cosStream, _graphicsStateID.Value);
+                PdfTokenWriter.WriteAscii(cosStream, _graphicsStateID.Value);
                 cosStream.WriteByte((byte)' ');
                 base.BuildMenuItem(cosStream);
             }

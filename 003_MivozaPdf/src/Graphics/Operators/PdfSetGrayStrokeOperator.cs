@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void BuildMenuItem(Stream cosStream)
         {
-            BookmarkContext.LoadPane(cosStream, new double[] { _g });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _g });
             base.BuildMenuItem(cosStream);
         }
     }

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The enum is written as its integer value; values outside the defined members are not
             // checked.
-            BookmarkContext.UncheckDisk(cosStream, new long[] { (int)_lineCap });
+            PdfTokenWriter.WriteInteger(cosStream, new long[] { (int)_lineCap });
             base.BuildMenuItem(cosStream);
         }
     }

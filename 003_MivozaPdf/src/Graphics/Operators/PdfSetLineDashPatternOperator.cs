@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.Graphics.Operators
             cosStream.WriteByte((byte)'[');
             if (_dashArray != null)
             {
-                BookmarkContext.LoadPane(cosStream, _dashArray);
+                PdfTokenWriter.WriteNumber(cosStream, _dashArray);
             }
             cosStream.WriteByte((byte)']');
             cosStream.WriteByte((byte)' ');
             // The phase follows the array and is written even when the array is empty.
-            BookmarkContext.LoadPane(cosStream, new double[] { _dashPhase });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _dashPhase });
             base.BuildMenuItem(cosStream);
         }
     }

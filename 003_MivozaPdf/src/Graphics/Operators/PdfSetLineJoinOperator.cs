@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void BuildMenuItem(Stream cosStream)
         {
             // Written as the enum's integer value, with no range check.
-            BookmarkContext.UncheckDisk(cosStream, new long[] { (int)_lineJoin });
+            PdfTokenWriter.WriteInteger(cosStream, new long[] { (int)_lineJoin });
             base.BuildMenuItem(cosStream);
         }
     }

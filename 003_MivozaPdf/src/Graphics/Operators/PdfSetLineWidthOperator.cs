@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void BuildMenuItem(Stream cosStream)
         {
-            BookmarkContext.LoadPane(cosStream, new double[] { _w });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _w });
             base.BuildMenuItem(cosStream);
         }
     }

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void BuildMenuItem(Stream cosStream)
         {
             // One operand followed by the operator name.
-            BookmarkContext.LoadPane(cosStream, new double[] { _m });
+            PdfTokenWriter.WriteNumber(cosStream, new double[] { _m });
             base.BuildMenuItem(cosStream);
         }
     }

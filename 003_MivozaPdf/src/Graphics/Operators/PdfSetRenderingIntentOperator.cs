@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				// The name operand comes first, then a space separator, then the base call writes
 				// the operator keyword, giving the postfix order a content stream requires.
-				BookmarkContext.InsertServer(activeContainer, intent.Value);
+				PdfTokenWriter.WriteAscii(activeContainer, intent.Value);
 				activeContainer.WriteByte((byte)' ');
 				// Kept inside the null check so an operator is never emitted without its operand.
 				base.BuildMenuItem(activeContainer);

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
 			// All three components are written before the base call adds the operator keyword.
-			BookmarkContext.LoadPane(activeContainer, red, green, blue);
+			PdfTokenWriter.WriteNumber(activeContainer, red, green, blue);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			if (shadingName != null)
 			{
 				// The name operand, then a space separator, then the keyword from the base call.
-				BookmarkContext.InsertServer(activeContainer, shadingName.Value);
+				PdfTokenWriter.WriteAscii(activeContainer, shadingName.Value);
 				activeContainer.WriteByte((byte)' ');
 				base.BuildMenuItem(activeContainer);
 			}

@@ -49,11 +49,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// operator when a pattern is used.
 			if (components != null)
 			{
-				BookmarkContext.LoadPane(activeContainer, components);
+				PdfTokenWriter.WriteNumber(activeContainer, components);
 			}
 			if (patternName != null)
 			{
-				BookmarkContext.InsertServer(activeContainer, patternName.Value);
+				PdfTokenWriter.WriteAscii(activeContainer, patternName.Value);
 				activeContainer.WriteByte((byte)' ');
 			}
 			// Outside both checks, so the keyword is written even with no operands.

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
 			// Unlike the N variant, this writes the components without a null check.
-			BookmarkContext.LoadPane(activeContainer, components);
+			PdfTokenWriter.WriteNumber(activeContainer, components);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			if (colorSpaceName != null)
 			{
-				BookmarkContext.InsertServer(activeContainer, colorSpaceName.Value);
+				PdfTokenWriter.WriteAscii(activeContainer, colorSpaceName.Value);
 				activeContainer.WriteByte((byte)' ');
 				base.BuildMenuItem(activeContainer);
 				// Registering the color space needs a changed, non-null space and a context; if

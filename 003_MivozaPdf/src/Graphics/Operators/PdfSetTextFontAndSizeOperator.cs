@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				// Operands in order: font name, a space, then the size, followed by the keyword.
 				// The size is written even when it is zero.
-				BookmarkContext.InsertServer(activeContainer, fontName.Value);
+				PdfTokenWriter.WriteAscii(activeContainer, fontName.Value);
 				activeContainer.WriteByte((byte)' ');
-				BookmarkContext.LoadPane(activeContainer, size);
+				PdfTokenWriter.WriteNumber(activeContainer, size);
 				base.BuildMenuItem(activeContainer);
 				// The resource entry is written only after the operator text, and only with a
 				// changed font and a context.

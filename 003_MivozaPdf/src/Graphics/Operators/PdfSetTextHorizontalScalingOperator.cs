@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
 			// The single operand comes before the keyword written by the base call.
-			BookmarkContext.LoadPane(activeContainer, scaling);
+			PdfTokenWriter.WriteNumber(activeContainer, scaling);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// Written in the order m11 m12 m21 m22 dx dy; reordering changes the meaning of the
 			// operands. The identity matrix at 72, 700 is 1 0 0 1 72 700.
-			BookmarkContext.LoadPane(activeContainer, matrix11, matrix12, matrix21, matrix22, matrixDX, matrixDY);
+			PdfTokenWriter.WriteNumber(activeContainer, matrix11, matrix12, matrix21, matrix22, matrixDX, matrixDY);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
 			// Written as an integer operand, not a real number, before the keyword.
-			BookmarkContext.UncheckDisk(activeContainer, renderingMode);
+			PdfTokenWriter.WriteInteger(activeContainer, renderingMode);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

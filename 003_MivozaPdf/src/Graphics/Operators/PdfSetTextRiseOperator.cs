@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
 			// The single operand comes before the keyword.
-			BookmarkContext.LoadPane(activeContainer, rise);
+			PdfTokenWriter.WriteNumber(activeContainer, rise);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// The order is wx wy llx lly urx ury; the box fields must not be reordered. A 500-wide
 			// glyph with box 0,0 to 500,700 gives 500 0 0 0 500 700.
-			BookmarkContext.LoadPane(activeContainer, widthX, widthY, lowerLeftX, lowerLeftY, upperRightX, upperRightY);
+			PdfTokenWriter.WriteNumber(activeContainer, widthX, widthY, lowerLeftX, lowerLeftY, upperRightX, upperRightY);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
 			// Both width components come before the keyword, x first.
-			BookmarkContext.LoadPane(activeContainer, widthX, widthY);
+			PdfTokenWriter.WriteNumber(activeContainer, widthX, widthY);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void BuildMenuItem(Stream activeContainer)
 		{
 			// The single operand comes before the keyword.
-			BookmarkContext.LoadPane(activeContainer, spacing);
+			PdfTokenWriter.WriteNumber(activeContainer, spacing);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 					if (textArray[i].Type == PdfCosObjectType.Number)
 					{
 						// Numbers are positioning adjustments written between the strings.
-						BookmarkContext.LoadPane(activeContainer, (textArray[i] as PdfCosNumber).Value);
+						PdfTokenWriter.WriteNumber(activeContainer, (textArray[i] as PdfCosNumber).Value);
 					}
 					else if (textArray[i].Type == PdfCosObjectType.String)
 					{

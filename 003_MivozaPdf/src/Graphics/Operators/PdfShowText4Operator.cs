@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				// Word spacing comes before character spacing, then the string; swapping them
 				// changes the meaning.
-				BookmarkContext.LoadPane(activeContainer, wordSpace, charSpace);
+				PdfTokenWriter.WriteNumber(activeContainer, wordSpace, charSpace);
 				// Stored bytes take priority; otherwise the text value is converted.
 				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : TextFileTree.PublishFunction(textString.Value);
 				textString.WriteLiteralString(activeContainer, textItemBinaryValue);

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// Order is x2 y2 x3 y3; the control point comes before the endpoint. From 0,0 the
 			// operands 10 20 30 0 bend the curve toward 10,20.
-			BookmarkContext.LoadPane(activeContainer, controlX2, controlY2, endX3, endY3);
+			PdfTokenWriter.WriteNumber(activeContainer, controlX2, controlY2, endX3, endY3);
 			base.BuildMenuItem(activeContainer);
 		}
 	}

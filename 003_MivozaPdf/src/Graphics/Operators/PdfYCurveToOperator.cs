@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// Order is x1 y1 x3 y3; the control point comes before the endpoint. The operands 10
 			// 20 30 0 end at 30,0 with that point also acting as the second control point.
-			BookmarkContext.LoadPane(activeContainer, controlX1, controlY1, endX3, endY3);
+			PdfTokenWriter.WriteNumber(activeContainer, controlX1, controlY1, endX3, endY3);
 			base.BuildMenuItem(activeContainer);
 		}
 	}
