@@ -520,16 +520,16 @@ namespace Mivoza.Pdf
 
 		internal override void RegisterConfig()
 		{
-			ConditionService.ToggleEmulator(_graphics.ContentStream.InternalStream);
+			PdfOperatorWriter.WriteRestoreState(_graphics.ContentStream.InternalStream);
 		}
 
 		internal override void ListAction()
 		{
-			ConditionService.AllocateXmlFile(_graphics.ContentStream.InternalStream);
+			PdfOperatorWriter.WriteSaveState(_graphics.ContentStream.InternalStream);
 			// The CropBox is used when present, otherwise the MediaBox, and the page rotation is
 			// passed along with its corners.
 			PdfStandardRectangle rotateCropBox = _cropBox != null ? _cropBox : _mediaBox;
-			ConditionService.HideWindow(_graphics.ContentStream.InternalStream, rotateCropBox.LLX, rotateCropBox.LLY, rotateCropBox.URX, rotateCropBox.URY, this.Rotation);
+			PdfOperatorWriter.WriteYFlipTransform(_graphics.ContentStream.InternalStream, rotateCropBox.LLX, rotateCropBox.LLY, rotateCropBox.URX, rotateCropBox.URY, this.Rotation);
 		}
 
 		private void RemoveImageXObjects(PdfCosDictionary resources)

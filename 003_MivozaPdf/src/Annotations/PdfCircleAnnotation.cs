@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Annotations
 			double[] bBox = new double[] { 0, 0, width, height };
 			normal[PdfNames.BBox] = new PdfCosArray(bBox);
 
-			double[] matrix = ConditionService.ToggleControl(bBox, rotation);
+			double[] matrix = PdfOperatorWriter.GetRotationMatrix(bBox, rotation);
 			normal[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			normal.InternalStream = new PdfBlockStream();

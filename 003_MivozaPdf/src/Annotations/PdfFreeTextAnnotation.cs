@@ -502,9 +502,9 @@ namespace Mivoza.Pdf.Annotations
             double[] borderActivator = this.DrawBorder(appearance, false);
             // This uses the inset returned by the border step. With a border width of 1 on a 100 x
             // 50 box, the rectangle is 1, 1, 98, 48.
-            ConditionService.ReduceAspect(appearance.Graphics.ContentStream.InternalStream, borderActivator[0], borderActivator[1], width - borderActivator[0] - borderActivator[2], height - borderActivator[1] - borderActivator[3], 0);
+            PdfOperatorWriter.WriteRectangle(appearance.Graphics.ContentStream.InternalStream, borderActivator[0], borderActivator[1], width - borderActivator[0] - borderActivator[2], height - borderActivator[1] - borderActivator[3], 0);
 
-            ConditionService.SaveActivity(appearance.Graphics.ContentStream.InternalStream);
+            PdfOperatorWriter.WriteClip(appearance.Graphics.ContentStream.InternalStream);
 
             // Draws background/interior color
             PdfColor fillColor = this.InteriorColor;
@@ -637,20 +637,20 @@ namespace Mivoza.Pdf.Annotations
                 double height = container.Height;
 
                 // Draws rectangle
-                ConditionService.SelectEditor(container.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
-                ConditionService.GenerateGroup(container.Graphics.ContentStream.InternalStream, width - (borderWidth / 2), +borderWidth / 2);
-                ConditionService.GenerateGroup(container.Graphics.ContentStream.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
-                ConditionService.GenerateGroup(container.Graphics.ContentStream.InternalStream, +borderWidth / 2, height - (borderWidth / 2));
-                ConditionService.ReduceDisk(container.Graphics.ContentStream.InternalStream);
+                PdfOperatorWriter.WriteMoveTo(container.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+                PdfOperatorWriter.WriteLineTo(container.Graphics.ContentStream.InternalStream, width - (borderWidth / 2), +borderWidth / 2);
+                PdfOperatorWriter.WriteLineTo(container.Graphics.ContentStream.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
+                PdfOperatorWriter.WriteLineTo(container.Graphics.ContentStream.InternalStream, +borderWidth / 2, height - (borderWidth / 2));
+                PdfOperatorWriter.WriteClosePath(container.Graphics.ContentStream.InternalStream);
 
-                ConditionService.UpdateDatabase(container.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.TogglePlugin);
+                PdfOperatorWriter.WriteStrokeColorSpace(container.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.TogglePlugin);
 
                 int colorPrecision = borderColor.EnableClient(this.doubleBuffer, 0);
 
-                ConditionService.SelectForm(container.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, this.doubleBuffer, 0, colorPrecision);
+                PdfOperatorWriter.WriteStrokeColor(container.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, this.doubleBuffer, 0, colorPrecision);
 
-                ConditionService.ReduceStub(container.Graphics.ContentStream.InternalStream, borderWidth);
-                ConditionService.OrderCommand(container.Graphics.ContentStream.InternalStream);
+                PdfOperatorWriter.WriteLineWidth(container.Graphics.ContentStream.InternalStream, borderWidth);
+                PdfOperatorWriter.WriteStroke(container.Graphics.ContentStream.InternalStream);
                 leftBorderWidth = borderWidth;
                 topBorderWidth = borderWidth;
                 righBorderWidth = borderWidth;
@@ -669,19 +669,19 @@ namespace Mivoza.Pdf.Annotations
             // Draws rectangle
             double width = container.Width;
             double height = container.Height;
-            ConditionService.SelectEditor(container.Graphics.ContentStream.InternalStream, 0, 0);
-            ConditionService.GenerateGroup(container.Graphics.ContentStream.InternalStream, width, 0);
-            ConditionService.GenerateGroup(container.Graphics.ContentStream.InternalStream, width, height);
-            ConditionService.GenerateGroup(container.Graphics.ContentStream.InternalStream, 0, height);
-            ConditionService.ReduceDisk(container.Graphics.ContentStream.InternalStream);
+            PdfOperatorWriter.WriteMoveTo(container.Graphics.ContentStream.InternalStream, 0, 0);
+            PdfOperatorWriter.WriteLineTo(container.Graphics.ContentStream.InternalStream, width, 0);
+            PdfOperatorWriter.WriteLineTo(container.Graphics.ContentStream.InternalStream, width, height);
+            PdfOperatorWriter.WriteLineTo(container.Graphics.ContentStream.InternalStream, 0, height);
+            PdfOperatorWriter.WriteClosePath(container.Graphics.ContentStream.InternalStream);
 
-            ConditionService.FindDockingPane(container.Graphics.ContentStream.InternalStream, fillColor.ColorSpace.TogglePlugin);
+            PdfOperatorWriter.WriteFillColorSpace(container.Graphics.ContentStream.InternalStream, fillColor.ColorSpace.TogglePlugin);
 
             int colorPrecision = fillColor.EnableClient(this.doubleBuffer, 0);
 
-            ConditionService.ListAction(container.Graphics.ContentStream.InternalStream, fillColor.ColorSpace, this.doubleBuffer, 0, colorPrecision);
+            PdfOperatorWriter.WriteFillColor(container.Graphics.ContentStream.InternalStream, fillColor.ColorSpace, this.doubleBuffer, 0, colorPrecision);
 
-            ConditionService.ShowVector(container.Graphics.ContentStream.InternalStream);
+            PdfOperatorWriter.WriteFill(container.Graphics.ContentStream.InternalStream);
         }
     }
 }

@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Annotations
             double[] bbox = new double[] { 0, 0, rectWidth, rectHeight };
             aps[PdfNames.BBox] = new PdfCosArray(bbox);
             // The form matrix maps the BBox for the current rotation.
-            double[] matrix = ConditionService.ToggleControl(bbox, rotation);
+            double[] matrix = PdfOperatorWriter.GetRotationMatrix(bbox, rotation);
             aps[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             double lineWidth = this.LineWidth;

@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Annotations
 				height
 			};
 			pdfCosStream[PdfNames.BBox] = new PdfCosArray(array);
-			double[] array2 = ConditionService.ToggleControl(array, rotation);
+			double[] array2 = PdfOperatorWriter.GetRotationMatrix(array, rotation);
 			pdfCosStream[PdfNames.Matrix] = new PdfCosArray(array2);
 			pdfCosStream.InternalStream = new PdfBlockStream();
 			double num = BorderWidth;

@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The matrix built from the bounding box and rotation turns the drawing to match the
             // page rotation.
-            var icon_matrix = ConditionService.ToggleControl(icon_bBox, rotation);
+            var icon_matrix = PdfOperatorWriter.GetRotationMatrix(icon_bBox, rotation);
             contentStream[PdfNames.Matrix] = new PdfCosArray(icon_matrix);
 
             contentStream.InternalStream = new PdfBlockStream();
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Annotations
             double[] icon_bBox = { 0, 0, icon_hSize, icon_vSize };
             cloneStream[PdfNames.BBox] = new PdfCosArray(icon_bBox);
 
-            var icon_matrix = ConditionService.ToggleControl(icon_bBox, rotation);
+            var icon_matrix = PdfOperatorWriter.GetRotationMatrix(icon_bBox, rotation);
             cloneStream[PdfNames.Matrix] = new PdfCosArray(icon_matrix);
 
             cloneStream.InternalStream = new PdfBlockStream();

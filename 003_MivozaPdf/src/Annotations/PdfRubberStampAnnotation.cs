@@ -99,26 +99,26 @@ PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 				arrayForBBox[3] = dleftRotset;
 			}
 			stampAppearance[PdfNames.BBox] = new PdfCosArray(arrayForBBox);
-			double[] arrayForMatrix = ConditionService.ToggleControl(arrayForBBox, this.Rotation);
+			double[] arrayForMatrix = PdfOperatorWriter.GetRotationMatrix(arrayForBBox, this.Rotation);
 			stampAppearance[PdfNames.Matrix] = new PdfCosArray(arrayForMatrix);
 			// With no color the stream holds at most the opacity operator and is left unfiltered;
 			// only this branch draws and compresses.
 			if (this.Color != null)
 			{
 				int FPlugreseqWCZ = this.Color.EnableClient(doubleBuffer, 0);
-                ConditionService.UpdateDatabase(stampAppearance.InternalStream, this.Color.ColorSpace.TogglePlugin);
-                ConditionService.SelectForm(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, FPlugreseqWCZ);
-                ConditionService.FindDockingPane(stampAppearance.InternalStream, this.Color.ColorSpace.TogglePlugin);
-                ConditionService.ListAction(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, FPlugreseqWCZ);
-                ConditionService.ReduceStub(stampAppearance.InternalStream, 1.0D);
+                PdfOperatorWriter.WriteStrokeColorSpace(stampAppearance.InternalStream, this.Color.ColorSpace.TogglePlugin);
+                PdfOperatorWriter.WriteStrokeColor(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, FPlugreseqWCZ);
+                PdfOperatorWriter.WriteFillColorSpace(stampAppearance.InternalStream, this.Color.ColorSpace.TogglePlugin);
+                PdfOperatorWriter.WriteFillColor(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, FPlugreseqWCZ);
+                PdfOperatorWriter.WriteLineWidth(stampAppearance.InternalStream, 1.0D);
 				// The outline is inset 1 unit on each side, so its size is the box less 2 in each
 				// direction.
-				ConditionService.UncheckWindow(stampAppearance.InternalStream, 1, 1, arrayForBBox[2] - 2, arrayForBBox[3] - 2, 5, 5, 0);
-                ConditionService.OrderCommand(stampAppearance.InternalStream);
-                ConditionService.ExtractNetwork(stampAppearance.InternalStream, 1, 0, 0, -1, 0, 10);
+				PdfOperatorWriter.WriteCurvedCornerRectangle(stampAppearance.InternalStream, 1, 1, arrayForBBox[2] - 2, arrayForBBox[3] - 2, 5, 5, 0);
+                PdfOperatorWriter.WriteStroke(stampAppearance.InternalStream);
+                PdfOperatorWriter.WriteConcatMatrix(stampAppearance.InternalStream, 1, 0, 0, -1, 0, 10);
                 // The text form is scaled to the box width less 8 and to the full box height, so
                 // stretching follows the stamp rectangle.
-                ConditionService.QuoteAssistant(stampAppearance.InternalStream, @"/StampText", 4, 0, form.Width, form.Height, 0,
+                PdfOperatorWriter.WriteImage(stampAppearance.InternalStream, @"/StampText", 4, 0, form.Width, form.Height, 0,
 					(arrayForBBox[2] - 8) / form.Width, arrayForBBox[3] / form.Height, 1, 1);
 				stampAppearance.InternalStream = StreamFilters.FlateCompress(stampAppearance.InternalStream);
 				// Filter is set only after the stream is compressed on the line above; setting it

@@ -212,7 +212,7 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 		}
 		double[] bBox = {0.0, 0.0, width, height};
 		iconDictionary[PdfNames.BBox] = new PdfCosArray(bBox);
-		double[] matrix = ConditionService.ToggleControl(bBox, rotationAngle);
+		double[] matrix = PdfOperatorWriter.GetRotationMatrix(bBox, rotationAngle);
 		iconDictionary[PdfNames.Matrix] = new PdfCosArray(matrix);
 		iconDictionary.InternalStream = new PdfBlockStream();
 		// The graphics state must be selected before any colour or path, so that it applies to the

@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.Forms
             appearance.ContentStreamContainer[PdfNames.Matrix] = array;
             FindProject(appearance);
             var widgetProperties = GenerateActivator(appearance, false);
-            ConditionService.ReduceAspect(
+            PdfOperatorWriter.WriteRectangle(
                                           appearance.Graphics.ContentStream.InternalStream, widgetProperties[0], widgetProperties[1],
                                           width - widgetProperties[0] - widgetProperties[2], height - widgetProperties[1] - widgetProperties[3], 0);
-            ConditionService.SaveActivity(appearance.Graphics.ContentStream.InternalStream);
+            PdfOperatorWriter.WriteClip(appearance.Graphics.ContentStream.InternalStream);
             if (Font == null || UncheckMenuItem.SelectedIndex == -1)
             {
                 return;

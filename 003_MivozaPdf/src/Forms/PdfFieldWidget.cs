@@ -749,15 +749,15 @@ namespace Mivoza.Pdf.Forms
 				var height = appearance.Height;
 				// The background fills the whole appearance box from (0,0) to (width, height),
 				// with no inset for the border.
-				ConditionService.SelectEditor(appearance.Graphics.ContentStream.InternalStream, 0, 0);
-				ConditionService.GenerateGroup(appearance.Graphics.ContentStream.InternalStream, width, 0);
-				ConditionService.GenerateGroup(appearance.Graphics.ContentStream.InternalStream, width, height);
-				ConditionService.GenerateGroup(appearance.Graphics.ContentStream.InternalStream, 0, height);
-				ConditionService.ReduceDisk(appearance.Graphics.ContentStream.InternalStream);
-				ConditionService.FindDockingPane(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace.ResourceName);
+				PdfOperatorWriter.WriteMoveTo(appearance.Graphics.ContentStream.InternalStream, 0, 0);
+				PdfOperatorWriter.WriteLineTo(appearance.Graphics.ContentStream.InternalStream, width, 0);
+				PdfOperatorWriter.WriteLineTo(appearance.Graphics.ContentStream.InternalStream, width, height);
+				PdfOperatorWriter.WriteLineTo(appearance.Graphics.ContentStream.InternalStream, 0, height);
+				PdfOperatorWriter.WriteClosePath(appearance.Graphics.ContentStream.InternalStream);
+				PdfOperatorWriter.WriteFillColorSpace(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace.ResourceName);
 				var n = c.CopyComponents(doubleBuffer, 0);
-				ConditionService.ListAction(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, n);
-				ConditionService.ShowVector(appearance.Graphics.ContentStream.InternalStream);
+				PdfOperatorWriter.WriteFillColor(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, n);
+				PdfOperatorWriter.WriteFill(appearance.Graphics.ContentStream.InternalStream);
 			}
 		}
 
@@ -775,16 +775,16 @@ namespace Mivoza.Pdf.Forms
 				var appearanceHeight = appearance.Height;
 				// The path is inset by half the line width so the stroke stays inside the box. For
 				// width 2 on a 100x20 box, it runs from (1,1) to (99,19).
-				ConditionService.SelectEditor(appearance.Graphics.ContentStream.InternalStream, width / 2, width / 2);
-				ConditionService.GenerateGroup(appearance.Graphics.ContentStream.InternalStream, appearanceWidth - (width / 2), width / 2);
-				ConditionService.GenerateGroup(appearance.Graphics.ContentStream.InternalStream, appearanceWidth - (width / 2), appearanceHeight - (width / 2));
-				ConditionService.GenerateGroup(appearance.Graphics.ContentStream.InternalStream, width / 2, appearanceHeight - (width / 2));
-				ConditionService.ReduceDisk(appearance.Graphics.ContentStream.InternalStream);
-				ConditionService.UpdateDatabase(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace.ResourceName);
+				PdfOperatorWriter.WriteMoveTo(appearance.Graphics.ContentStream.InternalStream, width / 2, width / 2);
+				PdfOperatorWriter.WriteLineTo(appearance.Graphics.ContentStream.InternalStream, appearanceWidth - (width / 2), width / 2);
+				PdfOperatorWriter.WriteLineTo(appearance.Graphics.ContentStream.InternalStream, appearanceWidth - (width / 2), appearanceHeight - (width / 2));
+				PdfOperatorWriter.WriteLineTo(appearance.Graphics.ContentStream.InternalStream, width / 2, appearanceHeight - (width / 2));
+				PdfOperatorWriter.WriteClosePath(appearance.Graphics.ContentStream.InternalStream);
+				PdfOperatorWriter.WriteStrokeColorSpace(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace.ResourceName);
 				var n = c.CopyComponents(doubleBuffer, 0);
-				ConditionService.SelectForm(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, n);
-				ConditionService.ReduceStub(appearance.Graphics.ContentStream.InternalStream, width);
-				ConditionService.OrderCommand(appearance.Graphics.ContentStream.InternalStream);
+				PdfOperatorWriter.WriteStrokeColor(appearance.Graphics.ContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, n);
+				PdfOperatorWriter.WriteLineWidth(appearance.Graphics.ContentStream.InternalStream, width);
+				PdfOperatorWriter.WriteStroke(appearance.Graphics.ContentStream.InternalStream);
 				bbLeftInset = width;
 				bbTopInset = bbLeftInset;
 				bbRightInset = bbLeftInset;

@@ -71,8 +71,8 @@ namespace Mivoza.Pdf.Forms
             // area holds four insets used as left, bottom, right and top, and the clip rectangle
             // below is the box minus those insets.
             double[] area = GenerateActivator(appearance, false);
-            ConditionService.ReduceAspect(appearance.Graphics.ContentStream.InternalStream, area[0], area[1], w - area[0] - area[2], h - area[1] - area[3], 0);
-            ConditionService.SaveActivity(appearance.Graphics.ContentStream.InternalStream);
+            PdfOperatorWriter.WriteRectangle(appearance.Graphics.ContentStream.InternalStream, area[0], area[1], w - area[0] - area[2], h - area[1] - area[3], 0);
+            PdfOperatorWriter.WriteClip(appearance.Graphics.ContentStream.InternalStream);
             if (!(Font == null))
             {
                 var AC = AttachOutline[PdfNames.DR] as PdfCosDictionary; // Get dictionary containing resourses for displaying text in fields.

@@ -423,8 +423,8 @@ namespace Mivoza.Pdf.Forms
 
             // Clips to the rectangle inside the padding, e.g. a 100x20 face with padding 2 on
             // every side clips to x=2, y=2, 96 wide and 16 high.
-            ConditionService.ReduceAspect(targetAppearance.Graphics.ContentStream.InternalStream, padding[0], padding[1], nWidth - padding[0] - padding[2], nHeight - padding[1] - padding[3], 0);
-            ConditionService.SaveActivity(targetAppearance.Graphics.ContentStream.InternalStream);
+            PdfOperatorWriter.WriteRectangle(targetAppearance.Graphics.ContentStream.InternalStream, padding[0], padding[1], nWidth - padding[0] - padding[2], nHeight - padding[1] - padding[3], 0);
+            PdfOperatorWriter.WriteClip(targetAppearance.Graphics.ContentStream.InternalStream);
 
             string caption = Caption;
             if (Font != null && !string.IsNullOrEmpty(caption))

@@ -124,8 +124,8 @@ namespace Mivoza.Pdf.Forms
 			double[] borderGap = GenerateActivator(appearance, false);
 			// The clip rectangle is the box shrunk by the border gap on each side; for example a
 			// 100 by 20 box with gaps of 1 gives a 98 by 18 clip starting at (1, 1).
-			ConditionService.ReduceAspect(appearance.Graphics.ContentStream.InternalStream, borderGap[0], borderGap[1], width - borderGap[0] - borderGap[2], height - borderGap[1] - borderGap[3], 0);
-			ConditionService.SaveActivity(appearance.Graphics.ContentStream.InternalStream);
+			PdfOperatorWriter.WriteRectangle(appearance.Graphics.ContentStream.InternalStream, borderGap[0], borderGap[1], width - borderGap[0] - borderGap[2], height - borderGap[1] - borderGap[3], 0);
+			PdfOperatorWriter.WriteClip(appearance.Graphics.ContentStream.InternalStream);
 
 			double cellWidth = 0;
 			if (GenerateMemory.Comb == true)

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 			this.graphics.ContentStream.InternalStream = new PdfBlockStream();
 
 			// Writes the bounding box as the first content, the same call ListAction uses.
-			ConditionService.HideWindow(this.graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
+			PdfOperatorWriter.WriteYFlipTransform(this.graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 			this.graphics.ContentStream = this.ContentStreamContainer as PdfCosStream;
 			this.graphics.ContentStream.InternalStream = new PdfBlockStream();
 
-			ConditionService.HideWindow(this.graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
+			PdfOperatorWriter.WriteYFlipTransform(this.graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 
 			Stub stub = image.ImageType;
 
@@ -161,8 +161,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Moves the origin up by Height and then flips y, so later drawing uses a top-left
 			// origin with y growing downward.
-			ConditionService.ExtractNetwork(this.graphics.ContentStream.InternalStream, 1, 0, 0, 1, 0, Height);
-			ConditionService.ExtractNetwork(this.graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
+			PdfOperatorWriter.WriteConcatMatrix(this.graphics.ContentStream.InternalStream, 1, 0, 0, 1, 0, Height);
+			PdfOperatorWriter.WriteConcatMatrix(this.graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics
 			double right = bbox.GetElementAsNumber(2);
 			double top = bbox.GetElementAsNumber(3);
 
-			ConditionService.HideWindow(this.graphics.ContentStream.InternalStream, x, y, right, top, 0);
+			PdfOperatorWriter.WriteYFlipTransform(this.graphics.ContentStream.InternalStream, x, y, right, top, 0);
 		}
 
 		// public properties

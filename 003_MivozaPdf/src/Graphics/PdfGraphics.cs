@@ -119,8 +119,8 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The pen's settings must be written before the path so that the stroke uses them.
                 CurrentState.WriteChanges(contentStream.InternalStream, pen, graphicsContainer);
-                ConditionService.ReplaceDeployment(contentStream.InternalStream, x1, y1, x2, y2);
-                ConditionService.OrderCommand(contentStream.InternalStream);
+                PdfOperatorWriter.WriteLine(contentStream.InternalStream, x1, y1, x2, y2);
+                PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
             }
         }
 
@@ -299,21 +299,21 @@ namespace Mivoza.Pdf.Graphics
             {
                 CurrentState.WriteChanges(contentStream.InternalStream, pen, graphicsContainer);
                 CurrentState.WriteChanges(contentStream.InternalStream, brush, graphicsContainer);
-                ConditionService.ReduceAspect(contentStream.InternalStream, x, y, width, height, rotation);
+                PdfOperatorWriter.WriteRectangle(contentStream.InternalStream, x, y, width, height, rotation);
                 // The painting operator depends on which tools were given: both fills and strokes,
                 // pen alone strokes, brush alone fills. The same three-way choice recurs in every
                 // shape method below.
                 if (pen != null && brush != null)
                 {
-                    ConditionService.ClearPartition(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFillStroke(contentStream.InternalStream);
                 }
                 else if (pen != null)
                 {
-                    ConditionService.OrderCommand(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
                 }
                 else
                 {
-                    ConditionService.ShowVector(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFill(contentStream.InternalStream);
                 }
             }
         }
@@ -511,18 +511,18 @@ namespace Mivoza.Pdf.Graphics
             {
                 CurrentState.WriteChanges(contentStream.InternalStream, pen, graphicsContainer);
                 CurrentState.WriteChanges(contentStream.InternalStream, brush, graphicsContainer);
-                ConditionService.EnablePage(contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
+                PdfOperatorWriter.WriteRoundedRectangle(contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
                 if (pen != null && brush != null)
                 {
-                    ConditionService.ClearPartition(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFillStroke(contentStream.InternalStream);
                 }
                 else if (pen != null)
                 {
-                    ConditionService.OrderCommand(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
                 }
                 else
                 {
-                    ConditionService.ShowVector(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFill(contentStream.InternalStream);
                 }
             }
         }
@@ -628,26 +628,26 @@ namespace Mivoza.Pdf.Graphics
                     // The fill mode only matters when filling. A pen-only draw ignores it.
                     if (fillMode == PdfFillMode.NonZeroWinding)
                     {
-                        ConditionService.ClearPartition(contentStream.InternalStream);
+                        PdfOperatorWriter.WriteFillStroke(contentStream.InternalStream);
                     }
                     else
                     {
-                        ConditionService.CheckActivity(contentStream.InternalStream);
+                        PdfOperatorWriter.WriteEvenOddFillStroke(contentStream.InternalStream);
                     }
                 }
                 else if (pen != null)
                 {
-                    ConditionService.OrderCommand(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
                 }
                 else // brush != null
                 {
                     if (fillMode == PdfFillMode.NonZeroWinding)
                     {
-                        ConditionService.ShowVector(contentStream.InternalStream);
+                        PdfOperatorWriter.WriteFill(contentStream.InternalStream);
                     }
                     else
                     {
-                        ConditionService.CheckView(contentStream.InternalStream);
+                        PdfOperatorWriter.WriteEvenOddFill(contentStream.InternalStream);
                     }
                 }
             }
@@ -809,18 +809,18 @@ namespace Mivoza.Pdf.Graphics
             {
                 CurrentState.WriteChanges(contentStream.InternalStream, pen, graphicsContainer);
                 CurrentState.WriteChanges(contentStream.InternalStream, brush, graphicsContainer);
-                ConditionService.JoinOutline(contentStream.InternalStream, x, y, width, height, rotation);
+                PdfOperatorWriter.WriteEllipse(contentStream.InternalStream, x, y, width, height, rotation);
                 if (pen != null && brush != null)
                 {
-                    ConditionService.ClearPartition(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFillStroke(contentStream.InternalStream);
                 }
                 else if (pen != null)
                 {
-                    ConditionService.OrderCommand(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
                 }
                 else
                 {
-                    ConditionService.ShowVector(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFill(contentStream.InternalStream);
                 }
             }
         }
@@ -1020,18 +1020,18 @@ namespace Mivoza.Pdf.Graphics
                 CurrentState.WriteChanges(contentStream.InternalStream, brush, graphicsContainer);
                 // For an arc, a brush still fills whatever region the path writer produces for
                 // kind 0.
-                ConditionService.SaveVector(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
+                PdfOperatorWriter.WriteArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
                 if (pen != null && brush != null)
                 {
-                    ConditionService.ClearPartition(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFillStroke(contentStream.InternalStream);
                 }
                 else if (pen != null)
                 {
-                    ConditionService.OrderCommand(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
                 }
                 else
                 {
-                    ConditionService.ShowVector(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFill(contentStream.InternalStream);
                 }
             }
         }
@@ -1231,18 +1231,18 @@ namespace Mivoza.Pdf.Graphics
                 CurrentState.WriteChanges(contentStream.InternalStream, pen, graphicsContainer);
                 CurrentState.WriteChanges(contentStream.InternalStream, brush, graphicsContainer);
                 // Kind 1 means pie; everything else is shared with arc and chord.
-                ConditionService.SaveVector(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
+                PdfOperatorWriter.WriteArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
                 if (pen != null && brush != null)
                 {
-                    ConditionService.ClearPartition(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFillStroke(contentStream.InternalStream);
                 }
                 else if (pen != null)
                 {
-                    ConditionService.OrderCommand(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
                 }
                 else
                 {
-                    ConditionService.ShowVector(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFill(contentStream.InternalStream);
                 }
             }
         }
@@ -1439,18 +1439,18 @@ namespace Mivoza.Pdf.Graphics
                 CurrentState.WriteChanges(contentStream.InternalStream, pen, graphicsContainer);
                 CurrentState.WriteChanges(contentStream.InternalStream, brush, graphicsContainer);
                 // Kind 2 means chord; everything else is shared with arc and pie.
-                ConditionService.SaveVector(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
+                PdfOperatorWriter.WriteArc(contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
                 if (pen != null && brush != null)
                 {
-                    ConditionService.ClearPartition(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFillStroke(contentStream.InternalStream);
                 }
                 else if (pen != null)
                 {
-                    ConditionService.OrderCommand(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
                 }
                 else
                 {
-                    ConditionService.ShowVector(contentStream.InternalStream);
+                    PdfOperatorWriter.WriteFill(contentStream.InternalStream);
                 }
             }
         }
@@ -1515,8 +1515,8 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null)
             {
                 CurrentState.WriteChanges(contentStream.InternalStream, pen, graphicsContainer);
-                ConditionService.DeployControl(contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
-                ConditionService.OrderCommand(contentStream.InternalStream);
+                PdfOperatorWriter.WriteBezierCurve(contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
+                PdfOperatorWriter.WriteStroke(contentStream.InternalStream);
             }
         }
 
@@ -1686,7 +1686,7 @@ namespace Mivoza.Pdf.Graphics
                 // The width and height are passed twice: once as the placement box and once as the
                 // scale. An image is drawn at unit size, so its scale equals the target size. Form
                 // XObjects instead divide by their own size.
-                ConditionService.QuoteAssistant(contentStream.InternalStream, imageResourceName, x, y, width, height, rotation, width, height, vertFlip, horizFlip);
+                PdfOperatorWriter.WriteImage(contentStream.InternalStream, imageResourceName, x, y, width, height, rotation, width, height, vertFlip, horizFlip);
             }
             else
             {
@@ -1871,7 +1871,7 @@ namespace Mivoza.Pdf.Graphics
             // The brush colour must be set before the mask is placed, because the mask paints in
             // the current fill colour.
             CurrentState.WriteChanges(contentStream.InternalStream, brush, graphicsContainer);
-            ConditionService.QuoteAssistant(contentStream.InternalStream, stencilMaskResourceName, x, y, width, height, rotation, width, height, vertFlip, horizFlip);
+            PdfOperatorWriter.WriteImage(contentStream.InternalStream, stencilMaskResourceName, x, y, width, height, rotation, width, height, vertFlip, horizFlip);
 
             return size;
         }
@@ -2044,7 +2044,7 @@ namespace Mivoza.Pdf.Graphics
             // code below therefore measures from the shifted origin.
             DialogSet.ToggleControl(text, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
-            ConditionService.DisconnectRegistry(this.contentStream.InternalStream, encodedString, fontName, font.Size, textRenderingMode, x, y, rotation);
+            PdfOperatorWriter.WriteText(this.contentStream.InternalStream, encodedString, fontName, font.Size, textRenderingMode, x, y, rotation);
 
             if (font.Underline || font.Strikethrough)
             {
@@ -2067,8 +2067,8 @@ namespace Mivoza.Pdf.Graphics
                     double y1 = y + thickness;
                     double x2 = x1 + font.BuildDatabase(text);
                     double y2 = y + thickness;
-                    ConditionService.PublishFunction(x, y, x1, y1, rotation, out x1, out y1);
-                    ConditionService.PublishFunction(x, y, x2, y2, rotation, out x2, out y2);
+                    PdfOperatorWriter.RotatePoint(x, y, x1, y1, rotation, out x1, out y1);
+                    PdfOperatorWriter.RotatePoint(x, y, x2, y2, rotation, out x2, out y2);
 
                     DrawLine(pen, x1, y1, x2, y2);
                 }
@@ -2092,8 +2092,8 @@ namespace Mivoza.Pdf.Graphics
                         y2 -= font.StrikethroughOffset;
                     }
 
-                    ConditionService.PublishFunction(x, y, x1, y1, rotation, out x1, out y1);
-                    ConditionService.PublishFunction(x, y, x2, y2, rotation, out x2, out y2);
+                    PdfOperatorWriter.RotatePoint(x, y, x1, y1, rotation, out x1, out y1);
+                    PdfOperatorWriter.RotatePoint(x, y, x2, y2, rotation, out x2, out y2);
 
                     // DrawLine writes the pen's settings and strokes, so decorations follow the
                     // text operators in the stream and are drawn over the text.
@@ -2163,8 +2163,8 @@ namespace Mivoza.Pdf.Graphics
                 // currentLeading tracks each line's vertical position relative to y0, starting
                 // from the block height. It is stored per line for the decorations.
                 double currentLeading = width;
-                ConditionService.AllocateLine(this.contentStream.InternalStream, textRenderingMode, x, y, layout.Rotation);
-                ConditionService.LoadIcon(this.contentStream.InternalStream, fontName, appearance.Font.Size);
+                PdfOperatorWriter.WriteBeginText(this.contentStream.InternalStream, textRenderingMode, x, y, layout.Rotation);
+                PdfOperatorWriter.WriteFont(this.contentStream.InternalStream, fontName, appearance.Font.Size);
                 for (int counter = 0; counter < lines.Count; counter++)
                 {
                     // The separator is detected before trimming. Justification is skipped for the
@@ -2192,7 +2192,7 @@ namespace Mivoza.Pdf.Graphics
                         lineOffset = (layout.Width - w);
                     }
                     //Td
-                    ConditionService.ConnectNode(this.contentStream.InternalStream, (lineOffset - lastLineWidth), lastLineLeading);
+                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, (lineOffset - lastLineWidth), lastLineLeading);
                     byte[] cos = null;
                     // Only inner lines of a paragraph are spread to the full width, and never the
                     // final line. Their decoration width is still the unjustified width w.
@@ -2205,7 +2205,7 @@ namespace Mivoza.Pdf.Graphics
                         cos = appearance.Font.OpenCommand(s);
                     }
                     //Tj
-                    ConditionService.ListActivator(this.contentStream.InternalStream, cos);
+                    PdfOperatorWriter.WriteShowTextArray(this.contentStream.InternalStream, cos);
                     // Each line stores three values in order: x start, y, and width. The loop
                     // below walks them in steps of 3.
                     decorationLines.Add(x0 + lineOffset);
@@ -2220,7 +2220,7 @@ namespace Mivoza.Pdf.Graphics
                     currentLeading -= lastLineLeading;
                 }
                 //ET
-                ConditionService.QuoteDeployment(this.contentStream.InternalStream);
+                PdfOperatorWriter.WriteEndText(this.contentStream.InternalStream);
 
                 if (appearance.Font.Underline || appearance.Font.Strikethrough)
                 {
@@ -2241,8 +2241,8 @@ namespace Mivoza.Pdf.Graphics
                             double y1 = decorationLines[counter + 1] + m;
                             double x2 = x1 + decorationLines[counter + 2];
                             double y2 = decorationLines[counter + 1] + m;
-                            ConditionService.PublishFunction(x0, y0, x1, y1, layout.Rotation, out x1, out y1);
-                            ConditionService.PublishFunction(x0, y0, x2, y2, layout.Rotation, out x2, out y2);
+                            PdfOperatorWriter.RotatePoint(x0, y0, x1, y1, layout.Rotation, out x1, out y1);
+                            PdfOperatorWriter.RotatePoint(x0, y0, x2, y2, layout.Rotation, out x2, out y2);
 
                             DrawLine(pen, x1, y1, x2, y2);
                         }
@@ -2255,8 +2255,8 @@ namespace Mivoza.Pdf.Graphics
                             double y1 = decorationLines[counter + 1] - appearance.Font.EnableClient / 2;
                             double x2 = x1 + decorationLines[counter + 2];
                             double y2 = decorationLines[counter + 1] - appearance.Font.EnableClient / 2;
-                            ConditionService.PublishFunction(x0, y0, x1, y1, layout.Rotation, out x1, out y1);
-                            ConditionService.PublishFunction(x0, y0, x2, y2, layout.Rotation, out x2, out y2);
+                            PdfOperatorWriter.RotatePoint(x0, y0, x1, y1, layout.Rotation, out x1, out y1);
+                            PdfOperatorWriter.RotatePoint(x0, y0, x2, y2, layout.Rotation, out x2, out y2);
 
                             DrawLine(pen, x1, y1, x2, y2);
                         }
@@ -2419,16 +2419,16 @@ namespace Mivoza.Pdf.Graphics
             graphicsStates.Push(state);
 
             //q
-            ConditionService.AllocateXmlFile(this.contentStream.InternalStream);
+            PdfOperatorWriter.WriteSaveState(this.contentStream.InternalStream);
 
             // The placement is written as one matrix: translate to (x, y), then rotate. Everything
             // below is drawn in this local frame.
             PdfMatrix matrix = new PdfMatrix(1, 0, 0, 1, x, y);
             matrix.Rotate(rotation);
-            ConditionService.ExtractNetwork(this.contentStream.InternalStream, matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
+            PdfOperatorWriter.WriteConcatMatrix(this.contentStream.InternalStream, matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
 
             //transform
-            ConditionService.ExtractNetwork(this.contentStream.InternalStream, 1, 0, 0, 1, 0, firstLeading);
+            PdfOperatorWriter.WriteConcatMatrix(this.contentStream.InternalStream, 1, 0, 0, 1, 0, firstLeading);
 
             // Counts how many laid-out lines fit in the height. Every pass below draws only that
             // many.
@@ -2447,7 +2447,7 @@ namespace Mivoza.Pdf.Graphics
             DrawDecorations(info, numberOfBlocks);
 
             //Q
-            ConditionService.ToggleEmulator(this.contentStream.InternalStream);
+            PdfOperatorWriter.WriteRestoreState(this.contentStream.InternalStream);
 
             // The stack is popped only after the restore operator, matching the save at the start.
             graphicsStates.Pop();
@@ -2487,8 +2487,8 @@ namespace Mivoza.Pdf.Graphics
                         // The rectangle height is negative so that it extends back over the
                         // paragraph's lines. Example: with maxHeight 0, currentHeight 50 and
                         // firstLeading 12, the height is -(50 - 0 + 12) = -62.
-                        ConditionService.ReduceAspect(this.contentStream.InternalStream, 0, currentHeight - lines[counter].Paragraph.BackgroundBaselineOffset, width, -(currentHeight - maxHeight + firstLeading), 0);
-                        ConditionService.ShowVector(this.contentStream.InternalStream);
+                        PdfOperatorWriter.WriteRectangle(this.contentStream.InternalStream, 0, currentHeight - lines[counter].Paragraph.BackgroundBaselineOffset, width, -(currentHeight - maxHeight + firstLeading), 0);
+                        PdfOperatorWriter.WriteFill(this.contentStream.InternalStream);
                     }
 
                     maxHeight = currentHeight;
@@ -2560,8 +2560,8 @@ namespace Mivoza.Pdf.Graphics
                     if (block.BackgroundColor != null && block.BackgroundColor.Color != null)
                     {
                         CurrentState.WriteChanges(this.contentStream.InternalStream, block.BackgroundColor, graphicsContainer);
-                        ConditionService.ReduceAspect(this.contentStream.InternalStream, x, firstLeading - block.BackgroundBaselineOffset, blockWidth, -lines[i].Height, 0);
-                        ConditionService.ShowVector(this.contentStream.InternalStream);
+                        PdfOperatorWriter.WriteRectangle(this.contentStream.InternalStream, x, firstLeading - block.BackgroundBaselineOffset, blockWidth, -lines[i].Height, 0);
+                        PdfOperatorWriter.WriteFill(this.contentStream.InternalStream);
                     }
 
                     x += blockWidth;
@@ -2592,8 +2592,8 @@ namespace Mivoza.Pdf.Graphics
                             if (item.BackgroundColor != null && item.BackgroundColor.Color != null)
                             {
                                 CurrentState.WriteChanges(this.contentStream.InternalStream, item.BackgroundColor, graphicsContainer);
-                                ConditionService.ReduceAspect(this.contentStream.InternalStream, componentwidth, -offset + firstLeading, itemWidth, -item.DisableBitmap, 0);
-                                ConditionService.ShowVector(this.contentStream.InternalStream);
+                                PdfOperatorWriter.WriteRectangle(this.contentStream.InternalStream, componentwidth, -offset + firstLeading, itemWidth, -item.DisableBitmap, 0);
+                                PdfOperatorWriter.WriteFill(this.contentStream.InternalStream);
                             }
                             componentwidth += itemWidth;
                         }
@@ -2652,13 +2652,13 @@ namespace Mivoza.Pdf.Graphics
 
             // The text object starts in mode 2. Each block then sets its own mode.
             int textRenderingMode = 2;
-            ConditionService.AllocateLine(this.contentStream.InternalStream, 2, 0, 0, 0);
+            PdfOperatorWriter.WriteBeginText(this.contentStream.InternalStream, 2, 0, 0, 0);
 
             for (int i = 0; i < lineCount; i++)
             {
                 if (lines[i].IsFirstLine)
                 {
-                    ConditionService.ConnectNode(this.contentStream.InternalStream, 0, -lines[i].Paragraph.SpacingBefore);
+                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, 0, -lines[i].Paragraph.SpacingBefore);
                 }
 
                 blocks = lines[i].Blocks;
@@ -2666,7 +2666,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (x != 0)
                 {
-                    ConditionService.ConnectNode(this.contentStream.InternalStream, x, 0);
+                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, x, 0);
                 }
 
                 for (j = 0; j < blocks.Count; j++)
@@ -2690,7 +2690,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         textRenderingMode = DialogSet.UpdateProject(null, block.TextColor);
                     }
-                    ConditionService.AddIcon(this.contentStream.InternalStream, textRenderingMode);
+                    PdfOperatorWriter.WriteTextRenderingMode(this.contentStream.InternalStream, textRenderingMode);
                     var fontName = graphicsContainer.ClearPartition(block.Font);
 
                     var trueTypeFont = block.Font as PdfTrueTypeFont;
@@ -2704,7 +2704,7 @@ namespace Mivoza.Pdf.Graphics
                         trueTypeFont.SaveActivity(value);
                     }
 
-                    ConditionService.LoadIcon(this.contentStream.InternalStream, fontName, block.Font.Size);
+                    PdfOperatorWriter.WriteFont(this.contentStream.InternalStream, fontName, block.Font.Size);
                     byte[] cos = null;
                     double blockWidth = 0;
                     double ascenderWidth = Math.Max(block.AllocateXmlFile, block.ExtractNetwork);
@@ -2735,26 +2735,26 @@ namespace Mivoza.Pdf.Graphics
                             var countOfComponentBlock = (int)(spaceWidth / componentBlockWidth);
                             if (countOfComponentBlock > 0)
                             {
-                                ConditionService.ConnectNode(this.contentStream.InternalStream, spaceWidth - countOfComponentBlock * componentBlockWidth, 0);
+                                PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, spaceWidth - countOfComponentBlock * componentBlockWidth, 0);
                                 string componentString = "".PadLeft(countOfComponentBlock, componentBlock.LeaderCharacter);
                                 var componentCos = componentBlock.Font.OpenCommand(componentString);
-                                ConditionService.ListActivator(this.contentStream.InternalStream, componentCos);
+                                PdfOperatorWriter.WriteShowTextArray(this.contentStream.InternalStream, componentCos);
                                 spaceWidth = countOfComponentBlock * componentBlockWidth;
                             }
                         }
-                        ConditionService.ConnectNode(this.contentStream.InternalStream, spaceWidth, 0);
+                        PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, spaceWidth, 0);
                         // After the fill, x is set to the position of the right-aligned block, so
                         // the line-change move of -x still returns to the left edge.
                         x = width - blockWidth;
                     }
-                    ConditionService.ListActivator(this.contentStream.InternalStream, cos);
+                    PdfOperatorWriter.WriteShowTextArray(this.contentStream.InternalStream, cos);
                     // Glyphs advance the text position by themselves, but the explicit move keeps
                     // block positions independent of the shown glyph widths.
-                    ConditionService.ConnectNode(this.contentStream.InternalStream, blockWidth, 0);
+                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, blockWidth, 0);
 
                     DrawSuperscriptsAndSubscripts(block);
 
-                    ConditionService.ConnectNode(this.contentStream.InternalStream, ascenderWidth, 0);
+                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, ascenderWidth, 0);
 
                     x += blockWidth + ascenderWidth;
                 }
@@ -2765,8 +2765,8 @@ namespace Mivoza.Pdf.Graphics
                 {
                     if (lines[i].IsLastLine)
                     {
-                        ConditionService.ConnectNode(this.contentStream.InternalStream, 0, -lines[i].Paragraph.SpacingAfter);
-                        ConditionService.ConnectNode(this.contentStream.InternalStream, -x, -lines[i + 1].Height);
+                        PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, 0, -lines[i].Paragraph.SpacingAfter);
+                        PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, -x, -lines[i + 1].Height);
                     }
                     else
                     {
@@ -2774,20 +2774,20 @@ namespace Mivoza.Pdf.Graphics
                         {
                             case PdfFormattedParagraphLineSpacing.Single:
                                 {
-                                    ConditionService.ConnectNode(this.contentStream.InternalStream, -x, -lines[i + 1].Height);
+                                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, -x, -lines[i + 1].Height);
                                     break;
                                 }
                             case PdfFormattedParagraphLineSpacing.Exact:
                                 {
-                                    ConditionService.ConnectNode(this.contentStream.InternalStream, -x, -lines[i + 1].Paragraph.LineSpacing);
+                                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, -x, -lines[i + 1].Paragraph.LineSpacing);
                                     break;
                                 }
                             case PdfFormattedParagraphLineSpacing.Leading:
-                                ConditionService.ConnectNode(this.contentStream.InternalStream, -x, -(lines[i + 1].Height + lines[i + 1].Paragraph.LineSpacing));
+                                PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, -x, -(lines[i + 1].Height + lines[i + 1].Paragraph.LineSpacing));
                                 break;
                             case PdfFormattedParagraphLineSpacing.Multiple:
                                 {
-                                    ConditionService.ConnectNode(this.contentStream.InternalStream, -x, -lines[i + 1].Height * lines[i + 1].Paragraph.LineSpacing);
+                                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, -x, -lines[i + 1].Height * lines[i + 1].Paragraph.LineSpacing);
                                     break;
                                 }
                         }
@@ -2795,7 +2795,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
             // Closes the text object opened at the top. It is written even when lineCount is 0.
-            ConditionService.QuoteDeployment(this.contentStream.InternalStream);
+            PdfOperatorWriter.WriteEndText(this.contentStream.InternalStream);
         }
 
         /// <summary>
@@ -2823,7 +2823,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 maxHeight = 0;
                 // maxHeight is 0 here, so this moves only vertically by the offset.
-                ConditionService.ConnectNode(this.contentStream.InternalStream, maxHeight, offset);
+                PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, maxHeight, offset);
                 for (int k = 0; k < data.Count; k++)
                 {
                     block = data[k];
@@ -2836,7 +2836,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         textRenderingMode = DialogSet.UpdateProject(null, block.TextColor);
                     }
-                    ConditionService.AddIcon(this.contentStream.InternalStream, textRenderingMode);
+                    PdfOperatorWriter.WriteTextRenderingMode(this.contentStream.InternalStream, textRenderingMode);
                     var fontName = graphicsContainer.ClearPartition(block.Font);
 
                     var trueTypeFont = block.Font as PdfTrueTypeFont;
@@ -2850,20 +2850,20 @@ namespace Mivoza.Pdf.Graphics
                         trueTypeFont.SaveActivity(block.Text);
                     }
 
-                    ConditionService.LoadIcon(this.contentStream.InternalStream, fontName, block.Font.Size);
+                    PdfOperatorWriter.WriteFont(this.contentStream.InternalStream, fontName, block.Font.Size);
                     byte[] cos = null;
                     double blockWidth = 0;
                     double ascenderWidth = Math.Max(block.AllocateXmlFile, block.ExtractNetwork);
                     blockWidth = block.TogglePlugin;
                     cos = block.Font.OpenCommand(block.Text);
                     blockWidth -= ascenderWidth;
-                    ConditionService.ListActivator(this.contentStream.InternalStream, cos);
-                    ConditionService.ConnectNode(this.contentStream.InternalStream, blockWidth, 0);
+                    PdfOperatorWriter.WriteShowTextArray(this.contentStream.InternalStream, cos);
+                    PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, blockWidth, 0);
 
                     maxHeight += blockWidth + ascenderWidth;
                 }
                 // Undoes this pass's horizontal run and vertical offset together.
-                ConditionService.ConnectNode(this.contentStream.InternalStream, -maxHeight, -offset);
+                PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, -maxHeight, -offset);
             }
         }
 
@@ -2909,19 +2909,19 @@ namespace Mivoza.Pdf.Graphics
 
                             if (block.Font.Underline)
                             {
-                                ConditionService.SelectEditor(this.contentStream.InternalStream, x, firstLeading + m * 1.5);
-                                ConditionService.GenerateGroup(this.contentStream.InternalStream, x + blockWidth, firstLeading + m * 1.5);
+                                PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, x, firstLeading + m * 1.5);
+                                PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, x + blockWidth, firstLeading + m * 1.5);
                             }
 
                             if (block.Font.Strikethrough)
                             {
                                 // A zero StrikethroughOffset falls back to half of EnableClient.
                                 var offset = block.Font.StrikethroughOffset == 0d ? block.Font.EnableClient / 2 : block.Font.StrikethroughOffset;
-                                ConditionService.SelectEditor(this.contentStream.InternalStream, x, firstLeading - offset);
-                                ConditionService.GenerateGroup(this.contentStream.InternalStream, x + blockWidth, firstLeading - offset);
+                                PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, x, firstLeading - offset);
+                                PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, x + blockWidth, firstLeading - offset);
                             }
                             //S
-                            ConditionService.OrderCommand(this.contentStream.InternalStream);
+                            PdfOperatorWriter.WriteStroke(this.contentStream.InternalStream);
                         }
                     }
 
@@ -2960,19 +2960,19 @@ namespace Mivoza.Pdf.Graphics
 
                                     if (item.Font.Underline)
                                     {
-                                        ConditionService.SelectEditor(this.contentStream.InternalStream, componentwidth, -offset + firstLeading + m * 1.5);
-                                        ConditionService.GenerateGroup(this.contentStream.InternalStream, componentwidth + itemWidth, -offset + firstLeading + m * 1.5);
+                                        PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, componentwidth, -offset + firstLeading + m * 1.5);
+                                        PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, componentwidth + itemWidth, -offset + firstLeading + m * 1.5);
                                     }
 
                                     if (item.Font.Strikethrough)
                                     {
                                         // Sub and superscript strikethrough always uses half of
                                         // EnableClient and ignores StrikethroughOffset.
-                                        ConditionService.SelectEditor(this.contentStream.InternalStream, componentwidth, -offset + firstLeading - item.Font.EnableClient / 2);
-                                        ConditionService.GenerateGroup(this.contentStream.InternalStream, componentwidth + itemWidth, -offset + firstLeading - item.Font.EnableClient / 2);
+                                        PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, componentwidth, -offset + firstLeading - item.Font.EnableClient / 2);
+                                        PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, componentwidth + itemWidth, -offset + firstLeading - item.Font.EnableClient / 2);
                                     }
                                     //S
-                                    ConditionService.OrderCommand(this.contentStream.InternalStream);
+                                    PdfOperatorWriter.WriteStroke(this.contentStream.InternalStream);
                                 }
                             }
                             componentwidth += itemWidth;
@@ -3165,7 +3165,7 @@ namespace Mivoza.Pdf.Graphics
             // Registers the shading as a resource and paints it over the whole current clip. It
             // does not save or restore state.
             var resource = graphicsContainer.ListGroup(shading);
-            ConditionService.ListGroup(contentStream.InternalStream, resource);
+            PdfOperatorWriter.WriteShading(contentStream.InternalStream, resource);
         }
 
         // Clipping
@@ -3207,11 +3207,11 @@ namespace Mivoza.Pdf.Graphics
             path.PrintCondition.WriteTo(contentStream.InternalStream);
             if (fillMode == PdfFillMode.NonZeroWinding)
             {
-                ConditionService.SaveActivity(contentStream.InternalStream);
+                PdfOperatorWriter.WriteClip(contentStream.InternalStream);
             }
             else
             {
-                ConditionService.BuildDatabase(contentStream.InternalStream);
+                PdfOperatorWriter.WriteEvenOddClip(contentStream.InternalStream);
             }
         }
 
@@ -3225,7 +3225,7 @@ namespace Mivoza.Pdf.Graphics
             // inherited settings.
             PdfGraphicsState state = new PdfGraphicsState(CurrentState);
             graphicsStates.Push(state);
-            ConditionService.AllocateXmlFile(contentStream.InternalStream);
+            PdfOperatorWriter.WriteSaveState(contentStream.InternalStream);
         }
 
         ///<summary>
@@ -3244,7 +3244,7 @@ namespace Mivoza.Pdf.Graphics
             }
             // The operator is written before popping. If the write throws, the stack still matches
             // the stream.
-            ConditionService.ToggleEmulator(contentStream.InternalStream);
+            PdfOperatorWriter.WriteRestoreState(contentStream.InternalStream);
             graphicsStates.Pop();
         }
 
@@ -3272,7 +3272,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // No null check is made here. Null handling depends on the container.
             string resource = graphicsContainer.CheckActivity(extendedGraphicState);
-            ConditionService.OpenCommand(contentStream.InternalStream, resource);
+            PdfOperatorWriter.WriteGraphicsState(contentStream.InternalStream, resource);
         }
 
         // Concatenate matrix to current transformation matrix
@@ -3287,7 +3287,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="ty">Y translation coordinate value.</param>
         public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
         {
-            ConditionService.ExtractNetwork(contentStream.InternalStream, m11, m12, m21, m22, tx, ty);
+            PdfOperatorWriter.WriteConcatMatrix(contentStream.InternalStream, m11, m12, m21, m22, tx, ty);
         }
 
         /// <summary>
@@ -3425,7 +3425,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The scale is the target size over the form's own size. For a form 100 wide drawn 250
             // wide, the scale is 2.5.
-            ConditionService.QuoteAssistant(contentStream.InternalStream, formResourceName, x, y, width, height, rotation, width / formXObject.Width, height / formXObject.Height, vertFlip, horizFlip);
+            PdfOperatorWriter.WriteImage(contentStream.InternalStream, formResourceName, x, y, width, height, rotation, width / formXObject.Width, height / formXObject.Height, vertFlip, horizFlip);
         }
         // Marked content
         ///<summary>
@@ -3437,7 +3437,7 @@ namespace Mivoza.Pdf.Graphics
         public void BeginMarkedContent(string tag)
         {
             // Begin and end calls are not counted. Callers must balance them.
-            ConditionService.FindProject(contentStream.InternalStream, tag);
+            PdfOperatorWriter.WriteBeginMarkedContent(contentStream.InternalStream, tag);
         }
 
         ///<summary>
@@ -3451,7 +3451,7 @@ namespace Mivoza.Pdf.Graphics
         /// </param>
         public void BeginMarkedContent(string tag, PdfCosDictionary inlineDictionary)
         {
-            ConditionService.FindProject(contentStream.InternalStream, tag, inlineDictionary);
+            PdfOperatorWriter.WriteBeginMarkedContent(contentStream.InternalStream, tag, inlineDictionary);
         }
 
         ///<summary>
@@ -3459,7 +3459,7 @@ namespace Mivoza.Pdf.Graphics
         ///</summary>
         public void EndMarkedContent()
         {
-            ConditionService.AttachOutline(contentStream.InternalStream);
+            PdfOperatorWriter.WriteEndMarkedContent(contentStream.InternalStream);
         }
     }
 }

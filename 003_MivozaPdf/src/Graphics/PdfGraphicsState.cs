@@ -386,39 +386,39 @@ namespace Mivoza.Pdf.Graphics
                     // space also resets the current colour.
                     if (!pen.Color.ColorSpace.Equals(this.strokeColorSpace))
                     {
-                        Mivoza.Pdf.Pcl.ConditionService.UpdateDatabase(stream, colorSpaceName);
+                        Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteStrokeColorSpace(stream, colorSpaceName);
                     }
                     this.strokeColor = pen.Color.HideQueue;
                     this.strokeColorSpace = pen.Color.ColorSpace;
                     this.strokePatternColorID = patternName ?? "";
                     if (patternName == null)
                     {
-                        Mivoza.Pdf.Pcl.ConditionService.SelectForm(stream, this.strokeColorSpace, this.strokeColor, 0, this.strokeColor.Length);
+                        Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteStrokeColor(stream, this.strokeColorSpace, this.strokeColor, 0, this.strokeColor.Length);
                     }
                     else if (paintColor == null)
                     {
-                        Mivoza.Pdf.Pcl.ConditionService.RegisterConfig(stream, this.strokeColorSpace, patternName, null, 0, 0);
+                        Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteStrokeColorN(stream, this.strokeColorSpace, patternName, null, 0, 0);
                     }
                     else
                     {
-                        Mivoza.Pdf.Pcl.ConditionService.RegisterConfig(stream, this.strokeColorSpace, patternName, paintColor, 0, paintColor.Length);
+                        Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteStrokeColorN(stream, this.strokeColorSpace, patternName, paintColor, 0, paintColor.Length);
                     }
                 }
             }
             if (pen.Width != this.lineWidth)
             {
                 this.lineWidth = pen.Width;
-                Mivoza.Pdf.Pcl.ConditionService.ReduceStub(stream, this.lineWidth);
+                Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteLineWidth(stream, this.lineWidth);
             }
             if (pen.LineCap != this.lineCap)
             {
                 this.lineCap = pen.LineCap;
-                Mivoza.Pdf.Pcl.ConditionService.ClearBuilder(stream, (int)this.lineCap);
+                Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteLineCap(stream, (int)this.lineCap);
             }
             if (pen.LineJoin != this.lineJoin)
             {
                 this.lineJoin = pen.LineJoin;
-                Mivoza.Pdf.Pcl.ConditionService.EnableClient(stream, (int)this.lineJoin);
+                Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteLineJoin(stream, (int)this.lineJoin);
             }
             // Arrays are compared by reference, so an equal but distinct pattern array is written
             // again. The stored copy is cloned, so later edits to the pen's array are not mistaken
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 this.dashPhase = pen.DashOffset;
                 this.dashPattern = pen.DashPattern != null ? (double[])pen.DashPattern.Clone() : null;
-                Mivoza.Pdf.Pcl.ConditionService.HideQueue(stream, this.dashPattern, this.dashPhase);
+                Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteDashPattern(stream, this.dashPattern, this.dashPhase);
             }
         }
 
@@ -476,22 +476,22 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (!brush.Color.ColorSpace.Equals(this.fillColorSpace))
                 {
-                    Mivoza.Pdf.Pcl.ConditionService.FindDockingPane(stream, colorSpaceName);
+                    Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteFillColorSpace(stream, colorSpaceName);
                 }
                 this.fillColor = brush.Color.HideQueue;
                 this.fillColorSpace = brush.Color.ColorSpace;
                 this.fillPatternColorID = patternName ?? "";
                 if (patternName == null)
                 {
-                    Mivoza.Pdf.Pcl.ConditionService.ListAction(stream, this.fillColorSpace, this.fillColor, 0, this.fillColor.Length);
+                    Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteFillColor(stream, this.fillColorSpace, this.fillColor, 0, this.fillColor.Length);
                 }
                 else if (paintColor == null)
                 {
-                    Mivoza.Pdf.Pcl.ConditionService.SortStream(stream, this.fillColorSpace, patternName, null, 0, 0);
+                    Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteFillColorN(stream, this.fillColorSpace, patternName, null, 0, 0);
                 }
                 else
                 {
-                    Mivoza.Pdf.Pcl.ConditionService.SortStream(stream, this.fillColorSpace, patternName, paintColor, 0, paintColor.Length);
+                    Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteFillColorN(stream, this.fillColorSpace, patternName, paintColor, 0, paintColor.Length);
                 }
             }
         }

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
             // prologue.
             int translatedNormalizedRotation = ((PdfPage)graphicsContainer).Rotation;
             PdfStandardRectangle box = mediaBox;
-            ConditionService.HideWindow(m_prologueStream.InternalStream, box.LLX, box.LLY, box.URX, box.URY, translatedNormalizedRotation);
+            PdfOperatorWriter.WriteYFlipTransform(m_prologueStream.InternalStream, box.LLX, box.LLY, box.URX, box.URY, translatedNormalizedRotation);
         }
 
         internal override void Reset()
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Graphics
 
             // This marks the start of the group. Each call must be paired with
             // EndOptionalContentGroup on the same stream.
-            ConditionService.GenerateActivator(ContentStream.InternalStream, ocg.ResourceName);
+            PdfOperatorWriter.WriteBeginOptionalContent(ContentStream.InternalStream, ocg.ResourceName);
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndOptionalContentGroup()
         {
-            ConditionService.AttachOutline(ContentStream.InternalStream);
+            PdfOperatorWriter.WriteEndMarkedContent(ContentStream.InternalStream);
         }
 
         #endregion Optional Content

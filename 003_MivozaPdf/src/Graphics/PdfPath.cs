@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void StartSubpath(double x, double y)
 		{
-			ConditionService.SelectEditor(pathStream, x, y);
+			PdfOperatorWriter.WriteMoveTo(pathStream, x, y);
 			startX = x;
 			startY = y;
 			SetCurrent(x, y);
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void AddLineTo(double x, double y)
 		{
-			ConditionService.GenerateGroup(pathStream, x, y);
+			PdfOperatorWriter.WriteLineTo(pathStream, x, y);
 			SetCurrent(x, y);
 		}
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void AddBezierTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			ConditionService.TestQueue(pathStream, x1, y1, x2, y2, x3, y3);
+			PdfOperatorWriter.WriteCurveTo(pathStream, x1, y1, x2, y2, x3, y3);
 			Include(x1, y1);
 			Include(x2, y2);
 			SetCurrent(x3, y3);
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void AddRectangle(double x, double y, double width, double height)
 		{
-			ConditionService.ReduceAspect(pathStream, x, y, width, height, 0);
+			PdfOperatorWriter.WriteRectangle(pathStream, x, y, width, height, 0);
 			Include(x + width, y + height);
 			startX = x;
 			startY = y;
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void AddRoundRectangle(double x, double y, double width, double height, double rx, double ry)
 		{
-			ConditionService.EnablePage(pathStream, x, y, width, height, rx, ry, 0);
+			PdfOperatorWriter.WriteRoundedRectangle(pathStream, x, y, width, height, rx, ry, 0);
 			Include(x, y);
 			Include(x + width, y + height);
 			startX = x + rx / 2.0;
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void CloseSubpath()
 		{
-			ConditionService.ReduceDisk(pathStream);
+			PdfOperatorWriter.WriteClosePath(pathStream);
 			SetCurrent(startX, startY);
 		}
 

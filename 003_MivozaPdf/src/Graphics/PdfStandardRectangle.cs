@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Graphics
                 new PdfPoint(URX, URY)
             };
 
-            return ConditionService.OrderActivity(playground, source);
+            return PdfOperatorWriter.ClipPolygon(playground, source);
         }
 
         #endregion Methods

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfTokenWriter.WriteAscii(_graphics.ContentStream.InternalStream, " d1\n");
             }
             // Clips drawing to the glyph size, starting at the origin.
-            ConditionService.HideWindow(_graphics.ContentStream.InternalStream, 0, 0, _size.Width, _size.Height, (int)PdfClipMode.NewPath);
+            PdfOperatorWriter.WriteYFlipTransform(_graphics.ContentStream.InternalStream, 0, 0, _size.Width, _size.Height, (int)PdfClipMode.NewPath);
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Pcl
 			double localX = previousX - offsetX;
 			double localY = previousY + offsetY;
 
-			ConditionService.PublishFunction(previousX, previousY, localX, localY, angle, out x, out y);
+			PdfOperatorWriter.RotatePoint(previousX, previousY, localX, localY, angle, out x, out y);
 		}
 
 		/// <summary>

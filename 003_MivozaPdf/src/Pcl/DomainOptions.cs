@@ -679,7 +679,7 @@ namespace Mivoza.Pdf.Pcl
 		static void WriteInverseMatrix(Stream output, PdfMatrix matrix)
 		{
 			double[] inverse = RelativeMatrix(new double[] { 1, 0, 0, 1, 0, 0 }, matrix);
-			ConditionService.ExtractNetwork(output, inverse[0], inverse[1], inverse[2], inverse[3], inverse[4], inverse[5]);
+			PdfOperatorWriter.WriteConcatMatrix(output, inverse[0], inverse[1], inverse[2], inverse[3], inverse[4], inverse[5]);
 		}
 
 		/// <summary>
@@ -689,39 +689,39 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		void CloneComponent(Stream activeContainer, PdfGraphicsState node)
 		{
-			ConditionService.ExtractNetwork(activeContainer, node.CTM.M11, node.CTM.M12, node.CTM.M21, node.CTM.M22, node.CTM.TX, node.CTM.TY);
-			ConditionService.ClearBuilder(activeContainer, (Int32)node.LineCap);
-			ConditionService.EnableClient(activeContainer, (Int32)node.LineJoin);
-			ConditionService.ReduceStub(activeContainer, node.LineWidth);
-			ConditionService.UnregisterDevice(activeContainer, node.MiterLimit);
+			PdfOperatorWriter.WriteConcatMatrix(activeContainer, node.CTM.M11, node.CTM.M12, node.CTM.M21, node.CTM.M22, node.CTM.TX, node.CTM.TY);
+			PdfOperatorWriter.WriteLineCap(activeContainer, (Int32)node.LineCap);
+			PdfOperatorWriter.WriteLineJoin(activeContainer, (Int32)node.LineJoin);
+			PdfOperatorWriter.WriteLineWidth(activeContainer, node.LineWidth);
+			PdfOperatorWriter.WriteMiterLimit(activeContainer, node.MiterLimit);
 
-			ConditionService.UpdateDatabase(activeContainer, node.StrokeColorSpaceID);
+			PdfOperatorWriter.WriteStrokeColorSpace(activeContainer, node.StrokeColorSpaceID);
 
 			// Pattern colour spaces are written with the pattern name, because the colour
 			// components alone do not select the pattern.
 			if (node.StrokeColorSpaceID == "/Pattern" ||
 				node.StrokeColorSpace != null && node.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				ConditionService.RegisterConfig(activeContainer, node.StrokeColorSpace, node.StrokePatternColorID, node.StrokeColor, 0, node.StrokeColor.Length);
+				PdfOperatorWriter.WriteStrokeColorN(activeContainer, node.StrokeColorSpace, node.StrokePatternColorID, node.StrokeColor, 0, node.StrokeColor.Length);
 			}
 			else
 			{
-				ConditionService.SelectForm(activeContainer, node.StrokeColorSpace, node.StrokeColor, 0, node.StrokeColor.Length);
+				PdfOperatorWriter.WriteStrokeColor(activeContainer, node.StrokeColorSpace, node.StrokeColor, 0, node.StrokeColor.Length);
 			}
 
-			ConditionService.FindDockingPane(activeContainer, node.FillColorSpaceID);
+			PdfOperatorWriter.WriteFillColorSpace(activeContainer, node.FillColorSpaceID);
 
 			if (node.FillColorSpaceID == "/Pattern" ||
 				node.FillColorSpace != null && node.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				ConditionService.SortStream(activeContainer, node.FillColorSpace, node.FillPatternColorID, node.FillColor, 0, node.FillColor.Length);
+				PdfOperatorWriter.WriteFillColorN(activeContainer, node.FillColorSpace, node.FillPatternColorID, node.FillColor, 0, node.FillColor.Length);
 			}
 			else
 			{
-				ConditionService.ListAction(activeContainer, node.FillColorSpace, node.FillColor, 0, node.FillColor.Length);
+				PdfOperatorWriter.WriteFillColor(activeContainer, node.FillColorSpace, node.FillColor, 0, node.FillColor.Length);
 			}
 
-			ConditionService.HideQueue(activeContainer, node.DashPattern, node.DashPhase);
+			PdfOperatorWriter.WriteDashPattern(activeContainer, node.DashPattern, node.DashPhase);
 
 			PdfTokenWriter.WriteAscii(activeContainer, "BT\n");
 

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void WriteSetNonStrokeColor(Stream canvas, PdfColorSpace colorSpace, double[] values, int start, int count)
         {
-            ConditionService.ListAction(canvas, colorSpace, values, start, count);
+            PdfOperatorWriter.WriteFillColor(canvas, colorSpace, values, start, count);
         }
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void WriteSetNonStrokeColorSpace(Stream canvas, string colorSpaceName)
         {
-            ConditionService.FindDockingPane(canvas, colorSpaceName);
+            PdfOperatorWriter.WriteFillColorSpace(canvas, colorSpaceName);
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static void WriteSelectNonStrokeColorForm(Stream canvas, PdfColorSpace colorSpace, double[] values, int start, int count)
         {
-            ConditionService.SortStream(canvas, colorSpace, null, values, start, count);
+            PdfOperatorWriter.WriteFillColorN(canvas, colorSpace, null, values, start, count);
         }
     }
 }

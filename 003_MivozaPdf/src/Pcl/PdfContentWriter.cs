@@ -3,7 +3,7 @@ using System.IO;
 namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
-	/// Readable-name forwarders to <see cref="PdfTokenWriter"/> and <see cref="ConditionService"/> for writing content stream tokens.
+	/// Readable-name forwarders to <see cref="PdfTokenWriter"/> and <see cref="PdfOperatorWriter"/> for writing content stream tokens.
 	/// </summary>
 	internal static class PdfContentWriter
 	{
@@ -39,52 +39,52 @@ namespace Mivoza.Pdf.Pcl
 
 		internal static void WriteOperation(this Stream stream, double a, double b, double c, double d, double e, double f)
 		{
-			ConditionService.ExtractNetwork(stream, a, b, c, d, e, f);
+			PdfOperatorWriter.WriteConcatMatrix(stream, a, b, c, d, e, f);
 		}
 
 		internal static void TryToScale(this Stream stream, string colorSpaceName)
 		{
-			ConditionService.FindDockingPane(stream, colorSpaceName);
+			PdfOperatorWriter.WriteFillColorSpace(stream, colorSpaceName);
 		}
 
 		internal static void WriteEllipse(this Stream stream, double x, double y, double w, double h, double angle)
 		{
-			ConditionService.JoinOutline(stream, x, y, w, h, angle);
+			PdfOperatorWriter.WriteEllipse(stream, x, y, w, h, angle);
 		}
 
 		internal static void WriteRectangle(this Stream stream, double x, double y, double w, double h, double angle)
 		{
-			ConditionService.ReduceAspect(stream, x, y, w, h, angle);
+			PdfOperatorWriter.WriteRectangle(stream, x, y, w, h, angle);
 		}
 
 		internal static void WriteLine(this Stream stream, double x1, double y1, double x2, double y2)
 		{
-			ConditionService.ReplaceDeployment(stream, x1, y1, x2, y2);
+			PdfOperatorWriter.WriteLine(stream, x1, y1, x2, y2);
 		}
 
 		internal static void WriteMoveTo(this Stream stream, double x, double y)
 		{
-			ConditionService.SelectEditor(stream, x, y);
+			PdfOperatorWriter.WriteMoveTo(stream, x, y);
 		}
 
 		internal static void WriteLineTo(this Stream stream, double x, double y)
 		{
-			ConditionService.GenerateGroup(stream, x, y);
+			PdfOperatorWriter.WriteLineTo(stream, x, y);
 		}
 
 		internal static void WriteLineWidth(this Stream stream, double width)
 		{
-			ConditionService.ReduceStub(stream, width);
+			PdfOperatorWriter.WriteLineWidth(stream, width);
 		}
 
 		internal static void WriteFillOperator(this Stream stream)
 		{
-			ConditionService.ShowVector(stream);
+			PdfOperatorWriter.WriteFill(stream);
 		}
 
 		internal static void WriteStrokeOperator(this Stream stream)
 		{
-			ConditionService.OrderCommand(stream);
+			PdfOperatorWriter.WriteStroke(stream);
 		}
 	}
 }

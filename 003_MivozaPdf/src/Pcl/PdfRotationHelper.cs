@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Pcl
     {
         internal static double[] GetRotationMatrix(double[] box, int rotation)
         {
-            return ConditionService.ToggleControl(box, rotation);
+            return PdfOperatorWriter.GetRotationMatrix(box, rotation);
         }
     }
 }

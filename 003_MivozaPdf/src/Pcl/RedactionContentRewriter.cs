@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Pcl
 						{
 							if ((mc.RedactTypes[j] & PdfContentRedactType.Text) != 0)
 							{
-								if (ConditionService.InsertServer(mc.RedactAreas[j], textGlyphList[i].GlyphCorners))
+								if (PdfOperatorWriter.Overlaps(mc.RedactAreas[j], textGlyphList[i].GlyphCorners))
 								{
 									if (indiceArray.Count == 0)
 									{

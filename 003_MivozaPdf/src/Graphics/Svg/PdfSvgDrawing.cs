@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				this.Graphics.ContentStream.InternalStream = new PdfBlockStream();
 
-				ConditionService.HideWindow(this.Graphics.ContentStream.InternalStream, 0, 0, nodeWidth, nodeHeight, 0);
+				PdfOperatorWriter.WriteYFlipTransform(this.Graphics.ContentStream.InternalStream, 0, 0, nodeWidth, nodeHeight, 0);
 
 				PdfGraphics nodeGraphics = this.Graphics;
 
@@ -1145,7 +1145,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 							x0 = -arcPoints[4];
 							y0 = -arcPoints[5];
 
-							matrix = ConditionService.TogglePlugin(x2, y2, x1, y1, x0, y0);
+							matrix = PdfOperatorWriter.SplitArc(x2, y2, x1, y1, x0, y0);
 
 							pdfMatrix = new PdfMatrix();
 							pdfMatrix.Translate(-arcPoints[2], -arcPoints[3]);
