@@ -111,39 +111,39 @@ namespace Mivoza.Pdf.Graphics
 
 			PdfOperatorWriter.WriteYFlipTransform(this.graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 
-			Stub stub = image.ImageType;
+			ImageOrientation orientation = image.ImageType;
 
 			// The image's own setting is reset while it is drawn, so DrawImage draws it plainly
 			// and the case below alone applies the placement; it is restored afterwards.
-			image.ImageType = Stub.activeContainer;
+			image.ImageType = ImageOrientation.TopLeft;
 
-			switch (stub)
+			switch (orientation)
 			{
-				case Stub.activeContainer:
+				case ImageOrientation.TopLeft:
 					this.graphics.DrawImage(image, 0, 0, width, height);
 					break;
-				case Stub.node:
+				case ImageOrientation.TopRight:
 					this.graphics.DrawImage(image, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
 					break;
-				case Stub.pathID:
+				case ImageOrientation.BottomRight:
 					// A 180 degree turn needs the origin at the far corner, width, height, to keep
 					// the picture inside the box.
 					this.graphics.DrawImage(image, width, height, width, height, 180);
 					break;
-				case Stub.previousAddress:
+				case ImageOrientation.BottomLeft:
 					this.graphics.DrawImage(image, width, height, width, height, 180, PdfFlipDirection.HorizontalFlip);
 					break;
-				case Stub.previousReason:
+				case ImageOrientation.LeftTop:
 					this.graphics.DrawImage(image, width, 0, width, height, -90, PdfFlipDirection.HorizontalFlip);
 					break;
-				case Stub.lockInstance:
+				case ImageOrientation.RightTop:
 					// Width and height are swapped here because the picture is turned a quarter.
 					this.graphics.DrawImage(image, width, 0, height, width, -90);
 					break;
-				case Stub.addressCount:
+				case ImageOrientation.RightBottom:
 					this.graphics.DrawImage(image, 0, height, width, height, 90, PdfFlipDirection.HorizontalFlip);
 					break;
-				case Stub.firstData:
+				case ImageOrientation.LeftBottom:
 					this.graphics.DrawImage(image, 0, height, width, height, 90);
 					break;
 				default:
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics
 					break;
 			}
 
-			image.ImageType = stub;
+			image.ImageType = orientation;
 		}
 
 		/// <summary>

@@ -1676,7 +1676,7 @@ namespace Mivoza.Pdf.Graphics
             // Only images in this state are placed directly as a resource. Any other image is
             // wrapped in a form XObject and drawn through DrawFormXObject with the already
             // resolved size.
-            if (image.ImageType == Stub.activeContainer)
+            if (image.ImageType == ImageOrientation.TopLeft)
             {
                 string imageResourceName = graphicsContainer.ShowVector(image.ImageStream);
                 // Each flip flag becomes a -1 multiplier for its axis. The two flags are

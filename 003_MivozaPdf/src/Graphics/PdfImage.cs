@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Graphics
 		#region Fields
 
         private PdfCosStream imageStream;
-        private Stub imageType;
+        private ImageOrientation imageType;
         /// <summary>
         /// Cache variable for colorspace object.
         /// </summary>
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 			imageStream = new PdfCosStream();
 			imageStream[PdfNames.Subtype] = PdfNames.Image;
 			// The type starts as activeContainer. JPEG loaders overwrite it from the decoder.
-			imageType = Stub.activeContainer;
+			imageType = ImageOrientation.TopLeft;
 		}
 
 		#endregion
@@ -66,12 +66,12 @@ namespace Mivoza.Pdf.Graphics
 
 		#endregion
 
-		#region internal Stub ImageType
+		#region internal ImageOrientation ImageType
 
 		/// <summary>
 		/// Gets or sets image type.
 		/// </summary>
-		internal Stub ImageType
+		internal ImageOrientation ImageType
 		{
 			get
 			{
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// For these four types, width and height are used as stored. Any other type swaps
 				// them. TogglePlugin below mirrors this swap.
-				if (imageType == Stub.activeContainer || imageType == Stub.node || imageType == Stub.previousAddress || imageType == Stub.pathID)
+				if (imageType == ImageOrientation.TopLeft || imageType == ImageOrientation.TopRight || imageType == ImageOrientation.BottomLeft || imageType == ImageOrientation.BottomRight)
 				{
 					return Width;
 				}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				if (imageType == Stub.activeContainer || imageType == Stub.node || imageType == Stub.previousAddress || imageType == Stub.pathID)
+				if (imageType == ImageOrientation.TopLeft || imageType == ImageOrientation.TopRight || imageType == ImageOrientation.BottomLeft || imageType == ImageOrientation.BottomRight)
 				{
 					return Height;
 				}

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
 
 			ImageStream[PdfNames.Decode] = decodeArray;
 
-            ImageType = (Stub)img.Orientation;
+            ImageType = (ImageOrientation)img.Orientation;
 			
 			// These setters throw when the decoder reports a width or height of zero or less.
 			Width = img.Width;

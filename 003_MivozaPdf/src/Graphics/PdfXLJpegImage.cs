@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
 
 			ImageStream[PdfNames.Decode] = decodeArray;
 
-			ImageType = (Stub)img.Orientation;
+			ImageType = (ImageOrientation)img.Orientation;
 
 			// The width and height from the decoder must be positive, or these setters throw.
 			Width = img.Width;
