@@ -1072,12 +1072,12 @@ namespace Mivoza.Pdf
 			// Numbering starts at the writer's counter, and each call returns the next free
 			// number. With a counter of 10 and three objects, they get 10, 11 and 12 and the
 			// counter ends at 13.
-			Dictionary<StoreHelper, bool> pageObjectsCollection = _document.ListGroup.DisableBitmap.CollectPageObjects(contentStreamContainer);
+			Dictionary<IIndirectObject, bool> pageObjectsCollection = _document.ListGroup.DisableBitmap.CollectPageObjects(contentStreamContainer);
 
 
 			long objectNumber = _document.FormatDeployment.CleanSymbol;
 
-			foreach (KeyValuePair<StoreHelper, bool> pageObject in pageObjectsCollection)
+			foreach (KeyValuePair<IIndirectObject, bool> pageObject in pageObjectsCollection)
 			{
 				objectNumber = pageObject.Key.AssignObjectNumber(_document.FormatDeployment, objectNumber);
 			}
@@ -1089,7 +1089,7 @@ namespace Mivoza.Pdf
 			PdfCosName objectType = null;
 			PdfCosDictionaryContainer objectContainer = null;
 
-			foreach (KeyValuePair<StoreHelper, bool> pageObject in pageObjectsCollection)
+			foreach (KeyValuePair<IIndirectObject, bool> pageObject in pageObjectsCollection)
 			{
 				objectContainer = pageObject.Key as PdfCosDictionaryContainer;
 				if (objectContainer != null)
@@ -1151,7 +1151,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			List<StoreHelper> pageImages = new List<StoreHelper>();
+			List<IIndirectObject> pageImages = new List<IIndirectObject>();
 
 			PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 			if (resources != null)
@@ -1168,9 +1168,9 @@ namespace Mivoza.Pdf
 
 						if (xobject != null)
 						{
-							Dictionary<StoreHelper, bool> objectCollection = _document.ListGroup.DisableBitmap.CollectPageObjects(xobject);
+							Dictionary<IIndirectObject, bool> objectCollection = _document.ListGroup.DisableBitmap.CollectPageObjects(xobject);
 
-							foreach (KeyValuePair<StoreHelper, bool> pageObject in objectCollection)
+							foreach (KeyValuePair<IIndirectObject, bool> pageObject in objectCollection)
 							{
 								pageImages.Add(pageObject.Key);
 							}

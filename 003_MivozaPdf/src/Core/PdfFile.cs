@@ -1046,8 +1046,8 @@ namespace Mivoza.Pdf.Core
 				this.encryptDictionary = null;
 			}
 
-			Dictionary<StoreHelper, bool> cosObjCollection = this.catalog.CollectReachableObjects();
-			foreach (KeyValuePair<StoreHelper, bool> kvp in cosObjCollection)
+			Dictionary<IIndirectObject, bool> cosObjCollection = this.catalog.CollectReachableObjects();
+			foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)
 			{
 				totalObjectCount = kvp.Key.AssignObjectNumber(result, totalObjectCount);
 			}
@@ -1076,17 +1076,17 @@ namespace Mivoza.Pdf.Core
 			// numbered.
 			if (!useObjectStreams)
 			{
-				foreach (KeyValuePair<StoreHelper, bool> kvp in cosObjCollection)
+				foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)
 				{
 					kvp.Key.Write(result, kvp.Key.Number);
 				}
 			}
 			else
 			{
-				List<StoreHelper> tmpList = new List<StoreHelper>();
-				List<StoreHelper> tmpStreamsList = new List<StoreHelper>();
+				List<IIndirectObject> tmpList = new List<IIndirectObject>();
+				List<IIndirectObject> tmpStreamsList = new List<IIndirectObject>();
 
-				foreach (KeyValuePair<StoreHelper, bool> kvp in cosObjCollection)
+				foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)
 				{
 					// Streams cannot be placed inside object streams, so they are written as plain
 					// objects. Only non-stream objects are packed.
@@ -1272,9 +1272,9 @@ namespace Mivoza.Pdf.Core
 				totalObjectCount = this.encryptDictionary.AssignNumber(stream, totalObjectCount);
 			}
 
-			Dictionary<StoreHelper, bool> cosObjCollection = this.catalog.CollectReachableObjects();
+			Dictionary<IIndirectObject, bool> cosObjCollection = this.catalog.CollectReachableObjects();
 
-			foreach (KeyValuePair<StoreHelper, bool> kvp in cosObjCollection)
+			foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)
 			{
 				totalObjectCount = kvp.Key.AssignObjectNumber(stream, totalObjectCount);
 			}
@@ -1298,7 +1298,7 @@ namespace Mivoza.Pdf.Core
 				stream.PrintCondition = origNullSecurityHandler;
 			}
 
-			foreach (KeyValuePair<StoreHelper, bool> kvp in cosObjCollection)
+			foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)
 			{
 				kvp.Key.Write(stream, kvp.Key.Number);
 			}
@@ -1351,9 +1351,9 @@ namespace Mivoza.Pdf.Core
 				totalObjectCount = this.infoDictionary.AssignNumber(result, totalObjectCount);
 			}
 
-			Dictionary<StoreHelper, bool> cosObjCollection = this.catalog.CollectReachableObjects();
+			Dictionary<IIndirectObject, bool> cosObjCollection = this.catalog.CollectReachableObjects();
 
-			foreach (KeyValuePair<StoreHelper, bool> kvp in cosObjCollection)
+			foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)
 			{
 				totalObjectCount = kvp.Key.AssignObjectNumber(result, totalObjectCount);
 			}
@@ -1378,7 +1378,7 @@ namespace Mivoza.Pdf.Core
 				this.infoDictionary.ListAction(result, this.infoDictionary.ObjectNumber);
 			}
 
-			foreach (KeyValuePair<StoreHelper, bool> kvp in cosObjCollection)
+			foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)
 			{
 				kvp.Key.Write(result, kvp.Key.Number);
 			}
@@ -1581,7 +1581,7 @@ namespace Mivoza.Pdf.Core
 		/// <param name="stream">The writer whose cross reference table is updated.</param>
 		/// <param name="cosObjs">List of objects which should be moved into object streams.</param>
 		/// <param name="objStreamNumber">The object number of the next object stream.</param>
-		private List<PdfCosStream> CreateObjectStreams(DriveDesigner stream, List<StoreHelper> cosObjs, ref long objStreamNumber)
+		private List<PdfCosStream> CreateObjectStreams(DriveDesigner stream, List<IIndirectObject> cosObjs, ref long objStreamNumber)
 		{
 			List<PdfCosStream> outputStreams = new List<PdfCosStream>();
 

@@ -27,13 +27,13 @@ namespace Mivoza.Pdf.Pcl
         /// dictionaries and arrays, using an explicit stack instead of recursion. The result is the
         /// set of keys; the values are always true.
         /// </summary>
-        internal Dictionary<StoreHelper, bool> CollectReachableObjects()
+        internal Dictionary<IIndirectObject, bool> CollectReachableObjects()
         {
             Stack<PdfCosObject> nextQuery = new Stack<PdfCosObject>();
 
             nextQuery.Push(this);
 
-            Dictionary<StoreHelper, bool> showOutputSymbol = new Dictionary<StoreHelper, bool>();
+            Dictionary<IIndirectObject, bool> showOutputSymbol = new Dictionary<IIndirectObject, bool>();
 
             while (nextQuery.Count > 0)
             {
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Pcl
         /// any container whose /Type is /Page or /Pages so that parent and sibling pages are not
         /// collected.
         /// </summary>
-        internal Dictionary<StoreHelper, bool> CollectPageObjects(PdfCosDictionary page)
+        internal Dictionary<IIndirectObject, bool> CollectPageObjects(PdfCosDictionary page)
         {
             Stack<PdfCosObject> nextQuery = new Stack<PdfCosObject>();
 
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Pcl
             // leaves it cleared.
             page[PdfNames.Type] = null;
 
-            Dictionary<StoreHelper, bool> showOutputSymbol = new Dictionary<StoreHelper, bool>();
+            Dictionary<IIndirectObject, bool> showOutputSymbol = new Dictionary<IIndirectObject, bool>();
 
             while (nextQuery.Count > 0)
             {

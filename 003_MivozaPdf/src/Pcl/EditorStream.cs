@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Helper object used to workaround unbreakable references in PDF model
 	/// </summary>
-	internal class EditorStream : PdfCosObject, StoreHelper
+	internal class EditorStream : PdfCosObject, IIndirectObject
 	{
 		private PdfCosObject containedObject;
 

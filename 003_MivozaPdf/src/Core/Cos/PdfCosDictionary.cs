@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 				// Numbered objects are written as "N 0 R" references, so they must be numbered
 				// before this dictionary is written.
-				StoreHelper helper = pair.Value as StoreHelper;
+				IIndirectObject helper = pair.Value as IIndirectObject;
 
 				if (helper != null)
 				{

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Core.Cos
 	/// <summary>
 	/// A dictionary written as its own numbered object and referenced from others.
 	/// </summary>
-	public class PdfCosDictionaryContainer : PdfCosDictionary, StoreHelper
+	public class PdfCosDictionaryContainer : PdfCosDictionary, IIndirectObject
 	{
 		private long number;
 

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Pcl
     /// Both methods take the save context as a plain object, so its type can only be checked at run
     /// time by the implementer.
     /// </summary>
-    internal interface StoreHelper
+    internal interface IIndirectObject
     {
         long Number { set; get; }
 
