@@ -1615,12 +1615,12 @@ namespace Mivoza.Pdf.Core
 				{
 					PdfCosStream objectStream = new PdfCosStream();
 					PdfBlockStream blockStream = new PdfBlockStream();
-					RegistrySet stringWriter = new RegistrySet(blockStream);
+					FlateStreamCompressor stringWriter = new FlateStreamCompressor(blockStream);
 					byte[] bytes = DirectoryTree.UnregisterDevice.PrintCondition(objAndStmOffsetsSb.ToString());
-					stringWriter.InsertServer(new MemoryStream(bytes));
+					stringWriter.Write(new MemoryStream(bytes));
 					objStmStream.Position = 0;
-					stringWriter.InsertServer(objStmStream);
-					stringWriter.OrderActivity();
+					stringWriter.Write(objStmStream);
+					stringWriter.Finish();
 
 					objectStream.InternalStream = blockStream;
 					objectStream[PdfNames.Type] = PdfNames.ObjStm;

@@ -1,21 +1,21 @@
 using System.IO;
 namespace Mivoza.Pdf.Pcl
 {
-	internal class RegistrySet
+	internal class FlateStreamCompressor
 	{
 		private Stream outputStream;
 		private ZlibCodec compressor;
 
 		private byte[] buffer = new byte[16384];
 
-		internal RegistrySet(Stream dataFile)
+		internal FlateStreamCompressor(Stream output)
 		{
-			outputStream = dataFile;
+			outputStream = output;
 
-			compressor = new ZlibCodec(dataFile, ZlibMode.Compress, ZlibLevel.Default);
+			compressor = new ZlibCodec(output, ZlibMode.Compress, ZlibLevel.Default);
 		}
 
-		internal void InsertServer(Stream data)
+		internal void Write(Stream data)
 		{
 			int length = data.Read(buffer, 0, buffer.Length);
 			while (length > 0)
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal void OrderActivity()
+		internal void Finish()
 		{
 			compressor.Finish();
 			compressor.Close();
