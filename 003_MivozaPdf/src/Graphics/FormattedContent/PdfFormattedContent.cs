@@ -437,8 +437,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             wrappedLines = new PdfFormattedLineCollection();
 
             bool isFirstPartOfParagraph = true;
-            List<StoreStream> lines = null;
-            StoreStream line = null;
+            List<PdfFormattedWord> lines = null;
+            PdfFormattedWord line = null;
             PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 
             for (int p = 0; p < paragraphs.Count; p++)
@@ -501,8 +501,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                             wrappedLines[wrappedLines.Count - 1].AvailableWidth = maxPlacementBottom;
                         }
 
-                        PdfFormattedTextBlock firstBlock = line.UpdateDatabase[0];
-                        PdfFormattedTextBlock lastBlock = line.UpdateDatabase[line.UpdateDatabase.Count - 1];
+                        PdfFormattedTextBlock firstBlock = line.Blocks[0];
+                        PdfFormattedTextBlock lastBlock = line.Blocks[line.Blocks.Count - 1];
                         endsWithLineBreak = lastBlock.Text.EndsWith("\n");
                         if (i == lines.Count - 1)
                         {
@@ -522,9 +522,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                         PdfFormattedLine lastLine = wrappedLines[wrappedLines.Count - 1];
                         lastLine.Paragraph = paragraphs[p];
 
-                        for (int l = 0; l < line.UpdateDatabase.Count; l++)
+                        for (int l = 0; l < line.Blocks.Count; l++)
                         {
-                            lastLine.Blocks.Add(line.UpdateDatabase[l]);
+                            lastLine.Blocks.Add(line.Blocks[l]);
                         }
 
                         lastLine.EndsWithLineBreak = endsWithLineBreak;

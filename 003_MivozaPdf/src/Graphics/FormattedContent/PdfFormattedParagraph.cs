@@ -221,13 +221,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Builds candidate lines made of unbreakable pieces. A word split across two neighbouring
         /// blocks with no whitespace between them is kept together as a single candidate.
         /// </summary>
-        internal List<StoreStream> TogglePlugin
+        internal List<PdfFormattedWord> TogglePlugin
         {
             get
             {
                 PdfFormattedTextBlock tempFormattedTextBlock = null;
 
-                List<StoreStream> lines = new List<StoreStream>();
+                List<PdfFormattedWord> lines = new List<PdfFormattedWord>();
 
                 if (blocks.Count > 0)
                 {
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                             int j = 0;
                             if (lines.Count > 0)
                             {
-                                string lastText = lines[lines.Count - 1].UpdateDatabase[lines[lines.Count - 1].UpdateDatabase.Count - 1].Text;
+                                string lastText = lines[lines.Count - 1].Blocks[lines[lines.Count - 1].Blocks.Count - 1].Text;
                                 bool lastEndsWithWhitespace = lastText.EndsWith(" ") || lastText.EndsWith("\n");
                                 string firstText = blockLines[0].Text;
                                 bool firstStartsWithWhitespace = firstText.StartsWith(" ") || firstText.StartsWith("\n") || firstText.StartsWith("\r");
@@ -255,16 +255,16 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                                 // of one word.
                                 if (!lastEndsWithWhitespace && !firstStartsWithWhitespace)
                                 {
-                                    lines[lines.Count - 1].UpdateDatabase.Add(blockLines[0]);
+                                    lines[lines.Count - 1].Blocks.Add(blockLines[0]);
                                     j++;
                                 }
                             }
 
                             while (j < blockLines.Count)
                             {
-                                StoreStream newLine = new StoreStream();
+                                PdfFormattedWord newLine = new PdfFormattedWord();
                                 lines.Add(newLine);
-                                newLine.UpdateDatabase.Add(blockLines[j]);
+                                newLine.Blocks.Add(blockLines[j]);
                                 j++;
                             }
                         }

@@ -3,43 +3,43 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class StoreStream : PdfFormattedBlock
+    internal class PdfFormattedWord : PdfFormattedBlock
     {
         /// <summary>
         /// The list is created once in the constructor and returned by reference, so callers fill
         /// it in place and it is never null.
         /// </summary>
-        private List<PdfFormattedTextBlock> dataInstance;
+        private List<PdfFormattedTextBlock> blocks;
 
-        internal StoreStream()
+        internal PdfFormattedWord()
         {
-            dataInstance = new List<PdfFormattedTextBlock>();
+            blocks = new List<PdfFormattedTextBlock>();
         }
 
-        internal List<PdfFormattedTextBlock> UpdateDatabase
+        internal List<PdfFormattedTextBlock> Blocks
         {
-            get { return dataInstance; }
+            get { return blocks; }
         }
 
-        internal string FindDockingPane
+        internal string Text
         {
             get
             {
-                string state = "";
+                string text = "";
                 // A single block returns its text directly. Several blocks are joined in list
                 // order, and an empty list yields an empty string.
-                if (dataInstance.Count == 1)
+                if (blocks.Count == 1)
                 {
-                    state = dataInstance[0].Text;
+                    text = blocks[0].Text;
                 }
                 else
                 {
-                    for (int i = 0; i < dataInstance.Count; i++)
+                    for (int i = 0; i < blocks.Count; i++)
                     {
-                        state += dataInstance[i].Text;
+                        text += blocks[i].Text;
                     }
                 }
-                return state;
+                return text;
             }
         }
 
@@ -51,18 +51,18 @@ namespace Mivoza.Pdf.Pcl
 
                 // The total height is the sum of the block heights, so it is zero when the list is
                 // empty.
-                for (int i = 0; i < dataInstance.Count; i++)
+                for (int i = 0; i < blocks.Count; i++)
                 {
-                    height += dataInstance[i].TogglePlugin;
+                    height += blocks[i].TogglePlugin;
                 }
 
                 return height;
             }
         }
 
-        public virtual string HideQueue()
+        public virtual string GetText()
         {
-            return FindDockingPane;
+            return Text;
         }
     }
 }
