@@ -1,68 +1,68 @@
 namespace Mivoza.Pdf.Pcl
 {
-    internal class WaveletSynthesisFilter5x3 : StubDictionary
+    internal class WaveletSynthesisFilter5x3 : WaveletSynthesisFilter
     {
-        internal override int CleanSymbol
+        internal override int AnalysisLowNegSupport
         {
             get { return 2; }
         }
 
-        internal override int DisableBitmap
+        internal override int AnalysisLowPosSupport
         {
             get { return 2; }
         }
 
-        internal override int ClearBuilder
+        internal override int AnalysisHighNegSupport
         {
             get { return 1; }
         }
 
-        internal override int BuildResource
+        internal override int AnalysisHighPosSupport
         {
             get { return 1; }
         }
 
-        internal override int HideQueue
+        internal override int SynthesisLowNegSupport
         {
             get { return 1; }
         }
 
-        internal override int ExtractNetwork
+        internal override int SynthesisLowPosSupport
         {
             get { return 1; }
         }
 
-        internal override int ReduceStub
+        internal override int SynthesisHighNegSupport
         {
             get { return 2; }
         }
 
-        internal override int UnregisterDevice
+        internal override int SynthesisHighPosSupport
         {
             get { return 2; }
         }
 
-        internal override int HideWindow
+        internal override int ImplementationType
         {
-            get { return pathID; }
+            get { return IntLiftFilter; }
         }
 
-        internal override bool TogglePlugin
+        internal override bool IsReversible
         {
             get { return true; }
         }
 
-        internal override int EnableClient
+        internal override int DataType
         {
             get { return 3; }
         }
 
-        internal override void AllocateXmlFile(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        internal override void SynthesizeLowPass(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
         {
             AllocateXmlFile((int[])activeContainer, offset, length, count, (int[])highPass, stage, step, n, (int[])lowPass, firstLow, k);
         }
 
-        internal override void ToggleEmulator(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        internal override void SynthesizeHighPass(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
         {
             ToggleEmulator((int[])activeContainer, offset, length, count, (int[])highPass, stage, step, n, (int[])lowPass, firstLow, k);
         }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override bool OpenCommand(int height, int width, int filterNo)
+        internal override bool IsSameAsFullTransform(int height, int width, int filterNo)
         {
             if (filterNo % 2 == 0)
             {

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Pcl
 {
-    internal class WaveletSynthesisFilter9x7 : StubDictionary
+    internal class WaveletSynthesisFilter9x7 : WaveletSynthesisFilter
     {
         #region constants
         internal const double alpha = -1.5861343145370483;
@@ -11,57 +11,57 @@ namespace Mivoza.Pdf.Pcl
         internal const double lowScale = 0.8128930926322937;
         #endregion
 
-        internal override int EnableClient
+        internal override int DataType
         {
             get { return 4; }
         }
 
-        internal override int CleanSymbol
+        internal override int AnalysisLowNegSupport
         {
             get { return 4; }
         }
 
-        internal override int DisableBitmap
+        internal override int AnalysisLowPosSupport
         {
             get { return 4; }
         }
 
-        internal override int ClearBuilder
+        internal override int AnalysisHighNegSupport
         {
             get { return 3; }
         }
 
-        internal override int BuildResource
+        internal override int AnalysisHighPosSupport
         {
             get { return 3; }
         }
 
-        internal override int HideQueue
+        internal override int SynthesisLowNegSupport
         {
             get { return 3; }
         }
 
-        internal override int ExtractNetwork
+        internal override int SynthesisLowPosSupport
         {
             get { return 3; }
         }
 
-        internal override int ReduceStub
+        internal override int SynthesisHighNegSupport
         {
             get { return 4; }
         }
 
-        internal override int UnregisterDevice
+        internal override int SynthesisHighPosSupport
         {
             get { return 4; }
         }
 
-        internal override int HideWindow
+        internal override int ImplementationType
         {
-            get { return node; }
+            get { return FloatLiftFilter; }
         }
 
-        internal override bool TogglePlugin
+        internal override bool IsReversible
         {
             get { return false; }
         }
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Pcl
 
         }
 
-        internal override bool OpenCommand(int height, int width, int filterNo)
+        internal override bool IsSameAsFullTransform(int height, int width, int filterNo)
         {
             if (filterNo%2 == 0)
             {
@@ -276,12 +276,12 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override void AllocateXmlFile(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        internal override void SynthesizeLowPass(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
         {
             AllocateXmlFile((double[]) activeContainer, offset, length, count, (double[]) highPass, stage, step, n, (double[]) lowPass, firstLow, k);
         }
 
-        internal override void ToggleEmulator(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        internal override void SynthesizeHighPass(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
         {
             ToggleEmulator((double[]) activeContainer, offset, length, count, (double[]) highPass, stage, step, n, (double[]) lowPass, firstLow, k);
         }
