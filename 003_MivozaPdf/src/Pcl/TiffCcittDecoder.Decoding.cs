@@ -4,35 +4,35 @@ namespace Mivoza.Pdf.Pcl
 {
 	internal partial class TiffCcittDecoder
 	{
-		private enum PackageFactory { activeContainer = 0, node = 1, pathID = 2, previousAddress = 3 }
+		private enum RowDecoder { Group3OneDimensional = 0, Group3TwoDimensional = 1, Group4 = 2, Group3Rle = 3 }
 
 		/// <summary>
-		/// One decoding-table entry built from three consecutive ints: activeContainer is the code
-		/// kind the decoders switch on, node the number of bits the code takes, pathID its run
+		/// One decoding-table entry built from three consecutive ints: state is the code
+		/// kind the decoders switch on, width the number of bits the code takes, param its run
 		/// length or offset.
 		/// </summary>
-		private struct ReferenceAttribute
+		private struct FaxTableEntry
 		{
-			internal ReferenceAttribute(byte activeContainer, byte node, int pathID)
+			internal FaxTableEntry(byte state, byte width, int param)
 			{
-				this.activeContainer = activeContainer;
-				this.node = node;
-				this.pathID = pathID;
+				this.state = state;
+				this.width = width;
+				this.param = param;
 			}
 
 			/// <summary>
-			/// Entry index node selects ints node*3 to node*3+2; for example index 5 reads 15, 16
+			/// Entry index entryNumber selects ints entryNumber*3 to entryNumber*3+2; for example index 5 reads 15, 16
 			/// and 17.
 			/// </summary>
-			internal static ReferenceAttribute InsertServer(int[] activeContainer, int node)
+			internal static FaxTableEntry FromArray(int[] array, int entryNumber)
 			{
-				int a = node * 3;
-				return new ReferenceAttribute((byte)activeContainer[a], (byte)activeContainer[a + 1], activeContainer[a + 2]);
+				int offset = entryNumber * 3;
+				return new FaxTableEntry((byte)array[offset], (byte)array[offset + 1], array[offset + 2]);
 			}
 
-			internal byte activeContainer, node;
+			internal byte state, width;
 
-			internal int pathID;
+			internal int param;
 		}
 
 		/// <summary>
@@ -466,37 +466,37 @@ namespace Mivoza.Pdf.Pcl
 		/// Peeks node bits, looks the code up in windowPosition and consumes only the code's own
 		/// length.
 		/// </summary>
-		private bool EnableSymbol(out ReferenceAttribute activeContainer, int node)
+		private bool EnableSymbol(out FaxTableEntry activeContainer, int node)
 		{
 			if (!GenerateActivator(node))
 			{
-				activeContainer = default(ReferenceAttribute);
+				activeContainer = default(FaxTableEntry);
 				return false;
 			}
-			activeContainer = ReferenceAttribute.InsertServer(windowPosition, SortFile(node));
-			FindProject(activeContainer.node);
+			activeContainer = FaxTableEntry.FromArray(windowPosition, SortFile(node));
+			FindProject(activeContainer.width);
 			return true;
 		}
 
 		/// <summary>
 		/// As EnableSymbol, with pathID choosing propStoreID over activeNames.
 		/// </summary>
-		private bool ToggleDockingPane(out ReferenceAttribute activeContainer, int node, bool pathID)
+		private bool ToggleDockingPane(out FaxTableEntry activeContainer, int node, bool pathID)
 		{
 			if (!AttachOutline(node))
 			{
-				activeContainer = default(ReferenceAttribute);
+				activeContainer = default(FaxTableEntry);
 				return false;
 			}
 			if (pathID)
 			{
-				activeContainer = ReferenceAttribute.InsertServer(propStoreID, SortFile(node));
+				activeContainer = FaxTableEntry.FromArray(propStoreID, SortFile(node));
 			}
 			else
 			{
-				activeContainer = ReferenceAttribute.InsertServer(activeNames, SortFile(node));
+				activeContainer = FaxTableEntry.FromArray(activeNames, SortFile(node));
 			}
-			FindProject(activeContainer.node);
+			FindProject(activeContainer.width);
 			return true;
 		}
 
@@ -587,7 +587,7 @@ namespace Mivoza.Pdf.Pcl
 
 			if (compression == TiffCompression.CcittFax3)
 			{
-				lineEnabled = PackageFactory.node;
+				lineEnabled = RowDecoder.Group3TwoDimensional;
 			}
 
 			if (na)
@@ -785,7 +785,7 @@ namespace Mivoza.Pdf.Pcl
 		{
 			while (true)
 			{
-				ReferenceAttribute S;
+				FaxTableEntry S;
 
 				if (!ToggleDockingPane(out S, 12,
 									 false))
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.Pcl
 					return false;
 				}
 				bool next = false;
-				switch (S.activeContainer)
+				switch (S.state)
 				{
 					case 12:
 						{   // EOL
@@ -805,15 +805,15 @@ namespace Mivoza.Pdf.Pcl
 						}
 					case 7:
 						{
-							GenerateOptions(S.pathID);
+							GenerateOptions(S.param);
 							next = true;
 							break;
 						}
 					case 9:
 					case 11:
 						{
-							cancelDisposed += S.pathID;
-							variableEnabled += S.pathID;
+							cancelDisposed += S.param;
+							variableEnabled += S.param;
 							break;
 						}
 					default:
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Pcl
 							return false;
 						}
 						next = false;
-						switch (S.activeContainer)
+						switch (S.state)
 						{
 							case 12:
 								{
@@ -849,15 +849,15 @@ namespace Mivoza.Pdf.Pcl
 								}
 							case 8:
 								{
-									GenerateOptions(S.pathID);
+									GenerateOptions(S.param);
 									next = true;
 									break;
 								}
 							case 10:
 							case 11:
 								{
-									cancelDisposed += S.pathID;
-									variableEnabled += S.pathID;
+									cancelDisposed += S.param;
+									variableEnabled += S.param;
 									break;
 								}
 							default:
@@ -894,7 +894,7 @@ namespace Mivoza.Pdf.Pcl
 			int d = node;
 
 			bool error = false;
-			ReferenceAttribute S;
+			FaxTableEntry S;
 			while (!error && cancelDisposed < width)
 			{
 				if (!EnableSymbol(out S, 7))
@@ -902,7 +902,7 @@ namespace Mivoza.Pdf.Pcl
 					ReduceDatabase(activeContainer);
 					return false;
 				}
-				switch (S.activeContainer)
+				switch (S.state)
 				{
 					case 1:
 						{ // Pass mode
@@ -931,19 +931,19 @@ namespace Mivoza.Pdf.Pcl
 										return false;
 									}
 									next = false;
-									switch (S.activeContainer)
+									switch (S.state)
 									{
 										case 8:
 											{	// White Run Length
-												GenerateOptions(S.pathID);
+												GenerateOptions(S.param);
 												next = true;
 												break;
 											}
 										case 10:
 										case 11:
 											{   // Black Run Length
-												cancelDisposed += S.pathID;
-												variableEnabled += S.pathID;
+												cancelDisposed += S.param;
+												variableEnabled += S.param;
 												break;
 											}
 										case 9:
@@ -968,19 +968,19 @@ namespace Mivoza.Pdf.Pcl
 										return false;
 									}
 									next = false;
-									switch (S.activeContainer)
+									switch (S.state)
 									{
 										case 7:
 											{   // White Run Length
-												GenerateOptions(S.pathID);
+												GenerateOptions(S.param);
 												next = true;
 												break;
 											}
 										case 9:
 										case 11:
 											{   // Black Run Length
-												cancelDisposed += S.pathID;
-												variableEnabled += S.pathID;
+												cancelDisposed += S.param;
+												variableEnabled += S.param;
 												break;
 											}
 										default:
@@ -1007,19 +1007,19 @@ namespace Mivoza.Pdf.Pcl
 										return false;
 									}
 									next = false;
-									switch (S.activeContainer)
+									switch (S.state)
 									{
 										case 7:
 											{   // White Run Length
-												GenerateOptions(S.pathID);
+												GenerateOptions(S.param);
 												next = true;
 												break;
 											}
 										case 9:
 										case 11:
 											{   // Black Run Length
-												cancelDisposed += S.pathID;
-												variableEnabled += S.pathID;
+												cancelDisposed += S.param;
+												variableEnabled += S.param;
 												break;
 											}
 										default:
@@ -1043,19 +1043,19 @@ namespace Mivoza.Pdf.Pcl
 										return false;
 									}
 									next = false;
-									switch (S.activeContainer)
+									switch (S.state)
 									{
 										case 8:
 											{	// White Run Length
-												GenerateOptions(S.pathID);
+												GenerateOptions(S.param);
 												next = true;
 												break;
 											}
 										case 10:
 										case 11:
 											{   // Black Run Length
-												cancelDisposed += S.pathID;
-												variableEnabled += S.pathID;
+												cancelDisposed += S.param;
+												variableEnabled += S.param;
 												break;
 											}
 										case 9:
@@ -1085,14 +1085,14 @@ namespace Mivoza.Pdf.Pcl
 					case 4:
 						{ // VR1
 							AddIcon(ref d);
-							GenerateOptions(d - cancelDisposed + S.pathID);
+							GenerateOptions(d - cancelDisposed + S.param);
 							d += NextReferenceRun();
 							break;
 						}
 					case 5:
 						{ // VL1
 							AddIcon(ref d);
-							GenerateOptions(d - cancelDisposed - S.pathID);
+							GenerateOptions(d - cancelDisposed - S.param);
 							// A left shift can put b1 before the current reference run, so the
 							// reference index steps back.
 							d -= PreviousReferenceRun();

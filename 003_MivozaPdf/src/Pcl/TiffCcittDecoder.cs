@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl
         private int fillOrder;
         private int rowLength;
         private byte[] outputToken;
-        private TiffCcittDecoder.PackageFactory lineEnabled;
+        private TiffCcittDecoder.RowDecoder lineEnabled;
         private int versionLength;
         private int url;
         private int optionsLength;
