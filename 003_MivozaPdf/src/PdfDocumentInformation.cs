@@ -128,13 +128,13 @@ namespace Mivoza.Pdf
                 {
                     return DateTime.MinValue;
                 }
-                return TextFileTree.LoadPane(text);
+                return PdfStringUtils.ParsePdfDate(text);
             }
             set
             {
                 // DateTime.MinValue stands for "no date", so the key is removed rather than
                 // written.
-                string text = value == DateTime.MinValue ? null : TextFileTree.ReplaceEditor(value);
+                string text = value == DateTime.MinValue ? null : PdfStringUtils.FormatPdfDate(value);
                 SetString(PdfNames.CreationDate, text);
             }
         }
@@ -148,11 +148,11 @@ namespace Mivoza.Pdf
                 {
                     return DateTime.MinValue;
                 }
-                return TextFileTree.LoadPane(text);
+                return PdfStringUtils.ParsePdfDate(text);
             }
             set
             {
-                string text = value == DateTime.MinValue ? null : TextFileTree.ReplaceEditor(value);
+                string text = value == DateTime.MinValue ? null : PdfStringUtils.FormatPdfDate(value);
                 SetString(PdfNames.ModDate, text);
             }
         }

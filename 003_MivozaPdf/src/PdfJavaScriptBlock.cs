@@ -103,7 +103,7 @@ namespace Mivoza.Pdf
                 PdfCosStream scriptStream = dictionary[PdfNames.JS] as PdfCosStream;
                 // Assumes "/JS" is a stream holding a block stream; another type would throw here.
                 byte[] data = (scriptStream.DecodedStream as PdfBlockStream).ToByteArray();
-                code = TextFileTree.UpdateProject(data, 0, data.Length);
+                code = PdfStringUtils.DecodeTextString(data, 0, data.Length);
                 return code;
             }
             set

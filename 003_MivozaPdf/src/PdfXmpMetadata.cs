@@ -630,9 +630,9 @@ namespace Mivoza.Pdf
                 creationDateNode.ParentNode = xmpNode;
             }
 
-            // Dates are converted by TextFileTree.OrderActivity before they are stored as element
+            // Dates are converted by PdfStringUtils.FormatXmpDate before they are stored as element
             // text.
-            creationDateNode.Content = TextFileTree.OrderActivity(pdfDocumentInformation.CreationDate);
+            creationDateNode.Content = PdfStringUtils.FormatXmpDate(pdfDocumentInformation.CreationDate);
 
 
             XmlNode modifiedDateNode = xmpNode.SelectSingleNode(new string[] { "xmp:ModifyDate" });
@@ -644,7 +644,7 @@ namespace Mivoza.Pdf
                 modifiedDateNode.ParentNode = xmpNode;
             }
 
-            modifiedDateNode.Content = TextFileTree.OrderActivity(pdfDocumentInformation.ModifyDate);
+            modifiedDateNode.Content = PdfStringUtils.FormatXmpDate(pdfDocumentInformation.ModifyDate);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Actions
                 // Assumes the decoded stream is a PdfBlockStream. Any other type causes a null
                 // dereference here.
                 byte[] scriptBytes = (scriptStream.DecodedStream as PdfBlockStream).ToByteArray();
-                return TextFileTree.UpdateProject(scriptBytes, 0, scriptBytes.Length);
+                return PdfStringUtils.DecodeTextString(scriptBytes, 0, scriptBytes.Length);
             }
             set
             {

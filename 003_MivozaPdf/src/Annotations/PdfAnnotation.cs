@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Annotations
 			this.activeContainer[PdfNames.F] = new PdfCosNumber(4.0);
 			// M and NM are stamped at construction: each new annotation gets a fresh modification
 			// time and a unique identifier formatted as a hyphenated GUID.
-			this.activeContainer[PdfNames.M] = new PdfCosString(TextFileTree.ReplaceEditor(DateTime.Now));
+			this.activeContainer[PdfNames.M] = new PdfCosString(PdfStringUtils.FormatPdfDate(DateTime.Now));
 			this.activeContainer[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D"));
 			// Rect and the unrotated visual rectangle start as the same 1x1 box; the Page setter
 			// later rewrites Rect from the visual rectangle.
@@ -363,13 +363,13 @@ namespace Mivoza.Pdf.Annotations
 			{
 				string strDate = this.activeContainer.GetEntryAsString("/CreationDate", string.Empty);
 				// An absent CreationDate is passed to the parser as an empty string.
-				return TextFileTree.LoadPane(strDate);
+				return PdfStringUtils.ParsePdfDate(strDate);
 			}
 			set
 			{
 				if (value != this.CreationDate)
 				{
-					this.activeContainer[PdfNames.CreationDate] = new PdfCosString(TextFileTree.ReplaceEditor(value));
+					this.activeContainer[PdfNames.CreationDate] = new PdfCosString(PdfStringUtils.FormatPdfDate(value));
 				}
 			}
 		}
@@ -384,13 +384,13 @@ namespace Mivoza.Pdf.Annotations
 				// The getter and the setter both use /M, so a value set here is returned by this
 				// getter.
 				string strDate = this.activeContainer.GetEntryAsString("/M", string.Empty);
-				return TextFileTree.LoadPane(strDate);
+				return PdfStringUtils.ParsePdfDate(strDate);
 			}
 			set
 			{
 				if (value != this.ModifiedDate)
 				{
-					this.activeContainer[PdfNames.M] = new PdfCosString(TextFileTree.ReplaceEditor(value));
+					this.activeContainer[PdfNames.M] = new PdfCosString(PdfStringUtils.FormatPdfDate(value));
 				}
 			}
 		}

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// New markup annotations are stamped with the current local time and the concrete type
 			// name as subject.
-			AttachOutline[PdfNames.CreationDate] = new PdfCosString(TextFileTree.ReplaceEditor(System.DateTime.Now));
+			AttachOutline[PdfNames.CreationDate] = new PdfCosString(PdfStringUtils.FormatPdfDate(System.DateTime.Now));
 			Subject = this.GetType().Name;
 		}
 

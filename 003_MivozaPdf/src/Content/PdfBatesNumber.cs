@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Content
         // what RemoveBatesNumber searches for.
         pieceInfo["/MIVOZAPDF:BatesNumber"] = contents;
 
-        contents["/LastModified"] = new PdfCosString(TextFileTree.ReplaceEditor(DateTime.Now));
+        contents["/LastModified"] = new PdfCosString(PdfStringUtils.FormatPdfDate(DateTime.Now));
         contents["/Private"] = new PdfCosName("/BatesN");
         contents["/DocSettings"] = new PdfCosString(docSettings);
       }

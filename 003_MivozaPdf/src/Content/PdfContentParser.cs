@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Content
 							if (operandIndex >= numericOperands.Length)
 								Array.Resize(ref numericOperands, numericOperands.Length * 2);
 							numericOperands[0] = operandIndex;
-							numericOperands[operandIndex] = TextFileTree.InsertServer(this.workBuffer, 0, readed);
+							numericOperands[operandIndex] = PdfStringUtils.ParseNumber(this.workBuffer, 0, readed);
 							continue;
 						}
 

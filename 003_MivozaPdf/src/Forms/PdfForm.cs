@@ -708,7 +708,7 @@ namespace Mivoza.Pdf.Forms
 			
 			// origin document id
 			PdfCosArray fileIDArray = new PdfCosArray();
-			PdfCosRawToken fileID = new PdfCosRawToken(TextFileTree.ToggleControl(document.ID));
+			PdfCosRawToken fileID = new PdfCosRawToken(PdfStringUtils.ToHexString(document.ID));
 			// The same ID goes in both slots, so original and modified IDs always match.
 			fileIDArray.Add(fileID);
 			fileIDArray.Add(fileID);
@@ -828,7 +828,7 @@ namespace Mivoza.Pdf.Forms
 			// component document IDs
 			xmlWriter.WriteStartElement("ids");
 			
-			string idString = TextFileTree.ToggleControl(document.ID);
+			string idString = PdfStringUtils.ToHexString(document.ID);
 			
 			// we need to strip first and last characters
 			idString = idString.Substring(1, idString.Length - 2);

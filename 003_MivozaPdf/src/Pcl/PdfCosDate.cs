@@ -3,18 +3,18 @@ using System;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// PDF date strings (D:YYYYMMDDHHmmSS...), read and written through TextFileTree.
+    /// PDF date strings (D:YYYYMMDDHHmmSS...), read and written through PdfStringUtils.
     /// </summary>
     internal static class PdfCosDate
     {
         internal static DateTime ParseDateString(string text)
         {
-            return TextFileTree.LoadPane(text);
+            return PdfStringUtils.ParsePdfDate(text);
         }
 
         internal static string ToDateString(DateTime date)
         {
-            return TextFileTree.ReplaceEditor(date);
+            return PdfStringUtils.FormatPdfDate(date);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static DateTime ParseDate(string text)
         {
-            return TextFileTree.LoadPane(text);
+            return PdfStringUtils.ParsePdfDate(text);
         }
     }
 }

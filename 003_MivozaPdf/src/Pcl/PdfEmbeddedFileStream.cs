@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Pcl
                     string text = parameters.GetEntryAsString("/CreationDate", "");
                     if (text != "")
                     {
-                        result = TextFileTree.LoadPane(text);
+                        result = PdfStringUtils.ParsePdfDate(text);
                     }
                 }
                 return result;
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Pcl
                     parameters = new PdfCosDictionary();
                     stream[PdfNames.Params] = parameters;
                 }
-                parameters[PdfNames.CreationDate] = new PdfCosString(TextFileTree.ReplaceEditor(value));
+                parameters[PdfNames.CreationDate] = new PdfCosString(PdfStringUtils.FormatPdfDate(value));
             }
         }
 
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Pcl
                     string text = parameters.GetEntryAsString("/ModDate", "");
                     if (text != "")
                     {
-                        result = TextFileTree.LoadPane(text);
+                        result = PdfStringUtils.ParsePdfDate(text);
                     }
                 }
                 return result;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Pcl
                     parameters = new PdfCosDictionary();
                     stream[PdfNames.Params] = parameters;
                 }
-                parameters[PdfNames.ModDate] = new PdfCosString(TextFileTree.ReplaceEditor(value));
+                parameters[PdfNames.ModDate] = new PdfCosString(PdfStringUtils.FormatPdfDate(value));
             }
         }
     

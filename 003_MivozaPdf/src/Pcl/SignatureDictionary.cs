@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
             PdfCosString contents = activeContainer[PdfNames.Contents] as PdfCosString;
             if (contents != null)
             {
-                string hexContents = TextFileTree.ToggleControl(contents.BinaryValue);
+                string hexContents = PdfStringUtils.ToHexString(contents.BinaryValue);
                 this[PdfNames.Contents] = new PdfCosRawToken(hexContents);
             }
 
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Pcl
             // A Contents placeholder is built from 4096 zero bytes, overwriting any existing
             // value, so that space for the signature is reserved.
             int maxBuffer = 4096;
-            string placeholder = TextFileTree.ToggleControl(new byte[maxBuffer]);
+            string placeholder = PdfStringUtils.ToHexString(new byte[maxBuffer]);
             this[PdfNames.Contents] = new PdfCosRawToken(placeholder);
 
             // Records this object's offset before anything is written, for use in the

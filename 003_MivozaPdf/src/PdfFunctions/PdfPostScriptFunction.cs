@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.PdfFunctions
 					case Pcl.TokenKind.Integer: // Integer.
 					case Pcl.TokenKind.Real: // Double.
 						{
-							double number = Pcl.TextFileTree.InsertServer(buffer, 0, length);
+							double number = Pcl.PdfStringUtils.ParseNumber(buffer, 0, length);
 
 							instruction = new Instruction(InstructionType.Number, number);
 							instructions.Add(instruction);

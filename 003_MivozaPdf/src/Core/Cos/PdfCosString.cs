@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// The text form is converted first but is replaced whenever binary bytes are present,
 			// so binary data takes priority over Value.
-			byte[] binaryString = TextFileTree.PublishFunction(textValue);
+			byte[] binaryString = PdfStringUtils.EncodeTextString(textValue);
 			if (binaryValue != null)
 			{
 				binaryString = binaryValue;

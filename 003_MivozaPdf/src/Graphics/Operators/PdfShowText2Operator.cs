@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 						PdfCosString textItem = textArray[i] as PdfCosString;
 						// Raw bytes are used when present; otherwise the text value is converted
 						// to bytes first.
-						byte[] textItemBinaryValue = textItem.BinaryValue != null ? textItem.BinaryValue : TextFileTree.PublishFunction(textItem.Value);
+						byte[] textItemBinaryValue = textItem.BinaryValue != null ? textItem.BinaryValue : PdfStringUtils.EncodeTextString(textItem.Value);
 						textItem.WriteLiteralString(activeContainer, textItemBinaryValue);
 					}
 				}

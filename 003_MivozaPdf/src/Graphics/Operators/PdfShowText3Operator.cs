@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			if (textString != null)
 			{
 				// Stored bytes take priority over the text value.
-				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : TextFileTree.PublishFunction(textString.Value);
+				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : PdfStringUtils.EncodeTextString(textString.Value);
 				textString.WriteLiteralString(activeContainer, textItemBinaryValue);
 				// Written only after the string, keeping the operand before the keyword.
 				base.BuildMenuItem(activeContainer);

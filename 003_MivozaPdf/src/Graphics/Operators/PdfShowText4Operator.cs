@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// changes the meaning.
 				PdfTokenWriter.WriteNumber(activeContainer, wordSpace, charSpace);
 				// Stored bytes take priority; otherwise the text value is converted.
-				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : TextFileTree.PublishFunction(textString.Value);
+				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : PdfStringUtils.EncodeTextString(textString.Value);
 				textString.WriteLiteralString(activeContainer, textItemBinaryValue);
 				base.BuildMenuItem(activeContainer);
 			}

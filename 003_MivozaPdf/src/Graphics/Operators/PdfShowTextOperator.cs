@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			if (textString != null)
 			{
 				// Stored bytes take priority; otherwise the text value is converted.
-				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : TextFileTree.PublishFunction(textString.Value);
+				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : PdfStringUtils.EncodeTextString(textString.Value);
 				textString.WriteLiteralString(activeContainer, textItemBinaryValue);
 				// The keyword follows the string operand.
 				base.BuildMenuItem(activeContainer);

@@ -5,35 +5,35 @@ using Mivoza.Pdf.Core.Encodings;
 namespace Mivoza.Pdf.Pcl
 {
     //=====================================================================
-    internal class TextFileTree
+    internal class PdfStringUtils
     //=====================================================================
     {
-        public TextFileTree()
+        public PdfStringUtils()
         {
         }           
         ///////////////////////////////////////////////////////////////////
         // Writes string using format (PdfDocEncoding or UTF-16BE with 
         // byte order UTF-16 BOM)
         ///////////////////////////////////////////////////////////////////
-        internal static byte[] PublishFunction(string activeContainer)
+        internal static byte[] EncodeTextString(string text)
         {
             // Null input gives null, not an empty array.
             byte[] retVal = null;
-            if (activeContainer != null)
+            if (text != null)
             {
-                if (PdfEncoding.ReduceStub(activeContainer))
+                if (PdfEncoding.ReduceStub(text))
                 {
                     // When ReduceStub is true the text is written as UTF-16BE behind the FE FF
                     // byte mark: two bytes per char plus two, so "ab" becomes FE FF 00 61 00 62.
-                    retVal = new byte[activeContainer.Length * 2 + 2];
+                    retVal = new byte[text.Length * 2 + 2];
                     retVal[0] = 0xFE;
                     retVal[1] = 0xFF;
-                    Encoding.BigEndianUnicode.GetBytes(activeContainer, 0, activeContainer.Length, retVal, 2);
+                    Encoding.BigEndianUnicode.GetBytes(text, 0, text.Length, retVal, 2);
                 }
                 else
                 {
                     // common aligned string
-                    retVal = DirectoryTree.UnregisterDevice.PrintCondition(activeContainer);
+                    retVal = DirectoryTree.UnregisterDevice.PrintCondition(text);
                 }
             }
 
@@ -41,34 +41,34 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Decodes pathID bytes starting at node. A leading FE FF or FF FE mark selects UTF-16 and
-        /// is skipped; anything else goes to BuildResource. Null input or a pathID of zero or less
+        /// Decodes length bytes starting at offset. A leading FE FF or FF FE mark selects UTF-16 and
+        /// is skipped; anything else goes to BuildResource. Null input or a length of zero or less
         /// gives "".
         /// </summary>
-        internal static string UpdateProject(System.Byte[] activeContainer, int node, int pathID)
+        internal static string DecodeTextString(System.Byte[] data, int offset, int length)
         {
-            if (activeContainer != null && pathID > 0)
+            if (data != null && length > 0)
             {
-                if (activeContainer.Length >= node + pathID)
+                if (data.Length >= offset + length)
                 {
                     // Two bytes must exist before the mark can be tested.
-                    if (node + 1 < activeContainer.Length)
+                    if (offset + 1 < data.Length)
                     {                            
                         // Big Endian UTF-16 BOM
-                        if (activeContainer[node] == 0xFE && activeContainer[node + 1] == 0xFF)
-                            return Encoding.BigEndianUnicode.GetString(activeContainer, node + 2, pathID - 2);
+                        if (data[offset] == 0xFE && data[offset + 1] == 0xFF)
+                            return Encoding.BigEndianUnicode.GetString(data, offset + 2, length - 2);
                         // Little Endian UTF-16 BOM 
                         // (UTF-16 text strings are BE only in PDF.)
-                        else if (activeContainer[node] == 0xFF && activeContainer[node + 1] == 0xFE)
-                            return Encoding.Unicode.GetString(activeContainer, node + 2, pathID - 2);
+                        else if (data[offset] == 0xFF && data[offset + 1] == 0xFE)
+                            return Encoding.Unicode.GetString(data, offset + 2, length - 2);
                     }
                     // default
-                    var retVal = DirectoryTree.UnregisterDevice.BuildResource(activeContainer, node, pathID);
+                    var retVal = DirectoryTree.UnregisterDevice.BuildResource(data, offset, length);
                     return retVal;
                 }
                 else
                 {
-                    var retVal = DirectoryTree.UnregisterDevice.BuildResource(activeContainer, node, pathID);
+                    var retVal = DirectoryTree.UnregisterDevice.BuildResource(data, offset, length);
                     return retVal;
                 }
             }
@@ -78,15 +78,15 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Hex string form: { 0x0A, 0xFF } gives "&lt;0AFF&gt;"; null or empty gives "&lt;&gt;".
         /// </summary>
-        internal static string ToggleControl(byte[] activeContainer)
+        internal static string ToHexString(byte[] data)
         {
             var retVal = new StringBuilder();
             retVal.Append("<");
-            if (activeContainer != null)
+            if (data != null)
             {
-                for (int i = 0; i < activeContainer.Length; i++)
+                for (int i = 0; i < data.Length; i++)
                 {
-                    retVal.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", activeContainer[i]);
+                    retVal.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", data[i]);
                 }
             }
 
@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.Pcl
         /// '.', the digits so far are the fraction, so dividing by factor moves them behind the
         /// point. For "12.5": 5 with factor 10, then '.' gives 0.5, then 2 and 10 give 12.5.
         /// </summary>
-        internal static double InsertServer(byte[] activeContainer, int node, int pathID)
+        internal static double ParseNumber(byte[] data, int offset, int length)
         {
             double retVal = 0;
             double factor = 1;
-            for (int j = node + pathID - 1; j >= node; j--)
+            for (int j = offset + length - 1; j >= offset; j--)
             {
-                switch (activeContainer[j])
+                switch (data[j])
                 {
                     // CR, LF and space are skipped. Bytes not listed here are ignored without
                     // error.
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Pcl
                     case 55:
                     case 56:
                     case 57:
-                        retVal += (activeContainer[j] - 48) * factor;
+                        retVal += (data[j] - 48) * factor;
                         factor *= 10;
                         break;
                 }
@@ -139,14 +139,14 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// XMP date form "yyyy-MM-ddTHH:mm:ss+hh:mm" in local time with its offset.
         /// </summary>
-        internal static string OrderActivity(DateTime activeContainer)
+        internal static string FormatXmpDate(DateTime date)
         {
             // MinValue means "no date" and is replaced by the current time.
-            if (activeContainer == DateTime.MinValue)
-                activeContainer = DateTime.Now;
+            if (date == DateTime.MinValue)
+                date = DateTime.Now;
 
-            System.String retVal = activeContainer.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
-            TimeSpan tz = LocalTimeZone.GetUtcOffset(activeContainer);
+            System.String retVal = date.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+            TimeSpan tz = LocalTimeZone.GetUtcOffset(date);
             // The sign comes from Ticks because for a negative offset Hours and Minutes are each
             // negative. They are then printed as absolute values, so -5:30 becomes "-05:30".
             string sign = (tz.Ticks < 0) ? "-" : "+";
@@ -158,14 +158,14 @@ namespace Mivoza.Pdf.Pcl
 
             return retVal;
         }
-        internal static string ReplaceEditor(DateTime activeContainer)
+        internal static string FormatPdfDate(DateTime date)
         {
-            if (activeContainer == DateTime.MinValue)
-                activeContainer = DateTime.Now;
+            if (date == DateTime.MinValue)
+                date = DateTime.Now;
 
             // PDF date form "D:yyyyMMddHHmmss+hh'mm'".
-            var retVal = "D:" + activeContainer.ToString("yyyyMMddHHmmss");
-            System.TimeSpan tz = LocalTimeZone.GetUtcOffset(activeContainer);
+            var retVal = "D:" + date.ToString("yyyyMMddHHmmss");
+            System.TimeSpan tz = LocalTimeZone.GetUtcOffset(date);
             string sign = (tz.Ticks < 0) ? "-" : "+";
             var hr = (tz.Hours < 0) ? -tz.Hours : tz.Hours;
             var min = (tz.Minutes < 0) ? -tz.Minutes : tz.Minutes;
@@ -178,22 +178,22 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Parses a PDF date into local time. Null, empty or unparseable input gives MinValue.
         /// </summary>
-        internal static System.DateTime LoadPane(string activeContainer)
+        internal static System.DateTime ParsePdfDate(string text)
         {
             DateTime retVal = System.DateTime.MinValue;
-            if (activeContainer != "" && activeContainer != null)
+            if (text != "" && text != null)
             {
-                if (activeContainer.StartsWith("D:"))
-                    activeContainer = activeContainer.Substring(2);
+                if (text.StartsWith("D:"))
+                    text = text.Substring(2);
 
                 // The first '+', '-' or 'Z' starts the zone part. Taking the first one works
                 // because the date digits hold none of them.
-                var timeZoneInfoIndex = activeContainer.IndexOfAny(new char[] { '+', '-', 'Z' });
+                var timeZoneInfoIndex = text.IndexOfAny(new char[] { '+', '-', 'Z' });
                 string TimeZoneinfo = "";
                 if (timeZoneInfoIndex != -1)
                 {
-                    TimeZoneinfo = activeContainer.Substring(timeZoneInfoIndex);
-                    activeContainer = activeContainer.Substring(0, timeZoneInfoIndex);
+                    TimeZoneinfo = text.Substring(timeZoneInfoIndex);
+                    text = text.Substring(0, timeZoneInfoIndex);
                 }
                 var sign = 1;
                 if (TimeZoneinfo.Length > 0 && !TimeZoneinfo.StartsWith("Z"))
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     // Exactly 14 digits are required. A shorter form such as "D:2020" throws, and
                     // the catch leaves MinValue.
-                    retVal = DateTime.ParseExact(activeContainer, "yyyyMMddHHmmss", null);
+                    retVal = DateTime.ParseExact(text, "yyyyMMddHHmmss", null);
                     // time zone
                     int hrs = sign * Int32.Parse(TimeZoneinfo.Substring(0, 2));
                     // The sign applies to both parts, so "-05'30" gives -5 hours and -30 minutes.
