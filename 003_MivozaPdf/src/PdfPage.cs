@@ -111,12 +111,12 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// MediaBox and CropBox entries that are present but do not have 4 elements cause an
 		/// exception, while such ArtBox, TrimBox and BleedBox entries are ignored. The lookup of
-		/// every box goes through RegistryInvoker.LoadPane, not directly through the page
+		/// every box goes through PdfPageHelper.GetInheritedAttribute, not directly through the page
 		/// dictionary.
 		/// </summary>
 		private void LoadPageBoxes(PdfCosDictionaryContainer page)
 		{
-			PdfCosArray mediaBox = RegistryInvoker.LoadPane(page, PdfNames.MediaBox) as PdfCosArray;
+			PdfCosArray mediaBox = PdfPageHelper.GetInheritedAttribute(page, PdfNames.MediaBox) as PdfCosArray;
 			if (mediaBox != null)
 			{
 				if (mediaBox.Length == 4)
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf
 				this.MediaBox = new PdfStandardRectangle(0d, 0d, 612d, 792d);
 			}
 			
-			PdfCosArray cropBox = RegistryInvoker.LoadPane(page, PdfNames.CropBox) as PdfCosArray;
+			PdfCosArray cropBox = PdfPageHelper.GetInheritedAttribute(page, PdfNames.CropBox) as PdfCosArray;
 			if (cropBox != null)
 			{
 				if (cropBox.Length == 4)
@@ -149,19 +149,19 @@ namespace Mivoza.Pdf
 				}
 			}
 			
-			PdfCosArray artBox = RegistryInvoker.LoadPane(page, PdfNames.ArtBox) as PdfCosArray;
+			PdfCosArray artBox = PdfPageHelper.GetInheritedAttribute(page, PdfNames.ArtBox) as PdfCosArray;
 			if (artBox != null && artBox.Length == 4)
 			{
 				_artBox = new PdfStandardRectangle(artBox);
 			}
 
-			PdfCosArray trimBox = RegistryInvoker.LoadPane(page, PdfNames.TrimBox) as PdfCosArray;
+			PdfCosArray trimBox = PdfPageHelper.GetInheritedAttribute(page, PdfNames.TrimBox) as PdfCosArray;
 			if (trimBox != null && trimBox.Length == 4)
 			{
 				_trimBox = new PdfStandardRectangle(trimBox);
 			}
 
-			PdfCosArray bleedBox = RegistryInvoker.LoadPane(page, PdfNames.BleedBox) as PdfCosArray;
+			PdfCosArray bleedBox = PdfPageHelper.GetInheritedAttribute(page, PdfNames.BleedBox) as PdfCosArray;
 			if (bleedBox != null && bleedBox.Length == 4)
 			{
 				_bleedBox = new PdfStandardRectangle(bleedBox);
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf
 
 			if (resources != null )
 			{
-				RegistryInvoker.OrderActivity(resources);
+				PdfPageHelper.EmbedFontSubsets(resources);
 			}
 
 			if (_annotations != null)
@@ -1271,7 +1271,7 @@ namespace Mivoza.Pdf
 		/// <seealso cref="ConvertStandardPointToVisualPoint"/>
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
 		{
-			return RegistryInvoker.UpdateProject(point, this);
+			return PdfPageHelper.ToPagePoint(point, this);
 		}
 
 		/// <summary>
@@ -1287,7 +1287,7 @@ namespace Mivoza.Pdf
 		/// <seealso cref="ConvertVisualPointToStandardPoint"/>
 		public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
 		{
-			return RegistryInvoker.PublishFunction(point, this);
+			return PdfPageHelper.ToVisualPoint(point, this);
 		}
 
 		/// <summary>

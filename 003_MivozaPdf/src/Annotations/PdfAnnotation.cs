@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Annotations
 					if (this.visualRectangle != null)
 					{
 						// set the annotation rectangle to correct value based on selected rotation
-						this.StandardRectangle = RegistryInvoker.InsertServer(this.visualRectangle, this.page);
+						this.StandardRectangle = PdfPageHelper.ToStandardRectangle(this.visualRectangle, this.page);
 					}
 
 					// set annotation default rotation to page rotation
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// With a page the value is recomputed from Rect and the page each time, not
 					// taken from the cache.
-					return RegistryInvoker.ToggleControl(this.StandardRectangle, this.Page);
+					return PdfPageHelper.ToVisualRectangle(this.StandardRectangle, this.Page);
 				}
 			}
 			set
@@ -616,7 +616,7 @@ namespace Mivoza.Pdf.Annotations
 				if (this.page != null)
 				{
 					// set the annotation rectangle to correct value based on selected rotation
-					this.StandardRectangle = RegistryInvoker.InsertServer(value, this.page);
+					this.StandardRectangle = PdfPageHelper.ToStandardRectangle(value, this.page);
 				}
 			}
 		}
@@ -1090,7 +1090,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary resources = dictionary[PdfNames.Resources] as PdfCosDictionary;
 				if (resources != null)
 				{
-					RegistryInvoker.OrderActivity(resources);
+					PdfPageHelper.EmbedFontSubsets(resources);
 				}
 			}
 			else
@@ -1106,7 +1106,7 @@ namespace Mivoza.Pdf.Annotations
 						PdfCosDictionary resources = subDictionary[PdfNames.Resources] as PdfCosDictionary;
 						if (resources != null)
 						{
-							RegistryInvoker.OrderActivity(resources);
+							PdfPageHelper.EmbedFontSubsets(resources);
 						}
 					}
 				}

@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Annotations
 
                     if (this.Page != null)
                     {
-                        point = RegistryInvoker.PublishFunction(point, this.Page);
+                        point = PdfPageHelper.ToVisualPoint(point, this.Page);
                     }
                 }
                 return point;
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The value given is in page space as seen by the viewer and is converted to
                 // default user space before it is stored in /L. The getter converts it back.
-                value = RegistryInvoker.UpdateProject(value, this.Page);
+                value = PdfPageHelper.ToPagePoint(value, this.Page);
                 lArray[0] = new PdfCosNumber(value.X);
                 lArray[1] = new PdfCosNumber(value.Y);
 
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Annotations
 
                     if (this.Page != null)
                     {
-                        point = RegistryInvoker.PublishFunction(point, this.Page);
+                        point = PdfPageHelper.ToVisualPoint(point, this.Page);
                     }
                 }
 
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Annotations
                     this.AttachOutline[PdfNames.L] = lArray;
                 }
 
-                value = RegistryInvoker.UpdateProject(value, this.Page);
+                value = PdfPageHelper.ToPagePoint(value, this.Page);
                 lArray[2] = new PdfCosNumber(value.X);
                 lArray[3] = new PdfCosNumber(value.Y);
 

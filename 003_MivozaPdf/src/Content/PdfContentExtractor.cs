@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Content
                     PdfImageVisualObject imageVisualObject = visualObjects[i] as PdfImageVisualObject;
                     for (int j = 0; j < imageVisualObject.Image.ImageCorners.Length; j++)
                     {
-                        imageVisualObject.Image.ImageCorners[j] = RegistryInvoker.PublishFunction(imageVisualObject.Image.ImageCorners[j], this._page);
+                        imageVisualObject.Image.ImageCorners[j] = PdfPageHelper.ToVisualPoint(imageVisualObject.Image.ImageCorners[j], this._page);
                     }
                 }
                 else if (visualObjects[i].Type == PdfVisualObjectType.FormXObject)
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Content
                     PdfFormXObjectVisualObject formXObjectVisualObject = visualObjects[i] as PdfFormXObjectVisualObject;
                     for (int j = 0; j < formXObjectVisualObject.FormXObjectCorners.Length; j++)
                     {
-                        formXObjectVisualObject.FormXObjectCorners[j] = RegistryInvoker.PublishFunction(formXObjectVisualObject.FormXObjectCorners[j], this._page);
+                        formXObjectVisualObject.FormXObjectCorners[j] = PdfPageHelper.ToVisualPoint(formXObjectVisualObject.FormXObjectCorners[j], this._page);
                     }
                     // Nested form objects are transformed as well, so their contents end up in
                     // page coordinates too.
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Content
                         PdfTextGlyph textGlyph = textFragment.Glyphs[j];
                         for (int k = 0; k < textGlyph.GlyphCorners.Length; k++)
                         {
-                            textGlyph.GlyphCorners[k] = RegistryInvoker.PublishFunction(textGlyph.GlyphCorners[k], this._page);
+                            textGlyph.GlyphCorners[k] = PdfPageHelper.ToVisualPoint(textGlyph.GlyphCorners[k], this._page);
                         }
 
                     }
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Content
                         {
                             for (int k = 0; k < pathVisualObject.PathItems[j].Points.Length; k++)
                             {
-                                pathVisualObject.PathItems[j].Points[k] = RegistryInvoker.PublishFunction(pathVisualObject.PathItems[j].Points[k], this._page);
+                                pathVisualObject.PathItems[j].Points[k] = PdfPageHelper.ToVisualPoint(pathVisualObject.PathItems[j].Points[k], this._page);
                             }
                         }
                         // After transformation, for example under page rotation, the two rectangle
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Content
                 {
                     for (int j = 0; j < imagesLoader.Images[i].ImageCorners.Length; j++)
                     {
-                        imagesLoader.Images[i].ImageCorners[j] = RegistryInvoker.PublishFunction(imagesLoader.Images[i].ImageCorners[j], _page);
+                        imagesLoader.Images[i].ImageCorners[j] = PdfPageHelper.ToVisualPoint(imagesLoader.Images[i].ImageCorners[j], _page);
                     }
                 }
                 imageCollection = new PdfVisualImageCollection(imagesLoader.Images);
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Content
                 if (context.ToggleControl.ExtractionOptions != null && context.ToggleControl.ExtractionOptions.VisualExtractionBounds != null)
                 {
                     context.ToggleControl.ExtractionOptions.InsertServer =
-                        RegistryInvoker.InsertServer(context.ToggleControl.ExtractionOptions.VisualExtractionBounds, this._page);
+                        PdfPageHelper.ToStandardRectangle(context.ToggleControl.ExtractionOptions.VisualExtractionBounds, this._page);
                 }
                 T textLoader = new T();
                 context.ToggleControl.Resources = _page.ContentStreamContainer; 
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Content
                         PdfTextGlyph textGlyph = textFragment.Glyphs[j];
                         for (int k = 0; k < textGlyph.GlyphCorners.Length; k++)
                         {
-                            RegistryInvoker.PublishFunction(textGlyph.GlyphCorners[k], left, bottom, right, top, rotation);
+                            PdfPageHelper.ToVisualPoint(textGlyph.GlyphCorners[k], left, bottom, right, top, rotation);
                         }
 
                     }

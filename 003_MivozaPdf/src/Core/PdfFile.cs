@@ -308,10 +308,10 @@ namespace Mivoza.Pdf.Core
 				// The clip rectangle is in visual (rotated) page coordinates. Both corners are
 				// mapped back through the page box and /Rotate before they replace the crop box.
 				int pageRotation = pageDictionary.GetEntryAsInt(PdfNames.Rotate, 0);
-				PdfPoint leftTop = RegistryInvoker.UpdateProject(new PdfPoint(clipRectangle.Left, clipRectangle.Top),
+				PdfPoint leftTop = PdfPageHelper.ToPagePoint(new PdfPoint(clipRectangle.Left, clipRectangle.Top),
 					llx, lly, urx, ury, pageRotation);
 
-				PdfPoint rightBottom = RegistryInvoker.UpdateProject(new PdfPoint(clipRectangle.Left + clipRectangle.Width,
+				PdfPoint rightBottom = PdfPageHelper.ToPagePoint(new PdfPoint(clipRectangle.Left + clipRectangle.Width,
 					clipRectangle.Top + clipRectangle.Height), llx, lly, urx, ury, pageRotation);
 
 				PdfStandardRectangle clipRect = new PdfStandardRectangle(leftTop.X, leftTop.Y,

@@ -32,27 +32,27 @@ namespace Mivoza.Pdf.Core
 		internal PdfPageInfo (PdfCosDictionary page)
 		{
             //MediaBox.
-            PdfCosArray array = Pcl.RegistryInvoker.LoadPane(page, PdfNames.MediaBox) as PdfCosArray;
+            PdfCosArray array = Pcl.PdfPageHelper.GetInheritedAttribute(page, PdfNames.MediaBox) as PdfCosArray;
             if (array != null)
                 this.mediaBox = new PdfStandardRectangle(array);
             //CropBox.
-			array = Pcl.RegistryInvoker.LoadPane(page, PdfNames.CropBox) as PdfCosArray;
+			array = Pcl.PdfPageHelper.GetInheritedAttribute(page, PdfNames.CropBox) as PdfCosArray;
 			if (array != null)
 				this.cropBox = new PdfStandardRectangle(array);
             //ArtBox.
-			array = Pcl.RegistryInvoker.LoadPane(page, PdfNames.ArtBox) as PdfCosArray;
+			array = Pcl.PdfPageHelper.GetInheritedAttribute(page, PdfNames.ArtBox) as PdfCosArray;
 			if (array != null)
 				this.artBox = new PdfStandardRectangle(array);
             //TrimBox.
-            array = Pcl.RegistryInvoker.LoadPane(page, PdfNames.TrimBox) as PdfCosArray;
+            array = Pcl.PdfPageHelper.GetInheritedAttribute(page, PdfNames.TrimBox) as PdfCosArray;
             if (array != null)
                 this.trimBox = new PdfStandardRectangle(array);
             //BleedBox.
-			array = Pcl.RegistryInvoker.LoadPane(page, PdfNames.BleedBox) as PdfCosArray;
+			array = Pcl.PdfPageHelper.GetInheritedAttribute(page, PdfNames.BleedBox) as PdfCosArray;
 			if (array != null)
 				this.bleedBox = new PdfStandardRectangle(array);
             //Rotation
-			PdfCosNumber cosNumber = Pcl.RegistryInvoker.LoadPane(page, PdfNames.Rotate) as PdfCosNumber;
+			PdfCosNumber cosNumber = Pcl.PdfPageHelper.GetInheritedAttribute(page, PdfNames.Rotate) as PdfCosNumber;
 			if (cosNumber != null)
 				this.rotation = (int)cosNumber.Value;
 		}

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Redaction
 
             // The visual rectangle is converted against this page into the standard rectangle form
             // kept in the lists.
-            PdfStandardRectangle rect = RegistryInvoker.InsertServer(redactionArea, page);
+            PdfStandardRectangle rect = PdfPageHelper.ToStandardRectangle(redactionArea, page);
 
             // The three lists stay index-aligned: entry i of areas, colors and types describes the
             // same redaction.
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Redaction
             {
                 if (color[i] != null)
                 {
-                    PdfVisualRectangle markArea = RegistryInvoker.ToggleControl(area[i], page);
+                    PdfVisualRectangle markArea = PdfPageHelper.ToVisualRectangle(area[i], page);
                     fillBrush.Color = color[i];
                     page.Graphics.DrawRectangle(fillBrush, markArea.Left, markArea.Top, markArea.Width, markArea.Height);
                 }

@@ -5,13 +5,13 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class RegistryInvoker
+	internal class PdfPageHelper
 	{
 		/// <summary>
 		/// Maps a page-space point to on-screen coordinates against the crop box, or the media box
 		/// when there is no crop box. The caller's point is copied, not modified.
 		/// </summary>
-		internal static PdfPoint PublishFunction(PdfPoint pagePoint, PdfPage page)
+		internal static PdfPoint ToVisualPoint(PdfPoint pagePoint, PdfPage page)
 		{
 			PdfStandardRectangle box = page.CropBox;
 
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Pcl
 
 			PdfPoint point = new PdfPoint(pagePoint.X, pagePoint.Y);
 
-			PublishFunction(pointXY: point, llx: box.LLX, lly: box.LLY, urx: box.URX, ury: box.URY, rotation: page.Rotation);
+			ToVisualPoint(pointXY: point, llx: box.LLX, lly: box.LLY, urx: box.URX, ury: box.URY, rotation: page.Rotation);
 
 			return point;
 		}
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Pcl
 		/// rotation, and Y grows downward. Any rotation other than the listed multiples of 90
 		/// yields (0, 0).
 		/// </summary>
-		internal static void PublishFunction(PdfPoint pointXY, double llx, double lly, double urx, double ury, int rotation)
+		internal static void ToVisualPoint(PdfPoint pointXY, double llx, double lly, double urx, double ury, int rotation)
 		{
 			double X = 0;
 			double Y = 0;
@@ -82,10 +82,10 @@ namespace Mivoza.Pdf.Pcl
 		}
 
 		/// <summary>
-		/// The reverse of PublishFunction: it turns a screen point back into page space for the
+		/// The reverse of ToVisualPoint: it turns a screen point back into page space for the
 		/// page's box and rotation.
 		/// </summary>
-		internal static PdfPoint UpdateProject(PdfPoint point, PdfPage page)
+		internal static PdfPoint ToPagePoint(PdfPoint point, PdfPage page)
 		{
 			PdfStandardRectangle box = page.CropBox;
 
@@ -101,15 +101,15 @@ namespace Mivoza.Pdf.Pcl
 
 			int rotation = page.Rotation;
 
-			PdfPoint p = UpdateProject(point: point, llx: llx, lly: lly, urx: urx, ury: ury, rotation: rotation);
+			PdfPoint p = ToPagePoint(point: point, llx: llx, lly: lly, urx: urx, ury: ury, rotation: rotation);
 			return p;
 		}
 
 		/// <summary>
-		/// Each case undoes the matching case of PublishFunction, so a round trip returns the
+		/// Each case undoes the matching case of ToVisualPoint, so a round trip returns the
 		/// starting point. The result is a new point.
 		/// </summary>
-		internal static PdfPoint UpdateProject(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+		internal static PdfPoint ToPagePoint(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
 		{
 			double X = 0;
 			double Y = 0;
@@ -161,10 +161,10 @@ namespace Mivoza.Pdf.Pcl
 		/// Converts both corners and then normalizes them. Rotation can swap which corner ends up
 		/// top-left, so Min and Abs give a positive width and height.
 		/// </summary>
-		internal static PdfVisualRectangle ToggleControl(PdfStandardRectangle standardRectangle, PdfPage page)
+		internal static PdfVisualRectangle ToVisualRectangle(PdfStandardRectangle standardRectangle, PdfPage page)
 		{
-			PdfPoint left = PublishFunction(standardRectangle.LL, page);
-			PdfPoint right = PublishFunction(standardRectangle.UR, page);
+			PdfPoint left = ToVisualPoint(standardRectangle.LL, page);
+			PdfPoint right = ToVisualPoint(standardRectangle.UR, page);
 			double X = Math.Min(left.X, right.X);
 			double Y = Math.Min(left.Y, right.Y);
 			double width = Math.Abs(right.X - left.X);
@@ -178,11 +178,11 @@ namespace Mivoza.Pdf.Pcl
 		/// The top-left and bottom-right screen corners become LL and UR as they stand. They are
 		/// not reordered.
 		/// </summary>
-		internal static PdfStandardRectangle InsertServer(PdfVisualRectangle visualRectangle, PdfPage page)
+		internal static PdfStandardRectangle ToStandardRectangle(PdfVisualRectangle visualRectangle, PdfPage page)
 		{
-			PdfPoint LL = UpdateProject(new PdfPoint(visualRectangle.Left, visualRectangle.Top), page);
+			PdfPoint LL = ToPagePoint(new PdfPoint(visualRectangle.Left, visualRectangle.Top), page);
 
-			PdfPoint UR = UpdateProject(new PdfPoint(visualRectangle.Left + visualRectangle.Width, visualRectangle.Top + visualRectangle.Height), page);
+			PdfPoint UR = ToPagePoint(new PdfPoint(visualRectangle.Left + visualRectangle.Width, visualRectangle.Top + visualRectangle.Height), page);
 
 			PdfStandardRectangle rectangle = new PdfStandardRectangle(LL.X, LL.Y, UR.X, UR.Y);
 			return rectangle;
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Pcl
 		/// XObjects. The /SubsetInProgress marker stops endless recursion when forms refer back to
 		/// resources that are already being processed.
 		/// </summary>
-		internal static void OrderActivity(PdfCosDictionary resources)
+		internal static void EmbedFontSubsets(PdfCosDictionary resources)
 		{
 			if (resources["/SubsetInProgress"] != null)
 			{
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Pcl
 
 							if (!(formResources is null))
 							{
-								OrderActivity(formResources);
+								EmbedFontSubsets(formResources);
 							}
 						}
 					}
@@ -324,25 +324,25 @@ namespace Mivoza.Pdf.Pcl
 		/// Merges the named resource categories. Entries from the second dictionary overwrite
 		/// same-named entries from the first. ProcSet is always replaced by a full fixed set.
 		/// </summary>
-		internal static PdfCosDictionary ReplaceEditor(PdfCosDictionary firstResources, PdfCosDictionary secondResources)
+		internal static PdfCosDictionary MergeResources(PdfCosDictionary firstResources, PdfCosDictionary secondResources)
 		{
 			PdfCosDictionary merged = new PdfCosDictionary();
 
-			ReplaceEditor(dictionaryName: "/Font", source: merged, addition: firstResources);
-			ReplaceEditor(dictionaryName: "/XObject", source: merged, addition: firstResources);
-			ReplaceEditor(dictionaryName: "/ExtGState", source: merged, addition: firstResources);
-			ReplaceEditor(dictionaryName: "/Shading", source: merged, addition: firstResources);
-			ReplaceEditor(dictionaryName: "/Pattern", source: merged, addition: firstResources);
-			ReplaceEditor(dictionaryName: "/Properties", source: merged, addition: firstResources);
-			ReplaceEditor(dictionaryName: "/ColorSpace", source: merged, addition: firstResources);
+			MergeResources(dictionaryName: "/Font", merged: merged, addition: firstResources);
+			MergeResources(dictionaryName: "/XObject", merged: merged, addition: firstResources);
+			MergeResources(dictionaryName: "/ExtGState", merged: merged, addition: firstResources);
+			MergeResources(dictionaryName: "/Shading", merged: merged, addition: firstResources);
+			MergeResources(dictionaryName: "/Pattern", merged: merged, addition: firstResources);
+			MergeResources(dictionaryName: "/Properties", merged: merged, addition: firstResources);
+			MergeResources(dictionaryName: "/ColorSpace", merged: merged, addition: firstResources);
 
-			ReplaceEditor(dictionaryName: "/Font", source: merged, addition: secondResources);
-			ReplaceEditor(dictionaryName: "/XObject", source: merged, addition: secondResources);
-			ReplaceEditor(dictionaryName: "/ExtGState", source: merged, addition: secondResources);
-			ReplaceEditor(dictionaryName: "/Shading", source: merged, addition: secondResources);
-			ReplaceEditor(dictionaryName: "/Pattern", source: merged, addition: secondResources);
-			ReplaceEditor(dictionaryName: "/Properties", source: merged, addition: secondResources);
-			ReplaceEditor(dictionaryName: "/ColorSpace", source: merged, addition: secondResources);
+			MergeResources(dictionaryName: "/Font", merged: merged, addition: secondResources);
+			MergeResources(dictionaryName: "/XObject", merged: merged, addition: secondResources);
+			MergeResources(dictionaryName: "/ExtGState", merged: merged, addition: secondResources);
+			MergeResources(dictionaryName: "/Shading", merged: merged, addition: secondResources);
+			MergeResources(dictionaryName: "/Pattern", merged: merged, addition: secondResources);
+			MergeResources(dictionaryName: "/Properties", merged: merged, addition: secondResources);
+			MergeResources(dictionaryName: "/ColorSpace", merged: merged, addition: secondResources);
 
 			PdfCosArray procSet = new PdfCosArray();
 
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Copies the entries of one resource category into the merged dictionary, creating that
 		/// category when needed. Entries are shared, not cloned.
 		/// </summary>
-		private static void ReplaceEditor(string dictionaryName, PdfCosDictionary source, PdfCosDictionary addition)
+		private static void MergeResources(string dictionaryName, PdfCosDictionary merged, PdfCosDictionary addition)
 		{
 			if (addition is null || addition[dictionaryName] is null)
 			{
@@ -369,13 +369,13 @@ namespace Mivoza.Pdf.Pcl
 
 			PdfCosName dictName = PdfNames.GetMatchingName(dictionaryName);
 
-			PdfCosDictionary target = source[dictName] as PdfCosDictionary;
+			PdfCosDictionary target = merged[dictName] as PdfCosDictionary;
 
 			if (target is null)
 			{
 				target = new PdfCosDictionary();
 
-				source[dictionaryName] = target;
+				merged[dictionaryName] = target;
 			}
 
 			addition = addition[dictName] as PdfCosDictionary;
@@ -396,21 +396,21 @@ namespace Mivoza.Pdf.Pcl
 		/// when nothing is found. The loop ends at a node that is its own parent, but longer cycles
 		/// would loop forever.
 		/// </summary>
-		internal static PdfCosObject LoadPane(PdfCosDictionary dictionary, PdfCosName key)
+		internal static PdfCosObject GetInheritedAttribute(PdfCosDictionary dictionary, PdfCosName key)
 		{
 			PdfCosDictionary parent = null;
 
-			PdfCosObject memory = dictionary[key];
+			PdfCosObject value = dictionary[key];
 
-			if (memory is null)
+			if (value is null)
 			{
 				parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
 				while (!(parent is null))
 				{
-					memory = parent[key];
+					value = parent[key];
 
-					if (!(memory is null))
+					if (!(value is null))
 					{
 						break;
 					}
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Pcl
 
 					if (tmp == parent)
 					{
-						memory = null;
+						value = null;
 						break;
 					}
 					else
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			return memory;
+			return value;
 		}
 	}
 }
