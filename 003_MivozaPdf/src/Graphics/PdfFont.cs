@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Graphics
                         // The lookup uses > 0, so a match at index 0 of the table does not select
                         // the predefined font.
                         if (Array.IndexOf(PredefinedCjkFonts.baseFonts, baseFont) > 0)
-                            font = new ReferenceSet(fontDictionary);
+                            font = new PdfStandardCjkFont(fontDictionary);
                         else
                         {
                             PdfCosArray descendantFonts = fontDictionary.GetEntryAsArray("/DescendantFonts", null);

@@ -540,13 +540,13 @@ namespace Mivoza.Pdf.Pcl
                         }
                         else if (pathID.ContainsKey("Font:HanyangSystemsGothicMedium"))
                         {
-                            font = pathID["Font:HanyangSystemsGothicMedium"] as ReferenceSet;
+                            font = pathID["Font:HanyangSystemsGothicMedium"] as PdfStandardCjkFont;
                         }
                         else
                         {
                             // The cached instance keeps the size of the first font that created
                             // it; later callers with other sizes receive that same instance.
-                            font = new ReferenceSet(CjkStandardFontFace.HanyangSystemsGothicMedium, activeContainer.Size);
+                            font = new PdfStandardCjkFont(CjkStandardFontFace.HanyangSystemsGothicMedium, activeContainer.Size);
                             pathID["Font:HanyangSystemsGothicMedium"] = font;
                         }
 
@@ -559,11 +559,11 @@ namespace Mivoza.Pdf.Pcl
                         }
                         else if (pathID.ContainsKey("Font:SinoTypeSongLight"))
                         {
-                            font = pathID["Font:SinoTypeSongLight"] as ReferenceSet;
+                            font = pathID["Font:SinoTypeSongLight"] as PdfStandardCjkFont;
                         }
                         else
                         {
-                            font = new ReferenceSet(CjkStandardFontFace.SinoTypeSongLight, activeContainer.Size);
+                            font = new PdfStandardCjkFont(CjkStandardFontFace.SinoTypeSongLight, activeContainer.Size);
                             pathID["Font:SinoTypeSongLight"] = font;
                         }
 
@@ -576,11 +576,11 @@ namespace Mivoza.Pdf.Pcl
                         }
                         else if (pathID.ContainsKey("Font:KozMinProVIRegular"))
                         {
-                            font = pathID["Font:KozMinProVIRegular"] as ReferenceSet;
+                            font = pathID["Font:KozMinProVIRegular"] as PdfStandardCjkFont;
                         }
                         else
                         {
-                            font = new ReferenceSet(CjkStandardFontFace.KozMinProVIRegular, activeContainer.Size);
+                            font = new PdfStandardCjkFont(CjkStandardFontFace.KozMinProVIRegular, activeContainer.Size);
                             pathID["Font:KozMinProVIRegular"] = font;
                         }
 

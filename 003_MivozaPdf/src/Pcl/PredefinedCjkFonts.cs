@@ -35,7 +35,7 @@ internal class PredefinedCjkFonts {
   // Encoding: the UCS-2 CMap of the family's character collection.
   internal static string[] encodings = { "/UniJIS-UCS2-H", "/UniJIS-UCS2-H", "/UniJIS-UCS2-H", "/UniKS-UCS2-H", "/UniKS-UCS2-H",
     "/UniCNS-UCS2-H", "/UniCNS-UCS2-H", "/UniGB-UCS2-H" };
-  // W: the Latin CIDs 1 to 95 at the half width ReferenceSet measures them with, then the
+  // W: the Latin CIDs 1 to 95 at the half width PdfStandardCjkFont measures them with, then the
   // collection's half-width forms; all other CIDs take the /DW of 1000.
   internal static string[] widths = { "[1 95 500 231 632 500 8718 [500 500]]", "[1 95 500 231 632 500 8718 [500 500]]",
     "[1 95 500 231 632 500 8718 [500 500] 9738 9757 250 9758 9778 333 12063 12087 500]", "[1 95 500 97 [500] 8094 8190 500]",

@@ -10,24 +10,24 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Represents a predefined Type0 (CID) font.
     /// </summary>
-    internal class ReferenceSet : PdfFont
+    internal class PdfStandardCjkFont : PdfFont
     {
         /// <summary>
         /// Internal constructor.
         /// Creates the font from a standard font face and a size.
         /// </summary>
-        internal ReferenceSet(PdfStandardFontFace standardFontFace, double fontSize)
+        internal PdfStandardCjkFont(PdfStandardFontFace standardFontFace, double fontSize)
         {
             // Standard font face values for these fonts are offset by 100 from the CjkStandardFontFace
             // values.
-            int active = (int)standardFontFace;
-            fontFace = (CjkStandardFontFace)(active - 100);
+            int faceValue = (int)standardFontFace;
+            fontFace = (CjkStandardFontFace)(faceValue - 100);
             Size = fontSize;
             SelectForm = CreateFontDictionary();
             InitializeMetrics();
         }
 
-        internal ReferenceSet(CjkStandardFontFace face, double fontSize)
+        internal PdfStandardCjkFont(CjkStandardFontFace face, double fontSize)
         {
             fontFace = face;
             Size = fontSize;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Pcl
         /// fontFace keeps its default here, so EnableClient reads from family 0 whatever the
         /// dictionary says.
         /// </summary>
-        internal ReferenceSet(PdfCosDictionary fontDictionary)
+        internal PdfStandardCjkFont(PdfCosDictionary fontDictionary)
         {
             SelectForm = fontDictionary;
             InitializeMetrics();
