@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Pcl
 			PdfCosStream singleStream = context.ContentStreamContainer[PdfNames.Contents] as PdfCosStream;
 			if (contents != null)
 			{
-				ProjectStack parser = new ProjectStack(this);
+				ContentStreamOperatorParser parser = new ContentStreamOperatorParser(this);
 				parser.Context = context;
 				for (int i = 0; i < contents.Length; ++i)
 				{
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else if (singleStream != null)
 			{
-				ProjectStack parser = new ProjectStack(this);
+				ContentStreamOperatorParser parser = new ContentStreamOperatorParser(this);
 				parser.Context = context;
 				parser.ParseContent(singleStream.DecodedStream, false, false);
 				parser.HandleEndParsing();

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Transforms
             }
             if (contentStreamArray != null)
             {
-                ProjectStack parser = new ProjectStack(this);
+                ContentStreamOperatorParser parser = new ContentStreamOperatorParser(this);
                 parser.Context = context;
                 for (int i = 0; i < contentStreamArray.Length; i++)
                 {

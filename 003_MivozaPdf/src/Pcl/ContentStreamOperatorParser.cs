@@ -13,16 +13,16 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// This class represents a parser for PDF page content streams.
 	/// </summary>
-	internal class ProjectStack : PdfContentParser
+	internal class ContentStreamOperatorParser : PdfContentParser
 	{
 		private PdfPageTransform pageTransform;
 
 		private FontDecoder currentFontInfo;
 
 		/// <summary>
-		/// Creates a new instance of the ProjectStack class.
+		/// Creates a new instance of the ContentStreamOperatorParser class.
 		/// </summary>
-		internal ProjectStack(PdfPageTransform transform) 
+		internal ContentStreamOperatorParser(PdfPageTransform transform) 
 		{
 			this.pageTransform = transform;
 		}
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Pcl
         /// <param name="objectOperands">COS object operands.</param>
         public override void HandleOperator(PdfContentStreamOperatorType operatorType, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
-			PdfContentStreamOperator nodeCreated = null;
+			PdfContentStreamOperator parsedOperator = null;
 
 			switch (operatorType)
 			{
@@ -61,110 +61,110 @@ namespace Mivoza.Pdf.Pcl
 				case PdfContentStreamOperatorType.SetClipNonZero:
 				case PdfContentStreamOperatorType.SetClipEvenOdd:
 					{
-						nodeCreated = new PdfContentStreamOperator(operatorType);
+						parsedOperator = new PdfContentStreamOperator(operatorType);
 						break;
 					}
 				default:
 					{
 						if (operatorType == PdfContentStreamOperatorType.CCurveTo)
 						{
-							nodeCreated = new PdfCCurveToOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
+							parsedOperator = new PdfCCurveToOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
 						}
 						else
 						{
 							if (operatorType == PdfContentStreamOperatorType.ConcatenateMatrix)
 							{
-								nodeCreated = new PdfConcatenateMatrixOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
+								parsedOperator = new PdfConcatenateMatrixOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
 							}
 							else
 							{
 								if (operatorType == PdfContentStreamOperatorType.SetType3GlyphWidth)
 								{
-                                    nodeCreated = new PdfSetType3GlyphWidthOperator(doubleOperands[1], doubleOperands[2]);
+                                    parsedOperator = new PdfSetType3GlyphWidthOperator(doubleOperands[1], doubleOperands[2]);
 								}
 								else
 								{
 									if (operatorType == PdfContentStreamOperatorType.SetType3GlyphWidthAndBoundingBox)
 									{
-										nodeCreated = new PdfSetType3GlyphWidthAndBoundingBoxOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
+										parsedOperator = new PdfSetType3GlyphWidthAndBoundingBoxOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
 									}
 									else
 									{
 										if (operatorType == PdfContentStreamOperatorType.SetGrayFill)
 										{
-											nodeCreated = new PdfSetGrayFillOperator(doubleOperands[1]);
+											parsedOperator = new PdfSetGrayFillOperator(doubleOperands[1]);
 										}
 										else
 										{
 											if (operatorType == PdfContentStreamOperatorType.SetGrayStroke)
 											{
-												nodeCreated = new PdfSetGrayStrokeOperator(doubleOperands[1]);
+												parsedOperator = new PdfSetGrayStrokeOperator(doubleOperands[1]);
 											}
 											else
 											{
 												if (operatorType == PdfContentStreamOperatorType.SetRgbFill)
 												{
-													nodeCreated = new PdfSetRgbFillOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3]);
+													parsedOperator = new PdfSetRgbFillOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3]);
 												}
 												else
 												{
 													if (operatorType == PdfContentStreamOperatorType.SetRgbStroke)
 													{
-														nodeCreated = new PdfSetRgbStrokeOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3]);
+														parsedOperator = new PdfSetRgbStrokeOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3]);
 													}
 													else
 													{
 														if (operatorType == PdfContentStreamOperatorType.SetCmykFill)
 														{
-															nodeCreated = new PdfSetCmykFillOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
+															parsedOperator = new PdfSetCmykFillOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
 														}
 														else
 														{
 															if (operatorType == PdfContentStreamOperatorType.SetCmykStroke)
 															{
-																nodeCreated = new PdfSetCmykStrokeOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
+																parsedOperator = new PdfSetCmykStrokeOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
 															}
 															else
 															{
 																if (operatorType == PdfContentStreamOperatorType.SetFlatnessTolerance)
 																{
-                                                                    nodeCreated = new PdfSetFlatnessToleranceOperator(doubleOperands[1]);
+                                                                    parsedOperator = new PdfSetFlatnessToleranceOperator(doubleOperands[1]);
 																}
 																else
 																{
 																	if (operatorType == PdfContentStreamOperatorType.SetLineJoin)
 																	{
-																		nodeCreated = new PdfSetLineJoinOperator((PdfLineJoin)((int)doubleOperands[1]));
+																		parsedOperator = new PdfSetLineJoinOperator((PdfLineJoin)((int)doubleOperands[1]));
 																	}
 																	else
 																	{
 																		if (operatorType == PdfContentStreamOperatorType.SetLineCap)
 																		{
-																			nodeCreated = new PdfSetLineCapOperator((PdfLineCap)((int)doubleOperands[1]));
+																			parsedOperator = new PdfSetLineCapOperator((PdfLineCap)((int)doubleOperands[1]));
 																		}
 																		else
 																		{
 																			if (operatorType == PdfContentStreamOperatorType.LineTo)
 																			{
-                                                                                nodeCreated = new PdfLineToOperator(doubleOperands[1], doubleOperands[2]);
+                                                                                parsedOperator = new PdfLineToOperator(doubleOperands[1], doubleOperands[2]);
 																			}
 																			else
 																			{
 																				if (operatorType == PdfContentStreamOperatorType.MoveTo)
 																				{
-																					nodeCreated = new PdfMoveToOperator(doubleOperands[1], doubleOperands[2]);
+																					parsedOperator = new PdfMoveToOperator(doubleOperands[1], doubleOperands[2]);
 																				}
 																				else
 																				{
 																					if (operatorType == PdfContentStreamOperatorType.SetMiterLimit)
 																					{
-                                                                                        nodeCreated = new PdfSetMiterLimitOperator(doubleOperands[1]);
+                                                                                        parsedOperator = new PdfSetMiterLimitOperator(doubleOperands[1]);
 																					}
 																					else
 																					{
 																						if (operatorType == PdfContentStreamOperatorType.Rectangle)
 																						{
-                                                                                            nodeCreated = new PdfRectangleOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
+                                                                                            parsedOperator = new PdfRectangleOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
 																						}
 																						else
 																						{
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Pcl
 																							{
 																								double[] operands = new double[(int)doubleOperands[0]];
 																								Array.Copy(doubleOperands, 1, operands, 0, operands.Length);
-																								nodeCreated = new PdfSetFillColorOperator(operands);
+																								parsedOperator = new PdfSetFillColorOperator(operands);
 																							}
 																							else
 																							{
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Pcl
 																								{
 																									double[] operands1 = new double[(int)doubleOperands[0]];
 																									Array.Copy(doubleOperands, 1, operands1, 0, operands1.Length);
-																									nodeCreated = new PdfSetStrokeColorOperator(operands1);
+																									parsedOperator = new PdfSetStrokeColorOperator(operands1);
 																								}
 																								else
 																								{
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Pcl
 																										{
 																											name = objectOperands[0] as PdfCosName;
 																										}
-																										nodeCreated = new PdfSetFillColorNOperator(operands2, name);
+																										parsedOperator = new PdfSetFillColorNOperator(operands2, name);
 																									}
 																									else
 																									{
@@ -214,79 +214,79 @@ namespace Mivoza.Pdf.Pcl
 																											{
 																												name1 = objectOperands[0] as PdfCosName;
 																											}
-																											nodeCreated = new PdfSetStrokeColorNOperator(operands3, name1);
+																											parsedOperator = new PdfSetStrokeColorNOperator(operands3, name1);
 																										}
 																										else
 																										{
 																											if (operatorType == PdfContentStreamOperatorType.SetCharacterSpacing)
 																											{
-																												nodeCreated = new PdfSetCharacterSpacingOperator(doubleOperands[1]);
+																												parsedOperator = new PdfSetCharacterSpacingOperator(doubleOperands[1]);
 																											}
 																											else
 																											{
 																												if (operatorType == PdfContentStreamOperatorType.MoveTextPosition)
 																												{
-                                                                                                                    nodeCreated = new PdfMoveTextPositionOperator(doubleOperands[1], doubleOperands[2]);
+                                                                                                                    parsedOperator = new PdfMoveTextPositionOperator(doubleOperands[1], doubleOperands[2]);
 																												}
 																												else
 																												{
 																													if (operatorType == PdfContentStreamOperatorType.MoveTextPositionSetLeading)
 																													{
-																														nodeCreated = new PdfMoveTextPositionSetLeadingOperator(doubleOperands[1], doubleOperands[2]);
+																														parsedOperator = new PdfMoveTextPositionSetLeadingOperator(doubleOperands[1], doubleOperands[2]);
 																													}
 																													else
 																													{
 																														if (operatorType == PdfContentStreamOperatorType.SetTextLeading)
 																														{
-																															nodeCreated = new PdfSetTextLeadingOperator(doubleOperands[1]);
+																															parsedOperator = new PdfSetTextLeadingOperator(doubleOperands[1]);
 																														}
 																														else
 																														{
 																															if (operatorType == PdfContentStreamOperatorType.SetTextMatrix)
 																															{
-                                                                                                                                nodeCreated = new PdfSetTextMatrixOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
+                                                                                                                                parsedOperator = new PdfSetTextMatrixOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
 																															}
 																															else
 																															{
 																																if (operatorType == PdfContentStreamOperatorType.SetTextRendering)
 																																{
-																																	nodeCreated = new PdfSetTextRenderingOperator((int)doubleOperands[1]);
+																																	parsedOperator = new PdfSetTextRenderingOperator((int)doubleOperands[1]);
 																																}
 																																else
 																																{
 																																	if (operatorType == PdfContentStreamOperatorType.SetTextRise)
 																																	{
-																																		nodeCreated = new PdfSetTextRiseOperator(doubleOperands[1]);
+																																		parsedOperator = new PdfSetTextRiseOperator(doubleOperands[1]);
 																																	}
 																																	else
 																																	{
 																																		if (operatorType == PdfContentStreamOperatorType.SetWordSpacing)
 																																		{
-																																			nodeCreated = new PdfSetWordSpacingOperator(doubleOperands[1]);
+																																			parsedOperator = new PdfSetWordSpacingOperator(doubleOperands[1]);
 																																		}
 																																		else
 																																		{
 																																			if (operatorType == PdfContentStreamOperatorType.SetTextHorizontalScaling)
 																																			{
-																																				nodeCreated = new PdfSetTextHorizontalScalingOperator(doubleOperands[1]);
+																																				parsedOperator = new PdfSetTextHorizontalScalingOperator(doubleOperands[1]);
 																																			}
 																																			else
 																																			{
 																																				if (operatorType == PdfContentStreamOperatorType.VCurveTo)
 																																				{
-																																					nodeCreated = new PdfVCurveToOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
+																																					parsedOperator = new PdfVCurveToOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
 																																				}
 																																				else
 																																				{
 																																					if (operatorType == PdfContentStreamOperatorType.SetLineWidth)
 																																					{
-                                                                                                                                                        nodeCreated = new PdfSetLineWidthOperator(doubleOperands[1]);
+                                                                                                                                                        parsedOperator = new PdfSetLineWidthOperator(doubleOperands[1]);
 																																					}
 																																					else
 																																					{
 																																						if (operatorType == PdfContentStreamOperatorType.YCurveTo)
 																																						{
-																																							nodeCreated = new PdfYCurveToOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
+																																							parsedOperator = new PdfYCurveToOperator(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]);
 																																						}
 																																						else
 																																						{
@@ -304,8 +304,8 @@ namespace Mivoza.Pdf.Pcl
 																																										fillColorSpace = name2;
 																																									}
 																																								}
-                                                                                                                                                                nodeCreated = new PdfSetFillColorSpaceOperator(name2, PdfColorSpace.CreateFromCosColorSpace(fillColorSpace));
-                                                                                                                                                                nodeCreated.Context = context as PdfContentStreamContainer;
+                                                                                                                                                                parsedOperator = new PdfSetFillColorSpaceOperator(name2, PdfColorSpace.CreateFromCosColorSpace(fillColorSpace));
+                                                                                                                                                                parsedOperator.Context = context as PdfContentStreamContainer;
 
 																																							}
 																																							else
@@ -324,8 +324,8 @@ namespace Mivoza.Pdf.Pcl
 																																											strokeColorSpace = name3;
 																																										}
 																																									}
-                                                                                                                                                                nodeCreated = new PdfSetStrokeColorSpaceOperator(name3, PdfColorSpace.CreateFromCosColorSpace(strokeColorSpace));
-                                                                                                                                                                nodeCreated.Context = context as PdfContentStreamContainer;
+                                                                                                                                                                parsedOperator = new PdfSetStrokeColorSpaceOperator(name3, PdfColorSpace.CreateFromCosColorSpace(strokeColorSpace));
+                                                                                                                                                                parsedOperator.Context = context as PdfContentStreamContainer;
 																																								}
 																																								else
 																																								{
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Pcl
 																																										{
 																																											resourceName = objectOperands[0] as PdfCosName;
 																																										}
-																																										nodeCreated = new PdfSetGraphicsStateOperator(resourceName);
+																																										parsedOperator = new PdfSetGraphicsStateOperator(resourceName);
 																																									}
 																																									else
 																																									{
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Pcl
             PdfContentStreamContainer pdfContentStreamContainer2 = context as PdfContentStreamContainer;
 																																												shading = pdfContentStreamContainer2.GetShadingResource(name4) as PdfCosDictionaryContainer;
 																																								    }
-                                                                                                                                                            nodeCreated = new PdfSetShadingOperator(name4, shading);
+                                                                                                                                                            parsedOperator = new PdfSetShadingOperator(name4, shading);
 																																										}
 																																										else
 																																										{
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Pcl
 																																												{
 																																													name5 = objectOperands[0] as PdfCosName;
 																																												}
-																																												nodeCreated = new PdfSetRenderingIntentOperator(name5);
+																																												parsedOperator = new PdfSetRenderingIntentOperator(name5);
 																																											}
 																																											else
 																																											{
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Pcl
 																																													{
 																																														tag = objectOperands[0] as PdfCosName;
 																																													}
-																																													nodeCreated = new PdfBeginMarkedContentPropertyListOperator(tag, objectOperands[1]);
+																																													parsedOperator = new PdfBeginMarkedContentPropertyListOperator(tag, objectOperands[1]);
 																																												}
 																																												else
 																																												{
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Pcl
 																																														{
 																																															name6 = objectOperands[0] as PdfCosName;
 																																														}
-																																														nodeCreated = new PdfBeginMarkedContentOperator(name6);
+																																														parsedOperator = new PdfBeginMarkedContentOperator(name6);
 																																													}
 																																													else
 																																													{
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Pcl
 																																															{
 																																																name7 = objectOperands[0] as PdfCosName;
 																																															}
-																																															nodeCreated = new PdfDefineMarkedContentPropertyListOperator(name7, objectOperands[1]);
+																																															parsedOperator = new PdfDefineMarkedContentPropertyListOperator(name7, objectOperands[1]);
 																																														}
 																																														else
 																																														{
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Pcl
 																																																{
 																																																	name8 = objectOperands[0] as PdfCosName;
 																																																}
-																																																nodeCreated = new PdfDefineMarkedContentOperator(name8);
+																																																parsedOperator = new PdfDefineMarkedContentOperator(name8);
 																																															}
 																																															else
 																																															{
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Pcl
 																																																		dashArray = objectOperands[0] as PdfCosArray;
 																																																	}
 																																																	double[] operand = (dashArray != null ? dashArray.LoadIcon() : null);
-																																																	nodeCreated = new PdfSetLineDashPatternOperator(operand, doubleOperands[1]);
+																																																	parsedOperator = new PdfSetLineDashPatternOperator(operand, doubleOperands[1]);
 																																																}
 																																																else
 																																																{
@@ -433,13 +433,13 @@ namespace Mivoza.Pdf.Pcl
 																																																		}
 																																																		if (subTypeString == "/Image")
 																																																		{
-                                                                                                                                                                    nodeCreated = new PdfDisplayImageXObjectOperator(objectOperands[0] as PdfCosName, xObject);
+                                                                                                                                                                    parsedOperator = new PdfDisplayImageXObjectOperator(objectOperands[0] as PdfCosName, xObject);
 																																																		}
 																																																		else
 																																																		{
-                                                                                                                                                                    nodeCreated = new PdfDisplayFormXObjectOperator(objectOperands[0] as PdfCosName);
+                                                                                                                                                                    parsedOperator = new PdfDisplayFormXObjectOperator(objectOperands[0] as PdfCosName);
 																																																		}
-                                                                                                                                                                    nodeCreated.Context = pdfContentStreamContainer3;
+                                                                                                                                                                    parsedOperator.Context = pdfContentStreamContainer3;
 																																																	}
 																																																	else
 																																																	{
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Pcl
 																																																			{
 																																																				currentFontInfo = null;
 																																																			}
-																																																			nodeCreated = fontAndSizeOperator;
+																																																			parsedOperator = fontAndSizeOperator;
 																																																		}
 																																																		else
 																																																		{
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.Pcl
 																																																				{
 																																																					operand1 = objectOperands[0] as PdfCosString;
 																																																				}
-                                                                                                                                                                                nodeCreated = new PdfShowTextOperator(operand1);
+                                                                                                                                                                                parsedOperator = new PdfShowTextOperator(operand1);
 																																																			}
 																																																			else
 																																																			{
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Pcl
 																																																					{
 																																																						operand2 = objectOperands[0] as PdfCosArray;
 																																																					}
-                                                                                                                                                                                    nodeCreated = new PdfShowText2Operator(operand2);
+                                                                                                                                                                                    parsedOperator = new PdfShowText2Operator(operand2);
 																																																				}
 																																																				else
 																																																				{
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Pcl
 																																																						{
 																																																							pdfCosString = objectOperands[0] as PdfCosString;
 																																																						}
-                                                                                                                                                                                        nodeCreated = new PdfShowText3Operator(pdfCosString);
+                                                                                                                                                                                        parsedOperator = new PdfShowText3Operator(pdfCosString);
 																																																					}
 																																																					else
 																																																					{
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Pcl
 																																																							{
 																																																								operand3 = objectOperands[0] as PdfCosString;
 																																																							}
-                                                                                                                                                                                            nodeCreated = new PdfShowText4Operator(operand3, doubleOperands[1], doubleOperands[2]);
+                                                                                                                                                                                            parsedOperator = new PdfShowText4Operator(operand3, doubleOperands[1], doubleOperands[2]);
                                                                                                                                                                                         }
                                                                                                                                                                                         else
                                                                                                                                                                                         {
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.Pcl
                                                                                                                                                                                                     }
                                                                                                                                                                                                 }
                                                                                                                                                                                                 imageDictionary[PdfNames.Filter] = null;
-                                                                                                                                                                                                nodeCreated = new PdfBeginImageDataOperator(imageDictionary, imgBuffer);
+                                                                                                                                                                                                parsedOperator = new PdfBeginImageDataOperator(imageDictionary, imgBuffer);
                                                                                                                                                                                             }
                                                                                                                                                                                         }
                                                                                                                                                                                     }
@@ -584,9 +584,9 @@ namespace Mivoza.Pdf.Pcl
 						break;
 					}
 			}
-            if (nodeCreated != null)
+            if (parsedOperator != null)
 			{
-				pageTransform.BuildResource(nodeCreated);
+				pageTransform.BuildResource(parsedOperator);
 			}
 		}
 	}
