@@ -2028,7 +2028,7 @@ namespace Mivoza.Pdf.Graphics
                 var pdfTrueTypeFontDictionary = font.SelectForm["/XFPDF:P"] as PdfCosTaggedNull;
                 if (pdfTrueTypeFontDictionary != null)
                 {
-                    trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TemplateDictionary;
+                    trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                 }
                 // Records the characters of this text on the font.
                 trueTypeFont.SaveActivity(text);
@@ -2131,7 +2131,7 @@ namespace Mivoza.Pdf.Graphics
                 var pdfTrueTypeFontDictionary = appearance.Font.SelectForm["/XFPDF:P"] as PdfCosTaggedNull;
                 if (pdfTrueTypeFontDictionary != null)
                 {
-                    trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TemplateDictionary;
+                    trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                 }
                 trueTypeFont.SaveActivity(text);
             }
@@ -2699,7 +2699,7 @@ namespace Mivoza.Pdf.Graphics
                         var pdfTrueTypeFontDictionary = block.Font.SelectForm["/XFPDF:P"] as PdfCosTaggedNull;
                         if (pdfTrueTypeFontDictionary != null)
                         {
-                            trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TemplateDictionary;
+                            trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                         }
                         trueTypeFont.SaveActivity(value);
                     }
@@ -2845,7 +2845,7 @@ namespace Mivoza.Pdf.Graphics
                         var pdfTrueTypeFontDictionary = block.Font.SelectForm["/XFPDF:P"] as PdfCosTaggedNull;
                         if (pdfTrueTypeFontDictionary != null)
                         {
-                            trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TemplateDictionary;
+                            trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                         }
                         trueTypeFont.SaveActivity(block.Text);
                     }

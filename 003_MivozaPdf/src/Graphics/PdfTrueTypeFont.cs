@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
         /// Parsed font program; null when the font was read from a dictionary without an embedded
         /// program.
         /// </summary>
-        private TemplateDictionary firstLock;
+        private TrueTypeFontProgram firstLock;
         /// <summary>
         /// Flat triples {firstCode, lastCode, width} filled by ReduceDisk.
         /// </summary>
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     firstLock = new DeviceQueue(fontStream.DecodedStream);
 
-                    urlDisposed = firstLock.BuildDatabase;
+                    urlDisposed = firstLock.FontName;
                 }
                 else
                 {
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
             ListGroup(previousAddress, previousReason);
         }
 
-        internal TemplateDictionary CheckActivity
+        internal TrueTypeFontProgram CheckActivity
         {
             get
             {
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Graphics
                 if (optionsCount)
                 {
                     optionsCount = value;
-                    firstLock.UpdateDatabase = optionsCount;
+                    firstLock.Subset = optionsCount;
 
                     if (!optionsCount)
                     {
@@ -257,12 +257,12 @@ namespace Mivoza.Pdf.Graphics
             // The encoding must be set before the dictionary is built from the font program.
             encoding = DirectoryTree.UnregisterDevice;
             
-            firstLock.IncreaseMenuItem();
+            firstLock.Load();
 
-            urlDisposed = firstLock.BuildDatabase;
+            urlDisposed = firstLock.FontName;
 
             // ClearPartition reads the dictionary, so it must be assigned first.
-            SelectForm = firstLock.CheckActivity(activeContainer, node);
+            SelectForm = firstLock.CreateFontDictionary(activeContainer, node);
 
             ClearPartition();
         }
@@ -425,16 +425,16 @@ namespace Mivoza.Pdf.Graphics
                     if (fontStream != null)
                     {
                         firstLock = new DeviceQueue(fontStream.DecodedStream);
-                        firstLock.IncreaseMenuItem();                        
+                        firstLock.Load();                        
                     }
                     else
                     {
-                        Stream embedFile = TemplateDictionary.GenerateActivator(RegisterConfig, 0);
+                        Stream embedFile = TrueTypeFontProgram.FindInstalledFont(RegisterConfig, 0);
                         
                         if (embedFile != null)
                         {
                             firstLock = new DeviceQueue(embedFile);
-                            firstLock.IncreaseMenuItem();
+                            firstLock.Load();
                             embedFile = null;
                         }
                     }
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Graphics
                 font = new PdfTrueTypeFont(SelectForm, false);
                 
                 font.CheckActivity = firstLock;
-                font.SelectForm = firstLock.CheckActivity(true,true);
+                font.SelectForm = firstLock.CreateFontDictionary(true,true);
                 font.Size = Size;
             
                 font.ClearPartition();
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Graphics
                     
                     for (int i = 0; i < text.Length; ++i)
                     {
-                        int glyphID = firstLock.AllocateLine(text[i]);
+                        int glyphID = firstLock.GetGlyphId(text[i]);
 
                         if (glyphID >= 0)
                         {
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     for (int i = 0; i < activeContainer.Length; ++i)
                     {
-                        int glyphID = firstLock.AllocateLine(activeContainer[i]);
+                        int glyphID = firstLock.GetGlyphId(activeContainer[i]);
                         if (glyphID >= 0)
                         {
                             // Each glyph ID is four hex digits, so 0x01A3 is written as "01A3";
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Graphics
                         continue;
                     }
 
-                    int glyphID = firstLock.AllocateLine(activeContainer[i]);
+                    int glyphID = firstLock.GetGlyphId(activeContainer[i]);
                     // Characters with no glyph are written as glyph 0 so the spacing stays
                     // aligned.
                     if (glyphID == -1)
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal void TestQueue(int[] activeContainer)
         {
-            firstLock.ListGroup(activeContainer);
+            firstLock.RecordUsedGlyphs(activeContainer);
 
             if (!ExtractNetwork)
             {
@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.Graphics
                         // width from the font program.
                         if (!pInCidsLink)
                         {
-                            double glyphWidth = firstLock.QuoteAssistant(cid);
+                            double glyphWidth = firstLock.GetGlyphWidth(cid);
 
                             PdfCosArray newWidthArray = new PdfCosArray(new double[] { glyphWidth});
                             w.Add(new PdfCosNumber(cid));
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Graphics
                 for (int i = 0; i < activeContainer.Length; ++i)
                 {
                     // Characters with no glyph are left out of the subset.
-                    int glyphID = firstLock.AllocateLine(activeContainer[i]);
+                    int glyphID = firstLock.GetGlyphId(activeContainer[i]);
                     if (glyphID >= 0)
                     {
                         cidsLink.Add(glyphID);
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (enableTextCopy)
                 {
-                    firstLock.ListGroup(activeContainer);
+                    firstLock.RecordUsedGlyphs(activeContainer);
                 }
             }
         }
@@ -731,7 +731,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (firstLock != null)
             {
-                width = firstLock.DisconnectRegistry(activeContainer);
+                width = firstLock.GetAdvanceWidth(activeContainer);
 
                 // This scaling from 2048 units to 1000 only changes the parameter; the raw width
                 // is what gets returned.
@@ -760,7 +760,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (firstLock != null)
             {
-                res = firstLock.DisconnectRegistry((int)(glyph));
+                res = firstLock.GetAdvanceWidth((int)(glyph));
             }
 
             return res;
@@ -784,9 +784,9 @@ namespace Mivoza.Pdf.Graphics
 
             if (firstLock != null)
             {
-                int gid = firstLock.AllocateLine(activeContainer);
+                int gid = firstLock.GetGlyphId(activeContainer);
 
-                deviceY = firstLock.QuoteAssistant(gid);
+                deviceY = firstLock.GetGlyphWidth(gid);
             }
             else
             {

@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Pcl
                             }
                             else
                             {
-                                var fontStream = TemplateDictionary.GenerateActivator(faceName, 0);
+                                var fontStream = TrueTypeFontProgram.FindInstalledFont(faceName, 0);
                                 // If the face cannot be loaded, the original standard font is
                                 // kept.
                                 if (fontStream == null)

@@ -4,13 +4,13 @@ using Mivoza.Pdf.Graphics.Fonts.TrueType;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class DeviceQueue : TemplateDictionary
+    internal class DeviceQueue : TrueTypeFontProgram
     {
         private int fontIndex;
 
         internal DeviceQueue(Stream stream)
         {
-            node = stream;
+            fontStream = stream;
         }
 
         internal int AttachOutline
@@ -19,49 +19,49 @@ namespace Mivoza.Pdf.Pcl
             set { fontIndex = value; }
         }
 
-        protected override void AllocateXmlFile()
+        protected override void ReadTableDirectory()
         {
             var isValid = true;
-            if (node != null)
+            if (fontStream != null)
             {
-                pathID = new BinaryReader(node);
+                reader = new BinaryReader(fontStream);
                 
                 var trueTag = (uint) 0x74727565;
                 var ottoTag = (uint) 0x4F54544F;
                 var ttcfTag = (uint) 0x74746366;
-                var version = LoadIcon(pathID);
+                var version = ReadUInt32(reader);
                 if (version == ttcfTag)
                 {
-                    LoadIcon(pathID);
-                    var fontCount = LoadIcon(pathID);
+                    ReadUInt32(reader);
+                    var fontCount = ReadUInt32(reader);
                     if (fontIndex < 0 || fontIndex >= fontCount)
                         throw new System.ArgumentOutOfRangeException("fontIndex",
                             "Font index cannot be less than zero or greater than number of fonts in the collection.");
                     var offsets = new uint[fontCount];
                     for (var index = 0; index < fontCount; index++)
-                        offsets[index] = LoadIcon(pathID);
-                    pathID.BaseStream.Seek(offsets[fontIndex], SeekOrigin.Begin);
-                    version = LoadIcon(pathID);
+                        offsets[index] = ReadUInt32(reader);
+                    reader.BaseStream.Seek(offsets[fontIndex], SeekOrigin.Begin);
+                    version = ReadUInt32(reader);
                 }
 
-                lockInstance = new OffsetTable();
-                lockInstance.SfntVersion = version/65536f;
-                if (lockInstance.SfntVersion == 1.0 || version == trueTag || version == ottoTag)
+                offsetTable = new OffsetTable();
+                offsetTable.SfntVersion = version/65536f;
+                if (offsetTable.SfntVersion == 1.0 || version == trueTag || version == ottoTag)
                 {
-                    lockInstance.NumTables = SortFile(pathID);
-                    lockInstance.SearchRange = SortFile(pathID);
-                    lockInstance.EntryRange = SortFile(pathID);
-                    lockInstance.RangeShift = SortFile(pathID);
-                    fontList = new System.Collections.Generic.Dictionary<string, DirectoryEntry>();
-                    for (var tableIndex = 0; tableIndex < lockInstance.NumTables; tableIndex++)
+                    offsetTable.NumTables = ReadUInt16(reader);
+                    offsetTable.SearchRange = ReadUInt16(reader);
+                    offsetTable.EntryRange = ReadUInt16(reader);
+                    offsetTable.RangeShift = ReadUInt16(reader);
+                    tableDirectory = new System.Collections.Generic.Dictionary<string, DirectoryEntry>();
+                    for (var tableIndex = 0; tableIndex < offsetTable.NumTables; tableIndex++)
                     {
                         var entry = new DirectoryEntry();
-                        entry.Tag = LoadIcon(pathID);
-                        entry.CheckSum = LoadIcon(pathID);
-                        entry.Offset = LoadIcon(pathID);
-                        entry.Length = LoadIcon(pathID);
+                        entry.Tag = ReadUInt32(reader);
+                        entry.CheckSum = ReadUInt32(reader);
+                        entry.Offset = ReadUInt32(reader);
+                        entry.Length = ReadUInt32(reader);
 
-                        FindDockingPane[entry.TagName] = entry;
+                        TableDirectory[entry.TagName] = entry;
                     }
                 }
                 else
@@ -71,16 +71,16 @@ namespace Mivoza.Pdf.Pcl
             }
             if (isValid)
             {
-                TestQueue();
-                pathID = null;
+                ReadTables();
+                reader = null;
             }
         }
 
-        protected override DirectoryEntry ToggleEmulator(string tableName)
+        protected override DirectoryEntry GetTableEntry(string tableName)
         {
             DirectoryEntry entry = null;
-            if (FindDockingPane.ContainsKey(tableName))
-                entry = FindDockingPane[tableName];
+            if (TableDirectory.ContainsKey(tableName))
+                entry = TableDirectory[tableName];
             return entry;
         }
     }

@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Pcl
 
 						if (!(fontContainer is null))
 						{
-							TemplateDictionary fontSubset = fontContainer.Tag as TemplateDictionary;
+							TrueTypeFontProgram fontSubset = fontContainer.Tag as TrueTypeFontProgram;
 
 							string encoding = trueTypeFont.GetEntryAsString("/Encoding", "");
 
@@ -224,12 +224,12 @@ namespace Mivoza.Pdf.Pcl
 							// their text can still be extracted.
 							if (encoding == "/Identity-H")
 							{
-								trueTypeFont["/ToUnicode"] = fontSubset.ClearPartition();
+								trueTypeFont["/ToUnicode"] = fontSubset.CreateToUnicode();
 							}
 
-							PdfBlockStream fontSource = fontSubset.CheckView();
+							PdfBlockStream fontSource = fontSubset.CreateFontFile();
 
-							bool subsetUsed = fontSubset.UpdateDatabase;
+							bool subsetUsed = fontSubset.Subset;
 
 							string baseFontName = trueTypeFont.GetEntryAsString("/BaseFont", "");
 

@@ -13,12 +13,12 @@ namespace Mivoza.Pdf.Pcl
     /// TrueType font program: reads the tables, maps characters to glyphs, builds the PDF font
     /// dictionaries and writes the (subset) font file that is embedded.
     /// </summary>
-    internal abstract class TemplateDictionary
+    internal abstract class TrueTypeFontProgram
     {
-        protected Stream node;
-        protected BinaryReader pathID;
-        protected OffsetTable lockInstance;
-        protected Dictionary<string, DirectoryEntry> fontList;
+        protected Stream fontStream;
+        protected BinaryReader reader;
+        protected OffsetTable offsetTable;
+        protected Dictionary<string, DirectoryEntry> tableDirectory;
 
         private HeadTable head;
         private HheaTable hhea;
@@ -43,25 +43,25 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads the offset table and the table directory.
         /// </summary>
-        protected abstract void AllocateXmlFile();
+        protected abstract void ReadTableDirectory();
 
         /// <summary>
         /// Directory entry of the named table, or null.
         /// </summary>
-        protected abstract DirectoryEntry ToggleEmulator(string tableName);
+        protected abstract DirectoryEntry GetTableEntry(string tableName);
 
-        internal Dictionary<string, DirectoryEntry> FindDockingPane
+        internal Dictionary<string, DirectoryEntry> TableDirectory
         {
-            get { return fontList; }
+            get { return tableDirectory; }
         }
 
-        protected static uint LoadIcon(BinaryReader reader)
+        protected static uint ReadUInt32(BinaryReader reader)
         {
             byte[] data = reader.ReadBytes(4);
             return (uint)((data[0] << 24) | (data[1] << 16) | (data[2] << 8) | data[3]);
         }
 
-        protected static ushort SortFile(BinaryReader reader)
+        protected static ushort ReadUInt16(BinaryReader reader)
         {
             byte[] data = reader.ReadBytes(2);
             return (ushort)((data[0] << 8) | data[1]);
@@ -96,19 +96,19 @@ namespace Mivoza.Pdf.Pcl
 
         private byte[] Table(string name)
         {
-            DirectoryEntry entry = ToggleEmulator(name);
+            DirectoryEntry entry = GetTableEntry(name);
             return entry != null ? entry.TableData : null;
         }
 
         /// <summary>
         /// Loads the font program (once).
         /// </summary>
-        internal void IncreaseMenuItem()
+        internal void Load()
         {
             if (loaded)
                 return;
             loaded = true;
-            AllocateXmlFile();
+            ReadTableDirectory();
             if (head == null || hhea == null || hmtx == null)
                 throw new ArgumentException("The stream does not hold a valid TrueType font.");
         }
@@ -116,12 +116,12 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Reads the data of every table in the directory and parses the tables in use.
         /// </summary>
-        protected void TestQueue()
+        protected void ReadTables()
         {
-            foreach (DirectoryEntry entry in fontList.Values)
+            foreach (DirectoryEntry entry in tableDirectory.Values)
             {
-                pathID.BaseStream.Seek(entry.Offset, SeekOrigin.Begin);
-                entry.TableData = pathID.ReadBytes((int)entry.Length);
+                reader.BaseStream.Seek(entry.Offset, SeekOrigin.Begin);
+                entry.TableData = reader.ReadBytes((int)entry.Length);
             }
 
             byte[] data = Table("head");
@@ -325,11 +325,11 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Font name (PostScript name).
         /// </summary>
-        internal string BuildDatabase
+        internal string FontName
         {
             get
             {
-                IncreaseMenuItem();
+                Load();
                 return fontName;
             }
         }
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True when only the used glyphs are embedded.
         /// </summary>
-        internal bool UpdateDatabase
+        internal bool Subset
         {
             get { return subset; }
             set { subset = value; }
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Glyph ID of the character, or -1 when the font has no glyph for it.
         /// </summary>
-        internal int AllocateLine(char character)
+        internal int GetGlyphId(char character)
         {
             int glyph;
             if (charToGlyph.TryGetValue(character, out glyph))
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Advance width of the glyph in font units.
         /// </summary>
-        internal ushort DisconnectRegistry(int glyph)
+        internal ushort GetAdvanceWidth(int glyph)
         {
             if (glyph < 0 || hmtx.AdvanceWidth.Length == 0)
                 return 0;
@@ -370,15 +370,15 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Advance width of the glyph in thousandths of the font size.
         /// </summary>
-        internal double QuoteAssistant(int glyph)
+        internal double GetGlyphWidth(int glyph)
         {
-            return DisconnectRegistry(glyph) * 1000.0 / head.UnitsPerEm;
+            return GetAdvanceWidth(glyph) * 1000.0 / head.UnitsPerEm;
         }
 
         /// <summary>
         /// Marks the glyphs as used.
         /// </summary>
-        internal void ListGroup(int[] glyphs)
+        internal void RecordUsedGlyphs(int[] glyphs)
         {
             foreach (int glyph in glyphs)
             {
@@ -390,11 +390,11 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Records the text of the used glyphs for the ToUnicode map.
         /// </summary>
-        internal void ListGroup(string text)
+        internal void RecordUsedGlyphs(string text)
         {
             foreach (char character in text)
             {
-                int glyph = AllocateLine(character);
+                int glyph = GetGlyphId(character);
                 if (glyph >= 0 && !glyphText.ContainsKey(glyph))
                     glyphText[glyph] = character.ToString();
             }
@@ -410,9 +410,9 @@ namespace Mivoza.Pdf.Pcl
         /// unicode set a Type0 font with Identity-H encoding whose CIDs are the glyph IDs.
         /// When embedded, the font file is added when the document is saved.
         /// </summary>
-        internal PdfCosDictionary CheckActivity(bool embed, bool unicode)
+        internal PdfCosDictionary CreateFontDictionary(bool embed, bool unicode)
         {
-            IncreaseMenuItem();
+            Load();
             string baseFont = "/" + fontName;
             if (embed && subset)
             {
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     char[] characters = DirectoryTree.UnregisterDevice.UncheckDisk(code);
                     if (characters != null && characters.Length > 0)
-                        widths[code - 32] = Math.Round(QuoteAssistant(AllocateLine(characters[0])));
+                        widths[code - 32] = Math.Round(GetGlyphWidth(GetGlyphId(characters[0])));
                 }
                 font[PdfNames.Subtype] = new PdfCosName("/TrueType");
                 font[PdfNames.FirstChar] = new PdfCosNumber(32);
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// ToUnicode CMap of the glyphs whose text was recorded.
         /// </summary>
-        internal PdfCosObject ClearPartition()
+        internal PdfCosObject CreateToUnicode()
         {
             StringBuilder cmapText = new StringBuilder();
             cmapText.Append("/CIDInit /ProcSet findresource begin\n12 dict begin\nbegincmap\n");
@@ -525,11 +525,11 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// The font file to embed: only the used glyphs when subsetting, else all tables.
         /// </summary>
-        internal PdfBlockStream CheckView()
+        internal PdfBlockStream CreateFontFile()
         {
             SortedDictionary<string, byte[]> tables = new SortedDictionary<string, byte[]>(StringComparer.Ordinal);
             bool subsetGlyphs = subset && glyphOffsets != null && Table("glyf") != null;
-            foreach (DirectoryEntry entry in fontList.Values)
+            foreach (DirectoryEntry entry in tableDirectory.Values)
             {
                 if (!subsetGlyphs || Array.IndexOf(subsetTables, entry.TagName) >= 0)
                     tables[entry.TagName] = entry.TableData;
@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.Pcl
         /// Finds an installed TrueType/OpenType font by its family, full or PostScript name.
         /// Returns its data, or null when no installed font has that name.
         /// </summary>
-        internal static Stream GenerateActivator(string faceName, int fontIndex)
+        internal static Stream FindInstalledFont(string faceName, int fontIndex)
         {
             string wanted = faceName.TrimStart('/').Replace(" ", "").ToLowerInvariant();
             string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
@@ -675,7 +675,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         MemoryStream data = new MemoryStream(File.ReadAllBytes(file));
                         DeviceQueue font = new DeviceQueue(data);
-                        font.IncreaseMenuItem();
+                        font.Load();
                         if (font.fontName.ToLowerInvariant() == wanted || font.fullName.Replace(" ", "").ToLowerInvariant() == wanted ||
                             font.familyName.Replace(" ", "").ToLowerInvariant() == wanted)
                         {
