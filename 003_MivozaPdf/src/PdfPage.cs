@@ -1075,7 +1075,7 @@ namespace Mivoza.Pdf
 			Dictionary<IIndirectObject, bool> pageObjectsCollection = _document.ListGroup.DisableBitmap.CollectPageObjects(contentStreamContainer);
 
 
-			long objectNumber = _document.FormatDeployment.CleanSymbol;
+			long objectNumber = _document.FormatDeployment.NextObjectNumber;
 
 			foreach (KeyValuePair<IIndirectObject, bool> pageObject in pageObjectsCollection)
 			{
@@ -1084,7 +1084,7 @@ namespace Mivoza.Pdf
 
 			// Receives the highest number just assigned, 12 in the example above, and is called
 			// before any object is written.
-			_document.FormatDeployment.TogglePlugin(objectNumber - 1);
+			_document.FormatDeployment.ResizeOffsets(objectNumber - 1);
 
 			PdfCosName objectType = null;
 			PdfCosDictionaryContainer objectContainer = null;
@@ -1107,7 +1107,7 @@ namespace Mivoza.Pdf
 
 			// Must be stored only after all writes, so that the next page continues numbering from
 			// here without reusing a number.
-			_document.FormatDeployment.CleanSymbol = objectNumber;
+			_document.FormatDeployment.NextObjectNumber = objectNumber;
 
 			// After saving, the page no longer holds annotations, fields or graphics. Any later
 			// use of Annotations, Fields or Graphics on this instance sees null or a drawing
@@ -1181,21 +1181,21 @@ namespace Mivoza.Pdf
 
 			// Uses the same numbering pattern as Save, but only for objects reachable from the
 			// XObjects in the page resources.
-			long objectNumber = _document.FormatDeployment.CleanSymbol;
+			long objectNumber = _document.FormatDeployment.NextObjectNumber;
 
 			for (int i = 0; i < pageImages.Count; i++)
 			{
 				objectNumber = pageImages[i].AssignObjectNumber(_document.FormatDeployment, objectNumber);
 			}
 
-			_document.FormatDeployment.TogglePlugin(objectNumber - 1);
+			_document.FormatDeployment.ResizeOffsets(objectNumber - 1);
 
 			for (int i = 0; i < pageImages.Count; i++)
 			{
 				pageImages[i].Write(_document.FormatDeployment, pageImages[i].Number);
 			}
 
-			_document.FormatDeployment.CleanSymbol = objectNumber;
+			_document.FormatDeployment.NextObjectNumber = objectNumber;
 
 			for (int i = 0; i < pageImages.Count; i++)
 			{
@@ -1227,7 +1227,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			long objectNumber = _document.FormatDeployment.CleanSymbol;
+			long objectNumber = _document.FormatDeployment.NextObjectNumber;
 
 			PdfCosArray pageContents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
@@ -1242,7 +1242,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			_document.FormatDeployment.TogglePlugin(objectNumber - 1);
+			_document.FormatDeployment.ResizeOffsets(objectNumber - 1);
 
 			for (int i = 0; i < pageContents.Length; i++)
 			{
@@ -1255,7 +1255,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			_document.FormatDeployment.CleanSymbol = objectNumber;
+			_document.FormatDeployment.NextObjectNumber = objectNumber;
 		}
 
 		/// <summary>

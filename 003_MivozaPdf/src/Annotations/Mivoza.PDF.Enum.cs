@@ -2375,10 +2375,10 @@ namespace Mivoza.Pdf.Graphics.Text
 namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
-	/// Delegate type. Any method with this exact parameter list (a Stream, a DriveDesigner and a
+	/// Delegate type. Any method with this exact parameter list (a Stream, a SaveContext and a
 	/// long) and a void return can be assigned to it.
 	/// </summary>
-	delegate void WriteContentHandler(System.IO.Stream sourceStream, DriveDesigner saveContext, long objectNumber);
+	delegate void WriteContentHandler(System.IO.Stream sourceStream, SaveContext saveContext, long objectNumber);
 
 #pragma warning disable CS1591
 	/// <summary>

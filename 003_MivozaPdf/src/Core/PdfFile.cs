@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Core
 	{
 		/// <summary>
 		/// Seeded from a GUID and the clock in CreateRandom; its values are passed to each
-		/// DriveDesigner built by WriteBody and CreateObjectStreams.
+		/// SaveContext built by WriteBody and CreateObjectStreams.
 		/// </summary>
 		private Random randomGenerator;
 		/// <summary>
@@ -795,7 +795,7 @@ namespace Mivoza.Pdf.Core
 			return (PdfDocumentSteamExtension)this.BuildDatabase(output, securityHandler, objectIdentifier);
 		}
 
-		internal void Write(DriveDesigner stream, byte[] fileID)
+		internal void Write(SaveContext stream, byte[] fileID)
 		{
 			this.UpdateDatabase(stream, fileID);
 		}
@@ -1001,7 +1001,7 @@ namespace Mivoza.Pdf.Core
 		internal void ExtractNetwork(Stream stream, byte[] fileID, PdfSecurityHandler securityHandler, bool asNewDocument)
 		{
 			this.WriteHeader(stream);
-			DriveDesigner bootLoader = this.WriteBody(stream, securityHandler, asNewDocument);
+			SaveContext bootLoader = this.WriteBody(stream, securityHandler, asNewDocument);
 			long number = 0;
 			if (!asNewDocument)
 			{
@@ -1021,15 +1021,15 @@ namespace Mivoza.Pdf.Core
 			PdfTokenWriter.WriteHeader(stream, version);
 		}
 
-		private DriveDesigner WriteBody(Stream stream, PdfSecurityHandler securityHandler, bool useObjectStreams)
+		private SaveContext WriteBody(Stream stream, PdfSecurityHandler securityHandler, bool useObjectStreams)
 		{
 			// NoSecurityHandler stands in for "no encryption", so the writer always has a handler.
 			PdfSecurityHandler nullSecurityHandler = securityHandler ?? new NoSecurityHandler();
-			DriveDesigner result = new DriveDesigner(this.randomGenerator.Next(), stream, nullSecurityHandler, false);
+			SaveContext result = new SaveContext(this.randomGenerator.Next(), stream, nullSecurityHandler, false);
 
 			// Numbering starts at 1 because object 0 is the head of the free list.
 			long totalObjectCount = 1;
-			result.CleanSymbol = totalObjectCount;
+			result.NextObjectNumber = totalObjectCount;
 
 			if (this.infoDictionary != null)
 			{
@@ -1053,7 +1053,7 @@ namespace Mivoza.Pdf.Core
 			}
 
 			// One offset slot for each assigned object number, plus slot 0.
-			result.BuildResource = new long[(totalObjectCount - result.CleanSymbol) + 1];
+			result.Offsets = new long[(totalObjectCount - result.NextObjectNumber) + 1];
 
 			if (this.infoDictionary != null)
 			{
@@ -1064,12 +1064,12 @@ namespace Mivoza.Pdf.Core
 			{
 				// The /Encrypt dictionary itself must not be encrypted. The writer's handler is
 				// swapped out while it is written and then restored.
-				PdfSecurityHandler origNullSecurityHandler = result.PrintCondition;
-				result.PrintCondition = new NoSecurityHandler();
+				PdfSecurityHandler origNullSecurityHandler = result.SecurityHandler;
+				result.SecurityHandler = new NoSecurityHandler();
 
 				this.encryptDictionary.ListAction(result, this.encryptDictionary.ObjectNumber);
 
-				result.PrintCondition = origNullSecurityHandler;
+				result.SecurityHandler = origNullSecurityHandler;
 			}
 
 			// Without object streams, the objects are written in the same order in which they were
@@ -1107,8 +1107,8 @@ namespace Mivoza.Pdf.Core
 
 				// The offset table is grown to cover the object stream numbers before those
 				// streams are written.
-				result.TogglePlugin(totalObjectCount);
-				result.CleanSymbol = totalObjectCount;
+				result.ResizeOffsets(totalObjectCount);
+				result.NextObjectNumber = totalObjectCount;
 
 				for (int i = 0; i < tmpStreamsList.Count; i++)
 				{
@@ -1123,28 +1123,28 @@ namespace Mivoza.Pdf.Core
 			return result;
 		}
 
-		private long WriteXRefTable(DriveDesigner output)
+		private long WriteXRefTable(SaveContext output)
 		{
-			long result = output.UncheckDisk.Position;
+			long result = output.Stream.Position;
 
 			// /Size and the table count both equal the slot count, including free entry 0.
-			string output2 = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", output.BuildResource.Length);
-			PdfTokenWriter.WriteAscii(output.UncheckDisk, output2);
+			string output2 = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", output.Offsets.Length);
+			PdfTokenWriter.WriteAscii(output.Stream, output2);
 
 			// Entry 0 is the free-list head with generation 65535. Every entry is exactly 20
 			// bytes, ending in CR LF.
-			PdfTokenWriter.WriteAscii(output.UncheckDisk, "0000000000 65535 f\r\n");
+			PdfTokenWriter.WriteAscii(output.Stream, "0000000000 65535 f\r\n");
 
-			for (int i = 1; i < output.BuildResource.Length; i++)
+			for (int i = 1; i < output.Offsets.Length; i++)
 			{
-				string position = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", output.BuildResource[i]);
-				PdfTokenWriter.WriteAscii(output.UncheckDisk, position);
+				string position = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", output.Offsets[i]);
+				PdfTokenWriter.WriteAscii(output.Stream, position);
 			}
 
 			return result;
 		}
 
-		private void WriteTrailer(DriveDesigner output, long startXRefPosition, long prevOffset, byte[] fileID, bool xReferenceStream1_5)
+		private void WriteTrailer(SaveContext output, long startXRefPosition, long prevOffset, byte[] fileID, bool xReferenceStream1_5)
 		{
 			// The first 16 bytes of fileID become a hex string; a shorter array throws. The same
 			// value is used for both ID elements.
@@ -1159,10 +1159,10 @@ namespace Mivoza.Pdf.Core
 			// cross-reference stream instead.
 			if (prevOffset >= 0 && !xReferenceStream1_5)
 			{
-				PdfTokenWriter.WriteAscii(output.UncheckDisk, "trailer\r\n");
+				PdfTokenWriter.WriteAscii(output.Stream, "trailer\r\n");
 
 				PdfCosDictionary xReferenceStreamDict = new PdfCosDictionary();
-				xReferenceStreamDict[PdfNames.Size] = new PdfCosNumber(output.BuildResource.Length);
+				xReferenceStreamDict[PdfNames.Size] = new PdfCosNumber(output.Offsets.Length);
 				xReferenceStreamDict[PdfNames.Root] = this.catalog;
 				if (this.infoDictionary != null)
 				{
@@ -1195,7 +1195,7 @@ namespace Mivoza.Pdf.Core
 
 					// The xref stream is the last object written, so its start becomes the
 					// startxref value.
-					startXRefPosition = output.UncheckDisk.Position;
+					startXRefPosition = output.Stream.Position;
 				}
 				else
 				{
@@ -1207,7 +1207,7 @@ namespace Mivoza.Pdf.Core
 				}
 
 				xReferenceStream[PdfNames.Root] = this.catalog;
-				xReferenceStream[PdfNames.Size] = new PdfCosNumber(output.BuildResource.Length);
+				xReferenceStream[PdfNames.Size] = new PdfCosNumber(output.Offsets.Length);
 				if (prevOffset != 0)
 				{
 					xReferenceStream[PdfNames.Prev] = new PdfCosNumber(System.Math.Abs(prevOffset));
@@ -1217,13 +1217,13 @@ namespace Mivoza.Pdf.Core
 				xReferenceStream.ListAction(output, 0);
 			}
 
-			PdfTokenWriter.WriteAscii(output.UncheckDisk, "\r\nstartxref\r\n");
+			PdfTokenWriter.WriteAscii(output.Stream, "\r\nstartxref\r\n");
 			// The startxref offset is written as a number, followed by the end-of-file marker.
-			PdfTokenWriter.WriteNumber(output.UncheckDisk, new double[] { startXRefPosition });
-			PdfTokenWriter.WriteAscii(output.UncheckDisk, "\r\n%%EOF\r\n");
+			PdfTokenWriter.WriteNumber(output.Stream, new double[] { startXRefPosition });
+			PdfTokenWriter.WriteAscii(output.Stream, "\r\n%%EOF\r\n");
 		}
 
-		internal DriveDesigner BuildDatabase(Stream output, PdfSecurityHandler securityHandler, long totalIndirectObejctCount)
+		internal SaveContext BuildDatabase(Stream output, PdfSecurityHandler securityHandler, long totalIndirectObejctCount)
 		{
 			bool writePdfHeader = true;
 			// The PDF header is written only when numbering starts at 1, which means this is the
@@ -1245,22 +1245,22 @@ namespace Mivoza.Pdf.Core
 
 			Random random = new Random();
 			PdfSecurityHandler localHandler = securityHandler ?? new NoSecurityHandler();
-			DriveDesigner result = new PdfDocumentSteamExtension(random.Next(), output, localHandler, writePdfHeader);
+			SaveContext result = new PdfDocumentSteamExtension(random.Next(), output, localHandler, writePdfHeader);
 
 			PdfCosDictionaryContainer pageTree = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 
-			// Only the page tree is numbered here. UpdateDatabase continues from CleanSymbol to
+			// Only the page tree is numbered here. UpdateDatabase continues from NextObjectNumber to
 			// number the rest.
 			totalIndirectObejctCount = pageTree.AssignNumber(result, totalIndirectObejctCount);
 
-			result.CleanSymbol = totalIndirectObejctCount;
+			result.NextObjectNumber = totalIndirectObejctCount;
 
 			return result;
 		}
 
-		internal void UpdateDatabase(DriveDesigner stream, byte[] fileID)
+		internal void UpdateDatabase(SaveContext stream, byte[] fileID)
 		{
-			long totalObjectCount = stream.CleanSymbol;
+			long totalObjectCount = stream.NextObjectNumber;
 
 			if (this.infoDictionary != null)
 			{
@@ -1281,7 +1281,7 @@ namespace Mivoza.Pdf.Core
 
 			// The table is sized to the last assigned number, because totalObjectCount is one past
 			// it.
-			stream.TogglePlugin(totalObjectCount - 1);
+			stream.ResizeOffsets(totalObjectCount - 1);
 
 			if (this.infoDictionary != null)
 			{
@@ -1290,12 +1290,12 @@ namespace Mivoza.Pdf.Core
 
 			if (this.encryptDictionary != null)
 			{
-				PdfSecurityHandler origNullSecurityHandler = stream.PrintCondition;
-				stream.PrintCondition = new NoSecurityHandler();
+				PdfSecurityHandler origNullSecurityHandler = stream.SecurityHandler;
+				stream.SecurityHandler = new NoSecurityHandler();
 
 				this.encryptDictionary.ListAction(stream, this.encryptDictionary.ObjectNumber);
 
-				stream.PrintCondition = origNullSecurityHandler;
+				stream.SecurityHandler = origNullSecurityHandler;
 			}
 
 			foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)
@@ -1332,19 +1332,19 @@ namespace Mivoza.Pdf.Core
 			// A single LF byte is enough to meet the EOL requirement.
 			output.WriteByte((byte)10);
 
-			DriveDesigner stream = this.WriteIncrementalBody(output, securityHandler, startXRefPosition);
+			SaveContext stream = this.WriteIncrementalBody(output, securityHandler, startXRefPosition);
 
 			long startXRefPosition2 = this.WriteXRefSubsections(stream, this.previousXRefOffset < 0);
 			this.WriteTrailer(stream, startXRefPosition2, this.previousXRefOffset, fileID, false);
 		}
 
-		private DriveDesigner WriteIncrementalBody(Stream output, PdfSecurityHandler securityHandler, long totalObjectCount)
+		private SaveContext WriteIncrementalBody(Stream output, PdfSecurityHandler securityHandler, long totalObjectCount)
 		{
 			Random random = new Random();
 			PdfSecurityHandler localHandler = securityHandler ?? new NoSecurityHandler();
-			DriveDesigner result = new DriveDesigner(random.Next(), output, localHandler, true);
+			SaveContext result = new SaveContext(random.Next(), output, localHandler, true);
 
-			result.CleanSymbol = totalObjectCount;
+			result.NextObjectNumber = totalObjectCount;
 
 			if (this.infoDictionary != null)
 			{
@@ -1360,7 +1360,7 @@ namespace Mivoza.Pdf.Core
 
 			// Objects that are not renumbered keep their old numbers. Their offset slots stay 0,
 			// which leaves gaps in the subsections.
-			result.CleanSymbol = totalObjectCount;
+			result.NextObjectNumber = totalObjectCount;
 			//some pdf files may contain xref tables without mention of index 0 which is a head of free object list.
 			//we should increment last index to include it.
 			if (this.previousXRefOffset < 0)
@@ -1371,7 +1371,7 @@ namespace Mivoza.Pdf.Core
 			// The array length is the next free number, so each new number has a slot. Example:
 			// with numbers 40 to 44, the length is 45 (46 when the previous section was an xref
 			// stream).
-			result.BuildResource = new long[totalObjectCount];
+			result.Offsets = new long[totalObjectCount];
 
 			if (this.infoDictionary != null)
 			{
@@ -1385,33 +1385,33 @@ namespace Mivoza.Pdf.Core
 			return result;
 		}
 
-		private long WriteXRefSubsections(DriveDesigner output, bool xReferenceStream1_5)
+		private long WriteXRefSubsections(SaveContext output, bool xReferenceStream1_5)
 		{
-			long result = output.UncheckDisk.Position;
+			long result = output.Stream.Position;
 
 			// For a cross-reference stream nothing is written here. The returned position is where
 			// WriteTrailer will write the stream.
 			if (!xReferenceStream1_5)
 			{
-				PdfTokenWriter.WriteAscii(output.UncheckDisk, "xref\n");
+				PdfTokenWriter.WriteAscii(output.Stream, "xref\n");
 
-				for (int i = 1; i < output.BuildResource.Length; i++)
+				for (int i = 1; i < output.Offsets.Length; i++)
 				{
 					// search for the next chunk of used objects.
-					if (output.BuildResource[i] != 0)
+					if (output.Offsets[i] != 0)
 					{
 						int subCount = 0;
-						for (int j = i; j < output.BuildResource.Length && output.BuildResource[j] != 0; j++)
+						for (int j = i; j < output.Offsets.Length && output.Offsets[j] != 0; j++)
 						{
 							subCount++;
 						}
 
 						string subSection = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", i, subCount);
-						PdfTokenWriter.WriteAscii(output.UncheckDisk, subSection);
+						PdfTokenWriter.WriteAscii(output.Stream, subSection);
 						for (int j = i; j < i + subCount; j++)
 						{
-							string position = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", output.BuildResource[j]);
-							PdfTokenWriter.WriteAscii(output.UncheckDisk, position);
+							string position = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", output.Offsets[j]);
+							PdfTokenWriter.WriteAscii(output.Stream, position);
 						}
 						// Together with the loop's i++, this also skips the zero slot that ended
 						// the run.
@@ -1421,9 +1421,9 @@ namespace Mivoza.Pdf.Core
 
 				// Only the 5-byte "xref\n" was written, so there were no entries. An empty "0 0"
 				// subsection keeps the table well formed.
-				if ((output.UncheckDisk.Position - result) <= 5)
+				if ((output.Stream.Position - result) <= 5)
 				{
-					PdfTokenWriter.WriteAscii(output.UncheckDisk, "0 0\n");
+					PdfTokenWriter.WriteAscii(output.Stream, "0 0\n");
 				}
 			}
 			return result;
@@ -1444,11 +1444,11 @@ namespace Mivoza.Pdf.Core
 			}
 		}
 
-		private PdfCosStream CreateFullXRefStream(DriveDesigner stream)
+		private PdfCosStream CreateFullXRefStream(SaveContext stream)
 		{
 			// The field width comes from the second-to-last slot, taken as the largest offset.
 			// Example: 70000 needs 3 bytes.
-			long valueToCheck = stream.BuildResource[stream.BuildResource.Length - 2];
+			long valueToCheck = stream.Offsets[stream.Offsets.Length - 2];
 			int sizeOfType2Field1 = 0;
 			while (valueToCheck > 0)
 			{
@@ -1467,12 +1467,12 @@ namespace Mivoza.Pdf.Core
 
 			byte type = 0;
 			byte field3 = 0;
-			for (int i = 1; i < stream.BuildResource.Length; i++)
+			for (int i = 1; i < stream.Offsets.Length; i++)
 			{
 				type = 1;
 				field3 = 0;
 
-				long objOffset = stream.BuildResource[i];
+				long objOffset = stream.Offsets[i];
 				// Negative slots are objects placed in object streams. The high part is the stream
 				// number and the low byte is the index in it. Example: -1795 gives stream 7, index
 				// 3.
@@ -1490,9 +1490,9 @@ namespace Mivoza.Pdf.Core
 			}
 
 			PdfCosStream result = new PdfCosStream();
-			// The xref stream takes the next object number. /Size is read from BuildResource
+			// The xref stream takes the next object number. /Size is read from Offsets
 			// afterwards, so it does not count this object.
-			stream.CleanSymbol = result.AssignNumber(stream, stream.CleanSymbol);
+			stream.NextObjectNumber = result.AssignNumber(stream, stream.NextObjectNumber);
 			result.InternalStream = StreamFilters.FlateCompress(contents);
 			result[PdfNames.Filter] = PdfNames.FlateDecode;
 			result[PdfNames.Type] = PdfNames.XRef;
@@ -1500,7 +1500,7 @@ namespace Mivoza.Pdf.Core
 			result[PdfNames.W] = new PdfCosArray(new double[] { 1, sizeOfType2Field1, 1 });
 			PdfCosArray indexArray = new PdfCosArray();
 			indexArray.Add(new PdfCosNumber(0));
-			indexArray.Add(new PdfCosNumber(stream.BuildResource.Length));
+			indexArray.Add(new PdfCosNumber(stream.Offsets.Length));
 			result[PdfNames.Index] = indexArray;
 
 			if (this.infoDictionary != null)
@@ -1511,9 +1511,9 @@ namespace Mivoza.Pdf.Core
 			return result;
 		}
 
-		private PdfCosStream CreateXRefStream(DriveDesigner stream)
+		private PdfCosStream CreateXRefStream(SaveContext stream)
 		{
-			long valueToCheck = stream.BuildResource[stream.BuildResource.Length - 2];
+			long valueToCheck = stream.Offsets[stream.Offsets.Length - 2];
 			int sizeOfType2Field1 = 0;
 			while (valueToCheck > 0)
 			{
@@ -1529,13 +1529,13 @@ namespace Mivoza.Pdf.Core
 
 			// Only written objects get entries. /Index lists each run as a start and count pair,
 			// as in WriteXRefSubsections.
-			for (int i = 1; i < stream.BuildResource.Length; i++)
+			for (int i = 1; i < stream.Offsets.Length; i++)
 			{
 				// search for the next chunk of used objects.
-				if (stream.BuildResource[i] != 0)
+				if (stream.Offsets[i] != 0)
 				{
 					int subCount = 0;
-					for (int j = i; j < stream.BuildResource.Length && stream.BuildResource[j] != 0; j++)
+					for (int j = i; j < stream.Offsets.Length && stream.Offsets[j] != 0; j++)
 					{
 						subCount++;
 					}
@@ -1548,7 +1548,7 @@ namespace Mivoza.Pdf.Core
 						// Every entry here is type 1 (in-file offset) with generation 0.
 						contents.WriteByte(1);
 
-						long objOffset = stream.BuildResource[j];
+						long objOffset = stream.Offsets[j];
 						this.WriteBigEndian(objOffset, bytes);
 						contents.Write(bytes, 0, sizeOfType2Field1);
 						contents.WriteByte(0);
@@ -1558,7 +1558,7 @@ namespace Mivoza.Pdf.Core
 			}
 
 			PdfCosStream result = new PdfCosStream();
-			stream.CleanSymbol = result.AssignNumber(stream, stream.CleanSymbol);
+			stream.NextObjectNumber = result.AssignNumber(stream, stream.NextObjectNumber);
 
 			result.InternalStream = StreamFilters.FlateCompress(contents);
 			result[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -1581,14 +1581,14 @@ namespace Mivoza.Pdf.Core
 		/// <param name="stream">The writer whose cross reference table is updated.</param>
 		/// <param name="cosObjs">List of objects which should be moved into object streams.</param>
 		/// <param name="objStreamNumber">The object number of the next object stream.</param>
-		private List<PdfCosStream> CreateObjectStreams(DriveDesigner stream, List<IIndirectObject> cosObjs, ref long objStreamNumber)
+		private List<PdfCosStream> CreateObjectStreams(SaveContext stream, List<IIndirectObject> cosObjs, ref long objStreamNumber)
 		{
 			List<PdfCosStream> outputStreams = new List<PdfCosStream>();
 
 			int objsInCurrentObjStm = 0;
 
 			PdfBlockStream objStmStream = new PdfBlockStream();
-			DriveDesigner objStmDocWritter = new DriveDesigner(this.randomGenerator.Next(), objStmStream, new NoSecurityHandler(), false);
+			SaveContext objStmDocWritter = new SaveContext(this.randomGenerator.Next(), objStmStream, new NoSecurityHandler(), false);
 
 			StringBuilder objAndStmOffsetsSb = new StringBuilder();
 
@@ -1605,7 +1605,7 @@ namespace Mivoza.Pdf.Core
 				tmpDictionary.WriteDictionary(objStmDocWritter, 0);
 
 				// now save the offset where the object is going to be written (type 2)
-				stream.BuildResource[cosObjs[i].Number] = -((objStreamNumber << 8) + objsInCurrentObjStm);
+				stream.Offsets[cosObjs[i].Number] = -((objStreamNumber << 8) + objsInCurrentObjStm);
 
 				objsInCurrentObjStm++;
 

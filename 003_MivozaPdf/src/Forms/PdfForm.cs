@@ -688,8 +688,8 @@ namespace Mivoza.Pdf.Forms
 		{
 			// create FDF document to the specified stream
 			// A nonzero context id, because a fresh dictionary holds 0 and would be taken as already written.
-			DriveDesigner fdfDocument = new DriveDesigner(1, stream, new NoSecurityHandler(), false);
-			fdfDocument.BuildResource = new long[2];
+			SaveContext fdfDocument = new SaveContext(1, stream, new NoSecurityHandler(), false);
+			fdfDocument.Offsets = new long[2];
 
 			// write FDF version
 			PdfTokenWriter.WriteAscii(stream, "%FDF-1.2\n");

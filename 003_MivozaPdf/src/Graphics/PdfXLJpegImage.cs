@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#endregion
 
-        #region LoadLazyData(Stream stream, DriveDesigner target, long position)
+        #region LoadLazyData(Stream stream, SaveContext target, long position)
 
         /// <summary>
 		/// Delegate to be executed by PdfXLJpegImage upon lazy-loading.
@@ -183,10 +183,10 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="stream">Stream to read the image data from.</param>
 		/// <param name="target">Underlying object to store the read data in.</param>
 		/// <param name="position">The position in the passed stream where the image data begins.</param>
-		private void LoadLazyData(Stream stream, DriveDesigner target, long position)
+		private void LoadLazyData(Stream stream, SaveContext target, long position)
 		{
 			// The position is cast to int, so offsets beyond Int32.MaxValue do not fit.
-			target.PrintCondition.SortStream(stream, target.UncheckDisk, (int)position, 0);
+			target.SecurityHandler.SortStream(stream, target.Stream, (int)position, 0);
 		}
 
 		#endregion

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Pcl
 		string firstLock;
 		PdfBlockStream nodeAvailable;
 		int optionsCount;
-		DriveDesigner idToken;
+		SaveContext idToken;
 		bool urlDisposed;
 		PdfCosDictionary currentData;
 		PdfCosDictionary logCollection;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Pcl
 			: base(activeContainer)
 		{
 			nodeAvailable = new PdfBlockStream();
-			idToken		 = new DriveDesigner(0, nodeAvailable, new NoSecurityHandler(), false);
+			idToken		 = new SaveContext(0, nodeAvailable, new NoSecurityHandler(), false);
 			optionsCount = 0;
 			urlDisposed = false;
 

@@ -78,11 +78,11 @@ namespace Mivoza.Pdf.Pcl
 		/// second call in the same pass returns the counter unchanged, so the counter advances by
 		/// one only on the first call.
 		/// </summary>
-		internal long ShowVector(DriveDesigner saveContext, long objectNumber)
+		internal long ShowVector(SaveContext saveContext, long objectNumber)
 		{
-			if (saveContext.LoadPane != this.previousReason)
+			if (saveContext.SaveId != this.previousReason)
 			{
-				this.previousReason = saveContext.LoadPane;
+				this.previousReason = saveContext.SaveId;
 				this.number = objectNumber;
 				objectNumber++;
 			}
@@ -96,26 +96,26 @@ namespace Mivoza.Pdf.Pcl
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.ShowVector(saveContext as DriveDesigner, objectNumber);
+			return this.ShowVector(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+		internal override void ListAction(SaveContext saveContext, long objectNumber)
 		{
 			// Guards against writing the same object twice in one save pass when several entries
 			// refer to it.
-			if (saveContext.LoadPane != this.lockInstance)
+			if (saveContext.SaveId != this.lockInstance)
 			{
-				this.lockInstance = saveContext.LoadPane;
+				this.lockInstance = saveContext.SaveId;
 
 				// Records the byte offset where this object starts, before anything is written for
 				// it.
-				saveContext.BuildResource[this.number] = saveContext.UncheckDisk.Position;
-                PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, this.number);
-                PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 obj\n");
+				saveContext.Offsets[this.number] = saveContext.Stream.Position;
+                PdfTokenWriter.WriteInteger(saveContext.Stream, this.number);
+                PdfTokenWriter.WriteAscii(saveContext.Stream, "0 obj\n");
 				// The wrapped value is written inside the obj block with this wrapper's own
 				// number.
 				this.ClearPartition.ListAction(saveContext, this.number);
-                PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendobj\n");
+                PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendobj\n");
 			}
 		}
 		/// <summary>
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Pcl
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			this.ListAction(saveContext as DriveDesigner, objectNumber);
+			this.ListAction(saveContext as SaveContext, objectNumber);
 		}
 	}
 }

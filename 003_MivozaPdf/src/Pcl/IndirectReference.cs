@@ -64,10 +64,10 @@ namespace Mivoza.Pdf.Pcl
             return string.Format(global::System.Globalization.CultureInfo.InvariantCulture, "{0} {1} R", this.number, this.generation);
         }
 
-        internal override void ListAction(DriveDesigner activeContainer, long node)
+        internal override void ListAction(SaveContext activeContainer, long node)
         {
-            activeContainer.UncheckDisk.WriteInteger(Number, Generation);
-            activeContainer.UncheckDisk.WriteAscii("R");
+            activeContainer.Stream.WriteInteger(Number, Generation);
+            activeContainer.Stream.WriteAscii("R");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

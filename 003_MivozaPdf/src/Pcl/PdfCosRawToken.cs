@@ -73,11 +73,11 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		/// <param name="activeContainer">COS object writer.</param>
 		/// <param name="node">Random access stream.</param>
-		internal override void ListAction(DriveDesigner activeContainer, long node)
+		internal override void ListAction(SaveContext activeContainer, long node)
 		{
 			// The token is written raw, with no delimiters, escaping or encryption, unlike a
 			// string object.
-			PdfTokenWriter.WriteAscii(activeContainer.UncheckDisk, ToString());
+			PdfTokenWriter.WriteAscii(activeContainer.Stream, ToString());
 		}
 
 		/// <summary>

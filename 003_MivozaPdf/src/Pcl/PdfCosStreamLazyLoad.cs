@@ -31,34 +31,34 @@ namespace Mivoza.Pdf.Pcl
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.ObjectNumber, this.GenerationNumber, base.ToString());
 		}
 
-        internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+        internal override void ListAction(SaveContext saveContext, long objectNumber)
 		{
 			if (this.IsModified || !saveContext.DisableBitmap)
 			{
-				if (saveContext.LoadPane != this.saveContextID)
+				if (saveContext.SaveId != this.saveContextID)
 				{
-					this.saveContextID = saveContext.LoadPane;
-					saveContext.BuildResource[this.ObjectNumber] = saveContext.UncheckDisk.Position;
-                    PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, this.ObjectNumber);
-                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 obj\n");
+					this.saveContextID = saveContext.SaveId;
+					saveContext.Offsets[this.ObjectNumber] = saveContext.Stream.Position;
+                    PdfTokenWriter.WriteInteger(saveContext.Stream, this.ObjectNumber);
+                    PdfTokenWriter.WriteAscii(saveContext.Stream, "0 obj\n");
 
 					this.WriteDictionary(saveContext, this.ObjectNumber);
 
-					PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nstream\n");
+					PdfTokenWriter.WriteAscii(saveContext.Stream, "\nstream\n");
 
 					// Length is measured from the output position between the stream keywords,
 					// e.g. start 1000, end 1350, giving 350.
-					long start = saveContext.UncheckDisk.Position;
+					long start = saveContext.Stream.Position;
 
                     if (WriteContent != null)
                     {
                         WriteContent(sourceStream, saveContext, ObjectNumber);
                     }
 
-					long end = saveContext.UncheckDisk.Position;
+					long end = saveContext.Stream.Position;
 
-					PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendstream");
-					PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendobj\n");
+					PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendstream");
+					PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendobj\n");
 
 					// The length object is written later as its own object, so setting its value
 					// after this point still reaches the output.

@@ -44,9 +44,9 @@ namespace Mivoza.Pdf.Pcl
             return "null";
         }
 
-        internal override void ListAction(DriveDesigner activeContainer, long node)
+        internal override void ListAction(SaveContext activeContainer, long node)
         {
-            activeContainer.UncheckDisk.WriteAscii("null");
+            activeContainer.Stream.WriteAscii("null");
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Save context kept between BeginSave and EndSave; OutputStream is the stream being written.
     /// </summary>
-    internal class PdfDocumentSteamExtension : DriveDesigner
+    internal class PdfDocumentSteamExtension : SaveContext
     {
         internal PdfDocumentSteamExtension(int numDocs, Stream stream, PdfSecurityHandler securityHandler, bool disableBitmap)
             : base(numDocs, stream, securityHandler, disableBitmap)
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal Stream OutputStream
         {
-            get { return UncheckDisk; }
+            get { return Stream; }
         }
     }
 }

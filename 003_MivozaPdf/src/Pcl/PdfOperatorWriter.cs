@@ -1011,7 +1011,7 @@ namespace Mivoza.Pdf.Pcl
             PdfTokenWriter.WriteAscii(canvas, s + " ");
             // Writes the properties dictionary straight after the tag in the content stream, with
             // no object wrapper.
-            DriveDesigner v = new DriveDesigner(0, canvas, new NoSecurityHandler(), false);
+            SaveContext v = new SaveContext(0, canvas, new NoSecurityHandler(), false);
             properties.ListAction(v, 0L);
             PdfTokenWriter.WriteAscii(canvas, " BDC\n");
         }

@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Pcl
 
 			if (componentList != null)
 			{
-				DriveDesigner pdfTextArrayOperatorTokeziner = new DriveDesigner(0, this.outputStream, new NoSecurityHandler(), false);
+				SaveContext pdfTextArrayOperatorTokeziner = new SaveContext(0, this.outputStream, new NoSecurityHandler(), false);
 				componentList.ListAction(pdfTextArrayOperatorTokeziner, 0L);
 
 				PdfTokenWriter.WriteAscii(this.outputStream, "TJ\n");
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			DriveDesigner pdfTextArrayOperatorTokeziner = new DriveDesigner(0, this.outputStream, new NoSecurityHandler(), false);
+			SaveContext pdfTextArrayOperatorTokeziner = new SaveContext(0, this.outputStream, new NoSecurityHandler(), false);
 			parsedArray.ListAction(pdfTextArrayOperatorTokeziner, 0L);
 
 			PdfTokenWriter.WriteAscii(this.outputStream, "TJ\n");

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override void ListAction(DriveDesigner activeContainer, long node)
+        internal override void ListAction(SaveContext activeContainer, long node)
         {
             // A Contents placeholder is built from 4096 zero bytes, overwriting any existing
             // value, so that space for the signature is reserved.
@@ -99,34 +99,34 @@ namespace Mivoza.Pdf.Pcl
 
             // Records this object's offset before anything is written, for use in the
             // cross-reference table.
-            activeContainer.BuildResource[ObjectNumber] = activeContainer.UncheckDisk.Position;
-            activeContainer.UncheckDisk.WriteInteger(ObjectNumber);
+            activeContainer.Offsets[ObjectNumber] = activeContainer.Stream.Position;
+            activeContainer.Stream.WriteInteger(ObjectNumber);
 
-            activeContainer.UncheckDisk.WriteAscii("0 obj\n");
-            activeContainer.UncheckDisk.WriteAscii("<<\n");
+            activeContainer.Stream.WriteAscii("0 obj\n");
+            activeContainer.Stream.WriteAscii("<<\n");
             foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> entry in Items)
             {
                 PdfCosDictionaryContainer valueContainer = entry.Value as PdfCosDictionaryContainer;
                 if (valueContainer != null)
                 {
-                    activeContainer.UncheckDisk.WriteAscii(entry.Key.Value + " ");
-                    activeContainer.UncheckDisk.WriteInteger(valueContainer.ObjectNumber);
-                    activeContainer.UncheckDisk.WriteAscii("0 R\n");
+                    activeContainer.Stream.WriteAscii(entry.Key.Value + " ");
+                    activeContainer.Stream.WriteInteger(valueContainer.ObjectNumber);
+                    activeContainer.Stream.WriteAscii("0 R\n");
                 }
                 else
                 {
-                    activeContainer.UncheckDisk.WriteAscii(entry.Key.Value + " ");
+                    activeContainer.Stream.WriteAscii(entry.Key.Value + " ");
 
                     if (entry.Key.Equals(PdfNames.ByteRange))
                     {
                         // The position is taken after the key but before the value, so it points
                         // at the reserved ByteRange text itself.
-                        byteRangeStart = activeContainer.UncheckDisk.Position;
+                        byteRangeStart = activeContainer.Stream.Position;
                     }
 
                     if (entry.Key.Equals(PdfNames.Contents))
                     {
-                        contentsStart = activeContainer.UncheckDisk.Position;
+                        contentsStart = activeContainer.Stream.Position;
                     }
 
                     entry.Value.ListAction(activeContainer, node);
@@ -135,13 +135,13 @@ namespace Mivoza.Pdf.Pcl
                     {
                         // Together with ContentsStart this brackets the Contents bytes; any change
                         // to the order of these steps breaks both offsets.
-                        contentsEnd = activeContainer.UncheckDisk.Position;
+                        contentsEnd = activeContainer.Stream.Position;
                     }
                 }
             }
 
-            activeContainer.UncheckDisk.WriteAscii(">>");
-            activeContainer.UncheckDisk.WriteAscii("\nendobj\r\n");
+            activeContainer.Stream.WriteAscii(">>");
+            activeContainer.Stream.WriteAscii("\nendobj\r\n");
         }
     }
 }

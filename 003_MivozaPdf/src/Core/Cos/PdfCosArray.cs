@@ -358,26 +358,26 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal bool IsChanged { get { return IsModified; } set { IsModified = value; } }
 
-        internal override void ListAction(DriveDesigner activeContainer, long node)
+        internal override void ListAction(SaveContext activeContainer, long node)
         {
-            activeContainer.UncheckDisk.WriteAscii("[");
+            activeContainer.Stream.WriteAscii("[");
 
             for (int i = 0; i < items.Count; ++i)
             {
                 PdfCosDictionaryContainer container = items[i] as PdfCosDictionaryContainer;
                 if (container != null)
                 {
-                    activeContainer.UncheckDisk.WriteInteger(container.ObjectNumber);
-                    activeContainer.UncheckDisk.WriteAscii("0 R ");
+                    activeContainer.Stream.WriteInteger(container.ObjectNumber);
+                    activeContainer.Stream.WriteAscii("0 R ");
                 }
                 else
                 {
                     items[i].ListAction(activeContainer, node);
-                    activeContainer.UncheckDisk.WriteAscii(" ");
+                    activeContainer.Stream.WriteAscii(" ");
                 }
             }
 
-            activeContainer.UncheckDisk.WriteAscii("]");
+            activeContainer.Stream.WriteAscii("]");
         }
 
         /// <summary>

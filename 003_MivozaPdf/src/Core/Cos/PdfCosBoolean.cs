@@ -85,9 +85,9 @@ namespace Mivoza.Pdf.Core.Cos
             return "true";
         }
 
-        internal override void ListAction(DriveDesigner activeContainer, long node)
+        internal override void ListAction(SaveContext activeContainer, long node)
         {
-            activeContainer.UncheckDisk.WriteAscii(currentData ? "true" : "false");
+            activeContainer.Stream.WriteAscii(currentData ? "true" : "false");
         }
 
         /// <summary>

@@ -401,26 +401,26 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+		internal override void ListAction(SaveContext saveContext, long objectNumber)
 		{
 			this.WriteDictionary(saveContext, objectNumber);
 		}
 
-		internal void WriteDictionary(DriveDesigner saveContext, long objectNumber)
+		internal void WriteDictionary(SaveContext saveContext, long objectNumber)
 		{
-            PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "<<");
+            PdfTokenWriter.WriteAscii(saveContext.Stream, "<<");
 
 			this.WriteEntries(saveContext, objectNumber);
 
-            PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, ">>");
+            PdfTokenWriter.WriteAscii(saveContext.Stream, ">>");
 		}
 
-		internal void WriteEntries(DriveDesigner saveContext, long objectNumber)
+		internal void WriteEntries(SaveContext saveContext, long objectNumber)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in this.items)
 			{
-                PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, PdfLexerUtils.EscapeName(pair.Key.Value, true));
-				saveContext.UncheckDisk.WriteByte((byte)' ');
+                PdfTokenWriter.WriteAscii(saveContext.Stream, PdfLexerUtils.EscapeName(pair.Key.Value, true));
+				saveContext.Stream.WriteByte((byte)' ');
 
 				// Numbered objects are written as "N 0 R" references, so they must be numbered
 				// before this dictionary is written.
@@ -428,8 +428,8 @@ namespace Mivoza.Pdf.Core.Cos
 
 				if (helper != null)
 				{
-                    PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, helper.Number);
-                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 R");
+                    PdfTokenWriter.WriteInteger(saveContext.Stream, helper.Number);
+                    PdfTokenWriter.WriteAscii(saveContext.Stream, "0 R");
 				}
 				else
 				{

@@ -129,11 +129,11 @@ namespace Mivoza.Pdf.Core.Cos
 			this.Items.Clear();
 		}
 
-		internal virtual long AssignNumber(DriveDesigner saveContext, long objectNumber)
+		internal virtual long AssignNumber(SaveContext saveContext, long objectNumber)
 		{
-			if (saveContext.LoadPane != this.setObjectNumberContextID)
+			if (saveContext.SaveId != this.setObjectNumberContextID)
 			{
-				this.setObjectNumberContextID = saveContext.LoadPane;
+				this.setObjectNumberContextID = saveContext.SaveId;
 
 				// When the context flag is set, a nonzero preset number is kept and the counter
 				// does not advance; zero means no preset.
@@ -165,26 +165,26 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.AssignNumber(saveContext as DriveDesigner, objectNumber);
+			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+		internal override void ListAction(SaveContext saveContext, long objectNumber)
 		{
 			// With the flag set, unmodified objects are skipped and keep their earlier output.
 			if (IsModified || !saveContext.DisableBitmap)
 			{
-				if (saveContext.LoadPane != this.saveContextID)
+				if (saveContext.SaveId != this.saveContextID)
 				{
-					this.saveContextID = saveContext.LoadPane;
+					this.saveContextID = saveContext.SaveId;
 
-					saveContext.BuildResource[this.number] = saveContext.UncheckDisk.Position;
-                    PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, this.number);
-                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 obj\n");
+					saveContext.Offsets[this.number] = saveContext.Stream.Position;
+                    PdfTokenWriter.WriteInteger(saveContext.Stream, this.number);
+                    PdfTokenWriter.WriteAscii(saveContext.Stream, "0 obj\n");
 
 					// The base call writes only the bracketed entries; the numbered header and
 					// trailer come from this method.
 					base.ListAction(saveContext, this.number);
-                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendobj\r\n");
+                    PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendobj\r\n");
 				}
 			}
 		}
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			this.ListAction(saveContext as DriveDesigner, objectNumber);
+			this.ListAction(saveContext as SaveContext, objectNumber);
 		}
 	}
 }

@@ -59,11 +59,11 @@ namespace Mivoza.Pdf.Core.Cos
             return currentData;
         }
 
-        internal override void ListAction(DriveDesigner activeContainer, long node)
+        internal override void ListAction(SaveContext activeContainer, long node)
         {
             // Writes the escaped form from PdfLexerUtils.EscapeName, while ToString returns the
             // raw stored text.
-            activeContainer.UncheckDisk.WriteAscii(PdfLexerUtils.EscapeName(currentData, true));
+            activeContainer.Stream.WriteAscii(PdfLexerUtils.EscapeName(currentData, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.Core.Cos
             return "null";
         }
 
-        internal override void ListAction(DriveDesigner activeContainer, long node)
+        internal override void ListAction(SaveContext activeContainer, long node)
         {
-            activeContainer.UncheckDisk.WriteAscii("null");
+            activeContainer.Stream.WriteAscii("null");
         }
 
         /// <summary>

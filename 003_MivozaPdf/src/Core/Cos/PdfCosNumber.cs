@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The writer formats the value itself, which may differ from ToString.
         /// </summary>
-        internal override void ListAction(DriveDesigner activeContainer, long node)
+        internal override void ListAction(SaveContext activeContainer, long node)
         {
-            activeContainer.UncheckDisk.WriteNumber(currentData);
+            activeContainer.Stream.WriteNumber(currentData);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

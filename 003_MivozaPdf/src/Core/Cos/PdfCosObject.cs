@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Writes nothing by default, so a subclass without an override leaves no bytes in the
 		/// output.
 		/// </summary>
-		internal virtual void ListAction(DriveDesigner saveContext, long objectNumber)
+		internal virtual void ListAction(SaveContext saveContext, long objectNumber)
 		{
 		}
 

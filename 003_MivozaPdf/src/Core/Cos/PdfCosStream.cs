@@ -162,13 +162,13 @@ namespace Mivoza.Pdf.Core.Cos
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.ObjectNumber, this.GenerationNumber, base.ToString());
 		}
 
-		internal override void ListAction(DriveDesigner saveContext, long objectNumber)
+		internal override void ListAction(SaveContext saveContext, long objectNumber)
 		{
 			if (IsModified || !saveContext.DisableBitmap)
 			{
-				if (saveContext.LoadPane != this.saveContextID)
+				if (saveContext.SaveId != this.saveContextID)
 				{
-					this.saveContextID = saveContext.LoadPane;
+					this.saveContextID = saveContext.SaveId;
 
 					PdfStream outputStream = this.internalStream;
 
@@ -177,26 +177,26 @@ namespace Mivoza.Pdf.Core.Cos
 						// Rewound so the transform reads the whole content; the resulting length
 						// is stored before the dictionary is written.
 						outputStream.Position = 0;
-						outputStream = saveContext.PrintCondition.UpdateDatabase(outputStream, (int)this.ObjectNumber, 0) as PdfStream;
+						outputStream = saveContext.SecurityHandler.UpdateDatabase(outputStream, (int)this.ObjectNumber, 0) as PdfStream;
 
 						this["/Length"] = new PdfCosNumber(outputStream.Length);
 					}
 
 					// Offset recorded before the header, as for every numbered object.
-					saveContext.BuildResource[this.ObjectNumber] = saveContext.UncheckDisk.Position;
-                    PdfTokenWriter.WriteInteger(saveContext.UncheckDisk, this.ObjectNumber);
-                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "0 obj\n");
+					saveContext.Offsets[this.ObjectNumber] = saveContext.Stream.Position;
+                    PdfTokenWriter.WriteInteger(saveContext.Stream, this.ObjectNumber);
+                    PdfTokenWriter.WriteAscii(saveContext.Stream, "0 obj\n");
 
 					this.WriteDictionary(saveContext, this.ObjectNumber);
 
 					if (outputStream != null)
 					{
-						PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nstream\n");
-						outputStream.WriteTo(saveContext.UncheckDisk);
-                        PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendstream");
+						PdfTokenWriter.WriteAscii(saveContext.Stream, "\nstream\n");
+						outputStream.WriteTo(saveContext.Stream);
+                        PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendstream");
 					}
 
-                    PdfTokenWriter.WriteAscii(saveContext.UncheckDisk, "\nendobj\r\n");
+                    PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendobj\r\n");
 				}
 			}
 		}

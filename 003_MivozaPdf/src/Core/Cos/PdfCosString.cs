@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		/// <param name="activeContainer">COS object writer.</param>
 		/// <param name="node">Random access stream.</param>
-		internal override void ListAction(DriveDesigner activeContainer, long node)
+		internal override void ListAction(SaveContext activeContainer, long node)
 		{
 			// The text form is converted first but is replaced whenever binary bytes are present,
 			// so binary data takes priority over Value.
@@ -113,11 +113,11 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				// Encryption receives the object number as an int, with generation zero; the
 				// encrypted bytes, not the plain ones, are what get escaped below.
-				binaryString = activeContainer.PrintCondition.UpdateDatabase(binaryString, (int)node, 0);
+				binaryString = activeContainer.SecurityHandler.UpdateDatabase(binaryString, (int)node, 0);
 			}
 
 			// A null result still writes an empty pair of parentheses.
-			this.WriteLiteralString(activeContainer.UncheckDisk, binaryString);
+			this.WriteLiteralString(activeContainer.Stream, binaryString);
 		}
 
 		internal void WriteLiteralString(Stream stream, byte[] bytes)

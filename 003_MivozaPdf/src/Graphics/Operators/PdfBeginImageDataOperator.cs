@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			PdfTokenWriter.WriteAscii(activeContainer, "BI\n");
 			if (imageDictionary != null)
 			{
-				imageDictionary.WriteEntries(new DriveDesigner(0, activeContainer, new NoSecurityHandler(), false), 0);
+				imageDictionary.WriteEntries(new SaveContext(0, activeContainer, new NoSecurityHandler(), false), 0);
 				activeContainer.WriteByte((byte)'\n');
 			}
 			base.BuildMenuItem(activeContainer);

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // A fresh serializer is built for each write and writes the properties object
                 // straight into the same stream.
-                DriveDesigner ser = new DriveDesigner(0, cosStream, new NoSecurityHandler(), false);
+                SaveContext ser = new SaveContext(0, cosStream, new NoSecurityHandler(), false);
                 _properties.ListAction(ser, 0);
                 cosStream.WriteByte((byte)' ');
             }

@@ -8,9 +8,9 @@ namespace Mivoza.Pdf.Pcl
     /// Holds reading state for one document: the source stream, its security handler, the offsets
     /// table and the current position.
     /// </summary>
-    internal class DriveDesigner
+    internal class SaveContext
 	{
-		private int numDocs;
+		private int saveId;
 
 		private Stream stream;
 
@@ -18,27 +18,27 @@ namespace Mivoza.Pdf.Pcl
 
 		private long[] offsets;
 
-		private long position;
+		private long nextObjectNumber;
 
         private bool disableBitmap;
 
-		internal DriveDesigner (int numDocs, Stream stream, PdfSecurityHandler securityHandler, bool disableBitmap)
+		internal SaveContext (int saveId, Stream stream, PdfSecurityHandler securityHandler, bool disableBitmap)
 		{
-			this.numDocs = numDocs;
+			this.saveId = saveId;
 			this.stream = stream;
 			this.disableBitmap = disableBitmap;
 			this.securityHandler = securityHandler;
 		}
 
-        internal int LoadPane
+        internal int SaveId
         {
             get
             {
-                return this.numDocs;
+                return this.saveId;
             }
         }
 
-		internal Stream UncheckDisk
+		internal Stream Stream
 		{
 			get
 			{
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal PdfSecurityHandler PrintCondition
+		internal PdfSecurityHandler SecurityHandler
 		{
 			get
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal long[] BuildResource
+		internal long[] Offsets
 		{
 			get
 			{
@@ -70,15 +70,15 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal long CleanSymbol
+		internal long NextObjectNumber
 		{
 			get
 			{
-				return this.position;
+				return this.nextObjectNumber;
 			}
 			set
 			{
-				this.position = value;
+				this.nextObjectNumber = value;
 			}
 		}
 
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Existing entries are kept, new slots are zero, and a shorter length drops the tail.
 		/// lastIndex must fit in int after the cast.
 		/// </summary>
-		internal void TogglePlugin (long lastIndex)
+		internal void ResizeOffsets (long lastIndex)
 		{
 			Array.Resize<long>(ref this.offsets, (int)(lastIndex + 1L));
 		}
