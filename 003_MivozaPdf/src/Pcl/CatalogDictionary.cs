@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     case PdfCosObjectType.CosContainer:
                         {
-                            EditorStream ActiveContainer = activeObject as EditorStream;
+                            PdfCosObjectContainer ActiveContainer = activeObject as PdfCosObjectContainer;
                             // Streams are recorded but never looked into.
                             if (!showOutputSymbol.ContainsKey(ActiveContainer))
                             {
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     case PdfCosObjectType.CosContainer:
                         {
-                            EditorStream ActiveContainer = activeObject as EditorStream;
+                            PdfCosObjectContainer ActiveContainer = activeObject as PdfCosObjectContainer;
                             if (!showOutputSymbol.ContainsKey(ActiveContainer))
                             {
                                 showOutputSymbol[ActiveContainer] = true;

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
 			// Length is unknown until the content is written, so it is an indirect number filled
 			// in afterwards.
 			PdfCosNumber length = new Core.Cos.PdfCosNumber();
-			EditorStream helper = new EditorStream(length);
+			PdfCosObjectContainer helper = new PdfCosObjectContainer(length);
 
 			this[PdfNames.Length] = helper;
 		}
@@ -62,8 +62,8 @@ namespace Mivoza.Pdf.Pcl
 
 					// The length object is written later as its own object, so setting its value
 					// after this point still reaches the output.
-					var lengthObject = (PdfCosObject)this[PdfNames.Length] as EditorStream;	
-					var lengthNumber = (PdfCosObject)lengthObject.ClearPartition as PdfCosNumber;
+					var lengthObject = (PdfCosObject)this[PdfNames.Length] as PdfCosObjectContainer;	
+					var lengthNumber = (PdfCosObject)lengthObject.ContainedObject as PdfCosNumber;
 
 					lengthNumber.Value = end - start;
 

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Helper object used to workaround unbreakable references in PDF model
 	/// </summary>
-	internal class EditorStream : PdfCosObject, IIndirectObject
+	internal class PdfCosObjectContainer : PdfCosObject, IIndirectObject
 	{
 		private PdfCosObject containedObject;
 
@@ -15,25 +15,25 @@ namespace Mivoza.Pdf.Pcl
 
 		private long generationNumber;
 
-		protected int previousReason;
+		protected int setObjectNumberContextID;
 
-		protected int lockInstance;
+		protected int saveContextID;
 
 		/// <summary>
 		/// Wraps a value so a dictionary writes an indirect reference to it instead of the value
 		/// inline.
 		/// </summary>
-		internal EditorStream(PdfCosObject containedObject)
+		internal PdfCosObjectContainer(PdfCosObject containedObject)
 		{
 			this.activeContainer = PdfCosObjectType.CosContainer;
 
 			this.containedObject = containedObject;
 		}
 
-		internal PdfCosObject ClearPartition => this.containedObject;
+		internal PdfCosObject ContainedObject => this.containedObject;
 
 		/// <summary>
-		/// Irrelevant and internal. Returns the same value as get_/set_CheckActivity() method.
+		/// Irrelevant and internal. Returns the same value as get_/set_ObjectNumber() method.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long Number
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
 			// Always returns the assigned object number; the setter ignores its value.
 			get
 			{
-				return this.CheckActivity;
+				return this.ObjectNumber;
 			}
 
 			set
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal long CheckActivity
+		internal long ObjectNumber
 		{
 			get
 			{
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal long IncreaseMenuItem
+		internal long GenerationNumber
 		{
 			get
 			{
@@ -78,11 +78,11 @@ namespace Mivoza.Pdf.Pcl
 		/// second call in the same pass returns the counter unchanged, so the counter advances by
 		/// one only on the first call.
 		/// </summary>
-		internal long ShowVector(SaveContext saveContext, long objectNumber)
+		internal long AssignNumber(SaveContext saveContext, long objectNumber)
 		{
-			if (saveContext.SaveId != this.previousReason)
+			if (saveContext.SaveId != this.setObjectNumberContextID)
 			{
-				this.previousReason = saveContext.SaveId;
+				this.setObjectNumberContextID = saveContext.SaveId;
 				this.number = objectNumber;
 				objectNumber++;
 			}
@@ -96,16 +96,16 @@ namespace Mivoza.Pdf.Pcl
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.ShowVector(saveContext as SaveContext, objectNumber);
+			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
 		internal override void ListAction(SaveContext saveContext, long objectNumber)
 		{
 			// Guards against writing the same object twice in one save pass when several entries
 			// refer to it.
-			if (saveContext.SaveId != this.lockInstance)
+			if (saveContext.SaveId != this.saveContextID)
 			{
-				this.lockInstance = saveContext.SaveId;
+				this.saveContextID = saveContext.SaveId;
 
 				// Records the byte offset where this object starts, before anything is written for
 				// it.
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfTokenWriter.WriteAscii(saveContext.Stream, "0 obj\n");
 				// The wrapped value is written inside the obj block with this wrapper's own
 				// number.
-				this.ClearPartition.ListAction(saveContext, this.number);
+				this.ContainedObject.ListAction(saveContext, this.number);
                 PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendobj\n");
 			}
 		}
