@@ -189,7 +189,7 @@ namespace Mivoza.Pdf
         internal void SortByName()
         {
             bool sorted = false;
-            DirectoryTree encoding = DirectoryTree.UnregisterDevice;
+            WinAnsiEncoding encoding = WinAnsiEncoding.Instance;
             for (int i = 0; i < base.Count; i++)
             {
                 // Round-trips every name through the encoder before sorting, so the ordinal

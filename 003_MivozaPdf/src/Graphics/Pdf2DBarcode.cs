@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Text is converted to bytes only when no binary data was given, and the
                 // conversion runs on every call.
-                return DirectoryTree.UnregisterDevice.PrintCondition(data);
+                return WinAnsiEncoding.Instance.PrintCondition(data);
             }
 
             return null;

@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
             // escaped themselves.
             text = '(' + text + ")";
 
-            return DirectoryTree.UnregisterDevice.PrintCondition(text);
+            return WinAnsiEncoding.Instance.PrintCondition(text);
         }
 
         ///<summary>

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics
 
         private void InitializeMetrics()
         {
-            encoding = DirectoryTree.UnregisterDevice;
+            encoding = WinAnsiEncoding.Instance;
             double[] m = faceMetrics[FaceIndex];
             fontMetrics = new PdfFontMetrics(baseFonts[FaceIndex], m[0], m[1], 0, m[2], m[3], 0, 0, 0, 0, new double[] { m[5], m[6], m[7], m[8] });
             if (widths[FaceIndex] == null)

@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Graphics
             enableTextCopy = true;
 
             // The encoding must be set before the dictionary is built from the font program.
-            encoding = DirectoryTree.UnregisterDevice;
+            encoding = WinAnsiEncoding.Instance;
             
             firstLock.Load();
 
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Graphics
 
                 hex.Append(">");
 
-                data = DirectoryTree.UnregisterDevice.PrintCondition(hex.ToString());
+                data = WinAnsiEncoding.Instance.PrintCondition(hex.ToString());
             }
 
             return data;
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Graphics
 
                 hex.Append(">");
 
-                data = DirectoryTree.UnregisterDevice.PrintCondition(hex.ToString());
+                data = WinAnsiEncoding.Instance.PrintCondition(hex.ToString());
 
             return data;
         }
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Graphics
 
                 hex.Append(">");
 
-                data = DirectoryTree.UnregisterDevice.PrintCondition(hex.ToString());
+                data = WinAnsiEncoding.Instance.PrintCondition(hex.ToString());
             }
 
             return data;

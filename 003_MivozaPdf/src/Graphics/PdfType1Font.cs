@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics
                 afmFont = pfmReader.Read(stream1);
             }
             SelectForm = CreateFontDictionary(afmFont, embed ? stream2 : null);
-            encoding = DirectoryTree.UnregisterDevice;
+            encoding = WinAnsiEncoding.Instance;
             LoadFontMetrics();
         }
 

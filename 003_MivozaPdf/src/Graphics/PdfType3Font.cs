@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] OpenCommand(string text)
         {
             text = "(" + ToggleEmulator(text) + ")";
-            return DirectoryTree.UnregisterDevice.PrintCondition(text);
+            return WinAnsiEncoding.Instance.PrintCondition(text);
         }
 
         /// <summary>

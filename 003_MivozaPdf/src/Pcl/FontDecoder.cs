@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Pcl
         internal List<PdfTextGlyph> Decode(byte[] data)
         {
             var glyphs = new List<PdfTextGlyph>();
-            if (_encoding is ConnectionSite)
+            if (_encoding is SingleByteEncoding)
             {
                 for (var i = 0; i < data.Length; i++)
                 {
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Pcl
                 || name.Value == "/AdobeStandardEncoding"
                 || name.Value == "/WinAnsiEncoding")
             {
-                _encoding = createNew ? new DirectoryTree() : DirectoryTree.UnregisterDevice;
+                _encoding = createNew ? new WinAnsiEncoding() : WinAnsiEncoding.Instance;
             }
             else if (name.Value == "/PdfDocEncoding")
             {
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Pcl
                         continue;
 
                     case TokenKind.Operator:
-                        var keyw = DirectoryTree.UnregisterDevice.BuildResource(buf, 0, length);
+                        var keyw = WinAnsiEncoding.Instance.BuildResource(buf, 0, length);
                         if (keyw == "beginbfchar")
                         {
                             bfchar = true;

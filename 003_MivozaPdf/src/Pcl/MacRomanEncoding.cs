@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// MacRomanEncoding (code page 10000).
     /// </summary>
-    internal class MacRomanEncoding : DirectoryTree
+    internal class MacRomanEncoding : WinAnsiEncoding
     {
         private static MacRomanEncoding instance = new MacRomanEncoding();
 

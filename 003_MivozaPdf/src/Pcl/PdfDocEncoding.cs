@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Pcl
     /// PDFDocEncoding: Latin-1 with the accents at 0x18-0x1F and the punctuation, ligatures and
     /// letters at 0x80-0xA0 that the PDF specification puts there.
     /// </summary>
-    internal class PdfDocEncoding : DirectoryTree
+    internal class PdfDocEncoding : WinAnsiEncoding
     {
         private static PdfDocEncoding instance = new PdfDocEncoding();
 
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
             }
             accents.CopyTo(0, table, 0x18, accents.Length);
             upper.CopyTo(0, table, 0x80, upper.Length);
-            previousAddress = new string(table);
+            characters = new string(table);
         }
 
         internal static new PdfDocEncoding UnregisterDevice

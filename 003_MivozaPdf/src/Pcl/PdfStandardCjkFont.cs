@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Pcl
 
             SB.Append(">");
 
-            byte[] result = DirectoryTree.UnregisterDevice.PrintCondition(SB.ToString());
+            byte[] result = WinAnsiEncoding.Instance.PrintCondition(SB.ToString());
             return result;
         }
 
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Pcl
 
             SB.Append(">");
 
-            result = DirectoryTree.UnregisterDevice.PrintCondition(SB.ToString());
+            result = WinAnsiEncoding.Instance.PrintCondition(SB.ToString());
             return result;
         }
     }

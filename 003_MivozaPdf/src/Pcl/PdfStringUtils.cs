@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Pcl
                 else
                 {
                     // common aligned string
-                    retVal = DirectoryTree.UnregisterDevice.PrintCondition(text);
+                    retVal = WinAnsiEncoding.Instance.PrintCondition(text);
                 }
             }
 
@@ -63,12 +63,12 @@ namespace Mivoza.Pdf.Pcl
                             return Encoding.Unicode.GetString(data, offset + 2, length - 2);
                     }
                     // default
-                    var retVal = DirectoryTree.UnregisterDevice.BuildResource(data, offset, length);
+                    var retVal = WinAnsiEncoding.Instance.BuildResource(data, offset, length);
                     return retVal;
                 }
                 else
                 {
-                    var retVal = DirectoryTree.UnregisterDevice.BuildResource(data, offset, length);
+                    var retVal = WinAnsiEncoding.Instance.BuildResource(data, offset, length);
                     return retVal;
                 }
             }

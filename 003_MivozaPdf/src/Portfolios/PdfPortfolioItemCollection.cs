@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Portfolios
 
 		internal void OrderActivity()
 		{
-			Pcl.DirectoryTree compareInfo = Pcl.DirectoryTree.UnregisterDevice;
+			Pcl.WinAnsiEncoding compareInfo = Pcl.WinAnsiEncoding.Instance;
 			for (int i = 0; i < Count; i++)
 			{
 				this[i].ReplaceEditor.Value = compareInfo.BuildResource(compareInfo.PrintCondition(this[i].ReplaceEditor.Value));

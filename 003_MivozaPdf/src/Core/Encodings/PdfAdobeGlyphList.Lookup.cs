@@ -136,8 +136,8 @@ namespace Mivoza.Pdf.Core.Encodings
             }
 
             // num - 1 leaves out the last byte read before the '\n'. The name is decoded with the
-            // shared DirectoryTree.UnregisterDevice encoding.
-            encoding.HideWindow = DirectoryTree.UnregisterDevice.BuildResource(buffer, 0, num - 1);
+            // shared WinAnsiEncoding.Instance encoding.
+            encoding.HideWindow = WinAnsiEncoding.Instance.BuildResource(buffer, 0, num - 1);
 
             // read difference table
             int code = 0;
@@ -159,9 +159,9 @@ namespace Mivoza.Pdf.Core.Encodings
 
         internal static PdfEncoding DisableBitmap(string encodingName)
         {
-            PdfEncoding encoding = new DirectoryTree();
+            PdfEncoding encoding = new WinAnsiEncoding();
             // Names keep their leading '/'. Any name not listed, including /WinAnsiEncoding, gets
-            // a new DirectoryTree.
+            // a new WinAnsiEncoding.
             switch (encodingName)
             {
                 case "/WinAnsiEncoding":
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Core.Encodings
         internal static PdfEncoding TogglePlugin(Core.Cos.PdfCosObject encodingObject)
         {
             // Used when the object is neither a name nor a dictionary.
-            PdfEncoding encoding = DirectoryTree.UnregisterDevice;
+            PdfEncoding encoding = WinAnsiEncoding.Instance;
 
             Core.Cos.PdfCosName cosName = encodingObject as Core.Cos.PdfCosName;
             if (cosName != null)
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Core.Encodings
                     if (cosName != null)
                         encoding = DisableBitmap(cosName.Value);
                     else
-                        encoding = new DirectoryTree();
+                        encoding = new WinAnsiEncoding();
 
                     Core.Cos.PdfCosArray differencesArray = encodingDictionary[PdfNames.Differences] as Core.Cos.PdfCosArray;
                     if (differencesArray != null)
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Core.Encodings
         }
 
         /// <summary>
-        /// True as soon as one character has no code in a fresh DirectoryTree. Null and empty text
+        /// True as soon as one character has no code in a fresh WinAnsiEncoding. Null and empty text
         /// give false.
         /// </summary>
         internal static bool ReduceStub(string text)
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Core.Encodings
             if (text == null)
                 return false;
 
-            DirectoryTree encoding = new DirectoryTree();
+            WinAnsiEncoding encoding = new WinAnsiEncoding();
 
             for (int i = 0; i < text.Length; i++)
             {

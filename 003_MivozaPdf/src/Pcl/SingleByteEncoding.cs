@@ -3,31 +3,31 @@ using Mivoza.Pdf.Core.Encodings;
 namespace Mivoza.Pdf.Pcl
 {
     /// <summary>
-    /// previousReason and previousAddress are parallel: the byte at index i encodes the character
-    /// at index i. previousAddress is not assigned in this class, so it must be set before any
+    /// codes and characters are parallel: the byte at index i encodes the character
+    /// at index i. characters is not assigned in this class, so it must be set before any
     /// member that reads it runs.
     /// </summary>
-    internal class ConnectionSite : PdfEncoding
+    internal class SingleByteEncoding : PdfEncoding
     {
-        internal ConnectionSite()
+        internal SingleByteEncoding()
         {
-            previousReason = new byte[256];
+            codes = new byte[256];
         }
 
         /// <summary>
         /// (byte) keeps the low 8 bits, so code 300 matches byte 44. Only the first matching
         /// position is replaced, and an unmatched code is ignored. name should be one character, or
-        /// the later characters no longer line up with previousReason.
+        /// the later characters no longer line up with codes.
         /// </summary>
         internal override void ReplaceEditor(int code, string name)
         {
-            int i = System.Array.IndexOf(previousReason, (byte)code);
+            int i = System.Array.IndexOf(codes, (byte)code);
             if (i != -1)
             {
-                string before = previousAddress.Substring(0, i);
-                string after = previousAddress.Substring(i + 1);
+                string before = characters.Substring(0, i);
+                string after = characters.Substring(i + 1);
 
-                previousAddress = before + name + after;
+                characters = before + name + after;
             }
         }
 
@@ -37,14 +37,14 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal override int LoadPane(char character)
         {
-            return previousAddress.IndexOf(character);
+            return characters.IndexOf(character);
         }
 
         internal override char[] UncheckDisk(int code)
         {
-            // code must appear in previousReason, otherwise i is -1 and the indexing throws.
-            int i = System.Array.IndexOf(previousReason, (byte)code);
-            return new char[] { previousAddress[i] };
+            // code must appear in codes, otherwise i is -1 and the indexing throws.
+            int i = System.Array.IndexOf(codes, (byte)code);
+            return new char[] { characters[i] };
         }
 
         internal override byte[] PrintCondition(string text)
@@ -55,10 +55,10 @@ namespace Mivoza.Pdf.Pcl
             byte[] buffer = new byte[text.Length];
             for (int i = 0; i < text.Length; ++i)
             {
-                int index = previousAddress.IndexOf(text[i]);
+                int index = characters.IndexOf(text[i]);
                 // An unmapped character up to 0xFF is written as its own value, and any other as a
                 // space: 'é' gives 0xE9, '€' gives 0x20.
-                buffer[i] = index >= 0 ? previousReason[index] : (byte)(text[i] <= 0xFF ? text[i] : ' ');
+                buffer[i] = index >= 0 ? codes[index] : (byte)(text[i] <= 0xFF ? text[i] : ' ');
             }
 
             return buffer;
@@ -73,8 +73,8 @@ namespace Mivoza.Pdf.Pcl
             int num = System.Math.Min(text.Length, buffer.Length);
             for (int i = 0; i < num; ++i)
             {
-                int index = previousAddress.IndexOf(text[i]);
-                buffer[i] = index >= 0 ? previousReason[index] : (byte)(text[i] <= 0xFF ? text[i] : ' ');
+                int index = characters.IndexOf(text[i]);
+                buffer[i] = index >= 0 ? codes[index] : (byte)(text[i] <= 0xFF ? text[i] : ' ');
             }
 
             return num;
@@ -88,10 +88,10 @@ namespace Mivoza.Pdf.Pcl
             char[] chars = new char[count];
             for (int i = offset; i < offset + count; ++i)
             {
-                // Every byte must appear in previousReason, otherwise index is -1 and the lookup
+                // Every byte must appear in codes, otherwise index is -1 and the lookup
                 // throws.
-                int index = System.Array.IndexOf(previousReason, data[i]);
-                chars[i - offset] = previousAddress[index];
+                int index = System.Array.IndexOf(codes, data[i]);
+                chars[i - offset] = characters[index];
             }
 
             return new string(chars);
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 for (int i = 0; i < text.Length; ++i)
                 {
-                    int index = previousAddress.IndexOf(text[i]);
+                    int index = characters.IndexOf(text[i]);
 
                     if (index == -1)
                         return false;
@@ -118,8 +118,8 @@ namespace Mivoza.Pdf.Pcl
 
         #region protected members
 
-        protected string previousAddress;
-        protected byte[] previousReason;
+        protected string characters;
+        protected byte[] codes;
 
         #endregion
     }

@@ -3,11 +3,11 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Default single-byte text encoding (WinAnsiEncoding, code page 1252).
     /// </summary>
-    internal class DirectoryTree : ConnectionSite
+    internal class WinAnsiEncoding : SingleByteEncoding
     {
-        private static DirectoryTree instance = new DirectoryTree();
+        private static WinAnsiEncoding instance = new WinAnsiEncoding();
 
-        internal DirectoryTree()
+        internal WinAnsiEncoding()
             : this(1252)
         {
         }
@@ -15,16 +15,16 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Fills the table: byte i stands for the character the code page gives it.
         /// </summary>
-        protected DirectoryTree(int codePage)
+        protected WinAnsiEncoding(int codePage)
         {
             for (int i = 0; i < 256; i++)
             {
-                previousReason[i] = (byte)i;
+                codes[i] = (byte)i;
             }
-            previousAddress = System.Text.CodePagesEncodingProvider.Instance.GetEncoding(codePage).GetString(previousReason);
+            characters = System.Text.CodePagesEncodingProvider.Instance.GetEncoding(codePage).GetString(codes);
         }
 
-        internal static DirectoryTree UnregisterDevice
+        internal static WinAnsiEncoding Instance
         {
             get { return instance; }
         }
