@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Content
 				if (this.stopRequested)
 					break;
 				TokenKind nextToken;
-				readed = this.activeContainer.OrderActivity.CleanSymbol(this.workBuffer, out nextToken);
+				readed = this.activeContainer.OrderActivity.ReadToken(this.workBuffer, out nextToken);
 				// A negative length means the token could not be read; no operator after it is
 				// handled.
 				if (readed < 0)

@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Pcl
             var parser = new ObjectParser(stream);
             while (!eof)
             {
-                if ((length = parser.OrderActivity.CleanSymbol(buf, out type)) < 0)
+                if ((length = parser.OrderActivity.ReadToken(buf, out type)) < 0)
                 {
                     eof = true;
                     continue;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Pcl
                         buf1[indexbuf1++] = (byte) '>';
                     }
 
-                    length = parser.OrderActivity.CleanSymbol(buf, out type);
+                    length = parser.OrderActivity.ReadToken(buf, out type);
                 }
 
                 if (type == TokenKind.ArrayEnd)
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else if (isStringSpecifier)
                 {
-                    activeRangeStart = (activeRangeStart << 4) + LineProvider.ToggleControl(data[i]);
+                    activeRangeStart = (activeRangeStart << 4) + Lexer.HexDigitValue(data[i]);
                     activeRangeCount++;
                     if (activeRangeCount == 4)
                     {
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Pcl
                 }
                 else if (isStringSpecifier)
                 {
-                    activeRangeStart = (activeRangeStart << 4) + LineProvider.ToggleControl(data[i]);
+                    activeRangeStart = (activeRangeStart << 4) + Lexer.HexDigitValue(data[i]);
                     activeRangeCount++;
                     if (activeRangeCount == 4)
                     {

@@ -9,13 +9,13 @@ namespace Mivoza.Pdf.Pcl
     internal class ObjectParser
     {
         private PdfStream m_contentStream = null;
-        private LineProvider m_lineProvider = null;
+        private Lexer m_lineProvider = null;
         private PdfSecurityHandler m_securityHandler = null;
 
         internal ObjectParser(PdfStream contentStream)
         {
             m_contentStream = contentStream;
-            m_lineProvider = new LineProvider(contentStream);
+            m_lineProvider = new Lexer(contentStream);
             m_securityHandler = new NoSecurityHandler();
         }
 
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
             get { return m_contentStream; }
         }
 
-        internal LineProvider LineProvider
+        internal Lexer LineProvider
         {
             get { return m_lineProvider; }
         }
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Pcl
 
         // Names used by the content parsers.
         internal PdfStream InsertServer => m_contentStream;
-        internal LineProvider OrderActivity => m_lineProvider;
+        internal Lexer OrderActivity => m_lineProvider;
         internal PdfCosArray LoadPane(byte[] buffer, long mlb, int mrb) => ReadCosArray(buffer, mlb, mrb);
         internal PdfCosDictionary UncheckDisk(byte[] buffer, long mlb, int mrb) => ReadCosDictionary(buffer, mlb, mrb);
         internal PdfCosDictionary ReadInlineImageDictionary(byte[] buffer, long mlb, int mrb) => ReadCosDictionary(buffer, mlb, mrb);

@@ -234,16 +234,16 @@ namespace Mivoza.Pdf.Pcl
 				val = source.ReadByte();
 				if (val < 0)
 					break;
-				if (LineProvider.UpdateProject(val))
+				if (Lexer.IsHexDigit(val))
 				{
 					if (!first)
 					{
-						tmpIn = LineProvider.ToggleControl(val);
+						tmpIn = Lexer.HexDigitValue(val);
 						first = true;
 					}
 					else
 					{
-						tmpOut = LineProvider.ToggleControl(val);
+						tmpOut = Lexer.HexDigitValue(val);
 						tmpOut = tmpIn << 4 | tmpOut;
 						dest.WriteByte((byte)tmpOut);
 						first = false;

@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.Pcl
 {
 	/// <summary>
-	/// Token kinds returned by the LineProvider lexer. The values are those of the lexer's own
+	/// Token kinds returned by the Lexer. The values are those of the lexer's own
 	/// token enumeration (TokenKind); the two naming sets used by the parsers are aliases.
 	/// </summary>
 	internal enum TokenType

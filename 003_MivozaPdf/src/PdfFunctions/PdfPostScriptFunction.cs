@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 				byte[] buffer = new byte[64];
 
-				Pcl.LineProvider lexer = new Pcl.LineProvider((ReplaceEditor as PdfCosStream).DecodedStream);
+				Pcl.Lexer lexer = new Pcl.Lexer((ReplaceEditor as PdfCosStream).DecodedStream);
 				ParseBlock(lexer, buffer);
 			}
 		}
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			return output;
 		}
         
-        bool ParseBlock(Pcl.LineProvider lexer, byte[] buffer)
+        bool ParseBlock(Pcl.Lexer lexer, byte[] buffer)
 		{
 			bool ok = true;
 
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 			while (ok)
 			{
-				length = lexer.CleanSymbol(buffer, out tokenType);
+				length = lexer.ReadToken(buffer, out tokenType);
 
 				// Error in token.
 				if (length < 0)
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 							if (ok)
 							{
-								length = lexer.CleanSymbol(buffer, out tokenType);
+								length = lexer.ReadToken(buffer, out tokenType);
 
 								if (length < 0)
 								{
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 										if (!ok) break;
 
-										length = lexer.CleanSymbol(buffer, out tokenType);
+										length = lexer.ReadToken(buffer, out tokenType);
 
 										if (length < 0)
 										{

@@ -7,41 +7,41 @@ namespace Mivoza.Pdf.Pcl
     /// whenever a token ends on a byte belonging to the next token, so the stream must support
     /// seeking backwards.
     /// </summary>
-    internal class LineProvider
+    internal class Lexer
     {
-        PdfStream activeContainer;
+        PdfStream stream;
 
-        internal LineProvider(PdfStream activeContainer)
+        internal Lexer(PdfStream stream)
         {
-            this.activeContainer = activeContainer;
+            this.stream = stream;
         }
 
         /// <summary>
         /// True only for ASCII hex digits: 0 to 9, A to F and a to f.
         /// </summary>
-        internal static bool UpdateProject(int activeContainer)
+        internal static bool IsHexDigit(int c)
         {
-            return (activeContainer >= 48) && (activeContainer <= 57) || (activeContainer >= 65) && (activeContainer <= 70) || (activeContainer >= 97) && (activeContainer <= 102);
+            return (c >= 48) && (c <= 57) || (c >= 65) && (c <= 70) || (c >= 97) && (c <= 102);
         }
 
         /// <summary>
         /// Converts one ASCII hex digit to its value from 0 to 15. For example, 'C' and 'c' both
-        /// give 12. Non-hex input gives 0, so callers check with UpdateProject first when that
+        /// give 12. Non-hex input gives 0, so callers check with IsHexDigit first when that
         /// matters.
         /// </summary>
-        internal static int ToggleControl(int activeContainer)
+        internal static int HexDigitValue(int c)
         {
-            if (activeContainer >= 48 && activeContainer <= 57)
+            if (c >= 48 && c <= 57)
             {
-                return activeContainer - 48;
+                return c - 48;
             }
-            if (activeContainer >= 65 && activeContainer <= 70)
+            if (c >= 65 && c <= 70)
             {
-                return activeContainer - 65 + 10;
+                return c - 65 + 10;
             }
-            if (activeContainer >= 97 && activeContainer <= 102)
+            if (c >= 97 && c <= 102)
             {
-                return activeContainer - 97 + 10;
+                return c - 97 + 10;
             }
             return 0;
         }
@@ -50,18 +50,18 @@ namespace Mivoza.Pdf.Pcl
         /// Maps a bare word to its keyword kind by comparing length and then each byte. Any word
         /// that does not match, including an empty one, maps to the default kind.
         /// </summary>
-        internal static TokenKind InsertServer(byte[] activeContainer, int node)
+        internal static TokenKind GetKeywordKind(byte[] buffer, int length)
         {
-            if (node > 0)
+            if (length > 0)
             {
                 // The switch on the first byte selects the few keywords that share it. Each case
                 // then checks the exact length so prefixes and longer words are not mistaken for
                 // keywords.
-                switch (activeContainer[0])
+                switch (buffer[0])
                 {
                     case 82:
                         {
-                            if (node == 1 && activeContainer[0] == 82)
+                            if (length == 1 && buffer[0] == 82)
                             {
                                 return TokenKind.Reference;
                             }
@@ -70,11 +70,11 @@ namespace Mivoza.Pdf.Pcl
 
                     case 101:
                         {
-                            if (node == 6 && activeContainer[0] == 101 && activeContainer[1] == 110 && activeContainer[2] == 100 && activeContainer[3] == 111 && activeContainer[4] == 98 && activeContainer[5] == 106)
+                            if (length == 6 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 111 && buffer[4] == 98 && buffer[5] == 106)
                             {
                                 return TokenKind.EndObj;
                             }
-                            if (node == 9 && activeContainer[0] == 101 && activeContainer[1] == 110 && activeContainer[2] == 100 && activeContainer[3] == 115 && activeContainer[4] == 116 && activeContainer[5] == 114 && activeContainer[6] == 101 && activeContainer[7] == 97 && activeContainer[8] == 109)
+                            if (length == 9 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 115 && buffer[4] == 116 && buffer[5] == 114 && buffer[6] == 101 && buffer[7] == 97 && buffer[8] == 109)
                             {
                                 return TokenKind.EndStream;
                             }
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
 
                     case 102:
                         {
-                            if (node == 5 && activeContainer[0] == 102 && activeContainer[1] == 97 && activeContainer[2] == 108 && activeContainer[3] == 115 && activeContainer[4] == 101)
+                            if (length == 5 && buffer[0] == 102 && buffer[1] == 97 && buffer[2] == 108 && buffer[3] == 115 && buffer[4] == 101)
                             {
                                 return TokenKind.False;
                             }
@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.Pcl
 
                     case 116:
                         {
-                            if (node == 4 && activeContainer[0] == 116 && activeContainer[1] == 114 && activeContainer[2] == 117 && activeContainer[3] == 101)
+                            if (length == 4 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 117 && buffer[3] == 101)
                             {
                                 return TokenKind.True;
                             }
-                            if (node == 7 && activeContainer[0] == 116 && activeContainer[1] == 114 && activeContainer[2] == 97 && activeContainer[3] == 105 && activeContainer[4] == 108 && activeContainer[5] == 101 && activeContainer[6] == 114)
+                            if (length == 7 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 97 && buffer[3] == 105 && buffer[4] == 108 && buffer[5] == 101 && buffer[6] == 114)
                             {
                                 return TokenKind.Trailer;
                             }
@@ -105,11 +105,11 @@ namespace Mivoza.Pdf.Pcl
 
                     case 115:
                         {
-                            if (node == 6 && activeContainer[0] == 115 && activeContainer[1] == 116 && activeContainer[2] == 114 && activeContainer[3] == 101 && activeContainer[4] == 97 && activeContainer[5] == 109)
+                            if (length == 6 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 114 && buffer[3] == 101 && buffer[4] == 97 && buffer[5] == 109)
                             {
                                 return TokenKind.Stream;
                             }
-                            if (node == 9 && activeContainer[0] == 115 && activeContainer[1] == 116 && activeContainer[2] == 97 && activeContainer[3] == 114 && activeContainer[4] == 116 && activeContainer[5] == 120 && activeContainer[6] == 114 && activeContainer[7] == 101 && activeContainer[8] == 102)
+                            if (length == 9 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 97 && buffer[3] == 114 && buffer[4] == 116 && buffer[5] == 120 && buffer[6] == 114 && buffer[7] == 101 && buffer[8] == 102)
                             {
                                 return TokenKind.StartXref;
                             }
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Pcl
 
                     case 111:
                         {
-                            if (node == 3 && activeContainer[0] == 111 && activeContainer[1] == 98 && activeContainer[2] == 106)
+                            if (length == 3 && buffer[0] == 111 && buffer[1] == 98 && buffer[2] == 106)
                             {
                                 return TokenKind.Obj;
                             }
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Pcl
 
                     case 120:
                         {
-                            if (node == 4 && activeContainer[0] == 120 && activeContainer[1] == 114 && activeContainer[2] == 101 && activeContainer[3] == 102)
+                            if (length == 4 && buffer[0] == 120 && buffer[1] == 114 && buffer[2] == 101 && buffer[3] == 102)
                             {
                                 return TokenKind.Xref;
                             }
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Pcl
 
                     case 110:
                         {
-                            if (node == 4 && activeContainer[0] == 110 && activeContainer[1] == 117 && activeContainer[2] == 108 && activeContainer[3] == 108)
+                            if (length == 4 && buffer[0] == 110 && buffer[1] == 117 && buffer[2] == 108 && buffer[3] == 108)
                             {
                                 return TokenKind.Null;
                             }
@@ -151,20 +151,20 @@ namespace Mivoza.Pdf.Pcl
         /// Skips whitespace and leaves the stream on the first byte that is not whitespace. That
         /// byte is pushed back so the next read returns it.
         /// </summary>
-        internal void OrderActivity()
+        internal void ConsumeWhitespace()
         {
-            int activeContainer;
+            int c;
 
             do
             {
-                activeContainer = this.activeContainer.ReadByte();
-            } while (PdfLexerUtils.IsWhiteSpace(activeContainer));
+                c = this.stream.ReadByte();
+            } while (PdfLexerUtils.IsWhiteSpace(c));
 
             // There is nothing to push back at end of stream, and seeking back would reposition
             // onto the last real byte.
-            if (activeContainer != -1)
+            if (c != -1)
             {
-                this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
+                this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
             }
         }
 
@@ -172,43 +172,43 @@ namespace Mivoza.Pdf.Pcl
         /// Skips a comment up to and including the first line feed or carriage return, or to the
         /// end of the stream.
         /// </summary>
-        internal void ReplaceEditor()
+        internal void SkipComment()
         {
-            int activeContainer;
+            int c;
 
             do
             {
-                activeContainer = this.activeContainer.ReadByte();
-            } while (activeContainer != 10 && activeContainer != 13 && activeContainer != -1);
+                c = this.stream.ReadByte();
+            } while (c != 10 && c != 13 && c != -1);
         }
 
         /// <summary>
-        /// Reads a number token into the buffer and reports through node whether it is an integer
+        /// Reads a number token into the buffer and reports through kind whether it is an integer
         /// or a real. The first byte must be a sign, a digit or a point. Anything else is pushed
         /// back and zero bytes are returned.
         /// </summary>
-        internal int LoadPane(byte[] activeContainer, out TokenKind node)
+        internal int ReadNumber(byte[] buffer, out TokenKind kind)
         {
-            int nodeCount = 0;
+            int count = 0;
 
             // Defaults to the integer kind. It changes only when a decimal point is seen.
-            node = TokenKind.Integer;
-            bool error = false;
-            bool position = false;
-            int renderLine = this.activeContainer.ReadByte();
+            kind = TokenKind.Integer;
+            bool readFraction = false;
+            bool readInteger = false;
+            int c = this.stream.ReadByte();
 
-            switch (renderLine)
+            switch (c)
             {
                 case -1:
                     break;
 
                 case 46:
                     {
-                        activeContainer[nodeCount++] = (byte)renderLine;
-                        node = TokenKind.Real;
+                        buffer[count++] = (byte)c;
+                        kind = TokenKind.Real;
                         // A leading point goes straight to collecting fraction digits and skips
                         // the integer-part loop.
-                        error = true;
+                        readFraction = true;
                     }
                     break;
 
@@ -225,33 +225,33 @@ namespace Mivoza.Pdf.Pcl
                 case 56:
                 case 57:
                     {
-                        activeContainer[nodeCount++] = (byte)renderLine;
-                        position = true;
+                        buffer[count++] = (byte)c;
+                        readInteger = true;
                     }
                     break;
 
                 default:
                     {
-                        this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
+                        this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
                     }
                     break;
             }
 
-            if (position)
+            if (readInteger)
             {
-                bool status = false;
+                bool done = false;
 
                 // Every loop is bounded by the buffer length, so a token longer than the buffer is
                 // cut off there and the rest is read as the next token.
-                while (nodeCount < activeContainer.Length)
+                while (count < buffer.Length)
                 {
-                    renderLine = this.activeContainer.ReadByte();
+                    c = this.stream.ReadByte();
 
-                    switch (renderLine)
+                    switch (c)
                     {
                         case -1:
                             {
-                                status = true;
+                                done = true;
                             }
                             break;
 
@@ -259,10 +259,10 @@ namespace Mivoza.Pdf.Pcl
                         // second point is not accepted there and ends the token.
                         case 46:
                             {
-                                activeContainer[nodeCount++] = (byte)renderLine;
-                                node = TokenKind.Real;
-                                error = true;
-                                status = true;
+                                buffer[count++] = (byte)c;
+                                kind = TokenKind.Real;
+                                readFraction = true;
+                                done = true;
                             }
                             break;
 
@@ -277,19 +277,19 @@ namespace Mivoza.Pdf.Pcl
                         case 56:
                         case 57:
                             {
-                                activeContainer[nodeCount++] = (byte)renderLine;
+                                buffer[count++] = (byte)c;
                             }
                             break;
 
                         default:
                             {
-                                this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
-                                status = true;
+                                this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
+                                done = true;
                             }
                             break;
                     }
 
-                    if (status)
+                    if (done)
                     {
                         break;
                     }
@@ -298,19 +298,19 @@ namespace Mivoza.Pdf.Pcl
 
             // The fraction loop runs after the integer loop, using the same buffer position, so
             // both parts end up in one contiguous buffer.
-            if (error)
+            if (readFraction)
             {
-                bool status = false;
+                bool done = false;
 
-                while (nodeCount < activeContainer.Length)
+                while (count < buffer.Length)
                 {
-                    renderLine = this.activeContainer.ReadByte();
+                    c = this.stream.ReadByte();
 
-                    switch (renderLine)
+                    switch (c)
                     {
                         case -1:
                             {
-                                status = true;
+                                done = true;
                             }
                             break;
 
@@ -325,26 +325,26 @@ namespace Mivoza.Pdf.Pcl
                         case 56:
                         case 57:
                             {
-                                activeContainer[nodeCount++] = (byte)renderLine;
+                                buffer[count++] = (byte)c;
                             }
                             break;
 
                         default:
                             {
-                                this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
-                                status = true;
+                                this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
+                                done = true;
                             }
                             break;
                     }
 
-                    if (status)
+                    if (done)
                     {
                         break;
                     }
                 }
             }
 
-            return nodeCount;
+            return count;
         }
 
         /// <summary>
@@ -352,16 +352,16 @@ namespace Mivoza.Pdf.Pcl
         /// The stopping byte is pushed back so the next token starts with it. It returns the number
         /// of bytes stored.
         /// </summary>
-        internal int UncheckDisk(byte[] activeContainer)
+        internal int ReadName(byte[] buffer)
         {
-            int nodeCount = 0;
+            int count = 0;
             bool done = false;
 
-            while (nodeCount < activeContainer.Length)
+            while (count < buffer.Length)
             {
-                int renderLine = this.activeContainer.ReadByte();
+                int c = this.stream.ReadByte();
 
-                switch (renderLine)
+                switch (c)
                 {
                     case -1:
                         {
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Pcl
                     case 123:
                     case 125:
                         {
-                            this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
+                            this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
                             done = true;
                         }
                         break;
@@ -396,43 +396,43 @@ namespace Mivoza.Pdf.Pcl
                     case 35:
                         {
                             int high = 0;
-                            renderLine = this.activeContainer.ReadByte();
+                            c = this.stream.ReadByte();
 
-                            if (renderLine == -1)
+                            if (c == -1)
                             {
                                 done = true;
                             }
-                            else if (UpdateProject(renderLine))
+                            else if (IsHexDigit(c))
                             {
-                                high = ToggleControl(renderLine) << 4;
+                                high = HexDigitValue(c) << 4;
                             }
                             else
                             {
                                 // If the byte after the hash sign is not a hex digit, that byte is
                                 // pushed back and the name ends there without storing the hash
                                 // sign.
-                                this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
+                                this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
                                 done = true;
                             }
 
                             if (!done)
                             {
-                                renderLine = this.activeContainer.ReadByte();
+                                c = this.stream.ReadByte();
 
-                                if (renderLine == -1)
+                                if (c == -1)
                                 {
                                     // If the stream ends after a single hex digit, that digit is
                                     // stored as the high nibble with a low nibble of zero.
-                                    activeContainer[nodeCount++] = (byte)high;
+                                    buffer[count++] = (byte)high;
                                     done = true;
                                 }
-                                else if (UpdateProject(renderLine))
+                                else if (IsHexDigit(c))
                                 {
-                                    activeContainer[nodeCount++] = (byte)(high + ToggleControl(renderLine));
+                                    buffer[count++] = (byte)(high + HexDigitValue(c));
                                 }
                                 else
                                 {
-                                    this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
+                                    this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
                                     done = true;
                                 }
                             }
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Pcl
 
                     default:
                         {
-                            activeContainer[nodeCount++] = (byte)renderLine;
+                            buffer[count++] = (byte)c;
                         }
                         break;
                 }
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            return nodeCount;
+            return count;
         }
 
         /// <summary>
@@ -460,57 +460,57 @@ namespace Mivoza.Pdf.Pcl
         /// escapes into the buffer. The return value is the decoded length, set only when the
         /// closing parenthesis or end of stream is reached.
         /// </summary>
-        internal int PrintCondition(byte[] activeContainer)
+        internal int ReadLiteralString(byte[] buffer)
         {
-            int nodeCount = 0;
+            int count = 0;
             // Nesting depth starts at 1 for the already-consumed opening parenthesis, so balanced
             // inner parentheses are kept as data and only the matching close ends the string.
-            int position = 1;
-            int build = 0;
-            int node = 0;
-            int renderLine = 0;
+            int depth = 1;
+            int length = 0;
+            int octal = 0;
+            int c = 0;
 
-            while (nodeCount < activeContainer.Length)
+            while (count < buffer.Length)
             {
-                renderLine = this.activeContainer.ReadByte();
+                c = this.stream.ReadByte();
 
-                switch (renderLine)
+                switch (c)
                 {
                     case 40:
                         {
-                            position++;
-                            activeContainer[nodeCount++] = (byte)renderLine;
+                            depth++;
+                            buffer[count++] = (byte)c;
                         }
                         break;
 
                     case 41:
                         {
-                            position--;
+                            depth--;
 
-                            if (position == 0)
+                            if (depth == 0)
                             {
-                                build = nodeCount;
+                                length = count;
                                 // Forcing the count to the buffer length is how the loop exits.
-                                // The real length has already been saved in build.
-                                nodeCount = activeContainer.Length;
+                                // The real length has already been saved in length.
+                                count = buffer.Length;
                             }
                             else
                             {
-                                activeContainer[nodeCount++] = (byte)renderLine;
+                                buffer[count++] = (byte)c;
                             }
                         }
                         break;
 
                     case 92:
                         {
-                            renderLine = this.activeContainer.ReadByte();
+                            c = this.stream.ReadByte();
 
-                            switch (renderLine)
+                            switch (c)
                             {
                                 case -1:
                                     {
-                                        build = nodeCount;
-                                        nodeCount = activeContainer.Length;
+                                        length = count;
+                                        count = buffer.Length;
                                     }
                                     break;
 
@@ -524,60 +524,60 @@ namespace Mivoza.Pdf.Pcl
                                         // A backslash before a carriage return also swallows a
                                         // following line feed, so CR LF counts as one line break.
                                         // Any other byte is pushed back and read normally.
-                                        renderLine = this.activeContainer.ReadByte();
+                                        c = this.stream.ReadByte();
 
-                                        if (renderLine != 10 && renderLine != -1)
+                                        if (c != 10 && c != -1)
                                         {
-                                            this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
+                                            this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
                                         }
                                     }
                                     break;
 
                                 case 110:
                                     {
-                                        activeContainer[nodeCount++] = 10;
+                                        buffer[count++] = 10;
                                     }
                                     break;
 
                                 case 114:
                                     {
-                                        activeContainer[nodeCount++] = 13;
+                                        buffer[count++] = 13;
                                     }
                                     break;
 
                                 case 116:
                                     {
-                                        activeContainer[nodeCount++] = 9;
+                                        buffer[count++] = 9;
                                     }
                                     break;
 
                                 case 98:
                                     {
-                                        activeContainer[nodeCount++] = 8;
+                                        buffer[count++] = 8;
                                     }
                                     break;
 
                                 case 102:
                                     {
-                                        activeContainer[nodeCount++] = 12;
+                                        buffer[count++] = 12;
                                     }
                                     break;
 
                                 case 40:
                                     {
-                                        activeContainer[nodeCount++] = 40;
+                                        buffer[count++] = 40;
                                     }
                                     break;
 
                                 case 41:
                                     {
-                                        activeContainer[nodeCount++] = 41;
+                                        buffer[count++] = 41;
                                     }
                                     break;
 
                                 case 92:
                                     {
-                                        activeContainer[nodeCount++] = 92;
+                                        buffer[count++] = 92;
                                     }
                                     break;
 
@@ -595,31 +595,31 @@ namespace Mivoza.Pdf.Pcl
                                         // An octal escape takes one to three digits. For example,
                                         // backslash, 1, 0, 1 gives 1*64 + 0*8 + 1 = 65. The first
                                         // non-digit is pushed back so it is read as ordinary data.
-                                        node = renderLine - 48;
-                                        renderLine = this.activeContainer.ReadByte();
+                                        octal = c - 48;
+                                        c = this.stream.ReadByte();
 
-                                        if (renderLine >= 48 && renderLine <= 57)
+                                        if (c >= 48 && c <= 57)
                                         {
-                                            node = node * 8 + (renderLine - 48);
-                                            renderLine = this.activeContainer.ReadByte();
+                                            octal = octal * 8 + (c - 48);
+                                            c = this.stream.ReadByte();
 
-                                            if (renderLine >= 48 && renderLine <= 57)
+                                            if (c >= 48 && c <= 57)
                                             {
-                                                node = node * 8 + (renderLine - 48);
+                                                octal = octal * 8 + (c - 48);
                                             }
-                                            else if (renderLine != -1)
+                                            else if (c != -1)
                                             {
-                                                this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
+                                                this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
                                             }
                                         }
-                                        else if (renderLine != -1)
+                                        else if (c != -1)
                                         {
-                                            this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
+                                            this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
                                         }
 
                                         // Three octal digits can exceed 255, and the byte cast
                                         // keeps only the low eight bits.
-                                        activeContainer[nodeCount++] = (byte)node;
+                                        buffer[count++] = (byte)octal;
                                     }
                                     break;
 
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Pcl
                                 // drops the backslash.
                                 default:
                                     {
-                                        activeContainer[nodeCount++] = (byte)renderLine;
+                                        buffer[count++] = (byte)c;
                                     }
                                     break;
                             }
@@ -636,20 +636,20 @@ namespace Mivoza.Pdf.Pcl
 
                     case -1:
                         {
-                            build = nodeCount;
-                            nodeCount = activeContainer.Length;
+                            length = count;
+                            count = buffer.Length;
                         }
                         break;
 
                     default:
                         {
-                            activeContainer[nodeCount++] = (byte)renderLine;
+                            buffer[count++] = (byte)c;
                         }
                         break;
                 }
             }
 
-            return build;
+            return length;
         }
 
         /// <summary>
@@ -657,21 +657,21 @@ namespace Mivoza.Pdf.Pcl
         /// becomes one byte, high nibble first. For example, the digits 4 and F give 4*16 + 15 =
         /// 79.
         /// </summary>
-        internal int BuildResource(byte[] activeContainer)
+        internal int ReadHexString(byte[] buffer)
         {
-            int nodeCount = 0;
-            int build = 0;
-            bool position = false;
-            int node = 0;
-            int renderLine = 0;
+            int count = 0;
+            int length = 0;
+            bool haveHighNibble = false;
+            int high = 0;
+            int c = 0;
 
-            while (nodeCount < activeContainer.Length)
+            while (count < buffer.Length)
             {
-                renderLine = this.activeContainer.ReadByte();
+                c = this.stream.ReadByte();
 
                 // Bytes that are neither hex digits nor the terminator are skipped without being
                 // stored, so whitespace between digits does not affect the pairing.
-                switch (renderLine)
+                switch (c)
                 {
                     case 48:
                     case 49:
@@ -696,69 +696,69 @@ namespace Mivoza.Pdf.Pcl
                     case 101:
                     case 102:
                         {
-                            renderLine = ToggleControl(renderLine);
+                            c = HexDigitValue(c);
 
-                            if (position)
+                            if (haveHighNibble)
                             {
-                                activeContainer[nodeCount++] = (byte)(node * 16 + renderLine);
+                                buffer[count++] = (byte)(high * 16 + c);
                             }
                             else
                             {
-                                node = renderLine;
+                                high = c;
                             }
 
                             // Alternates between holding a high nibble and completing a byte with
                             // the low nibble.
-                            position = !position;
+                            haveHighNibble = !haveHighNibble;
                         }
                         break;
 
                     case -1:
                     case 62:
                         {
-                            build = nodeCount;
-                            nodeCount = activeContainer.Length;
+                            length = count;
+                            count = buffer.Length;
                         }
                         break;
                 }
             }
 
-            return build;
+            return length;
         }
 
-        internal int NextToken(byte[] activeContainer, out TokenType node)
+        internal int NextToken(byte[] buffer, out TokenType type)
         {
             TokenKind kind;
-            int nodeCount = this.CleanSymbol(activeContainer, out kind);
-            node = (TokenType)kind;
-            return nodeCount;
+            int count = this.ReadToken(buffer, out kind);
+            type = (TokenType)kind;
+            return count;
         }
 
         internal void SkipWhitespace()
         {
-            this.OrderActivity();
+            this.ConsumeWhitespace();
         }
 
         /// <summary>
-        /// Returns the next token. Its kind is set through node, and its bytes are written to the
+        /// Returns the next token. Its kind is set through kind, and its bytes are written to the
         /// buffer with the returned count. Comments and whitespace are consumed in the loop, so
         /// each call yields one real token or end of stream.
         /// </summary>
-        internal int CleanSymbol(byte[] activeContainer, out TokenKind node)
+        internal int ReadToken(byte[] buffer, out TokenKind kind)
         {
-            int nodeCount = 0;
-            int renderLine = 0;
-            bool recent = true;
+            int count = 0;
+            int c = 0;
+            bool reading = true;
 
-            while (recent)
+            while (reading)
             {
-                renderLine = this.activeContainer.ReadByte();
+                c = this.stream.ReadByte();
 
-                switch (renderLine)
+                switch (c)
                 {
                     case 37:
                         {
-                            this.ReplaceEditor();
+                            this.SkipComment();
                         }
                         break;
 
@@ -766,24 +766,24 @@ namespace Mivoza.Pdf.Pcl
                     // exclude it.
                     case 47:
                         {
-                            nodeCount = this.UncheckDisk(activeContainer);
-                            node = TokenKind.Name;
-                            return nodeCount;
+                            count = this.ReadName(buffer);
+                            kind = TokenKind.Name;
+                            return count;
                         }
 
                     case 40:
                         {
-                            nodeCount = this.PrintCondition(activeContainer);
-                            node = TokenKind.String;
-                            return nodeCount;
+                            count = this.ReadLiteralString(buffer);
+                            kind = TokenKind.String;
+                            return count;
                         }
 
                     case 41:
                         {
                             // A closing parenthesis outside a string is not a valid token start.
                             // It ends the loop and falls through to the error result below.
-                            node = TokenKind.Invalid;
-                            recent = false;
+                            kind = TokenKind.Invalid;
+                            reading = false;
                         }
                         break;
 
@@ -792,64 +792,64 @@ namespace Mivoza.Pdf.Pcl
                     // lost.
                     case 60:
                         {
-                            renderLine = this.activeContainer.ReadByte();
+                            c = this.stream.ReadByte();
 
-                            if (renderLine == 60)
+                            if (c == 60)
                             {
-                                node = TokenKind.DictionaryStart;
+                                kind = TokenKind.DictionaryStart;
                             }
                             else
                             {
-                                this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
-                                nodeCount = this.BuildResource(activeContainer);
-                                node = TokenKind.String;
+                                this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
+                                count = this.ReadHexString(buffer);
+                                kind = TokenKind.String;
                             }
 
-                            return nodeCount;
+                            return count;
                         }
 
                     // A single closing angle bracket outside a hex string is treated like the
                     // stray parenthesis above. Only a doubled one closes a dictionary.
                     case 62:
                         {
-                            renderLine = this.activeContainer.ReadByte();
+                            c = this.stream.ReadByte();
 
-                            if (renderLine == 62)
+                            if (c == 62)
                             {
-                                node = TokenKind.DictionaryEnd;
-                                return nodeCount;
+                                kind = TokenKind.DictionaryEnd;
+                                return count;
                             }
 
-                            node = TokenKind.Invalid;
-                            recent = false;
+                            kind = TokenKind.Invalid;
+                            reading = false;
                         }
                         break;
 
                     case 91:
                         {
-                            node = TokenKind.ArrayStart;
-                            return nodeCount;
+                            kind = TokenKind.ArrayStart;
+                            return count;
                         }
 
                     case 93:
                         {
-                            node = TokenKind.ArrayEnd;
-                            return nodeCount;
+                            kind = TokenKind.ArrayEnd;
+                            return count;
                         }
 
                     case 123:
                         {
-                            node = TokenKind.ProcedureStart;
-                            return nodeCount;
+                            kind = TokenKind.ProcedureStart;
+                            return count;
                         }
 
                     case 125:
                         {
-                            node = TokenKind.ProcedureEnd;
-                            return nodeCount;
+                            kind = TokenKind.ProcedureEnd;
+                            return count;
                         }
 
-                    // Number bytes are pushed back so LoadPane sees the sign, digit or point
+                    // Number bytes are pushed back so ReadNumber sees the sign, digit or point
                     // itself.
                     case 43:
                     case 45:
@@ -865,16 +865,16 @@ namespace Mivoza.Pdf.Pcl
                     case 56:
                     case 57:
                         {
-                            this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
-                            nodeCount = this.LoadPane(activeContainer, out node);
-                            return nodeCount;
+                            this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
+                            count = this.ReadNumber(buffer, out kind);
+                            return count;
                         }
 
                     // End of stream is reported as its own kind with a count of zero.
                     case -1:
                         {
-                            node = TokenKind.EndOfFile;
-                            return nodeCount;
+                            kind = TokenKind.EndOfFile;
+                            return count;
                         }
 
                     case 0:
@@ -884,7 +884,7 @@ namespace Mivoza.Pdf.Pcl
                     case 13:
                     case 32:
                         {
-                            this.OrderActivity();
+                            this.ConsumeWhitespace();
                         }
                         break;
 
@@ -892,17 +892,17 @@ namespace Mivoza.Pdf.Pcl
                     // classified as a keyword or the default kind.
                     default:
                         {
-                            this.activeContainer.Seek(-1L, System.IO.SeekOrigin.Current);
-                            nodeCount = this.UncheckDisk(activeContainer);
-                            node = InsertServer(activeContainer, nodeCount);
-                            return nodeCount;
+                            this.stream.Seek(-1L, System.IO.SeekOrigin.Current);
+                            count = this.ReadName(buffer);
+                            kind = GetKeywordKind(buffer, count);
+                            return count;
                         }
                 }
             }
 
             // Reached only after a stray closing delimiter. The result of -1 marks the token as
             // invalid rather than empty.
-            node = TokenKind.Invalid;
+            kind = TokenKind.Invalid;
             return -1;
         }
     }
