@@ -407,10 +407,10 @@ namespace Mivoza.Pdf
 
 				if (subtype == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = ConfigEventArgs.OrderActivity(_annotations[i].AttachOutline);
+					PdfCosDictionary fieldDictionary = FormFieldHelper.CopyWithInheritedEntries(_annotations[i].AttachOutline);
 					if (fieldDictionary != null)
 					{
-						var kid = ConfigEventArgs.UncheckDisk(fieldDictionary, true);
+						var kid = FormFieldHelper.CreateField(fieldDictionary, true);
 						_annotations[i] = kid.Widgets[0];
 						_fields.Add(kid);
 					}

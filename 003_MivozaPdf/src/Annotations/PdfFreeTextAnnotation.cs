@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                string DA = ConfigEventArgs.ToggleControl(this.AttachOutline);
+                string DA = FormFieldHelper.GetDefaultAppearance(this.AttachOutline);
                 if (DA != string.Empty)
                 {
                     // Operators are searched from the end of the string, so the last colour
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
             double fontSize = 0;
 
             // Parses Default Appearance String
-            string DA = ConfigEventArgs.ToggleControl(this.AttachOutline);
+            string DA = FormFieldHelper.GetDefaultAppearance(this.AttachOutline);
             if (DA != string.Empty)
             {
                 // This split also removes '/', so the font name token loses its slash; it is added
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The font is resolved by name through the annotation's resources. If the lookup
                 // or the font creation fails, _font keeps its earlier value.
-                resources = ConfigEventArgs.InsertServer(this.AttachOutline, fontName);
+                resources = FormFieldHelper.FindFont(this.AttachOutline, fontName);
                 if (resources != null)
                 {
                     this._font = PdfFont.SortStream(resources);
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.Annotations
             string text = this.Contents;
             // The font used for drawing may differ from Font when Font cannot cover the text. Only
             // such a substitute font is told which text it must encode, through SaveActivity.
-            PdfFont resourceFont = ConfigEventArgs.BuildResource(this.Font, text, null);
+            PdfFont resourceFont = FormFieldHelper.GetSubstituteFont(this.Font, text, null);
             if (resourceFont != this.Font)
             {
                 resourceFont.SaveActivity(text);

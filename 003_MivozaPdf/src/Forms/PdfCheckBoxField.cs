@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
 
 			FieldDictionary[PdfNames.AP] = ap;
 
-			ClearBuilder = ConfigEventArgs.LoadPane(FieldDictionary);
+			ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 
 			// Must come after Subtype Widget is set so this dictionary becomes the single widget
 			// at index 0.
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Forms
 			if (pathID)
 			{
 				name = activeContainer;
-				ClearBuilder = ConfigEventArgs.LoadPane(FieldDictionary);
+				ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 			}
 
 			BuildWidgets();

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Forms
             FieldDictionary[PdfNames.BS] = pdfCosDictionary;
             // The field dictionary also serves as the widget annotation, so it must be complete
             // before the widgets are created.
-            ClearBuilder = ConfigEventArgs.LoadPane(FieldDictionary);
+            ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
             BuildWidgets();
             Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
             Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Forms
             if (assignName)
             {
                 name = fieldName;
-                ClearBuilder = ConfigEventArgs.LoadPane(FieldDictionary);
+                ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
             }
             BuildWidgets();
             PopulateField();

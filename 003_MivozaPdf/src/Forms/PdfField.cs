@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Forms
 
 				// The derived node is rebuilt from the dictionary after T changes so it reflects
 				// the new name.
-				node = ConfigEventArgs.LoadPane(activeContainer);
+				node = FormFieldHelper.SplitQualifiedName(activeContainer);
 
 				if (Form != null)
 					Form.AddToHierarchy(this, value);
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Forms
 				if (previousAddress[0].Page != null && previousAddress[0].Page.Annotations != null)
 					index = previousAddress[0].Page.Annotations.IndexOf(previousAddress[0]);
 
-				PdfCosDictionary annot = ConfigEventArgs.PublishFunction(activeContainer);
+				PdfCosDictionary annot = FormFieldHelper.SeparateWidget(activeContainer);
 
 				if (annot != null)
 				{

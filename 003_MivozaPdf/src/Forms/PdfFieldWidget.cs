@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				PdfColor pdfColor = null;
-				var defaultAppearance = ConfigEventArgs.ToggleControl(this.AnnotationDictionary);
+				var defaultAppearance = FormFieldHelper.GetDefaultAppearance(this.AnnotationDictionary);
 				if (defaultAppearance != "")
 				{
 					// Tokens are scanned from the end, so the last colour operator in the string
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Forms
 			base.LoadAppearance();
 			var defaultAppearance = "";
 			double defaultAppearanceSize = 0;
-			var defaultAppearanceValue = ConfigEventArgs.ToggleControl(this.AnnotationDictionary);
+			var defaultAppearanceValue = FormFieldHelper.GetDefaultAppearance(this.AnnotationDictionary);
 			if (defaultAppearanceValue != "")
 			{
 				// Tokens are split on spaces only. The loop runs to index 0, so when several Tf
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// The font is looked up by its resource name in the default resources. If it is
 				// not found there, _font stays unset.
-				var fontDictionary = ConfigEventArgs.InsertServer(this.AnnotationDictionary, defaultAppearance);
+				var fontDictionary = FormFieldHelper.FindFont(this.AnnotationDictionary, defaultAppearance);
 				if (fontDictionary != null)
 				{
 					_font = PdfFont.FromCosDictionary(fontDictionary);

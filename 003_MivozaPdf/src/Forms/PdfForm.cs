@@ -228,8 +228,8 @@ namespace Mivoza.Pdf.Forms
 						// if it is the last item of the hierarchy
 						if (m + 1 == hierarchy.Count)
 						{
-							ConfigEventArgs.PublishFunction(kidParent);
-							ConfigEventArgs.PublishFunction(hierarchy[m]);
+							FormFieldHelper.SeparateWidget(kidParent);
+							FormFieldHelper.SeparateWidget(hierarchy[m]);
 							
 							PdfCosArray nodekjKids1 = kidParent[PdfNames.Kids] as PdfCosArray;
 							
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Forms
 			// Fields array fails before this point.
 			if (kids != null) {
 				// construct form field hierarchy and add them to fields collection
-				ConfigEventArgs.ReplaceEditor(kids, fields);
+				FormFieldHelper.CollectFields(kids, fields);
 			}
 
 			PdfField field;

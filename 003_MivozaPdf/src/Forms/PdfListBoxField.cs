@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
 			bs[PdfNames.W] = new PdfCosNumber(1);
 			FieldDictionary[PdfNames.BS] = bs;
 			
-			ClearBuilder = ConfigEventArgs.LoadPane(FieldDictionary);
+			ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 
 			BuildWidgets();
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				this.name = name;
 
-				ClearBuilder = ConfigEventArgs.LoadPane(FieldDictionary);
+				ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 			}
 			
 			BuildWidgets();

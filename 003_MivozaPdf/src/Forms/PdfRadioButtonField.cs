@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Forms
             // 32768 is bit 16 (1 << 15), the radio flag in /Ff.
             FieldDictionary[PdfNames.Ff] = new PdfCosNumber(32768);
 
-            ClearBuilder = ConfigEventArgs.LoadPane(FieldDictionary);
+            ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
             if (isRoot)
             {
                 name = fieldName;
-                ClearBuilder = ConfigEventArgs.LoadPane(FieldDictionary);
+                ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
             }
 
             BuildWidgets();

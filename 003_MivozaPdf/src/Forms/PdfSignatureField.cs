@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Forms
             Core[PdfNames.BS] = borderDictionary;
 
             // Field and widget share one dictionary, so the widget is loaded from Core itself.
-            MergeResource = ConfigEventArgs.LoadPane(Core);
+            MergeResource = FormFieldHelper.SplitQualifiedName(Core);
             AttachWidgets();
         }
 
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Forms
             // When false, no widget is loaded from Core here, and AttachWidgets runs without one.
             if (createWidget)
             {
-                MergeResource = ConfigEventArgs.LoadPane(Core);
+                MergeResource = FormFieldHelper.SplitQualifiedName(Core);
             }
 
             PdfCosDictionary signature = Core[PdfNames.V] as PdfCosDictionary;

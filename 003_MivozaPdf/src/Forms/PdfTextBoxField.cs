@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Forms
             Scroll = true;
             ReadOnly = false;
 
-            MergeResource = ConfigEventArgs.LoadPane(Core);
+            MergeResource = FormFieldHelper.SplitQualifiedName(Core);
             AttachWidgets();
 
             // Default appearance: 10-point black Helvetica.
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // Loaded fields take their name from stateID only when a widget is created.
                 name = stateID;
-                MergeResource = ConfigEventArgs.LoadPane(Core);
+                MergeResource = FormFieldHelper.SplitQualifiedName(Core);
             }
 
             AttachWidgets();

@@ -7,9 +7,9 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class ConfigEventArgs
+    internal class FormFieldHelper
     {
-        public ConfigEventArgs()
+        public FormFieldHelper()
         {
         }
 
@@ -18,19 +18,19 @@ namespace Mivoza.Pdf.Pcl
         /// kid. Returns the widget to use: the input itself when it is already a plain widget,
         /// otherwise a newly created kid.
         /// </summary>
-        internal static PdfCosDictionary PublishFunction(PdfCosDictionary activeContainer)
+        internal static PdfCosDictionary SeparateWidget(PdfCosDictionary field)
         {
             // prepare data.
-            var subtype = activeContainer.GetEntryAsString("/Subtype", "");
-            var ft = activeContainer.GetEntryAsString("/FT", "");
+            var subtype = field.GetEntryAsString("/Subtype", "");
+            var ft = field.GetEntryAsString("/FT", "");
 
-            PdfCosDictionaryContainer niddle = null;
-            var kids = activeContainer[PdfNames.Kids] as PdfCosArray;
+            PdfCosDictionaryContainer widget = null;
+            var kids = field[PdfNames.Kids] as PdfCosArray;
 
             // widget without field type and kids is used as it is.
             if (kids == null && subtype == "/Widget" && ft == "")
             {
-                niddle = activeContainer as PdfCosDictionaryContainer;
+                widget = field as PdfCosDictionaryContainer;
             }
             else
             {
@@ -41,40 +41,40 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 // add a new widget as a kid.
-                activeContainer[PdfNames.Kids] = kids;
-                niddle = new PdfCosDictionaryContainer();
-                niddle[PdfNames.Type] = PdfNames.Annot;
-                niddle[PdfNames.Subtype] = PdfNames.Widget;
-                niddle[PdfNames.Parent] = activeContainer;
-                kids.Add(niddle);
+                field[PdfNames.Kids] = kids;
+                widget = new PdfCosDictionaryContainer();
+                widget[PdfNames.Type] = PdfNames.Annot;
+                widget[PdfNames.Subtype] = PdfNames.Widget;
+                widget[PdfNames.Parent] = field;
+                kids.Add(widget);
 
                 /* MOVE ALL WIDGET PROPERTIES TO THE NEW KID */
-                UpdateProject("/Type", activeContainer, niddle);
-                UpdateProject("/Subtype", activeContainer, niddle);
-                UpdateProject("/Rect", activeContainer, niddle);
-                UpdateProject("/AP", activeContainer, niddle);
-                UpdateProject("/AA", activeContainer, niddle);
-                UpdateProject("/AS", activeContainer, niddle);
-                UpdateProject("/F", activeContainer, niddle);
-                UpdateProject("/MK", activeContainer, niddle);
-                UpdateProject("/BS", activeContainer, niddle);
-                UpdateProject("/P", activeContainer, niddle);
+                MoveEntry("/Type", field, widget);
+                MoveEntry("/Subtype", field, widget);
+                MoveEntry("/Rect", field, widget);
+                MoveEntry("/AP", field, widget);
+                MoveEntry("/AA", field, widget);
+                MoveEntry("/AS", field, widget);
+                MoveEntry("/F", field, widget);
+                MoveEntry("/MK", field, widget);
+                MoveEntry("/BS", field, widget);
+                MoveEntry("/P", field, widget);
             }
 
-            return niddle;
+            return widget;
         }
 
         /// <summary>
-        /// Moves one key from node to pathID and clears it on node. A key that is absent is left
+        /// Moves one key from source to target and clears it on source. A key that is absent is left
         /// alone, so it is not created with a null value on the target.
         /// </summary>
-        private static void UpdateProject(string activeContainer, PdfCosDictionary node, PdfCosDictionary pathID)
+        private static void MoveEntry(string key, PdfCosDictionary source, PdfCosDictionary target)
         {
-            var obj = node[activeContainer];
+            var obj = source[key];
             if (obj != null)
             {
-                node[activeContainer] = null;
-                pathID[activeContainer] = obj;
+                source[key] = null;
+                target[key] = obj;
             }
         }
 
@@ -82,10 +82,10 @@ namespace Mivoza.Pdf.Pcl
         /// Resolves the default appearance string by walking up the /Parent chain until a non-empty
         /// /DA is found. Returns an empty string when neither the node nor any ancestor has one.
         /// </summary>
-        internal static string ToggleControl(PdfCosDictionary activeContainer)
+        internal static string GetDefaultAppearance(PdfCosDictionary dictionary)
         {
-            var parent = activeContainer[PdfNames.Parent] as PdfCosDictionary;
-            var da = activeContainer.GetEntryAsString("/DA", "");
+            var parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
+            var da = dictionary.GetEntryAsString("/DA", "");
 
             while (da == "" && parent != null)
             {
@@ -97,13 +97,13 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Finds the font dictionary named by node. The widget's normal appearance resources are
+        /// Finds the font dictionary named by fontName. The widget's normal appearance resources are
         /// checked first, then /DR up the parent chain.
         /// </summary>
-        internal static PdfCosDictionary InsertServer(PdfCosDictionary activeContainer, string node)
+        internal static PdfCosDictionary FindFont(PdfCosDictionary dictionary, string fontName)
         {
             PdfCosDictionary d = null;
-            var ap = activeContainer[PdfNames.AP] as PdfCosDictionary;
+            var ap = dictionary[PdfNames.AP] as PdfCosDictionary;
             if (ap != null)
             {
                 var n = ap[PdfNames.N] as PdfCosDictionary;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Pcl
                         var f = r[PdfNames.Font] as PdfCosDictionary;
                         if (f != null)
                         {
-                            d = f[node] as PdfCosDictionary;
+                            d = f[fontName] as PdfCosDictionary;
                         }
                     }
                 }
@@ -123,11 +123,11 @@ namespace Mivoza.Pdf.Pcl
 
             // When the requested name is missing from every /DR, /Helv and then /Helvetica are
             // tried, so a field can still get a Helvetica-like font from the form's resources.
-            string[] variants = { node, "/Helv", "/Helvetica" };
+            string[] variants = { fontName, "/Helv", "/Helvetica" };
             var i = 0;
             do
             {
-                var tmp = activeContainer;
+                var tmp = dictionary;
                 if (d == null)
                 {
                     while (tmp != null)
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Pcl
             // Any other name yields null.
             if (d == null)
             {
-                switch (node)
+                switch (fontName)
                 {
                     case "/Arial":
                     case "/ArialMT":
@@ -195,18 +195,18 @@ namespace Mivoza.Pdf.Pcl
         /// ancestors and its partial names joined into a fully qualified /T. Returns null for null
         /// input, or when no /FT is found on the node or any ancestor taking part in the walk.
         /// </summary>
-        internal static PdfCosDictionary OrderActivity(PdfCosDictionary activeContainer)
+        internal static PdfCosDictionary CopyWithInheritedEntries(PdfCosDictionary dictionary)
         {
-            if (activeContainer == null)
+            if (dictionary == null)
             {
                 return null;
             }
 
-            var field = new PdfCosDictionaryContainer(activeContainer);
+            var field = new PdfCosDictionaryContainer(dictionary);
             field[PdfNames.Parent] = null;
-            var longWeight = activeContainer.GetEntryAsString("/T", "");
-            var ft = activeContainer.GetEntryAsString("/FT", "");
-            var tmp = activeContainer[PdfNames.Parent] as PdfCosDictionary;
+            var fullName = dictionary.GetEntryAsString("/T", "");
+            var ft = dictionary.GetEntryAsString("/FT", "");
+            var tmp = dictionary[PdfNames.Parent] as PdfCosDictionary;
             // The walk stops at the first ancestor without a /T, so unnamed containers and
             // everything above them add neither name parts nor inherited entries. Example:
             // "street" under "address" under "form" becomes "form.address.street".
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Pcl
                     ft = tmp.GetEntryAsString("/FT", "");
                 }
 
-                longWeight = longWeight != "" ? t + "." + longWeight : t;
+                fullName = fullName != "" ? t + "." + fullName : t;
                 var keys = tmp.Keys;
                 foreach (var key in keys)
                 {
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Pcl
             // assign the full name only to a field with a known type
             if (ft != "")
             {
-                field[PdfNames.T] = new PdfCosString(longWeight);
+                field[PdfNames.T] = new PdfCosString(fullName);
             }
             else
             {
@@ -295,11 +295,11 @@ namespace Mivoza.Pdf.Pcl
         /// Walks a field array recursively and adds every terminal field to the collection. Entries
         /// that are not dictionaries are skipped.
         /// </summary>
-        internal static void ReplaceEditor(PdfCosArray activeContainer, PdfFieldCollection node)
+        internal static void CollectFields(PdfCosArray array, PdfFieldCollection fields)
         {
-            for (var i = 0; i < activeContainer.Length; i++)
+            for (var i = 0; i < array.Length; i++)
             {
-                var field = activeContainer[i] as PdfCosDictionary;
+                var field = array[i] as PdfCosDictionary;
                 if (field == null)
                 {
                     continue;
@@ -314,10 +314,10 @@ namespace Mivoza.Pdf.Pcl
                     // kids that start with an unnamed widget are widgets of this field
                     var firstField = innerArray[0] as PdfCosDictionary;
                     var subtype = firstField.GetEntryAsString("/Subtype", "");
-                    var longWeight = firstField.GetEntryAsString("/T", "");
+                    var kidName = firstField.GetEntryAsString("/T", "");
                     // A first kid that is an unnamed widget marks the kids as this field's widget
                     // annotations, so the field itself is terminal.
-                    if (subtype == "/Widget" && longWeight.Length == 0)
+                    if (subtype == "/Widget" && kidName.Length == 0)
                     {
                         innerArrayFlag = false;
                     }
@@ -325,12 +325,12 @@ namespace Mivoza.Pdf.Pcl
 
                 if (innerArrayFlag)
                 {
-                    ReplaceEditor(innerArray, node);
+                    CollectFields(innerArray, fields);
                 }
                 else
                 {
-                    var pdfField = UncheckDisk(field, false);
-                    node.AddDirect(pdfField);
+                    var pdfField = CreateField(field, false);
+                    fields.AddDirect(pdfField);
                 }
             }
         }
@@ -340,21 +340,21 @@ namespace Mivoza.Pdf.Pcl
         /// "a.b.c" leaves "c" on the input, which gets a parent "b", which in turn gets a parent
         /// "a". A name without dots returns the input with its /T unchanged.
         /// </summary>
-        internal static PdfCosDictionary LoadPane(PdfCosDictionary activeContainer)
+        internal static PdfCosDictionary SplitQualifiedName(PdfCosDictionary dictionary)
         {
-            var t = activeContainer.GetEntryAsString("/T", "");
+            var t = dictionary.GetEntryAsString("/T", "");
             var tparts = t.Split('.');
-            var tmp = activeContainer;
-            activeContainer[PdfNames.T] = new PdfCosString(tparts[tparts.Length - 1]);
+            var tmp = dictionary;
+            dictionary[PdfNames.T] = new PdfCosString(tparts[tparts.Length - 1]);
             for (var i = tparts.Length - 2; i >= 0; i--)
             {
-                var byteSign = new PdfCosDictionaryContainer();
-                byteSign[PdfNames.T] = new PdfCosString(tparts[i]);
-                tmp[PdfNames.Parent] = byteSign;
-                var gapCode = new PdfCosArray();
-                gapCode.Add(tmp);
-                byteSign[PdfNames.Kids] = gapCode;
-                tmp = byteSign;
+                var parent = new PdfCosDictionaryContainer();
+                parent[PdfNames.T] = new PdfCosString(tparts[i]);
+                tmp[PdfNames.Parent] = parent;
+                var kids = new PdfCosArray();
+                kids.Add(tmp);
+                parent[PdfNames.Kids] = kids;
+                tmp = parent;
             }
 
             return tmp;
@@ -364,36 +364,36 @@ namespace Mivoza.Pdf.Pcl
         /// Creates the field object that matches /FT and the /Ff flags. An unrecognised type gives
         /// a plain PdfField that carries only the name.
         /// </summary>
-        internal static PdfField UncheckDisk(PdfCosDictionary activeContainer, bool node)
+        internal static PdfField CreateField(PdfCosDictionary dictionary, bool createWidget)
         {
-            var ft = activeContainer.GetEntryAsString("/FT", "");
-            var flags = activeContainer.GetEntryAsInt("/Ff", 0);
-            var fieldType = PrintCondition(ft, flags);
-            var t = activeContainer.GetEntryAsString("/T", "");
+            var ft = dictionary.GetEntryAsString("/FT", "");
+            var flags = dictionary.GetEntryAsInt("/Ff", 0);
+            var fieldType = GetFieldType(ft, flags);
+            var t = dictionary.GetEntryAsString("/T", "");
 
             PdfField field = null;
             switch (fieldType)
             {
                 case PdfFieldType.TextBox:
-                    field = new PdfTextBoxField(t, activeContainer, node);
+                    field = new PdfTextBoxField(t, dictionary, createWidget);
                     break;
                 case PdfFieldType.PushButton:
-                    field = new PdfPushButtonField(t, activeContainer, node);
+                    field = new PdfPushButtonField(t, dictionary, createWidget);
                     break;
                 case PdfFieldType.CheckBox:
-                    field = new PdfCheckBoxField(t, activeContainer, node);
+                    field = new PdfCheckBoxField(t, dictionary, createWidget);
                     break;
                 case PdfFieldType.RadioButton:
-                    field = new PdfRadioButtonField(t, activeContainer, node);
+                    field = new PdfRadioButtonField(t, dictionary, createWidget);
                     break;
                 case PdfFieldType.ComboBox:
-                    field = new PdfComboBoxField(t, activeContainer, node);
+                    field = new PdfComboBoxField(t, dictionary, createWidget);
                     break;
                 case PdfFieldType.ListBox:
-                    field = new PdfListBoxField(t, activeContainer, node);
+                    field = new PdfListBoxField(t, dictionary, createWidget);
                     break;
                 case PdfFieldType.Signature:
-                    field = new PdfSignatureField(t, activeContainer, node);
+                    field = new PdfSignatureField(t, dictionary, createWidget);
                     break;
                 case PdfFieldType.Unknown:
                     field = new PdfField(t);
@@ -408,40 +408,40 @@ namespace Mivoza.Pdf.Pcl
         /// while 0x20000 is the combo bit for /Ch. Push button is tested before radio, so a push
         /// button whose radio bit is also set is still a push button.
         /// </summary>
-        private static PdfFieldType PrintCondition(string activeContainer, int node)
+        private static PdfFieldType GetFieldType(string ft, int flags)
         {
             var type = PdfFieldType.Unknown;
-            if (activeContainer == "/Tx")
+            if (ft == "/Tx")
             {
                 type = PdfFieldType.TextBox;
             }
 
-            if (activeContainer == "/Btn" && (node & 0x10000) == 0x10000)
+            if (ft == "/Btn" && (flags & 0x10000) == 0x10000)
             {
                 type = PdfFieldType.PushButton;
             }
 
-            if (activeContainer == "/Btn" && (node & 0x10000) != 0x10000 && (node & 0x8000) != 0x8000)
+            if (ft == "/Btn" && (flags & 0x10000) != 0x10000 && (flags & 0x8000) != 0x8000)
             {
                 type = PdfFieldType.CheckBox;
             }
 
-            if (activeContainer == "/Btn" && (node & 0x10000) != 0x10000 && (node & 0x8000) == 0x8000)
+            if (ft == "/Btn" && (flags & 0x10000) != 0x10000 && (flags & 0x8000) == 0x8000)
             {
                 type = PdfFieldType.RadioButton;
             }
 
-            if (activeContainer == "/Ch" && (node & 0x20000) == 0x20000)
+            if (ft == "/Ch" && (flags & 0x20000) == 0x20000)
             {
                 type = PdfFieldType.ComboBox;
             }
 
-            if (activeContainer == "/Ch" && (node & 0x20000) != 0x20000)
+            if (ft == "/Ch" && (flags & 0x20000) != 0x20000)
             {
                 type = PdfFieldType.ListBox;
             }
 
-            if (activeContainer == "/Sig")
+            if (ft == "/Sig")
             {
                 type = PdfFieldType.Signature;
             }
@@ -451,22 +451,22 @@ namespace Mivoza.Pdf.Pcl
 
         /// <summary>
         /// Picks a substitute font for the text according to the category returned by
-        /// DialogSet.PublishFunction. Fonts that are created are cached in pathID under "Font:"
+        /// TextLayoutHelper.GetScriptClass. Fonts that are created are cached in cache under "Font:"
         /// plus a face name, so every field reuses one instance. Null or empty text returns the
         /// input font.
         /// </summary>
-        internal static PdfFont BuildResource(PdfFont activeContainer, string node, Dictionary<string, object> pathID)
+        internal static PdfFont GetSubstituteFont(PdfFont sourceFont, string text, Dictionary<string, object> cache)
         {
-            var font = activeContainer;
+            var font = sourceFont;
 
             // substitute fonts.
-            if (!string.IsNullOrEmpty(node))
+            if (!string.IsNullOrEmpty(text))
             {
-                var choice = DialogSet.PublishFunction(node);
+                var choice = DialogSet.PublishFunction(text);
                 switch (choice)
                 {
                     case 1:
-                        var standardFont = activeContainer as PdfStandardFont;
+                        var standardFont = sourceFont as PdfStandardFont;
                         if (standardFont != null)
                         {
                             var faceName = "Arial";
@@ -485,9 +485,9 @@ namespace Mivoza.Pdf.Pcl
 
                             // Standard 14 fonts are mapped to a TrueType face name; any face not
                             // listed below falls back to "Arial".
-                            if (pathID.ContainsKey("Font:" + faceName))
+                            if (cache.ContainsKey("Font:" + faceName))
                             {
-                                font = pathID["Font:" + faceName] as PdfTrueTypeFont;
+                                font = cache["Font:" + faceName] as PdfTrueTypeFont;
                             }
                             else
                             {
@@ -502,15 +502,15 @@ namespace Mivoza.Pdf.Pcl
                                 font = new PdfTrueTypeFont(fontStream, 10d, true, true);
                                 // The font is created at size 10 and then takes the size of the
                                 // font it replaces.
-                                font.Size = activeContainer.Size;
+                                font.Size = sourceFont.Size;
                                 fontStream = null;
-                                pathID["Font:" + faceName] = font;
+                                cache["Font:" + faceName] = font;
                             }
 
                             break;
                         }
 
-                        var ttfFont = activeContainer as PdfTrueTypeFont;
+                        var ttfFont = sourceFont as PdfTrueTypeFont;
                         // Only TrueType fonts with ExtractNetwork set are replaced; others are
                         // returned unchanged.
                         if (ttfFont == null || !ttfFont.ExtractNetwork)
@@ -518,14 +518,14 @@ namespace Mivoza.Pdf.Pcl
                             break;
                         }
 
-                        if (pathID.ContainsKey("Font:" + ttfFont.RegisterConfig))
+                        if (cache.ContainsKey("Font:" + ttfFont.RegisterConfig))
                         {
-                            font = pathID["Font:" + ttfFont.RegisterConfig] as PdfTrueTypeFont;
+                            font = cache["Font:" + ttfFont.RegisterConfig] as PdfTrueTypeFont;
                         }
                         else
                         {
                             font = ttfFont.SelectEditor();
-                            pathID["Font:" + ttfFont.RegisterConfig] = font;
+                            cache["Font:" + ttfFont.RegisterConfig] = font;
                         }
 
                         break;
@@ -534,54 +534,54 @@ namespace Mivoza.Pdf.Pcl
                         // A font whose FindDockingPane is a Ucs2Encoding is kept as it is, so no cached
                         // replacement is used for it. This same rule applies to the matching
                         // branches in cases 3 and 4.
-                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Ucs2Encoding)
+                        if (sourceFont.FindDockingPane != null && sourceFont.FindDockingPane is Ucs2Encoding)
                         {
-                            font = activeContainer;
+                            font = sourceFont;
                         }
-                        else if (pathID.ContainsKey("Font:HanyangSystemsGothicMedium"))
+                        else if (cache.ContainsKey("Font:HanyangSystemsGothicMedium"))
                         {
-                            font = pathID["Font:HanyangSystemsGothicMedium"] as PdfStandardCjkFont;
+                            font = cache["Font:HanyangSystemsGothicMedium"] as PdfStandardCjkFont;
                         }
                         else
                         {
                             // The cached instance keeps the size of the first font that created
                             // it; later callers with other sizes receive that same instance.
-                            font = new PdfStandardCjkFont(CjkStandardFontFace.HanyangSystemsGothicMedium, activeContainer.Size);
-                            pathID["Font:HanyangSystemsGothicMedium"] = font;
+                            font = new PdfStandardCjkFont(CjkStandardFontFace.HanyangSystemsGothicMedium, sourceFont.Size);
+                            cache["Font:HanyangSystemsGothicMedium"] = font;
                         }
 
                         break;
 
                     case 3:
-                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Ucs2Encoding)
+                        if (sourceFont.FindDockingPane != null && sourceFont.FindDockingPane is Ucs2Encoding)
                         {
-                            font = activeContainer;
+                            font = sourceFont;
                         }
-                        else if (pathID.ContainsKey("Font:SinoTypeSongLight"))
+                        else if (cache.ContainsKey("Font:SinoTypeSongLight"))
                         {
-                            font = pathID["Font:SinoTypeSongLight"] as PdfStandardCjkFont;
+                            font = cache["Font:SinoTypeSongLight"] as PdfStandardCjkFont;
                         }
                         else
                         {
-                            font = new PdfStandardCjkFont(CjkStandardFontFace.SinoTypeSongLight, activeContainer.Size);
-                            pathID["Font:SinoTypeSongLight"] = font;
+                            font = new PdfStandardCjkFont(CjkStandardFontFace.SinoTypeSongLight, sourceFont.Size);
+                            cache["Font:SinoTypeSongLight"] = font;
                         }
 
                         break;
 
                     case 4:
-                        if (activeContainer.FindDockingPane != null && activeContainer.FindDockingPane is Ucs2Encoding)
+                        if (sourceFont.FindDockingPane != null && sourceFont.FindDockingPane is Ucs2Encoding)
                         {
-                            font = activeContainer;
+                            font = sourceFont;
                         }
-                        else if (pathID.ContainsKey("Font:KozMinProVIRegular"))
+                        else if (cache.ContainsKey("Font:KozMinProVIRegular"))
                         {
-                            font = pathID["Font:KozMinProVIRegular"] as PdfStandardCjkFont;
+                            font = cache["Font:KozMinProVIRegular"] as PdfStandardCjkFont;
                         }
                         else
                         {
-                            font = new PdfStandardCjkFont(CjkStandardFontFace.KozMinProVIRegular, activeContainer.Size);
-                            pathID["Font:KozMinProVIRegular"] = font;
+                            font = new PdfStandardCjkFont(CjkStandardFontFace.KozMinProVIRegular, sourceFont.Size);
+                            cache["Font:KozMinProVIRegular"] = font;
                         }
 
                         break;
