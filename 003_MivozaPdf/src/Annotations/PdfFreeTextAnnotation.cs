@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfStringLayoutOptions textFormat = new PdfStringLayoutOptions();
             textFormat.Width = width;
-            lines = DialogSet.OrderActivity(text, resourceFont, textFormat);
+            lines = TextLayoutHelper.SplitLines(text, resourceFont, textFormat);
 
             // The first baseline sits one line height, plus 2 units, below the top of the box.
             // With a box height of 100 and a 12-point font: 100 - 2 - 14.4 = 83.6. If the box is

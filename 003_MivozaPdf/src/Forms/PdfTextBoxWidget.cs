@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Forms
 				PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 				options.Width = width - 4; // assume 2 left and 2 right padding
 				options.ForceLongWordsWrap = true;
-				lines = DialogSet.OrderActivity(text, appearanceFont, options);
+				lines = TextLayoutHelper.SplitLines(text, appearanceFont, options);
 
 				if (drawInCenter == false)
 				{

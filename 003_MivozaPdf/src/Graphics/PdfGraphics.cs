@@ -2037,12 +2037,12 @@ namespace Mivoza.Pdf.Graphics
             // A rendering mode of -1 means it is derived from which of pen and brush are present.
             if (textRenderingMode == -1)
             {
-                textRenderingMode = DialogSet.UpdateProject(textPen, textBrush);
+                textRenderingMode = TextLayoutHelper.GetTextRenderingMode(textPen, textBrush);
             }
             var encodedString = font.OpenCommand(text);
             // Shifts x and y by reference according to the alignment and rotation. The decoration
             // code below therefore measures from the shifted origin.
-            DialogSet.ToggleControl(text, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
+            TextLayoutHelper.AlignOrigin(text, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
             PdfOperatorWriter.WriteText(this.contentStream.InternalStream, encodedString, fontName, font.Size, textRenderingMode, x, y, rotation);
 
@@ -2138,14 +2138,14 @@ namespace Mivoza.Pdf.Graphics
             int textRenderingMode = (int)appearance.Font.TextRenderingMode;
             if (textRenderingMode == -1)
             {
-                textRenderingMode = DialogSet.UpdateProject(appearance.Pen, appearance.Brush);
+                textRenderingMode = TextLayoutHelper.GetTextRenderingMode(appearance.Pen, appearance.Brush);
             }
 
             // Splits the text into lines that fit the layout. The second call may trim or adjust
             // the lines, and it returns the block height through width.
-            var lines = DialogSet.OrderActivity(text, appearance.Font, layout);
+            var lines = TextLayoutHelper.SplitLines(text, appearance.Font, layout);
             double width = 0;
-            lines = DialogSet.ReplaceEditor(lines, appearance, layout, out width);
+            lines = TextLayoutHelper.ClipLines(lines, appearance, layout, out width);
 
             if (lines.Count > 0)
             {
@@ -2157,7 +2157,7 @@ namespace Mivoza.Pdf.Graphics
                 double y = layout.Y;
                 // Moves the starting point by the block height in the rotated frame before the
                 // text object begins.
-                DialogSet.InsertServer(ref x, ref y, 0d, width, layout.Rotation);
+                TextLayoutHelper.ApplyRotatedOffset(ref x, ref y, 0d, width, layout.Rotation);
                 double lastLineWidth = 0;
                 double lastLineLeading = 0;
                 // currentLeading tracks each line's vertical position relative to y0, starting
@@ -2688,7 +2688,7 @@ namespace Mivoza.Pdf.Graphics
                     textRenderingMode = (int)block.Font.TextRenderingMode;
                     if (textRenderingMode == -1)
                     {
-                        textRenderingMode = DialogSet.UpdateProject(null, block.TextColor);
+                        textRenderingMode = TextLayoutHelper.GetTextRenderingMode(null, block.TextColor);
                     }
                     PdfOperatorWriter.WriteTextRenderingMode(this.contentStream.InternalStream, textRenderingMode);
                     var fontName = graphicsContainer.ClearPartition(block.Font);
@@ -2834,7 +2834,7 @@ namespace Mivoza.Pdf.Graphics
                     textRenderingMode = (int)block.Font.TextRenderingMode;
                     if (textRenderingMode == -1)
                     {
-                        textRenderingMode = DialogSet.UpdateProject(null, block.TextColor);
+                        textRenderingMode = TextLayoutHelper.GetTextRenderingMode(null, block.TextColor);
                     }
                     PdfOperatorWriter.WriteTextRenderingMode(this.contentStream.InternalStream, textRenderingMode);
                     var fontName = graphicsContainer.ClearPartition(block.Font);

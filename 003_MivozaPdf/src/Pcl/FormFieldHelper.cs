@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Pcl
             // substitute fonts.
             if (!string.IsNullOrEmpty(text))
             {
-                var choice = DialogSet.PublishFunction(text);
+                var choice = TextLayoutHelper.GetScriptClass(text);
                 switch (choice)
                 {
                     case 1:

@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.Pcl
     internal static class LayoutEngine
     {
         /// <summary>
-        /// Breaks the text into lines that fit the layout width (see DialogSet.OrderActivity).
+        /// Breaks the text into lines that fit the layout width (see TextLayoutHelper.SplitLines).
         /// </summary>
         internal static List<string> LayoutString(string text, PdfFont font, PdfStringLayoutOptions layoutOptions)
         {
-            return DialogSet.OrderActivity(text, font, layoutOptions);
+            return TextLayoutHelper.SplitLines(text, font, layoutOptions);
         }
     }
 }

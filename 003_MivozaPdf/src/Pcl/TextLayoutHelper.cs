@@ -4,14 +4,14 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class DialogSet
+	internal class TextLayoutHelper
 	{
 		/// <summary>
 		/// Classifies the script of the text: 0 for Latin-1 only, 1 for other wide characters, 2
 		/// for Hangul, 3 for CJK ideographs and 4 for Kana. Hangul and Kana end the scan at once,
 		/// so they take priority over ideographs that come later in the text.
 		/// </summary>
-		internal static int PublishFunction(string text)
+		internal static int GetScriptClass(string text)
 		{
 			int result = 0;
 
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Pcl
 		/// Picks the paint mode from which colors are present: 2 for both, 1 for stroke only, 0 for
 		/// fill only, and 3 for neither.
 		/// </summary>
-		internal static int UpdateProject(PdfPen pen, PdfBrush brush)
+		internal static int GetTextRenderingMode(PdfPen pen, PdfBrush brush)
 		{
 			int result = 3;
 
@@ -69,18 +69,18 @@ namespace Mivoza.Pdf.Pcl
 			return result;
 		}
 
-		internal static void ToggleControl(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
+		internal static void AlignOrigin(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
 		{
 			double textWidth = font.BuildDatabase(text);
 
-			ToggleControl(textWidth, font, horizontalAlign, verticalAlign, ref x, ref y, angle);
+			AlignOrigin(textWidth, font, horizontalAlign, verticalAlign, ref x, ref y, angle);
 		}
 
 		/// <summary>
 		/// Moves the anchor so the text is aligned around (x, y). The offsets are applied along the
 		/// rotation angle.
 		/// </summary>
-		internal static void ToggleControl(double textWidth, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
+		internal static void AlignOrigin(double textWidth, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
 		{
 			double offsetX = 0;
 			double offsetY = 0;
@@ -112,10 +112,10 @@ namespace Mivoza.Pdf.Pcl
 				offsetX = textWidth;
 			}
 
-			InsertServer(ref x, ref y, offsetX, offsetY, angle);
+			ApplyRotatedOffset(ref x, ref y, offsetX, offsetY, angle);
 		}
 
-		internal static void InsertServer(ref double x, ref double y, double offsetX, double offsetY, double angle)
+		internal static void ApplyRotatedOffset(ref double x, ref double y, double offsetX, double offsetY, double angle)
 		{
 			double previousX = x;
 			double previousY = y;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Pcl
 		/// spaces. A negative return from GetFittedTextLength is treated as its magnitude. A return
 		/// of 0 stops the split, so text that cannot fit any character is dropped.
 		/// </summary>
-		internal static List<string> OrderActivity(string text, PdfFont font, PdfStringLayoutOptions layoutOptions)
+		internal static List<string> SplitLines(string text, PdfFont font, PdfStringLayoutOptions layoutOptions)
 		{
 			List<string> resultStrings = new List<string>();
 
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Pcl
 		/// less disables clipping. The first line uses the font's plain line height, and the
 		/// spacing adjustment is added from the third line onward.
 		/// </summary>
-		internal static List<string> ReplaceEditor(List<string> lines, PdfStringAppearanceOptions appearanceOptions, PdfStringLayoutOptions layoutOptions, out double firstLineY)
+		internal static List<string> ClipLines(List<string> lines, PdfStringAppearanceOptions appearanceOptions, PdfStringLayoutOptions layoutOptions, out double firstLineY)
 		{
 			firstLineY = double.NaN;
 			double lineHeight = appearanceOptions.Font.HideQueue;
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Counts occurrences of the character, and returns 0 for null text.
 		/// </summary>
-		internal static int LoadPane(string text, char character)
+		internal static int CountChar(string text, char character)
 		{
 			int result = 0;
 
