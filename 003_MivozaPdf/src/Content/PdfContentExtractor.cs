@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contentArray = _page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (contentArray != null)
             {
-                DomainOptions ocgLoader = new DomainOptions();
-                ocgLoader.AttachOutline = ocgName;
+                OptionalContentExtractor ocgLoader = new OptionalContentExtractor();
+                ocgLoader.GroupName = ocgName;
                 ocgLoader.Context = _page.ContentStreamContainer;
                 for (int i = 0; i < contentArray.Length; i++)
                 {
@@ -276,17 +276,17 @@ namespace Mivoza.Pdf.Content
                 ocgLoader.HandleEndParsing();
                 // An OCG result is built only when the loader wrote content. Otherwise null is
                 // returned, the same as for a page with no content array.
-                if (ocgLoader.EnableSymbol.Length > 0)
+                if (ocgLoader.Content.Length > 0)
                 {
-                    ocgLoader.EnableSymbol.Position = 0;
+                    ocgLoader.Content.Position = 0;
                     PdfCosStream contentStream = new PdfCosStream();
-                    contentStream.InternalStream = StreamFilters.FlateCompress(ocgLoader.EnableSymbol);
+                    contentStream.InternalStream = StreamFilters.FlateCompress(ocgLoader.Content);
                     // The stored bytes are marked as Flate-compressed, so readers decode them with
                     // that filter.
                     contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     PdfCosDictionary pageDictionary = new PdfCosDictionary();
                     pageDictionary[PdfNames.Contents] = contentStream;
-                    pageDictionary[PdfNames.Resources] = ocgLoader.ToggleDockingPane;
+                    pageDictionary[PdfNames.Resources] = ocgLoader.Resources;
                     pageDictionary[PdfNames.MediaBox] = _page.ContentStreamContainer[PdfNames.MediaBox];
                     pageDictionary[PdfNames.CropBox] = _page.ContentStreamContainer[PdfNames.CropBox];
                     pageDictionary[PdfNames.Rotate] = _page.ContentStreamContainer[PdfNames.Rotate];

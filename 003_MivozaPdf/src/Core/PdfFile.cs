@@ -397,8 +397,8 @@ namespace Mivoza.Pdf.Core
 
 			if (contentsArray != null)
 			{
-				DomainOptions contentTokenizer = new DomainOptions();
-				contentTokenizer.AttachOutline = ocgName;
+				OptionalContentExtractor contentTokenizer = new OptionalContentExtractor();
+				contentTokenizer.GroupName = ocgName;
 				contentTokenizer.Context = vPageDictionary;
 
 				for (int i = 0; i < contentsArray.Length; i++)
@@ -420,16 +420,16 @@ namespace Mivoza.Pdf.Core
 
 				// A page that never uses the named group produces no output, and the method
 				// returns null.
-				if (contentTokenizer.EnableSymbol.Length > 0)
+				if (contentTokenizer.Content.Length > 0)
 				{
-					contentTokenizer.EnableSymbol.Position = 0;
+					contentTokenizer.Content.Position = 0;
 					PdfCosStream contentStream = new PdfCosStream();
-					contentStream.InternalStream = StreamFilters.FlateCompress(contentTokenizer.EnableSymbol);
+					contentStream.InternalStream = StreamFilters.FlateCompress(contentTokenizer.Content);
 					contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 					PdfCosDictionary pageDictionary = new PdfCosDictionary();
 					pageDictionary[PdfNames.Contents] = contentStream;
-					pageDictionary[PdfNames.Resources] = contentTokenizer.ToggleDockingPane;
+					pageDictionary[PdfNames.Resources] = contentTokenizer.Resources;
 
 					// Only the boxes and rotation are copied over. Resources come from the
 					// tokenizer, so they cover just what the extracted group uses.

@@ -9,23 +9,23 @@ using Mivoza.Pdf.Graphics.Operators;
 
 namespace Mivoza.Pdf.Pcl
 {
-	internal class DomainOptions : PdfContentParser
+	internal class OptionalContentExtractor : PdfContentParser
 	{
-		string firstLock;
-		PdfBlockStream nodeAvailable;
-		int optionsCount;
-		SaveContext idToken;
-		bool urlDisposed;
-		PdfCosDictionary currentData;
-		PdfCosDictionary logCollection;
-		PdfCosDictionary currentVariable;
-		PdfCosDictionary outputToken;
-		PdfCosDictionary lineEnabled;
-		PdfCosDictionary versionLength;
-		PdfCosDictionary url;
-		PdfCosDictionary optionsLength;
+		string groupName;
+		PdfBlockStream content;
+		int depth;
+		SaveContext saveContext;
+		bool inText;
+		PdfCosDictionary resources;
+		PdfCosDictionary xObjects;
+		PdfCosDictionary fonts;
+		PdfCosDictionary colorSpaces;
+		PdfCosDictionary extGStates;
+		PdfCosDictionary shadings;
+		PdfCosDictionary patterns;
+		PdfCosDictionary properties;
 
-		internal DomainOptions()
+		internal OptionalContentExtractor()
 			: this(new PdfGraphicsState())
 		{
 		}
@@ -35,47 +35,47 @@ namespace Mivoza.Pdf.Pcl
 		/// dictionary holds these per-category dictionaries by reference, so entries added during
 		/// parsing appear in it.
 		/// </summary>
-		internal DomainOptions(PdfGraphicsState activeContainer)
-			: base(activeContainer)
+		internal OptionalContentExtractor(PdfGraphicsState initialGraphicsState)
+			: base(initialGraphicsState)
 		{
-			nodeAvailable = new PdfBlockStream();
-			idToken		 = new SaveContext(0, nodeAvailable, new NoSecurityHandler(), false);
-			optionsCount = 0;
-			urlDisposed = false;
+			content = new PdfBlockStream();
+			saveContext		 = new SaveContext(0, content, new NoSecurityHandler(), false);
+			depth = 0;
+			inText = false;
 
-			logCollection = new PdfCosDictionary();
-			currentVariable = new PdfCosDictionary();
-			outputToken = new PdfCosDictionary();
-			lineEnabled = new PdfCosDictionary();
-			versionLength = new PdfCosDictionary();
-			url = new PdfCosDictionary();
-			optionsLength = new PdfCosDictionary();
+			xObjects = new PdfCosDictionary();
+			fonts = new PdfCosDictionary();
+			colorSpaces = new PdfCosDictionary();
+			extGStates = new PdfCosDictionary();
+			shadings = new PdfCosDictionary();
+			patterns = new PdfCosDictionary();
+			properties = new PdfCosDictionary();
 
-			currentData = new PdfCosDictionary();
-			currentData[PdfNames.XObject] = logCollection;
-			currentData[PdfNames.Font] = currentVariable;
-			currentData[PdfNames.ColorSpace] = outputToken;
-			currentData[PdfNames.ExtGState] = lineEnabled;
-			currentData[PdfNames.Shading] = versionLength;
-			currentData[PdfNames.Pattern] = url;
-			currentData[PdfNames.Properties] = optionsLength;
+			resources = new PdfCosDictionary();
+			resources[PdfNames.XObject] = xObjects;
+			resources[PdfNames.Font] = fonts;
+			resources[PdfNames.ColorSpace] = colorSpaces;
+			resources[PdfNames.ExtGState] = extGStates;
+			resources[PdfNames.Shading] = shadings;
+			resources[PdfNames.Pattern] = patterns;
+			resources[PdfNames.Properties] = properties;
 		}
-		internal string AttachOutline
+		internal string GroupName
 		{
-			get { return firstLock; }
-			set { firstLock = value; }
-		}
-
-		internal PdfBlockStream EnableSymbol
-		{
-			get { return nodeAvailable; }
-			set { nodeAvailable = value; }
+			get { return groupName; }
+			set { groupName = value; }
 		}
 
-		internal PdfCosDictionary ToggleDockingPane
+		internal PdfBlockStream Content
 		{
-			get { return currentData; }
-			set { currentData = value; }
+			get { return content; }
+			set { content = value; }
+		}
+
+		internal PdfCosDictionary Resources
+		{
+			get { return resources; }
+			set { resources = value; }
 		}
 
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Pcl
 				// XObjects and shadings are recorded only when used inside the layer. Fonts,
 				// ExtGStates, colour spaces and patterns are recorded whenever they are set,
 				// because the state replayed on entry may refer to them.
-				if (optionsCount > 0)
+				if (depth > 0)
 				{
 					PdfCosName name = objectOperands[0] as PdfCosName;
 
@@ -124,20 +124,20 @@ namespace Mivoza.Pdf.Pcl
 
 					if (xObject != null)
 					{
-						logCollection[name] = xObject;
+						xObjects[name] = xObject;
 					}
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.BeginText)
 			{
-				urlDisposed = true;
+				inText = true;
 				// BT resets the text and line matrices to identity, so Tm is tracked in user
 				// space and is written after the cm that restores the CTM.
 				HandleBeginText(gs);
 			}
 			else if (op == PdfContentStreamOperatorType.EndText)
 			{
-				urlDisposed = false;
+				inText = false;
 			}
 			else if (op == PdfContentStreamOperatorType.SetTextRendering)
 			{
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Pcl
 
 				if (dictionary != null)
 				{
-					currentVariable[name] = dictionary;
+					fonts[name] = dictionary;
 				}
 
 				gs.FontSize = doubleOperands[1];
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Pcl
 
 				if (dictionary != null)
 				{
-					lineEnabled[name] = dictionary;
+					extGStates[name] = dictionary;
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Pcl
 
 					if (dictionary != null)
 					{
-						outputToken[cs] = dictionary;
+						colorSpaces[cs] = dictionary;
 					}
 				}
 			}
@@ -220,13 +220,13 @@ namespace Mivoza.Pdf.Pcl
 
 					if (dictionary != null)
 					{
-						outputToken[cs] = dictionary;
+						colorSpaces[cs] = dictionary;
 					}
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetShading)
 			{
-				if (optionsCount > 0)
+				if (depth > 0)
 				{
 					PdfCosName name = objectOperands[0] as PdfCosName;
 
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Pcl
 
 					if (dictionary != null)
 					{
-						versionLength[name] = dictionary;
+						shadings[name] = dictionary;
 					}
 				}
 			}
@@ -242,31 +242,31 @@ namespace Mivoza.Pdf.Pcl
 			{
 				PdfCosDictionary imageDictionary = activeContainer.UncheckDisk(workBuffer, 0L, 0);
 
-				if (optionsCount > 0)
+				if (depth > 0)
 				{
-					PdfTokenWriter.WriteAscii(nodeAvailable, "\nBI\n");
+					PdfTokenWriter.WriteAscii(content, "\nBI\n");
 
-					imageDictionary.WriteEntries(idToken, 0L);
+					imageDictionary.WriteEntries(saveContext, 0L);
 
-					PdfTokenWriter.WriteAscii(nodeAvailable, "\nID");
+					PdfTokenWriter.WriteAscii(content, "\nID");
 				}
 
 				// Reads the single white space after ID; a CR LF pair is consumed as one separator
 				// so it is not counted as image data.
 				Int32 v = activeContainer.InsertServer.ReadByte();
 
-				if (optionsCount > 0)
+				if (depth > 0)
 				{
-					nodeAvailable.WriteByte((byte)v);
+					content.WriteByte((byte)v);
 				}
 
 				if (v == 0x0D && activeContainer.InsertServer.Peek() == 0x0A)
 				{
 					v = activeContainer.InsertServer.ReadByte();
 
-					if (optionsCount > 0)
+					if (depth > 0)
 					{
-						nodeAvailable.WriteByte((byte)v);
+						content.WriteByte((byte)v);
 					}
 				}
 
@@ -333,9 +333,9 @@ namespace Mivoza.Pdf.Pcl
 
 						activeContainer.InsertServer.Read(imageData, 0, count);
 
-						if (optionsCount > 0)
+						if (depth > 0)
 						{
-							nodeAvailable.Write(imageData, 0, count);
+							content.Write(imageData, 0, count);
 						}
 
 						remaining -= count;
@@ -348,9 +348,9 @@ namespace Mivoza.Pdf.Pcl
 
 					v = activeContainer.InsertServer.ReadByte();
 
-					if (optionsCount > 0)
+					if (depth > 0)
 					{
-						nodeAvailable.WriteByte((byte)v);
+						content.WriteByte((byte)v);
 					}
 				}
 
@@ -368,9 +368,9 @@ namespace Mivoza.Pdf.Pcl
 					{
 						v = activeContainer.InsertServer.ReadByte();
 
-						if (optionsCount > 0)
+						if (depth > 0)
 						{
-							nodeAvailable.WriteByte((byte)v);
+							content.WriteByte((byte)v);
 						}
 
 						if (v == 0x49 && PdfLexerUtils.IsWhiteSpace(activeContainer.InsertServer.Peek()))
@@ -382,9 +382,9 @@ namespace Mivoza.Pdf.Pcl
 							{
 								//	NOTE: Sometimes EI tag is not preceeded by white-space, so just detect unambigous case ('>' or '~').
 
-								if (optionsCount > 0)
+								if (depth > 0)
 								{
-									nodeAvailable.WriteByte((byte)'\n');
+									content.WriteByte((byte)'\n');
 								}
 
 								break;
@@ -396,9 +396,9 @@ namespace Mivoza.Pdf.Pcl
 
 					v = activeContainer.InsertServer.ReadByte();
 
-					if (optionsCount > 0)
+					if (depth > 0)
 					{
-						nodeAvailable.WriteByte((byte)v);
+						content.WriteByte((byte)v);
 					}
 				}
 			}
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Pcl
 
 					if (dictionary != null)
 					{
-						url[name] = dictionary;
+						patterns[name] = dictionary;
 					}
 
 					gs.StrokePatternColorID = name.Value;
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Pcl
 
 					if (dictionary != null)
 					{
-						url[name] = dictionary;
+						patterns[name] = dictionary;
 					}
 
 					gs.FillPatternColorID = name.Value;
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// A marked-content sequence nested inside the layer keeps the counter raised even
 				// when it is not the target layer, so its EMC does not end the copy early.
-				Boolean optionalRegion = optionsCount > 0;
+				Boolean optionalRegion = depth > 0;
 				PdfCosDictionary propertyDictionary = null;
 
 				PdfCosName tag = objectOperands[0] as PdfCosName;
@@ -491,16 +491,16 @@ namespace Mivoza.Pdf.Pcl
 
 					// Layers are matched by the /Name entry of their property dictionary, not by
 					// the resource name used in BDC.
-					if (name == firstLock)
+					if (name == groupName)
 					{
 						optionalRegion = true;
 
 						// On entering the first matching layer, the output has no state yet, so
 						// each saved graphics state is replayed and followed by "q" so that later
 						// "Q" operators in the layer balance against the same nesting depth.
-						if (optionsCount == 0)
+						if (depth == 0)
 						{
-							PdfTokenWriter.WriteAscii(nodeAvailable, "\n");
+							PdfTokenWriter.WriteAscii(content, "\n");
 
 							int graphicsStateCount;
 							List<PdfGraphicsState> graphicsStateStack;
@@ -522,12 +522,12 @@ namespace Mivoza.Pdf.Pcl
 							{
 								if (i > 0)
 								{
-									WriteInverseMatrix(nodeAvailable, graphicsStateStack[i - 1].CTM);
+									WriteInverseMatrix(content, graphicsStateStack[i - 1].CTM);
 								}
 
-								this.CloneComponent(nodeAvailable, graphicsStateStack[i]);
+								this.WriteGraphicsState(content, graphicsStateStack[i]);
 
-								PdfTokenWriter.WriteAscii(nodeAvailable, "q\n");
+								PdfTokenWriter.WriteAscii(content, "q\n");
 							}
 
 							for (int i = 0; i < graphicsStateStack.Count; i++)
@@ -537,30 +537,30 @@ namespace Mivoza.Pdf.Pcl
 
 							if (graphicsStateCount > 1)
 							{
-								WriteInverseMatrix(nodeAvailable, graphicsStateStack[graphicsStateCount - 2].CTM);
+								WriteInverseMatrix(content, graphicsStateStack[graphicsStateCount - 2].CTM);
 							}
 
-							this.CloneComponent(nodeAvailable, gs);
+							this.WriteGraphicsState(content, gs);
 
 							// When the layer starts inside a text object, BT, font, rendering mode
 							// and text matrix are reopened so the copied text operators have a
 							// valid text context.
-							if (urlDisposed)
+							if (inText)
 							{
-								PdfTokenWriter.WriteAscii(nodeAvailable, "BT\n");
+								PdfTokenWriter.WriteAscii(content, "BT\n");
 
 								if (!String.IsNullOrEmpty(gs.FontDictionaryID))
 								{
-									PdfTokenWriter.WriteAscii(nodeAvailable, gs.FontDictionaryID + " ");
-									PdfTokenWriter.WriteNumber(nodeAvailable, new double[] { gs.FontSize });
-									PdfTokenWriter.WriteAscii(nodeAvailable, "Tf\n");
+									PdfTokenWriter.WriteAscii(content, gs.FontDictionaryID + " ");
+									PdfTokenWriter.WriteNumber(content, new double[] { gs.FontSize });
+									PdfTokenWriter.WriteAscii(content, "Tf\n");
 								}
 
-								PdfTokenWriter.WriteInteger(nodeAvailable, new long[] { (int)gs.TextRenderingMode });
-								PdfTokenWriter.WriteAscii(nodeAvailable, "Tr\n");
+								PdfTokenWriter.WriteInteger(content, new long[] { (int)gs.TextRenderingMode });
+								PdfTokenWriter.WriteAscii(content, "Tr\n");
 
-								PdfTokenWriter.WriteNumber(nodeAvailable, new double[] { gs.Tm.M11, gs.Tm.M12, gs.Tm.M21, gs.Tm.M22, gs.Tm.TX, gs.Tm.TY });
-								PdfTokenWriter.WriteAscii(nodeAvailable, "Tm\n");
+								PdfTokenWriter.WriteNumber(content, new double[] { gs.Tm.M11, gs.Tm.M12, gs.Tm.M21, gs.Tm.M22, gs.Tm.TX, gs.Tm.TY });
+								PdfTokenWriter.WriteAscii(content, "Tm\n");
 							}
 						}
 					}
@@ -568,21 +568,21 @@ namespace Mivoza.Pdf.Pcl
 
 				if (optionalRegion)
 				{
-					++optionsCount;
+					++depth;
 				}
 
 				// Property dictionaries are collected for every BDC inside the layer, including
 				// the one that opens it, so the copied BDC operands resolve in the new resources.
-				if (optionsCount > 0 && propertyDictionary != null)
+				if (depth > 0 && propertyDictionary != null)
 				{
-					optionsLength[propertyName] = propertyDictionary;
+					properties[propertyName] = propertyDictionary;
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.BeginMarkedContent)
 			{
-				if (optionsCount > 0)
+				if (depth > 0)
 				{
-					++optionsCount;
+					++depth;
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.EndMarkedContent)
@@ -590,32 +590,32 @@ namespace Mivoza.Pdf.Pcl
 				// Only the EMC that closes the outermost layer region ends the copy: it closes any
 				// open text object and emits one "Q" per saved level to undo the "q" operators
 				// written on entry.
-				if (optionsCount == 1)
+				if (depth == 1)
 				{
-					if (urlDisposed)
+					if (inText)
 					{
-						PdfTokenWriter.WriteAscii(nodeAvailable, "ET\n");
+						PdfTokenWriter.WriteAscii(content, "ET\n");
 					}
 
-					PdfTokenWriter.WriteAscii(nodeAvailable, "\nEMC\n");
+					PdfTokenWriter.WriteAscii(content, "\nEMC\n");
 
 					// Uses the stack depth at the closing EMC, so this matches the entry count
 					// only when the layer's own q and Q operators are balanced.
 					for (int i = 0; i < graphicsState.Count - 1; i++)
 					{
-						PdfTokenWriter.WriteAscii(nodeAvailable, "Q\n");
+						PdfTokenWriter.WriteAscii(content, "Q\n");
 					}
 				}
 
-				if (optionsCount > 0)
+				if (depth > 0)
 				{
-					--optionsCount;
+					--depth;
 				}
 			}
 
 			// Inline images are skipped here because their bytes were already copied while being
 			// read.
-			if (optionsCount > 0 &&
+			if (depth > 0 &&
 				op != PdfContentStreamOperatorType.BeginImage
 				)
 			{
@@ -627,34 +627,34 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (doubleOperands[0] > 0)
 					{
-						PdfTokenWriter.WriteNumber(nodeAvailable, doubleOperands, 1, (int)doubleOperands[0]);
+						PdfTokenWriter.WriteNumber(content, doubleOperands, 1, (int)doubleOperands[0]);
 					}
 
 					for (int i = 0; i < objectOperands.Count; ++i)
 					{
-						objectOperands[i].ListAction(idToken, 0L);
+						objectOperands[i].ListAction(saveContext, 0L);
 
-						nodeAvailable.WriteByte(0x20);
+						content.WriteByte(0x20);
 					}
 				}
 				else
 				{
 					for (int i = 0; i < objectOperands.Count; ++i)
 					{
-						objectOperands[i].ListAction(idToken, 0L);
+						objectOperands[i].ListAction(saveContext, 0L);
 
-						nodeAvailable.WriteByte(0x20);
+						content.WriteByte(0x20);
 					}
 
 					if (doubleOperands[0] > 0)
 					{
-						PdfTokenWriter.WriteNumber(nodeAvailable, doubleOperands, 1, (int)doubleOperands[0]);
+						PdfTokenWriter.WriteNumber(content, doubleOperands, 1, (int)doubleOperands[0]);
 					}
 				}
 
 				String operatorName = PdfContentStreamOperator.OrderFunction(op);
 
-				PdfTokenWriter.WriteAscii(nodeAvailable, operatorName + "\n");
+				PdfTokenWriter.WriteAscii(content, operatorName + "\n");
 			}
 		}
 
@@ -687,58 +687,58 @@ namespace Mivoza.Pdf.Pcl
 		/// and text matrix, so content copied after this point sees the same state it had on the
 		/// page.
 		/// </summary>
-		void CloneComponent(Stream activeContainer, PdfGraphicsState node)
+		void WriteGraphicsState(Stream output, PdfGraphicsState state)
 		{
-			PdfOperatorWriter.WriteConcatMatrix(activeContainer, node.CTM.M11, node.CTM.M12, node.CTM.M21, node.CTM.M22, node.CTM.TX, node.CTM.TY);
-			PdfOperatorWriter.WriteLineCap(activeContainer, (Int32)node.LineCap);
-			PdfOperatorWriter.WriteLineJoin(activeContainer, (Int32)node.LineJoin);
-			PdfOperatorWriter.WriteLineWidth(activeContainer, node.LineWidth);
-			PdfOperatorWriter.WriteMiterLimit(activeContainer, node.MiterLimit);
+			PdfOperatorWriter.WriteConcatMatrix(output, state.CTM.M11, state.CTM.M12, state.CTM.M21, state.CTM.M22, state.CTM.TX, state.CTM.TY);
+			PdfOperatorWriter.WriteLineCap(output, (Int32)state.LineCap);
+			PdfOperatorWriter.WriteLineJoin(output, (Int32)state.LineJoin);
+			PdfOperatorWriter.WriteLineWidth(output, state.LineWidth);
+			PdfOperatorWriter.WriteMiterLimit(output, state.MiterLimit);
 
-			PdfOperatorWriter.WriteStrokeColorSpace(activeContainer, node.StrokeColorSpaceID);
+			PdfOperatorWriter.WriteStrokeColorSpace(output, state.StrokeColorSpaceID);
 
 			// Pattern colour spaces are written with the pattern name, because the colour
 			// components alone do not select the pattern.
-			if (node.StrokeColorSpaceID == "/Pattern" ||
-				node.StrokeColorSpace != null && node.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
+			if (state.StrokeColorSpaceID == "/Pattern" ||
+				state.StrokeColorSpace != null && state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				PdfOperatorWriter.WriteStrokeColorN(activeContainer, node.StrokeColorSpace, node.StrokePatternColorID, node.StrokeColor, 0, node.StrokeColor.Length);
+				PdfOperatorWriter.WriteStrokeColorN(output, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
 			}
 			else
 			{
-				PdfOperatorWriter.WriteStrokeColor(activeContainer, node.StrokeColorSpace, node.StrokeColor, 0, node.StrokeColor.Length);
+				PdfOperatorWriter.WriteStrokeColor(output, state.StrokeColorSpace, state.StrokeColor, 0, state.StrokeColor.Length);
 			}
 
-			PdfOperatorWriter.WriteFillColorSpace(activeContainer, node.FillColorSpaceID);
+			PdfOperatorWriter.WriteFillColorSpace(output, state.FillColorSpaceID);
 
-			if (node.FillColorSpaceID == "/Pattern" ||
-				node.FillColorSpace != null && node.FillColorSpace.Type == PdfColorSpaceType.Pattern)
+			if (state.FillColorSpaceID == "/Pattern" ||
+				state.FillColorSpace != null && state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				PdfOperatorWriter.WriteFillColorN(activeContainer, node.FillColorSpace, node.FillPatternColorID, node.FillColor, 0, node.FillColor.Length);
+				PdfOperatorWriter.WriteFillColorN(output, state.FillColorSpace, state.FillPatternColorID, state.FillColor, 0, state.FillColor.Length);
 			}
 			else
 			{
-				PdfOperatorWriter.WriteFillColor(activeContainer, node.FillColorSpace, node.FillColor, 0, node.FillColor.Length);
+				PdfOperatorWriter.WriteFillColor(output, state.FillColorSpace, state.FillColor, 0, state.FillColor.Length);
 			}
 
-			PdfOperatorWriter.WriteDashPattern(activeContainer, node.DashPattern, node.DashPhase);
+			PdfOperatorWriter.WriteDashPattern(output, state.DashPattern, state.DashPhase);
 
-			PdfTokenWriter.WriteAscii(activeContainer, "BT\n");
+			PdfTokenWriter.WriteAscii(output, "BT\n");
 
-			if (!String.IsNullOrEmpty(node.FontDictionaryID))
+			if (!String.IsNullOrEmpty(state.FontDictionaryID))
 			{
-				PdfTokenWriter.WriteAscii(activeContainer, node.FontDictionaryID + " ");
-				PdfTokenWriter.WriteNumber(activeContainer, new double[] { node.FontSize });
-				PdfTokenWriter.WriteAscii(activeContainer, "Tf\n");
+				PdfTokenWriter.WriteAscii(output, state.FontDictionaryID + " ");
+				PdfTokenWriter.WriteNumber(output, new double[] { state.FontSize });
+				PdfTokenWriter.WriteAscii(output, "Tf\n");
 			}
 
-			PdfTokenWriter.WriteInteger(activeContainer, new long[] { (Int32)node.TextRenderingMode });
-			PdfTokenWriter.WriteAscii(activeContainer, "Tr\n");
+			PdfTokenWriter.WriteInteger(output, new long[] { (Int32)state.TextRenderingMode });
+			PdfTokenWriter.WriteAscii(output, "Tr\n");
 
-			PdfTokenWriter.WriteNumber(activeContainer, new double[] { node.Tm.M11, node.Tm.M12, node.Tm.M21, node.Tm.M22, node.Tm.TX, node.Tm.TY });
-			PdfTokenWriter.WriteAscii(activeContainer, "Tm\n");
+			PdfTokenWriter.WriteNumber(output, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
+			PdfTokenWriter.WriteAscii(output, "Tm\n");
 
-			PdfTokenWriter.WriteAscii(activeContainer, "ET\n");
+			PdfTokenWriter.WriteAscii(output, "ET\n");
 		}
 	}
 }
