@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
                 // name comes from BaseFont.
                 if (fontStream != null && node != false)
                 {
-                    firstLock = new DeviceQueue(fontStream.DecodedStream);
+                    firstLock = new TrueTypeFontFile(fontStream.DecodedStream);
 
                     urlDisposed = firstLock.FontName;
                 }
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
         internal PdfTrueTypeFont(Stream activeContainer, double node, bool pathID, bool previousAddress)
         {
             Size = node;
-            firstLock = new DeviceQueue(activeContainer);
+            firstLock = new TrueTypeFontFile(activeContainer);
             ListGroup(pathID, previousAddress);                        
         }
 
@@ -121,9 +121,9 @@ namespace Mivoza.Pdf.Graphics
         internal PdfTrueTypeFont(Stream activeContainer, int node, double pathID, bool previousAddress, bool previousReason)
         {
             Size = pathID;
-            firstLock = new DeviceQueue(activeContainer);
+            firstLock = new TrueTypeFontFile(activeContainer);
 
-            (firstLock as DeviceQueue).AttachOutline = node;
+            (firstLock as TrueTypeFontFile).FontIndex = node;
 
             ListGroup(previousAddress, previousReason);
         }
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (fontStream != null)
                     {
-                        firstLock = new DeviceQueue(fontStream.DecodedStream);
+                        firstLock = new TrueTypeFontFile(fontStream.DecodedStream);
                         firstLock.Load();                        
                     }
                     else
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Graphics
                         
                         if (embedFile != null)
                         {
-                            firstLock = new DeviceQueue(embedFile);
+                            firstLock = new TrueTypeFontFile(embedFile);
                             firstLock.Load();
                             embedFile = null;
                         }

@@ -674,7 +674,7 @@ namespace Mivoza.Pdf.Pcl
                     try
                     {
                         MemoryStream data = new MemoryStream(File.ReadAllBytes(file));
-                        DeviceQueue font = new DeviceQueue(data);
+                        TrueTypeFontFile font = new TrueTypeFontFile(data);
                         font.Load();
                         if (font.fontName.ToLowerInvariant() == wanted || font.fullName.Replace(" ", "").ToLowerInvariant() == wanted ||
                             font.familyName.Replace(" ", "").ToLowerInvariant() == wanted)

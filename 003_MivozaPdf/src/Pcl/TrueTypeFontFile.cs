@@ -4,16 +4,16 @@ using Mivoza.Pdf.Graphics.Fonts.TrueType;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class DeviceQueue : TrueTypeFontProgram
+    internal class TrueTypeFontFile : TrueTypeFontProgram
     {
         private int fontIndex;
 
-        internal DeviceQueue(Stream stream)
+        internal TrueTypeFontFile(Stream stream)
         {
             fontStream = stream;
         }
 
-        internal int AttachOutline
+        internal int FontIndex
         {
             get { return fontIndex; }
             set { fontIndex = value; }
