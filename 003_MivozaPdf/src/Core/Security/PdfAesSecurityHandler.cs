@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Core.Security
         byte[] objSalt = new byte[] { 0x73, 0x41, 0x6C, 0x54 }; // "sAlT"
         byte[] key;
         bool useEnhancedPasswordValidation;
-        EmulatorOptions aesSecurityHandler;
+        AesCbcCipher aesSecurityHandler;
         byte[] ue;
         byte[] oe;
         byte[] perms;
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Core.Security
         {
             KeySize = 128;
 
-            aesSecurityHandler = new EmulatorOptions();
+            aesSecurityHandler = new AesCbcCipher();
         }
 
         internal void ReduceAspect(byte[] key)
@@ -169,13 +169,13 @@ namespace Mivoza.Pdf.Core.Security
 
             byte[] iv = new byte[16];
 
-            aesSecurityHandler.UncheckDisk(true, iv, hash);
+            aesSecurityHandler.Init(true, iv, hash);
 
             // compute ue
             this.ue = new byte[32];
 
-            aesSecurityHandler.CleanSymbol(key, 0, this.ue, 0);
-            aesSecurityHandler.CleanSymbol(key, 16, this.ue, 16);
+            aesSecurityHandler.ProcessBlock(key, 0, this.ue, 0);
+            aesSecurityHandler.ProcessBlock(key, 16, this.ue, 16);
         }
 
         void SetUpOwnerKey(byte[] key)
@@ -240,13 +240,13 @@ namespace Mivoza.Pdf.Core.Security
 
             byte[] iv = new byte[16];
 
-            aesSecurityHandler.UncheckDisk(true, iv, hash);
+            aesSecurityHandler.Init(true, iv, hash);
 
             // compute oe
             this.oe = new byte[32];
 
-            aesSecurityHandler.CleanSymbol(key, 0, this.oe, 0);
-            aesSecurityHandler.CleanSymbol(key, 16, this.oe, 16);
+            aesSecurityHandler.ProcessBlock(key, 0, this.oe, 0);
+            aesSecurityHandler.ProcessBlock(key, 16, this.oe, 16);
         }
 
         void SetUpPerms(byte[] key)
@@ -609,14 +609,14 @@ namespace Mivoza.Pdf.Core.Security
 
             byte[] iv = new byte[16];
 
-            EmulatorOptions aesCipher = new EmulatorOptions();
+            AesCbcCipher aesCipher = new AesCbcCipher();
 
-            aesCipher.UncheckDisk(false, iv, hash);
+            aesCipher.Init(false, iv, hash);
 
             this.key = new byte[32];
 
-            aesCipher.CleanSymbol(encryptedKey, 0, this.key, 0);
-            aesCipher.CleanSymbol(encryptedKey, 16, this.key, 16);
+            aesCipher.ProcessBlock(encryptedKey, 0, this.key, 0);
+            aesCipher.ProcessBlock(encryptedKey, 16, this.key, 16);
 
             AesEcbCipher ecbCipher = new AesEcbCipher();
 

@@ -769,8 +769,8 @@ namespace Mivoza.Pdf.Core.Security
         {
             PasswordHashAlgorithm[] x = new PasswordHashAlgorithm[3];
             x[0] = new Sha256Hash();
-            x[1] = new ContextDesigner(384);
-            x[2] = new ContextDesigner(512);
+            x[1] = new Sha384Or512Hash(384);
+            x[2] = new Sha384Or512Hash(512);
 
             byte[] kSalt = new byte[16];
             byte[] k1 = new byte[16];
@@ -808,13 +808,13 @@ namespace Mivoza.Pdf.Core.Security
                 System.Buffer.BlockCopy(k, 0, kSalt, 0, 16);
                 System.Buffer.BlockCopy(k, 16, k1, 0, 16);
 
-                EmulatorOptions contextAesCbc = new EmulatorOptions();
-                contextAesCbc.UncheckDisk(true, k1, kSalt);
+                AesCbcCipher contextAesCbc = new AesCbcCipher();
+                contextAesCbc.Init(true, k1, kSalt);
 
                 digest = 0;
                 for (; digest < len; digest += 16)
                 {
-                    contextAesCbc.CleanSymbol(dataForRep, digest, data, digest);
+                    contextAesCbc.ProcessBlock(dataForRep, digest, data, digest);
                 }
 
                 // compute mod 3 from first 16 bytes of e value

@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.Pcl
 	/// AES in CBC mode without padding, processed one 16-byte block at a time; the chaining
 	/// carries over from block to block.
 	/// </summary>
-	internal class EmulatorOptions
+	internal class AesCbcCipher
 	{
 		private ICryptoTransform transform;
 
-		internal void UncheckDisk(bool encrypt, byte[] iv, byte[] key)
+		internal void Init(bool encrypt, byte[] iv, byte[] key)
 		{
 			using (Aes aes = Aes.Create())
 			{
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal void CleanSymbol(byte[] input, int inputOffset, byte[] output, int outputOffset)
+		internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
 		{
 			this.transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
 		}

@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// SHA-384 or SHA-512, chosen by the digest size in bits.
 	/// </summary>
-	internal class ContextDesigner : PasswordHashAlgorithm
+	internal class Sha384Or512Hash : PasswordHashAlgorithm
 	{
 		private int bits;
 
-		internal ContextDesigner(int bits)
+		internal Sha384Or512Hash(int bits)
 		{
 			this.bits = bits;
 		}
