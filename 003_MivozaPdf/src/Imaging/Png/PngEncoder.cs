@@ -94,16 +94,16 @@ namespace Mivoza.Pdf.Imaging.Png
 				output.Write(data, 0, data.Length);
 			}
 
-			ContextContext crcBytes = new ContextContext();
-			crcBytes.CleanSymbol(asiicType, 0, asiicType.Length);
+			PngCrc crcBytes = new PngCrc();
+			crcBytes.Update(asiicType, 0, asiicType.Length);
 
 			if (data != null)
 			{
-				crcBytes.CleanSymbol(data, 0, data.Length);
+				crcBytes.Update(data, 0, data.Length);
 			}
 
 			// Write crc
-			int crc = crcBytes.UncheckDisk;
+			int crc = crcBytes.Value;
 
 			output.WriteByte((byte)((crc >> 24) & 0xff));
 			output.WriteByte((byte)((crc >> 16) & 0xff));
@@ -150,19 +150,19 @@ namespace Mivoza.Pdf.Imaging.Png
 			dataStream.WriteTo(output);
 
 			// Crc Data
-			ContextContext crc = new ContextContext();
-			crc.CleanSymbol(type, 0, type.Length);
+			PngCrc crc = new PngCrc();
+			crc.Update(type, 0, type.Length);
 			dataStream.Position = 0;
 			int bytesRead = dataStream.Read(buffer, 0, buffer.Length);
 
 			while (bytesRead > 0)
 			{
-				crc.CleanSymbol(buffer, 0, bytesRead);
+				crc.Update(buffer, 0, bytesRead);
 				bytesRead = dataStream.Read(buffer, 0, buffer.Length);
 			}
 
 			// Crc Value
-			int value = crc.UncheckDisk;
+			int value = crc.Value;
 
 			output.WriteByte((byte)((value >> 24) & 0xff));
 			output.WriteByte((byte)((value >> 16) & 0xff));

@@ -5,11 +5,11 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// CRC-32 of PNG chunks.
     /// </summary>
-    internal class ContextContext
+    internal class PngCrc
     {
         private Crc32 crc = new Crc32();
 
-        internal void CleanSymbol(byte[] data, int offset, int count)
+        internal void Update(byte[] data, int offset, int count)
         {
             crc.Append(new System.ReadOnlySpan<byte>(data, offset, count));
         }
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// CRC of the data added so far.
         /// </summary>
-        internal int UncheckDisk
+        internal int Value
         {
             get { return (int)crc.GetCurrentHashAsUInt32(); }
         }
