@@ -10,19 +10,19 @@ namespace Mivoza.Pdf.Pcl
     /// Copies a page dictionary so that its Annots and Contents arrays can change without touching
     /// the source.
     /// </summary>
-    internal class DeploymentType
+    internal class PageDictionaryCopier
     {
-        internal static PdfCosDictionary PublishFunction(PdfCosDictionary dictionary)
+        internal static PdfCosDictionary CopyPage(PdfCosDictionary dictionary)
         {
             // The shallow clone comes first, so the array replacements below go into the copy, not
             // the original dictionary.
-            dictionary = UpdateProject(dictionary);
-            ToggleControl(dictionary);
-            InsertServer(dictionary);
+            dictionary = ShallowCopy(dictionary);
+            CopyAnnots(dictionary);
+            CopyContents(dictionary);
             return dictionary;
         }
 
-        internal static PdfCosDictionary UpdateProject(PdfCosDictionary dictionary)
+        internal static PdfCosDictionary ShallowCopy(PdfCosDictionary dictionary)
         {
             // The copy keeps the container subtype; entry values are shared, not copied.
             PdfCosDictionary clone = dictionary is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
@@ -33,12 +33,12 @@ namespace Mivoza.Pdf.Pcl
             return clone;
         }
 
-        internal static void ToggleControl(PdfCosDictionary dictionary)
+        internal static void CopyAnnots(PdfCosDictionary dictionary)
         {
             PdfCosArray anns = dictionary[PdfNames.Annots] as PdfCosArray;
             if (anns != null)
             {
-                PdfCosArray arrCl = new PdfCosArray();
+                PdfCosArray annotsCopy = new PdfCosArray();
                 for (int i = 0; i < anns.Length; i++)
                 {
                     // Each annotation dictionary is shallow-cloned; IndirectReference entries
@@ -46,34 +46,34 @@ namespace Mivoza.Pdf.Pcl
                     PdfCosDictionary annDic = anns[i] as PdfCosDictionary;
                     if (annDic != null)
                     {
-                        annDic = UpdateProject(annDic);
-                        arrCl.Add(annDic);
+                        annDic = ShallowCopy(annDic);
+                        annotsCopy.Add(annDic);
                         continue;
                     }
 
-                    IndirectReference actColl = anns[i] as IndirectReference;
-                    if (actColl != null)
+                    IndirectReference reference = anns[i] as IndirectReference;
+                    if (reference != null)
                     {
-                        arrCl.Add(actColl);
+                        annotsCopy.Add(reference);
                     }
                 }
-                dictionary[PdfNames.Annots] = arrCl;
+                dictionary[PdfNames.Annots] = annotsCopy;
             }
         }
 
-        internal static void InsertServer(PdfCosDictionary dictionary)
+        internal static void CopyContents(PdfCosDictionary dictionary)
         {
             PdfCosArray content = dictionary[PdfNames.Contents] as PdfCosArray;
             if (content != null)
             {
                 // A new array holding the same stream objects: adding or removing streams in the
                 // copy leaves the original list alone.
-                PdfCosArray cont = new PdfCosArray();
+                PdfCosArray contentsCopy = new PdfCosArray();
                 for (int i = 0; i < content.Length; i++)
                 {
-                    cont.Add(content[i]);
+                    contentsCopy.Add(content[i]);
                 }
-                dictionary[PdfNames.Contents] = cont;
+                dictionary[PdfNames.Contents] = contentsCopy;
             }
         }
     }
