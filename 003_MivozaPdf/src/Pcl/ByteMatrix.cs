@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Signed byte matrix stored as jagged rows, indexed [y][x].
 	/// </summary>
-	internal sealed class DeploymentHelper
+	internal sealed class ByteMatrix
 	{
 		private sbyte[][] bytes;
 
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl
 
 		private int height;
 
-		internal DeploymentHelper(int width, int height)
+		internal ByteMatrix(int width, int height)
 		{
 			bytes = new sbyte[height][];
 			for (int i = 0; i < height; i++)
@@ -24,37 +24,37 @@ namespace Mivoza.Pdf.Pcl
 			this.height = height;
 		}
 
-		internal int OrderActivity()
+		internal int GetHeight()
 		{
 			return height;
 		}
 
-		internal int ReplaceEditor()
+		internal int GetWidth()
 		{
 			return width;
 		}
 
-		internal sbyte LoadPane(int x, int y)
+		internal sbyte Get(int x, int y)
 		{
 			return bytes[y][x];
 		}
 
-		internal sbyte[][] UncheckDisk()
+		internal sbyte[][] GetArray()
 		{
 			return bytes;
 		}
 
-		internal void PrintCondition(int x, int y, sbyte value)
+		internal void Set(int x, int y, sbyte value)
 		{
 			bytes[y][x] = value;
 		}
 
-		internal void PrintCondition(int x, int y, int value)
+		internal void Set(int x, int y, int value)
 		{
 			bytes[y][x] = (sbyte)value;
 		}
 
-		internal void BuildResource(sbyte value)
+		internal void Clear(sbyte value)
 		{
 			for (int y = 0; y < height; y++)
 			{

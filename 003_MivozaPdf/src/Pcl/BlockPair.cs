@@ -3,24 +3,24 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Holds one block's data bytes together with its error-correction bytes.
 	/// </summary>
-	internal sealed class ConnectionInfo
+	internal sealed class BlockPair
 	{
-		private LineInvoker dataBytes;
+		private ByteArray dataBytes;
 
-		private LineInvoker errorCorrectionBytes;
+		private ByteArray errorCorrectionBytes;
 
-		internal ConnectionInfo(LineInvoker dataBytes, LineInvoker errorCorrectionBytes)
+		internal BlockPair(ByteArray dataBytes, ByteArray errorCorrectionBytes)
 		{
 			this.dataBytes = dataBytes;
 			this.errorCorrectionBytes = errorCorrectionBytes;
 		}
 
-		internal LineInvoker ToggleControl()
+		internal ByteArray GetDataBytes()
 		{
 			return dataBytes;
 		}
 
-		internal LineInvoker InsertServer()
+		internal ByteArray GetErrorCorrectionBytes()
 		{
 			return errorCorrectionBytes;
 		}

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Pcl
 	/// <summary>
 	/// Growable byte buffer. bytes may be longer than size.
 	/// </summary>
-	internal sealed class LineInvoker
+	internal sealed class ByteArray
 	{
 		private const int InitialCapacity = 32;
 
@@ -13,53 +13,53 @@ namespace Mivoza.Pdf.Pcl
 
 		private int size;
 
-		internal LineInvoker()
+		internal ByteArray()
 		{
 			bytes = null;
 			size = 0;
 		}
 
-		internal LineInvoker(int length)
+		internal ByteArray(int length)
 		{
 			bytes = new byte[length];
 			size = length;
 		}
 
-		internal LineInvoker(byte[] data)
+		internal ByteArray(byte[] data)
 		{
 			bytes = data;
 			size = bytes.Length;
 		}
 
-		internal int InsertServer(int index)
+		internal int At(int index)
 		{
 			// Returns the byte unsigned, in 0..255.
 			return bytes[index] & 0xFF;
 		}
 
-		internal void OrderActivity(int index, int value)
+		internal void Set(int index, int value)
 		{
 			bytes[index] = (byte)value;
 		}
 
-		internal int ReplaceEditor()
+		internal int Size()
 		{
 			return size;
 		}
 
-		internal bool LoadPane()
+		internal bool IsEmpty()
 		{
 			return size == 0;
 		}
 
-		internal void UncheckDisk(int value)
+		internal void AppendByte(int value)
 		{
 			// The empty case covers a null buffer from the parameterless constructor. Growth is to
 			// at least 32, otherwise twice the size.
 			if (size == 0 || size >= bytes.Length)
 			{
 				int newCapacity = Math.Max(InitialCapacity, size << 1);
-				PrintCondition(newCapacity);
+				Reserve(newCapacity);
 			}
 			bytes[size] = (byte)value;
 			size++;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Only grows and never shrinks, keeping existing bytes.
 		/// </summary>
-		internal void PrintCondition(int capacity)
+		internal void Reserve(int capacity)
 		{
 			if (bytes == null || bytes.Length < capacity)
 			{
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Replaces the contents with a copy of count bytes from source starting at offset.
 		/// </summary>
-		internal void OrderActivity(byte[] source, int offset, int count)
+		internal void Set(byte[] source, int offset, int count)
 		{
 			bytes = new byte[count];
 			size = count;
