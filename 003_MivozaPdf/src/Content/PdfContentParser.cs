@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Content
 							operatorStartIndex = operatorEndIndex;
 							operatorEndIndex = stream.Position;
 
-							var currentOperator = PdfContentStreamOperator.GenerateOptions(this.workBuffer, readed);
+							var currentOperator = PdfContentStreamOperator.GetOperatorType(this.workBuffer, readed);
 							// Handlers get the live operand collections, which are cleared as soon
 							// as they return; a handler that keeps operands must copy them.
 							HandleOperator(currentOperator, this.numericOperands, this.objectOperandList);

@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 				}
 
-				String operatorName = PdfContentStreamOperator.OrderFunction(op);
+				String operatorName = PdfContentStreamOperator.GetKeyword(op);
 
 				PdfTokenWriter.WriteAscii(content, operatorName + "\n");
 			}

@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Transforms
 
             for (int i = 0; i < outputOperators.Count; i++)
             {
-                outputOperators[i].BuildMenuItem(stream);
+                outputOperators[i].Write(stream);
                 stream.WriteByte((byte)0x0A);
             }
 

@@ -38,21 +38,21 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public byte[] ImageData { get { return imageData; } set { imageData = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
-			PdfTokenWriter.WriteAscii(activeContainer, "BI\n");
+			PdfTokenWriter.WriteAscii(stream, "BI\n");
 			if (imageDictionary != null)
 			{
-				imageDictionary.WriteEntries(new SaveContext(0, activeContainer, new NoSecurityHandler(), false), 0);
-				activeContainer.WriteByte((byte)'\n');
+				imageDictionary.WriteEntries(new SaveContext(0, stream, new NoSecurityHandler(), false), 0);
+				stream.WriteByte((byte)'\n');
 			}
-			base.BuildMenuItem(activeContainer);
-			activeContainer.WriteByte((byte)'\n');
+			base.Write(stream);
+			stream.WriteByte((byte)'\n');
 			if (imageData != null)
 			{
-				activeContainer.Write(imageData, 0, imageData.Length);
+				stream.Write(imageData, 0, imageData.Length);
 			}
-			PdfTokenWriter.WriteAscii(activeContainer, "\nEI");
+			PdfTokenWriter.WriteAscii(stream, "\nEI");
 		}
 	}
 }

@@ -64,10 +64,10 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double Y3 { get { return endY3; } set { endY3 = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
-			PdfTokenWriter.WriteNumber(activeContainer, new double[] { controlX1, controlY1, controlX2, controlY2, endX3, endY3 });
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, new double[] { controlX1, controlY1, controlX2, controlY2, endX3, endY3 });
+			base.Write(stream);
 		}
 	}
 }

@@ -102,12 +102,12 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _dy = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Operands are written in this fixed order before the operator name, which the base
             // call appends; swapping the order changes the transform.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _m11, _m12, _m21, _m22, _dx, _dy });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -42,16 +42,16 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// <summary>
 		/// Writes the operator keyword; derived classes write their operands first.
 		/// </summary>
-		internal virtual void BuildMenuItem(Stream activeContainer)
+		internal virtual void Write(Stream stream)
 		{
-			PdfTokenWriter.WriteAscii(activeContainer, OrderFunction(operatorType));
+			PdfTokenWriter.WriteAscii(stream, GetKeyword(operatorType));
 		}
 
 		/// <summary>
 		/// Returns the keyword of the operator type: the characters are packed one per byte, first
 		/// character in the highest byte.
 		/// </summary>
-		internal static string OrderFunction(PdfContentStreamOperatorType type)
+		internal static string GetKeyword(PdfContentStreamOperatorType type)
 		{
 			int value = (int)type;
 			StringBuilder sb = new StringBuilder(3);
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// <summary>
 		/// Returns the operator type packed from the keyword bytes.
 		/// </summary>
-		internal static PdfContentStreamOperatorType GenerateOptions(byte[] keyword, int length)
+		internal static PdfContentStreamOperatorType GetOperatorType(byte[] keyword, int length)
 		{
 			int value = 0;
 			for (int i = 0; i < length && i < 4; i++)

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // With no tag only the operator name is written, giving an operator with no operand.
             if (_tag != null)
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // next.
                 cosStream.WriteByte((byte)' ');
             }
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Operands go out as tag, then properties, then the operator name; each operand is
             // followed by one space.
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 _properties.ListAction(ser, 0);
                 cosStream.WriteByte((byte)' ');
             }
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

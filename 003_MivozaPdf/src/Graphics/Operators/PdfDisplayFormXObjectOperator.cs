@@ -90,14 +90,14 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Without an ID nothing at all is written, not even the operator name.
             if (_formXObjectID != null)
             {
                 PdfTokenWriter.WriteAscii(cosStream, _formXObjectID.Value);
                 cosStream.WriteByte((byte)' ');
-                base.BuildMenuItem(cosStream);
+                base.Write(cosStream);
             }
         }
     }

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         PdfCosStream _imageXObject;
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Without an image ID nothing is written, so the operator drops out of the stream
             // silently.
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 PdfTokenWriter.WriteAscii(cosStream, _imageID.Value);
                 cosStream.WriteByte((byte)' ');
-                base.BuildMenuItem(cosStream);
+                base.Write(cosStream);
             }
         }
     }

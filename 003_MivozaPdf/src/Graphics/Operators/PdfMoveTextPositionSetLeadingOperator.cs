@@ -49,11 +49,11 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _ty = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Writes tx then ty before the operator name.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _tx, _ty });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

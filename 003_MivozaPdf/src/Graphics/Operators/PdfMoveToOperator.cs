@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _y = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Writes x then y before the operator name.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _x, _y });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

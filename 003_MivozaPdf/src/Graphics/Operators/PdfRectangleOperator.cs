@@ -73,12 +73,12 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _height = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // The operand order x, y, width, height must match what readers expect for this
             // operator.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _x, _y, _width, _height });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

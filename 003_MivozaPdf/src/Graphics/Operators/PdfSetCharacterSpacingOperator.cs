@@ -37,11 +37,11 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _characterSpacing = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // One operand followed by the operator name.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _characterSpacing });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.Graphics.Operators
         }
 
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Writes c, m, y, k in that order before the operator name.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _c, _m, _y, _k });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

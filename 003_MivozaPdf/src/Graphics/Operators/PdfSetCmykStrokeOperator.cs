@@ -73,11 +73,11 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _k = value < 0d ? 0d : (value > 1d ? 1d : value); }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Writes c, m, y, k in that order before the operator name.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _c, _m, _y, _k });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

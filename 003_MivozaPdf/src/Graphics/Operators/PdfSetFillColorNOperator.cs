@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _patternID = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Components are written first and the pattern name last, the order this operator's
             // operands take.
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 PdfTokenWriter.WriteAscii(cosStream, _patternID.Value);
                 cosStream.WriteByte((byte)' ');
             }
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -44,12 +44,12 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // The array is passed straight through with no null check; the constructor may have
             // stored null.
             PdfTokenWriter.WriteNumber(cosStream, _colorComponents);
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -72,14 +72,14 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Without an ID nothing is written and the resources are left untouched.
             if (_colorSpaceID != null)
             {
                 PdfTokenWriter.WriteAscii(cosStream, _colorSpaceID.Value);
                 cosStream.WriteByte((byte)' ');
-                base.BuildMenuItem(cosStream);
+                base.Write(cosStream);
                 // The resource update runs after the operator bytes are written and needs Context;
                 // the dirty flag is never reset here, so each later write repeats the update.
                 if (_isDirty && _colorSpace != null && Context != null)

@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _i = value < 0d ? 0d : (value > 100d ? 100d : value); }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _i });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -46,14 +46,14 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Without a graphics state ID nothing is written, not even the operator name.
             if (_graphicsStateID != null)
             {
                 PdfTokenWriter.WriteAscii(cosStream, _graphicsStateID.Value);
                 cosStream.WriteByte((byte)' ');
-                base.BuildMenuItem(cosStream);
+                base.Write(cosStream);
             }
         }
     }

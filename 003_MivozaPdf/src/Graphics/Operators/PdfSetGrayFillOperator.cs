@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _g = value < 0d ? 0d : (value > 1d ? 1d : value); }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _g });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -35,12 +35,12 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _lineCap = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // The enum is written as its integer value; values outside the defined members are not
             // checked.
             PdfTokenWriter.WriteInteger(cosStream, new long[] { (int)_lineCap });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

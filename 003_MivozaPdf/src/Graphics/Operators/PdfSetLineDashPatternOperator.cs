@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _dashPhase = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // The brackets are always written, so a null or empty array gives an empty dash array,
             // meaning a solid line.
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             cosStream.WriteByte((byte)' ');
             // The phase follows the array and is written even when the array is empty.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _dashPhase });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

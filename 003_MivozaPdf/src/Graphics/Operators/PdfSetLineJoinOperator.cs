@@ -35,11 +35,11 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _lineJoin = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // Written as the enum's integer value, with no range check.
             PdfTokenWriter.WriteInteger(cosStream, new long[] { (int)_lineJoin });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _w = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _w });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

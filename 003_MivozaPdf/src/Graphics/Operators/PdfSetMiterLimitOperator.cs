@@ -36,11 +36,11 @@ namespace Mivoza.Pdf.Graphics.Operators
             set { _m = value; }
         }
 
-        internal override void BuildMenuItem(Stream cosStream)
+        internal override void Write(Stream cosStream)
         {
             // One operand followed by the operator name.
             PdfTokenWriter.WriteNumber(cosStream, new double[] { _m });
-            base.BuildMenuItem(cosStream);
+            base.Write(cosStream);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 	public class PdfSetRenderingIntentOperator : PdfContentStreamOperator
 	{
 		/// <summary>
-		/// Stays null after the parameterless constructor; BuildMenuItem then writes nothing at all
+		/// Stays null after the parameterless constructor; Write then writes nothing at all
 		/// for this operator, not even the operator keyword.
 		/// </summary>
 		PdfCosName intent;
@@ -37,16 +37,16 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public PdfCosName RenderingIntent { get { return intent; } set { if (value == null) { throw new System.ArgumentNullException(nameof(RenderingIntent)); } intent = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			if (intent != null)
 			{
 				// The name operand comes first, then a space separator, then the base call writes
 				// the operator keyword, giving the postfix order a content stream requires.
-				PdfTokenWriter.WriteAscii(activeContainer, intent.Value);
-				activeContainer.WriteByte((byte)' ');
+				PdfTokenWriter.WriteAscii(stream, intent.Value);
+				stream.WriteByte((byte)' ');
 				// Kept inside the null check so an operator is never emitted without its operand.
-				base.BuildMenuItem(activeContainer);
+				base.Write(stream);
 			}
 		}
 	}

@@ -52,11 +52,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double B { get { return blue; } set { blue = value < 0 ? 0 : value > 1d ? 1d : value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// All three components are written before the base call adds the operator keyword.
-			PdfTokenWriter.WriteNumber(activeContainer, red, green, blue);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, red, green, blue);
+			base.Write(stream);
 		}
 	}
 }

@@ -51,16 +51,16 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public PdfShading Shading { get { if (shading == null && shadingContainer != null) { shading = PdfShading.LoadPane(shadingContainer); } return shading; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// Nothing is written while no name is set, so a half-built operator does not produce
 			// an operator keyword without its operand.
 			if (shadingName != null)
 			{
 				// The name operand, then a space separator, then the keyword from the base call.
-				PdfTokenWriter.WriteAscii(activeContainer, shadingName.Value);
-				activeContainer.WriteByte((byte)' ');
-				base.BuildMenuItem(activeContainer);
+				PdfTokenWriter.WriteAscii(stream, shadingName.Value);
+				stream.WriteByte((byte)' ');
+				base.Write(stream);
 			}
 		}
 	}

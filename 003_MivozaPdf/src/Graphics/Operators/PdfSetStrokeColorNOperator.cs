@@ -43,21 +43,21 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public PdfCosName PatternID { get { return patternName; } set { patternName = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// Numeric components come before the pattern name, matching the operand order of this
 			// operator when a pattern is used.
 			if (components != null)
 			{
-				PdfTokenWriter.WriteNumber(activeContainer, components);
+				PdfTokenWriter.WriteNumber(stream, components);
 			}
 			if (patternName != null)
 			{
-				PdfTokenWriter.WriteAscii(activeContainer, patternName.Value);
-				activeContainer.WriteByte((byte)' ');
+				PdfTokenWriter.WriteAscii(stream, patternName.Value);
+				stream.WriteByte((byte)' ');
 			}
 			// Outside both checks, so the keyword is written even with no operands.
-			base.BuildMenuItem(activeContainer);
+			base.Write(stream);
 		}
 	}
 }

@@ -32,11 +32,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double[] ColorComponents { get { return components; } set { if (value == null) { throw new System.ArgumentNullException(nameof(ColorComponents)); } components = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// Unlike the N variant, this writes the components without a null check.
-			PdfTokenWriter.WriteNumber(activeContainer, components);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, components);
+			base.Write(stream);
 		}
 	}
 }

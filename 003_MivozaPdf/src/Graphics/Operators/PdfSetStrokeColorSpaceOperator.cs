@@ -67,13 +67,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			if (colorSpaceName != null)
 			{
-				PdfTokenWriter.WriteAscii(activeContainer, colorSpaceName.Value);
-				activeContainer.WriteByte((byte)' ');
-				base.BuildMenuItem(activeContainer);
+				PdfTokenWriter.WriteAscii(stream, colorSpaceName.Value);
+				stream.WriteByte((byte)' ');
+				base.Write(stream);
 				// Registering the color space needs a changed, non-null space and a context; if
 				// any of these is missing, only the operator text is written.
 				if (colorSpaceChanged && currentColorSpace != null && Context != null)

@@ -73,16 +73,16 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			if (fontName != null)
 			{
 				// Operands in order: font name, a space, then the size, followed by the keyword.
 				// The size is written even when it is zero.
-				PdfTokenWriter.WriteAscii(activeContainer, fontName.Value);
-				activeContainer.WriteByte((byte)' ');
-				PdfTokenWriter.WriteNumber(activeContainer, size);
-				base.BuildMenuItem(activeContainer);
+				PdfTokenWriter.WriteAscii(stream, fontName.Value);
+				stream.WriteByte((byte)' ');
+				PdfTokenWriter.WriteNumber(stream, size);
+				base.Write(stream);
 				// The resource entry is written only after the operator text, and only with a
 				// changed font and a context.
 				if (fontChanged && currentFont != null && Context != null)

@@ -34,11 +34,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double HorizontalScaling { get { return scaling; } set { scaling = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// The single operand comes before the keyword written by the base call.
-			PdfTokenWriter.WriteNumber(activeContainer, scaling);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, scaling);
+			base.Write(stream);
 		}
 	}
 }

@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double TextLeading { get { return leading; } set { leading = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// The single operand comes before the keyword.
-			PdfTokenWriter.WriteNumber(activeContainer, leading);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, leading);
+			base.Write(stream);
 		}
 	}
 }

@@ -68,12 +68,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double DY { get { return matrixDY; } set { matrixDY = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// Written in the order m11 m12 m21 m22 dx dy; reordering changes the meaning of the
 			// operands. The identity matrix at 72, 700 is 1 0 0 1 72 700.
-			PdfTokenWriter.WriteNumber(activeContainer, matrix11, matrix12, matrix21, matrix22, matrixDX, matrixDY);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, matrix11, matrix12, matrix21, matrix22, matrixDX, matrixDY);
+			base.Write(stream);
 		}
 	}
 }

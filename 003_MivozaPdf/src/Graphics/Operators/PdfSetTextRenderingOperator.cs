@@ -42,11 +42,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public int TextRendering { get { return renderingMode; } set { renderingMode = value < 0 ? 0 : value > 7 ? 7 : value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// Written as an integer operand, not a real number, before the keyword.
-			PdfTokenWriter.WriteInteger(activeContainer, renderingMode);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteInteger(stream, renderingMode);
+			base.Write(stream);
 		}
 	}
 }

@@ -34,11 +34,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double TextRendering { get { return rise; } set { rise = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// The single operand comes before the keyword.
-			PdfTokenWriter.WriteNumber(activeContainer, rise);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, rise);
+			base.Write(stream);
 		}
 	}
 }

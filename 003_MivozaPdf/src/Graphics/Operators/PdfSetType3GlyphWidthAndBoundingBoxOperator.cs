@@ -69,12 +69,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double URY { get { return upperRightY; } set { upperRightY = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// The order is wx wy llx lly urx ury; the box fields must not be reordered. A 500-wide
 			// glyph with box 0,0 to 500,700 gives 500 0 0 0 500 700.
-			PdfTokenWriter.WriteNumber(activeContainer, widthX, widthY, lowerLeftX, lowerLeftY, upperRightX, upperRightY);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, widthX, widthY, lowerLeftX, lowerLeftY, upperRightX, upperRightY);
+			base.Write(stream);
 		}
 	}
 }

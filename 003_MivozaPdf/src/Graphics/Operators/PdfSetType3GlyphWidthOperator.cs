@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double WY { get { return widthY; } set { widthY = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// Both width components come before the keyword, x first.
-			PdfTokenWriter.WriteNumber(activeContainer, widthX, widthY);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, widthX, widthY);
+			base.Write(stream);
 		}
 	}
 }

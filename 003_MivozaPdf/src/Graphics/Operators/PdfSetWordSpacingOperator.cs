@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double WordSpacing { get { return spacing; } set { spacing = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// The single operand comes before the keyword.
-			PdfTokenWriter.WriteNumber(activeContainer, spacing);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, spacing);
+			base.Write(stream);
 		}
 	}
 }

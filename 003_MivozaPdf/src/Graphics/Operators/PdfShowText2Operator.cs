@@ -31,11 +31,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public PdfCosArray Text { get { return textArray; } set { textArray = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			if (textArray != null)
 			{
-				activeContainer.WriteByte((byte)'[');
+				stream.WriteByte((byte)'[');
 				// Items other than numbers and strings are skipped silently, so the output array
 				// can be shorter than this one.
 				for (int i = 0; i < textArray.Length; i++)
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 					if (textArray[i].Type == PdfCosObjectType.Number)
 					{
 						// Numbers are positioning adjustments written between the strings.
-						PdfTokenWriter.WriteNumber(activeContainer, (textArray[i] as PdfCosNumber).Value);
+						PdfTokenWriter.WriteNumber(stream, (textArray[i] as PdfCosNumber).Value);
 					}
 					else if (textArray[i].Type == PdfCosObjectType.String)
 					{
@@ -51,12 +51,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 						// Raw bytes are used when present; otherwise the text value is converted
 						// to bytes first.
 						byte[] textItemBinaryValue = textItem.BinaryValue != null ? textItem.BinaryValue : PdfStringUtils.EncodeTextString(textItem.Value);
-						textItem.WriteLiteralString(activeContainer, textItemBinaryValue);
+						textItem.WriteLiteralString(stream, textItemBinaryValue);
 					}
 				}
-				activeContainer.WriteByte((byte)']');
+				stream.WriteByte((byte)']');
 				// The keyword follows the closing bracket.
-				base.BuildMenuItem(activeContainer);
+				base.Write(stream);
 			}
 		}
 	}

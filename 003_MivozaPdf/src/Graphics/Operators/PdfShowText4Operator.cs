@@ -50,17 +50,17 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double CharacterSpacing { get { return charSpace; } set { charSpace = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			if (textString != null)
 			{
 				// Word spacing comes before character spacing, then the string; swapping them
 				// changes the meaning.
-				PdfTokenWriter.WriteNumber(activeContainer, wordSpace, charSpace);
+				PdfTokenWriter.WriteNumber(stream, wordSpace, charSpace);
 				// Stored bytes take priority; otherwise the text value is converted.
 				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : PdfStringUtils.EncodeTextString(textString.Value);
-				textString.WriteLiteralString(activeContainer, textItemBinaryValue);
-				base.BuildMenuItem(activeContainer);
+				textString.WriteLiteralString(stream, textItemBinaryValue);
+				base.Write(stream);
 			}
 		}
 	}

@@ -30,15 +30,15 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public PdfCosString Text { get { return textString; } set { textString = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			if (textString != null)
 			{
 				// Stored bytes take priority; otherwise the text value is converted.
 				byte[] textItemBinaryValue = textString.BinaryValue != null ? textString.BinaryValue : PdfStringUtils.EncodeTextString(textString.Value);
-				textString.WriteLiteralString(activeContainer, textItemBinaryValue);
+				textString.WriteLiteralString(stream, textItemBinaryValue);
 				// The keyword follows the string operand.
-				base.BuildMenuItem(activeContainer);
+				base.Write(stream);
 			}
 		}
 	}

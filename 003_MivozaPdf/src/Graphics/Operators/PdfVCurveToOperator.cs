@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double Y3 { get { return endY3; } set { endY3 = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// Order is x2 y2 x3 y3; the control point comes before the endpoint. From 0,0 the
 			// operands 10 20 30 0 bend the curve toward 10,20.
-			PdfTokenWriter.WriteNumber(activeContainer, controlX2, controlY2, endX3, endY3);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, controlX2, controlY2, endX3, endY3);
+			base.Write(stream);
 		}
 	}
 }

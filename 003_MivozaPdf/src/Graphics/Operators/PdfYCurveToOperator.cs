@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		public double Y3 { get { return endY3; } set { endY3 = value; } }
 
-		internal override void BuildMenuItem(Stream activeContainer)
+		internal override void Write(Stream stream)
 		{
 			// Order is x1 y1 x3 y3; the control point comes before the endpoint. The operands 10
 			// 20 30 0 end at 30,0 with that point also acting as the second control point.
-			PdfTokenWriter.WriteNumber(activeContainer, controlX1, controlY1, endX3, endY3);
-			base.BuildMenuItem(activeContainer);
+			PdfTokenWriter.WriteNumber(stream, controlX1, controlY1, endX3, endY3);
+			base.Write(stream);
 		}
 	}
 }
