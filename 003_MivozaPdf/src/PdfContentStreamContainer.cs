@@ -210,7 +210,7 @@ namespace Mivoza.Pdf
 			// still gets a new "/F" name.
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> kvp in fonts.Items)
 			{
-				if (kvp.Value == font.SelectForm)
+				if (kvp.Value == font.CosDictionary)
 				{
 					id = kvp.Key.Value;
 
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf
 					id = string.Format("/F{0}", index);
 				}
 
-				fonts[id] = font.SelectForm;
+				fonts[id] = font.CosDictionary;
 			}
 
 			return id;

@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Annotations
                 resources = FormFieldHelper.FindFont(this.AttachOutline, fontName);
                 if (resources != null)
                 {
-                    this._font = PdfFont.SortStream(resources);
+                    this._font = PdfFont.CreateFont(resources);
                     if (this._font != null)
                     {
                         this._font.Size = fontSize;
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Annotations
                     this.AttachOutline[PdfNames.DR] = defaultResources;
                 }
                 PdfCosDictionary fonts = new PdfCosDictionary();
-                fonts[font.RegisterConfig] = font.SelectForm;
+                fonts[font.NameWithoutSubsetPrefix] = font.CosDictionary;
                 defaultResources[PdfNames.Font] = fonts;
             }
         }
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Annotations
 
             if (font != null)
             {
-                daString = string.Format(System.Globalization.CultureInfo.InvariantCulture.NumberFormat, "{0} {1:0.######} Tf ", font.RegisterConfig, font.Size);
+                daString = string.Format(System.Globalization.CultureInfo.InvariantCulture.NumberFormat, "{0} {1:0.######} Tf ", font.NameWithoutSubsetPrefix, font.Size);
             }
 
             string fillColorString = string.Empty;
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.Annotations
             }
             PdfCosDictionary defaultFonts = new PdfCosDictionary();
             defaultResources[PdfNames.Font] = defaultFonts;
-            defaultFonts[this.Font.RegisterConfig] = this.Font.SelectForm;
+            defaultFonts[this.Font.NameWithoutSubsetPrefix] = this.Font.CosDictionary;
 
             // DA is rewritten from the current Font and TextColor on each redraw, so the stored
             // string follows the properties.
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Annotations
             PdfFont resourceFont = FormFieldHelper.GetSubstituteFont(this.Font, text, null);
             if (resourceFont != this.Font)
             {
-                resourceFont.SaveActivity(text);
+                resourceFont.AddTextToSubset(text);
             }
 
             PdfCosDictionary fonts = resources[PdfNames.Font] as PdfCosDictionary;
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Annotations
             // The font resource is registered in the appearance's own resources under the same
             // name used in the Tf operator written below. The text operators refer to it by that
             // name.
-            fonts[resourceFont.RegisterConfig] = resourceFont.SelectForm;
+            fonts[resourceFont.NameWithoutSubsetPrefix] = resourceFont.CosDictionary;
 
             // The text is wrapped in a /Tx marked-content section and a BT/ET text object. The
             // closing ET and EMC written after the loop must stay paired with these.
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Annotations
                 // of 3 gives 6, and a border of 0 gives 2.
                 double margin = Math.Max(borderActivator[0] * 2, 2);
 
-                byte[] line = resourceFont.OpenCommand(lines[i].TrimEnd('\r', '\n'));
+                byte[] line = resourceFont.EncodeStringWithDelimiters(lines[i].TrimEnd('\r', '\n'));
 
                 // Td moves relative to the previous line start. The first line moves right by the
                 // margin and up to the first baseline. Every later line moves right by margin -

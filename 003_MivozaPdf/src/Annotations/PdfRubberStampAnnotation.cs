@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
 			var displayStyle = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
 			// The form is sized from the text measured in 10 pt bold Helvetica, so its width and
 			// height follow the stamp name's length.
-			var form = new PdfFormXObject(displayStyle.BuildDatabase(text), displayStyle.Size);
+			var form = new PdfFormXObject(displayStyle.GetTextWidth(text), displayStyle.Size);
 			var appearanceOptions = new PdfStringAppearanceOptions();
 			appearanceOptions.Font = displayStyle;
 			appearanceOptions.Brush = new PdfBrush(this.Color);

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
                 pdfCosDictionary1 = new PdfCosDictionary();
                 pdfCosDictionary[PdfNames.Font] = pdfCosDictionary1;
             }
-            pdfCosDictionary1[Font.RegisterConfig] = Font.SelectForm;
+            pdfCosDictionary1[Font.NameWithoutSubsetPrefix] = Font.CosDictionary;
             var widgetAppearanceStream = SortFile(Font, TextColor);
             AttachOutline[PdfNames.DA] = new PdfCosString(widgetAppearanceStream);
             var pdfCosDictionary2 = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Forms
                 pdfCosDictionary3 = new PdfCosDictionary();
                 pdfCosDictionary2[PdfNames.Font] = pdfCosDictionary3;
             }
-            pdfCosDictionary3[Font.RegisterConfig] = Font.SelectForm;
+            pdfCosDictionary3[Font.NameWithoutSubsetPrefix] = Font.CosDictionary;
             var pdfCosArray1 = new PdfCosArray();
             pdfCosArray1.Add(PdfNames.PDF);
             pdfCosArray1.Add(PdfNames.Text);
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Forms
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "\n");
             // Centres the baseline vertically. If the font is taller than the box, a fixed offset
             // of 1 is used instead of a negative one.
-            var y = (height - Font.EnableClient) / 2;
+            var y = (height - Font.CapHeight) / 2;
             if (y < 0)
             {
                 y = 1;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Forms
             var num = Math.Max(widgetProperties[0] * 2, 2);
             PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, new double[] { num, y });
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
-            var buffer = Font.OpenCommand(UncheckMenuItem.SelectedItem.Name);
+            var buffer = Font.EncodeStringWithDelimiters(UncheckMenuItem.SelectedItem.Name);
             appearance.Graphics.ContentStream.InternalStream.Write(buffer, 0, buffer.Length);
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Forms
                     fonts = new PdfCosDictionary();
                     AC[PdfNames.Font] = fonts;
                 }
-                fonts[Font.RegisterConfig] = Font.SelectForm;
+                fonts[Font.NameWithoutSubsetPrefix] = Font.CosDictionary;
 
                 // The same font and colour string is written to DA and later into the text block,
                 // so both describe the text identically.
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 // The font must also be in the appearance stream's own resources, since the Tf
                 // operator in the content looks it up there.
-                appFonts[Font.RegisterConfig] = Font.SelectForm;
+                appFonts[Font.NameWithoutSubsetPrefix] = Font.CosDictionary;
                 var proc = new PdfCosArray();
                 proc.Add(PdfNames.PDF);
                 proc.Add(PdfNames.Text);
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Forms
 
                     // The name, not the value, is shown; the font encodes it into the bytes the Tj
                     // operator expects.
-                    byte[] BA = Font.OpenCommand(FindAssistant.Items[index].Name); // Convert value of field to show correctly chars in pdf document.
+                    byte[] BA = Font.EncodeStringWithDelimiters(FindAssistant.Items[index].Name); // Convert value of field to show correctly chars in pdf document.
                     appearance.Graphics.ContentStream.InternalStream.Write(BA, 0, BA.Length);
 
                     PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");

@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Forms
                 PdfFont tmpFont = appearanceFont != null ? appearanceFont : Font;
                 // The caption goes to the font before it is registered, presumably so the font
                 // knows which glyphs it needs.
-                tmpFont.SaveActivity(caption);
+                tmpFont.AddTextToSubset(caption);
 
                 PdfCosDictionary resourcesDictionary = targetAppearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
                 if (resourcesDictionary == null)
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 // The font is registered in the appearance's own /Resources under its resource
                 // name, so the Tf operator in the text settings resolves inside this stream.
-                fontDictionary[tmpFont.RegisterConfig] = (PdfCosObject)tmpFont.SelectForm;
+                fontDictionary[tmpFont.NameWithoutSubsetPrefix] = (PdfCosObject)tmpFont.CosDictionary;
 
                 PdfCosArray procsetArray = new PdfCosArray();
                 procsetArray.Add(PdfNames.PDF);
@@ -476,12 +476,12 @@ namespace Mivoza.Pdf.Forms
                 // startX holds the vertical baseline and startY the horizontal offset, as they are
                 // written to Td in that order. E.g. height 20 with a 10-unit line gives a baseline
                 // of 5; a negative result becomes 1.
-                double startX = (nHeight - Font.EnableClient) / 2;
+                double startX = (nHeight - Font.CapHeight) / 2;
                 if (startX < 0)
                 {
                     startX = 1;
                 }
-                double startY = (nWidth - (padding[0] + 2) - (padding[1] + 2) - Font.BuildDatabase(caption)) / 2;
+                double startY = (nWidth - (padding[0] + 2) - (padding[1] + 2) - Font.GetTextWidth(caption)) / 2;
 
                 switch (Align)
                 {
@@ -492,12 +492,12 @@ namespace Mivoza.Pdf.Forms
 
 
                     case PdfStringHorizontalAlign.Center:
-                        startY = (nWidth - Font.BuildDatabase(caption)) / 2;
+                        startY = (nWidth - Font.GetTextWidth(caption)) / 2;
                         break;
 
 
                     case PdfStringHorizontalAlign.Right:
-                        startY = nWidth - (padding[2] + 2) - Font.BuildDatabase(caption);
+                        startY = nWidth - (padding[2] + 2) - Font.GetTextWidth(caption);
                         break;
                 }
 
@@ -511,20 +511,20 @@ namespace Mivoza.Pdf.Forms
 
                         case PdfPushButtonIconLayout.IconTop:
                             {
-                                double imageY = (nHeight - Font.EnableClient - iconSize.Height) / 2;
+                                double imageY = (nHeight - Font.CapHeight - iconSize.Height) / 2;
                                 targetAppearance.Graphics.DrawFormXObject(icon, (targetAppearance.Width - iconSize.Width) / 2d, imageY, iconSize.Width, iconSize.Height);
                                 // With the icon below the text the caption baseline moves above
                                 // it: imageY + icon height + line height + 1.
-                                startX = imageY + iconSize.Height + Font.EnableClient + 1;
+                                startX = imageY + iconSize.Height + Font.CapHeight + 1;
                             }
                             break;
 
 
                         case PdfPushButtonIconLayout.IconBottom:
                             {
-                                double imageY = (nHeight - Font.EnableClient - iconSize.Height) / 2 + Font.EnableClient + 1;
+                                double imageY = (nHeight - Font.CapHeight - iconSize.Height) / 2 + Font.CapHeight + 1;
                                 targetAppearance.Graphics.DrawFormXObject(icon, (targetAppearance.Width - iconSize.Width) / 2, imageY, iconSize.Width, iconSize.Height);
-                                startX = imageY - Font.EnableClient;
+                                startX = imageY - Font.CapHeight;
                             }
                             break;
 
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Forms
                                 {
                                     case PdfStringHorizontalAlign.Left:
                                     case PdfStringHorizontalAlign.Justified:
-                                        targetAppearance.Graphics.DrawFormXObject(icon, startY + Font.BuildDatabase(caption) + 1, imageY, iconSize.Width, iconSize.Height);
+                                        targetAppearance.Graphics.DrawFormXObject(icon, startY + Font.GetTextWidth(caption) + 1, imageY, iconSize.Width, iconSize.Height);
                                         break;
 
 
@@ -573,13 +573,13 @@ namespace Mivoza.Pdf.Forms
                                         // icon width, so text and icon stay roughly centred as a
                                         // pair.
                                         startY = startY - iconSize.Width / 2;
-                                        targetAppearance.Graphics.DrawFormXObject(icon, startY + Font.BuildDatabase(caption) + 1, imageY, iconSize.Width, iconSize.Height);
+                                        targetAppearance.Graphics.DrawFormXObject(icon, startY + Font.GetTextWidth(caption) + 1, imageY, iconSize.Width, iconSize.Height);
                                         break;
 
 
                                     case PdfStringHorizontalAlign.Right:
                                         startY = startY - iconSize.Width;
-                                        targetAppearance.Graphics.DrawFormXObject(icon, startY + Font.BuildDatabase(caption) + 1, imageY, iconSize.Width, iconSize.Height);
+                                        targetAppearance.Graphics.DrawFormXObject(icon, startY + Font.GetTextWidth(caption) + 1, imageY, iconSize.Width, iconSize.Height);
                                         break;
                                 }
                             }
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Forms
 
                     // The caption is encoded by the font used for the text settings, which may be
                     // the appearance font rather than Font.
-                    byte[] tmpBuffer = tmpFont.OpenCommand(caption);
+                    byte[] tmpBuffer = tmpFont.EncodeStringWithDelimiters(caption);
 
                     targetAppearance.Graphics.ContentStream.InternalStream.Write(tmpBuffer, 0, tmpBuffer.Length);
 

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Forms
 				fontsDictionary = new PdfCosDictionary();
 				resourcesDictionary[PdfNames.Font] = fontsDictionary;
 			}
-			fontsDictionary[Font.RegisterConfig] = Font.SelectForm;
+			fontsDictionary[Font.NameWithoutSubsetPrefix] = Font.CosDictionary;
 			string fontString = SortFile(Font, TextColor);
 			AttachOutline[PdfNames.DA] = new PdfCosString(fontString);
 
@@ -195,20 +195,20 @@ namespace Mivoza.Pdf.Forms
 					}
 
 					// Check if TrueType CMap can support glyph outside ASCII code range.
-					if (unicodeTextIdentified == true || trueTypeFont.FindDockingPane.CleanSymbol(text) == false)
+					if (unicodeTextIdentified == true || trueTypeFont.Encoding.CleanSymbol(text) == false)
 					{
 						// Must generate TrueType font that has Microsoft glyph encoding and registers cmap (3,1)
 						// so that can support unicode values of glyphs in the text.
 						appearanceFont = trueTypeFont.SelectEditor();
 						// The substitute font is given the text here so it can pick the glyphs it
 						// has to embed.
-						appearanceFont.SaveActivity(text); // assign text so that the font will get the appropriate text to evaluate glyphs.
+						appearanceFont.AddTextToSubset(text); // assign text so that the font will get the appropriate text to evaluate glyphs.
 					}
 				}
 			}
 			else
 			{
-				appearanceFont.SaveActivity(text); // assign text so that the font will get the appropriate text to evaluate glyphs.
+				appearanceFont.AddTextToSubset(text); // assign text so that the font will get the appropriate text to evaluate glyphs.
 			}
 
 			PdfCosDictionary appearanceResourcesDictionary = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Forms
 				appearanceResourcesDictionary[PdfNames.Font] = appearanceFontsDictionary;
 			}
 
-			appearanceFontsDictionary[appearanceFont.RegisterConfig] = appearanceFont.SelectForm;
+			appearanceFontsDictionary[appearanceFont.NameWithoutSubsetPrefix] = appearanceFont.CosDictionary;
 
 			PdfCosArray procSetArray = new PdfCosArray();
 			procSetArray.Add(PdfNames.PDF);
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Forms
 
 				if (GenerateMemory.Multiline == false && text != "")
 				{
-					double labelWidth = appearanceFont.BuildDatabase(text);
+					double labelWidth = appearanceFont.GetTextWidth(text);
 					// The 10-point width is scaled to fit the box less 4 points of padding; for
 					// example a 96-wide box and text 46 wide at 10 points gives a scale of about
 					// 1.96, or roughly 19.6 points.
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				else
 				{
-					verticalPadding = height - 1 - (appearanceFont.EnableClient); // Exception for XFA forms as Adobe does not put padding.
+					verticalPadding = height - 1 - (appearanceFont.CapHeight); // Exception for XFA forms as Adobe does not put padding.
 				}
 			}
 			else
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Forms
 				lines.Add(text);
 
 				// Middle vertical
-				verticalPadding = (height - appearanceFont.EnableClient) / 2.0;
+				verticalPadding = (height - appearanceFont.CapHeight) / 2.0;
 			}
 
 			// A negative offset means the text cannot fit vertically, so it is placed 1 point up
@@ -340,11 +340,11 @@ namespace Mivoza.Pdf.Forms
 							break;
 
 						case PdfStringHorizontalAlign.Center:
-							horizontalPadding = (width - appearanceFont.BuildDatabase(lines[j])) / 2;
+							horizontalPadding = (width - appearanceFont.GetTextWidth(lines[j])) / 2;
 							break;
 
 						case PdfStringHorizontalAlign.Right:
-							horizontalPadding = width - (borderGap[2] + 2) - appearanceFont.BuildDatabase(lines[j]);
+							horizontalPadding = width - (borderGap[2] + 2) - appearanceFont.GetTextWidth(lines[j]);
 							break;
 					}
 
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Forms
 					// down.
 					PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, new double[2] { horizontalPadding - last, fdash });
 					PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
-					byte[] toRenderCommand = appearanceFont.OpenCommand(lines[j].TrimEnd(new char[] { '\r', '\n' }));
+					byte[] toRenderCommand = appearanceFont.EncodeStringWithDelimiters(lines[j].TrimEnd(new char[] { '\r', '\n' }));
 					appearance.Graphics.ContentStream.InternalStream.Write(toRenderCommand, 0, toRenderCommand.Length);
 					PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 					last = horizontalPadding;
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Forms
 				for (int i = 0; i < text.Length; ++i)
 				{
 					string character = GenerateMemory.Text.Substring(i, 1);
-					double charWidth = appearanceFont.BuildDatabase(character);
+					double charWidth = appearanceFont.GetTextWidth(character);
 					// Each character is centered in its cell; for example a 20-wide cell, index 2
 					// and a 6-wide glyph give x = 47.
 					double x = (localHorizontalPadding + i) * cellWidth + (cellWidth - charWidth) / 2;
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Forms
 					double tdx = x - lastX;
 					PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, new double[2] { tdx, fdash });
 					PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
-					byte[] toRenderCommand = appearanceFont.OpenCommand(text.Substring(i, 1));
+					byte[] toRenderCommand = appearanceFont.EncodeStringWithDelimiters(text.Substring(i, 1));
 					appearance.Graphics.ContentStream.InternalStream.Write(toRenderCommand, 0, toRenderCommand.Length);
 					PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 					lastX = x;

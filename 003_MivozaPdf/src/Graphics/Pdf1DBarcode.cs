@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                textWidth = this.font.BuildDatabase(text);
+                textWidth = this.font.GetTextWidth(text);
                 textHeight = this.font.Size;
             }
 

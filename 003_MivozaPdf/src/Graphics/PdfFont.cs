@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets font encoding.
         /// </summary>
-        internal PdfEncoding FindDockingPane
+        internal PdfEncoding Encoding
         {
             get { return encoding; }
             set { encoding = value; }
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets or sets cos dictionary node.
         /// </summary>
-        internal PdfCosDictionary SelectForm
+        internal PdfCosDictionary CosDictionary
         {
             get { return cosDictionary; }
             set { cosDictionary = value; }
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Font name without the subset prefix, like /TimesNewRoman.
         /// </summary>
-        internal string RegisterConfig
+        internal string NameWithoutSubsetPrefix
         {
             get
             {
@@ -106,11 +106,11 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal string ResourceName { get { return RegisterConfig; } }
-        internal PdfCosDictionary FontDictionary { get { return SelectForm; } }
-        internal static PdfFont FromCosDictionary(PdfCosDictionary fontDictionary) { return SortStream(fontDictionary); }
-        internal double GetCharacterWidth(string text) { return BuildDatabase(text); }
-        internal double MeasureString(string text) { return BuildDatabase(text); }
+        internal string ResourceName { get { return NameWithoutSubsetPrefix; } }
+        internal PdfCosDictionary FontDictionary { get { return CosDictionary; } }
+        internal static PdfFont FromCosDictionary(PdfCosDictionary fontDictionary) { return CreateFont(fontDictionary); }
+        internal double GetCharacterWidth(string text) { return GetTextWidth(text); }
+        internal double MeasureString(string text) { return GetTextWidth(text); }
 
         /// <summary>
         /// Font label like /ABCDEF+TimesNewRoman.
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the cap height scaled to the font size.
         /// </summary>
-        internal virtual double EnableClient
+        internal virtual double CapHeight
         {
             get { throw new NotSupportedException(); }
         }
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the line spacing.
         /// </summary>
-        internal virtual double HideQueue
+        internal virtual double LineSpacing
         {
             get { throw new NotSupportedException(); }
         }
@@ -151,18 +151,18 @@ namespace Mivoza.Pdf.Graphics
             // The literal form is wrapped in one delimiter byte at each end; dropping the first
             // and last byte leaves only the encoded content. This assumes the result holds at
             // least two bytes.
-            byte[] data = OpenCommand(text);
+            byte[] data = EncodeStringWithDelimiters(text);
             byte[] result = new byte[data.Length - 2];
             Array.Copy(data, 1, result, 0, result.Length);
             return result;
         }
 
-        internal virtual bool ExtractNetwork
+        internal virtual bool IsSimpleFont
         {
             get { throw new NotSupportedException(); }
         }
 
-        internal virtual byte[] OpenCommand(string text)
+        internal virtual byte[] EncodeStringWithDelimiters(string text)
         {
             throw new NotSupportedException();
         }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Encodes the text, inserting word spacing adjustments so that it fills the given width.
         /// </summary>
-        internal virtual byte[] AllocateXmlFile(string text, double width)
+        internal virtual byte[] EncodeJustifiedString(string text, double width)
         {
             // Spaces are counted before escaping because escaping adds backslashes but never adds
             // or removes spaces.
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // escape text with backslash character because PDF specification have special meaning for these chars.
-            text = ToggleEmulator(text);
+            text = EscapeString(text);
 
             double addDim = 0;
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Graphics
                 // text space. For example, width 100, text width 90, 2 spaces and size 10 give
                 // (1000 * 10 / 2) / 10 = 500. The width is measured on the escaped text, so
                 // backslashes count toward it.
-                addDim = (1000 * (width - BuildDatabase(text)) / space) / Size;
+                addDim = (1000 * (width - GetTextWidth(text)) / space) / Size;
                 // Each space closes the string, inserts a negative adjustment that widens the gap,
                 // and reopens the string, like ")-500( ". A negative addDim gives "--", which
                 // narrows the gaps instead.
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Graphics
         ///<summary>
         /// replaces special symbols with backslashed character.
         ///</summary>
-        internal virtual string ToggleEmulator(string text)
+        internal virtual string EscapeString(string text)
         {
             StringBuilder SB = new StringBuilder(text);
             // Backslashes must be doubled first; otherwise the backslashes added by the later
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Graphics
             return SB.ToString();
         }
 
-        internal virtual void SaveActivity(string text)
+        internal virtual void AddTextToSubset(string text)
         {
 
         }
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Graphics
                     strLineFound = true;
                 }
 
-                double strWidth = BuildDatabase(text);
+                double strWidth = GetTextWidth(text);
 
                 // multiple words in string don't fit the line -> cancel 
                 if (strLineFound && (sumWidth + strWidth) > width && !firstWord)
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Graphics
                                 strCharCount = 0;
                                 while (strCharCount < stringLen)
                                 {
-                                    charWidth = BuildDatabase(text.Substring(strCharCount, 1));
+                                    charWidth = GetTextWidth(text.Substring(strCharCount, 1));
                                     if (sumWordWidth + charWidth > width)
                                     {
                                         // char don't fit into word
@@ -398,13 +398,13 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the width of the text in points.
         /// </summary>
-        internal virtual double BuildDatabase(string text)
+        internal virtual double GetTextWidth(string text)
         {
             double width = 0;
             if (text != null)
             {
                 for (int i = 0; i < text.Length; i++)
-                    width += UpdateDatabase(text[i]);
+                    width += GetCharWidth(text[i]);
             }
 
             double addition = 0;
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets char width for single char.
         /// </summary>
-        internal virtual double UpdateDatabase(char character)
+        internal virtual double GetCharWidth(char character)
         {
             throw new NotSupportedException();
         }
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Retrieves font from context
         /// </summary>
-        internal static PdfFont SortStream(PdfCosDictionary fontDictionary)
+        internal static PdfFont CreateFont(PdfCosDictionary fontDictionary)
         {
             PdfFont font = null;
             string subtype = fontDictionary.GetEntryAsString("/Subtype", "");

@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     char[] chars = encoding != null ? encoding.UncheckDisk(code) : new char[] { (char)code };
                     if (chars != null && chars.Length > 0)
-                        metrics.widths[code] = standardFont.UpdateDatabase(chars[0]);
+                        metrics.widths[code] = standardFont.GetCharWidth(chars[0]);
                 }
             }
             return metrics;

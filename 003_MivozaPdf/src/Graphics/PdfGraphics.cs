@@ -2025,13 +2025,13 @@ namespace Mivoza.Pdf.Graphics
                 // For TrueType fonts, linked data stored under this key is attached before the
                 // used characters are recorded. The recorded characters decide what the font must
                 // include when written.
-                var pdfTrueTypeFontDictionary = font.SelectForm["/XFPDF:P"] as PdfCosTaggedNull;
+                var pdfTrueTypeFontDictionary = font.CosDictionary["/XFPDF:P"] as PdfCosTaggedNull;
                 if (pdfTrueTypeFontDictionary != null)
                 {
                     trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                 }
                 // Records the characters of this text on the font.
-                trueTypeFont.SaveActivity(text);
+                trueTypeFont.AddTextToSubset(text);
             }
             int textRenderingMode = (int)font.TextRenderingMode;
             // A rendering mode of -1 means it is derived from which of pen and brush are present.
@@ -2039,7 +2039,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 textRenderingMode = TextLayoutHelper.GetTextRenderingMode(textPen, textBrush);
             }
-            var encodedString = font.OpenCommand(text);
+            var encodedString = font.EncodeStringWithDelimiters(text);
             // Shifts x and y by reference according to the alignment and rotation. The decoration
             // code below therefore measures from the shifted origin.
             TextLayoutHelper.AlignOrigin(text, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
@@ -2051,8 +2051,8 @@ namespace Mivoza.Pdf.Graphics
                 // Decoration thickness comes from the widths of "i" and "m". Equal widths take a
                 // tenth of the width, otherwise a third. For "i" at 3 and "m" at 9, the thickness
                 // is 1 and the pen width is 0.75.
-                var lowercaseHeight = font.BuildDatabase("i");
-                var uppercaseHeight = font.BuildDatabase("m");
+                var lowercaseHeight = font.GetTextWidth("i");
+                var uppercaseHeight = font.GetTextWidth("m");
                 double thickness = lowercaseHeight == uppercaseHeight ? lowercaseHeight / 10 : lowercaseHeight / 3;
 
                 // The pen takes its colour from the brush, or from the text pen when no brush is
@@ -2065,7 +2065,7 @@ namespace Mivoza.Pdf.Graphics
                     // The underline sits one thickness below the baseline point in the unrotated
                     // frame. Both ends are then rotated about (x, y) to follow the text.
                     double y1 = y + thickness;
-                    double x2 = x1 + font.BuildDatabase(text);
+                    double x2 = x1 + font.GetTextWidth(text);
                     double y2 = y + thickness;
                     PdfOperatorWriter.RotatePoint(x, y, x1, y1, rotation, out x1, out y1);
                     PdfOperatorWriter.RotatePoint(x, y, x2, y2, rotation, out x2, out y2);
@@ -2076,15 +2076,15 @@ namespace Mivoza.Pdf.Graphics
                 if (font.Strikethrough)
                 {
                     double x1 = x;
-                    double x2 = x1 + font.BuildDatabase(text);
+                    double x2 = x1 + font.GetTextWidth(text);
                     double y1 = y;
                     double y2 = y;
                     // A StrikethroughOffset of zero means none was set. The line then goes near
                     // half of EnableClient above the baseline, adjusted by the thickness.
                     if (font.StrikethroughOffset == 0d)
                     {
-                        y1 -= font.EnableClient / 2 - thickness;
-                        y2 -= font.EnableClient / 2 - thickness;
+                        y1 -= font.CapHeight / 2 - thickness;
+                        y2 -= font.CapHeight / 2 - thickness;
                     }
                     else
                     {
@@ -2128,12 +2128,12 @@ namespace Mivoza.Pdf.Graphics
             var trueTypeFont = appearance.Font as PdfTrueTypeFont;
             if (trueTypeFont != null)
             {
-                var pdfTrueTypeFontDictionary = appearance.Font.SelectForm["/XFPDF:P"] as PdfCosTaggedNull;
+                var pdfTrueTypeFontDictionary = appearance.Font.CosDictionary["/XFPDF:P"] as PdfCosTaggedNull;
                 if (pdfTrueTypeFontDictionary != null)
                 {
                     trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                 }
-                trueTypeFont.SaveActivity(text);
+                trueTypeFont.AddTextToSubset(text);
             }
             int textRenderingMode = (int)appearance.Font.TextRenderingMode;
             if (textRenderingMode == -1)
@@ -2175,7 +2175,7 @@ namespace Mivoza.Pdf.Graphics
 
                     double lineOffset = 0;
 
-                    double w = appearance.Font.BuildDatabase(s);
+                    double w = appearance.Font.GetTextWidth(s);
 
                     if (layout.HorizontalAlign == PdfStringHorizontalAlign.Left)
                     {
@@ -2198,11 +2198,11 @@ namespace Mivoza.Pdf.Graphics
                     // final line. Their decoration width is still the unjustified width w.
                     if (layout.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!endsWithParagraphSeparator) && (counter != lines.Count - 1))
                     {
-                        cos = appearance.Font.AllocateXmlFile(s, layout.Width);
+                        cos = appearance.Font.EncodeJustifiedString(s, layout.Width);
                     }
                     else
                     {
-                        cos = appearance.Font.OpenCommand(s);
+                        cos = appearance.Font.EncodeStringWithDelimiters(s);
                     }
                     //Tj
                     PdfOperatorWriter.WriteShowTextArray(this.contentStream.InternalStream, cos);
@@ -2214,7 +2214,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // The next move is down by the font's line height plus the spacing adjustment,
                     // stored as a negative value.
-                    lastLineLeading = -(appearance.Font.HideQueue + layout.LineSpacingAdjustment);
+                    lastLineLeading = -(appearance.Font.LineSpacing + layout.LineSpacingAdjustment);
                     lastLineWidth = lineOffset;
 
                     currentLeading -= lastLineLeading;
@@ -2224,8 +2224,8 @@ namespace Mivoza.Pdf.Graphics
 
                 if (appearance.Font.Underline || appearance.Font.Strikethrough)
                 {
-                    double h = appearance.Font.BuildDatabase("i");
-                    double H = appearance.Font.BuildDatabase("m");
+                    double h = appearance.Font.GetTextWidth("i");
+                    double H = appearance.Font.GetTextWidth("m");
                     // Same thickness rule as the unbounded path, but here the pen width is the
                     // full m without the 0.75 factor.
                     double m = h == H ? h / 10 : h / 3;
@@ -2252,9 +2252,9 @@ namespace Mivoza.Pdf.Graphics
                             double x1 = decorationLines[counter];
                             // Bounded strikethrough always uses half of EnableClient and ignores
                             // StrikethroughOffset, unlike the unbounded path.
-                            double y1 = decorationLines[counter + 1] - appearance.Font.EnableClient / 2;
+                            double y1 = decorationLines[counter + 1] - appearance.Font.CapHeight / 2;
                             double x2 = x1 + decorationLines[counter + 2];
-                            double y2 = decorationLines[counter + 1] - appearance.Font.EnableClient / 2;
+                            double y2 = decorationLines[counter + 1] - appearance.Font.CapHeight / 2;
                             PdfOperatorWriter.RotatePoint(x0, y0, x1, y1, layout.Rotation, out x1, out y1);
                             PdfOperatorWriter.RotatePoint(x0, y0, x2, y2, layout.Rotation, out x2, out y2);
 
@@ -2696,12 +2696,12 @@ namespace Mivoza.Pdf.Graphics
                     var trueTypeFont = block.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null)
                     {
-                        var pdfTrueTypeFontDictionary = block.Font.SelectForm["/XFPDF:P"] as PdfCosTaggedNull;
+                        var pdfTrueTypeFontDictionary = block.Font.CosDictionary["/XFPDF:P"] as PdfCosTaggedNull;
                         if (pdfTrueTypeFontDictionary != null)
                         {
                             trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                         }
-                        trueTypeFont.SaveActivity(value);
+                        trueTypeFont.AddTextToSubset(value);
                     }
 
                     PdfOperatorWriter.WriteFont(this.contentStream.InternalStream, fontName, block.Font.Size);
@@ -2711,12 +2711,12 @@ namespace Mivoza.Pdf.Graphics
                     if (lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak))
                     {
                         blockWidth = block.HideWindow;
-                        cos = block.Font.AllocateXmlFile(value, blockWidth);
+                        cos = block.Font.EncodeJustifiedString(value, blockWidth);
                     }
                     else
                     {
                         blockWidth = block.TogglePlugin;
-                        cos = block.Font.OpenCommand(value);
+                        cos = block.Font.EncodeStringWithDelimiters(value);
                     }
                     blockWidth -= ascenderWidth;
                     // For this block type, the gap to the right edge is filled with repeats of its
@@ -2729,7 +2729,7 @@ namespace Mivoza.Pdf.Graphics
                         var spaceWidth = width - x - blockWidth;
                         if (componentBlock.LeaderCharacter != 0)
                         {
-                            var componentBlockWidth = block.Font.BuildDatabase(componentBlock.LeaderCharacter.ToString());
+                            var componentBlockWidth = block.Font.GetTextWidth(componentBlock.LeaderCharacter.ToString());
                             // A zero character width would make this division infinite. The
                             // integer cast then gives an undefined count.
                             var countOfComponentBlock = (int)(spaceWidth / componentBlockWidth);
@@ -2737,7 +2737,7 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, spaceWidth - countOfComponentBlock * componentBlockWidth, 0);
                                 string componentString = "".PadLeft(countOfComponentBlock, componentBlock.LeaderCharacter);
-                                var componentCos = componentBlock.Font.OpenCommand(componentString);
+                                var componentCos = componentBlock.Font.EncodeStringWithDelimiters(componentString);
                                 PdfOperatorWriter.WriteShowTextArray(this.contentStream.InternalStream, componentCos);
                                 spaceWidth = countOfComponentBlock * componentBlockWidth;
                             }
@@ -2842,12 +2842,12 @@ namespace Mivoza.Pdf.Graphics
                     var trueTypeFont = block.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null)
                     {
-                        var pdfTrueTypeFontDictionary = block.Font.SelectForm["/XFPDF:P"] as PdfCosTaggedNull;
+                        var pdfTrueTypeFontDictionary = block.Font.CosDictionary["/XFPDF:P"] as PdfCosTaggedNull;
                         if (pdfTrueTypeFontDictionary != null)
                         {
                             trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                         }
-                        trueTypeFont.SaveActivity(block.Text);
+                        trueTypeFont.AddTextToSubset(block.Text);
                     }
 
                     PdfOperatorWriter.WriteFont(this.contentStream.InternalStream, fontName, block.Font.Size);
@@ -2855,7 +2855,7 @@ namespace Mivoza.Pdf.Graphics
                     double blockWidth = 0;
                     double ascenderWidth = Math.Max(block.AllocateXmlFile, block.ExtractNetwork);
                     blockWidth = block.TogglePlugin;
-                    cos = block.Font.OpenCommand(block.Text);
+                    cos = block.Font.EncodeStringWithDelimiters(block.Text);
                     blockWidth -= ascenderWidth;
                     PdfOperatorWriter.WriteShowTextArray(this.contentStream.InternalStream, cos);
                     PdfOperatorWriter.WriteMoveTextPosition(this.contentStream.InternalStream, blockWidth, 0);
@@ -2897,8 +2897,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if (block.Font.Underline || block.Font.Strikethrough)
                         {
-                            var h = block.Font.BuildDatabase("i");
-                            var H = block.Font.BuildDatabase("m");
+                            var h = block.Font.GetTextWidth("i");
+                            var H = block.Font.GetTextWidth("m");
                             var m = h == H ? h / 10 : h / 3;
 
                             // The pen width is 0.75 of m, and the underline sits 1.5 m below the
@@ -2916,7 +2916,7 @@ namespace Mivoza.Pdf.Graphics
                             if (block.Font.Strikethrough)
                             {
                                 // A zero StrikethroughOffset falls back to half of EnableClient.
-                                var offset = block.Font.StrikethroughOffset == 0d ? block.Font.EnableClient / 2 : block.Font.StrikethroughOffset;
+                                var offset = block.Font.StrikethroughOffset == 0d ? block.Font.CapHeight / 2 : block.Font.StrikethroughOffset;
                                 PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, x, firstLeading - offset);
                                 PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, x + blockWidth, firstLeading - offset);
                             }
@@ -2951,8 +2951,8 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 if (item.Font.Underline || item.Font.Strikethrough)
                                 {
-                                    var h = item.Font.BuildDatabase("i");
-                                    var H = item.Font.BuildDatabase("m");
+                                    var h = item.Font.GetTextWidth("i");
+                                    var H = item.Font.GetTextWidth("m");
                                     var m = h == H ? h / 10 : h / 3;
 
                                     PdfPen pen = new PdfPen(item.TextColor.Color, m * 0.75);
@@ -2968,8 +2968,8 @@ namespace Mivoza.Pdf.Graphics
                                     {
                                         // Sub and superscript strikethrough always uses half of
                                         // EnableClient and ignores StrikethroughOffset.
-                                        PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, componentwidth, -offset + firstLeading - item.Font.EnableClient / 2);
-                                        PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, componentwidth + itemWidth, -offset + firstLeading - item.Font.EnableClient / 2);
+                                        PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, componentwidth, -offset + firstLeading - item.Font.CapHeight / 2);
+                                        PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, componentwidth + itemWidth, -offset + firstLeading - item.Font.CapHeight / 2);
                                     }
                                     //S
                                     PdfOperatorWriter.WriteStroke(this.contentStream.InternalStream);

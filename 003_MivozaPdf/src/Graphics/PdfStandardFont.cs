@@ -80,13 +80,13 @@ namespace Mivoza.Pdf.Graphics
             fontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + baseFonts[FaceIndex]);
             if (FaceIndex < 12)
                 fontDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
-            SelectForm = fontDictionary;
+            CosDictionary = fontDictionary;
             InitializeMetrics();
         }
 
         internal PdfStandardFont(PdfCosDictionary fontDictionary)
         {
-            SelectForm = fontDictionary;
+            CosDictionary = fontDictionary;
             // Unknown base font names fall back to Helvetica.
             int index = Array.IndexOf(baseFonts, fontDictionary.GetEntryAsString("/BaseFont", "/").Substring(1));
             fontFace = (PdfStandardFontFace)Math.Max(index, 0);
@@ -120,30 +120,30 @@ namespace Mivoza.Pdf.Graphics
 
         internal double MeasureTextWidth(string text)
         {
-            return BuildDatabase(text);
+            return GetTextWidth(text);
         }
 
-        internal override double EnableClient
+        internal override double CapHeight
         {
             get { return Size * faceMetrics[FaceIndex][2] / 1000; }
         }
 
-        internal override double HideQueue
+        internal override double LineSpacing
         {
             get { return Size; }
         }
 
-        internal override bool ExtractNetwork
+        internal override bool IsSimpleFont
         {
             get { return true; }
         }
 
-        internal override byte[] OpenCommand(string text)
+        internal override byte[] EncodeStringWithDelimiters(string text)
         {
-            return encoding.PrintCondition("(" + ToggleEmulator(text) + ")");
+            return encoding.PrintCondition("(" + EscapeString(text) + ")");
         }
 
-        internal override double UpdateDatabase(char character)
+        internal override double GetCharWidth(char character)
         {
             // Symbol and ZapfDingbats use the character code itself.
             int code = character;

@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfTrueTypeFont(PdfCosDictionary activeContainer, bool node)
         {
-            SelectForm = activeContainer;
+            CosDictionary = activeContainer;
 
-            PdfCosDictionary fontDescriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary fontDescriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
             if (fontDescriptor != null)
             {
@@ -110,9 +110,9 @@ namespace Mivoza.Pdf.Graphics
         {
             this.Size = activeContainer.Size;
             this.firstLock = activeContainer.CheckActivity;
-            this.SelectForm = activeContainer.SelectForm;
+            this.CosDictionary = activeContainer.CosDictionary;
             this.fontMetrics = activeContainer.fontMetrics;
-            this.encoding = activeContainer.FindDockingPane;
+            this.encoding = activeContainer.Encoding;
             this.keywordsID = activeContainer.keywordsID;
             this.urlDisposed = activeContainer.urlDisposed;
             this.enableTextCopy = activeContainer.enableTextCopy;
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (!optionsCount)
                     {
-                        String fontName = SelectForm.GetEntryAsString("/BaseFont", "");
+                        String fontName = CosDictionary.GetEntryAsString("/BaseFont", "");
 
                         int subSetIndex = fontName.IndexOf("+");
                         // The subset prefix is removed from BaseFont and Name once the flag is
@@ -167,27 +167,27 @@ namespace Mivoza.Pdf.Graphics
                         if (subSetIndex >= 0)
                             fontName = "/" + fontName.Substring(subSetIndex + 1);
 
-                        SelectForm[PdfNames.BaseFont] = new PdfCosName(fontName);
-                        SelectForm[PdfNames.Name] = new PdfCosName(fontName);
+                        CosDictionary[PdfNames.BaseFont] = new PdfCosName(fontName);
+                        CosDictionary[PdfNames.Name] = new PdfCosName(fontName);
                     }
                 }
             }
         }
 
-        internal override double EnableClient
+        internal override double CapHeight
         {
             get
             {
                 double x_height = 750;
                 PdfCosDictionary fontDescriptor = null;
 
-                if (ExtractNetwork)
+                if (IsSimpleFont)
                 {
-                    fontDescriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+                    fontDescriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
                 }
                 else
                 {
-                    PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                    PdfCosArray descendantFontsA = CosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
                     PdfCosDictionary descendantFont = descendantFontsA[0] as  PdfCosDictionary;
 
                     fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double HideQueue
+        internal override double LineSpacing
         {
             get
             {
@@ -231,13 +231,13 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override bool ExtractNetwork
+        internal override bool IsSimpleFont
         {
             get
             {
                 // A simple TrueType font uses one-byte codes; any other subtype is handled as a
                 // two-byte glyph-ID font.
-                return SelectForm.GetEntryAsString("/Subtype", "") == "/TrueType";
+                return CosDictionary.GetEntryAsString("/Subtype", "") == "/TrueType";
             }
         }
 
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Graphics
             urlDisposed = firstLock.FontName;
 
             // ClearPartition reads the dictionary, so it must be assigned first.
-            SelectForm = firstLock.CreateFontDictionary(activeContainer, node);
+            CosDictionary = firstLock.CreateFontDictionary(activeContainer, node);
 
             ClearPartition();
         }
@@ -272,11 +272,11 @@ namespace Mivoza.Pdf.Graphics
             // Widths are loaded before metrics so both come from the same dictionary.
             ReduceDisk();
          
-            PdfCosDictionary fontDescriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary fontDescriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
             if (fontDescriptor == null)
             {
-                PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosArray descendantFontsA = CosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
                 if (descendantFontsA != null)
                 {
                     PdfCosDictionary descendantFont = descendantFontsA[0] as PdfCosDictionary;
@@ -319,10 +319,10 @@ namespace Mivoza.Pdf.Graphics
             PdfCosArray w = null;
             PdfCosNumber dw = null;
 
-            PdfCosArray widthsA = SelectForm[PdfNames.Widths] as PdfCosArray;
+            PdfCosArray widthsA = CosDictionary[PdfNames.Widths] as PdfCosArray;
             if (widthsA == null)
             {
-                PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosArray descendantFontsA = CosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
                 if (descendantFontsA != null)
                 {
                     PdfCosDictionary descendantFont = descendantFontsA[0] as PdfCosDictionary;
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (widthsA != null)
             {
-                int charCode = SelectForm.GetEntryAsInt("/FirstChar", 0);
+                int charCode = CosDictionary.GetEntryAsInt("/FirstChar", 0);
 
                 for (int i = 0; i < widthsA.Length; i++)
                 {
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (firstLock == null)
             {
-                PdfCosDictionary fontDescriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+                PdfCosDictionary fontDescriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
                 if (fontDescriptor != null)
                 {
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                     else
                     {
-                        Stream embedFile = TrueTypeFontProgram.FindInstalledFont(RegisterConfig, 0);
+                        Stream embedFile = TrueTypeFontProgram.FindInstalledFont(NameWithoutSubsetPrefix, 0);
                         
                         if (embedFile != null)
                         {
@@ -445,10 +445,10 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The copy is built from the font program's own dictionary and keeps this font's
                 // size.
-                font = new PdfTrueTypeFont(SelectForm, false);
+                font = new PdfTrueTypeFont(CosDictionary, false);
                 
                 font.CheckActivity = firstLock;
-                font.SelectForm = firstLock.CreateFontDictionary(true,true);
+                font.CosDictionary = firstLock.CreateFontDictionary(true,true);
                 font.Size = Size;
             
                 font.ClearPartition();
@@ -466,9 +466,9 @@ namespace Mivoza.Pdf.Graphics
 
             byte[] data = null;
 
-            if (ExtractNetwork)
+            if (IsSimpleFont)
             {
-                text = ToggleEmulator(text);
+                text = EscapeString(text);
                 
                 data = encoding.PrintCondition(text);
             }
@@ -500,15 +500,15 @@ namespace Mivoza.Pdf.Graphics
             return data;
         }
         
-        internal override byte[] OpenCommand(string activeContainer)
+        internal override byte[] EncodeStringWithDelimiters(string activeContainer)
         {
             byte[] data = null;
 
-            if (ExtractNetwork)
+            if (IsSimpleFont)
             {
                 // A simple font writes a literal string; other fonts write a hex string of glyph
                 // IDs.
-                activeContainer = "(" + ToggleEmulator(activeContainer) + ")";
+                activeContainer = "(" + EscapeString(activeContainer) + ")";
                 data = encoding.PrintCondition(activeContainer);
             }
             else
@@ -569,13 +569,13 @@ namespace Mivoza.Pdf.Graphics
             return data;
         }
         
-        internal override byte[] AllocateXmlFile(string activeContainer, double node)
+        internal override byte[] EncodeJustifiedString(string activeContainer, double node)
         {
             byte[] data = null;
 
-            if (ExtractNetwork)
+            if (IsSimpleFont)
             {
-                data = base.AllocateXmlFile(activeContainer, node);
+                data = base.EncodeJustifiedString(activeContainer, node);
             }
             else
             {
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // Extra width per space in text-space thousandths; node 110, measured width
                     // 100, 2 spaces and Size 10 give 1000 * 10 / 2 / 10 = 500.
-                    double glyphAdjustment = 1000 * (node - BuildDatabase(activeContainer)) / spacesCount / Size;
+                    double glyphAdjustment = 1000 * (node - GetTextWidth(activeContainer)) / spacesCount / Size;
 
                     // The adjustment closes the hex string, adds a negative kerning number that
                     // widens the gap, and opens a new hex string.
@@ -637,10 +637,10 @@ namespace Mivoza.Pdf.Graphics
         {
             firstLock.RecordUsedGlyphs(activeContainer);
 
-            if (!ExtractNetwork)
+            if (!IsSimpleFont)
             {
                 // update W array
-                PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosArray descendantFontsA = CosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
                 PdfCosDictionary descendantFont = descendantFontsA[0] as PdfCosDictionary;
                 PdfCosArray w = descendantFont[PdfNames.W] as PdfCosArray;
 
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override void SaveActivity(string activeContainer)
+        internal override void AddTextToSubset(string activeContainer)
         {
             if (firstLock != null)
             {
@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.Graphics
         {
             String s = new String(chars);
             
-            SaveActivity(s);
+            AddTextToSubset(s);
         }
 
         public void UpdateGlyphsSubset(int[] glyphs)
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Graphics
             TestQueue(glyphs);
         }
         
-        internal override double UpdateDatabase(char activeContainer)
+        internal override double GetCharWidth(char activeContainer)
         {
             double deviceY = 0;
 

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
                 var pfmReader = new PfmReader("");
                 afmFont = pfmReader.Read(stream1);
             }
-            SelectForm = CreateFontDictionary(afmFont, embed ? stream2 : null);
+            CosDictionary = CreateFontDictionary(afmFont, embed ? stream2 : null);
             encoding = WinAnsiEncoding.Instance;
             LoadFontMetrics();
         }
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfType1Font(PdfCosDictionary fontDictionary)
         {
-            SelectForm = fontDictionary;
+            CosDictionary = fontDictionary;
             var widthsArray = fontDictionary[PdfNames.Widths] as PdfCosArray;
             if (widthsArray != null)
             {
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
 
         void LoadFontMetrics()
         {
-            var descriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+            var descriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (descriptor != null)
             {
                 var fontName = descriptor.GetEntryAsString("/FontName", "/").Substring(1);
@@ -145,12 +145,12 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double EnableClient
+        internal override double CapHeight
         {
             get
             {
                 double height = 750;
-                var descriptor = SelectForm[PdfNames.FontDescriptor] as PdfCosDictionary;
+                var descriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
                 
                 height = descriptor != null ? descriptor.GetEntryAsNumber("/CapHeight", -1) : -1;
                 if (height < 0)
@@ -165,24 +165,24 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double HideQueue
+        internal override double LineSpacing
         {
             get { return Size; }
         }
 
-        internal override bool ExtractNetwork
+        internal override bool IsSimpleFont
         {
             get { return true; }
         }
 
-        internal override byte[] OpenCommand(string text)
+        internal override byte[] EncodeStringWithDelimiters(string text)
         {
-            string literal = "(" + ToggleEmulator(text) + ")";
+            string literal = "(" + EscapeString(text) + ")";
             var bytes = encoding.PrintCondition(literal);
             return bytes;
         }
 
-        internal override double UpdateDatabase(char character)
+        internal override double GetCharWidth(char character)
         {
             var bytes = encoding.PrintCondition(character.ToString());
             double width = 0;

@@ -31,20 +31,20 @@ namespace Mivoza.Pdf.Graphics
             // A null or blank name is replaced so the Name entry is never empty.
             if (name == null || name.Trim().Length == 0)
                 name = "Unknown";
-            SelectForm = new PdfCosDictionaryContainer();
-            SelectForm[PdfNames.Name] = new PdfCosName("/" + name);
-            SelectForm[PdfNames.Type] = PdfNames.Font;
-            SelectForm[PdfNames.Subtype] = PdfNames.Type3;
-            SelectForm[PdfNames.FirstChar] = new PdfCosNumber(0);
-            SelectForm[PdfNames.LastChar] = new PdfCosNumber(255);
+            CosDictionary = new PdfCosDictionaryContainer();
+            CosDictionary[PdfNames.Name] = new PdfCosName("/" + name);
+            CosDictionary[PdfNames.Type] = PdfNames.Font;
+            CosDictionary[PdfNames.Subtype] = PdfNames.Type3;
+            CosDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);
+            CosDictionary[PdfNames.LastChar] = new PdfCosNumber(255);
             // Widths starts as 256 zeros to match FirstChar 0 and LastChar 255.
-            SelectForm[PdfNames.Widths] = new PdfCosArray(new double[256]);
+            CosDictionary[PdfNames.Widths] = new PdfCosArray(new double[256]);
             FontBBox = new PdfStandardRectangle(0, 0, 0, 0);
             FontMatrix = new PdfMatrix(1, 0, 0, 1, 0, 0);
             // The encoding maps every code to a glyph name, and CharProcs starts empty; the glyph
             // collection adds entries to CharProcs under those same names.
-            SelectForm[PdfNames.Encoding] = CreateEncoding();
-            SelectForm[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
+            CosDictionary[PdfNames.Encoding] = CreateEncoding();
+            CosDictionary[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
             // Created last because the collection reads CharProcs from this font's dictionary.
             _glyphs = new PdfType3GlyphCollection(this);
         }
@@ -64,8 +64,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // A missing FirstChar reads as 0 and a missing LastChar as 255, the constructor
             // defaults.
-            get { return (byte)SelectForm.GetEntryAsInt(PdfNames.FirstChar, 0); }
-            set { SelectForm[PdfNames.FirstChar] = new PdfCosNumber(value); }
+            get { return (byte)CosDictionary.GetEntryAsInt(PdfNames.FirstChar, 0); }
+            set { CosDictionary[PdfNames.FirstChar] = new PdfCosNumber(value); }
         }
 
         /// <summary>
@@ -73,8 +73,8 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public byte LastChar
         {
-            get { return (byte)SelectForm.GetEntryAsInt(PdfNames.LastChar, 255); }
-            set { SelectForm[PdfNames.LastChar] = new PdfCosNumber(value); }
+            get { return (byte)CosDictionary.GetEntryAsInt(PdfNames.LastChar, 255); }
+            set { CosDictionary[PdfNames.LastChar] = new PdfCosNumber(value); }
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] widths = null;
-                PdfCosArray arr = SelectForm[PdfNames.Widths] as PdfCosArray;
+                PdfCosArray arr = CosDictionary[PdfNames.Widths] as PdfCosArray;
                 if (arr != null)
                 {
                     widths = arr.LoadIcon();
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (value == null)
                     throw new ArgumentNullException("Widths");
-                SelectForm[PdfNames.Widths] = new PdfCosArray(value);
+                CosDictionary[PdfNames.Widths] = new PdfCosArray(value);
             }
         }
 
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfStandardRectangle fontBBox = null;
-                PdfCosArray arr = SelectForm[PdfNames.FontBBox] as PdfCosArray;
+                PdfCosArray arr = CosDictionary[PdfNames.FontBBox] as PdfCosArray;
                 // Returns null unless the stored array holds at least four numbers.
                 if (arr != null && arr.Length >= 4)
                 {
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (value == null)
                     throw new ArgumentNullException("FontBBox");
-                SelectForm[PdfNames.FontBBox] = value.UpdateProject;
+                CosDictionary[PdfNames.FontBBox] = value.UpdateProject;
             }
         }
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfMatrix matrix = null;
-                PdfCosArray arr = SelectForm[PdfNames.FontMatrix] as PdfCosArray;
+                PdfCosArray arr = CosDictionary[PdfNames.FontMatrix] as PdfCosArray;
                 // Returns null unless the stored array holds at least six numbers.
                 if (arr != null && arr.Length >= 6)
                 {
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (value == null)
                     throw new ArgumentNullException("FontMatrix");
-                SelectForm[PdfNames.FontMatrix] = new PdfCosArray(new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY });
+                CosDictionary[PdfNames.FontMatrix] = new PdfCosArray(new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY });
             }
         }
 
@@ -174,24 +174,24 @@ namespace Mivoza.Pdf.Graphics
             return encodingDict;
         }
 
-        internal override bool ExtractNetwork
+        internal override bool IsSimpleFont
         {
             get { return true; }
         }
 
-        internal override double EnableClient
+        internal override double CapHeight
         {
             get { return Size; }
         }
 
-        internal override double HideQueue
+        internal override double LineSpacing
         {
             get { return Size; }
         }
 
-        internal override byte[] OpenCommand(string text)
+        internal override byte[] EncodeStringWithDelimiters(string text)
         {
-            text = "(" + ToggleEmulator(text) + ")";
+            text = "(" + EscapeString(text) + ")";
             return WinAnsiEncoding.Instance.PrintCondition(text);
         }
 
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Graphics
         /// in glyph space is scaled by the X part of the font matrix and by 1000; e.g. width 500
         /// with matrix 0.001 gives 500.
         /// </summary>
-        internal override double UpdateDatabase(char chr)
+        internal override double GetCharWidth(char chr)
         {
             double w = 0;
             // Only the low byte of the character is used as the code.

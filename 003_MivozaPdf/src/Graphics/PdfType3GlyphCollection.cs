@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
         internal PdfType3GlyphCollection(PdfType3Font font)
         {
             _font = font;
-            _charProcs = _font.SelectForm[PdfNames.CharProcs] as PdfCosDictionary;
+            _charProcs = _font.CosDictionary[PdfNames.CharProcs] as PdfCosDictionary;
         }
 
         /// <summary>

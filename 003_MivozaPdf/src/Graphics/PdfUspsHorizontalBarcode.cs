@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
             string text = GetBarcodeText();
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                textlen = font.BuildDatabase(text);
+                textlen = font.GetTextWidth(text);
                 textsize = font.Size;
             }
             if (backgroundColor != null)

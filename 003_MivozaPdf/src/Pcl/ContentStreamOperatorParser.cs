@@ -454,14 +454,14 @@ namespace Mivoza.Pdf.Pcl
 																																																				var fontResoruceDictionary = pdfContentStreamContainer4.GetFontResource(fontResourceName);
 																																																				if (fontResoruceDictionary != null)
 																																																				{
-																																																					fontInfoRecord = PdfFont.SortStream(fontResoruceDictionary);
+																																																					fontInfoRecord = PdfFont.CreateFont(fontResoruceDictionary);
 																																																				}
 																																																			}
 																																																			PdfSetTextFontAndSizeOperator fontAndSizeOperator = new PdfSetTextFontAndSizeOperator(fontResourceName, doubleOperands[1], fontInfoRecord);
 																																																			fontAndSizeOperator.Context = context as PdfContentStreamContainer;
 																																																			if (fontInfoRecord != null)
 																																																			{
-																																																				currentFontInfo = new FontDecoder(fontInfoRecord.SelectForm, null);
+																																																				currentFontInfo = new FontDecoder(fontInfoRecord.CosDictionary, null);
 																																																			}
 																																																			else
 																																																			{

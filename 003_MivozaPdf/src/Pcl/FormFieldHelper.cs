@@ -513,19 +513,19 @@ namespace Mivoza.Pdf.Pcl
                         var ttfFont = sourceFont as PdfTrueTypeFont;
                         // Only TrueType fonts with ExtractNetwork set are replaced; others are
                         // returned unchanged.
-                        if (ttfFont == null || !ttfFont.ExtractNetwork)
+                        if (ttfFont == null || !ttfFont.IsSimpleFont)
                         {
                             break;
                         }
 
-                        if (cache.ContainsKey("Font:" + ttfFont.RegisterConfig))
+                        if (cache.ContainsKey("Font:" + ttfFont.NameWithoutSubsetPrefix))
                         {
-                            font = cache["Font:" + ttfFont.RegisterConfig] as PdfTrueTypeFont;
+                            font = cache["Font:" + ttfFont.NameWithoutSubsetPrefix] as PdfTrueTypeFont;
                         }
                         else
                         {
                             font = ttfFont.SelectEditor();
-                            cache["Font:" + ttfFont.RegisterConfig] = font;
+                            cache["Font:" + ttfFont.NameWithoutSubsetPrefix] = font;
                         }
 
                         break;
@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Pcl
                         // A font whose FindDockingPane is a Ucs2Encoding is kept as it is, so no cached
                         // replacement is used for it. This same rule applies to the matching
                         // branches in cases 3 and 4.
-                        if (sourceFont.FindDockingPane != null && sourceFont.FindDockingPane is Ucs2Encoding)
+                        if (sourceFont.Encoding != null && sourceFont.Encoding is Ucs2Encoding)
                         {
                             font = sourceFont;
                         }
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Pcl
                         break;
 
                     case 3:
-                        if (sourceFont.FindDockingPane != null && sourceFont.FindDockingPane is Ucs2Encoding)
+                        if (sourceFont.Encoding != null && sourceFont.Encoding is Ucs2Encoding)
                         {
                             font = sourceFont;
                         }
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Pcl
                         break;
 
                     case 4:
-                        if (sourceFont.FindDockingPane != null && sourceFont.FindDockingPane is Ucs2Encoding)
+                        if (sourceFont.Encoding != null && sourceFont.Encoding is Ucs2Encoding)
                         {
                             font = sourceFont;
                         }

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl
         
         internal PdfCidType0Font(PdfCosDictionary fontDictionary)
         {
-            SelectForm = fontDictionary;
+            CosDictionary = fontDictionary;
             codeWidths = new Dictionary<int, int>();
             widthRanges = new List<int[]>();
             defaultWidth = 1000;
@@ -36,14 +36,14 @@ namespace Mivoza.Pdf.Pcl
 
         }
         
-        internal override double EnableClient
+        internal override double CapHeight
         {
             get 
             {
                 double x_height = 750;
                 PdfCosDictionary fontDescriptor = null;
                 {
-                    PdfCosArray descendantFontsA = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+                    PdfCosArray descendantFontsA = CosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
                     PdfCosDictionary descendantFont = descendantFontsA != null ? descendantFontsA[0] as PdfCosDictionary : null;
                     
                     fontDescriptor = descendantFont != null ? descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary : null;
@@ -69,12 +69,12 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override double HideQueue
+        internal override double LineSpacing
         {
             get { return Size;}
         }
 
-        internal override bool ExtractNetwork
+        internal override bool IsSimpleFont
         {
             get { return false  ;}
         }
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
         {
          
             PdfCosDictionary fontDescriptor = null;
-            PdfCosArray descendantFonts = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+            PdfCosArray descendantFonts = CosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 
             if (descendantFonts != null)
             {
@@ -177,18 +177,18 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override byte[] OpenCommand(string activeContainer)
+        internal override byte[] EncodeStringWithDelimiters(string activeContainer)
         {
             byte[] data = null;
 
             // The text is escaped and wrapped in parentheses to form a literal string operand.
-            activeContainer = "(" + ToggleEmulator(activeContainer) + ")";
+            activeContainer = "(" + EscapeString(activeContainer) + ")";
             data = Ucs2Encoding.Instance.PrintCondition(activeContainer);
 
             return data;
         }
 
-        internal override double UpdateDatabase(char activeContainer)
+        internal override double GetCharWidth(char activeContainer)
         {
             int width = defaultWidth;
 

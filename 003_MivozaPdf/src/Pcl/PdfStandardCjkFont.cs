@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
             int faceValue = (int)standardFontFace;
             fontFace = (CjkStandardFontFace)(faceValue - 100);
             Size = fontSize;
-            SelectForm = CreateFontDictionary();
+            CosDictionary = CreateFontDictionary();
             InitializeMetrics();
         }
 
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Pcl
         {
             fontFace = face;
             Size = fontSize;
-            SelectForm = CreateFontDictionary();
+            CosDictionary = CreateFontDictionary();
             InitializeMetrics();
         }
 
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal PdfStandardCjkFont(PdfCosDictionary fontDictionary)
         {
-            SelectForm = fontDictionary;
+            CosDictionary = fontDictionary;
             InitializeMetrics();
         }
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Pcl
                 if (value != fontFace)
                 {
                     fontFace = value;
-                    SelectForm = CreateFontDictionary();
+                    CosDictionary = CreateFontDictionary();
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Gets char width for single char
         /// </summary>
-        internal override double UpdateDatabase(char character)
+        internal override double GetCharWidth(char character)
         {
             return GetGlyphWidth(character);
         }
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Pcl
 
         private void InitializeMetrics()
         {
-            PdfCosArray descendantFonts = SelectForm[PdfNames.DescendantFonts] as PdfCosArray;
+            PdfCosArray descendantFonts = CosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
             PdfCosDictionary descendantFontDictionary = descendantFonts[0] as PdfCosDictionary;
             PdfCosDictionary fontDescriptorDictionary = descendantFontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             // The leading '/' of the name is removed, so "/" alone becomes an empty string.
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Pcl
             fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, width, maxWidth, fontBBoxArray.LoadIcon());
         }
 
-        internal override double EnableClient
+        internal override double CapHeight
         {
             get
             {
@@ -195,12 +195,12 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override double HideQueue
+        internal override double LineSpacing
         {
             get { return Size; }
         }
 
-        internal override bool ExtractNetwork
+        internal override bool IsSimpleFont
         {
             get { return false; }
         }
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Pcl
                     break;
                 }
 
-                af = UpdateDatabase(text[i]) * Size / 1000;
+                af = GetCharWidth(text[i]) * Size / 1000;
 
                 // The check here is per character, not per word; word breaks are decided
                 // afterwards from the last space seen.
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Pcl
             return trimmed;
         }
 
-        internal override byte[] OpenCommand(string text)
+        internal override byte[] EncodeStringWithDelimiters(string text)
         {
             StringBuilder SB = new StringBuilder("<");
 
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// Encodes the text, inserting word spacing adjustments so that it fills the given width.
         /// </summary>
-        internal override byte[] AllocateXmlFile(string text, double width)
+        internal override byte[] EncodeJustifiedString(string text, double width)
         {
             byte[] result = null;
             int space = 0;
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (space > 0)
             {
-                addDim = (1000 * (width - BuildDatabase(text)) / space) / Size;
+                addDim = (1000 * (width - GetTextWidth(text)) / space) / Size;
                 // Spaces close the hex string, add a negative spacing adjustment, and reopen it,
                 // like ">-500<". The space itself is still encoded after the adjustment.
                 setDim = String.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", addDim);

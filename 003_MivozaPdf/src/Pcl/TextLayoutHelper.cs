@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Pcl
 
 		internal static void AlignOrigin(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
 		{
-			double textWidth = font.BuildDatabase(text);
+			double textWidth = font.GetTextWidth(text);
 
 			AlignOrigin(textWidth, font, horizontalAlign, verticalAlign, ref x, ref y, angle);
 		}
@@ -87,11 +87,11 @@ namespace Mivoza.Pdf.Pcl
 
 			if (verticalAlign == PdfStringVerticalAlign.Top)
 			{
-				offsetY = font.EnableClient;
+				offsetY = font.CapHeight;
 			}
 			if (verticalAlign == PdfStringVerticalAlign.Middle)
 			{
-				offsetY = font.EnableClient / 2;
+				offsetY = font.CapHeight / 2;
 			}
 			if (verticalAlign == PdfStringVerticalAlign.Bottom)
 			{
@@ -187,14 +187,14 @@ namespace Mivoza.Pdf.Pcl
 		internal static List<string> ClipLines(List<string> lines, PdfStringAppearanceOptions appearanceOptions, PdfStringLayoutOptions layoutOptions, out double firstLineY)
 		{
 			firstLineY = double.NaN;
-			double lineHeight = appearanceOptions.Font.HideQueue;
+			double lineHeight = appearanceOptions.Font.LineSpacing;
 			bool noHeightLimit = layoutOptions.Height <= 0;
 
 			List<string> resultStrings = new List<string>();
 
 			if (layoutOptions.VerticalAlign == PdfStringVerticalAlign.Top)
 			{
-				firstLineY = appearanceOptions.Font.EnableClient;
+				firstLineY = appearanceOptions.Font.CapHeight;
 
 				double heightUsed = 0;
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Pcl
 
 						if (i > 0)
 						{
-							lineHeight = appearanceOptions.Font.HideQueue + layoutOptions.LineSpacingAdjustment;
+							lineHeight = appearanceOptions.Font.LineSpacing + layoutOptions.LineSpacingAdjustment;
 						}
 					}
 				}
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Pcl
 				// The first line takes the ascent, and each later line takes the line height plus
 				// the spacing adjustment. The block is centered by splitting the spare height
 				// equally above and below.
-				double textHeight = appearanceOptions.Font.EnableClient + ((lines.Count - 1) * (lineHeight + layoutOptions.LineSpacingAdjustment));
+				double textHeight = appearanceOptions.Font.CapHeight + ((lines.Count - 1) * (lineHeight + layoutOptions.LineSpacingAdjustment));
 
 				double startHeight = (layoutOptions.Height - textHeight) / 2d;
 
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (i == 0)
 					{
-						prevHeight = appearanceOptions.Font.EnableClient;
+						prevHeight = appearanceOptions.Font.CapHeight;
 					}
 					else
 					{
@@ -249,18 +249,18 @@ namespace Mivoza.Pdf.Pcl
 					{
 						if (double.IsNaN(firstLineY))
 						{
-							firstLineY = startHeight + appearanceOptions.Font.EnableClient;
+							firstLineY = startHeight + appearanceOptions.Font.CapHeight;
 						}
 
 						resultStrings.Add(lines[i]);
 					}
 					else
 					{
-						if (startHeight + lineHeight > appearanceOptions.Font.EnableClient)
+						if (startHeight + lineHeight > appearanceOptions.Font.CapHeight)
 						{
 							if (double.IsNaN(firstLineY))
 							{
-								firstLineY = startHeight + appearanceOptions.Font.EnableClient;
+								firstLineY = startHeight + appearanceOptions.Font.CapHeight;
 							}
 
 							if (startHeight + prevHeight > layoutOptions.Height)
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Pcl
 
 						if (i > 0)
 						{
-							lineHeight = appearanceOptions.Font.HideQueue + layoutOptions.LineSpacingAdjustment;
+							lineHeight = appearanceOptions.Font.LineSpacing + layoutOptions.LineSpacingAdjustment;
 						}
 					}
 				}
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Pcl
 					}
 					else
 					{
-						if (startHeight - appearanceOptions.Font.EnableClient > 0)
+						if (startHeight - appearanceOptions.Font.CapHeight > 0)
 						{
 							resultStrings.Insert(0, lines[i]);
 							startHeight -= lineHeight;
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Pcl
 
 						if (i > 0)
 						{
-							lineHeight = appearanceOptions.Font.HideQueue + layoutOptions.LineSpacingAdjustment;
+							lineHeight = appearanceOptions.Font.LineSpacing + layoutOptions.LineSpacingAdjustment;
 						}
 					}
 				}

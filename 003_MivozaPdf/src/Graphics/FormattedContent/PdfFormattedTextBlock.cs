@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
                 // Block height comes from the font. A block without a font measures zero high and
                 // zero wide.
-                return font.HideQueue;
+                return font.LineSpacing;
             }
         }
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                     return 0;
                 }
 
-                return font.EnableClient;
+                return font.CapHeight;
             }
         }
 
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
                 if (font != null && text != null)
                 {
-                    width = font.BuildDatabase(text);
+                    width = font.GetTextWidth(text);
                 }
 
                 // Superscripts and subscripts sit over the same space, so only the wider of the

@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 						resourcesRoot[PdfNames.Font] = collectionRoot;
 					}
 					// An existing entry with the same name is replaced by this font.
-					collectionRoot[fontName] = currentFont.SelectForm;
+					collectionRoot[fontName] = currentFont.CosDictionary;
 				}
 			}
 		}

@@ -36,8 +36,8 @@ namespace Mivoza.Pdf.Graphics.Text
 
             PdfSize ret = new PdfSize();
 
-            ret.Width = font.BuildDatabase(s);
-            ret.Height = font.HideQueue;
+            ret.Width = font.GetTextWidth(s);
+            ret.Height = font.LineSpacing;
 
             return ret;
         }
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics.Text
                 string line = wrapLines[i];
                 line = line.TrimEnd(' ', '\r', '\n', '\t');
 
-                PdfTextLine textLine = new PdfTextLine(line,new PdfVisualRectangle(0, 0, font.BuildDatabase(line), font.HideQueue));
+                PdfTextLine textLine = new PdfTextLine(line,new PdfVisualRectangle(0, 0, font.GetTextWidth(line), font.LineSpacing));
                 lines.Add(textLine);
             }
 
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics.Text
         public static double GetStringHeight(string s, PdfFont font, double width, bool forceLongWordsWrap)
         {
             PdfTextLineCollection wrappedLines = WrapString(s, font, width, forceLongWordsWrap);
-            return wrappedLines.Count * font.HideQueue;
+            return wrappedLines.Count * font.LineSpacing;
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
             List<string> lines = LayoutEngine.LayoutString(s, font, options);
 
-            int lineCount = Math.Min((int)(height / font.HideQueue), lines.Count);
+            int lineCount = Math.Min((int)(height / font.LineSpacing), lines.Count);
 
             StringBuilder ret = new StringBuilder();
 
