@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Forms
 					{
 						// Must generate TrueType font that has Microsoft glyph encoding and registers cmap (3,1)
 						// so that can support unicode values of glyphs in the text.
-						appearanceFont = trueTypeFont.SelectEditor();
+						appearanceFont = trueTypeFont.CreateUnicodeFont();
 						// The substitute font is given the text here so it can pick the glyphs it
 						// has to embed.
 						appearanceFont.AddTextToSubset(text); // assign text so that the font will get the appropriate text to evaluate glyphs.

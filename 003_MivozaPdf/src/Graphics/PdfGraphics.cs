@@ -2028,7 +2028,7 @@ namespace Mivoza.Pdf.Graphics
                 var pdfTrueTypeFontDictionary = font.CosDictionary["/XFPDF:P"] as PdfCosTaggedNull;
                 if (pdfTrueTypeFontDictionary != null)
                 {
-                    trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
+                    trueTypeFont.FontProgram = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                 }
                 // Records the characters of this text on the font.
                 trueTypeFont.AddTextToSubset(text);
@@ -2131,7 +2131,7 @@ namespace Mivoza.Pdf.Graphics
                 var pdfTrueTypeFontDictionary = appearance.Font.CosDictionary["/XFPDF:P"] as PdfCosTaggedNull;
                 if (pdfTrueTypeFontDictionary != null)
                 {
-                    trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
+                    trueTypeFont.FontProgram = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                 }
                 trueTypeFont.AddTextToSubset(text);
             }
@@ -2699,7 +2699,7 @@ namespace Mivoza.Pdf.Graphics
                         var pdfTrueTypeFontDictionary = block.Font.CosDictionary["/XFPDF:P"] as PdfCosTaggedNull;
                         if (pdfTrueTypeFontDictionary != null)
                         {
-                            trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
+                            trueTypeFont.FontProgram = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                         }
                         trueTypeFont.AddTextToSubset(value);
                     }
@@ -2845,7 +2845,7 @@ namespace Mivoza.Pdf.Graphics
                         var pdfTrueTypeFontDictionary = block.Font.CosDictionary["/XFPDF:P"] as PdfCosTaggedNull;
                         if (pdfTrueTypeFontDictionary != null)
                         {
-                            trueTypeFont.CheckActivity = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
+                            trueTypeFont.FontProgram = pdfTrueTypeFontDictionary.Tag as TrueTypeFontProgram;
                         }
                         trueTypeFont.AddTextToSubset(block.Text);
                     }

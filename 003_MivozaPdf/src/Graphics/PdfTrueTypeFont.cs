@@ -20,21 +20,21 @@ namespace Mivoza.Pdf.Graphics
         /// Parsed font program; null when the font was read from a dictionary without an embedded
         /// program.
         /// </summary>
-        private TrueTypeFontProgram firstLock;
+        private TrueTypeFontProgram fontProgram;
         /// <summary>
-        /// Flat triples {firstCode, lastCode, width} filled by ReduceDisk.
+        /// Flat triples {firstCode, lastCode, width} filled by LoadWidths.
         /// </summary>
-        private ushort[] keywordsID;
+        private ushort[] widthRanges;
         /// <summary>
-        /// When true, SaveActivity also records the text itself, not just its glyph IDs.
+        /// When true, AddTextToSubset also records the text itself, not just its glyph IDs.
         /// </summary>
         protected bool enableTextCopy;
         /// <summary>
         /// Starts true only for fonts built from a stream; once cleared through CanSubset it
         /// cannot be set again.
         /// </summary>
-        private bool optionsCount;
-        private string urlDisposed;
+        private bool canSubset;
+        private string name;
 
         internal PdfTrueTypeFont(PdfCosDictionary activeContainer, bool node)
         {
@@ -50,19 +50,19 @@ namespace Mivoza.Pdf.Graphics
                 // name comes from BaseFont.
                 if (fontStream != null && node != false)
                 {
-                    firstLock = new TrueTypeFontFile(fontStream.DecodedStream);
+                    fontProgram = new TrueTypeFontFile(fontStream.DecodedStream);
 
-                    urlDisposed = firstLock.FontName;
+                    name = fontProgram.FontName;
                 }
                 else
                 {
-                    urlDisposed = activeContainer.GetEntryAsString("/BaseFont", "/").Substring(1);
-                    int subsetNameEnd = urlDisposed.IndexOf("+");
+                    name = activeContainer.GetEntryAsString("/BaseFont", "/").Substring(1);
+                    int subsetNameEnd = name.IndexOf("+");
                     if (subsetNameEnd != -1)
                     {
                         // A subset name like "ABCDEF+Name" loses everything up to and including
                         // the plus sign.
-                        urlDisposed = urlDisposed.Substring(subsetNameEnd + 1);
+                        name = name.Substring(subsetNameEnd + 1);
                     }
                 }
             }
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
 
             encoding = PdfEncoding.DisableBitmap(encodingNameValue); 
             enableTextCopy = true;
-            ClearPartition();
+            LoadMetrics();
         }
 
         internal PdfTrueTypeFont(Stream activeContainer, double node, bool pathID)
@@ -98,8 +98,8 @@ namespace Mivoza.Pdf.Graphics
         internal PdfTrueTypeFont(Stream activeContainer, double node, bool pathID, bool previousAddress)
         {
             Size = node;
-            firstLock = new TrueTypeFontFile(activeContainer);
-            ListGroup(pathID, previousAddress);                        
+            fontProgram = new TrueTypeFontFile(activeContainer);
+            InitializeFromFontProgram(pathID, previousAddress);                        
         }
 
         /// <summary>
@@ -109,35 +109,35 @@ namespace Mivoza.Pdf.Graphics
         internal PdfTrueTypeFont(PdfTrueTypeFont activeContainer)
         {
             this.Size = activeContainer.Size;
-            this.firstLock = activeContainer.CheckActivity;
+            this.fontProgram = activeContainer.FontProgram;
             this.CosDictionary = activeContainer.CosDictionary;
             this.fontMetrics = activeContainer.fontMetrics;
             this.encoding = activeContainer.Encoding;
-            this.keywordsID = activeContainer.keywordsID;
-            this.urlDisposed = activeContainer.urlDisposed;
+            this.widthRanges = activeContainer.widthRanges;
+            this.name = activeContainer.name;
             this.enableTextCopy = activeContainer.enableTextCopy;
         }
 
         internal PdfTrueTypeFont(Stream activeContainer, int node, double pathID, bool previousAddress, bool previousReason)
         {
             Size = pathID;
-            firstLock = new TrueTypeFontFile(activeContainer);
+            fontProgram = new TrueTypeFontFile(activeContainer);
 
-            (firstLock as TrueTypeFontFile).FontIndex = node;
+            (fontProgram as TrueTypeFontFile).FontIndex = node;
 
-            ListGroup(previousAddress, previousReason);
+            InitializeFromFontProgram(previousAddress, previousReason);
         }
 
-        internal TrueTypeFontProgram CheckActivity
+        internal TrueTypeFontProgram FontProgram
         {
             get
             {
-                return firstLock;
+                return fontProgram;
             }
 
             set
             {
-                firstLock = value;
+                fontProgram = value;
             }
         }
 
@@ -145,19 +145,19 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return optionsCount;
+                return canSubset;
             }
 
             set
             {
                 // Only a change away from true has effect; while the flag is false the setter does
                 // nothing.
-                if (optionsCount)
+                if (canSubset)
                 {
-                    optionsCount = value;
-                    firstLock.Subset = optionsCount;
+                    canSubset = value;
+                    fontProgram.Subset = canSubset;
 
-                    if (!optionsCount)
+                    if (!canSubset)
                     {
                         String fontName = CosDictionary.GetEntryAsString("/BaseFont", "");
 
@@ -215,19 +215,19 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                double clientX = Size;
+                double lineSpacing = Size;
 
                 // Height in thousandths of the em is ascent plus the magnitude of descent.
-                double deviceWidth = fontMetrics.Ascent + Math.Abs(fontMetrics.Descent);
+                double height = fontMetrics.Ascent + Math.Abs(fontMetrics.Descent);
 
-                if (deviceWidth > 1000) // Some PCLs specify invalid ascent and descent values.
+                if (height > 1000) // Some PCLs specify invalid ascent and descent values.
                 {
                     // A span over 1000 scales the height up; ascent 900 and descent -300 at Size
                     // 10 give 1.2 * 10 = 12.
-                    clientX = (deviceWidth / 1000) * Size;
+                    lineSpacing = (height / 1000) * Size;
                 }
                    
-                return clientX;
+                return lineSpacing;
             }
         }
 
@@ -245,32 +245,32 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return urlDisposed;
+                return name;
             }
         }
 
-        private void ListGroup(bool activeContainer, bool node)
+        private void InitializeFromFontProgram(bool embed, bool unicode)
         {
-            optionsCount = true;
+            canSubset = true;
             enableTextCopy = true;
 
             // The encoding must be set before the dictionary is built from the font program.
             encoding = WinAnsiEncoding.Instance;
             
-            firstLock.Load();
+            fontProgram.Load();
 
-            urlDisposed = firstLock.FontName;
+            name = fontProgram.FontName;
 
-            // ClearPartition reads the dictionary, so it must be assigned first.
-            CosDictionary = firstLock.CreateFontDictionary(activeContainer, node);
+            // LoadMetrics reads the dictionary, so it must be assigned first.
+            CosDictionary = fontProgram.CreateFontDictionary(embed, unicode);
 
-            ClearPartition();
+            LoadMetrics();
         }
 
-        private void ClearPartition()
+        private void LoadMetrics()
         {
             // Widths are loaded before metrics so both come from the same dictionary.
-            ReduceDisk();
+            LoadWidths();
          
             PdfCosDictionary fontDescriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        private void ReduceDisk()
+        private void LoadWidths()
         {
             List<ushort> widths = new List<ushort>();
 
@@ -406,15 +406,15 @@ namespace Mivoza.Pdf.Graphics
                 widths.Add((ushort)dw.Value);
             }
             
-            keywordsID = widths.ToArray();
+            widthRanges = widths.ToArray();
         }
 
-        internal PdfTrueTypeFont SelectEditor()
+        internal PdfTrueTypeFont CreateUnicodeFont()
         {
             // The font itself is returned when no font program can be found or loaded.
             PdfTrueTypeFont font = this;
 
-            if (firstLock == null)
+            if (fontProgram == null)
             {
                 PdfCosDictionary fontDescriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
@@ -424,8 +424,8 @@ namespace Mivoza.Pdf.Graphics
 
                     if (fontStream != null)
                     {
-                        firstLock = new TrueTypeFontFile(fontStream.DecodedStream);
-                        firstLock.Load();                        
+                        fontProgram = new TrueTypeFontFile(fontStream.DecodedStream);
+                        fontProgram.Load();                        
                     }
                     else
                     {
@@ -433,25 +433,25 @@ namespace Mivoza.Pdf.Graphics
                         
                         if (embedFile != null)
                         {
-                            firstLock = new TrueTypeFontFile(embedFile);
-                            firstLock.Load();
+                            fontProgram = new TrueTypeFontFile(embedFile);
+                            fontProgram.Load();
                             embedFile = null;
                         }
                     }
                 }
             }
 
-            if (firstLock != null)
+            if (fontProgram != null)
             {
                 // The copy is built from the font program's own dictionary and keeps this font's
                 // size.
                 font = new PdfTrueTypeFont(CosDictionary, false);
                 
-                font.CheckActivity = firstLock;
-                font.CosDictionary = firstLock.CreateFontDictionary(true,true);
+                font.FontProgram = fontProgram;
+                font.CosDictionary = fontProgram.CreateFontDictionary(true,true);
                 font.Size = Size;
             
-                font.ClearPartition();
+                font.LoadMetrics();
             }
 
             return font;
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                if (firstLock != null)
+                if (fontProgram != null)
                 {
                     // Two bytes per character, high byte first; characters with no glyph stay
                     // zero.
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Graphics
                     
                     for (int i = 0; i < text.Length; ++i)
                     {
-                        int glyphID = firstLock.GetGlyphId(text[i]);
+                        int glyphID = fontProgram.GetGlyphId(text[i]);
 
                         if (glyphID >= 0)
                         {
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Graphics
             return data;
         }
         
-        internal override byte[] EncodeStringWithDelimiters(string activeContainer)
+        internal override byte[] EncodeStringWithDelimiters(string text)
         {
             byte[] data = null;
 
@@ -508,18 +508,18 @@ namespace Mivoza.Pdf.Graphics
             {
                 // A simple font writes a literal string; other fonts write a hex string of glyph
                 // IDs.
-                activeContainer = "(" + EscapeString(activeContainer) + ")";
-                data = encoding.PrintCondition(activeContainer);
+                text = "(" + EscapeString(text) + ")";
+                data = encoding.PrintCondition(text);
             }
             else
             {
                 StringBuilder hex = new StringBuilder("<");
 
-                if (firstLock != null)
+                if (fontProgram != null)
                 {
-                    for (int i = 0; i < activeContainer.Length; ++i)
+                    for (int i = 0; i < text.Length; ++i)
                     {
-                        int glyphID = firstLock.GetGlyphId(activeContainer[i]);
+                        int glyphID = fontProgram.GetGlyphId(text[i]);
                         if (glyphID >= 0)
                         {
                             // Each glyph ID is four hex digits, so 0x01A3 is written as "01A3";
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    data = encoding.PrintCondition(activeContainer);
+                    data = encoding.PrintCondition(text);
 
                     for (int i = 0; i < data.Length; i++)
                     {
@@ -546,15 +546,15 @@ namespace Mivoza.Pdf.Graphics
             return data;
         }
 
-        internal byte[] GenerateGroup(int[] activeContainer)
+        internal byte[] EncodeGlyphs(int[] glyphs)
         {
             byte[] data = null;
              
             StringBuilder hex = new StringBuilder("<");
 
-                for (int i = 0; i < activeContainer.Length; ++i)
+                for (int i = 0; i < glyphs.Length; ++i)
                 {
-                    int glyphID = activeContainer[i];
+                    int glyphID = glyphs[i];
                     // Negative IDs are skipped, not written as glyph 0.
                     if (glyphID >= 0)
                     {
@@ -569,21 +569,21 @@ namespace Mivoza.Pdf.Graphics
             return data;
         }
         
-        internal override byte[] EncodeJustifiedString(string activeContainer, double node)
+        internal override byte[] EncodeJustifiedString(string text, double width)
         {
             byte[] data = null;
 
             if (IsSimpleFont)
             {
-                data = base.EncodeJustifiedString(activeContainer, node);
+                data = base.EncodeJustifiedString(text, width);
             }
             else
             {
                 int spacesCount = 0;
 
-                for (int i = 0; i < activeContainer.Length; i++)
+                for (int i = 0; i < text.Length; i++)
                 {
-                    if (activeContainer[i] == ' ')
+                    if (text[i] == ' ')
                         spacesCount++;
                 }
 
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // Extra width per space in text-space thousandths; node 110, measured width
                     // 100, 2 spaces and Size 10 give 1000 * 10 / 2 / 10 = 500.
-                    double glyphAdjustment = 1000 * (node - GetTextWidth(activeContainer)) / spacesCount / Size;
+                    double glyphAdjustment = 1000 * (width - GetTextWidth(text)) / spacesCount / Size;
 
                     // The adjustment closes the hex string, adds a negative kerning number that
                     // widens the gap, and opens a new hex string.
@@ -602,19 +602,19 @@ namespace Mivoza.Pdf.Graphics
                 
                 StringBuilder hex = new StringBuilder("<");
 
-                for (int i = 0; i < activeContainer.Length; ++i)
+                for (int i = 0; i < text.Length; ++i)
                 {
-                    if (activeContainer[i] == ' ')
+                    if (text[i] == ' ')
                         hex.Append(adjustment);
 
-                    if (firstLock == null)
+                    if (fontProgram == null)
                     {
-                        foreach (byte code in encoding.PrintCondition(activeContainer[i].ToString()))
+                        foreach (byte code in encoding.PrintCondition(text[i].ToString()))
                             hex.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", code);
                         continue;
                     }
 
-                    int glyphID = firstLock.GetGlyphId(activeContainer[i]);
+                    int glyphID = fontProgram.GetGlyphId(text[i]);
                     // Characters with no glyph are written as glyph 0 so the spacing stays
                     // aligned.
                     if (glyphID == -1)
@@ -633,9 +633,9 @@ namespace Mivoza.Pdf.Graphics
             return data;
         }
 
-        internal void TestQueue(int[] activeContainer)
+        internal void AddGlyphsToSubset(int[] glyphs)
         {
-            firstLock.RecordUsedGlyphs(activeContainer);
+            fontProgram.RecordUsedGlyphs(glyphs);
 
             if (!IsSimpleFont)
             {
@@ -644,11 +644,11 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosDictionary descendantFont = descendantFontsA[0] as PdfCosDictionary;
                 PdfCosArray w = descendantFont[PdfNames.W] as PdfCosArray;
 
-                for (int i = 0; i < activeContainer.Length; i++)
+                for (int i = 0; i < glyphs.Length; i++)
 			    {
                     bool pInCidsLink = false;
 
-                    int cid = activeContainer[i];
+                    int cid = glyphs[i];
 
                     if (cid >= 0)
                     {
@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.Graphics
                         // width from the font program.
                         if (!pInCidsLink)
                         {
-                            double glyphWidth = firstLock.GetGlyphWidth(cid);
+                            double glyphWidth = fontProgram.GetGlyphWidth(cid);
 
                             PdfCosArray newWidthArray = new PdfCosArray(new double[] { glyphWidth});
                             w.Add(new PdfCosNumber(cid));
@@ -700,55 +700,55 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override void AddTextToSubset(string activeContainer)
+        internal override void AddTextToSubset(string text)
         {
-            if (firstLock != null)
+            if (fontProgram != null)
             {
                 List<int> cidsLink = new List<int>();
 
-                for (int i = 0; i < activeContainer.Length; ++i)
+                for (int i = 0; i < text.Length; ++i)
                 {
                     // Characters with no glyph are left out of the subset.
-                    int glyphID = firstLock.GetGlyphId(activeContainer[i]);
+                    int glyphID = fontProgram.GetGlyphId(text[i]);
                     if (glyphID >= 0)
                     {
                         cidsLink.Add(glyphID);
                     }
                 }
 
-                TestQueue(cidsLink.ToArray());
+                AddGlyphsToSubset(cidsLink.ToArray());
 
                 if (enableTextCopy)
                 {
-                    firstLock.RecordUsedGlyphs(activeContainer);
+                    fontProgram.RecordUsedGlyphs(text);
                 }
             }
         }
         
-        internal ushort UpdateToolbar(int activeContainer)
+        internal ushort GetGlyphWidth(int glyph)
         {
             ushort width = 0;
 
-            if (firstLock != null)
+            if (fontProgram != null)
             {
-                width = firstLock.GetAdvanceWidth(activeContainer);
+                width = fontProgram.GetAdvanceWidth(glyph);
 
                 // This scaling from 2048 units to 1000 only changes the parameter; the raw width
                 // is what gets returned.
-                activeContainer = (ushort)(((ushort)((double)width * 1000d / 2048d + 0.5d)));
+                glyph = (ushort)(((ushort)((double)width * 1000d / 2048d + 0.5d)));
             }
 
             return width;
         }
 
-        internal int HideConfig(int[] activeContainer)
+        internal int GetGlyphsWidth(int[] glyphs)
         {
             int width = 0;
 
-            for (int i = 0; i < activeContainer.Length; i++)
+            for (int i = 0; i < glyphs.Length; i++)
             {
 		        // The sum is in the font program's own units.
-		        width += UpdateToolbar((int)(activeContainer[i]));
+		        width += GetGlyphWidth((int)(glyphs[i]));
             }
 
             return width;
@@ -758,9 +758,9 @@ namespace Mivoza.Pdf.Graphics
         {
             int res = 0;
 
-            if (firstLock != null)
+            if (fontProgram != null)
             {
-                res = firstLock.GetAdvanceWidth((int)(glyph));
+                res = fontProgram.GetAdvanceWidth((int)(glyph));
             }
 
             return res;
@@ -775,42 +775,42 @@ namespace Mivoza.Pdf.Graphics
 
         public void UpdateGlyphsSubset(int[] glyphs)
         {
-            TestQueue(glyphs);
+            AddGlyphsToSubset(glyphs);
         }
         
-        internal override double GetCharWidth(char activeContainer)
+        internal override double GetCharWidth(char character)
         {
-            double deviceY = 0;
+            double width = 0;
 
-            if (firstLock != null)
+            if (fontProgram != null)
             {
-                int gid = firstLock.GetGlyphId(activeContainer);
+                int gid = fontProgram.GetGlyphId(character);
 
-                deviceY = firstLock.GetGlyphWidth(gid);
+                width = fontProgram.GetGlyphWidth(gid);
             }
             else
             {
-                // Without a font program, the triples from ReduceDisk are searched and the first
+                // Without a font program, the triples from LoadWidths are searched and the first
                 // match is used.
-                if (keywordsID != null)
+                if (widthRanges != null)
                 {
-                    for (int i = 0; i < keywordsID.Length; i += 3)
+                    for (int i = 0; i < widthRanges.Length; i += 3)
                     {
-                        if (activeContainer >= keywordsID[i] && activeContainer <= keywordsID[i + 1])
+                        if (character >= widthRanges[i] && character <= widthRanges[i + 1])
                         {
-                            deviceY = keywordsID[i + 2];
+                            width = widthRanges[i + 2];
                             break;
                         }
                     }
                 }
 
                 // A zero width, whether matched or not found, becomes the default 1000.
-                if (deviceY == 0)
+                if (width == 0)
                 {
-                    deviceY = 1000;
+                    width = 1000;
                 }
             }
-            return deviceY;
+            return width;
         }
     }
 

@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                         else
                         {
-                            font = ttfFont.SelectEditor();
+                            font = ttfFont.CreateUnicodeFont();
                             cache["Font:" + ttfFont.NameWithoutSubsetPrefix] = font;
                         }
 
