@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Width of the glyph with the given character code (CID for composite fonts).
         /// </summary>
-        internal double HideWindow(int code)
+        internal double GetWidth(int code)
         {
             double width;
             return widths.TryGetValue(code, out width) ? width : defaultWidth;
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
         /// values and the glyph widths from /Widths, /W or the standard font tables. Returns null
         /// for a font that has neither a descriptor nor known widths.
         /// </summary>
-        internal static PdfFontMetrics ReduceStub(PdfCosDictionary fontDictionary, PdfEncoding encoding)
+        internal static PdfFontMetrics FromFontDictionary(PdfCosDictionary fontDictionary, PdfEncoding encoding)
         {
             PdfCosDictionary widthsSource = fontDictionary;
             PdfCosArray descendantFonts = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;

@@ -11,20 +11,20 @@ namespace Mivoza.Pdf.Graphics
     {
         private double[] widths;
 
-        internal PdfType1Font(Stream stream1, bool readAfm, Stream stream2, double size, bool embed)
+        internal PdfType1Font(Stream metricsStream, bool readAfm, Stream fontStream, double size, bool embed)
         {
             Size = size;
             Type1FontMetrics afmFont;
             if (readAfm)
             {
-                afmFont = AfmReader.Read(stream1);
+                afmFont = AfmReader.Read(metricsStream);
             }
             else
             {
                 var pfmReader = new PfmReader("");
-                afmFont = pfmReader.Read(stream1);
+                afmFont = pfmReader.Read(metricsStream);
             }
-            CosDictionary = CreateFontDictionary(afmFont, embed ? stream2 : null);
+            CosDictionary = CreateFontDictionary(afmFont, embed ? fontStream : null);
             encoding = WinAnsiEncoding.Instance;
             LoadFontMetrics();
         }

@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Pcl
 
 					if (!processContext.FontMetrics.ContainsKey(pdfGraphicsState.FontDictionary))
 					{
-						PdfFontMetrics metrics = PdfFontMetrics.ReduceStub(pdfGraphicsState.FontDictionary, processContext.FontDecoders[pdfGraphicsState.FontDictionary].Encoding);
+						PdfFontMetrics metrics = PdfFontMetrics.FromFontDictionary(pdfGraphicsState.FontDictionary, processContext.FontDecoders[pdfGraphicsState.FontDictionary].Encoding);
 						// A font without metrics still gets text decoded, but its glyphs keep no
 						// positions because LayoutGlyphs is skipped.
 						if (metrics != null)
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Pcl
 
 				// Character spacing is converted into glyph units. For example, 0.5 at 10 pt adds
 				// 50 to a glyph width.
-				double charSpacing = metrics.HideWindow(theGlyphs[i].OrderActivity) + ((state.CharacterSpacing * 1000) / state.FontSize);
+				double charSpacing = metrics.GetWidth(theGlyphs[i].OrderActivity) + ((state.CharacterSpacing * 1000) / state.FontSize);
 
 				// Word spacing applies only to a single-byte space code 32 that decodes to " ".
 				if (theGlyphs[i].OrderActivity == 32 && theGlyphs[i].Text == " ")
