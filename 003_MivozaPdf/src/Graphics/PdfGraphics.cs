@@ -2551,8 +2551,8 @@ namespace Mivoza.Pdf.Graphics
                     block = (PdfFormattedTextBlock)blocks[j];
                     // Justified widths apply only to lines that are neither paragraph ends nor
                     // excluded by DisableBitmap. This condition must match DrawTexts exactly.
-                    double blockWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak) ? block.HideWindow : block.TogglePlugin;
-                    double ascenderWidth = Math.Max(block.ExtractNetwork, block.AllocateXmlFile);
+                    double blockWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak) ? block.LayoutWidth : block.NaturalWidth;
+                    double ascenderWidth = Math.Max(block.SuperscriptWidth, block.SubscriptWidth);
                     // The wider of the superscript and subscript runs is held back from the block
                     // width and added after them.
                     blockWidth -= ascenderWidth;
@@ -2574,12 +2574,12 @@ namespace Mivoza.Pdf.Graphics
                         if (l == 0)
                         {
                             data = block.Superscript;
-                            offset = block.OpenCommand;
+                            offset = block.SuperscriptOffset;
                         }
                         else
                         {
                             data = block.Subscript;
-                            offset = block.ToggleEmulator;
+                            offset = block.SubscriptOffset;
                         }
 
                         // Super and subscript items start where the main block ends and stack
@@ -2588,11 +2588,11 @@ namespace Mivoza.Pdf.Graphics
                         for (int k = 0; k < data.Count; k++)
                         {
                             var item = data[k];
-                            double itemWidth = item.TogglePlugin;
+                            double itemWidth = item.NaturalWidth;
                             if (item.BackgroundColor != null && item.BackgroundColor.Color != null)
                             {
                                 CurrentState.WriteChanges(this.contentStream.InternalStream, item.BackgroundColor, graphicsContainer);
-                                PdfOperatorWriter.WriteRectangle(this.contentStream.InternalStream, componentwidth, -offset + firstLeading, itemWidth, -item.DisableBitmap, 0);
+                                PdfOperatorWriter.WriteRectangle(this.contentStream.InternalStream, componentwidth, -offset + firstLeading, itemWidth, -item.Ascent, 0);
                                 PdfOperatorWriter.WriteFill(this.contentStream.InternalStream);
                             }
                             componentwidth += itemWidth;
@@ -2707,15 +2707,15 @@ namespace Mivoza.Pdf.Graphics
                     PdfOperatorWriter.WriteFont(this.contentStream.InternalStream, fontName, block.Font.Size);
                     byte[] cos = null;
                     double blockWidth = 0;
-                    double ascenderWidth = Math.Max(block.AllocateXmlFile, block.ExtractNetwork);
+                    double ascenderWidth = Math.Max(block.SubscriptWidth, block.SuperscriptWidth);
                     if (lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak))
                     {
-                        blockWidth = block.HideWindow;
+                        blockWidth = block.LayoutWidth;
                         cos = block.Font.EncodeJustifiedString(value, blockWidth);
                     }
                     else
                     {
-                        blockWidth = block.TogglePlugin;
+                        blockWidth = block.NaturalWidth;
                         cos = block.Font.EncodeStringWithDelimiters(value);
                     }
                     blockWidth -= ascenderWidth;
@@ -2814,12 +2814,12 @@ namespace Mivoza.Pdf.Graphics
                 if (l == 0)
                 {
                     data = parentBlock.Superscript;
-                    offset = parentBlock.OpenCommand;
+                    offset = parentBlock.SuperscriptOffset;
                 }
                 else
                 {
                     data = parentBlock.Subscript;
-                    offset = parentBlock.ToggleEmulator;
+                    offset = parentBlock.SubscriptOffset;
                 }
                 maxHeight = 0;
                 // maxHeight is 0 here, so this moves only vertically by the offset.
@@ -2853,8 +2853,8 @@ namespace Mivoza.Pdf.Graphics
                     PdfOperatorWriter.WriteFont(this.contentStream.InternalStream, fontName, block.Font.Size);
                     byte[] cos = null;
                     double blockWidth = 0;
-                    double ascenderWidth = Math.Max(block.AllocateXmlFile, block.ExtractNetwork);
-                    blockWidth = block.TogglePlugin;
+                    double ascenderWidth = Math.Max(block.SubscriptWidth, block.SuperscriptWidth);
+                    blockWidth = block.NaturalWidth;
                     cos = block.Font.EncodeStringWithDelimiters(block.Text);
                     blockWidth -= ascenderWidth;
                     PdfOperatorWriter.WriteShowTextArray(this.contentStream.InternalStream, cos);
@@ -2889,8 +2889,8 @@ namespace Mivoza.Pdf.Graphics
                 for (j = 0; j < blocks.Count; j++)
                 {
                     block = (PdfFormattedTextBlock)blocks[j];
-                    double blockWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak) ? block.HideWindow : block.TogglePlugin;
-                    double ascenderWidth = Math.Max(block.ExtractNetwork, block.AllocateXmlFile);
+                    double blockWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak) ? block.LayoutWidth : block.NaturalWidth;
+                    double ascenderWidth = Math.Max(block.SuperscriptWidth, block.SubscriptWidth);
                     blockWidth -= ascenderWidth;
 
                     if (block.TextColor != null && block.TextColor.Color != null)
@@ -2934,19 +2934,19 @@ namespace Mivoza.Pdf.Graphics
                         if (l == 0)
                         {
                             data = block.Superscript;
-                            offset = block.OpenCommand;
+                            offset = block.SuperscriptOffset;
                         }
                         else
                         {
                             data = block.Subscript;
-                            offset = block.ToggleEmulator;
+                            offset = block.SubscriptOffset;
                         }
 
                         double componentwidth = x;
                         for (int k = 0; k < data.Count; k++)
                         {
                             var item = data[k];
-                            double itemWidth = item.TogglePlugin;
+                            double itemWidth = item.NaturalWidth;
                             if (item.TextColor != null && item.TextColor.Color != null)
                             {
                                 if (item.Font.Underline || item.Font.Strikethrough)
@@ -3038,8 +3038,8 @@ namespace Mivoza.Pdf.Graphics
                 for (j = 0; j < blocks.Count; j++)
                 {
                     block = (PdfFormattedTextBlock)blocks[j];
-                    double blockWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak) ? block.HideWindow : block.TogglePlugin;
-                    double ascenderWidth = Math.Max(block.ExtractNetwork, block.AllocateXmlFile);
+                    double blockWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak) ? block.LayoutWidth : block.NaturalWidth;
+                    double ascenderWidth = Math.Max(block.SuperscriptWidth, block.SubscriptWidth);
                     blockWidth -= ascenderWidth;
 
                     if (block.Action != null)
@@ -3077,19 +3077,19 @@ namespace Mivoza.Pdf.Graphics
                         if (l == 0)
                         {
                             data = block.Superscript;
-                            offset = block.OpenCommand;
+                            offset = block.SuperscriptOffset;
                         }
                         else
                         {
                             data = block.Subscript;
-                            offset = block.ToggleEmulator;
+                            offset = block.SubscriptOffset;
                         }
 
                         double componentwidth = x;
                         for (int k = 0; k < data.Count; k++)
                         {
                             var item = data[k];
-                            double itemWidth = item.TogglePlugin;
+                            double itemWidth = item.NaturalWidth;
                             if (item.Action != null)
                             {
                                 var page = graphicsContainer as PdfPage;
@@ -3101,7 +3101,7 @@ namespace Mivoza.Pdf.Graphics
                                     linkAnnotation.BorderColor = null;
                                     linkAnnotation.Action = item.Action;
                                     linkAnnotation.HighlightStyle = PdfLinkAnnotationHighlightStyle.None;
-                                    linkAnnotation.VisualRectangle = new PdfVisualRectangle(originX + componentwidth, -offset + originY + firstLeading - item.DisableBitmap, itemWidth, item.DisableBitmap);
+                                    linkAnnotation.VisualRectangle = new PdfVisualRectangle(originX + componentwidth, -offset + originY + firstLeading - item.Ascent, itemWidth, item.Ascent);
                                 }
                             }
                             componentwidth += itemWidth;

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Pcl
         /// Overridden so that split pieces keep this type and its character; superscripts and
         /// subscripts are not cleared here.
         /// </summary>
-        internal override PdfFormattedTextBlock EnableClient(int index, int count)
+        internal override PdfFormattedTextBlock CreatePart(int index, int count)
         {
             PdfFormattedLeaderBlock pdfFormattedTextBlock = new PdfFormattedLeaderBlock(this);
             pdfFormattedTextBlock.Text = Text.Substring(index, count);

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
 
                 for (int i = 0; i < blocks.Count; i++)
                 {
-                    height = Math.Max(height, blocks[i].CleanSymbol);
+                    height = Math.Max(height, blocks[i].Height);
                 }
 
                 return height;
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Pcl
 
                 for (int i = 0; i < blocks.Count; i++)
                 {
-                    ascent = Math.Max(ascent, blocks[i].DisableBitmap);
+                    ascent = Math.Max(ascent, blocks[i].Ascent);
                 }
 
                 return ascent;
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl
 
                 for (int i = 0; i < blocks.Count; i++)
                 {
-                    width += blocks[i].TogglePlugin;
+                    width += blocks[i].NaturalWidth;
                 }
 
                 return width;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Pcl
         {
             // Lines after the first in a bulleted paragraph are moved right by the bullet's width,
             // so that they line up with the text that follows the bullet.
-            double imageOffset = line.Paragraph.Bullet != null && !line.IsFirstLine ? line.Paragraph.Bullet.TogglePlugin : 0;
+            double imageOffset = line.Paragraph.Bullet != null && !line.IsFirstLine ? line.Paragraph.Bullet.NaturalWidth : 0;
 
             double blockMaxLineWidth = width - line.Paragraph.LeftIndentation - line.Paragraph.RightIndentation - imageOffset;
             double left = line.Paragraph.LeftIndentation + imageOffset;
@@ -168,9 +168,9 @@ namespace Mivoza.Pdf.Pcl
 
             while (nextIndex < blocks.Count)
             {
-                if (blocks[currentIndex].UnregisterDevice(blocks[nextIndex]))
+                if (blocks[currentIndex].CanMergeWith(blocks[nextIndex]))
                 {
-                    blocks[currentIndex].ClearBuilder(blocks[nextIndex]);
+                    blocks[currentIndex].MergeWith(blocks[nextIndex]);
                     blocks.RemoveAt(nextIndex);
                 }
                 else

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override double TogglePlugin
+        internal override double NaturalWidth
         {
             get
             {
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Pcl
                 // empty.
                 for (int i = 0; i < blocks.Count; i++)
                 {
-                    height += blocks[i].TogglePlugin;
+                    height += blocks[i].NaturalWidth;
                 }
 
                 return height;

@@ -15,17 +15,17 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// Base block returns zero sizes and no behaviour; derived blocks override what they need.
         /// </summary>
-        internal virtual double CleanSymbol
+        internal virtual double Height
         {
             get { return 0; }
         }
 
-        internal virtual double DisableBitmap
+        internal virtual double Ascent
         {
-            get { return CleanSymbol; }
+            get { return Height; }
         }
 
-        internal virtual double TogglePlugin
+        internal virtual double NaturalWidth
         {
             get { return 0; }
         }
@@ -34,13 +34,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// The setter does nothing here, so the value cannot be changed unless a derived class
         /// overrides it.
         /// </summary>
-        internal virtual double HideWindow
+        internal virtual double LayoutWidth
         {
-            get { return TogglePlugin; }
+            get { return NaturalWidth; }
             set { }
         }
 
-        internal virtual bool ReduceStub
+        internal virtual bool HasSpaces
         {
             get { return false; }
         }
@@ -48,12 +48,12 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// Base blocks never take another block and return false.
         /// </summary>
-        internal virtual bool UnregisterDevice(PdfFormattedBlock block)
+        internal virtual bool CanMergeWith(PdfFormattedBlock block)
         {
             return false;
         }
                 
-        internal virtual void ClearBuilder(PdfFormattedBlock block)
+        internal virtual void MergeWith(PdfFormattedBlock block)
         {
         }
     }

@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             {
                 // Moves the text in by the bullet's width so that it stays lined up under the text
                 // of the bullet line.
-                activeParagraph.LeftIndentation += formattedParagraph.Bullet.HideWindow;
+                activeParagraph.LeftIndentation += formattedParagraph.Bullet.LayoutWidth;
             }
 
             paragraphs.RemoveAt(0);
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
                 if (paragraphs[p].Bullet != null)
                 {
-                    maxPlacementTop -= paragraphs[p].Bullet.TogglePlugin;
+                    maxPlacementTop -= paragraphs[p].Bullet.NaturalWidth;
                     wrappedLines[wrappedLines.Count - 1].Blocks.Add(paragraphs[p].Bullet);
                 }
 
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
                 options.HorizontalAlign = paragraphs[p].HorizontalAlign;
 
-                lines = paragraphs[p].TogglePlugin;
+                lines = paragraphs[p].CandidateLines;
 
                 if (lines.Count == 0)
                 {
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                         // A new line starts when the next word does not fit, unless it is the
                         // first word, which is always placed even if too wide. It also starts
                         // after an explicit line break.
-                        if (line.TogglePlugin > maxPlacementBottom && i > 0 || endsWithLineBreak)
+                        if (line.NaturalWidth > maxPlacementBottom && i > 0 || endsWithLineBreak)
                         {
                             wrappedLines.Add(new PdfFormattedLine());
                             wrappedLines[wrappedLines.Count - 1].Paragraph = paragraphs[p];
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                             firstBlock.Text = firstBlock.Text.TrimStart('\r', '\n', ' ', '\t');
                         }
 
-                        maxPlacementBottom -= line.TogglePlugin;
+                        maxPlacementBottom -= line.NaturalWidth;
                         isFirstPartOfParagraph = false;
 
                         PdfFormattedLine lastLine = wrappedLines[wrappedLines.Count - 1];
@@ -561,21 +561,21 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                     firstTextBlockIndex = 1;
                     // The bullet keeps its natural width and is left out of the space
                     // distribution.
-                    wrappedLines[i].Blocks[0].HideWindow = wrappedLines[i].Blocks[0].TogglePlugin;
+                    wrappedLines[i].Blocks[0].LayoutWidth = wrappedLines[i].Blocks[0].NaturalWidth;
                 }
 
                 for (int j = firstTextBlockIndex; j < blocks.Count; j++)
                 {
-                    textBlocks[j] = blocks[j].ReduceStub;
+                    textBlocks[j] = blocks[j].HasSpaces;
                     if (!textBlocks[j])
                     {
                         // Blocks without spaces keep their natural width, and their width is taken
                         // from the space left to share out.
-                        maxPlacementBottom -= blocks[j].TogglePlugin;
+                        maxPlacementBottom -= blocks[j].NaturalWidth;
                     }
                     else
                     {
-                        totalWidth += blocks[j].TogglePlugin;
+                        totalWidth += blocks[j].NaturalWidth;
                     }
                 }
 
@@ -587,11 +587,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                         // proportion to their natural width. Example: 100 left, widths 30 and 70,
                         // gives 30 and 70. If no block contains a space, totalWidth is zero, but
                         // every block takes the else branch, so nothing is divided by it.
-                        blocks[j].HideWindow = maxPlacementBottom * (blocks[j].TogglePlugin / totalWidth);
+                        blocks[j].LayoutWidth = maxPlacementBottom * (blocks[j].NaturalWidth / totalWidth);
                     }
                     else
                     {
-                        blocks[j].HideWindow = blocks[j].TogglePlugin;
+                        blocks[j].LayoutWidth = blocks[j].NaturalWidth;
                     }
                 }
             }

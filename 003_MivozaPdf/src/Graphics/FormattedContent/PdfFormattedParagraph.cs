@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Builds candidate lines made of unbreakable pieces. A word split across two neighbouring
         /// blocks with no whitespace between them is kept together as a single candidate.
         /// </summary>
-        internal List<PdfFormattedWord> TogglePlugin
+        internal List<PdfFormattedWord> CandidateLines
         {
             get
             {
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                         {
                             continue;
                         }
-                        List<PdfFormattedTextBlock> blockLines = tempFormattedTextBlock.SaveActivity();
+                        List<PdfFormattedTextBlock> blockLines = tempFormattedTextBlock.SplitIntoWords();
                         if (blockLines.Count > 0)
                         {
                             int j = 0;

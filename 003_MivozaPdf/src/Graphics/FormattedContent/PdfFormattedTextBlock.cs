@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             subscript.AddRange(source.Subscript);
         }
 
-        internal override double CleanSymbol
+        internal override double Height
         {
             get 
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
         }
 
-        internal override double DisableBitmap
+        internal override double Ascent
         {
             get 
             {
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
         }
 
-        internal override double TogglePlugin
+        internal override double NaturalWidth
         {
             get 
             {
@@ -118,67 +118,67 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
                 // Superscripts and subscripts sit over the same space, so only the wider of the
                 // two adds to the width.
-                width += Math.Max(ExtractNetwork, AllocateXmlFile);
+                width += Math.Max(SuperscriptWidth, SubscriptWidth);
 
                 return width; 
             }
         }
 
-        internal double ExtractNetwork
+        internal double SuperscriptWidth
         {
             get
             {
                 double width = 0;
                 for (int i = 0; i < superscript.Count; i++)
                 {
-                    width += superscript[i].TogglePlugin;
+                    width += superscript[i].NaturalWidth;
                 }
 
                 return width;
             }
         }
 
-        internal double OpenCommand
+        internal double SuperscriptOffset
         {
             get
             {
                 double rise = 0;
                 for (int i = 0; i < superscript.Count; i++)
                 {
-                    rise = Math.Max(superscript[i].DisableBitmap, rise);
+                    rise = Math.Max(superscript[i].Ascent, rise);
                 }
 
                 // Offset for superscript text: 0.65 of the tallest superscript is taken from this
-                // block's DisableBitmap value. Example: 10 and 8 give 4.8.
-                return DisableBitmap - 0.65 * rise;
+                // block's Ascent value. Example: 10 and 8 give 4.8.
+                return Ascent - 0.65 * rise;
             }
         }
 
-        internal double AllocateXmlFile
+        internal double SubscriptWidth
         {
             get
             {
                 double width = 0;
                 for (int i = 0; i < subscript.Count; i++)
                 {
-                    width += subscript[i].TogglePlugin;
+                    width += subscript[i].NaturalWidth;
                 }
 
                 return width;
             }
         }
 
-        internal double ToggleEmulator
+        internal double SubscriptOffset
         {
             get
             {
                 double descent = 0;
                 for (int i = 0; i < subscript.Count; i++)
                 {
-                    descent = Math.Max(subscript[i].DisableBitmap, descent);
+                    descent = Math.Max(subscript[i].Ascent, descent);
                 }
 
-                // Offset for subscripts: 0.3 of the tallest subscript's DisableBitmap value,
+                // Offset for subscripts: 0.3 of the tallest subscript's Ascent value,
                 // negated.
                 return -0.3 * descent;
             }
@@ -186,9 +186,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
         /// <summary>
         /// Width assigned during layout, after justification; it differs from the natural width in
-        /// TogglePlugin.
+        /// NaturalWidth.
         /// </summary>
-        internal override double HideWindow 
+        internal override double LayoutWidth 
         { 
             get { return layoutWidth; }
             set { layoutWidth = value; } 
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// True when the text contains at least one space. Such blocks are the ones that stretch
         /// under justification.
         /// </summary>
-        internal override bool ReduceStub
+        internal override bool HasSpaces
         {
             get 
             {
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// The copy shares font, colours and action with the source by reference. Its superscript
         /// and subscript lists are cleared so that only the last piece carries them.
         /// </summary>
-        internal virtual PdfFormattedTextBlock EnableClient(int index, int count)
+        internal virtual PdfFormattedTextBlock CreatePart(int index, int count)
         {
             PdfFormattedTextBlock pdfFormattedTextBlock = new PdfFormattedTextBlock(this);
             pdfFormattedTextBlock.Text = this.Text.Substring(index, count);
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Splits the text into word pieces. Each piece keeps its trailing spaces, and a piece that
         /// ends a line keeps its "\n". Tabs become four spaces and "\r" is removed first.
         /// </summary>
-        internal List<PdfFormattedTextBlock> SaveActivity()
+        internal List<PdfFormattedTextBlock> SplitIntoWords()
         {
             List<PdfFormattedTextBlock> lines = new List<PdfFormattedTextBlock>();
             PdfFormattedTextBlock part = null;
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             int end = -1;
             string allText = text.Replace("\r", "");
             allText = allText.Replace("\t", "    ");
-            PdfFormattedTextBlock tempFormattedTextBlock = EnableClient(0, this.Text.Length);
+            PdfFormattedTextBlock tempFormattedTextBlock = CreatePart(0, this.Text.Length);
             tempFormattedTextBlock.Text = allText;
             char[] delimiters = new char[2] { ' ', '\n' };
             // The loop ends when the last piece sets end equal to start. Empty text therefore
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
                 if (end == -1) // End of text.
                 {
-                    part = tempFormattedTextBlock.EnableClient(start, allText.Length - start);
+                    part = tempFormattedTextBlock.CreatePart(start, allText.Length - start);
                     end = start;
                 }
                 else
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                         end--;
                     }
 
-                    part = tempFormattedTextBlock.EnableClient(start, end - start + 1);
+                    part = tempFormattedTextBlock.CreatePart(start, end - start + 1);
 
                     start = end + 1;
                 }
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// </summary>
         /// <param name="block">Compared block.</param>
         /// <returns></returns>
-        internal override bool UnregisterDevice(PdfFormattedBlock block)
+        internal override bool CanMergeWith(PdfFormattedBlock block)
         {
             bool isEqual = false;
             PdfFormattedTextBlock pdfTextBlock = block as PdfFormattedTextBlock;
@@ -409,13 +409,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Merges text of both text formatted blocks.
         /// </summary>
         /// <param name="block">Merged block.</param>
-        internal override void ClearBuilder(PdfFormattedBlock block)
+        internal override void MergeWith(PdfFormattedBlock block)
         {
             PdfFormattedTextBlock pdfTextBlock = block as PdfFormattedTextBlock;
             if (pdfTextBlock != null)
             {
                 // Only text and sub-scripts are carried over; the style is assumed equal because
-                // UnregisterDevice has already been checked.
+                // CanMergeWith has already been checked.
                 this.text += pdfTextBlock.Text;
                 this.superscript.AddRange(pdfTextBlock.superscript);
                 this.subscript.AddRange(pdfTextBlock.subscript);
