@@ -128,7 +128,7 @@ namespace Mivoza.Pdf
 				colorSpace.Type == PdfColorSpaceType.Cmyk ||
 				colorSpace.Type == PdfColorSpaceType.Gray)
 			{
-				return colorSpace.TogglePlugin;
+				return colorSpace.ContentStreamName;
 			}
 
 			PdfCosDictionary resources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf
 			{
 				// Colour spaces are matched on their underlying COS object, so two wrappers around
 				// the same object share one name.
-				if (kvp.Value == colorSpace.ExtractNetwork)
+				if (kvp.Value == colorSpace.CosColorSpaceObject)
 				{
 					id = kvp.Key.Value;
 
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf
 					id = string.Format("/CS{0}", index);
 				}
 
-				colorSpaces[id] = colorSpace.ExtractNetwork;
+				colorSpaces[id] = colorSpace.CosColorSpaceObject;
 			}
 
 			return id;

@@ -226,7 +226,7 @@ namespace Mivoza.Pdf
             {
                 if (value != null)
                 {
-                    _information[PdfNames.C] = new PdfCosArray(value.HideQueue);
+                    _information[PdfNames.C] = new PdfCosArray(value.ComponentArray);
                 }
                 else
                 {

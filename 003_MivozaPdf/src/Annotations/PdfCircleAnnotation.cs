@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 							throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 						}
 
-						double[] doubles = value.HideQueue;
+						double[] doubles = value.ComponentArray;
 						AttachOutline[PdfNames.IC] = new PdfCosArray(doubles);
 					}
 					else
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] doubles = value.HideQueue;
+					double[] doubles = value.ComponentArray;
 					AttachOutline[PdfNames.C] = new PdfCosArray(doubles);
 				}
 				else
@@ -239,14 +239,14 @@ namespace Mivoza.Pdf.Annotations
 			// nothing.
 			if (BorderColor != null && penWidth > 0)//Stroke
 			{
-				int colorOperatorIndex = BorderColor.EnableClient(doubleBuffer, 0);
+				int colorOperatorIndex = BorderColor.GetComponents(doubleBuffer, 0);
 				PdfTokenWriter.WriteDeviceColor(normal.InternalStream, doubleBuffer, 0, colorOperatorIndex, true);
 				index = 2;
 			}
 
 			if (InteriorColor != null)//Fill
 			{
-				int colorOperatorIndex = InteriorColor.EnableClient(doubleBuffer, 0);
+				int colorOperatorIndex = InteriorColor.GetComponents(doubleBuffer, 0);
 				PdfTokenWriter.WriteDeviceColor(normal.InternalStream, doubleBuffer, 0, colorOperatorIndex, false);
 				index++;
 			}

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] colorValues = value.HideQueue;
+                    double[] colorValues = value.ComponentArray;
                     this.AttachOutline[PdfNames.C] = new PdfCosArray(colorValues);
                 }
                 else
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Annotations
             string fillColorString = string.Empty;
             if (fillColor != null)
             {
-                double[] fillcolors = fillColor.HideQueue;
+                double[] fillcolors = fillColor.ComponentArray;
                 switch (fillcolors.Length)
                 {
                     case 1:
@@ -643,9 +643,9 @@ namespace Mivoza.Pdf.Annotations
                 PdfOperatorWriter.WriteLineTo(container.Graphics.ContentStream.InternalStream, +borderWidth / 2, height - (borderWidth / 2));
                 PdfOperatorWriter.WriteClosePath(container.Graphics.ContentStream.InternalStream);
 
-                PdfOperatorWriter.WriteStrokeColorSpace(container.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.TogglePlugin);
+                PdfOperatorWriter.WriteStrokeColorSpace(container.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.ContentStreamName);
 
-                int colorPrecision = borderColor.EnableClient(this.doubleBuffer, 0);
+                int colorPrecision = borderColor.GetComponents(this.doubleBuffer, 0);
 
                 PdfOperatorWriter.WriteStrokeColor(container.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, this.doubleBuffer, 0, colorPrecision);
 
@@ -675,9 +675,9 @@ namespace Mivoza.Pdf.Annotations
             PdfOperatorWriter.WriteLineTo(container.Graphics.ContentStream.InternalStream, 0, height);
             PdfOperatorWriter.WriteClosePath(container.Graphics.ContentStream.InternalStream);
 
-            PdfOperatorWriter.WriteFillColorSpace(container.Graphics.ContentStream.InternalStream, fillColor.ColorSpace.TogglePlugin);
+            PdfOperatorWriter.WriteFillColorSpace(container.Graphics.ContentStream.InternalStream, fillColor.ColorSpace.ContentStreamName);
 
-            int colorPrecision = fillColor.EnableClient(this.doubleBuffer, 0);
+            int colorPrecision = fillColor.GetComponents(this.doubleBuffer, 0);
 
             PdfOperatorWriter.WriteFillColor(container.Graphics.ContentStream.InternalStream, fillColor.ColorSpace, this.doubleBuffer, 0, colorPrecision);
 

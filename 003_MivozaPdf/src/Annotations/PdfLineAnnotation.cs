@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] colorValues = value.HideQueue;
+                        double[] colorValues = value.ComponentArray;
                         this.AttachOutline[PdfNames.IC] = new PdfCosArray(colorValues);
                     }
                     else
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] colorValues = value.HideQueue;
+                    double[] colorValues = value.ComponentArray;
                     this.AttachOutline[PdfNames.C] = new PdfCosArray(colorValues);
                 }
                 else
@@ -552,14 +552,14 @@ namespace Mivoza.Pdf.Annotations
             // Nothing is stroked when the line width is zero, even if a line colour is set.
             if (this.LineColor != null && lineWidth > 0.0)
             {
-                int b = this.LineColor.EnableClient(doubleBuffer, 0);
+                int b = this.LineColor.GetComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteDeviceColor(aps.InternalStream, doubleBuffer, 0, b, true);
                 opIndex = 2;
             }
 
             if (this.InteriorColor != null)
             {
-                int b = this.InteriorColor.EnableClient(doubleBuffer, 0);
+                int b = this.InteriorColor.GetComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteDeviceColor(aps.InternalStream, doubleBuffer, 0, b, false);
                 opIndex++;
             }

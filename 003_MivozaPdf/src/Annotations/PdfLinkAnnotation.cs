@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 					}
-					double[] hideQueue = value.HideQueue;
+					double[] hideQueue = value.ComponentArray;
 					AttachOutline[PdfNames.C] = new PdfCosArray(hideQueue);
 				}
 				else
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Annotations
 			// stream.
 			if (BorderColor != null && num > 0.0)
 			{
-				int num2 = BorderColor.EnableClient(doubleBuffer, 0);
+				int num2 = BorderColor.GetComponents(doubleBuffer, 0);
 				PdfTokenWriter.WriteDeviceColor(pdfCosStream.InternalStream, doubleBuffer, 0, num2, true);
 				PdfTokenWriter.WriteNumber(pdfCosStream.InternalStream, new double[] { num });
 				PdfTokenWriter.WriteAscii(pdfCosStream.InternalStream, "w\n");

@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Annotations
             // Stroking counts only when a line colour exists and the width is positive.
             if (LineColor != null && lineWidth > 0)
             {
-                int lineColorOperationIndex = LineColor.NeedCommand(doubleBuffer, 0);
+                int lineColorOperationIndex = LineColor.FillComponents(doubleBuffer, 0);
 
                 PdfContentWriter.WriteColor(icon.InternalStream, doubleBuffer, 0, lineColorOperationIndex, true);
                 operatorIndex = 2;
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Annotations
 
             if (InteriorColor != null)
             {
-                int interiorColorOperatorIndex = InteriorColor.NeedCommand(doubleBuffer, 0);
+                int interiorColorOperatorIndex = InteriorColor.FillComponents(doubleBuffer, 0);
 
                 PdfContentWriter.WriteColor(icon.InternalStream, doubleBuffer, 0, interiorColorOperatorIndex, false);
                 operatorIndex += 1;

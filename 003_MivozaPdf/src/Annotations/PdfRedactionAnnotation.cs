@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        var colorValues = value.HideQueue;                       
+                        var colorValues = value.ComponentArray;                       
                         this.AttachOutline[PdfNames.IC] = new PdfCosArray(colorValues);
                     }
                     else
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    var colorValues = value.HideQueue;
+                    var colorValues = value.ComponentArray;
 
                     this.AttachOutline[PdfNames.C] = new PdfCosArray(colorValues);
 
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Annotations
             // rectangle path is left unpainted.
             if (this.BorderColor != null && borderWidth > 0)
             {
-                var colorStr = this.BorderColor.EnableClient(doubleBuffer,0);
+                var colorStr = this.BorderColor.GetComponents(doubleBuffer,0);
                 PdfTokenWriter.WriteDeviceColor(contentStream.InternalStream, doubleBuffer, 0, colorStr, true);
                 iccItemIndex = 2;
             }
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Annotations
                 // never painted.
                 if (this.OverlayInteriorColor != null)
                 {
-                    var colorStr = this.OverlayInteriorColor.EnableClient(doubleBuffer,0);
+                    var colorStr = this.OverlayInteriorColor.GetComponents(doubleBuffer,0);
                     PdfTokenWriter.WriteDeviceColor(cloneStream.InternalStream, doubleBuffer, 0, colorStr, false);
                     iccItemIndex++;
                 }

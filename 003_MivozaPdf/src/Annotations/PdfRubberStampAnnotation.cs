@@ -105,10 +105,10 @@ PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 			// only this branch draws and compresses.
 			if (this.Color != null)
 			{
-				int FPlugreseqWCZ = this.Color.EnableClient(doubleBuffer, 0);
-                PdfOperatorWriter.WriteStrokeColorSpace(stampAppearance.InternalStream, this.Color.ColorSpace.TogglePlugin);
+				int FPlugreseqWCZ = this.Color.GetComponents(doubleBuffer, 0);
+                PdfOperatorWriter.WriteStrokeColorSpace(stampAppearance.InternalStream, this.Color.ColorSpace.ContentStreamName);
                 PdfOperatorWriter.WriteStrokeColor(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, FPlugreseqWCZ);
-                PdfOperatorWriter.WriteFillColorSpace(stampAppearance.InternalStream, this.Color.ColorSpace.TogglePlugin);
+                PdfOperatorWriter.WriteFillColorSpace(stampAppearance.InternalStream, this.Color.ColorSpace.ContentStreamName);
                 PdfOperatorWriter.WriteFillColor(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, FPlugreseqWCZ);
                 PdfOperatorWriter.WriteLineWidth(stampAppearance.InternalStream, 1.0D);
 				// The outline is inset 1 unit on each side, so its size is the box less 2 in each
@@ -229,7 +229,7 @@ PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 					{
 						throw new ArgumentOutOfRangeException("Color", "Color must be Gray, RGB or CMYK.");
 					}
-					var colorComponents = value.HideQueue;
+					var colorComponents = value.ComponentArray;
 					AttachOutline[PdfNames.C] = new PdfCosArray(colorComponents);
 				}
 				else

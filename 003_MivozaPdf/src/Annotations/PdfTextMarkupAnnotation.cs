@@ -145,7 +145,7 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 					// colour spaces are accepted.
 					throw new ArgumentOutOfRangeException("TextMarkupColor", "TextMarkupColor must be Gray, RGB or CMYK.");
 				}
-				double[] colorComponents = value.HideQueue;
+				double[] colorComponents = value.ComponentArray;
 				AttachOutline[PdfNames.C] = new PdfCosArray(colorComponents);
 			}
 			else
@@ -221,7 +221,7 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 		PdfColor markupColor = TextMarkupColor;
 		if (markupColor != null)
 		{
-			int colorSpaceToggleNo = markupColor.EnableClient(doubleBuffer, 0);
+			int colorSpaceToggleNo = markupColor.GetComponents(doubleBuffer, 0);
 			switch (TextMarkupType)
 			{
 				case PdfTextMarkupAnnotationType.Highlight:

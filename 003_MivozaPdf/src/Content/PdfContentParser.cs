@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.Content
 				{
 					// The resource name is kept on the built colour space; this is skipped if
 					// creation returned null.
-					gs.StrokeColorSpace.TogglePlugin = colorSpaceID.Value;
+					gs.StrokeColorSpace.ContentStreamName = colorSpaceID.Value;
 				}
 			}
 			else
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Content
 				{
 					gs.StrokePatternColorID = "/Pattern";
 					gs.StrokeColorSpace = new PdfPatternColorSpace(null);
-					gs.StrokeColorSpace.TogglePlugin = colorSpaceID.Value;
+					gs.StrokeColorSpace.ContentStreamName = colorSpaceID.Value;
 				}
 			}
 		}
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf.Content
 				gs.FillColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpaceObject);
 				if (gs.FillColorSpace != null)
 				{
-					gs.FillColorSpace.TogglePlugin = colorSpaceID.Value;
+					gs.FillColorSpace.ContentStreamName = colorSpaceID.Value;
 				}
 			}
 			else
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Content
 				{
 					gs.FillPatternColorID = "/Pattern";
 					gs.FillColorSpace = new PdfPatternColorSpace(null);
-					gs.FillColorSpace.TogglePlugin = colorSpaceID.Value;
+					gs.FillColorSpace.ContentStreamName = colorSpaceID.Value;
 				}
 			}
 		}

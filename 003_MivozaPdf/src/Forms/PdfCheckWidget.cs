@@ -673,11 +673,11 @@ namespace Mivoza.Pdf.Forms
                 // takes the text colour.
                 int opacity = checkColor.WriteToContext(doubleBuffer, 0);
 
-                pdfAnnotationAppearance.Graphics.ContentStream.InternalStream.TryToScale(checkColor.ColorSpace.ConstructActionResult);
+                pdfAnnotationAppearance.Graphics.ContentStream.InternalStream.TryToScale(checkColor.ColorSpace.ContentStreamResourceName);
 
                 PdfCommandsHelper.WriteSetNonStrokeColor(pdfAnnotationAppearance.Graphics.ContentStream.InternalStream, checkColor.ColorSpace, doubleBuffer, 0, opacity);
                 
-                PdfCommandsHelper.WriteSetNonStrokeColorSpace(pdfAnnotationAppearance.Graphics.ContentStream.InternalStream, checkColor.ColorSpace.ConstructActionResult);
+                PdfCommandsHelper.WriteSetNonStrokeColorSpace(pdfAnnotationAppearance.Graphics.ContentStream.InternalStream, checkColor.ColorSpace.ContentStreamResourceName);
 
                 PdfCommandsHelper.WriteSelectNonStrokeColorForm(pdfAnnotationAppearance.Graphics.ContentStream.InternalStream, checkColor.ColorSpace, doubleBuffer, 0, opacity);
 

@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// Colours map to the C0 value of an exponential function; other function kinds
 				// have no start colour slot.
-				exponentialFunction.C0 = _startColor.HideQueue;
+				exponentialFunction.C0 = _startColor.ComponentArray;
 			}
 		}
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 
 				// The end colour maps to the function's C1 value.
-				exponentialFunction.C1 = _endColor.HideQueue;
+				exponentialFunction.C1 = _endColor.ComponentArray;
 			}
 		}
 

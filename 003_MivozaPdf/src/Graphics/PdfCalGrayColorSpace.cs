@@ -28,8 +28,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Element 0 is the family name and element 1 the parameter dictionary; every accessor
             // below reads index 1, so this order must be kept.
-            OpenCommand.Add(PdfNames.CalGray);
-            OpenCommand.Add(new PdfCosDictionary());
+            CosArray.Add(PdfNames.CalGray);
+            CosArray.Add(new PdfCosDictionary());
             // WhitePoint is required by the CalGray dictionary, so a new space always gets one;
             // the setter rejects anything but three values.
             WhitePoint = new double[] { 0.9505, 1.0000, 1.0890 };
@@ -38,11 +38,11 @@ namespace Mivoza.Pdf.Graphics
             type = PdfColorSpaceType.CalGray;
         }
 
-        internal PdfCosArray OpenCommand
+        internal PdfCosArray CosArray
         {
             get
             {
-                return ExtractNetwork as PdfCosArray;
+                return CosColorSpaceObject as PdfCosArray;
             }
         }        
         
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] whitePoint = null;
-                var cosDictionary = OpenCommand[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
                 PdfCosArray cosWhitePoint = cosDictionary[PdfNames.WhitePoint] as PdfCosArray;
                 if (cosWhitePoint != null) {
                     whitePoint = cosWhitePoint.LoadIcon();
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
                 if(value == null || value.Length != 3) {
                     throw new ArgumentOutOfRangeException("WhitePoint", "WhitePoint array must have 3 elements.");
                 }
-                var cosDictionary = OpenCommand[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
                 cosDictionary[PdfNames.WhitePoint] = new PdfCosArray(value);
             }
         }
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] blackPoint = null;
-                var cosDictionary = OpenCommand[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
                 PdfCosArray cosBlackPoint = cosDictionary[PdfNames.BlackPoint] as PdfCosArray;
                 if (cosBlackPoint != null)
                 {
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("BlackPoint", "BlackPoint array must have 3 elements.");
                 }
 
-                var cosDictionary = OpenCommand[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
                 if(value != null)
                 {
                     cosDictionary[PdfNames.BlackPoint] = new PdfCosArray(value);
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                var cosDictionary = OpenCommand[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
                 // A missing Gamma entry reads as 1.0, so a gray value passes through unchanged
                 // before the XYZ step.
                 return cosDictionary.GetEntryAsNumber("/Gamma", 1.0);
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
             set
             {
 
-                var cosDictionary = OpenCommand[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
                 cosDictionary[PdfNames.Gamma] = new PdfCosNumber(value);
             }
         }

@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Graphics
 		{
             // Element 0 is the family name and element 1 the dictionary that every accessor reads
             // at index 1.
-            AllocateXmlFile.Add(PdfNames.CalRGB);
-            AllocateXmlFile.Add(new PdfCosDictionary());
+            CosArray.Add(PdfNames.CalRGB);
+            CosArray.Add(new PdfCosDictionary());
             WhitePoint = new double[] { 0.9505, 1.0000, 1.0890 };
 
             type = PdfColorSpaceType.CalRgb;
@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 
-        internal PdfCosArray AllocateXmlFile
+        internal PdfCosArray CosArray
         {
             get
             {
-                return ExtractNetwork as PdfCosArray;
+                return CosColorSpaceObject as PdfCosArray;
             }
         }    
      
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] whitePoint = null;
-                var cosDictionary = AllocateXmlFile[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
 				PdfCosArray cosWhitePoint = cosDictionary[PdfNames.WhitePoint] as PdfCosArray;
 				if (cosWhitePoint != null)
 				{
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentOutOfRangeException("WhitePoint", "WhitePoint array must have 3 elements.");
 				}
 
-                var cosDictionary = AllocateXmlFile[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
 				cosDictionary[PdfNames.WhitePoint] = new PdfCosArray(value);
 			}
 		}
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] blackPoint = null;
-                var cosDictionary = AllocateXmlFile[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
 				PdfCosArray cosBlackPoint = cosDictionary[PdfNames.BlackPoint] as PdfCosArray;
 				if (cosBlackPoint != null)
 				{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentOutOfRangeException("BlackPoint", "BlackPoint array must have 3 elements.");
 				}
 
-                var cosDictionary = AllocateXmlFile[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
 				if(value != null)
 				{
 					cosDictionary[PdfNames.BlackPoint] = new PdfCosArray(value);
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] gamma = null;
-                var cosDictionary = AllocateXmlFile[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
 				PdfCosArray cosGamma = cosDictionary[PdfNames.Gamma] as PdfCosArray;
 				if (cosGamma != null)
 				{
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentOutOfRangeException("Gamma", "Gamma array must have 3 elements.");
 				}
 
-                var cosDictionary = AllocateXmlFile[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
 				if(value != null)
 				{
 					cosDictionary[PdfNames.Gamma] = new PdfCosArray(value);
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] matrix = null;
-                var cosDictionary = AllocateXmlFile[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
                 var cosMatrix = cosDictionary[PdfNames.Matrix] as PdfCosArray;
                 if (cosMatrix != null)
                 {
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Matrix", "Matrix array must have 9 elements.");
                 }
 
-                var cosDictionary = AllocateXmlFile[1] as PdfCosDictionary;
+                var cosDictionary = CosArray[1] as PdfCosDictionary;
                 if (value != null)
                 {
                     cosDictionary[PdfNames.Matrix] = new PdfCosArray(value);

@@ -91,12 +91,12 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal abstract int ToCosArray(double[] values, int offset);
 
-        internal int EnableClient(double[] values, int offset)
+        internal int GetComponents(double[] values, int offset)
         {
             return ToCosArray(values, offset);
         }
 
-        internal double[] HideQueue
+        internal double[] ComponentArray
         {
             get { return Value; }
         }
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
         internal double[] ColorComponents { get { return Value; } }
         internal int CopyComponents(double[] values, int offset) { return ToCosArray(values, offset); }
         internal int WriteBuffer(double[] values, int offset) { return ToCosArray(values, offset); }
-        internal int NeedCommand(double[] values, int offset) { return ToCosArray(values, offset); }
+        internal int FillComponents(double[] values, int offset) { return ToCosArray(values, offset); }
         internal int WriteToContext(double[] values, int offset) { return ToCosArray(values, offset); }
 
         /// <summary>

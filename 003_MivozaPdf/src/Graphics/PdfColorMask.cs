@@ -106,8 +106,8 @@ namespace Mivoza.Pdf.Graphics
 			// then writes no Mask entry.
 			if (startColor != null && endColor != null)
 			{
-				Double[] startComponents = startColor.HideQueue;
-				Double[] endComponents = endColor.HideQueue;
+				Double[] startComponents = startColor.ComponentArray;
+				Double[] endComponents = endColor.ComponentArray;
 
 				// RGB components come in as fractions from 0 to 1 and are rounded to integer 0–255
 				// values. For example, 0.784 * 255 + 0.5 = 200.42, which truncates to 200.

@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfCosObject ExtractNetwork
+        internal PdfCosObject CosColorSpaceObject
         {
             get { return _cosColorSpaceObject; }
         }
@@ -139,21 +139,21 @@ namespace Mivoza.Pdf.Graphics
         /// Name used for this space in a content stream: the resource name given by a parser, or
         /// else the device family name (/DeviceRGB, ...).
         /// </summary>
-        internal string TogglePlugin
+        internal string ContentStreamName
         {
             get { return resourceName != null ? resourceName : ColorspaceName; }
             set { resourceName = value; }
         }
 
-        internal string ResourceName { get { return TogglePlugin; } }
-        internal string ConstructActionResult { get { return TogglePlugin; } }
+        internal string ResourceName { get { return ContentStreamName; } }
+        internal string ContentStreamResourceName { get { return ContentStreamName; } }
 
         internal PdfColorSpaceType ColorSpaceType
         {
             get { return EffectiveType; }
         }
 
-        internal PdfColorSpaceType HideWindow
+        internal PdfColorSpaceType FamilyType
         {
             get { return EffectiveType; }
         }
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
             return null;
         }
 
-        internal PdfColor ClearBuilder(double[] colorValues)
+        internal PdfColor MakeColor(double[] colorValues)
         {
             return CreateColor(colorValues);
         }
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Graphics
             GetColorComponents(color, colorOffset, colorComponents, offset);
         }
 
-        internal void UnregisterDevice(double[] color, int colorOffset, double[] colorComponents, int offset)
+        internal void ToFamilyComponents(double[] color, int colorOffset, double[] colorComponents, int offset)
         {
             GetColorComponents(color, colorOffset, colorComponents, offset);
         }

@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             throw new System.ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
                         }
-                        paintColor = patternPen.UncoloredPatternPaintColor.HideQueue;
+                        paintColor = patternPen.UncoloredPatternPaintColor.ComponentArray;
                         string paintColorSpaceName = container.CheckView(patternPen.UncoloredPatternPaintColor.ColorSpace);
                         colorSpaceName = container.CheckView(pen.Color.ColorSpace);
                         PdfPatternColorSpace patternColorSpace = pen.Color.ColorSpace as PdfPatternColorSpace;
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteStrokeColorSpace(stream, colorSpaceName);
                     }
-                    this.strokeColor = pen.Color.HideQueue;
+                    this.strokeColor = pen.Color.ComponentArray;
                     this.strokeColorSpace = pen.Color.ColorSpace;
                     this.strokePatternColorID = patternName ?? "";
                     if (patternName == null)
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         throw new System.ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
                     }
-                    paintColor = patternBrush.UncoloredPatternPaintColor.HideQueue;
+                    paintColor = patternBrush.UncoloredPatternPaintColor.ComponentArray;
                     string paintColorSpaceName = container.CheckView(patternBrush.UncoloredPatternPaintColor.ColorSpace);
                     colorSpaceName = container.CheckView(brush.Color.ColorSpace);
                     PdfPatternColorSpace patternColorSpace = brush.Color.ColorSpace as PdfPatternColorSpace;
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     Mivoza.Pdf.Pcl.PdfOperatorWriter.WriteFillColorSpace(stream, colorSpaceName);
                 }
-                this.fillColor = brush.Color.HideQueue;
+                this.fillColor = brush.Color.ComponentArray;
                 this.fillColorSpace = brush.Color.ColorSpace;
                 this.fillPatternColorID = patternName ?? "";
                 if (patternName == null)

@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Graphics
 				colorSpace = value;
 				if (colorSpace != null)
 				{
-					ImageStream[PdfNames.ColorSpace] = colorSpace.ExtractNetwork;
+					ImageStream[PdfNames.ColorSpace] = colorSpace.CosColorSpaceObject;
 				}
 				else
 				{

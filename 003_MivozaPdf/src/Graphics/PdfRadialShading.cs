@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Graphics
 				if (exponentialFunction == null)
 					throw new ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
 
-				exponentialFunction.C0 = _startColor.HideQueue;
+				exponentialFunction.C0 = _startColor.ComponentArray;
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 
 				// The end colour maps to the function's C1 value.
-				exponentialFunction.C1 = _endColor.HideQueue;
+				exponentialFunction.C1 = _endColor.ComponentArray;
 			}
 		}
 

@@ -108,11 +108,11 @@ namespace Mivoza.Pdf.Pcl
 					{
 						// Pattern spaces need a pattern brush; the colour is cast and can be null
 						// if the space returns some other colour type.
-						fragment.Brush = new PdfPatternBrush(state.FillColorSpace.ClearBuilder(state.FillColor) as PdfPatternColor);
+						fragment.Brush = new PdfPatternBrush(state.FillColorSpace.MakeColor(state.FillColor) as PdfPatternColor);
 					}
 					else
 					{
-						fragment.Brush = new PdfBrush(state.FillColorSpace.ClearBuilder(state.FillColor));
+						fragment.Brush = new PdfBrush(state.FillColorSpace.MakeColor(state.FillColor));
 					}
 				}
 			}
@@ -126,11 +126,11 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 					{
-						fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.ClearBuilder(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+						fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.MakeColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
 					}
 					else
 					{
-						fragment.Pen = new PdfPen(state.StrokeColorSpace.ClearBuilder(state.StrokeColor), state.LineWidth);
+						fragment.Pen = new PdfPen(state.StrokeColorSpace.MakeColor(state.StrokeColor), state.LineWidth);
 					}
 
 					// Cap and join are copied from the current state when the fragment is

@@ -427,8 +427,8 @@ namespace Mivoza.Pdf.Pcl
                 PdfExponentialFunction funcExp = new PdfExponentialFunction();
                 funcExp.Exponent = 1.0f;
                 funcExp.Domain = new double[2] { 0.0, 1.0 };
-                funcExp.C0 = colors[0].HideQueue;
-                funcExp.C1 = colors[1].HideQueue;
+                funcExp.C0 = colors[0].ComponentArray;
+                funcExp.C1 = colors[1].ComponentArray;
                 fn = funcExp;
 
             }
@@ -445,8 +445,8 @@ namespace Mivoza.Pdf.Pcl
                     PdfExponentialFunction funcExp = new PdfExponentialFunction();
                     funcExp.Exponent = 1.0f;
                     funcExp.Domain = new double[2] { 0.0, 1.0 };
-                    funcExp.C0 = colors[i].HideQueue;
-                    funcExp.C1 = colors[i + 1].HideQueue;
+                    funcExp.C0 = colors[i].ComponentArray;
+                    funcExp.C1 = colors[i + 1].ComponentArray;
                     funcStit.Functions.Add(funcExp);
                     encode.Add(0.0);
                     encode.Add(1.0);

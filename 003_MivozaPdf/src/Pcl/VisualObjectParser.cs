@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					PdfCosName pid = objectOperands[0] as PdfCosName;
 					activeState.StrokePatternColorID = pid.Value;
-					activeState.StrokeColorSpace = new PdfPatternColorSpace(null) { TogglePlugin = pid.Value };
+					activeState.StrokeColorSpace = new PdfPatternColorSpace(null) { ContentStreamName = pid.Value };
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColor)
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					PdfCosName pid = objectOperands[0] as PdfCosName;
 					activeState.FillPatternColorID = pid.Value;
-					activeState.FillColorSpace = new PdfPatternColorSpace(null) { TogglePlugin = pid.Value };
+					activeState.FillColorSpace = new PdfPatternColorSpace(null) { ContentStreamName = pid.Value };
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetRgbStroke)

@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Transforms
 			grayIndexed.ColorTable = grayColors;
 			PdfCosStream newStream = new PdfCosStream(activeContainer.CosStream.Items);
 			newStream[PdfNames.Filter] = PdfNames.FlateDecode;
-			newStream[PdfNames.ColorSpace] = grayIndexed.ExtractNetwork;
+			newStream[PdfNames.ColorSpace] = grayIndexed.CosColorSpaceObject;
 			// Only the palette is converted. The index data is copied as is because each index
 			// still points to the same entry, now gray.
 			newStream.InternalStream = StreamFilters.FlateCompress(activeContainer.ImageStream);

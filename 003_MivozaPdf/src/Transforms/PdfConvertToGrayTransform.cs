@@ -135,15 +135,15 @@ namespace Mivoza.Pdf.Transforms
 
                 var colorSpace = m_CurentColorSpace[m_CurentColorSpace.Count - 1];
 
-                colorSpace.UnregisterDevice(setStrokeColorop.ColorComponents, 0, m_ColorComponents, 0);
+                colorSpace.ToFamilyComponents(setStrokeColorop.ColorComponents, 0, m_ColorComponents, 0);
 
                 var colorArray = new double[1];
 
-                if(colorSpace.HideWindow == PdfColorSpaceType.Rgb)
+                if(colorSpace.FamilyType == PdfColorSpaceType.Rgb)
                 {
                     colorArray[0] = 0.21 * m_ColorComponents[0] + 0.72 * m_ColorComponents[1] + 0.07 * m_ColorComponents[2];
                 }
-                else if (colorSpace.HideWindow == PdfColorSpaceType.Cmyk)
+                else if (colorSpace.FamilyType == PdfColorSpaceType.Cmyk)
                 {
                     double r = 0; 
                     double g = 0; 
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Transforms
 
                     colorArray[0] = 0.21 * r + 0.72 * g + 0.07 * b;
                 }
-                else if(colorSpace.HideWindow == PdfColorSpaceType.Gray)
+                else if(colorSpace.FamilyType == PdfColorSpaceType.Gray)
                 {
                     colorArray[0] = m_ColorComponents[0];
                 }
@@ -165,14 +165,14 @@ namespace Mivoza.Pdf.Transforms
 
 				var colorSpace = m_ActiveColorSpace[m_ActiveColorSpace.Count - 1];
 
-				colorSpace.UnregisterDevice(setFillColorop.ColorComponents, 0, m_ColorComponents, 0);
+				colorSpace.ToFamilyComponents(setFillColorop.ColorComponents, 0, m_ColorComponents, 0);
 
 				var colorArray = new double[1];
 
-				if(colorSpace.HideWindow == PdfColorSpaceType.Rgb){
+				if(colorSpace.FamilyType == PdfColorSpaceType.Rgb){
 					colorArray[0] = 0.21 * m_ColorComponents[0] + 0.72 * m_ColorComponents[1] + 0.07 * m_ColorComponents[2];
 				}
-				else if(colorSpace.HideWindow == PdfColorSpaceType.Cmyk){
+				else if(colorSpace.FamilyType == PdfColorSpaceType.Cmyk){
 					double r = 0; 
 					double g = 0; 
 					double b = 0;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Transforms
 
 					colorArray[0] = 0.21 * r + 0.72 * g + 0.07 * b;
 				}
-				else if(colorSpace.HideWindow == PdfColorSpaceType.Gray){
+				else if(colorSpace.FamilyType == PdfColorSpaceType.Gray){
 					colorArray[0] = m_ColorComponents[0];
 				}
 
@@ -193,14 +193,14 @@ namespace Mivoza.Pdf.Transforms
 
 				if(colorSpace.Type != PdfColorSpaceType.Pattern)
 				{
-					colorSpace.UnregisterDevice(setStrokeColorop.ColorComponents, 0, m_ColorComponents, 0);
+					colorSpace.ToFamilyComponents(setStrokeColorop.ColorComponents, 0, m_ColorComponents, 0);
 
 					var colorArray = new double[1];
 
-					if(colorSpace.HideWindow == PdfColorSpaceType.Rgb){
+					if(colorSpace.FamilyType == PdfColorSpaceType.Rgb){
 						colorArray[0] = 0.21 * m_ColorComponents[0] + 0.72 * m_ColorComponents[1] + 0.07 * m_ColorComponents[2];
 					}
-					else if(colorSpace.HideWindow == PdfColorSpaceType.Cmyk){
+					else if(colorSpace.FamilyType == PdfColorSpaceType.Cmyk){
 						double r = 0; 
 						double g = 0; 
 						double b = 0;
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Transforms
 
 						colorArray[0] = 0.21 * r + 0.72 * g + 0.07 * b;
 					}
-					else if(colorSpace.HideWindow == PdfColorSpaceType.Gray){
+					else if(colorSpace.FamilyType == PdfColorSpaceType.Gray){
 						colorArray[0] = m_ColorComponents[0];
 					}
 
@@ -222,14 +222,14 @@ namespace Mivoza.Pdf.Transforms
 
 				if(colorSpace.Type != PdfColorSpaceType.Pattern)
 				{
-					colorSpace.UnregisterDevice(setFillColorop.ColorComponents, 0, m_ColorComponents, 0);
+					colorSpace.ToFamilyComponents(setFillColorop.ColorComponents, 0, m_ColorComponents, 0);
 
 					var colorArray = new double[1];
 
-					if(colorSpace.HideWindow == PdfColorSpaceType.Rgb){
+					if(colorSpace.FamilyType == PdfColorSpaceType.Rgb){
 						colorArray[0] = 0.21 * m_ColorComponents[0] + 0.72 * m_ColorComponents[1] + 0.07 * m_ColorComponents[2];
 					}
-					else if(colorSpace.HideWindow == PdfColorSpaceType.Cmyk){
+					else if(colorSpace.FamilyType == PdfColorSpaceType.Cmyk){
 						double r = 0; 
 						double g = 0; 
 						double b = 0;
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Transforms
 
 						colorArray[0] = 0.21 * r + 0.72 * g + 0.07 * b;
 					}
-					else if(colorSpace.HideWindow == PdfColorSpaceType.Gray){
+					else if(colorSpace.FamilyType == PdfColorSpaceType.Gray){
 						colorArray[0] = m_ColorComponents[0];
 					}
 
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Transforms
 			{
 				var indexedDisplayColorSpace = displayColorSpace as PdfIndexedColorSpace;
 
-				if(indexedDisplayColorSpace.BaseColorSpace.HideWindow != PdfColorSpaceType.Gray)
+				if(indexedDisplayColorSpace.BaseColorSpace.FamilyType != PdfColorSpaceType.Gray)
 				{
 					indexedDisplayColorSpace.Init();
 
@@ -432,19 +432,19 @@ namespace Mivoza.Pdf.Transforms
 								tempColorSpaceNativeColor[n] = GetSample(componentData, j * colorComponentCount + n, pdfImage.BitsPerComponent) / 255.0;
 							}
 
-                            pdfImage.ColorSpace.UnregisterDevice(tempColorSpaceNativeColor, 0, m_ColorComponents, 0);
+                            pdfImage.ColorSpace.ToFamilyComponents(tempColorSpaceNativeColor, 0, m_ColorComponents, 0);
 
-                            if (pdfImage.ColorSpace.HideWindow == PdfColorSpaceType.Rgb)
+                            if (pdfImage.ColorSpace.FamilyType == PdfColorSpaceType.Rgb)
                             {
                                 gray = 0.21 * m_ColorComponents[0] + 0.72 * m_ColorComponents[1] + 0.07 * m_ColorComponents[2];
                             }
-                            else if (pdfImage.ColorSpace.HideWindow == PdfColorSpaceType.Cmyk)
+                            else if (pdfImage.ColorSpace.FamilyType == PdfColorSpaceType.Cmyk)
                             {
                                 PdfColorUtility.ConvertCmykToRgb(m_ColorComponents, 0, ref r, ref g, ref b);
 
                                 gray = 0.21 * r + 0.72 * g + 0.07 * b;
                             }
-                            else if(pdfImage.ColorSpace.HideWindow == PdfColorSpaceType.Gray)
+                            else if(pdfImage.ColorSpace.FamilyType == PdfColorSpaceType.Gray)
                             {
                                 gray = m_ColorComponents[0];
                             }

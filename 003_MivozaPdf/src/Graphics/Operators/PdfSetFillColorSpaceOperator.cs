@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                         resources[PdfNames.ColorSpace] = colorSpaces;
                     }
                     // Any existing entry under the same ID is overwritten.
-                    colorSpaces[_colorSpaceID] = _colorSpace.ExtractNetwork;
+                    colorSpaces[_colorSpaceID] = _colorSpace.CosColorSpaceObject;
                 }
             }
         }

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 						resourcesRoot[PdfNames.ColorSpace] = collectionRoot;
 					}
 					// An existing entry under the same name is replaced.
-					collectionRoot[colorSpaceName] = currentColorSpace.ExtractNetwork;
+					collectionRoot[colorSpaceName] = currentColorSpace.CosColorSpaceObject;
 				}
 			}
 		}
