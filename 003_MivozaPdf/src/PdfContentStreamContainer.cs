@@ -320,7 +320,7 @@ namespace Mivoza.Pdf
 			// Patterns follow the same rule, with names "/PAT0", "/PAT1" and so on.
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> kvp in patterns.Items)
 			{
-				if (kvp.Value == pattern.ToggleControl)
+				if (kvp.Value == pattern.CosDictionary)
 				{
 					id = kvp.Key.Value;
 
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf
 					id = string.Format("/PAT{0}", index);
 				}
 
-				patterns[id] = pattern.ToggleControl;
+				patterns[id] = pattern.CosDictionary;
 			}
 
 			return id;
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf
 			// Shadings follow the same rule, with names "/SH0", "/SH1" and so on.
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> kvp in shadings.Items)
 			{
-				if (kvp.Value == shading.ReplaceEditor)
+				if (kvp.Value == shading.CosDictionary)
 				{
 					id = kvp.Key.Value;
 
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf
 					id = string.Format("/SH{0}", index);
 				}
 
-				shadings[id] = shading.ReplaceEditor;
+				shadings[id] = shading.CosDictionary;
 			}
 
 			return id;

@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Properties
 
-        #region internal PdfCosDictionary ToggleControl
+        #region internal PdfCosDictionary CosDictionary
 
         /// <summary>
 		/// Gets cos object the represent alternate image.
 		/// </summary>
-		internal PdfCosDictionary ToggleControl
+		internal PdfCosDictionary CosDictionary
 		{
 			get
 			{

@@ -60,10 +60,10 @@ namespace Mivoza.Pdf.Graphics
 		{
             // An alternate whose dictionary is already in the array is silently ignored. Both the
             // list and the array skip it, so they stay the same length and in step.
-            if (alternatesArray.IndexOf(alternateImage.ToggleControl) == -1)
+            if (alternatesArray.IndexOf(alternateImage.CosDictionary) == -1)
             {
                 base.InsertItem(index, alternateImage);
-                alternatesArray.Insert(index, alternateImage.ToggleControl);
+                alternatesArray.Insert(index, alternateImage.CosDictionary);
             }
 		}
 
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 			// Here, unlike InsertItem, there is no duplicate check, so the same dictionary can end
 			// up in the array twice.
 			base.SetItem(index, alternateImage);
-			alternatesArray[index] = alternateImage.ToggleControl;
+			alternatesArray[index] = alternateImage.CosDictionary;
 		}
 
         #endregion
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The dictionary is captured before the base removal, because this[index] refers to a
 			// different item afterwards.
-			PdfCosDictionary removedDictionary = this[index].ToggleControl;
+			PdfCosDictionary removedDictionary = this[index].CosDictionary;
 		    base.RemoveItem(index);
 			// Removal is by value, so if the dictionary appears twice, the first match is the one
 			// taken out.

@@ -92,13 +92,13 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Methods
 
-        #region ToggleControl()
+        #region ToCosObject()
 
         /// <summary>
 		/// Converts color mask.
 		/// </summary>
 		/// <returns>Pdf primitive that describes the image clipping mask.</returns>
-		internal override PdfCosObject ToggleControl()
+		internal override PdfCosObject ToCosObject()
 		{
 			PdfCosArray array = null;
 

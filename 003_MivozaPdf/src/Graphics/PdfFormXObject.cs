@@ -88,8 +88,8 @@ namespace Mivoza.Pdf.Graphics
 			this.ContentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
 
 			// The form is sized to the image, so BBox is 0, 0, width, height.
-			double width = image.DisableBitmap;
-			double height = image.TogglePlugin;
+			double width = image.OrientedWidth;
+			double height = image.OrientedHeight;
 
 			this.ContentStreamContainer[PdfNames.BBox] = new PdfCosArray(new double[] { 0, 0, width, height });
 

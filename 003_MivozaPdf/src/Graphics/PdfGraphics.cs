@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.Graphics
                 CurrentState.WriteChanges(contentStream.InternalStream, brush, graphicsContainer);
                 // The path's already-built operators are copied into this stream as they are. The
                 // path object is not consumed and can be drawn again.
-                path.PrintCondition.WriteTo(contentStream.InternalStream);
+                path.ContentStream.WriteTo(contentStream.InternalStream);
                 if (pen != null && brush != null)
                 {
                     // The fill mode only matters when filling. A pen-only draw ignores it.
@@ -1639,7 +1639,7 @@ namespace Mivoza.Pdf.Graphics
             // Aspect ratio of the source image as a quotient of its two integer dimensions, cast
             // to double so the division is not truncated. A zero denominator gives infinity or NaN
             // rather than throwing.
-            double aspectRatio = (double)image.DisableBitmap / (double)image.TogglePlugin;
+            double aspectRatio = (double)image.OrientedWidth / (double)image.OrientedHeight;
 
             // Fit example: for an image with ratio 2 (200 by 100) and a box of -300 by -100,
             // widthFromHeight is 300 / 2 = 150. That exceeds 100, so the width becomes 100 * 2 =
@@ -1826,7 +1826,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The mask is registered as a resource before the size checks that follow, so its
             // pixel dimensions can be read from the stream dictionary.
-            Core.Cos.PdfCosStream streamBase = stencilMask.ToggleControl() as PdfCosStream;
+            Core.Cos.PdfCosStream streamBase = stencilMask.ToCosObject() as PdfCosStream;
             string stencilMaskResourceName = graphicsContainer.ShowVector(streamBase);
             // A missing /Width or /Height reads as 0. A zero height makes the aspect ratio
             // infinite or NaN, which then flows into the derived size.
@@ -3204,7 +3204,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Writes the path and then the clip operator for the fill mode. Without a following
             // painting operator, the clip may not take effect in readers.
-            path.PrintCondition.WriteTo(contentStream.InternalStream);
+            path.ContentStream.WriteTo(contentStream.InternalStream);
             if (fillMode == PdfFillMode.NonZeroWinding)
             {
                 PdfOperatorWriter.WriteClip(contentStream.InternalStream);

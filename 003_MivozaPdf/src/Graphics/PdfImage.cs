@@ -85,17 +85,17 @@ namespace Mivoza.Pdf.Graphics
 
 		#endregion
 
-		#region internal Int32 DisableBitmap
+		#region internal Int32 OrientedWidth
 
 		/// <summary>
 		/// For internal use only.
 		/// </summary>
-		internal Int32 DisableBitmap
+		internal Int32 OrientedWidth
 		{
 			get
 			{
 				// For these four types, width and height are used as stored. Any other type swaps
-				// them. TogglePlugin below mirrors this swap.
+				// them. OrientedHeight below mirrors this swap.
 				if (imageType == ImageOrientation.TopLeft || imageType == ImageOrientation.TopRight || imageType == ImageOrientation.BottomLeft || imageType == ImageOrientation.BottomRight)
 				{
 					return Width;
@@ -109,12 +109,12 @@ namespace Mivoza.Pdf.Graphics
 
 		#endregion
 
-		#region internal Int32 TogglePlugin
+		#region internal Int32 OrientedHeight
 
 		/// <summary>
 		/// For internal use only.
 		/// </summary>
-		internal Int32 TogglePlugin
+		internal Int32 OrientedHeight
 		{
 			get
 			{
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (mask != null)
 				{
-					PdfCosObject imageMaskObject = mask.ToggleControl();
+					PdfCosObject imageMaskObject = mask.ToCosObject();
 
 					if (imageMaskObject != null)
 					{

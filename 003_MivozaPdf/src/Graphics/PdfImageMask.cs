@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Methods
 
-        #region ToggleControl()
+        #region ToCosObject()
 
         /// <summary>
 		/// Converts image mask to pdf primitive.
 		/// </summary>
 		/// <returns>Pdf primitive that describes the image clipping mask.</returns>
-		internal abstract PdfCosObject ToggleControl();
+		internal abstract PdfCosObject ToCosObject();
 
 		#endregion
 

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		}
 
-		internal PdfStream PrintCondition
+		internal PdfStream ContentStream
 		{
 			get { return pathStream; }
 		}

@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.Graphics
 
         #region internal logic
 
-        internal virtual Core.Cos.PdfCosDictionaryContainer ToggleControl
+        internal virtual Core.Cos.PdfCosDictionaryContainer CosDictionary
         {
             get { return null; }
         }
 
-        internal static PdfPattern InsertServer(PdfCosDictionary cosPattern)
+        internal static PdfPattern Load(PdfCosDictionary cosPattern)
         {
             PdfPattern pattern = null;
 

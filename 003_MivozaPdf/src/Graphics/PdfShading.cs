@@ -67,12 +67,12 @@ namespace Mivoza.Pdf.Graphics
 			get { return _dictionaryContainer; }
 		}
 
-		internal PdfCosDictionaryContainer ReplaceEditor
+		internal PdfCosDictionaryContainer CosDictionary
 		{
 			get { return _dictionaryContainer; }
 		}
 
-		internal static PdfShading LoadPane(PdfCosDictionaryContainer dictionaryContainer)
+		internal static PdfShading Create(PdfCosDictionaryContainer dictionaryContainer)
 		{
 			return Load(dictionaryContainer);
 		}

@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Methods
 
-        #region ToggleControl()
+        #region ToCosObject()
 
         /// <summary>
 		/// Converts stencil mask to pdf primitive.
 		/// </summary>
 		/// <returns>Pdf primitive that describes the image clipping mask.</returns>
-		internal override PdfCosObject ToggleControl()
+		internal override PdfCosObject ToCosObject()
 		{
 			return maskObject;
 		}

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the container to toggle active container, to and from annotations or resources.
         /// </summary>
-        internal override PdfCosDictionaryContainer ToggleControl
+        internal override PdfCosDictionaryContainer CosDictionary
         {
             get
             {

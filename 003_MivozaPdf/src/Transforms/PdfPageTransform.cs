@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Transforms
             if (strokeN != null && outputOperators.IndexOf(strokeN) != -1 && strokeN.PatternID != null)
             {
                 var patternDictionary = context.GetPatternResource(strokeN.PatternID);
-                PdfTilingPattern pattern = PdfPattern.InsertServer(patternDictionary) as PdfTilingPattern;
+                PdfTilingPattern pattern = PdfPattern.Load(patternDictionary) as PdfTilingPattern;
                 if (pattern != null && !IsBeingTransformed(pattern.PatternContainer))
                 {
                     outputOperators.Clear();
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Transforms
             if (fillN != null && outputOperators.IndexOf(fillN) != -1 && fillN.PatternID != null)
             {
                 var patternDictionary = context.GetPatternResource(fillN.PatternID);
-                PdfTilingPattern pattern = PdfPattern.InsertServer(patternDictionary) as PdfTilingPattern;
+                PdfTilingPattern pattern = PdfPattern.Load(patternDictionary) as PdfTilingPattern;
                 if (pattern != null && !IsBeingTransformed(pattern.PatternContainer))
                 {
                     outputOperators.Clear();

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// <summary>
 		/// Gets a shading dictionary object with specified ShadingID, or null.
 		/// </summary>
-		public PdfShading Shading { get { if (shading == null && shadingContainer != null) { shading = PdfShading.LoadPane(shadingContainer); } return shading; } }
+		public PdfShading Shading { get { if (shading == null && shadingContainer != null) { shading = PdfShading.Create(shadingContainer); } return shading; } }
 
 		internal override void Write(Stream stream)
 		{
