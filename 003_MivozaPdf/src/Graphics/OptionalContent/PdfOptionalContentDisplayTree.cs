@@ -82,10 +82,10 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         #endregion
 
         #region logic
-        internal PdfCosArray UpdateProject()
+        internal PdfCosArray ToCosArray()
         {
             // Writes the tree back as a flat array in which the children follow their parent node.
-            return this._nodes.PublishFunction();
+            return this._nodes.BuildCosArray();
         }
         #endregion
     }

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         }
 
         // collects tree
-        internal PdfCosArray InsertServer()
+        internal PdfCosArray GetCosArrayEntries()
         {
             // Returns the array entries for this node so the parent can splice them into its own
             // array.
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                 cosCollectionOfNodes.Add(_group.CosDictionary);
                 if (_nodes.Count > 0)
                 {
-                    cosCollectionOfNodes.Add(_nodes.PublishFunction());
+                    cosCollectionOfNodes.Add(_nodes.BuildCosArray());
                 }
             }
             else if (_nodes.Count > 0)
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                 // label string and whose other entries are the children.
                 PdfCosArray cosSubOrder = new PdfCosArray();
                 cosSubOrder.Add(new PdfCosString(_label));
-                PdfCosArray subNodes = _nodes.PublishFunction();
+                PdfCosArray subNodes = _nodes.BuildCosArray();
                 for (int i = 0; i < subNodes.Length; i++)
                 {
                     cosSubOrder.Add(subNodes[i]);

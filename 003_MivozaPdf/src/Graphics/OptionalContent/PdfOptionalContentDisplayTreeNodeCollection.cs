@@ -133,15 +133,15 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 
         internal PdfCosArray ToCosArray()
         {
-            return PublishFunction();
+            return BuildCosArray();
         }
 
-        internal PdfCosArray PublishFunction()
+        internal PdfCosArray BuildCosArray()
         {
             PdfCosArray cosDisplayTree = new PdfCosArray();
             for (int i = 0; i < this.Count; i++)
             {
-                PdfCosArray cosSubNode = this[i].InsertServer();
+                PdfCosArray cosSubNode = this[i].GetCosArrayEntries();
                 for (int j = 0; j < cosSubNode.Length; j++)
                 {
                     cosDisplayTree.Add(cosSubNode[j]);
