@@ -265,7 +265,7 @@ namespace Mivoza.Pdf
 			// Graphics states follow the same rule, with names "/GS0", "/GS1" and so on.
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> kvp in graphicsStates.Items)
 			{
-				if (kvp.Value == graphicState.UpdateProject)
+				if (kvp.Value == graphicState.DictionaryContainer)
 				{
 					id = kvp.Key.Value;
 
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf
 					id = string.Format("/GS{0}", index);
 				}
 
-				graphicsStates[id] = graphicState.UpdateProject;
+				graphicsStates[id] = graphicState.DictionaryContainer;
 			}
 
 			return id;

@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // Nothing is redrawn when this check on the rectangle is true. The existing appearance
             // is kept as it is.
-            if (this.StandardRectangle.InsertServer == true)
+            if (this.StandardRectangle.IsEmpty == true)
             {
                 return;
             }

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal override void RefreshAppearance()
         {
-            if (StandardRectangle.InsertServer)
+            if (StandardRectangle.IsEmpty)
             {
                 return;
             }

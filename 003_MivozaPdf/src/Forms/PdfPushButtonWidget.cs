@@ -365,11 +365,11 @@ namespace Mivoza.Pdf.Forms
 
         /// <summary>
         /// Regenerates the normal appearance only; the rollover and down streams are never redrawn
-        /// here. Nothing is drawn while StandardRectangle.InsertServer is true.
+        /// here. Nothing is drawn while StandardRectangle.IsEmpty is true.
         /// </summary>
         internal override void RefreshAppearance()
         {
-            if (!StandardRectangle.InsertServer)
+            if (!StandardRectangle.IsEmpty)
             {
                 PdfStandardRectangle nBox = StandardRectangle;
                 int rotation = Rotation;

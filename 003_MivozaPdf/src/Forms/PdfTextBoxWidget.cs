@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Forms
 		internal override void RefreshAppearance()
 		{
 			// If not viewable don't generate.
-			if (StandardRectangle.InsertServer == true)
+			if (StandardRectangle.IsEmpty == true)
 			{
 				return;
 			}

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Graphics
         /// Every property reads and writes straight through this dictionary, so nothing is cached
         /// on the instance and each setter updates the stored entries.
         /// </summary>
-        private PdfCosDictionaryContainer activeContainer;
+        private PdfCosDictionaryContainer dictionaryContainer;
 
         #endregion
 
@@ -28,12 +28,12 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only the public constructor tags the dictionary with the ExtGState type; the
             // internal one wraps an existing dictionary as it stands.
-            activeContainer[PdfNames.Type] = PdfNames.ExtGState;
+            dictionaryContainer[PdfNames.Type] = PdfNames.ExtGState;
         }
 
-        internal PdfExtendedGraphicState(PdfCosDictionaryContainer activeContainer)
+        internal PdfExtendedGraphicState(PdfCosDictionaryContainer dictionaryContainer)
         {
-            this.activeContainer = activeContainer;
+            this.dictionaryContainer = dictionaryContainer;
         }
 
         #endregion
@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Graphics
         /// Replacing the container redirects every property to the new dictionary; nothing is
         /// copied over from the previous one.
         /// </summary>
-        internal PdfCosDictionaryContainer UpdateProject
+        internal PdfCosDictionaryContainer DictionaryContainer
         {
-            get { return activeContainer; }
-            set { activeContainer = value; }
+            get { return dictionaryContainer; }
+            set { dictionaryContainer = value; }
         }
 
         #endregion
@@ -59,8 +59,8 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public bool StrokeOverprint
         {
-            get { return activeContainer.GetEntryAsBool("/OP", false); }
-            set { activeContainer[PdfNames.OP] = new PdfCosBoolean(value); }
+            get { return dictionaryContainer.GetEntryAsBool("/OP", false); }
+            set { dictionaryContainer[PdfNames.OP] = new PdfCosBoolean(value); }
         }
 
         /// <summary>
@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public bool FillOverprint
         {
-            get { return activeContainer.GetEntryAsBool("/op", false); }
-            set { activeContainer[PdfNames.op] = new PdfCosBoolean(value); }
+            get { return dictionaryContainer.GetEntryAsBool("/op", false); }
+            set { dictionaryContainer[PdfNames.op] = new PdfCosBoolean(value); }
         }
 
         /// <summary>
@@ -77,8 +77,8 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public int OverprintMode
         {
-            get { return activeContainer.GetEntryAsInt("/OPM", 0); }
-            set { activeContainer[PdfNames.OPM] = new PdfCosNumber(value); }
+            get { return dictionaryContainer.GetEntryAsInt("/OPM", 0); }
+            set { dictionaryContainer[PdfNames.OPM] = new PdfCosNumber(value); }
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfBlendMode blendModeValue = PdfBlendMode.None;
                 // A missing /BM entry falls back to "/None", which matches no branch below, so the
                 // getter returns PdfBlendMode.None.
-                string blendMode = activeContainer.GetEntryAsString("/BM", "/None");
+                string blendMode = dictionaryContainer.GetEntryAsString("/BM", "/None");
                 if (blendMode == "/Normal")
                 {
                     blendModeValue = PdfBlendMode.Normal;
@@ -167,13 +167,13 @@ namespace Mivoza.Pdf.Graphics
                 // yields None through the default.
                 if (value == PdfBlendMode.None)
                 {
-                    activeContainer[PdfNames.BM] = null;
+                    dictionaryContainer[PdfNames.BM] = null;
                     return;
                 }
                 // The stored name is the enum member's text with a leading slash, for example
                 // Multiply becomes "/Multiply", so each member name must match a name the getter
                 // recognises.
-                activeContainer[PdfNames.BM] = new PdfCosName("/" + value.ToString());
+                dictionaryContainer[PdfNames.BM] = new PdfCosName("/" + value.ToString());
             }
         }
 
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // With no /CA entry the getter reports 1, so a cleared value reads back as 1
                 // rather than -1.
-                return activeContainer.GetEntryAsNumber("/CA", 1);
+                return dictionaryContainer.GetEntryAsNumber("/CA", 1);
             }
             set
             {
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics
                 // is stored as 0 and 2.5 as 1.
                 if (value == -1)
                 {
-                    activeContainer[PdfNames.CA] = null;
+                    dictionaryContainer[PdfNames.CA] = null;
                     return;
                 }
 
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 
                 // Only values within 0 to 1 reach the dictionary.
-                activeContainer[PdfNames.CA] = new PdfCosNumber(value);
+                dictionaryContainer[PdfNames.CA] = new PdfCosNumber(value);
             }
         }
 
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Like StrokeAlpha, a missing /ca entry reads as 1, so -1 never comes back from
                 // the getter.
-                return activeContainer.GetEntryAsNumber("/ca", 1);
+                return dictionaryContainer.GetEntryAsNumber("/ca", 1);
             }
             set
             {
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Graphics
                 // for example -3 becomes 0.
                 if (value == -1)
                 {
-                    activeContainer[PdfNames.ca] = null;
+                    dictionaryContainer[PdfNames.ca] = null;
                     return;
                 }
                 
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Graphics
                     value = 1;
                 }
 
-                activeContainer[PdfNames.ca] = new PdfCosNumber(value);
+                dictionaryContainer[PdfNames.ca] = new PdfCosNumber(value);
             }
         }
 
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // This exposes the live dictionary, so changes made through it show up in these
             // properties.
-            get { return activeContainer; }
+            get { return dictionaryContainer; }
         }
         #endregion
     }

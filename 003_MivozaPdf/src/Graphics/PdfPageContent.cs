@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Graphics {
 	/// </summary>
 	public class PdfPageContent :PdfFormXObject {
 
-		internal PdfPageContent( PdfCosDictionary activeContainer )
+		internal PdfPageContent( PdfCosDictionary pageDictionary )
 			: base( new PdfCosStream() ) {
 
 			// The N format gives 32 hex digits with no hyphens, so the upper-cased value can sit
@@ -19,18 +19,18 @@ namespace Mivoza.Pdf.Graphics {
 
 			this.ContentStreamContainer[ PdfNames.Subtype ] = PdfNames.Form;
 			this.ContentStreamContainer[ PdfNames.Name ] = new PdfCosName( "/PageContent_" + guid );
-			this.SelectEditor( activeContainer );
+			this.BuildFormStream( pageDictionary );
 		}
 
 		/// <summary>
 		/// Builds the form stream from the page contents, boxes, resources and rotation.
 		/// </summary>
-		private void SelectEditor( PdfCosDictionary activeContainer ) {
+		private void BuildFormStream( PdfCosDictionary pageDictionary ) {
 			PdfCosArray pdfPageContentValue = null;
-			PdfCosStream singleContents = activeContainer[ PdfNames.Contents ] as PdfCosStream;
+			PdfCosStream singleContents = pageDictionary[ PdfNames.Contents ] as PdfCosStream;
 
 			if( singleContents == null ) {
-				pdfPageContentValue = activeContainer[ PdfNames.Contents ] as PdfCosArray;
+				pdfPageContentValue = pageDictionary[ PdfNames.Contents ] as PdfCosArray;
 				if( pdfPageContentValue == null ) {
 					pdfPageContentValue = new PdfCosArray();
 				}
@@ -40,8 +40,8 @@ namespace Mivoza.Pdf.Graphics {
 				pdfPageContentValue.Add( singleContents );
 			}
 
-			PdfCosArray mediaBoxValue = activeContainer[ PdfNames.MediaBox ] as PdfCosArray;
-			PdfCosArray cropBoxValue = activeContainer[ PdfNames.CropBox ] as PdfCosArray;
+			PdfCosArray mediaBoxValue = pageDictionary[ PdfNames.MediaBox ] as PdfCosArray;
+			PdfCosArray cropBoxValue = pageDictionary[ PdfNames.CropBox ] as PdfCosArray;
 			if( cropBoxValue == null ) {
 				cropBoxValue = mediaBoxValue;
 			}
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics {
 				streamContainer[ PdfNames.Filter ] = ( pdfPageContentValue[ 0 ] as PdfCosStream )[ PdfNames.Filter ];
 			}
 
-			PdfCosDictionary resourcesValue = activeContainer[ PdfNames.Resources ] as PdfCosDictionary;
+			PdfCosDictionary resourcesValue = pageDictionary[ PdfNames.Resources ] as PdfCosDictionary;
 			if( resourcesValue != null ) {
 				streamContainer[ PdfNames.Resources ] = resourcesValue;
 			}
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics {
 			normalCropBox[ 3 ] = top;
 
 			// Rotation defaults to 0 when the page has no Rotate entry.
-			int rotation = activeContainer.GetEntryAsInt( "/Rotate", 0 );
+			int rotation = pageDictionary.GetEntryAsInt( "/Rotate", 0 );
 			rotation = ( ( rotation % 360 ) + 360 ) % 360;
 
 			switch( rotation ) {

@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Graphics
             return m_cosArray.LoadIcon();
         }
 
-        internal bool InsertServer
+        internal bool IsEmpty
         {
             get
             {
