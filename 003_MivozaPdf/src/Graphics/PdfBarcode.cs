@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// PDF graphics interface.
         /// </summary>
-        internal BarcodeGraphics activeContainer;
+        internal BarcodeGraphics renderer;
 
         /// <summary>
         /// Specifies left position of the barecode.
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
             this.backgroundColor = new PdfRgbColor(255, 255, 255);
             this.barColor = new PdfRgbColor(0, 0, 0);
             this.textColor = new PdfRgbColor(0, 0, 0);
-            this.activeContainer = new BarcodeGraphics();
+            this.renderer = new BarcodeGraphics();
             this.xDimension = 0.864;
             this.yDimension = 50;
             this.quietZones = new PdfBarcodeQuietZones();
@@ -80,9 +80,9 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets or sets PDF graphics interface.
         /// </summary>
-        internal BarcodeGraphics target => this.activeContainer;
+        internal BarcodeGraphics target => this.renderer;
 
-        internal BarcodeGraphics resources => this.activeContainer;
+        internal BarcodeGraphics resources => this.renderer;
 
         internal double Left => this.left;
 
@@ -104,12 +104,12 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The graphics target lives on the container, so RenderBars draws to whatever is
                 // set here.
-                return this.activeContainer.Graphics;
+                return this.renderer.Graphics;
             }
 
             set
             {
-                this.activeContainer.Graphics = value;
+                this.renderer.Graphics = value;
             }
         }
 
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // Each element is a width in modules, so a value of 3 with barWidth 0.864
                     // draws a rectangle 2.592 wide.
-                    this.activeContainer.FillRectangle(left, top, bars[i] * barWidth, barHeight, this.barColor);
+                    this.renderer.FillRectangle(left, top, bars[i] * barWidth, barHeight, this.barColor);
                 }
 
                 // Gaps advance the position too. A zero element moves nothing but still flips the

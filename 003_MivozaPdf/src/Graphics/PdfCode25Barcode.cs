@@ -167,12 +167,12 @@ namespace Mivoza.Pdf.Graphics
 							// The bar is narrowed by barWidthReduction and centred by half of that
 							// amount, while x still advances by the full width, so the symbol
 							// keeps its total length.
-							this.activeContainer.FillRectangle(x + (this.barWidthReduction) / 2.0, y, (narrowBarWidth * wideToNarrowRatio) - this.barWidthReduction, barHeight, this.barColor);
+							this.renderer.FillRectangle(x + (this.barWidthReduction) / 2.0, y, (narrowBarWidth * wideToNarrowRatio) - this.barWidthReduction, barHeight, this.barColor);
 							x = x + (narrowBarWidth * wideToNarrowRatio);
 						}
 						else
 						{
-							this.activeContainer.FillRectangle(x + (this.barWidthReduction) / 2.0, y, narrowBarWidth - this.barWidthReduction, barHeight, this.barColor);
+							this.renderer.FillRectangle(x + (this.barWidthReduction) / 2.0, y, narrowBarWidth - this.barWidthReduction, barHeight, this.barColor);
 							x = x + narrowBarWidth;
 						}
 					}

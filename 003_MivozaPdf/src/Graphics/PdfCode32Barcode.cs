@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public class PdfCode32Barcode : PdfCode39Barcode
     {
-        private string windowHeader = "0123456789BCDFGHJKLMNPQRSTUVWXYZ";
+        private string alphabet = "0123456789BCDFGHJKLMNPQRSTUVWXYZ";
 
         public PdfCode32Barcode()
         {
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 int index = num % 32;
                 num /= 32;
-                stringBuilder.Insert(0, windowHeader[index].ToString());
+                stringBuilder.Insert(0, alphabet[index].ToString());
             }
             // The result is padded on the left with "0" to exactly six symbols. Worked example:
             // 40 gives 40 % 32 = 8, then 1, which

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
 					// Even indexes are bars, odd indexes are spaces.
 					if (i % 2 == 0 && width - barWidthReduction > 0)
 					{
-						this.activeContainer.FillRectangle(x + barWidthReduction / 2.0, y, width - barWidthReduction, barHeight, this.barColor);
+						this.renderer.FillRectangle(x + barWidthReduction / 2.0, y, width - barWidthReduction, barHeight, this.barColor);
 					}
 					x += width;
 				}

@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Graphics
 			double y = topPosition;
 			if (backgroundColor != null)
 			{
-				activeContainer.FillRectangle(x, y, Width, Height, backgroundColor);
+				renderer.FillRectangle(x, y, Width, Height, backgroundColor);
 			}
 			x += LeftQuietZone * xDimension;
 			y += TopQuietZone * xDimension;
@@ -351,22 +351,22 @@ namespace Mivoza.Pdf.Graphics
 				for (int column = 0; column < symbol.HorizontalRegions; column++)
 				{
 					// Solid left column and bottom row of each region.
-					activeContainer.FillRectangle(x + column * regionWidth, y + row * regionHeight, moduleWidth, regionHeight, barColor);
-					activeContainer.FillRectangle(x + column * regionWidth, y + row * regionHeight + regionHeight - moduleHeight, regionWidth, moduleHeight, barColor);
+					renderer.FillRectangle(x + column * regionWidth, y + row * regionHeight, moduleWidth, regionHeight, barColor);
+					renderer.FillRectangle(x + column * regionWidth, y + row * regionHeight + regionHeight - moduleHeight, regionWidth, moduleHeight, barColor);
 					for (int k = 0; k < symbol.RegionColumns; k++)
 					{
 						if (k % 2 == 1)
 						{
 							// Alternating dark modules along the top row and the right column form
 							// the timing pattern.
-							activeContainer.FillRectangle(x + column * regionWidth + moduleWidth + k * moduleWidth, y + row * regionHeight, moduleWidth, moduleHeight, barColor);
+							renderer.FillRectangle(x + column * regionWidth + moduleWidth + k * moduleWidth, y + row * regionHeight, moduleWidth, moduleHeight, barColor);
 						}
 					}
 					for (int l = 0; l < symbol.RegionRows; l++)
 					{
 						if (l % 2 == 1)
 						{
-							activeContainer.FillRectangle(x + column * regionWidth + regionWidth - moduleWidth, y + row * regionHeight + l * moduleHeight, moduleWidth, moduleHeight, barColor);
+							renderer.FillRectangle(x + column * regionWidth + regionWidth - moduleWidth, y + row * regionHeight + l * moduleHeight, moduleWidth, moduleHeight, barColor);
 						}
 					}
 				}
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Graphics
 					moduleY += m / symbol.RegionRows * 2 * moduleHeight;
 					if (module == 1)
 					{
-						activeContainer.FillRectangle(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
+						renderer.FillRectangle(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
 						continue;
 					}
 					// Example: 23 reads codeword 1, bit 3, with bit 1 the most significant.
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Graphics
 					codeword >>= 8 - bitIndex;
 					if ((codeword & 1) == 1)
 					{
-						activeContainer.FillRectangle(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
+						renderer.FillRectangle(moduleX, moduleY, moduleWidth, moduleHeight, barColor);
 					}
 				}
 			}

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
             return base.GetHashCode();
         }
 
-        internal override int ToCosArray(double[] activeContainer, int node)
+        internal override int ToCosArray(double[] values, int offset)
         {
             return 0;
         }

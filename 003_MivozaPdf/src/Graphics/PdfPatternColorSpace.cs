@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
             get { return this._pattern; }
         }
 
-        internal override PdfColor CreateColor(double[] activeContainer)
+        internal override PdfColor CreateColor(double[] colorValues)
         {
             // The colour values passed in are ignored; every call returns a new pattern colour
             // bound to this space.

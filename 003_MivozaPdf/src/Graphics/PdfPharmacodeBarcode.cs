@@ -97,13 +97,13 @@ namespace Mivoza.Pdf.Graphics
             if (symbol.LoadPane[0] > 1)
             {
                 //draw wide bar
-                this.activeContainer.FillRectangle(x + this.barWidthReduction / 2.0f, y, (narrowWidth * this.wideToNarrowRatio) - this.barWidthReduction, height, this.barColor);
+                this.renderer.FillRectangle(x + this.barWidthReduction / 2.0f, y, (narrowWidth * this.wideToNarrowRatio) - this.barWidthReduction, height, this.barColor);
                 x += narrowWidth * this.wideToNarrowRatio;
             }
             else
             {
                 //draw narrow bar
-                this.activeContainer.FillRectangle(x + this.barWidthReduction / 2.0f, y, narrowWidth - this.barWidthReduction, height, this.barColor);
+                this.renderer.FillRectangle(x + this.barWidthReduction / 2.0f, y, narrowWidth - this.barWidthReduction, height, this.barColor);
                 x += narrowWidth;
             }
 

@@ -8,8 +8,8 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public class PdfShadingPattern : PdfPattern
     {
-        PdfCosDictionaryContainer activeContainer;
-        PdfShading node;
+        PdfCosDictionaryContainer dictionaryContainer;
+        PdfShading shading;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Mivoza.Pdf.Graphics.PdfShadingPattern"/> class.
@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.Graphics
         {
             // Unlike tiling patterns, a shading pattern has no content stream, so a plain
             // dictionary is enough.
-            activeContainer = new PdfCosDictionaryContainer();
+            dictionaryContainer = new PdfCosDictionaryContainer();
 
-            activeContainer[PdfNames.Type] = PdfNames.Pattern;
+            dictionaryContainer[PdfNames.Type] = PdfNames.Pattern;
             // PatternType 2 marks a shading pattern; it paints nothing until Shading is set.
-            activeContainer[PdfNames.PatternType] = new PdfCosNumber(2);
+            dictionaryContainer[PdfNames.PatternType] = new PdfCosNumber(2);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return this.activeContainer;
+                return this.dictionaryContainer;
             }
         }
 
@@ -53,23 +53,23 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return this.node;
+                return this.shading;
             }
 
             set
             {
-                this.node = value;
-                if (this.node != null)
+                this.shading = value;
+                if (this.shading != null)
                 {
                     // The dictionary stores the shading's DictionaryContainer object, while the field
                     // keeps the wrapper so the getter returns the same instance that was assigned.
-                    this.activeContainer[PdfNames.Shading] = this.node.DictionaryContainer;
+                    this.dictionaryContainer[PdfNames.Shading] = this.shading.DictionaryContainer;
                 }
                 else
                 {
                     // Assigning null stores null under the Shading key, keeping the dictionary in
                     // step with the field.
-                    this.activeContainer[PdfNames.Shading] = null;
+                    this.dictionaryContainer[PdfNames.Shading] = null;
                 }
             }
         }
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfMatrix matrix = null;
                 // A missing entry, or one that is not an array, yields null rather than an
                 // identity matrix.
-                PdfCosArray matrixArray = this.activeContainer[PdfNames.Matrix] as PdfCosArray;
+                PdfCosArray matrixArray = this.dictionaryContainer[PdfNames.Matrix] as PdfCosArray;
                 if (matrixArray != null)
                 {
                     double[] valueArray = matrixArray.LoadIcon();
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics
                     matrixArray = new PdfCosArray(valueArray);
                 }
 
-                this.activeContainer[PdfNames.Matrix] = matrixArray;
+                this.dictionaryContainer[PdfNames.Matrix] = matrixArray;
             }
         }
     }

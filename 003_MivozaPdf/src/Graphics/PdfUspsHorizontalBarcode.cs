@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
             }
             if (backgroundColor != null)
             {
-                activeContainer.FillRectangle(left, topPosition, ydim, xdim, backgroundColor);
+                renderer.FillRectangle(left, topPosition, ydim, xdim, backgroundColor);
             }
             xdim -= (TopQuietZone + BottomQuietZone) * xDimension;
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < barcodeSymbols.Length; i++)
             {
-                activeContainer.FillRectangle(ytemp, xpos, yDimension, xDimension, barColor);
+                renderer.FillRectangle(ytemp, xpos, yDimension, xDimension, barColor);
                 // Each step covers one bar and one gap, matching the two-element pattern of symbol
                 // 1.
                 xpos += 2 * xDimension;
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
                 PdfStringVerticalAlign verticalAlign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                activeContainer.DrawTextCore(text, font, left, topPosition + (TopQuietZone * xDimension), actualHeight, xdim, textlen, verticalAlign, textColor, backgroundColor);
+                renderer.DrawTextCore(text, font, left, topPosition + (TopQuietZone * xDimension), actualHeight, xdim, textlen, verticalAlign, textColor, backgroundColor);
             }
         }
 
