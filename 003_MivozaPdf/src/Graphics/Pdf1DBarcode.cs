@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
             this.startSymbol = (char)0;
             this.stopSymbol = (char)0;
             this.allowedSymbols = "";
-            this.categoryAvailable = new Dictionary<char, BarcodeSymbol>();
+            this.symbolTable = new Dictionary<char, BarcodeSymbol>();
             this.barWidthReduction = 0;
 
             // Runs last so a subclass Initialize can override the defaults above, such as Code 11
@@ -181,8 +181,8 @@ namespace Mivoza.Pdf.Graphics
         /// <value>The symbols.</value>
         internal Dictionary<char, BarcodeSymbol> Symbols
         {
-            get { return this.categoryAvailable; }
-            set { this.categoryAvailable = value; }
+            get { return this.symbolTable; }
+            set { this.symbolTable = value; }
         }
 
         #endregion
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Dictionary of symbols.
         /// </summary>
-        internal Dictionary<char, BarcodeSymbol> categoryAvailable;
+        internal Dictionary<char, BarcodeSymbol> symbolTable;
 
         #region Protected Methods
 
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The indexer throws for a symbol missing from the dictionary, so every symbol passed
             // in must have been registered in Initialize.
-            BarcodeSymbol symbolSetting = this.categoryAvailable[symbol];
+            BarcodeSymbol symbolSetting = this.symbolTable[symbol];
             double offsetLeft = offsetX;
             offsetX += this.Left;
 
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Graphics
         /// <returns>Width of the symbol with xDimension = 1</returns>
         internal virtual double GetSymbolWidth(char symbol)
         {
-            BarcodeSymbol symbolSetting = this.categoryAvailable[symbol];
+            BarcodeSymbol symbolSetting = this.symbolTable[symbol];
 
             if (symbolSetting == null)
             {
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Returns the first match, so when several symbols share a value, the result depends
             // on the dictionary's enumeration order.
-            foreach (KeyValuePair<char, BarcodeSymbol> symbolKeyValue in this.categoryAvailable)
+            foreach (KeyValuePair<char, BarcodeSymbol> symbolKeyValue in this.symbolTable)
             {
                 if (symbolKeyValue.Value.Value == checkValue)
                 {

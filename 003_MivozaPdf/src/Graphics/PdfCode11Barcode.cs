@@ -39,21 +39,21 @@ namespace Mivoza.Pdf.Graphics
             // through EnableCheckSum.
             this.enableCheckSum = true;
 
-            this.categoryAvailable['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 1, 2 });
-            this.categoryAvailable['1'] = new BarcodeSymbol('1', 1, new byte[] { 2, 1, 1, 1, 2 });
-            this.categoryAvailable['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 2, 1, 1, 2 });
-            this.categoryAvailable['3'] = new BarcodeSymbol('3', 3, new byte[] { 2, 2, 1, 1, 1 });
-            this.categoryAvailable['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 2, 1, 2 });
-            this.categoryAvailable['5'] = new BarcodeSymbol('5', 5, new byte[] { 2, 1, 2, 1, 1 });
-            this.categoryAvailable['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            this.categoryAvailable['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 2, 2 });
-            this.categoryAvailable['8'] = new BarcodeSymbol('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            this.categoryAvailable['9'] = new BarcodeSymbol('9', 9, new byte[] { 2, 1, 1, 1, 1 });
-            this.categoryAvailable['-'] = new BarcodeSymbol('-', 10, new byte[] { 1, 1, 2, 1, 1 });
+            this.symbolTable['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 1, 2 });
+            this.symbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+            this.symbolTable['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+            this.symbolTable['3'] = new BarcodeSymbol('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+            this.symbolTable['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+            this.symbolTable['5'] = new BarcodeSymbol('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+            this.symbolTable['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            this.symbolTable['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+            this.symbolTable['8'] = new BarcodeSymbol('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            this.symbolTable['9'] = new BarcodeSymbol('9', 9, new byte[] { 2, 1, 1, 1, 1 });
+            this.symbolTable['-'] = new BarcodeSymbol('-', 10, new byte[] { 1, 1, 2, 1, 1 });
 
             // '*' also has value 0, the same as '0', so a checksum of 0 resolves through
             // GetSymbolByValue's first match.
-            this.categoryAvailable['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 1, 2, 2, 1 });
+            this.symbolTable['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 1, 2, 2, 1 });
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
                         j = 10;
                     }
 
-                    BarcodeSymbol symbolInfo = this.categoryAvailable[data[i]];
+                    BarcodeSymbol symbolInfo = this.symbolTable[data[i]];
 
                     if (symbolInfo != null)
                     {
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
                             j = 9;
                         }
 
-                        BarcodeSymbol symbolInfo = this.categoryAvailable[data[i]];
+                        BarcodeSymbol symbolInfo = this.symbolTable[data[i]];
 
                         if (symbolInfo != null)
                         {

@@ -59,20 +59,20 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// This repeats the weighted modulo-103 sum over the encoded keys, using the start value
         /// plus value times position (1-based). It relies on GetDataToEncode to refill
-        /// categoryAvailable first.
+        /// symbolTable first.
         /// </summary>
         protected internal override char[] GetCheckSumSymbols()
         {
             if (enableCheckSum)
             {
-                // This call rebuilds categoryAvailable and sets startSymbol and checkSumOffset, so
+                // This call rebuilds symbolTable and sets startSymbol and checkSumOffset, so
                 // it has to run before the lookups below.
                 string encodedData = GetDataToEncode(data);
-                BarcodeSymbol code = categoryAvailable[startSymbol];
+                BarcodeSymbol code = symbolTable[startSymbol];
                 int encodedDataSum = code.ReplaceEditor; 
                 for (int i = 0; i < encodedData.Length; i++)
                 {
-                    code = categoryAvailable[encodedData[i]];
+                    code = symbolTable[encodedData[i]];
                     // Keys that have no table entry are skipped rather than added to the sum.
                     if (code != null)
                     {
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// This picks the start set from the first two characters and then switches sets as it
         /// goes. Each output key is a made-up char that points to its bar pattern in
-        /// categoryAvailable, and the running checksum is kept so the check entry can be stored as
+        /// symbolTable, and the running checksum is kept so the check entry can be stored as
         /// well.
         /// </summary>
         protected override string GetDataToEncode(string originalData)
@@ -116,16 +116,16 @@ namespace Mivoza.Pdf.Graphics
             PdfCode128CBarcode codeC = new PdfCode128CBarcode();
             // Clearing the table means keys from earlier data cannot affect GetUniqueSymbol or the
             // lookups.
-            categoryAvailable.Clear();
+            symbolTable.Clear();
             // Empty data still needs a start, a stop and a value-0 entry so that a checksum of
             // zero can be resolved.
             if (string.IsNullOrEmpty(originalData))
             {
                 startSymbol = codeA.StartSymbol;
-                categoryAvailable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
+                symbolTable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
                 stopSymbol = codeA.StopSymbol;
-                categoryAvailable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
-				categoryAvailable['\0'] = codeA.Symbols['\0'];
+                symbolTable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
+				symbolTable['\0'] = codeA.Symbols['\0'];
                 return "";
             }
 
@@ -139,28 +139,28 @@ namespace Mivoza.Pdf.Graphics
                     // 103 = 33.
                     checkSumValue = 103;
                     startSymbol = codeA.StartSymbol;
-                    categoryAvailable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
+                    symbolTable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
                     stopSymbol = codeA.StopSymbol;
-                    categoryAvailable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
-                    categoryAvailable[originalData[0]] = codeA.Symbols[originalData[0]];
+                    symbolTable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
+                    symbolTable[originalData[0]] = codeA.Symbols[originalData[0]];
                     symbolCode = codeA.Symbols[originalData[0]];
                     checkSumValue = (checkSumValue + symbolCode.ReplaceEditor) % 103;
                     char char1 = codeA.GetSymbolByValue(checkSumValue);
-                    categoryAvailable[char1] = codeA.Symbols[char1];
+                    symbolTable[char1] = codeA.Symbols[char1];
                     return originalData;
                 }
                 else
                 {
                     checkSumValue = 104;
                     startSymbol = codeB.StartSymbol;
-                    categoryAvailable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
+                    symbolTable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
                     stopSymbol = codeB.StopSymbol;
-                    categoryAvailable[codeB.StopSymbol] = codeB.Symbols[codeB.StopSymbol];
-                    categoryAvailable[originalData[0]] = codeB.Symbols[originalData[0]];
+                    symbolTable[codeB.StopSymbol] = codeB.Symbols[codeB.StopSymbol];
+                    symbolTable[originalData[0]] = codeB.Symbols[originalData[0]];
                     symbolCode = codeB.Symbols[originalData[0]];
                     checkSumValue = (checkSumValue + symbolCode.ReplaceEditor) % 103;
                     char char1 = codeB.GetSymbolByValue(checkSumValue);
-                    categoryAvailable[char1] = codeB.Symbols[char1];
+                    symbolTable[char1] = codeB.Symbols[char1];
                     return originalData;
                 }
             }
@@ -176,14 +176,14 @@ namespace Mivoza.Pdf.Graphics
                 codeSet = "C";
                 checkSumValue = 105;
                 startSymbol = codeC.StartSymbol;
-                categoryAvailable[codeC.StartSymbol] = codeC.Symbols[codeC.StartSymbol];
+                symbolTable[codeC.StartSymbol] = codeC.Symbols[codeC.StartSymbol];
                 // This turns two ASCII digits into the code C value from 0 to 99. For example,
                 // "42" becomes (52-48)*10 + (50-48) = 42.
                 var digitPair = (char)(((int)originalData[0] - 48) * 10 + ((int)originalData[1]) - 48);
                 // A digit-pair value can clash with a char already in use, such as a control char
                 // in A, so a free key is looked for.
                 var symbol = GetUniqueSymbol(digitPair);
-                categoryAvailable[symbol] = codeC.Symbols[digitPair];
+                symbolTable[symbol] = codeC.Symbols[digitPair];
                 result.Append(symbol);
                 index += 2;
                 symbolCode = codeC.Symbols[digitPair];
@@ -200,12 +200,12 @@ namespace Mivoza.Pdf.Graphics
                     codeSet = "B";
                     checkSumValue = 104;
                     startSymbol = codeB.StartSymbol;
-                    categoryAvailable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
+                    symbolTable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
                     var symbol = GetUniqueSymbol(originalData[0]);
-                    categoryAvailable[symbol] = codeB.Symbols[originalData[0]];
+                    symbolTable[symbol] = codeB.Symbols[originalData[0]];
                     result.Append(symbol);
                     symbol = GetUniqueSymbol(originalData[1]);
-                    categoryAvailable[symbol] = codeB.Symbols[originalData[1]];
+                    symbolTable[symbol] = codeB.Symbols[originalData[1]];
                     result.Append(symbol);
                     index += 2;
                     symbolCode = codeB.Symbols[originalData[0]];
@@ -222,12 +222,12 @@ namespace Mivoza.Pdf.Graphics
                         codeSet = "A";
                         checkSumValue = 103;
                         startSymbol = codeA.StartSymbol;
-                        categoryAvailable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
+                        symbolTable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
                         var symbol = GetUniqueSymbol(originalData[0]);
-                        categoryAvailable[symbol] = codeA.Symbols[originalData[0]];
+                        symbolTable[symbol] = codeA.Symbols[originalData[0]];
                         result.Append(symbol);
                         symbol = GetUniqueSymbol(originalData[1]);
-                        categoryAvailable[symbol] = codeA.Symbols[originalData[1]];
+                        symbolTable[symbol] = codeA.Symbols[originalData[1]];
                         result.Append(symbol);
                         index += 2;
                         symbolCode = codeA.Symbols[originalData[0]];
@@ -244,9 +244,9 @@ namespace Mivoza.Pdf.Graphics
                             codeSet = "B";
                             checkSumValue = 104;
                             startSymbol = codeB.StartSymbol;
-                            categoryAvailable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
+                            symbolTable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
                             var symbol = GetUniqueSymbol(originalData[0]);
-                            categoryAvailable[symbol] = codeB.Symbols[originalData[0]];
+                            symbolTable[symbol] = codeB.Symbols[originalData[0]];
                             result.Append(symbol);
                             index++;
                             symbolCode = codeB.Symbols[originalData[0]];
@@ -258,9 +258,9 @@ namespace Mivoza.Pdf.Graphics
                             codeSet = "A";
                             checkSumValue = 103;
                             startSymbol = codeA.StartSymbol;
-                            categoryAvailable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
+                            symbolTable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
                             var symbol = GetUniqueSymbol(originalData[0]);
-                            categoryAvailable[symbol] = codeA.Symbols[originalData[0]];
+                            symbolTable[symbol] = codeA.Symbols[originalData[0]];
                             result.Append(symbol);
                             index++;
                             symbolCode = codeA.Symbols[originalData[0]];
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Graphics
                         codeSet = "C";
                         // 0xFC is the Code C switch key. Its value, 99, is the same in A and B.
                         result.Append('\u00fc');
-                        categoryAvailable['\u00fc'] = codeA.Symbols['\u00fc'];
+                        symbolTable['\u00fc'] = codeA.Symbols['\u00fc'];
                         symbolCode = codeA.Symbols['\u00fc'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char symbol = GetUniqueSymbol(originalData[index]);
                         result.Append(symbol);
-                        categoryAvailable[symbol] = codeA.Symbols[originalData[index]];
+                        symbolTable[symbol] = codeA.Symbols[originalData[index]];
                         symbolCode = codeA.Symbols[originalData[index]];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             codeSet = "B";
                             result.Append('\u00fb');
-                            categoryAvailable['\u00fb'] = codeA.Symbols['\u00fb'];
+                            symbolTable['\u00fb'] = codeA.Symbols['\u00fb'];
                             symbolCode = codeA.Symbols['\u00fb'];
                             checkSumValue += symbolCode.ReplaceEditor * weight;
                             weight++;
@@ -330,10 +330,10 @@ namespace Mivoza.Pdf.Graphics
                         // 0xF4 shifts only the next character into the other set, and codeSet
                         // stays as it is.
                         result.Append('\u00f4');
-                        categoryAvailable['\u00f4'] = codeA.Symbols['\u00f4'];
+                        symbolTable['\u00f4'] = codeA.Symbols['\u00f4'];
                         var symbol = GetUniqueSymbol(originalData[index]);
                         result.Append(symbol);
-                        categoryAvailable[symbol] = codeB.Symbols[originalData[index]];
+                        symbolTable[symbol] = codeB.Symbols[originalData[index]];
                         symbolCode = codeA.Symbols['\u00f4'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         codeSet = "C";
                         result.Append('\u00fc');
-                        categoryAvailable['\u00fc'] = codeB.Symbols['\u00fc'];
+                        symbolTable['\u00fc'] = codeB.Symbols['\u00fc'];
                         symbolCode = codeB.Symbols['\u00fc'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char symbol = GetUniqueSymbol(originalData[index]);
                         result.Append(symbol);
-                        categoryAvailable[symbol] = codeB.Symbols[originalData[index]];
+                        symbolTable[symbol] = codeB.Symbols[originalData[index]];
                         symbolCode = codeB.Symbols[originalData[index]];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             codeSet = "A";
                             result.Append('\u00fa');
-                            categoryAvailable['\u00fa'] = codeB.Symbols['\u00fa'];
+                            symbolTable['\u00fa'] = codeB.Symbols['\u00fa'];
                             symbolCode = codeB.Symbols['\u00fa'];
                             checkSumValue += symbolCode.ReplaceEditor * weight;
                             weight++;
@@ -394,10 +394,10 @@ namespace Mivoza.Pdf.Graphics
                         }
 
                         result.Append('\u00f4');
-                        categoryAvailable['\u00f4'] = codeB.Symbols['\u00f4'];
+                        symbolTable['\u00f4'] = codeB.Symbols['\u00f4'];
                         var symbol = GetUniqueSymbol(originalData[index]);
                         result.Append(symbol);
-                        categoryAvailable[symbol] = codeA.Symbols[originalData[index]];
+                        symbolTable[symbol] = codeA.Symbols[originalData[index]];
                         symbolCode = codeB.Symbols['\u00f4'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         var digitPair = (char)(((int)originalData[index] - 48) * 10 + ((int)originalData[index + 1]) - 48);
                         char symbol = GetUniqueSymbol(digitPair);
-                        categoryAvailable[symbol] = codeC.Symbols[digitPair];
+                        symbolTable[symbol] = codeC.Symbols[digitPair];
                         result.Append(symbol);
                         index += 2;
                         symbolCode = codeC.Symbols[digitPair];
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         codeSet = "B";
                         result.Append('\u00fb');
-                        categoryAvailable['\u00fb'] = codeC.Symbols['\u00fb'];
+                        symbolTable['\u00fb'] = codeC.Symbols['\u00fb'];
                         symbolCode = codeC.Symbols['\u00fb'];
                         checkSumValue += symbolCode.ReplaceEditor * weight;
                         weight++;
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             codeSet = "A";
                             result.Append('\u00fa');
-                            categoryAvailable['\u00fa'] = codeC.Symbols['\u00fa'];
+                            symbolTable['\u00fa'] = codeC.Symbols['\u00fa'];
                             symbolCode = codeC.Symbols['\u00fa'];
                             checkSumValue += symbolCode.ReplaceEditor * weight;
                             weight++;
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 codeSet = "B";
                                 result.Append('\u00fb');
-                                categoryAvailable['\u00fb'] = codeC.Symbols['\u00fb'];
+                                symbolTable['\u00fb'] = codeC.Symbols['\u00fb'];
                                 symbolCode = codeC.Symbols['\u00fb'];
                                 checkSumValue += symbolCode.ReplaceEditor * weight;
                                 weight++;
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 codeSet = "A";
                                 result.Append('\u00fa');
-                                categoryAvailable['\u00fa'] = codeC.Symbols['\u00fa'];
+                                symbolTable['\u00fa'] = codeC.Symbols['\u00fa'];
                                 symbolCode = codeC.Symbols['\u00fa'];
                                 checkSumValue += symbolCode.ReplaceEditor * weight;
                                 weight++;
@@ -483,9 +483,9 @@ namespace Mivoza.Pdf.Graphics
             // GetCheckSumSymbols uses the offset to find this key again.
             var uniqueSymbol = GetUniqueSymbol((char) checkSumValue);
             checkSumOffset = uniqueSymbol - checkSumValue;
-            categoryAvailable[uniqueSymbol] = codeA.Symbols[checkSumSymbol];
+            symbolTable[uniqueSymbol] = codeA.Symbols[checkSumSymbol];
             stopSymbol = codeA.StopSymbol;
-            categoryAvailable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
+            symbolTable[codeA.StopSymbol] = codeA.Symbols[codeA.StopSymbol];
             return result.ToString();
         }
 
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Keys go up in steps of 256 until a free slot turns up. Keys therefore take the form
             // value + k*256, and each data occurrence keeps its own table entry.
-            while (categoryAvailable[symbol] != null)
+            while (symbolTable[symbol] != null)
             {
                 symbol += (char)256;
             }

@@ -58,21 +58,21 @@ namespace Mivoza.Pdf.Graphics
 
 			// Each digit has nine elements, alternating bar and space with the first one a bar; an
 			// entry greater than 1 is drawn wide.
-			categoryAvailable['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
-			categoryAvailable['1'] = new BarcodeSymbol('1', 1, new byte[] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
-			categoryAvailable['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
-			categoryAvailable['3'] = new BarcodeSymbol('3', 3, new byte[] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
-			categoryAvailable['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
-			categoryAvailable['5'] = new BarcodeSymbol('5', 5, new byte[] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
-			categoryAvailable['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
-			categoryAvailable['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
-			categoryAvailable['8'] = new BarcodeSymbol('8', 8, new byte[] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
-			categoryAvailable['9'] = new BarcodeSymbol('9', 9, new byte[] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
+			symbolTable['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
+			symbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
+			symbolTable['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
+			symbolTable['3'] = new BarcodeSymbol('3', 3, new byte[] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
+			symbolTable['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
+			symbolTable['5'] = new BarcodeSymbol('5', 5, new byte[] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
+			symbolTable['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
+			symbolTable['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
+			symbolTable['8'] = new BarcodeSymbol('8', 8, new byte[] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
+			symbolTable['9'] = new BarcodeSymbol('9', 9, new byte[] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
 
 			// The start and stop symbols have value 0, and their five-element patterns also begin
 			// with a bar.
-			categoryAvailable['þ'] = new BarcodeSymbol('þ', 0, new byte[] { 3, 1, 3, 1, 1 });
-			categoryAvailable['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 3, 1, 1, 1, 3 });
+			symbolTable['þ'] = new BarcodeSymbol('þ', 0, new byte[] { 3, 1, 3, 1, 1 });
+			symbolTable['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 3, 1, 1, 1, 3 });
 		}
 
 		/// <summary>
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <returns>Barcode symbol length.</returns>
 		internal override double GetSymbolWidth(char symbol)
 		{
-			BarcodeSymbol barcodeSymbol = this.categoryAvailable[symbol];
+			BarcodeSymbol barcodeSymbol = this.symbolTable[symbol];
 			// An unknown symbol has zero width, so it takes up no space in the layout.
 			if (barcodeSymbol == null)
 			{
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </returns>
 		internal override double DrawSymbol(char symbol, double x, double y, double barHeight, double narrowBarWidth)
 		{
-			BarcodeSymbol barcodeSymbol = this.categoryAvailable[symbol];
+			BarcodeSymbol barcodeSymbol = this.symbolTable[symbol];
 			double currentX = x;
 			// Drawing is offset by the left margin; currentX keeps the caller's unshifted x so the
 			// advance can be returned.

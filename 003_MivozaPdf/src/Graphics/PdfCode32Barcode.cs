@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
             // The check digit must be on: GetBarcodeSymbols always appends it before converting,
             // so a reader expects nine decimal digits inside the base-32 value.
             showCheckSum = true;
-            categoryAvailable['0'] = new BarcodeSymbol('0', 0, new byte[]
+            symbolTable['0'] = new BarcodeSymbol('0', 0, new byte[]
             {
                 1,
                 1,
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['1'] = new BarcodeSymbol('1', 1, new byte[]
+            symbolTable['1'] = new BarcodeSymbol('1', 1, new byte[]
             {
                 3,
                 1,
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['2'] = new BarcodeSymbol('2', 2, new byte[]
+            symbolTable['2'] = new BarcodeSymbol('2', 2, new byte[]
             {
                 1,
                 1,
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['3'] = new BarcodeSymbol('3', 3, new byte[]
+            symbolTable['3'] = new BarcodeSymbol('3', 3, new byte[]
             {
                 3,
                 1,
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['4'] = new BarcodeSymbol('4', 4, new byte[]
+            symbolTable['4'] = new BarcodeSymbol('4', 4, new byte[]
             {
                 1,
                 1,
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['5'] = new BarcodeSymbol('5', 5, new byte[]
+            symbolTable['5'] = new BarcodeSymbol('5', 5, new byte[]
             {
                 3,
                 1,
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['6'] = new BarcodeSymbol('6', 6, new byte[]
+            symbolTable['6'] = new BarcodeSymbol('6', 6, new byte[]
             {
                 1,
                 1,
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['7'] = new BarcodeSymbol('7', 7, new byte[]
+            symbolTable['7'] = new BarcodeSymbol('7', 7, new byte[]
             {
                 1,
                 1,
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['8'] = new BarcodeSymbol('8', 8, new byte[]
+            symbolTable['8'] = new BarcodeSymbol('8', 8, new byte[]
             {
                 3,
                 1,
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['9'] = new BarcodeSymbol('9', 9, new byte[]
+            symbolTable['9'] = new BarcodeSymbol('9', 9, new byte[]
             {
                 1,
                 1,
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['B'] = new BarcodeSymbol('B', 10, new byte[]
+            symbolTable['B'] = new BarcodeSymbol('B', 10, new byte[]
             {
                 1,
                 1,
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['C'] = new BarcodeSymbol('C', 11, new byte[]
+            symbolTable['C'] = new BarcodeSymbol('C', 11, new byte[]
             {
                 3,
                 1,
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['D'] = new BarcodeSymbol('D', 12, new byte[]
+            symbolTable['D'] = new BarcodeSymbol('D', 12, new byte[]
             {
                 1,
                 1,
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['F'] = new BarcodeSymbol('F', 13, new byte[]
+            symbolTable['F'] = new BarcodeSymbol('F', 13, new byte[]
             {
                 1,
                 1,
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['G'] = new BarcodeSymbol('G', 14, new byte[]
+            symbolTable['G'] = new BarcodeSymbol('G', 14, new byte[]
             {
                 1,
                 1,
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['H'] = new BarcodeSymbol('H', 15, new byte[]
+            symbolTable['H'] = new BarcodeSymbol('H', 15, new byte[]
             {
                 3,
                 1,
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['J'] = new BarcodeSymbol('J', 16, new byte[]
+            symbolTable['J'] = new BarcodeSymbol('J', 16, new byte[]
             {
                 1,
                 1,
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['K'] = new BarcodeSymbol('K', 17, new byte[]
+            symbolTable['K'] = new BarcodeSymbol('K', 17, new byte[]
             {
                 3,
                 1,
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 3
             });
-            categoryAvailable['L'] = new BarcodeSymbol('L', 18, new byte[]
+            symbolTable['L'] = new BarcodeSymbol('L', 18, new byte[]
             {
                 1,
                 1,
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 3
             });
-            categoryAvailable['M'] = new BarcodeSymbol('M', 19, new byte[]
+            symbolTable['M'] = new BarcodeSymbol('M', 19, new byte[]
             {
                 3,
                 1,
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 1
             });
-            categoryAvailable['N'] = new BarcodeSymbol('N', 20, new byte[]
+            symbolTable['N'] = new BarcodeSymbol('N', 20, new byte[]
             {
                 1,
                 1,
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 3
             });
-            categoryAvailable['P'] = new BarcodeSymbol('P', 21, new byte[]
+            symbolTable['P'] = new BarcodeSymbol('P', 21, new byte[]
             {
                 1,
                 1,
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 1
             });
-            categoryAvailable['Q'] = new BarcodeSymbol('Q', 22, new byte[]
+            symbolTable['Q'] = new BarcodeSymbol('Q', 22, new byte[]
             {
                 1,
                 1,
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 3
             });
-            categoryAvailable['R'] = new BarcodeSymbol('R', 23, new byte[]
+            symbolTable['R'] = new BarcodeSymbol('R', 23, new byte[]
             {
                 3,
                 1,
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 1
             });
-            categoryAvailable['S'] = new BarcodeSymbol('S', 24, new byte[]
+            symbolTable['S'] = new BarcodeSymbol('S', 24, new byte[]
             {
                 1,
                 1,
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 1
             });
-            categoryAvailable['T'] = new BarcodeSymbol('T', 25, new byte[]
+            symbolTable['T'] = new BarcodeSymbol('T', 25, new byte[]
             {
                 1,
                 1,
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Graphics
                 3,
                 1
             });
-            categoryAvailable['U'] = new BarcodeSymbol('U', 26, new byte[]
+            symbolTable['U'] = new BarcodeSymbol('U', 26, new byte[]
             {
                 3,
                 3,
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['V'] = new BarcodeSymbol('V', 27, new byte[]
+            symbolTable['V'] = new BarcodeSymbol('V', 27, new byte[]
             {
                 1,
                 3,
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['W'] = new BarcodeSymbol('W', 28, new byte[]
+            symbolTable['W'] = new BarcodeSymbol('W', 28, new byte[]
             {
                 3,
                 3,
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['X'] = new BarcodeSymbol('X', 29, new byte[]
+            symbolTable['X'] = new BarcodeSymbol('X', 29, new byte[]
             {
                 1,
                 3,
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 3
             });
-            categoryAvailable['Y'] = new BarcodeSymbol('Y', 30, new byte[]
+            symbolTable['Y'] = new BarcodeSymbol('Y', 30, new byte[]
             {
                 3,
                 3,
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Graphics
                 1,
                 1
             });
-            categoryAvailable['Z'] = new BarcodeSymbol('Z', 31, new byte[]
+            symbolTable['Z'] = new BarcodeSymbol('Z', 31, new byte[]
             {
                 1,
                 3,
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Graphics
             });
             // The start and stop symbol has value 0. It is never looked up through the alphabet,
             // so its value does not clash with '0'.
-            categoryAvailable['*'] = new BarcodeSymbol('*', 0, new byte[]
+            symbolTable['*'] = new BarcodeSymbol('*', 0, new byte[]
             {
                 1,
                 3,

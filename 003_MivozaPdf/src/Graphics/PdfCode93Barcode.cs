@@ -47,60 +47,60 @@ namespace Mivoza.Pdf.Graphics
             // Each entry holds the character, its value in the 0 to 46 range used by the check
             // sums, and its widths in modules, alternating bar and space and starting with a bar.
             // Each six-width pattern totals 9 modules.
-            this.categoryAvailable['0'] = new Pcl.BarcodeSymbol('0', 0x00, new byte[] { 0x01, 0x03, 0x01, 0x01, 0x01, 0x02, });
-            this.categoryAvailable['1'] = new Pcl.BarcodeSymbol('1', 0x01, new byte[] { 0x01, 0x01, 0x01, 0x02, 0x01, 0x03, });
-            this.categoryAvailable['2'] = new Pcl.BarcodeSymbol('2', 0x02, new byte[] { 0x01, 0x01, 0x01, 0x03, 0x01, 0x02, });
-            this.categoryAvailable['3'] = new Pcl.BarcodeSymbol('3', 0x03, new byte[] { 0x01, 0x01, 0x01, 0x04, 0x01, 0x01, });
-            this.categoryAvailable['4'] = new Pcl.BarcodeSymbol('4', 0x04, new byte[] { 0x01, 0x02, 0x01, 0x01, 0x01, 0x03, });
-            this.categoryAvailable['5'] = new Pcl.BarcodeSymbol('5', 0x05, new byte[] { 0x01, 0x02, 0x01, 0x02, 0x01, 0x02, });
-            this.categoryAvailable['6'] = new Pcl.BarcodeSymbol('6', 0x06, new byte[] { 0x01, 0x02, 0x01, 0x03, 0x01, 0x01, });
-            this.categoryAvailable['7'] = new Pcl.BarcodeSymbol('7', 0x07, new byte[] { 0x01, 0x01, 0x01, 0x01, 0x01, 0x04, });
-            this.categoryAvailable['8'] = new Pcl.BarcodeSymbol('8', 0x08, new byte[] { 0x01, 0x03, 0x01, 0x02, 0x01, 0x01, });
-            this.categoryAvailable['9'] = new Pcl.BarcodeSymbol('9', 0x09, new byte[] { 0x01, 0x04, 0x01, 0x01, 0x01, 0x01, });
-            this.categoryAvailable['A'] = new Pcl.BarcodeSymbol('A', 0x0A, new byte[] { 0x02, 0x01, 0x01, 0x01, 0x01, 0x03, });
-            this.categoryAvailable['B'] = new Pcl.BarcodeSymbol('B', 0x0B, new byte[] { 0x02, 0x01, 0x01, 0x02, 0x01, 0x02, });
-            this.categoryAvailable['C'] = new Pcl.BarcodeSymbol('C', 0x0C, new byte[] { 0x02, 0x01, 0x01, 0x03, 0x01, 0x01, });
-            this.categoryAvailable['D'] = new Pcl.BarcodeSymbol('D', 0x0D, new byte[] { 0x02, 0x02, 0x01, 0x01, 0x01, 0x02, });
-            this.categoryAvailable['E'] = new Pcl.BarcodeSymbol('E', 0x0E, new byte[] { 0x02, 0x02, 0x01, 0x02, 0x01, 0x01, });
-            this.categoryAvailable['F'] = new Pcl.BarcodeSymbol('F', 0x0F, new byte[] { 0x02, 0x03, 0x01, 0x01, 0x01, 0x01, });
-            this.categoryAvailable['G'] = new Pcl.BarcodeSymbol('G', 0x10, new byte[] { 0x01, 0x01, 0x02, 0x01, 0x01, 0x03, });
-            this.categoryAvailable['H'] = new Pcl.BarcodeSymbol('H', 0x11, new byte[] { 0x01, 0x01, 0x02, 0x02, 0x01, 0x02, });
-            this.categoryAvailable['I'] = new Pcl.BarcodeSymbol('I', 0x12, new byte[] { 0x01, 0x01, 0x02, 0x03, 0x01, 0x01, });
-            this.categoryAvailable['J'] = new Pcl.BarcodeSymbol('J', 0x13, new byte[] { 0x01, 0x02, 0x02, 0x01, 0x01, 0x02, });
-            this.categoryAvailable['K'] = new Pcl.BarcodeSymbol('K', 0x14, new byte[] { 0x01, 0x03, 0x02, 0x01, 0x01, 0x01, });
-            this.categoryAvailable['L'] = new Pcl.BarcodeSymbol('L', 0x15, new byte[] { 0x01, 0x01, 0x01, 0x01, 0x02, 0x03, });
-            this.categoryAvailable['M'] = new Pcl.BarcodeSymbol('M', 0x16, new byte[] { 0x01, 0x01, 0x01, 0x02, 0x02, 0x02, });
-            this.categoryAvailable['N'] = new Pcl.BarcodeSymbol('N', 0x17, new byte[] { 0x01, 0x01, 0x01, 0x03, 0x02, 0x01, });
-            this.categoryAvailable['O'] = new Pcl.BarcodeSymbol('O', 0x18, new byte[] { 0x01, 0x02, 0x01, 0x01, 0x02, 0x02, });
-            this.categoryAvailable['P'] = new Pcl.BarcodeSymbol('P', 0x19, new byte[] { 0x01, 0x03, 0x01, 0x01, 0x02, 0x01, });
-            this.categoryAvailable['Q'] = new Pcl.BarcodeSymbol('Q', 0x1A, new byte[] { 0x02, 0x01, 0x02, 0x01, 0x01, 0x02, });
-            this.categoryAvailable['R'] = new Pcl.BarcodeSymbol('R', 0x1B, new byte[] { 0x02, 0x01, 0x02, 0x02, 0x01, 0x01, });
-            this.categoryAvailable['S'] = new Pcl.BarcodeSymbol('S', 0x1C, new byte[] { 0x02, 0x01, 0x01, 0x01, 0x02, 0x02, });
-            this.categoryAvailable['T'] = new Pcl.BarcodeSymbol('T', 0x1D, new byte[] { 0x02, 0x01, 0x01, 0x02, 0x02, 0x01, });
-            this.categoryAvailable['U'] = new Pcl.BarcodeSymbol('U', 0x1E, new byte[] { 0x02, 0x02, 0x01, 0x01, 0x02, 0x01, });
-            this.categoryAvailable['V'] = new Pcl.BarcodeSymbol('V', 0x1F, new byte[] { 0x02, 0x02, 0x02, 0x01, 0x01, 0x01, });
-            this.categoryAvailable['W'] = new Pcl.BarcodeSymbol('W', 0x20, new byte[] { 0x01, 0x01, 0x02, 0x01, 0x02, 0x02, });
-            this.categoryAvailable['X'] = new Pcl.BarcodeSymbol('X', 0x21, new byte[] { 0x01, 0x01, 0x02, 0x02, 0x02, 0x01, });
-            this.categoryAvailable['Y'] = new Pcl.BarcodeSymbol('Y', 0x22, new byte[] { 0x01, 0x02, 0x02, 0x01, 0x02, 0x01, });
-            this.categoryAvailable['Z'] = new Pcl.BarcodeSymbol('Z', 0x23, new byte[] { 0x01, 0x02, 0x03, 0x01, 0x01, 0x01, });
-            this.categoryAvailable['-'] = new Pcl.BarcodeSymbol('-', 0x24, new byte[] { 0x01, 0x02, 0x01, 0x01, 0x03, 0x01, });
-            this.categoryAvailable['.'] = new Pcl.BarcodeSymbol('.', 0x25, new byte[] { 0x03, 0x01, 0x01, 0x01, 0x01, 0x02, });
-            this.categoryAvailable[' '] = new Pcl.BarcodeSymbol(' ', 0x26, new byte[] { 0x03, 0x01, 0x01, 0x02, 0x01, 0x01, });
-            this.categoryAvailable['$'] = new Pcl.BarcodeSymbol('$', 0x27, new byte[] { 0x03, 0x02, 0x01, 0x01, 0x01, 0x01, });
-            this.categoryAvailable['/'] = new Pcl.BarcodeSymbol('/', 0x28, new byte[] { 0x01, 0x01, 0x02, 0x01, 0x03, 0x01, });
-            this.categoryAvailable['+'] = new Pcl.BarcodeSymbol('+', 0x29, new byte[] { 0x01, 0x01, 0x03, 0x01, 0x02, 0x01, });
-            this.categoryAvailable['%'] = new Pcl.BarcodeSymbol('%', 0x2A, new byte[] { 0x02, 0x01, 0x01, 0x01, 0x03, 0x01, });
+            this.symbolTable['0'] = new Pcl.BarcodeSymbol('0', 0x00, new byte[] { 0x01, 0x03, 0x01, 0x01, 0x01, 0x02, });
+            this.symbolTable['1'] = new Pcl.BarcodeSymbol('1', 0x01, new byte[] { 0x01, 0x01, 0x01, 0x02, 0x01, 0x03, });
+            this.symbolTable['2'] = new Pcl.BarcodeSymbol('2', 0x02, new byte[] { 0x01, 0x01, 0x01, 0x03, 0x01, 0x02, });
+            this.symbolTable['3'] = new Pcl.BarcodeSymbol('3', 0x03, new byte[] { 0x01, 0x01, 0x01, 0x04, 0x01, 0x01, });
+            this.symbolTable['4'] = new Pcl.BarcodeSymbol('4', 0x04, new byte[] { 0x01, 0x02, 0x01, 0x01, 0x01, 0x03, });
+            this.symbolTable['5'] = new Pcl.BarcodeSymbol('5', 0x05, new byte[] { 0x01, 0x02, 0x01, 0x02, 0x01, 0x02, });
+            this.symbolTable['6'] = new Pcl.BarcodeSymbol('6', 0x06, new byte[] { 0x01, 0x02, 0x01, 0x03, 0x01, 0x01, });
+            this.symbolTable['7'] = new Pcl.BarcodeSymbol('7', 0x07, new byte[] { 0x01, 0x01, 0x01, 0x01, 0x01, 0x04, });
+            this.symbolTable['8'] = new Pcl.BarcodeSymbol('8', 0x08, new byte[] { 0x01, 0x03, 0x01, 0x02, 0x01, 0x01, });
+            this.symbolTable['9'] = new Pcl.BarcodeSymbol('9', 0x09, new byte[] { 0x01, 0x04, 0x01, 0x01, 0x01, 0x01, });
+            this.symbolTable['A'] = new Pcl.BarcodeSymbol('A', 0x0A, new byte[] { 0x02, 0x01, 0x01, 0x01, 0x01, 0x03, });
+            this.symbolTable['B'] = new Pcl.BarcodeSymbol('B', 0x0B, new byte[] { 0x02, 0x01, 0x01, 0x02, 0x01, 0x02, });
+            this.symbolTable['C'] = new Pcl.BarcodeSymbol('C', 0x0C, new byte[] { 0x02, 0x01, 0x01, 0x03, 0x01, 0x01, });
+            this.symbolTable['D'] = new Pcl.BarcodeSymbol('D', 0x0D, new byte[] { 0x02, 0x02, 0x01, 0x01, 0x01, 0x02, });
+            this.symbolTable['E'] = new Pcl.BarcodeSymbol('E', 0x0E, new byte[] { 0x02, 0x02, 0x01, 0x02, 0x01, 0x01, });
+            this.symbolTable['F'] = new Pcl.BarcodeSymbol('F', 0x0F, new byte[] { 0x02, 0x03, 0x01, 0x01, 0x01, 0x01, });
+            this.symbolTable['G'] = new Pcl.BarcodeSymbol('G', 0x10, new byte[] { 0x01, 0x01, 0x02, 0x01, 0x01, 0x03, });
+            this.symbolTable['H'] = new Pcl.BarcodeSymbol('H', 0x11, new byte[] { 0x01, 0x01, 0x02, 0x02, 0x01, 0x02, });
+            this.symbolTable['I'] = new Pcl.BarcodeSymbol('I', 0x12, new byte[] { 0x01, 0x01, 0x02, 0x03, 0x01, 0x01, });
+            this.symbolTable['J'] = new Pcl.BarcodeSymbol('J', 0x13, new byte[] { 0x01, 0x02, 0x02, 0x01, 0x01, 0x02, });
+            this.symbolTable['K'] = new Pcl.BarcodeSymbol('K', 0x14, new byte[] { 0x01, 0x03, 0x02, 0x01, 0x01, 0x01, });
+            this.symbolTable['L'] = new Pcl.BarcodeSymbol('L', 0x15, new byte[] { 0x01, 0x01, 0x01, 0x01, 0x02, 0x03, });
+            this.symbolTable['M'] = new Pcl.BarcodeSymbol('M', 0x16, new byte[] { 0x01, 0x01, 0x01, 0x02, 0x02, 0x02, });
+            this.symbolTable['N'] = new Pcl.BarcodeSymbol('N', 0x17, new byte[] { 0x01, 0x01, 0x01, 0x03, 0x02, 0x01, });
+            this.symbolTable['O'] = new Pcl.BarcodeSymbol('O', 0x18, new byte[] { 0x01, 0x02, 0x01, 0x01, 0x02, 0x02, });
+            this.symbolTable['P'] = new Pcl.BarcodeSymbol('P', 0x19, new byte[] { 0x01, 0x03, 0x01, 0x01, 0x02, 0x01, });
+            this.symbolTable['Q'] = new Pcl.BarcodeSymbol('Q', 0x1A, new byte[] { 0x02, 0x01, 0x02, 0x01, 0x01, 0x02, });
+            this.symbolTable['R'] = new Pcl.BarcodeSymbol('R', 0x1B, new byte[] { 0x02, 0x01, 0x02, 0x02, 0x01, 0x01, });
+            this.symbolTable['S'] = new Pcl.BarcodeSymbol('S', 0x1C, new byte[] { 0x02, 0x01, 0x01, 0x01, 0x02, 0x02, });
+            this.symbolTable['T'] = new Pcl.BarcodeSymbol('T', 0x1D, new byte[] { 0x02, 0x01, 0x01, 0x02, 0x02, 0x01, });
+            this.symbolTable['U'] = new Pcl.BarcodeSymbol('U', 0x1E, new byte[] { 0x02, 0x02, 0x01, 0x01, 0x02, 0x01, });
+            this.symbolTable['V'] = new Pcl.BarcodeSymbol('V', 0x1F, new byte[] { 0x02, 0x02, 0x02, 0x01, 0x01, 0x01, });
+            this.symbolTable['W'] = new Pcl.BarcodeSymbol('W', 0x20, new byte[] { 0x01, 0x01, 0x02, 0x01, 0x02, 0x02, });
+            this.symbolTable['X'] = new Pcl.BarcodeSymbol('X', 0x21, new byte[] { 0x01, 0x01, 0x02, 0x02, 0x02, 0x01, });
+            this.symbolTable['Y'] = new Pcl.BarcodeSymbol('Y', 0x22, new byte[] { 0x01, 0x02, 0x02, 0x01, 0x02, 0x01, });
+            this.symbolTable['Z'] = new Pcl.BarcodeSymbol('Z', 0x23, new byte[] { 0x01, 0x02, 0x03, 0x01, 0x01, 0x01, });
+            this.symbolTable['-'] = new Pcl.BarcodeSymbol('-', 0x24, new byte[] { 0x01, 0x02, 0x01, 0x01, 0x03, 0x01, });
+            this.symbolTable['.'] = new Pcl.BarcodeSymbol('.', 0x25, new byte[] { 0x03, 0x01, 0x01, 0x01, 0x01, 0x02, });
+            this.symbolTable[' '] = new Pcl.BarcodeSymbol(' ', 0x26, new byte[] { 0x03, 0x01, 0x01, 0x02, 0x01, 0x01, });
+            this.symbolTable['$'] = new Pcl.BarcodeSymbol('$', 0x27, new byte[] { 0x03, 0x02, 0x01, 0x01, 0x01, 0x01, });
+            this.symbolTable['/'] = new Pcl.BarcodeSymbol('/', 0x28, new byte[] { 0x01, 0x01, 0x02, 0x01, 0x03, 0x01, });
+            this.symbolTable['+'] = new Pcl.BarcodeSymbol('+', 0x29, new byte[] { 0x01, 0x01, 0x03, 0x01, 0x02, 0x01, });
+            this.symbolTable['%'] = new Pcl.BarcodeSymbol('%', 0x2A, new byte[] { 0x02, 0x01, 0x01, 0x01, 0x03, 0x01, });
             // The start mark has value 0, and it is not among the allowed data symbols.
-            this.categoryAvailable['*'] = new Pcl.BarcodeSymbol('*', 0x00, new byte[] { 0x01, 0x01, 0x01, 0x01, 0x04, 0x01, });
+            this.symbolTable['*'] = new Pcl.BarcodeSymbol('*', 0x00, new byte[] { 0x01, 0x01, 0x01, 0x01, 0x04, 0x01, });
             // The stop pattern has a seventh width, a final bar. Without it, the last space would
             // have no bar closing it.
-            this.categoryAvailable['ÿ'] = new Pcl.BarcodeSymbol('ÿ', 0x00, new byte[] { 0x01, 0x01, 0x01, 0x01, 0x04, 0x01, 0x01, });
+            this.symbolTable['ÿ'] = new Pcl.BarcodeSymbol('ÿ', 0x00, new byte[] { 0x01, 0x01, 0x01, 0x01, 0x04, 0x01, 0x01, });
             // These four characters are extra symbols with values 43 to 46. They are outside the
             // allowed data symbols but can come back from a check sum, so they need patterns.
-            this.categoryAvailable['û'] = new Pcl.BarcodeSymbol('û', 0x2B, new byte[] { 0x01, 0x02, 0x01, 0x02, 0x02, 0x01, });
-            this.categoryAvailable['ü'] = new Pcl.BarcodeSymbol('ü', 0x2C, new byte[] { 0x03, 0x01, 0x02, 0x01, 0x01, 0x01, });
-            this.categoryAvailable['ý'] = new Pcl.BarcodeSymbol('ý', 0x2D, new byte[] { 0x03, 0x01, 0x01, 0x01, 0x02, 0x01, });
-            this.categoryAvailable['þ'] = new Pcl.BarcodeSymbol('þ', 0x2E, new byte[] { 0x01, 0x02, 0x02, 0x02, 0x01, 0x01, });
+            this.symbolTable['û'] = new Pcl.BarcodeSymbol('û', 0x2B, new byte[] { 0x01, 0x02, 0x01, 0x02, 0x02, 0x01, });
+            this.symbolTable['ü'] = new Pcl.BarcodeSymbol('ü', 0x2C, new byte[] { 0x03, 0x01, 0x02, 0x01, 0x01, 0x01, });
+            this.symbolTable['ý'] = new Pcl.BarcodeSymbol('ý', 0x2D, new byte[] { 0x03, 0x01, 0x01, 0x01, 0x02, 0x01, });
+            this.symbolTable['þ'] = new Pcl.BarcodeSymbol('þ', 0x2E, new byte[] { 0x01, 0x02, 0x02, 0x02, 0x01, 0x01, });
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // Each character's weighted value comes from the same table that holds its bar
                     // pattern. Entries must carry the same numbers the lookup by value expects.
-                    Pcl.BarcodeSymbol converter = this.categoryAvailable[text[i]];
+                    Pcl.BarcodeSymbol converter = this.symbolTable[text[i]];
 
                     if (converter != null)
                     {
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
                         weight = 15;
                     }
 
-                    Pcl.BarcodeSymbol converter = this.categoryAvailable[text[i]];
+                    Pcl.BarcodeSymbol converter = this.symbolTable[text[i]];
 
                     if (converter != null)
                     {

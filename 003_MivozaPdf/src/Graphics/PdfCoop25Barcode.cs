@@ -34,21 +34,21 @@ namespace Mivoza.Pdf.Graphics
             wideToNarrowRatio = 2.0;
 
             // Each digit pattern has five elements, and exactly two of them have width 2.
-            categoryAvailable['0'] = new BarcodeSymbol('0', 0, new byte[5] { 2, 2, 1, 1, 1 });
-            categoryAvailable['1'] = new BarcodeSymbol('1', 1, new byte[5] { 1, 1, 1, 2, 2 });
-            categoryAvailable['2'] = new BarcodeSymbol('2', 2, new byte[5] { 1, 1, 2, 1, 2 });
-            categoryAvailable['3'] = new BarcodeSymbol('3', 3, new byte[5] { 1, 1, 2, 2, 1 });
-            categoryAvailable['4'] = new BarcodeSymbol('4', 4, new byte[5] { 1, 2, 1, 1, 2 });
-            categoryAvailable['5'] = new BarcodeSymbol('5', 5, new byte[5] { 1, 2, 1, 2, 1 });
-            categoryAvailable['6'] = new BarcodeSymbol('6', 6, new byte[5] { 1, 2, 2, 1, 1 });
-            categoryAvailable['7'] = new BarcodeSymbol('7', 7, new byte[5] { 2, 1, 1, 1, 2 });
-            categoryAvailable['8'] = new BarcodeSymbol('8', 8, new byte[5] { 2, 1, 1, 2, 1 });
-            categoryAvailable['9'] = new BarcodeSymbol('9', 9, new byte[5] { 2, 1, 2, 1, 1 });
+            symbolTable['0'] = new BarcodeSymbol('0', 0, new byte[5] { 2, 2, 1, 1, 1 });
+            symbolTable['1'] = new BarcodeSymbol('1', 1, new byte[5] { 1, 1, 1, 2, 2 });
+            symbolTable['2'] = new BarcodeSymbol('2', 2, new byte[5] { 1, 1, 2, 1, 2 });
+            symbolTable['3'] = new BarcodeSymbol('3', 3, new byte[5] { 1, 1, 2, 2, 1 });
+            symbolTable['4'] = new BarcodeSymbol('4', 4, new byte[5] { 1, 2, 1, 1, 2 });
+            symbolTable['5'] = new BarcodeSymbol('5', 5, new byte[5] { 1, 2, 1, 2, 1 });
+            symbolTable['6'] = new BarcodeSymbol('6', 6, new byte[5] { 1, 2, 2, 1, 1 });
+            symbolTable['7'] = new BarcodeSymbol('7', 7, new byte[5] { 2, 1, 1, 1, 2 });
+            symbolTable['8'] = new BarcodeSymbol('8', 8, new byte[5] { 2, 1, 1, 2, 1 });
+            symbolTable['9'] = new BarcodeSymbol('9', 9, new byte[5] { 2, 1, 2, 1, 1 });
             
             // The start and stop marks have three elements each, and both are registered with the
             // value 0.
-            categoryAvailable[startSymbol] = new BarcodeSymbol(startSymbol, 0, new byte[3] { 2, 1, 2 });
-            categoryAvailable[stopSymbol] = new BarcodeSymbol(stopSymbol, 0, new byte[3] { 1, 2, 2 });
+            symbolTable[startSymbol] = new BarcodeSymbol(startSymbol, 0, new byte[3] { 2, 1, 2 });
+            symbolTable[stopSymbol] = new BarcodeSymbol(stopSymbol, 0, new byte[3] { 1, 2, 2 });
         }
     }
 }

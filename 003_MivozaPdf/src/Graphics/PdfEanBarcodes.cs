@@ -286,149 +286,149 @@ namespace Mivoza.Pdf.Graphics
       // Keys 0x00..0x09 and 0x10..0x19 are the two left-half sets; each pattern leads with a 0
       // width so the first drawn element is a space, and each sums to the 7 modules set in
       // digitModules.
-      categoryAvailable['\x00'] = new BarPattern('\x00', 0, new byte[5] {
+      symbolTable['\x00'] = new BarPattern('\x00', 0, new byte[5] {
           0, 3, 2, 1, 1
       });
 
-      categoryAvailable['\x01'] = new BarPattern('\x01', 1, new byte[5] {
+      symbolTable['\x01'] = new BarPattern('\x01', 1, new byte[5] {
           0, 2, 2, 2, 1
       });
 
-      categoryAvailable['\x02'] = new BarPattern('\x02', 2, new byte[5] {
+      symbolTable['\x02'] = new BarPattern('\x02', 2, new byte[5] {
           0, 2, 1, 2, 2
       });
 
-      categoryAvailable['\x03'] = new BarPattern('\x03', 3, new byte[5] {
+      symbolTable['\x03'] = new BarPattern('\x03', 3, new byte[5] {
           0, 1, 4, 1, 1
       });
 
-      categoryAvailable['\x04'] = new BarPattern('\x04', 4, new byte[5] {
+      symbolTable['\x04'] = new BarPattern('\x04', 4, new byte[5] {
           0, 1, 1, 3, 2
       });
 
-      categoryAvailable['\x05'] = new BarPattern('\x05', 5, new byte[5] {
+      symbolTable['\x05'] = new BarPattern('\x05', 5, new byte[5] {
           0, 1, 2, 3, 1
       });
 
-      categoryAvailable['\x06'] = new BarPattern('\x06', 6, new byte[5] {
+      symbolTable['\x06'] = new BarPattern('\x06', 6, new byte[5] {
           0, 1, 1, 1, 4
       });
 
-      categoryAvailable['\x07'] = new BarPattern('\x07', 7, new byte[5] {
+      symbolTable['\x07'] = new BarPattern('\x07', 7, new byte[5] {
           0, 1, 3, 1, 2
       });
 
-      categoryAvailable['\x08'] = new BarPattern('\x08', 8, new byte[5] {
+      symbolTable['\x08'] = new BarPattern('\x08', 8, new byte[5] {
           0, 1, 2, 1, 3
       });
 
-      categoryAvailable['\x09'] = new BarPattern('\x09', 9, new byte[5] {
+      symbolTable['\x09'] = new BarPattern('\x09', 9, new byte[5] {
           0, 3, 1, 1, 2
       });
 
-      categoryAvailable['\x10'] = new BarPattern('\x10', 0, new byte[5] {
+      symbolTable['\x10'] = new BarPattern('\x10', 0, new byte[5] {
           0, 1, 1, 2, 3
       });
 
-      categoryAvailable['\x11'] = new BarPattern('\x11', 1, new byte[5] {
+      symbolTable['\x11'] = new BarPattern('\x11', 1, new byte[5] {
           0, 1, 2, 2, 2
       });
 
-      categoryAvailable['\x12'] = new BarPattern('\x12', 2, new byte[5] {
+      symbolTable['\x12'] = new BarPattern('\x12', 2, new byte[5] {
           0, 2, 2, 1, 2
       });
 
-      categoryAvailable['\x13'] = new BarPattern('\x13', 3, new byte[5] {
+      symbolTable['\x13'] = new BarPattern('\x13', 3, new byte[5] {
           0, 1, 1, 4, 1
       });
 
-      categoryAvailable['\x14'] = new BarPattern('\x14', 4, new byte[5] {
+      symbolTable['\x14'] = new BarPattern('\x14', 4, new byte[5] {
           0, 2, 3, 1, 1
       });
 
-      categoryAvailable['\x15'] = new BarPattern('\x15', 5, new byte[5] {
+      symbolTable['\x15'] = new BarPattern('\x15', 5, new byte[5] {
           0, 1, 3, 2, 1
       });
 
-      categoryAvailable['\x16'] = new BarPattern('\x16', 6, new byte[5] {
+      symbolTable['\x16'] = new BarPattern('\x16', 6, new byte[5] {
           0, 4, 1, 1, 1
       });
 
-      categoryAvailable['\x17'] = new BarPattern('\x17', 7, new byte[5] {
+      symbolTable['\x17'] = new BarPattern('\x17', 7, new byte[5] {
           0, 2, 1, 3, 1
       });
 
-      categoryAvailable['\x18'] = new BarPattern('\x18', 8, new byte[5] {
+      symbolTable['\x18'] = new BarPattern('\x18', 8, new byte[5] {
           0, 3, 1, 2, 1
       });
 
-      categoryAvailable['\x19'] = new BarPattern('\x19', 9, new byte[5] {
+      symbolTable['\x19'] = new BarPattern('\x19', 9, new byte[5] {
           0, 2, 1, 1, 3
       });
 
       // The ASCII digit keys are the right-half set; they start with a bar, since DrawSymbol
       // draws even indices.
-      categoryAvailable['0'] = new BarPattern('0', 0, new byte[4] {
+      symbolTable['0'] = new BarPattern('0', 0, new byte[4] {
           3, 2, 1, 1
       });
 
-      categoryAvailable['1'] = new BarPattern('1', 1, new byte[4] {
+      symbolTable['1'] = new BarPattern('1', 1, new byte[4] {
           2, 2, 2, 1
       });
 
-      categoryAvailable['2'] = new BarPattern('2', 2, new byte[4] {
+      symbolTable['2'] = new BarPattern('2', 2, new byte[4] {
           2, 1, 2, 2
       });
 
-      categoryAvailable['3'] = new BarPattern('3', 3, new byte[4] {
+      symbolTable['3'] = new BarPattern('3', 3, new byte[4] {
           1, 4, 1, 1
       });
 
-      categoryAvailable['4'] = new BarPattern('4', 4, new byte[4] {
+      symbolTable['4'] = new BarPattern('4', 4, new byte[4] {
           1, 1, 3, 2
       });
 
-      categoryAvailable['5'] = new BarPattern('5', 5, new byte[4] {
+      symbolTable['5'] = new BarPattern('5', 5, new byte[4] {
           1, 2, 3, 1
       });
 
-      categoryAvailable['6'] = new BarPattern('6', 6, new byte[4] {
+      symbolTable['6'] = new BarPattern('6', 6, new byte[4] {
           1, 1, 1, 4
       });
 
-      categoryAvailable['7'] = new BarPattern('7', 7, new byte[4] {
+      symbolTable['7'] = new BarPattern('7', 7, new byte[4] {
           1, 3, 1, 2
       });
 
-      categoryAvailable['8'] = new BarPattern('8', 8, new byte[4] {
+      symbolTable['8'] = new BarPattern('8', 8, new byte[4] {
           1, 2, 1, 3
       });
 
-      categoryAvailable['9'] = new BarPattern('9', 9, new byte[4] {
+      symbolTable['9'] = new BarPattern('9', 9, new byte[4] {
           3, 1, 1, 2
       });
 
       // Supplement start pattern; the value 0x10 is taken by the left-half set, so both supplement
       // keys sit near the guard keys.
-      categoryAvailable['\xF0'] = new BarPattern('\xF0', 0, new byte[3] {
+      symbolTable['\xF0'] = new BarPattern('\xF0', 0, new byte[3] {
           1, 1, 2
       });
 
       // Separator between supplement digits; the leading 0 makes the first element a space.
-      categoryAvailable['\xF1'] = new BarPattern('\xF1', 1, new byte[3] {
+      symbolTable['\xF1'] = new BarPattern('\xF1', 1, new byte[3] {
           0, 1, 1
       });
 
       // Keys 0xFD, 0xFE and 0xFF match the start, middle and stop symbols assigned above.
-      categoryAvailable['\xFD'] = new BarPattern('\xFD', 0, new byte[3] {
+      symbolTable['\xFD'] = new BarPattern('\xFD', 0, new byte[3] {
           1, 1, 1
       });
 
-      categoryAvailable['\xFE'] = new BarPattern('\xFE', 0, new byte[6] {
+      symbolTable['\xFE'] = new BarPattern('\xFE', 0, new byte[6] {
           0, 1, 1, 1, 1, 1
       });
 
-      categoryAvailable['\xFF'] = new BarPattern('\xFF', 0, new byte[3] {
+      symbolTable['\xFF'] = new BarPattern('\xFF', 0, new byte[3] {
           1, 1, 1
       });
 
@@ -706,7 +706,7 @@ namespace Mivoza.Pdf.Graphics
 
         for (int i = 0; i < enc.Length; i++)
         {
-          BarPattern codeValue = categoryAvailable[enc[i]];
+          BarPattern codeValue = symbolTable[enc[i]];
           // GetSum(1) is used as the module count of each pattern.
           supplementWidth += codeValue.GetSum(1) * xDimension;
         }
@@ -928,7 +928,7 @@ namespace Mivoza.Pdf.Graphics
           break;
       }
 
-      BarPattern barSpace = categoryAvailable[symbol];
+      BarPattern barSpace = symbolTable[symbol];
       double loopStart = xPos;
       xPos += left;
       // something wrong with the charset file

@@ -73,8 +73,8 @@ namespace Mivoza.Pdf.Graphics
 
             // Only the first byte is read: a value above 1 draws a wide bar, so '0' is wide and
             // '1' is narrow.
-            this.categoryAvailable['0'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('0', 0, new byte[] { 3 });
-            this.categoryAvailable['1'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('1', 1, new byte[] { 1 });
+            this.symbolTable['0'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('0', 0, new byte[] { 3 });
+            this.symbolTable['1'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('1', 1, new byte[] { 1 });
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics
         /// <returns>Actual width.</returns>
         internal override double DrawSymbol(char currentSymbol, double x, double y, double height, double narrowWidth)
         {
-            Mivoza.Pdf.Pcl.BarcodeSymbol symbol = this.categoryAvailable[currentSymbol];
+            Mivoza.Pdf.Pcl.BarcodeSymbol symbol = this.symbolTable[currentSymbol];
             double actualWidth = x;
             // The returned width is measured from the x passed in, so the left offset is added
             // here and subtracted again at the end.

@@ -35,17 +35,17 @@ namespace Mivoza.Pdf.Graphics
 
             // Each digit is five bars; 2 marks a tall bar and 1 a short one. Every digit has
             // exactly two short bars, except that '0' has three.
-            this.categoryAvailable['0'] = new Mivoza.Pdf.Pcl.PostalBarPattern('0', 0, new byte[] { 2, 2, 1, 1, 1 });
-            this.categoryAvailable['1'] = new Mivoza.Pdf.Pcl.PostalBarPattern('1', 1, new byte[] { 1, 1, 1, 2, 2 });
-            this.categoryAvailable['2'] = new Mivoza.Pdf.Pcl.PostalBarPattern('2', 2, new byte[] { 1, 1, 2, 1, 2 });
-            this.categoryAvailable['3'] = new Mivoza.Pdf.Pcl.PostalBarPattern('3', 3, new byte[] { 1, 1, 2, 2, 1 });
-            this.categoryAvailable['4'] = new Mivoza.Pdf.Pcl.PostalBarPattern('4', 4, new byte[] { 1, 2, 1, 1, 2 });
-            this.categoryAvailable['5'] = new Mivoza.Pdf.Pcl.PostalBarPattern('5', 5, new byte[] { 1, 2, 1, 2, 1 });
-            this.categoryAvailable['6'] = new Mivoza.Pdf.Pcl.PostalBarPattern('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            this.categoryAvailable['7'] = new Mivoza.Pdf.Pcl.PostalBarPattern('7', 7, new byte[] { 2, 1, 1, 1, 2 });
-            this.categoryAvailable['8'] = new Mivoza.Pdf.Pcl.PostalBarPattern('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            this.categoryAvailable['9'] = new Mivoza.Pdf.Pcl.PostalBarPattern('9', 9, new byte[] { 2, 1, 2, 1, 1 });
-            this.categoryAvailable[(char) 0x002a] = new Mivoza.Pdf.Pcl.PostalBarPattern((char) 0x002a, 0, new byte[] { 2 });  //start and stop char is "*"
+            this.symbolTable['0'] = new Mivoza.Pdf.Pcl.PostalBarPattern('0', 0, new byte[] { 2, 2, 1, 1, 1 });
+            this.symbolTable['1'] = new Mivoza.Pdf.Pcl.PostalBarPattern('1', 1, new byte[] { 1, 1, 1, 2, 2 });
+            this.symbolTable['2'] = new Mivoza.Pdf.Pcl.PostalBarPattern('2', 2, new byte[] { 1, 1, 2, 1, 2 });
+            this.symbolTable['3'] = new Mivoza.Pdf.Pcl.PostalBarPattern('3', 3, new byte[] { 1, 1, 2, 2, 1 });
+            this.symbolTable['4'] = new Mivoza.Pdf.Pcl.PostalBarPattern('4', 4, new byte[] { 1, 2, 1, 1, 2 });
+            this.symbolTable['5'] = new Mivoza.Pdf.Pcl.PostalBarPattern('5', 5, new byte[] { 1, 2, 1, 2, 1 });
+            this.symbolTable['6'] = new Mivoza.Pdf.Pcl.PostalBarPattern('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            this.symbolTable['7'] = new Mivoza.Pdf.Pcl.PostalBarPattern('7', 7, new byte[] { 2, 1, 1, 1, 2 });
+            this.symbolTable['8'] = new Mivoza.Pdf.Pcl.PostalBarPattern('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            this.symbolTable['9'] = new Mivoza.Pdf.Pcl.PostalBarPattern('9', 9, new byte[] { 2, 1, 2, 1, 1 });
+            this.symbolTable[(char) 0x002a] = new Mivoza.Pdf.Pcl.PostalBarPattern((char) 0x002a, 0, new byte[] { 2 });  //start and stop char is "*"
         }
 
         /// <summary>

@@ -46,17 +46,17 @@ namespace Mivoza.Pdf.Graphics
 
             // Each digit is five bars, where 2 is a full bar and 1 is a half bar; every pattern
             // holds exactly two full bars.
-            categoryAvailable['0'] = new PostalBarPattern('0', 0, new byte[] { 2, 2, 1, 1, 1 });
-            categoryAvailable['1'] = new PostalBarPattern('1', 1, new byte[] { 1, 1, 1, 2, 2 });
-            categoryAvailable['2'] = new PostalBarPattern('2', 2, new byte[] { 1, 1, 2, 1, 2 });
-            categoryAvailable['3'] = new PostalBarPattern('3', 3, new byte[] { 1, 1, 2, 2, 1 });
-            categoryAvailable['4'] = new PostalBarPattern('4', 4, new byte[] { 1, 2, 1, 1, 2 });
-            categoryAvailable['5'] = new PostalBarPattern('5', 5, new byte[] { 1, 2, 1, 2, 1 });
-            categoryAvailable['6'] = new PostalBarPattern('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            categoryAvailable['7'] = new PostalBarPattern('7', 7, new byte[] { 2, 1, 1, 1, 2 });
-            categoryAvailable['8'] = new PostalBarPattern('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            categoryAvailable['9'] = new PostalBarPattern('9', 9, new byte[] { 2, 1, 2, 1, 1 });
-            categoryAvailable[(char)42] = new PostalBarPattern((char)42, 0, new byte[] { 2 });
+            symbolTable['0'] = new PostalBarPattern('0', 0, new byte[] { 2, 2, 1, 1, 1 });
+            symbolTable['1'] = new PostalBarPattern('1', 1, new byte[] { 1, 1, 1, 2, 2 });
+            symbolTable['2'] = new PostalBarPattern('2', 2, new byte[] { 1, 1, 2, 1, 2 });
+            symbolTable['3'] = new PostalBarPattern('3', 3, new byte[] { 1, 1, 2, 2, 1 });
+            symbolTable['4'] = new PostalBarPattern('4', 4, new byte[] { 1, 2, 1, 1, 2 });
+            symbolTable['5'] = new PostalBarPattern('5', 5, new byte[] { 1, 2, 1, 2, 1 });
+            symbolTable['6'] = new PostalBarPattern('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            symbolTable['7'] = new PostalBarPattern('7', 7, new byte[] { 2, 1, 1, 1, 2 });
+            symbolTable['8'] = new PostalBarPattern('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            symbolTable['9'] = new PostalBarPattern('9', 9, new byte[] { 2, 1, 2, 1, 1 });
+            symbolTable[(char)42] = new PostalBarPattern((char)42, 0, new byte[] { 2 });
         }
 
         /// <summary>

@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
     internal override double DrawSymbol(char symbol, double xPos, double yPos, double height, double dim)
     {
       // The explicit cast requires every pattern in this table to be a PostalBarPattern.
-      PostalBarPattern barCollection = (PostalBarPattern) (object) categoryAvailable[symbol];
+      PostalBarPattern barCollection = (PostalBarPattern) (object) symbolTable[symbol];
       double loopStart = xPos;
       xPos += left;
       // something wrong with the charset file

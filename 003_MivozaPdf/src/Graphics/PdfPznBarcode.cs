@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Each digit is looked up by its symbol value instead of its character code, so
                 // the weights multiply the digit values.
-                BarcodeSymbol curentDataDivision = categoryAvailable[encodedData[i]];
+                BarcodeSymbol curentDataDivision = symbolTable[encodedData[i]];
                 sum += curentDataDivision.ReplaceEditor * multiplier;
                 multiplier++;
             }

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Graphics
         /// Twenty parity rows: rows 0 to 9 are used when the number system digit is 0, and rows 10
         /// to 19 when it is 1, each chosen by the check digit.
         /// </summary>
-        private byte[][] firstUserData;
+        private byte[][] parityRows;
         #endregion
 
         /// <summary>
@@ -50,30 +50,30 @@ namespace Mivoza.Pdf.Graphics
 
             // A value of 16 in a row shifts that digit into a second set of patterns by adding 16
             // to its symbol value; 0 leaves it as is.
-            firstUserData = new byte[20][];
-            firstUserData[0] = new byte[] { 16, 16, 16, 0, 0, 0 };
-            firstUserData[1] = new byte[] { 16, 16, 0, 16, 0, 0 };
-            firstUserData[2] = new byte[] { 16, 16, 0, 0, 16, 0 };
-            firstUserData[3] = new byte[] { 16, 16, 0, 0, 0, 16 };
-            firstUserData[4] = new byte[] { 16, 0, 16, 16, 0, 0 };
-            firstUserData[5] = new byte[] { 16, 0, 0, 16, 16, 0 };
-            firstUserData[6] = new byte[] { 16, 0, 0, 0, 16, 16 };
-            firstUserData[7] = new byte[] { 16, 0, 16, 0, 16, 0 };
-            firstUserData[8] = new byte[] { 16, 0, 16, 0, 0, 16 };
-            firstUserData[9] = new byte[] { 16, 0, 0, 16, 0, 16 };
-            firstUserData[10] = new byte[] { 0, 0, 0, 16, 16, 16 };
-            firstUserData[11] = new byte[] { 0, 0, 16, 0, 16, 16 };
-            firstUserData[12] = new byte[] { 0, 0, 16, 16, 0, 16 };
-            firstUserData[13] = new byte[] { 0, 0, 16, 16, 16, 0 };
-            firstUserData[14] = new byte[] { 0, 16, 0, 0, 16, 16 };
-            firstUserData[15] = new byte[] { 0, 16, 16, 0, 0, 16 };
-            firstUserData[16] = new byte[] { 0, 16, 16, 16, 0, 0 };
-            firstUserData[17] = new byte[] { 0, 16, 0, 16, 0, 16 };
-            firstUserData[18] = new byte[] { 0, 16, 0, 16, 16, 0 };
-            firstUserData[19] = new byte[] { 0, 16, 16, 0, 16, 0 };
+            parityRows = new byte[20][];
+            parityRows[0] = new byte[] { 16, 16, 16, 0, 0, 0 };
+            parityRows[1] = new byte[] { 16, 16, 0, 16, 0, 0 };
+            parityRows[2] = new byte[] { 16, 16, 0, 0, 16, 0 };
+            parityRows[3] = new byte[] { 16, 16, 0, 0, 0, 16 };
+            parityRows[4] = new byte[] { 16, 0, 16, 16, 0, 0 };
+            parityRows[5] = new byte[] { 16, 0, 0, 16, 16, 0 };
+            parityRows[6] = new byte[] { 16, 0, 0, 0, 16, 16 };
+            parityRows[7] = new byte[] { 16, 0, 16, 0, 16, 0 };
+            parityRows[8] = new byte[] { 16, 0, 16, 0, 0, 16 };
+            parityRows[9] = new byte[] { 16, 0, 0, 16, 0, 16 };
+            parityRows[10] = new byte[] { 0, 0, 0, 16, 16, 16 };
+            parityRows[11] = new byte[] { 0, 0, 16, 0, 16, 16 };
+            parityRows[12] = new byte[] { 0, 0, 16, 16, 0, 16 };
+            parityRows[13] = new byte[] { 0, 0, 16, 16, 16, 0 };
+            parityRows[14] = new byte[] { 0, 16, 0, 0, 16, 16 };
+            parityRows[15] = new byte[] { 0, 16, 16, 0, 0, 16 };
+            parityRows[16] = new byte[] { 0, 16, 16, 16, 0, 0 };
+            parityRows[17] = new byte[] { 0, 16, 0, 16, 0, 16 };
+            parityRows[18] = new byte[] { 0, 16, 0, 16, 16, 0 };
+            parityRows[19] = new byte[] { 0, 16, 16, 0, 16, 0 };
 
             // An extra pattern is registered under 0xFF for the UPC-E symbol set.
-            categoryAvailable[(char)0xFF] = new BarcodeSymbol((char)0xFF, 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
+            symbolTable[(char)0xFF] = new BarcodeSymbol((char)0xFF, 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
         }
 
         /// <summary>
@@ -117,10 +117,10 @@ namespace Mivoza.Pdf.Graphics
             string extendedContainer = ExpandToUpca(data);
             char[] checkSum = GetCheckSumSymbols(extendedContainer);
             // Uses the full data, not the originalData argument, to select the parity row.
-            int firstUserDataIndex = checkSum[0] - '0';
-            firstUserDataIndex = data[0] == '0' ? firstUserDataIndex : (firstUserDataIndex + 10);
+            int parityRowIndex = checkSum[0] - '0';
+            parityRowIndex = data[0] == '0' ? parityRowIndex : (parityRowIndex + 10);
 
-            byte[] activeData = firstUserData[firstUserDataIndex];
+            byte[] activeData = parityRows[parityRowIndex];
             // originalData must have at most six characters, since a parity row has six entries.
             for (int i = 0; i < originalData.Length; i++)
             {

@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Graphics
             yDimension = 72;
             intercharacterGapSize = 0;
 
-            categoryAvailable['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1 });
-            categoryAvailable['E'] = new BarcodeSymbol('E', 1, new byte[] { 1 });
+            symbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1 });
+            symbolTable['E'] = new BarcodeSymbol('E', 1, new byte[] { 1 });
         }
 
         /// <summary>
