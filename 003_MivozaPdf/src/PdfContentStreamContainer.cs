@@ -58,7 +58,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		/// <param name="xObject">Cos object to check available identifier.</param>
 		/// <returns>Returns resource vector object's id.</returns>
-		internal string ShowVector(PdfCosDictionary xObject)
+		internal string RegisterXObject(PdfCosDictionary xObject)
 		{
 			// A missing Resources dictionary is created and attached here, so registering always
 			// leaves one in place.
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		/// <param name="colorSpace">Color space object to check available identifier.</param>
 		/// <returns>Returns resource color space object's id.</returns>
-		internal string CheckView(PdfColorSpace colorSpace)
+		internal string RegisterColorSpace(PdfColorSpace colorSpace)
 		{
 			// Device RGB, CMYK and gray are returned by their own name and never added to the
 			// ColorSpace dictionary.
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		/// <param name="font">Font object to check available identifier.</param>
 		/// <returns>Returns resource font object's id.</returns>
-		internal string ClearPartition(PdfFont font)
+		internal string RegisterFont(PdfFont font)
 		{
 			PdfCosDictionary resources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		/// <param name="graphicState">Graphic state object to check available identifier.</param>
 		/// <returns>Returns resource graphic state object's id.</returns>
-		internal string CheckActivity(PdfExtendedGraphicState graphicState)
+		internal string RegisterGraphicsState(PdfExtendedGraphicState graphicState)
 		{
 			PdfCosDictionary resources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		/// <param name="pattern">Pattern object to check available identifier.</param>
 		/// <returns>Returns resource pattern object's id.</returns>
-		internal string IncreaseMenuItem(PdfPattern pattern)
+		internal string RegisterPattern(PdfPattern pattern)
 		{
 			PdfCosDictionary resources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		/// <param name="shading">Shading object to check available identifier.</param>
 		/// <returns>Returns resource shading object's id.</returns>
-		internal string ListGroup(PdfShading shading)
+		internal string RegisterShading(PdfShading shading)
 		{
 			PdfCosDictionary resources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf
 		/// <param name="resourceType">Resource type name.</param>
 		/// <param name="resourceID">Resource identifier.</param>
 		/// <returns>Returns nearest resource.</returns>
-		private PdfCosObject ReduceDisk(PdfCosName resourceType, PdfCosName resourceID)
+		private PdfCosObject FindResource(PdfCosName resourceType, PdfCosName resourceID)
 		{
 			// Looks first in this container's own resources, then walks up the Parent chain, so a
 			// nearer level shadows an entry of the same name higher up.
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf
 		{
 			// A resource found under the name but of another COS type also comes back as null
 			// because of the cast.
-			return this.ReduceDisk(PdfNames.ExtGState, gsID) as PdfCosDictionary;
+			return this.FindResource(PdfNames.ExtGState, gsID) as PdfCosDictionary;
 		}
 
 		/// <summary>
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public PdfCosStream GetXObjectResource(PdfCosName xObjectID)
 		{
-			return this.ReduceDisk(PdfNames.XObject, xObjectID) as PdfCosStream;
+			return this.FindResource(PdfNames.XObject, xObjectID) as PdfCosStream;
 		}
 
 		/// <summary>
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public PdfCosDictionary GetFontResource(PdfCosName fontID)
 		{
-			return this.ReduceDisk(PdfNames.Font, fontID) as PdfCosDictionary;
+			return this.FindResource(PdfNames.Font, fontID) as PdfCosDictionary;
 		}
 
 		/// <summary>
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf
 		{
 			// Returned uncast, since a colour space may be stored as a name or an array rather
 			// than a dictionary.
-			return this.ReduceDisk(PdfNames.ColorSpace, colorSpaceID);
+			return this.FindResource(PdfNames.ColorSpace, colorSpaceID);
 		}
 
 		/// <summary>
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public PdfCosDictionary GetPatternResource(PdfCosName patternID)
 		{
-			return this.ReduceDisk(PdfNames.Pattern, patternID) as PdfCosDictionary;
+			return this.FindResource(PdfNames.Pattern, patternID) as PdfCosDictionary;
 		}
 
 		/// <summary>
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public PdfCosDictionary GetShadingResource(PdfCosName shadingID)
 		{
-			return this.ReduceDisk(PdfNames.Shading, shadingID) as PdfCosDictionary;
+			return this.FindResource(PdfNames.Shading, shadingID) as PdfCosDictionary;
 		}
 	}
 }

@@ -1678,7 +1678,7 @@ namespace Mivoza.Pdf.Graphics
             // resolved size.
             if (image.ImageType == ImageOrientation.TopLeft)
             {
-                string imageResourceName = graphicsContainer.ShowVector(image.ImageStream);
+                string imageResourceName = graphicsContainer.RegisterXObject(image.ImageStream);
                 // Each flip flag becomes a -1 multiplier for its axis. The two flags are
                 // independent, so both may be set together.
                 int vertFlip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
@@ -1827,7 +1827,7 @@ namespace Mivoza.Pdf.Graphics
             // The mask is registered as a resource before the size checks that follow, so its
             // pixel dimensions can be read from the stream dictionary.
             Core.Cos.PdfCosStream streamBase = stencilMask.ToCosObject() as PdfCosStream;
-            string stencilMaskResourceName = graphicsContainer.ShowVector(streamBase);
+            string stencilMaskResourceName = graphicsContainer.RegisterXObject(streamBase);
             // A missing /Width or /Height reads as 0. A zero height makes the aspect ratio
             // infinite or NaN, which then flows into the derived size.
             double imageWidth = streamBase.GetEntryAsNumber("/Width", 0);
@@ -2017,7 +2017,7 @@ namespace Mivoza.Pdf.Graphics
                 CurrentState.WriteChanges(this.contentStream.InternalStream, textBrush, graphicsContainer);
             }
             // Registering the font yields the resource name the text operators refer to.
-            var fontName = graphicsContainer.ClearPartition(font);
+            var fontName = graphicsContainer.RegisterFont(font);
 
             var trueTypeFont = font as PdfTrueTypeFont;
             if (trueTypeFont != null)
@@ -2123,7 +2123,7 @@ namespace Mivoza.Pdf.Graphics
                 CurrentState.WriteChanges(this.contentStream.InternalStream, appearance.Pen, graphicsContainer);
                 CurrentState.WriteChanges(this.contentStream.InternalStream, appearance.Brush, graphicsContainer);
             }
-            var fontName = graphicsContainer.ClearPartition(appearance.Font);
+            var fontName = graphicsContainer.RegisterFont(appearance.Font);
 
             var trueTypeFont = appearance.Font as PdfTrueTypeFont;
             if (trueTypeFont != null)
@@ -2691,7 +2691,7 @@ namespace Mivoza.Pdf.Graphics
                         textRenderingMode = TextLayoutHelper.GetTextRenderingMode(null, block.TextColor);
                     }
                     PdfOperatorWriter.WriteTextRenderingMode(this.contentStream.InternalStream, textRenderingMode);
-                    var fontName = graphicsContainer.ClearPartition(block.Font);
+                    var fontName = graphicsContainer.RegisterFont(block.Font);
 
                     var trueTypeFont = block.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null)
@@ -2837,7 +2837,7 @@ namespace Mivoza.Pdf.Graphics
                         textRenderingMode = TextLayoutHelper.GetTextRenderingMode(null, block.TextColor);
                     }
                     PdfOperatorWriter.WriteTextRenderingMode(this.contentStream.InternalStream, textRenderingMode);
-                    var fontName = graphicsContainer.ClearPartition(block.Font);
+                    var fontName = graphicsContainer.RegisterFont(block.Font);
 
                     var trueTypeFont = block.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null)
@@ -3164,7 +3164,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Registers the shading as a resource and paints it over the whole current clip. It
             // does not save or restore state.
-            var resource = graphicsContainer.ListGroup(shading);
+            var resource = graphicsContainer.RegisterShading(shading);
             PdfOperatorWriter.WriteShading(contentStream.InternalStream, resource);
         }
 
@@ -3271,7 +3271,7 @@ namespace Mivoza.Pdf.Graphics
         public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
         {
             // No null check is made here. Null handling depends on the container.
-            string resource = graphicsContainer.CheckActivity(extendedGraphicState);
+            string resource = graphicsContainer.RegisterGraphicsState(extendedGraphicState);
             PdfOperatorWriter.WriteGraphicsState(contentStream.InternalStream, resource);
         }
 
@@ -3418,7 +3418,7 @@ namespace Mivoza.Pdf.Graphics
                     svgDrawing.RenderSvgDrawing();
                 }
             }
-            string formResourceName = graphicsContainer.ShowVector(formXObject.ContentStreamContainer);
+            string formResourceName = graphicsContainer.RegisterXObject(formXObject.ContentStreamContainer);
 
             int vertFlip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
             int horizFlip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;

@@ -358,8 +358,8 @@ namespace Mivoza.Pdf.Graphics
                             throw new System.ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
                         }
                         paintColor = patternPen.UncoloredPatternPaintColor.ComponentArray;
-                        string paintColorSpaceName = container.CheckView(patternPen.UncoloredPatternPaintColor.ColorSpace);
-                        colorSpaceName = container.CheckView(pen.Color.ColorSpace);
+                        string paintColorSpaceName = container.RegisterColorSpace(patternPen.UncoloredPatternPaintColor.ColorSpace);
+                        colorSpaceName = container.RegisterColorSpace(pen.Color.ColorSpace);
                         PdfPatternColorSpace patternColorSpace = pen.Color.ColorSpace as PdfPatternColorSpace;
                         // Index 1 of the pattern colour space array holds the underlying space
                         // name. It is set before the pattern is registered so the resource refers
@@ -372,11 +372,11 @@ namespace Mivoza.Pdf.Graphics
                         // needed for it.
                         colorSpaceName = "/Pattern";
                     }
-                    patternName = container.IncreaseMenuItem(pattern);
+                    patternName = container.RegisterPattern(pattern);
                 }
                 else
                 {
-                    colorSpaceName = container.CheckView(pen.Color.ColorSpace);
+                    colorSpaceName = container.RegisterColorSpace(pen.Color.ColorSpace);
                 }
                 // When the pen colour and pattern match the recorded stroke colour and pattern, no
                 // colour operators are written at all.
@@ -457,8 +457,8 @@ namespace Mivoza.Pdf.Graphics
                         throw new System.ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
                     }
                     paintColor = patternBrush.UncoloredPatternPaintColor.ComponentArray;
-                    string paintColorSpaceName = container.CheckView(patternBrush.UncoloredPatternPaintColor.ColorSpace);
-                    colorSpaceName = container.CheckView(brush.Color.ColorSpace);
+                    string paintColorSpaceName = container.RegisterColorSpace(patternBrush.UncoloredPatternPaintColor.ColorSpace);
+                    colorSpaceName = container.RegisterColorSpace(brush.Color.ColorSpace);
                     PdfPatternColorSpace patternColorSpace = brush.Color.ColorSpace as PdfPatternColorSpace;
                     patternColorSpace.SelectForm[1] = new PdfCosName(paintColorSpaceName);
                 }
@@ -466,11 +466,11 @@ namespace Mivoza.Pdf.Graphics
                 {
                     colorSpaceName = "/Pattern";
                 }
-                patternName = container.IncreaseMenuItem(pattern);
+                patternName = container.RegisterPattern(pattern);
             }
             else
             {
-                colorSpaceName = container.CheckView(brush.Color.ColorSpace);
+                colorSpaceName = container.RegisterColorSpace(brush.Color.ColorSpace);
             }
             if (!brush.Color.HasSameComponents(this.fillColor) || (patternName ?? "") != this.fillPatternColorID)
             {
