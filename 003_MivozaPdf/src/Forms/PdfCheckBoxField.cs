@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
 
 			FieldDictionary[PdfNames.AP] = ap;
 
-			ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+			HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 
 			// Must come after Subtype Widget is set so this dictionary becomes the single widget
 			// at index 0.
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Forms
 			if (pathID)
 			{
 				name = activeContainer;
-				ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+				HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 			}
 
 			BuildWidgets();
@@ -197,31 +197,31 @@ namespace Mivoza.Pdf.Forms
 		}
 		#endregion
 		#region INTERNAL METHODS
-		internal override void TogglePlugin(FdfField activeContainer)
+		internal override void ImportFdfField(FdfField fdfField)
 		{
 			bool readOnly = ReadOnly;
 			// Read-only is lifted while the value is applied and then restored, and the imported
 			// flags are applied afterwards.
 			ReadOnly = false;
 
-			if (activeContainer.Value.Length > 0)
+			if (fdfField.Value.Length > 0)
 			{
 				// A leading slash is dropped, so "/Yes" is matched as "Yes".
-				int offset = activeContainer.Value.StartsWith("/") ? 1 : 0;
-				Value = activeContainer.Value.Substring(offset);
+				int offset = fdfField.Value.StartsWith("/") ? 1 : 0;
+				Value = fdfField.Value.Substring(offset);
 			}
 
 			ReadOnly = readOnly;
 
-			base.TogglePlugin(activeContainer);
+			base.ImportFdfField(fdfField);
 		}
 
-		internal override void HideWindow(FormFieldValueNode activeContainer)
+		internal override void ImportXfdfField(FormFieldValueNode xfdfField)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
 
-			Value = activeContainer.Value;
+			Value = xfdfField.Value;
 
 			ReadOnly = readOnly;
 		}

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Forms
             FieldDictionary[PdfNames.BS] = pdfCosDictionary;
             // The field dictionary also serves as the widget annotation, so it must be complete
             // before the widgets are created.
-            ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+            HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
             BuildWidgets();
             Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
             Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Forms
             if (assignName)
             {
                 name = fieldName;
-                ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+                HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
             }
             BuildWidgets();
             PopulateField();
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void TogglePlugin(FdfField data)
+        internal override void ImportFdfField(FdfField data)
         {
             var flag = ReadOnly;
             ReadOnly = false;
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Forms
             // applied afterwards.
             SelectForm = data.Value;
             ReadOnly = flag;
-            base.TogglePlugin(data);
+            base.ImportFdfField(data);
             // long.MaxValue acts as the marker for "not supplied". Every branch below reads its
             // bits from FieldFlags.
             if (data.FieldFlags != long.MaxValue)

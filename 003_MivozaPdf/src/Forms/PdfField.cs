@@ -16,35 +16,35 @@ namespace Mivoza.Pdf.Forms
 	public class PdfField
 	{
 		#region PRIVATE VARIABLES
-		private PdfCosDictionary activeContainer;
-		private PdfCosDictionary node;
+		private PdfCosDictionary fieldDictionary;
+		private PdfCosDictionary hierarchyRoot;
 		protected bool updateInProgress;
-		private PdfForm pathID;
-		private PdfFieldWidgetCollection previousAddress;
-		private PdfFieldType previousReason;
+		private PdfForm form;
+		private PdfFieldWidgetCollection widgets;
+		private PdfFieldType fieldType;
 		protected string name;
 		protected object value;
 		protected object defaultValue;
-		private PdfJavaScriptAction lockInstance;
-		private PdfJavaScriptAction addressCount;
-		private PdfJavaScriptAction firstData;
-		private PdfJavaScriptAction fontList;
+		private PdfJavaScriptAction keystrokeAction;
+		private PdfJavaScriptAction formatAction;
+		private PdfJavaScriptAction validateAction;
+		private PdfJavaScriptAction calculateAction;
 		#endregion
 		#region INTERNAL CONSTRUCTORS
 		/// <summary>
 		/// The name is stored as given here without validation; derived constructors call
 		/// ValidateName themselves.
 		/// </summary>
-		internal PdfField(string activeContainer)
+		internal PdfField(string fieldName)
 		{
 
-			name = activeContainer;
+			name = fieldName;
 
-			previousAddress = new PdfFieldWidgetCollection(this);
+			widgets = new PdfFieldWidgetCollection(this);
 
-			previousReason = PdfFieldType.Unknown;
+			fieldType = PdfFieldType.Unknown;
 
-			this.activeContainer = new PdfCosDictionaryContainer();
+			this.fieldDictionary = new PdfCosDictionaryContainer();
 		}
 		#endregion
 		#region INTERNAL PROPERTIES
@@ -63,8 +63,8 @@ namespace Mivoza.Pdf.Forms
 
 		internal PdfCosDictionary MergeResource
 		{
-			get { return ClearBuilder; }
-			set { ClearBuilder = value; }
+			get { return HierarchyRoot; }
+			set { HierarchyRoot = value; }
 		}
 
 		internal void AttachWidgets()
@@ -79,16 +79,16 @@ namespace Mivoza.Pdf.Forms
 
 		internal PdfCosDictionary FieldDictionary
 		{
-			get { return activeContainer; }
+			get { return fieldDictionary; }
 			set
 			{
 				// Setting the dictionary recomputes the fully qualified name and reloads the
 				// script actions, so attach a new dictionary only through this setter.
-				activeContainer = value;
+				fieldDictionary = value;
 
 				string fieldName = "";
 
-				PdfCosDictionary node = activeContainer;
+				PdfCosDictionary node = fieldDictionary;
 
 				bool firstPass = true;
 
@@ -124,10 +124,10 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal PdfCosDictionary ClearBuilder
+		internal PdfCosDictionary HierarchyRoot
 		{
-			get { return node; }
-			set { node = value; }
+			get { return hierarchyRoot; }
+			set { hierarchyRoot = value; }
 		}
 
 		/// <summary>
@@ -140,9 +140,9 @@ namespace Mivoza.Pdf.Forms
 			{
 				List<PdfCosDictionary> result = new List<PdfCosDictionary>();
 
-				result.Add(activeContainer);
+				result.Add(fieldDictionary);
 
-				PdfCosDictionary node = activeContainer;
+				PdfCosDictionary node = fieldDictionary;
 
 				while (true)
 				{
@@ -173,11 +173,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// Field flags live in the Ff entry; a missing entry reads as 0, meaning no flags
 				// set.
-				return activeContainer.GetEntryAsInt(PdfNames.Ff.Value, 0);
+				return fieldDictionary.GetEntryAsInt(PdfNames.Ff.Value, 0);
 			}
 			set
 			{
-				activeContainer[PdfNames.Ff] = new PdfCosNumber(value);
+				fieldDictionary[PdfNames.Ff] = new PdfCosNumber(value);
 			}
 		}
 
@@ -202,11 +202,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return pathID;
+				return form;
 			}
 			internal set
 			{
-				pathID = value;
+				form = value;
 			}
 		}
 
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		public PdfFieldWidgetCollection Widgets
 		{
-			get { return previousAddress; }
+			get { return widgets; }
 		}
 
 		/// <summary>
@@ -223,8 +223,8 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		public PdfFieldType Type
 		{
-			get { return previousReason; }
-			internal set { previousReason = value; }
+			get { return fieldType; }
+			internal set { fieldType = value; }
 		}
 
 		/// <summary>
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Forms
 
 				// The derived node is rebuilt from the dictionary after T changes so it reflects
 				// the new name.
-				node = FormFieldHelper.SplitQualifiedName(activeContainer);
+				hierarchyRoot = FormFieldHelper.SplitQualifiedName(fieldDictionary);
 
 				if (Form != null)
 					Form.AddToHierarchy(this, value);
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return activeContainer.GetEntryAsString(PdfNames.TU.Value, null);
+				return fieldDictionary.GetEntryAsString(PdfNames.TU.Value, null);
 			}
 
 			set
@@ -326,9 +326,9 @@ namespace Mivoza.Pdf.Forms
 				if (value != AlternateName)
 				{
 					if (value != null)
-						activeContainer[PdfNames.TU] = new PdfCosString(value);
+						fieldDictionary[PdfNames.TU] = new PdfCosString(value);
 					else
-						activeContainer[PdfNames.TU] = null;
+						fieldDictionary[PdfNames.TU] = null;
 				}
 			}
 		}
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return activeContainer.GetEntryAsString(PdfNames.TM.Value, null);
+				return fieldDictionary.GetEntryAsString(PdfNames.TM.Value, null);
 			}
 
 			set
@@ -345,9 +345,9 @@ namespace Mivoza.Pdf.Forms
 				if (value != MappingName)
 				{
 					if (value != null)
-						activeContainer[PdfNames.TM] = new PdfCosString(value);
+						fieldDictionary[PdfNames.TM] = new PdfCosString(value);
 					else
-						activeContainer[PdfNames.TM] = null;
+						fieldDictionary[PdfNames.TM] = null;
 				}
 			}
 		}
@@ -438,13 +438,13 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return lockInstance;
+				return keystrokeAction;
 			}
 
 			set
 			{
-				lockInstance = value;
-				SetAction("/K", lockInstance);
+				keystrokeAction = value;
+				SetAction("/K", keystrokeAction);
 			}
 		}
 
@@ -455,13 +455,13 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return addressCount;
+				return formatAction;
 			}
 
 			set
 			{
-				addressCount = value;
-				SetAction("/F", addressCount);
+				formatAction = value;
+				SetAction("/F", formatAction);
 			}
 		}
 
@@ -472,13 +472,13 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return firstData;
+				return validateAction;
 			}
 
 			set
 			{
-				firstData = value;
-				SetAction("/V", firstData);
+				validateAction = value;
+				SetAction("/V", validateAction);
 			}
 		}
 
@@ -489,13 +489,13 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return fontList;
+				return calculateAction;
 			}
 
 			set
 			{
-				fontList = value;
-				SetAction("/C", fontList);
+				calculateAction = value;
+				SetAction("/C", calculateAction);
 			}
 		}
 		#endregion
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Forms
 		/// <returns>Associated value with this field.</returns>
 		protected virtual object GetFieldValue()
 		{
-			return activeContainer.GetEntryAsString(PdfNames.V.Value, "");
+			return fieldDictionary.GetEntryAsString(PdfNames.V.Value, "");
 		}
 
 		/// <summary>
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Forms
 				// present afterwards.
 				string newValue = (value != null) ? value.ToString() : "";
 
-				activeContainer[PdfNames.V] = new PdfCosString(newValue);
+				fieldDictionary[PdfNames.V] = new PdfCosString(newValue);
 			}
 		}
 
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Forms
 		/// <returns>Associated default value with this field.</returns>
 		protected virtual object GetFieldDefaultValue()
 		{
-			return activeContainer.GetEntryAsString(PdfNames.DV.Value, "");
+			return fieldDictionary.GetEntryAsString(PdfNames.DV.Value, "");
 		}
 
 		/// <summary>
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				string newValue = (value != null) ? value.ToString() : "";
 
-				activeContainer[PdfNames.DV] = new PdfCosString(newValue);
+				fieldDictionary[PdfNames.DV] = new PdfCosString(newValue);
 			}
 		}
 		#endregion
@@ -572,24 +572,24 @@ namespace Mivoza.Pdf.Forms
 		{
 			// Only a field whose dictionary is also its widget is handled; such a field has
 			// exactly one widget at index 0.
-			if (activeContainer.GetEntryAsString(PdfNames.Subtype.Value, "") == "/Widget")
+			if (fieldDictionary.GetEntryAsString(PdfNames.Subtype.Value, "") == "/Widget")
 			{
 				int index = -1;
 
 				// Remember the widget's place in the page's annotation list before replacing its
 				// dictionary, so the new one can go into the same slot of the Annots array.
-				if (previousAddress[0].Page != null && previousAddress[0].Page.Annotations != null)
-					index = previousAddress[0].Page.Annotations.IndexOf(previousAddress[0]);
+				if (widgets[0].Page != null && widgets[0].Page.Annotations != null)
+					index = widgets[0].Page.Annotations.IndexOf(widgets[0]);
 
-				PdfCosDictionary annot = FormFieldHelper.SeparateWidget(activeContainer);
+				PdfCosDictionary annot = FormFieldHelper.SeparateWidget(fieldDictionary);
 
 				if (annot != null)
 				{
-					previousAddress[0].AttachOutline = annot;
+					widgets[0].AttachOutline = annot;
 
 					if (index != -1)
 					{
-						PdfCosArray annots = previousAddress[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
+						PdfCosArray annots = widgets[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
 
 						annots[index] = annot;
 					}
@@ -600,20 +600,20 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Validates form name.
 		/// </summary>
-		/// <param name="activeContainer"> name to validate.</param>
-		internal void ValidateName(string activeContainer)
+		/// <param name="name"> name to validate.</param>
+		internal void ValidateName(string name)
 		{
 			// The exception reports "name" as the parameter, matching the public Name setter that
 			// calls this.
-			if (string.IsNullOrEmpty(activeContainer))
+			if (string.IsNullOrEmpty(name))
 				throw new ArgumentNullException("name", "Name cannot be null or empty.");
 
 			// Each dot separated part must contain a non-blank character, so "a..b", ".a" and "a.
 			// .b" are rejected.
-			foreach (string part in activeContainer.Split('.'))
+			foreach (string part in name.Split('.'))
 			{
 				if (part.Trim() == "")
-					throw new ArgumentException("Invalid field name \"" + activeContainer + "\". Empty string is not allowed between dots (.)", "name");
+					throw new ArgumentException("Invalid field name \"" + name + "\". Empty string is not allowed between dots (.)", "name");
 			}
 		}
 
@@ -622,20 +622,20 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void BuildWidgets()
 		{
-			string subtype = activeContainer.GetEntryAsString(PdfNames.Subtype.Value, "");
+			string subtype = fieldDictionary.GetEntryAsString(PdfNames.Subtype.Value, "");
 
 			// A field whose dictionary carries Subtype Widget is its own single widget; its Kids
 			// are not scanned.
 			if (subtype == "/Widget")
 			{
-				PdfFieldWidget widget = CreateWidget(activeContainer);
+				PdfFieldWidget widget = CreateWidget(fieldDictionary);
 
-				previousAddress.Add(widget);
+				widgets.Add(widget);
 
 				return;
 			}
 
-			PdfCosArray kids = activeContainer[PdfNames.Kids] as PdfCosArray;
+			PdfCosArray kids = fieldDictionary[PdfNames.Kids] as PdfCosArray;
 
 			if (kids != null)
 			{
@@ -647,49 +647,49 @@ namespace Mivoza.Pdf.Forms
 
 					PdfFieldWidget widget = CreateWidget(node);
 
-					previousAddress.Add(widget);
+					widgets.Add(widget);
 				}
 			}
 		}
 
-		private PdfFieldWidget CreateWidget(PdfCosDictionary activeContainer)
+		private PdfFieldWidget CreateWidget(PdfCosDictionary widgetDictionary)
 		{
 			PdfFieldWidget result = null;
 
 			// Type must be assigned before widgets are built, because it chooses the widget class;
 			// a type with no case here yields null, which is still added.
-			switch (previousReason)
+			switch (fieldType)
 			{
 				case PdfFieldType.TextBox:
-					result = new PdfTextBoxWidget(activeContainer);
+					result = new PdfTextBoxWidget(widgetDictionary);
 
 					break;
 				case PdfFieldType.PushButton:
-					result = new PdfPushButtonWidget(activeContainer);
+					result = new PdfPushButtonWidget(widgetDictionary);
 
 					break;
 				case PdfFieldType.CheckBox:
-					result = new PdfCheckBoxWidget(activeContainer);
+					result = new PdfCheckBoxWidget(widgetDictionary);
 
 					break;
 				case PdfFieldType.RadioButton:
-					result = new PdfRadioButtonWidget(activeContainer);
+					result = new PdfRadioButtonWidget(widgetDictionary);
 
 					break;
 				case PdfFieldType.ComboBox:
-					result = new PdfComboBoxWidget(activeContainer);
+					result = new PdfComboBoxWidget(widgetDictionary);
 
 					break;
 				case PdfFieldType.ListBox:
-					result = new PdfListBoxWidget(activeContainer);
+					result = new PdfListBoxWidget(widgetDictionary);
 
 					break;
 				case PdfFieldType.Signature:
-					result = new PdfSignatureWidget(activeContainer);
+					result = new PdfSignatureWidget(widgetDictionary);
 
 					break;
 				case PdfFieldType.Unknown:
-					result = new PdfFieldWidget(activeContainer);
+					result = new PdfFieldWidget(widgetDictionary);
 
 					break;
 			}
@@ -710,29 +710,29 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary cAction = actions[PdfNames.C] as PdfCosDictionary;
 
 				if (cAction != null)
-					fontList = new PdfJavaScriptAction(cAction);
+					calculateAction = new PdfJavaScriptAction(cAction);
 
 				PdfCosDictionary fAction = actions[PdfNames.F] as PdfCosDictionary;
 
 				if (fAction != null)
-					addressCount = new PdfJavaScriptAction(fAction);
+					formatAction = new PdfJavaScriptAction(fAction);
 
 				PdfCosDictionary vAction = actions[PdfNames.V] as PdfCosDictionary;
 
 				if (vAction != null)
-					firstData = new PdfJavaScriptAction(vAction);
+					validateAction = new PdfJavaScriptAction(vAction);
 
 				PdfCosDictionary kAction = actions[PdfNames.K] as PdfCosDictionary;
 
 				if (kAction != null)
-					lockInstance = new PdfJavaScriptAction(kAction);
+					keystrokeAction = new PdfJavaScriptAction(kAction);
 			}
 		}
 
-		private void SetAction(string activeContainer, PdfAction node)
+		private void SetAction(string actionKey, PdfAction action)
 		{
 			// A non-null action creates AA when needed and stores the action under the given key.
-			if (node != null)
+			if (action != null)
 			{
 				PdfCosDictionary actions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
 
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Forms
 					FieldDictionary[PdfNames.AA] = actions;
 				}
 
-				actions[activeContainer] = node.CosAction;
+				actions[actionKey] = action.CosAction;
 			}
 			else
 			{
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.Forms
 
 				if (actions != null)
 				{
-					actions[activeContainer] = null;
+					actions[actionKey] = null;
 
 					// An AA dictionary left empty is removed so no empty entry stays in the field.
 					if (actions.Count == 0)
@@ -759,46 +759,46 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal virtual void TogglePlugin(FdfField activeContainer)
+		internal virtual void ImportFdfField(FdfField fdfField)
 		{
 			// long.MaxValue marks an unset mask. Flags from FieldFlags take priority and end
 			// processing; otherwise the SetFieldFlags flags apply, and ClearFieldFlags can override them.
-			if (activeContainer.FieldFlags != long.MaxValue)
+			if (fdfField.FieldFlags != long.MaxValue)
 			{
-				ReadOnly = ((activeContainer.FieldFlags & 1) == 1);
-				Required = ((activeContainer.FieldFlags & 2) == 2);
+				ReadOnly = ((fdfField.FieldFlags & 1) == 1);
+				Required = ((fdfField.FieldFlags & 2) == 2);
 				// Here a set bit 4 turns Export on, the opposite of the Ff no-export bit.
-				Export = ((activeContainer.FieldFlags & 4) == 4);
+				Export = ((fdfField.FieldFlags & 4) == 4);
 
 				return;
 			}
 			else
 			{
-				if (activeContainer.SetFieldFlags != long.MaxValue)
+				if (fdfField.SetFieldFlags != long.MaxValue)
 				{
-					ReadOnly = ((activeContainer.SetFieldFlags & 1) == 1);
-					Required = ((activeContainer.SetFieldFlags & 2) == 2);
-					Export = ((activeContainer.SetFieldFlags & 4) == 4);
+					ReadOnly = ((fdfField.SetFieldFlags & 1) == 1);
+					Required = ((fdfField.SetFieldFlags & 2) == 2);
+					Export = ((fdfField.SetFieldFlags & 4) == 4);
 				}
 			}
 
-			if (activeContainer.ClearFieldFlags != long.MaxValue)
+			if (fdfField.ClearFieldFlags != long.MaxValue)
 			{
 				// ClearFieldFlags bits are inverted: a set bit clears the matching property.
-				ReadOnly = !((activeContainer.ClearFieldFlags & 1) == 1);
-				Required = !((activeContainer.ClearFieldFlags & 2) == 2);
-				Export = !((activeContainer.ClearFieldFlags & 4) == 4);
+				ReadOnly = !((fdfField.ClearFieldFlags & 1) == 1);
+				Required = !((fdfField.ClearFieldFlags & 2) == 2);
+				Export = !((fdfField.ClearFieldFlags & 4) == 4);
 			}
 		}
 
-		internal virtual void HideWindow(FormFieldValueNode activeContainer)
+		internal virtual void ImportXfdfField(FormFieldValueNode xfdfField)
 		{
-			Value = activeContainer.Value;
+			Value = xfdfField.Value;
 		}
 
-		internal virtual void ReduceStub(string activeContainer)
+		internal virtual void ImportXmlValue(string value)
 		{
-			Value = activeContainer;
+			Value = value;
 		}
 		#endregion
 	}

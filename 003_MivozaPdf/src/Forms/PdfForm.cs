@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Forms
 					try 
 					{
 						// modify the field
-						eachField.TogglePlugin(field);
+						eachField.ImportFdfField(field);
 					}
 					catch 
 					{
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Forms
 					{
 						// As with FDF, a failing field is skipped silently.
 						try {
-							fieldA.HideWindow(field[i]);
+							fieldA.ImportXfdfField(field[i]);
 						}
 						catch {
 						}
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Forms
 				if (field != null) 
 				{
 					try {
-						field.ReduceStub(value1);
+						field.ImportXmlValue(value1);
 					}
 					catch {
 					}

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
 			bs[PdfNames.W] = new PdfCosNumber(1);
 			FieldDictionary[PdfNames.BS] = bs;
 			
-			ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+			HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 
 			BuildWidgets();
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				this.name = name;
 
-				ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+				HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 			}
 			
 			BuildWidgets();
@@ -97,8 +97,8 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Updates the field from the specified FDF field data.
 		/// </summary>
-		/// <param name="xfdfActivity">Object that holds field data.</param>
-		internal override void TogglePlugin(FdfField xfdfActivity)
+		/// <param name="fdfField">Object that holds field data.</param>
+		internal override void ImportFdfField(FdfField fdfField)
 		{
 			bool readOnly = ReadOnly;
 			
@@ -107,36 +107,36 @@ namespace Mivoza.Pdf.Forms
 			ReadOnly = false;
 			
 			// Update most common parameters
-			SelectForm = xfdfActivity.Value;
+			SelectForm = fdfField.Value;
 				
 			ReadOnly = readOnly;
 
 			// call parent method
-			base.TogglePlugin(xfdfActivity);
+			base.ImportFdfField(fdfField);
 			
 			// update list box field flags
-			if (xfdfActivity.FieldFlags != long.MaxValue)
+			if (fdfField.FieldFlags != long.MaxValue)
 			{
-				Sort = (xfdfActivity.FieldFlags & 0x80000) == 0x80000;
+				Sort = (fdfField.FieldFlags & 0x80000) == 0x80000;
 				
-				CommitOnSelectionChange = (xfdfActivity.FieldFlags & 0x04000000) == 0x04000000;
+				CommitOnSelectionChange = (fdfField.FieldFlags & 0x04000000) == 0x04000000;
 			}
 			else
 			{
 				// Both branches below test FieldFlags, not the values they checked, so under
 				// this else they compare against long.MaxValue.
-				if (xfdfActivity.SetFieldFlags != long.MaxValue)
+				if (fdfField.SetFieldFlags != long.MaxValue)
 				{
-					Sort = (xfdfActivity.SetFieldFlags & 0x80000) == 0x80000;
+					Sort = (fdfField.SetFieldFlags & 0x80000) == 0x80000;
 
-					CommitOnSelectionChange = (xfdfActivity.SetFieldFlags & 0x04000000) == 0x04000000;
+					CommitOnSelectionChange = (fdfField.SetFieldFlags & 0x04000000) == 0x04000000;
 				}
 				
-				if (xfdfActivity.ClearFieldFlags != long.MaxValue)
+				if (fdfField.ClearFieldFlags != long.MaxValue)
 				{
-					Sort = (xfdfActivity.ClearFieldFlags & 0x80000) != 0x80000;
+					Sort = (fdfField.ClearFieldFlags & 0x80000) != 0x80000;
 					
-					CommitOnSelectionChange = (xfdfActivity.ClearFieldFlags & 0x04000000) != 0x04000000;
+					CommitOnSelectionChange = (fdfField.ClearFieldFlags & 0x04000000) != 0x04000000;
 				}
 			}
 		}

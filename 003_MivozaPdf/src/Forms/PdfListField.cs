@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Forms
             SelectForm = value.ToString();
         }
 
-        internal override void HideWindow(FormFieldValueNode data)
+        internal override void ImportXfdfField(FormFieldValueNode data)
         {
             // ReadOnly is lifted for the duration of the assignment, because SelectForm ignores
             // writes to read-only fields.

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
             border[PdfNames.S] = PdfNames.S;
             border[PdfNames.W] = new PdfCosNumber(1);
             FieldDictionary[PdfNames.BS] = border;
-            ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+            HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
             // Widgets[0] is used right after this call, so it has to run before the font and
             // colour are set.
             BuildWidgets();
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Forms
             if (flag)
             {
                 this.name = name;
-                ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+                HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
             }
             BuildWidgets();
         }

@@ -34,12 +34,12 @@ namespace Mivoza.Pdf.Forms
             // 32768 is bit 16 (1 << 15), the radio flag in /Ff.
             FieldDictionary[PdfNames.Ff] = new PdfCosNumber(32768);
 
-            ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+            HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
         }
 
         /// <summary>
         /// Loaded from an existing dictionary; only a root field takes the given name and builds
-        /// ClearBuilder from the dictionary.
+        /// HierarchyRoot from the dictionary.
         /// </summary>
         internal PdfRadioButtonField(string fieldName, PdfCosDictionary dictionary, bool isRoot)
             : base(fieldName)
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
             if (isRoot)
             {
                 name = fieldName;
-                ClearBuilder = FormFieldHelper.SplitQualifiedName(FieldDictionary);
+                HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
             }
 
             BuildWidgets();
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is lifted only for the value assignment and then restored, before the base call
         /// applies the remaining data.
         /// </summary>
-        internal override void TogglePlugin(FdfField data)
+        internal override void ImportFdfField(FdfField data)
         {
             bool wasReadOnly = ReadOnly;
             ReadOnly = false;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Forms
                 SelectForm = data.Value.Substring(skipCount);
             }
             ReadOnly = wasReadOnly;
-            base.TogglePlugin(data);
+            base.ImportFdfField(data);
 
             // A full flag set wins over set and clear masks; otherwise a clear mask that is read
             // last overrides a set mask.
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void HideWindow(FormFieldValueNode data)
+        internal override void ImportXfdfField(FormFieldValueNode data)
         {
             bool wasReadOnly = ReadOnly;
             ReadOnly = false;

@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void TogglePlugin(FdfField properties)
+        internal override void ImportFdfField(FdfField properties)
         {
             // ReadOnly is lifted so the value can be written, then restored to what it was.
             bool readOnly = ReadOnly;
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Forms
             Text = properties.Value;
             ReadOnly = readOnly;
 
-            base.TogglePlugin(properties);
+            base.ImportFdfField(properties);
 
             // long.MaxValue means "not supplied". FieldFlags takes priority and returns before
             // SetFieldFlags and ClearFieldFlags are looked at.
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void HideWindow(FormFieldValueNode dataXmlFile)
+        internal override void ImportXfdfField(FormFieldValueNode dataXmlFile)
         {
             // ReadOnly is lifted while the value is loaded, then restored.
             bool readOnly = ReadOnly;
