@@ -642,11 +642,11 @@ namespace Mivoza.Pdf.Forms
 
         private void RefreshAppearanceCore(PdfAnnotationAppearance pdfAnnotationAppearance, string aspect, bool processChecked)
         {
-            FindProject(pdfAnnotationAppearance);
+            DrawBackground(pdfAnnotationAppearance);
 
             // Passing true for the /D aspect lets the border and fill use the pressed look; both
             // calls here use /N.
-            var border = GenerateActivator(pdfAnnotationAppearance, aspect == "/D");
+            var border = DrawBorder(pdfAnnotationAppearance, aspect == "/D");
 
             if (processChecked)
             {

@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance.Graphics.Reset();
             var array = SaveTemplate();
             appearance.ContentStreamContainer[PdfNames.Matrix] = array;
-            FindProject(appearance);
-            var widgetProperties = GenerateActivator(appearance, false);
+            DrawBackground(appearance);
+            var widgetProperties = DrawBorder(appearance, false);
             PdfOperatorWriter.WriteRectangle(
                                           appearance.Graphics.ContentStream.InternalStream, widgetProperties[0], widgetProperties[1],
                                           width - widgetProperties[0] - widgetProperties[2], height - widgetProperties[1] - widgetProperties[3], 0);
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Forms
                 pdfCosDictionary[PdfNames.Font] = pdfCosDictionary1;
             }
             pdfCosDictionary1[Font.NameWithoutSubsetPrefix] = Font.CosDictionary;
-            var widgetAppearanceStream = SortFile(Font, TextColor);
+            var widgetAppearanceStream = GetDefaultAppearanceString(Font, TextColor);
             AttachOutline[PdfNames.DA] = new PdfCosString(widgetAppearanceStream);
             var pdfCosDictionary2 = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (pdfCosDictionary2 == null)
@@ -105,13 +105,13 @@ namespace Mivoza.Pdf.Forms
             pdfCosArray1.Add(PdfNames.ImageI);
             pdfCosDictionary2[PdfNames.ProcSet] = pdfCosArray1;
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
-            var str = SortFile(Font, TextColor);
+            var str = GetDefaultAppearanceString(Font, TextColor);
             // A size of 0 means auto size. A size of 10 is written into the DA string for this
             // stream only, and then 0 is restored.
             if (Font.Size == 0)
             {
                 Font.Size = 10;
-                str = SortFile(Font, TextColor);
+                str = GetDefaultAppearanceString(Font, TextColor);
                 Font.Size = 0;
             }
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, str);

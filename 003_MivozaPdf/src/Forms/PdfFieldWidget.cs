@@ -701,19 +701,19 @@ namespace Mivoza.Pdf.Forms
 			return daString + colorCmd;
 		}
 
-		internal string SortFile(PdfFont font, PdfColor textColor)
+		internal string GetDefaultAppearanceString(PdfFont font, PdfColor textColor)
 		{
 			return GetDefaultAppearance(font, textColor);
 		}
 
 		internal PdfCosDictionary InternalObject => AttachOutline;
 
-		internal void FindProject(PdfAnnotationAppearance appearance)
+		internal void DrawBackground(PdfAnnotationAppearance appearance)
 		{
 			UpdateAppearance(appearance);
 		}
 
-		internal double[] GenerateActivator(PdfAnnotationAppearance appearance, bool usePadding)
+		internal double[] DrawBorder(PdfAnnotationAppearance appearance, bool usePadding)
 		{
 			return UpdateAppearance(appearance, usePadding);
 		}

@@ -67,10 +67,10 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance.Graphics.Reset();
             PdfCosArray matrix = SaveTemplate();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
-            FindProject(appearance);
+            DrawBackground(appearance);
             // area holds four insets used as left, bottom, right and top, and the clip rectangle
             // below is the box minus those insets.
-            double[] area = GenerateActivator(appearance, false);
+            double[] area = DrawBorder(appearance, false);
             PdfOperatorWriter.WriteRectangle(appearance.Graphics.ContentStream.InternalStream, area[0], area[1], w - area[0] - area[2], h - area[1] - area[3], 0);
             PdfOperatorWriter.WriteClip(appearance.Graphics.ContentStream.InternalStream);
             if (!(Font == null))
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The same font and colour string is written to DA and later into the text block,
                 // so both describe the text identically.
-                string selectForm = SortFile(Font, TextColor);
+                string selectForm = GetDefaultAppearanceString(Font, TextColor);
                 AttachOutline[PdfNames.DA] = new PdfCosString(selectForm);
 
                 var resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Forms
 
                 PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
-                string bf = SortFile(Font, TextColor);
+                string bf = GetDefaultAppearanceString(Font, TextColor);
                 PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, bf);
                 PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "\n");
 

@@ -416,10 +416,10 @@ namespace Mivoza.Pdf.Forms
             double nWidth = targetAppearance.Width;
             double nHeight = targetAppearance.Height;
 
-            FindProject(targetAppearance);
+            DrawBackground(targetAppearance);
 
             // A "/D" appearance name asks for the pressed-look border and background.
-            double[] padding = GenerateActivator(targetAppearance, appearanceName == "/D");
+            double[] padding = DrawBorder(targetAppearance, appearanceName == "/D");
 
             // Clips to the rectangle inside the padding, e.g. a 100x20 face with padding 2 on
             // every side clips to x=2, y=2, 96 wide and 16 high.
@@ -461,14 +461,14 @@ namespace Mivoza.Pdf.Forms
 
                 PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, "BT\n");
 
-                string tmpSetting = SortFile(tmpFont, TextColor);
+                string tmpSetting = GetDefaultAppearanceString(tmpFont, TextColor);
 
                 // A font size of 0 means auto size; a fixed 10 is used instead, and the settings
                 // string is rebuilt so Tf carries the new size.
                 if (tmpFont.Size == 0)
                 {
                     tmpFont.Size = 10;
-                    tmpSetting = SortFile(tmpFont, TextColor);
+                    tmpSetting = GetDefaultAppearanceString(tmpFont, TextColor);
                 }
 
                 PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, tmpSetting + "\n");

@@ -118,10 +118,10 @@ namespace Mivoza.Pdf.Forms
 			NormalAppearance.Graphics.Reset();
 			PdfCosArray localPlaneMatrix = SaveTemplate();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = localPlaneMatrix;
-			// The border gap depends on resource dictionaries, so FindProject has to run before
-			// GenerateActivator.
-			FindProject(appearance); // must update resource dictionaries before computing the border gap
-			double[] borderGap = GenerateActivator(appearance, false);
+			// The border gap depends on resource dictionaries, so DrawBackground has to run before
+			// DrawBorder.
+			DrawBackground(appearance); // must update resource dictionaries before computing the border gap
+			double[] borderGap = DrawBorder(appearance, false);
 			// The clip rectangle is the box shrunk by the border gap on each side; for example a
 			// 100 by 20 box with gaps of 1 gives a 98 by 18 clip starting at (1, 1).
 			PdfOperatorWriter.WriteRectangle(appearance.Graphics.ContentStream.InternalStream, borderGap[0], borderGap[1], width - borderGap[0] - borderGap[2], height - borderGap[1] - borderGap[3], 0);
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Forms
 				resourcesDictionary[PdfNames.Font] = fontsDictionary;
 			}
 			fontsDictionary[Font.NameWithoutSubsetPrefix] = Font.CosDictionary;
-			string fontString = SortFile(Font, TextColor);
+			string fontString = GetDefaultAppearanceString(Font, TextColor);
 			AttachOutline[PdfNames.DA] = new PdfCosString(fontString);
 
 			string text = GenerateMemory.Text ?? "";
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Forms
 			PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
 			// Font selection for the appearance stream.
-			string appearanceFontString = SortFile(appearanceFont, TextColor);
+			string appearanceFontString = GetDefaultAppearanceString(appearanceFont, TextColor);
 
 			// A font size of zero in the document means automatic size. It is measured at 10 and
 			// then scaled.
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Forms
 				}
 
 				// Regenerate font string.
-				appearanceFontString = SortFile(appearanceFont, TextColor);
+				appearanceFontString = GetDefaultAppearanceString(appearanceFont, TextColor);
 			}
 
 			PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, appearanceFontString);
