@@ -25,18 +25,18 @@ namespace Mivoza.Pdf.Annotations
 			// it being non-null.
 			this.doubleBuffer = new double[32];
 
-			this.activeContainer = new PdfCosDictionaryContainer();
-			this.activeContainer[PdfNames.Type] = PdfNames.Annot;
+			this.annotationDictionary = new PdfCosDictionaryContainer();
+			this.annotationDictionary[PdfNames.Type] = PdfNames.Annot;
 			// Flag value 4 sets only the Print bit, so a new annotation prints by default and has
 			// no other flags.
-			this.activeContainer[PdfNames.F] = new PdfCosNumber(4.0);
+			this.annotationDictionary[PdfNames.F] = new PdfCosNumber(4.0);
 			// M and NM are stamped at construction: each new annotation gets a fresh modification
 			// time and a unique identifier formatted as a hyphenated GUID.
-			this.activeContainer[PdfNames.M] = new PdfCosString(PdfStringUtils.FormatPdfDate(DateTime.Now));
-			this.activeContainer[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D"));
+			this.annotationDictionary[PdfNames.M] = new PdfCosString(PdfStringUtils.FormatPdfDate(DateTime.Now));
+			this.annotationDictionary[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D"));
 			// Rect and the unrotated visual rectangle start as the same 1x1 box; the Page setter
 			// later rewrites Rect from the visual rectangle.
-			this.activeContainer[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
+			this.annotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
 			this.visualRectangle = new PdfVisualRectangle(0.0, 0.0, 1.0, 1.0);
 			this.annotationType = PdfAnnotationType.Unknown;
 			this.CreationDate = DateTime.Now;
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The loaded dictionary is used as is, not copied, so every property setter writes
 			// straight into the document's annotation object.
-			this.activeContainer = cosDictionary;
+			this.annotationDictionary = cosDictionary;
 			this.annotationType = PdfAnnotationType.Unknown;
 
 			// The buffer must exist before the virtual appearance and action builders run, because
@@ -85,17 +85,17 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return this.activeContainer;
+				return this.annotationDictionary;
 			}
 			set
 			{
-				this.activeContainer = value;
+				this.annotationDictionary = value;
 			}
 		}
 
-		internal PdfCosDictionary AnnotationDictionary => this.activeContainer;
+		internal PdfCosDictionary AnnotationDictionary => this.annotationDictionary;
 
-		internal PdfCosDictionary m_pdfCosDictionary => this.activeContainer;
+		internal PdfCosDictionary m_pdfCosDictionary => this.annotationDictionary;
 
 		/// <summary>
 		/// Gets COS container of PDF annotation.
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return this.activeContainer;
+				return this.annotationDictionary;
 			}
 		}
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 				this.SetAction("/U", this.mouseUpAction);
 				// Clearing A after writing /U leaves AA /U as the only stored mouse-up action,
 				// since loading maps A onto this same property.
-				this.activeContainer[PdfNames.A] = null;
+				this.annotationDictionary[PdfNames.A] = null;
 			}
 		}
 
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					// set annotation default rotation to page rotation
-					if (this.Rotation == 0 && this.page.Rotation != 0 && this.activeContainer["/P"] == null)
+					if (this.Rotation == 0 && this.page.Rotation != 0 && this.annotationDictionary["/P"] == null)
 					{
 						this.Rotation = this.page.Rotation;
 					}
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				int rotation = this.activeContainer.GetEntryAsInt("/Rotate", 0);
+				int rotation = this.annotationDictionary.GetEntryAsInt("/Rotate", 0);
 				// Negative stored values are normalized into 0..359; for example -90 reads as 270.
 				if (rotation < 0)
 				{
@@ -297,12 +297,12 @@ namespace Mivoza.Pdf.Annotations
 					case 90:
 					case 180:
 					case 270:
-						this.activeContainer[PdfNames.Rotate] = new PdfCosNumber((double)value);
+						this.annotationDictionary[PdfNames.Rotate] = new PdfCosNumber((double)value);
 						if (this.appearance != null)
 						{
 							// Keeps an existing appearance stream turned the same way as the
 							// Rotate entry.
-							this.appearance.OrderCommand = value;
+							this.appearance.Rotation = value;
 						}
 						break;
 					default:
@@ -318,18 +318,18 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return this.activeContainer.GetKeyValueAsString(PdfNames.NM, string.Empty);
+				return this.annotationDictionary.GetKeyValueAsString(PdfNames.NM, string.Empty);
 			}
 			set
 			{
 				// Assigning null deletes NM, after which the getter returns an empty string.
 				if (value != null)
 				{
-					this.activeContainer[PdfNames.NM] = new PdfCosString(value);
+					this.annotationDictionary[PdfNames.NM] = new PdfCosString(value);
 				}
 				else
 				{
-					this.activeContainer[PdfNames.NM] = null;
+					this.annotationDictionary[PdfNames.NM] = null;
 				}
 			}
 		}
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return this.activeContainer.GetEntryAsString("/Contents", string.Empty);
+				return this.annotationDictionary.GetEntryAsString("/Contents", string.Empty);
 			}
 			set
 			{
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Annotations
 				// leaves the dictionary untouched.
 				if (value != this.Contents)
 				{
-					this.activeContainer[PdfNames.Contents] = new PdfCosString(value);
+					this.annotationDictionary[PdfNames.Contents] = new PdfCosString(value);
 				}
 			}
 		}
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				string strDate = this.activeContainer.GetEntryAsString("/CreationDate", string.Empty);
+				string strDate = this.annotationDictionary.GetEntryAsString("/CreationDate", string.Empty);
 				// An absent CreationDate is passed to the parser as an empty string.
 				return PdfStringUtils.ParsePdfDate(strDate);
 			}
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (value != this.CreationDate)
 				{
-					this.activeContainer[PdfNames.CreationDate] = new PdfCosString(PdfStringUtils.FormatPdfDate(value));
+					this.annotationDictionary[PdfNames.CreationDate] = new PdfCosString(PdfStringUtils.FormatPdfDate(value));
 				}
 			}
 		}
@@ -383,14 +383,14 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The getter and the setter both use /M, so a value set here is returned by this
 				// getter.
-				string strDate = this.activeContainer.GetEntryAsString("/M", string.Empty);
+				string strDate = this.annotationDictionary.GetEntryAsString("/M", string.Empty);
 				return PdfStringUtils.ParsePdfDate(strDate);
 			}
 			set
 			{
 				if (value != this.ModifiedDate)
 				{
-					this.activeContainer[PdfNames.M] = new PdfCosString(PdfStringUtils.FormatPdfDate(value));
+					this.annotationDictionary[PdfNames.M] = new PdfCosString(PdfStringUtils.FormatPdfDate(value));
 				}
 			}
 		}
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfStandardRectangle rectangle = null;
-				PdfCosArray cosArray = this.activeContainer[PdfNames.Rect] as PdfCosArray;
+				PdfCosArray cosArray = this.annotationDictionary[PdfNames.Rect] as PdfCosArray;
 				if (cosArray != null)
 				{
 					rectangle = new PdfStandardRectangle(cosArray);
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.Annotations
 					value.URY = temp;
 				}
 
-				this.activeContainer[PdfNames.Rect] = value.UpdateProject; // PdfCosArray
+				this.annotationDictionary[PdfNames.Rect] = value.UpdateProject; // PdfCosArray
 			}
 		}
 
@@ -641,14 +641,14 @@ namespace Mivoza.Pdf.Annotations
 						// any rollover and down appearances.
 						PdfCosDictionary apContainer = new PdfCosDictionary();
 						apContainer[PdfNames.N] = this.appearance.ContentStreamContainer;
-						this.activeContainer[PdfNames.AP] = apContainer;
+						this.annotationDictionary[PdfNames.AP] = apContainer;
 						// Clears the standard flag so the assigned appearance is not regenerated
 						// from annotation properties.
 						this.isStandardAppearance = false;
 					}
 					else
 					{
-						this.activeContainer[PdfNames.AP] = null;
+						this.annotationDictionary[PdfNames.AP] = null;
 					}
 				}
 			}
@@ -824,19 +824,19 @@ namespace Mivoza.Pdf.Annotations
 		{
 			PdfCosStream contentStream = null;
 
-			PdfCosDictionary apContainer = this.activeContainer[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary apContainer = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (apContainer == null)
 			{
 				// Gives derived types a chance to generate an AP when none exists; the base
 				// implementation does nothing, so the result may stay null.
 				this.RefreshAppearance();
-				apContainer = this.activeContainer[PdfNames.AP] as PdfCosDictionary;
+				apContainer = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			}
 
 			if (apContainer != null)
 			{
 				PdfCosDictionary normalAppearance = apContainer[PdfNames.N] as PdfCosDictionary;
-				string as_value = this.activeContainer.GetEntryAsString("/AS", string.Empty);
+				string as_value = this.annotationDictionary.GetEntryAsString("/AS", string.Empty);
 
 				// When AS is set, N is treated as a dictionary of states and the current state's
 				// stream is chosen.
@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal virtual void LoadAppearance()
 		{
-			PdfCosDictionary apContainer = this.activeContainer[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary apContainer = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (apContainer != null)
 			{
 				// get normal appearance state
@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal virtual void LoadActions()
 		{
-			if (this.activeContainer[PdfNames.AA] is PdfCosDictionary aaDictionary)
+			if (this.annotationDictionary[PdfNames.AA] is PdfCosDictionary aaDictionary)
 			{
 				this.InitAdditionalAction(aaDictionary, "/E", ref this.mouseEnterAction);
 				this.InitAdditionalAction(aaDictionary, "/X", ref this.mouseLeaveAction);
@@ -894,7 +894,7 @@ namespace Mivoza.Pdf.Annotations
 				this.InitAdditionalAction(aaDictionary, "/PI", ref this.pageInvisibleAction);
 			}
 
-			if (this.activeContainer[PdfNames.A] is PdfCosDictionary actionDictionary)
+			if (this.annotationDictionary[PdfNames.A] is PdfCosDictionary actionDictionary)
 			{
 				// Loaded last, so a top-level A action overrides AA /U as the mouse-up action.
 				this.mouseUpAction = PdfAction.CreateAction(actionDictionary);
@@ -921,11 +921,11 @@ namespace Mivoza.Pdf.Annotations
 			if (action != null)
 			{
 				// set actions dictionary
-				activityFrame = this.activeContainer[PdfNames.AA] as PdfCosDictionary;
+				activityFrame = this.annotationDictionary[PdfNames.AA] as PdfCosDictionary;
 				if (activityFrame == null)
 				{
 					activityFrame = new PdfCosDictionary();
-					this.activeContainer[PdfNames.AA] = activityFrame;
+					this.annotationDictionary[PdfNames.AA] = activityFrame;
 				}
 
 				activityFrame[actionKey] = action.CosAction;
@@ -933,13 +933,13 @@ namespace Mivoza.Pdf.Annotations
 			else
 			{
 				// remove actions dictionary
-				activityFrame = this.activeContainer[PdfNames.AA] as PdfCosDictionary;
+				activityFrame = this.annotationDictionary[PdfNames.AA] as PdfCosDictionary;
 				if (activityFrame != null)
 				{
 					activityFrame[actionKey] = null;
 					if (activityFrame.Count == 0)
 					{
-						this.activeContainer[PdfNames.AA] = null;
+						this.annotationDictionary[PdfNames.AA] = null;
 					}
 				}
 			}
@@ -1027,7 +1027,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal void ProcessAllAppearanceResources()
 		{
-			PdfCosDictionary apContainer = this.activeContainer[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary apContainer = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (apContainer != null)
 			{
 				foreach (string key in apContainer.Keys)
@@ -1048,7 +1048,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Gets transformation matrix to set the annotation to correct rotation and visible rectangle.
 		/// </summary>
 		/// <returns></returns>
-		internal PdfCosArray SaveTemplate()
+		internal PdfCosArray GetRotationMatrix()
 		{
 			PdfCosArray transform = new PdfCosArray(new double[] { 1.0, 0.0, 0.0, 1.0, 0.0, 0.0 });
 
@@ -1121,7 +1121,7 @@ namespace Mivoza.Pdf.Annotations
 		private bool IsFlagSet(int flag)
 		{
 			int flags = 0;
-			PdfCosNumber cosFlag = this.activeContainer[PdfNames.F] as PdfCosNumber;
+			PdfCosNumber cosFlag = this.annotationDictionary[PdfNames.F] as PdfCosNumber;
 			if (cosFlag != null)
 			{
 				// A fractional F is truncated toward zero by the cast.
@@ -1140,12 +1140,12 @@ namespace Mivoza.Pdf.Annotations
 		/// <param name="value">True to set flag, or false to remove flag.</param>
 		internal void SetFlag(int flag, bool value)
 		{
-			PdfCosNumber cosFlag = this.activeContainer[PdfNames.F] as PdfCosNumber;
+			PdfCosNumber cosFlag = this.annotationDictionary[PdfNames.F] as PdfCosNumber;
 			if (cosFlag == null)
 			{
 				// A missing F is created as a fresh number and then modified in place.
 				cosFlag = new PdfCosNumber();
-				this.activeContainer[PdfNames.F] = cosFlag;
+				this.annotationDictionary[PdfNames.F] = cosFlag;
 			}
 
 			int flags = (int)cosFlag.Value;
@@ -1166,7 +1166,7 @@ namespace Mivoza.Pdf.Annotations
 		#region Fields
 
 		protected double[] doubleBuffer;
-		private PdfCosDictionary activeContainer;               // Main annotation cos container.
+		private PdfCosDictionary annotationDictionary;               // Main annotation cos container.
 		protected PdfAnnotationType annotationType;             // Type of annotation.
 
 		private PdfAction mouseEnterAction;                     // "/E MouseEnter"

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 		}
 
-		internal virtual int OrderCommand
+		internal virtual int Rotation
 		{
 			get
 			{

@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Annotations
             this.NormalAppearance.Graphics.Reset();
 
             // Sets transformation matrix
-            PdfCosArray matrix = this.SaveTemplate();
+            PdfCosArray matrix = this.GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
             // Sets resources

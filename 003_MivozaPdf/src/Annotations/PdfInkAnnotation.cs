@@ -26,8 +26,8 @@ namespace Mivoza.Pdf.Annotations
             annotationType = PdfAnnotationType.Ink;
         }
 
-        internal PdfInkAnnotation(PdfCosDictionary activeContainer)
-            : base(activeContainer)
+        internal PdfInkAnnotation(PdfCosDictionary cosDictionary)
+            : base(cosDictionary)
         {
             annotationType = PdfAnnotationType.Ink;
         }

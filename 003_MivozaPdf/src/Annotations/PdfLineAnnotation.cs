@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Annotations
         /// This wraps an existing dictionary and keeps its current appearance. Nothing is redrawn
         /// here.
         /// </summary>
-        internal PdfLineAnnotation(PdfCosDictionary activeContainer)
-            : base(activeContainer)
+        internal PdfLineAnnotation(PdfCosDictionary cosDictionary)
+            : base(cosDictionary)
         {
             this.annotationType = PdfAnnotationType.Line;
         }

@@ -210,8 +210,8 @@ namespace Mivoza.Pdf.Annotations
 			annotationType = PdfAnnotationType.Link;
 		}
 
-		internal PdfLinkAnnotation(PdfCosDictionary activeContainer)
-			: base(activeContainer)
+		internal PdfLinkAnnotation(PdfCosDictionary cosDictionary)
+			: base(cosDictionary)
 		{
 			PdfCosDictionary pdfCosDictionary = AttachOutline[PdfNames.A] as PdfCosDictionary;
 			if (pdfCosDictionary != null)

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
         /// As in the base class, wrapping an existing dictionary leaves its appearance untouched.
         /// Only the annotation type is set to Polygon.
         /// </summary>
-        internal PdfPolygonAnnotation(PdfCosDictionary activeContainer) : base(activeContainer)
+        internal PdfPolygonAnnotation(PdfCosDictionary cosDictionary) : base(cosDictionary)
         {
             annotationType = PdfAnnotationType.Polygon;
         }

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Annotations
         /// This constructor wraps an existing dictionary and does not rebuild the appearance, so
         /// the stored appearance stream stays as it is until a property changes.
         /// </summary>
-        internal PdfPolylineAnnotation(PdfCosDictionary activeContainer) : base(activeContainer)
+        internal PdfPolylineAnnotation(PdfCosDictionary cosDictionary) : base(cosDictionary)
         {
             annotationType = PdfAnnotationType.Polyline;
         }

@@ -40,13 +40,13 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Creates a new instance of the PdfRedactionAnnotation class
         /// </summary>
-        /// <param name="activeContainer">Graph projection of the annotation</param>
-        internal PdfRedactionAnnotation(PdfCosDictionary activeContainer) : base(activeContainer)
+        /// <param name="cosDictionary">Graph projection of the annotation</param>
+        internal PdfRedactionAnnotation(PdfCosDictionary cosDictionary) : base(cosDictionary)
         {
             this.annotationType = PdfAnnotationType.Redaction;
             // A stored overlay is wrapped but not redrawn here; the existing appearance entries
             // are kept as read.
-            var outstream = activeContainer[PdfNames.RO] as PdfCosStream;
+            var outstream = cosDictionary[PdfNames.RO] as PdfCosStream;
             if (outstream != null) //appearance stream
             {
                 this.overlayAppearance = new PdfFormXObject(outstream);

@@ -40,8 +40,8 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Creates a new instance of the PdfRichMediaAnnotation class
         /// </summary>
-        /// <param name="activeContainer">Graph projection of the annotation</param>
-        internal PdfRichMediaAnnotation(PdfCosDictionary activeContainer) : base(activeContainer)
+        /// <param name="cosDictionary">Graph projection of the annotation</param>
+        internal PdfRichMediaAnnotation(PdfCosDictionary cosDictionary) : base(cosDictionary)
         {
             this.annotationType = PdfAnnotationType.RichMedia;
 
@@ -332,8 +332,8 @@ namespace Mivoza.Pdf.Annotations
             else
             {
                 // A custom appearance keeps its content; only its matrix is refreshed from
-                // SaveTemplate.
-                var matrix = this.SaveTemplate();
+                // GetRotationMatrix.
+                var matrix = this.GetRotationMatrix();
                 this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

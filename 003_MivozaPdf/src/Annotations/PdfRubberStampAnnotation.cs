@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Annotations
 			this.annotationType = PdfAnnotationType.RubberStamp;
 		}
 
-	    internal PdfRubberStampAnnotation(PdfCosDictionary activeContainer) : base(activeContainer)
+	    internal PdfRubberStampAnnotation(PdfCosDictionary cosDictionary) : base(cosDictionary)
 		{
 			this.annotationType = PdfAnnotationType.RubberStamp;
 		}

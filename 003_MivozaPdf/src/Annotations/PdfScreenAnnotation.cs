@@ -34,10 +34,10 @@ namespace Mivoza.Pdf.Annotations
 			this.AttachOutline[PdfNames.A] = this.renditionAction.CosAction;
 		}
 
-	    internal PdfScreenAnnotation(PdfCosDictionary activeContainer) : base(activeContainer)
+	    internal PdfScreenAnnotation(PdfCosDictionary cosDictionary) : base(cosDictionary)
 		{
 			this.annotationType = PdfAnnotationType.Screen;
-			var cosdt = activeContainer[PdfNames.A] as PdfCosDictionary;
+			var cosdt = cosDictionary[PdfNames.A] as PdfCosDictionary;
 			if (cosdt != null)
 			{
 				// Loaded annotations without an /A dictionary keep a null action, and the media
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 				this.renditionAction = new PdfRenditionAction(cosdt);
 				this.renditionAction.Annotation = this;
 			}
-			var cosdt2 = activeContainer[PdfNames.MK] as PdfCosDictionary;
+			var cosdt2 = cosDictionary[PdfNames.MK] as PdfCosDictionary;
 			if (cosdt2 != null)
 			{
 				var stm = cosdt2[PdfNames.I] as PdfCosStream;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 			else
 			{
-				var matrix = this.SaveTemplate();
+				var matrix = this.GetRotationMatrix();
 				this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 			}
 		}

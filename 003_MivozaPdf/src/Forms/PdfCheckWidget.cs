@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Forms
             CheckedStateNormalAppearance = new PdfAnnotationAppearance(width, height);
             CheckedStateNormalAppearance.Graphics.Reset();
 
-            var matrix = SaveTemplate();
+            var matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
             RefreshAppearanceCore(appearance, "/N", true);

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
             }
             NormalAppearance = new PdfAnnotationAppearance(width, height);
             NormalAppearance.Graphics.Reset();
-            var array = SaveTemplate();
+            var array = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = array;
             DrawBackground(appearance);
             var widgetProperties = DrawBorder(appearance, false);

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Forms
             }
             NormalAppearance = new PdfAnnotationAppearance(w, h);
             NormalAppearance.Graphics.Reset();
-            PdfCosArray matrix = SaveTemplate();
+            PdfCosArray matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             DrawBackground(appearance);
             // area holds four insets used as left, bottom, right and top, and the clip rectangle

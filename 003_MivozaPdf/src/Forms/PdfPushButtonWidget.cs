@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Forms
                 double height = nBox.Height;
 
                 // For a quarter-turn rotation the box is transposed, e.g. a 100x20 box at 90
-                // degrees gives a 20x100 appearance; the matrix from SaveTemplate is assumed to
+                // degrees gives a 20x100 appearance; the matrix from GetRotationMatrix is assumed to
                 // turn it back.
                 switch (rotation)
                 {
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Forms
 
                 NormalAppearance.Graphics.Reset();
 
-                PdfCosArray matrix = SaveTemplate();
+                PdfCosArray matrix = GetRotationMatrix();
 
                 // The matrix has to be set on the new stream before drawing, because drawing
                 // closes the stream at the end.

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance = new PdfAnnotationAppearance(width, heigth);
 
             // The matrix undoes the widget rotation inside the appearance stream.
-            PdfCosArray matrix = SaveTemplate();
+            PdfCosArray matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
             PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);

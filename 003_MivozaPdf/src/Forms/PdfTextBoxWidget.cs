@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Forms
 			NormalAppearance = new PdfAnnotationAppearance(width, height);
 
 			NormalAppearance.Graphics.Reset();
-			PdfCosArray localPlaneMatrix = SaveTemplate();
+			PdfCosArray localPlaneMatrix = GetRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = localPlaneMatrix;
 			// The border gap depends on resource dictionaries, so DrawBackground has to run before
 			// DrawBorder.
