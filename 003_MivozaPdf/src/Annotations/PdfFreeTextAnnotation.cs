@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
                 this._font = value;
                 // The DA string is rebuilt from the new font and the current text colour. DR then
                 // holds only this font.
-                this.ReduceDatabase(this._font, this.TextColor);
+                this.UpdateDefaultAppearance(this._font, this.TextColor);
                 this.RefreshAppearance();
             }
         }
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The colour is not stored separately. It lives only in the DA string, so
                 // TextColor is read back by parsing DA.
-                this.ReduceDatabase(this._font, value);
+                this.UpdateDefaultAppearance(this._font, value);
                 this.RefreshAppearance();
             }
         }
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// This replaces the whole /Font dictionary in DR, dropping any other fonts listed there.
         /// </summary>
-        private void ReduceDatabase(PdfFont font, PdfColor fillColor)
+        private void UpdateDefaultAppearance(PdfFont font, PdfColor fillColor)
         {
             string DA = this.GetDefaultAppearance(font, fillColor);
             this.AttachOutline[PdfNames.DA] = new PdfCosString(DA);

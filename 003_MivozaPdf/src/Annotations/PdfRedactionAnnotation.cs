@@ -339,9 +339,9 @@ namespace Mivoza.Pdf.Annotations
 
             // One overlay stream serves as both the rollover and the down appearance, so the
             // overlay is shown when the pointer is over the annotation.
-            var builderStream = this.CloneBuilder();
-            appearanceDict[PdfNames.R] = builderStream;
-            appearanceDict[PdfNames.D] = builderStream;
+            var overlayStream = this.CreateOverlayAppearance();
+            appearanceDict[PdfNames.R] = overlayStream;
+            appearanceDict[PdfNames.D] = overlayStream;
 
 
             // The appearance dictionary is replaced entirely on every rebuild, so edits made to it
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Annotations
         /// Builds the overlay appearance, shown when the pointer is over the annotation. It draws
         /// the overlay form scaled to the box, or otherwise an interior-colour fill.
         /// </summary>
-        internal PdfCosStream CloneBuilder()
+        internal PdfCosStream CreateOverlayAppearance()
         {
             var cloneStream = new PdfCosStream();
             cloneStream[PdfNames.Type] = PdfNames.XObject;

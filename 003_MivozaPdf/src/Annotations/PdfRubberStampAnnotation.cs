@@ -105,11 +105,11 @@ PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 			// only this branch draws and compresses.
 			if (this.Color != null)
 			{
-				int FPlugreseqWCZ = this.Color.GetComponents(doubleBuffer, 0);
+				int componentCount = this.Color.GetComponents(doubleBuffer, 0);
                 PdfOperatorWriter.WriteStrokeColorSpace(stampAppearance.InternalStream, this.Color.ColorSpace.ContentStreamName);
-                PdfOperatorWriter.WriteStrokeColor(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, FPlugreseqWCZ);
+                PdfOperatorWriter.WriteStrokeColor(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, componentCount);
                 PdfOperatorWriter.WriteFillColorSpace(stampAppearance.InternalStream, this.Color.ColorSpace.ContentStreamName);
-                PdfOperatorWriter.WriteFillColor(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, FPlugreseqWCZ);
+                PdfOperatorWriter.WriteFillColor(stampAppearance.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, componentCount);
                 PdfOperatorWriter.WriteLineWidth(stampAppearance.InternalStream, 1.0D);
 				// The outline is inset 1 unit on each side, so its size is the box less 2 in each
 				// direction.
@@ -155,7 +155,7 @@ PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 				{
                     // Only the fourteen standard names rebuild the appearance; any other name is
                     // stored in converted form and the old appearance stays.
-                    if (PdfRubberStampAnnotationName.PublishFunction(value))
+                    if (PdfRubberStampAnnotationName.IsStandardName(value))
                     {
                         AttachOutline[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
                         RefreshAppearance();
@@ -182,7 +182,7 @@ PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 
 					// Opacity changes reach the drawn appearance only for standard stamp names;
 					// for others just the stored value changes.
-					if (PdfRubberStampAnnotationName.PublishFunction(this.StampName))
+					if (PdfRubberStampAnnotationName.IsStandardName(this.StampName))
 					{
 						this.RefreshAppearance();
 					}
@@ -337,13 +337,13 @@ PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 		/// <summary>
 		/// Exact, case-sensitive match against the fourteen standard names.
 		/// </summary>
-		internal static bool PublishFunction(string activeContainer)
+		internal static bool IsStandardName(string name)
 		{
-			return (activeContainer == Approved || activeContainer == AsIs || activeContainer == Confidential ||
-				activeContainer == Departmental || activeContainer == Draft || activeContainer == Experimental ||
-				activeContainer == Expired || activeContainer == Final || activeContainer == ForComment ||
-				activeContainer == ForPublicRelease || activeContainer == NotApproved || activeContainer == NotForPublicRelease ||
-				activeContainer == Sold || activeContainer == TopSecret);
+			return (name == Approved || name == AsIs || name == Confidential ||
+				name == Departmental || name == Draft || name == Experimental ||
+				name == Expired || name == Final || name == ForComment ||
+				name == ForPublicRelease || name == NotApproved || name == NotForPublicRelease ||
+				name == Sold || name == TopSecret);
 		}
 	}
 }

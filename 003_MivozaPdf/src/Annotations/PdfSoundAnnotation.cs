@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
 					// Icon names are checked against the text annotation list, not
 					// PdfSoundAnnotationName; only names that pass redraw the appearance, and
 					// other names are stored escaped with no redraw.
-					if (PdfTextAnnotationName.PublishFunction(value))
+					if (PdfTextAnnotationName.IsStandardName(value))
 					{
 						m_pdfCosDictionary[PdfNames.Name] = new PdfCosName("/" + value);
 						RefreshAppearance();

@@ -78,7 +78,7 @@ public class PdfTextAnnotationName
 	/// Returns true only for one of the fifteen icon names above. The comparison is ordinal and
 	/// case-sensitive, so "note" or "/Note" is rejected. A null or empty name also returns false.
 	/// </summary>
-	internal static bool PublishFunction(string name)
+	internal static bool IsStandardName(string name)
 	{
 		// A leading slash is not expected here. The names are compared bare, unlike the "/Subtype"
 		// values read elsewhere, which carry the slash.

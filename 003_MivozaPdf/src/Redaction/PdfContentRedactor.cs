@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Redaction
 
             for (int i = 0; i < annotationCollection.Count; i++)
             {
-                PdfCosStream clonedAppearanceStream = annotationCollection[i].CloneBuilder();
+                PdfCosStream clonedAppearanceStream = annotationCollection[i].CreateOverlayAppearance();
                 PdfFormXObject appearanceForm = new PdfFormXObject(clonedAppearanceStream);
                 PdfVisualRectangle visualRect = annotationCollection[i].VisualRectangle;
                 page.Graphics.DrawFormXObject(appearanceForm, visualRect.Left, visualRect.Top, visualRect.Width, visualRect.Height);
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Redaction
 
             RedactContent(areas, colors, types);
 
-            PdfCosStream clonedAppearanceStream = redactionAnnotation.CloneBuilder();
+            PdfCosStream clonedAppearanceStream = redactionAnnotation.CreateOverlayAppearance();
             PdfFormXObject appearanceForm = new PdfFormXObject(clonedAppearanceStream);
             PdfVisualRectangle visualRect = redactionAnnotation.VisualRectangle;
             page.Graphics.DrawFormXObject(appearanceForm, visualRect.Left, visualRect.Top, visualRect.Width, visualRect.Height);
