@@ -61,7 +61,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal PdfCosDictionary ToggleControl
+        internal PdfCosDictionary CosDictionary
         {
             get { return dictionary; }
         }

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets or sets page labeling range dictionary.
 		/// </summary>
-		internal PdfCosDictionary ToggleControl
+		internal PdfCosDictionary CosDictionary
 		{
 			get { return RangeDictionary; }
 		}

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf
             for (int i = 0; i < Count; i++)
             {
                 nums.Insert(2 * i, new PdfCosNumber(this[i].DocumentPageNumber));
-                nums.Insert(2 * i + 1, this[i].ToggleControl);
+                nums.Insert(2 * i + 1, this[i].CosDictionary);
             }
             pageLabels = new PdfCosDictionaryContainer();
             pageLabels[PdfNames.Nums] = nums;
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf
             // The number goes in before its dictionary, keeping each key directly ahead of its
             // value.
             nums.Insert(2 * index, new PdfCosNumber(newItem.DocumentPageNumber));
-            nums.Insert(2 * index + 1, newItem.ToggleControl);
+            nums.Insert(2 * index + 1, newItem.CosDictionary);
         }
 
         protected override void SetItem(int index, PdfPageLabelingRange newItem)
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf
             base.SetItem(index, newItem);
             var nums = ToggleControl(true);
             nums[2 * index] = new PdfCosNumber(newItem.DocumentPageNumber);
-            nums[2 * index + 1] = newItem.ToggleControl;
+            nums[2 * index + 1] = newItem.CosDictionary;
         }
 
         protected override void RemoveItem(int index)

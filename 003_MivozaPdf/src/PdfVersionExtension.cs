@@ -55,10 +55,10 @@ namespace Mivoza.Pdf
         /// </summary>
         internal PdfCosDictionary ExtensionDictionary
         {
-            get { return ToggleControl; }
+            get { return CosDictionary; }
         }
 
-        internal PdfCosDictionary ToggleControl
+        internal PdfCosDictionary CosDictionary
         {
             get { return activeContainer; }
             set { activeContainer = value; }

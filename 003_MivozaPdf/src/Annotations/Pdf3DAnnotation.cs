@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
 				if (this.stream3D != null)
 				{
 					// Setting the stream writes its COS object into 3DD; null removes the key.
-					this.AttachOutline[PdfNames._3DD] = this.stream3D.ReplaceEditor;
+					this.AttachOutline[PdfNames._3DD] = this.stream3D.CosDictionary;
 				}
 				else
 				{

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
             set { activeContainer = value; }
         }
 
-        internal PdfCosDictionary ReplaceEditor
+        internal PdfCosDictionary CosDictionary
         {
             get { return activeContainer; }
         }
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The stored entry is the JS value taken from the action's dictionary, not the
                     // action itself.
-                    PdfCosDictionary dict = onInstantiate.ToggleControl[PdfNames.JS] as PdfCosDictionary;
+                    PdfCosDictionary dict = onInstantiate.CosDictionary[PdfNames.JS] as PdfCosDictionary;
                     activeContainer[PdfNames.OnInstantiate] = dict;
                 }
                 else

@@ -44,7 +44,7 @@ public class PdfRichMediaActivation
 
 
 
-	internal PdfCosDictionary ToggleControl => dictionary;
+	internal PdfCosDictionary CosDictionary => dictionary;
 
 
 
@@ -103,7 +103,7 @@ public class PdfRichMediaActivation
 		{
 			configuration = value;
 			// Setting null removes /Configuration from the dictionary.
-			dictionary[PdfNames.Configuration] = configuration?.ToggleControl;
+			dictionary[PdfNames.Configuration] = configuration?.CosDictionary;
 		}
 	}
 }

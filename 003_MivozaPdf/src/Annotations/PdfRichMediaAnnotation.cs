@@ -31,10 +31,10 @@ namespace Mivoza.Pdf.Annotations
             this.content = new PdfRichMediaContent();
             // The wrapper's dictionary is linked to the annotation at once, so later changes to
             // the wrapper are reflected in the annotation.
-            this.AttachOutline[PdfNames.RichMediaContent] = this.content.InsertServer;
+            this.AttachOutline[PdfNames.RichMediaContent] = this.content.CosDictionary;
 
             this.settings = new PdfRichMediaSettings();
-            this.AttachOutline[PdfNames.RichMediaSettings] = this.settings.InsertServer;
+            this.AttachOutline[PdfNames.RichMediaSettings] = this.settings.CosDictionary;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
             else
             {
                 this.settings = new PdfRichMediaSettings();
-                this.AttachOutline[PdfNames.RichMediaSettings] = this.settings.InsertServer;
+                this.AttachOutline[PdfNames.RichMediaSettings] = this.settings.CosDictionary;
             }
 
             var contentDict = this.AttachOutline[PdfNames.RichMediaContent] as PdfCosDictionary;
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 this.settings = value;
-                this.AttachOutline[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.InsertServer : null;
+                this.AttachOutline[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.CosDictionary : null;
             }
         }
 
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.content == null)
                 {
                     this.content = new PdfRichMediaContent();
-                    this.AttachOutline[PdfNames.RichMediaContent] = this.content.InsertServer;
+                    this.AttachOutline[PdfNames.RichMediaContent] = this.content.CosDictionary;
                 }
 
                 // Only the first asset is used; it is replaced in place when an asset already
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    this.AttachOutline[PdfNames.RichMediaSettings] = this.settings.InsertServer;
+                    this.AttachOutline[PdfNames.RichMediaSettings] = this.settings.CosDictionary;
                 }
 
                 // The settings are created if missing, but the activation object is used as it is,
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    this.AttachOutline[PdfNames.RichMediaSettings] = this.settings.InsertServer;
+                    this.AttachOutline[PdfNames.RichMediaSettings] = this.settings.CosDictionary;
                 }
 
                 this.settings.MediaDeactivation.DeactivationCondition = value;

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
       _instances = new PdfRichMediaInstanceCollection(this, assets);
     }
 
-    internal PdfCosDictionary ToggleControl
+    internal PdfCosDictionary CosDictionary
     {
       get { return _container; }
       set { _container = value; }

@@ -17,11 +17,11 @@ public class PdfRichMediaConfigurationCollection : Collection<PdfRichMediaConfig
 		this.content = content;
 		// Loading creates an empty /Configurations array if it is missing. Array entries that are
 		// not dictionaries are skipped, so collection indices can drift from array indices.
-		PdfCosArray configurations = content.InsertServer["/Configurations"] as PdfCosArray;
+		PdfCosArray configurations = content.CosDictionary["/Configurations"] as PdfCosArray;
 		if (configurations == null)
 		{
 			configurations = new PdfCosArray();
-			content.InsertServer["/Configurations"] = configurations;
+			content.CosDictionary["/Configurations"] = configurations;
 		}
 		int itemIndex = 0;
 		for (int i = 0; i < configurations.Length; i++)
@@ -43,16 +43,16 @@ public class PdfRichMediaConfigurationCollection : Collection<PdfRichMediaConfig
 		// A configuration already in the collection is ignored rather than added twice.
 		if (IndexOf(newItem) == -1)
 		{
-			PdfCosArray configurations = content.InsertServer["/Configurations"] as PdfCosArray;
+			PdfCosArray configurations = content.CosDictionary["/Configurations"] as PdfCosArray;
 			if (configurations == null)
 			{
 				configurations = new PdfCosArray();
-				content.InsertServer["/Configurations"] = configurations;
+				content.CosDictionary["/Configurations"] = configurations;
 			}
 			base.InsertItem(index, newItem);
 			// The item is placed in the array at the same index, so the collection order and the
 			// array order stay the same.
-			configurations.Insert(index, newItem.ToggleControl);
+			configurations.Insert(index, newItem.CosDictionary);
 		}
 	}
 
@@ -63,14 +63,14 @@ public class PdfRichMediaConfigurationCollection : Collection<PdfRichMediaConfig
 	{
 		PdfRichMediaConfiguration oldItem = Items[index];
 		base.SetItem(index, newItem);
-		PdfCosArray configurations = content.InsertServer["/Configurations"] as PdfCosArray;
+		PdfCosArray configurations = content.CosDictionary["/Configurations"] as PdfCosArray;
 		if (configurations == null)
 		{
 			configurations = new PdfCosArray();
-			content.InsertServer["/Configurations"] = configurations;
+			content.CosDictionary["/Configurations"] = configurations;
 		}
 		// This relies on the collection index matching the array index.
-		configurations[index] = newItem.ToggleControl;
+		configurations[index] = newItem.CosDictionary;
 	}
 
 
@@ -80,7 +80,7 @@ public class PdfRichMediaConfigurationCollection : Collection<PdfRichMediaConfig
 	{
 		PdfRichMediaConfiguration oldItem = Items[index];
 		base.RemoveItem(index);
-		PdfCosArray configurations = content.InsertServer["/Configurations"] as PdfCosArray;
+		PdfCosArray configurations = content.CosDictionary["/Configurations"] as PdfCosArray;
 		// This assumes the array exists. After ClearItems has set it to null, this is reached only
 		// once an insert has recreated it.
 		configurations.RemoveAt(index);
@@ -93,7 +93,7 @@ public class PdfRichMediaConfigurationCollection : Collection<PdfRichMediaConfig
 	{
 		// This removes the whole /Configurations entry rather than leaving an empty array. The
 		// next insert recreates it.
-		content.InsertServer["/Configurations"] = null;
+		content.CosDictionary["/Configurations"] = null;
 		base.ClearItems();
 	}
 }

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
       _configurations = new PdfRichMediaConfigurationCollection(this, _assets);
     }
 
-    internal PdfCosDictionary InsertServer
+    internal PdfCosDictionary CosDictionary
     {
       get { return _container; }
       set { _container = value; }

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal PdfCosDictionary InsertServer
+    internal PdfCosDictionary CosDictionary
     {
       get { return _container; }
       set { _container = value; }

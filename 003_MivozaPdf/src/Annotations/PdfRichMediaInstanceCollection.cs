@@ -14,11 +14,11 @@ public class PdfRichMediaInstanceCollection : Collection<PdfRichMediaInstance>
 		this.configuration = configuration;
 		// Same rules as the configuration collection: a missing /Instances array is created, and
 		// entries that are not dictionaries are skipped.
-		PdfCosArray instances = configuration.ToggleControl["/Instances"] as PdfCosArray;
+		PdfCosArray instances = configuration.CosDictionary["/Instances"] as PdfCosArray;
 		if (instances == null)
 		{
 			instances = new PdfCosArray();
-			configuration.ToggleControl["/Instances"] = instances;
+			configuration.CosDictionary["/Instances"] = instances;
 		}
 		int itemIndex = 0;
 		for (int i = 0; i < instances.Length; i++)
@@ -39,15 +39,15 @@ public class PdfRichMediaInstanceCollection : Collection<PdfRichMediaInstance>
 	{
 		if (IndexOf(newItem) == -1)
 		{
-			PdfCosArray instances = configuration.ToggleControl["/Instances"] as PdfCosArray;
+			PdfCosArray instances = configuration.CosDictionary["/Instances"] as PdfCosArray;
 			if (instances == null)
 			{
 				instances = new PdfCosArray();
-				configuration.ToggleControl["/Instances"] = instances;
+				configuration.CosDictionary["/Instances"] = instances;
 			}
 			base.InsertItem(index, newItem);
 			// The item is placed in the array at the requested index, shifting later entries.
-			instances.Insert(index, newItem.InsertServer);
+			instances.Insert(index, newItem.CosDictionary);
 		}
 	}
 
@@ -58,13 +58,13 @@ public class PdfRichMediaInstanceCollection : Collection<PdfRichMediaInstance>
 	{
 		PdfRichMediaInstance oldItem = Items[index];
 		base.SetItem(index, newItem);
-		PdfCosArray instances = configuration.ToggleControl["/Instances"] as PdfCosArray;
+		PdfCosArray instances = configuration.CosDictionary["/Instances"] as PdfCosArray;
 		if (instances == null)
 		{
 			instances = new PdfCosArray();
-			configuration.ToggleControl["/Instances"] = instances;
+			configuration.CosDictionary["/Instances"] = instances;
 		}
-		instances[index] = newItem.InsertServer;
+		instances[index] = newItem.CosDictionary;
 	}
 
 
@@ -74,7 +74,7 @@ public class PdfRichMediaInstanceCollection : Collection<PdfRichMediaInstance>
 	{
 		PdfRichMediaInstance oldItem = Items[index];
 		base.RemoveItem(index);
-		PdfCosArray instances = configuration.ToggleControl["/Instances"] as PdfCosArray;
+		PdfCosArray instances = configuration.CosDictionary["/Instances"] as PdfCosArray;
 		// This assumes /Instances exists. ClearItems sets it to null until the next insert.
 		instances.RemoveAt(index);
 	}
@@ -84,7 +84,7 @@ public class PdfRichMediaInstanceCollection : Collection<PdfRichMediaInstance>
 	/// <inheritdoc />
 	protected override void ClearItems()
 	{
-		configuration.ToggleControl["/Instances"] = null;
+		configuration.CosDictionary["/Instances"] = null;
 		base.ClearItems();
 	}
 }

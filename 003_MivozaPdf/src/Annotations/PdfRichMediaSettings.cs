@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal PdfCosDictionary InsertServer
+    internal PdfCosDictionary CosDictionary
     {
       get { return _container; }
       set { _container = value; }
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
       {
         _activation = value;
         // A null value stores null under Activation, which clears the entry.
-        _container[PdfNames.Activation] = (_activation?.ToggleControl);
+        _container[PdfNames.Activation] = (_activation?.CosDictionary);
       }
     }
 

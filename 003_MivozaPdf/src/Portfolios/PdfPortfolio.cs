@@ -175,15 +175,15 @@ namespace Mivoza.Pdf.Portfolios
 
                         if (adbeDictionary == null)
                         {
-                            cosExtensions[PdfNames.ADBE] = m_Extensions.ToggleControl;
+                            cosExtensions[PdfNames.ADBE] = m_Extensions.CosDictionary;
                         }
                         else
                         {
                             adbeDictionary[PdfNames.ExtensionLevel] =
-                                m_Extensions.ToggleControl[PdfNames.ExtensionLevel];
+                                m_Extensions.CosDictionary[PdfNames.ExtensionLevel];
 
                             adbeDictionary[PdfNames.BaseVersion] =
-                                m_Extensions.ToggleControl[PdfNames.BaseVersion];
+                                m_Extensions.CosDictionary[PdfNames.BaseVersion];
                         }
                     }
                     else

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Portfolios
             m_Node = cosDictionary;
         }
 
-        internal PdfCosDictionary ToggleControl
+        internal PdfCosDictionary CosDictionary
         {
             get
             {

@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Portfolios
 
         internal PdfCosDictionary PdfDictionary
         {
-            get { return ToggleControl; }
+            get { return CosDictionary; }
         }
 
-        internal PdfCosDictionary ToggleControl
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (value != null)
                 {
-                    m_Node[key] = value.ToggleControl;
+                    m_Node[key] = value.CosDictionary;
                     m_Dict[key] = value;
                 }
                 else
