@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the top side's set flag.
         /// </summary>
-        internal bool PrintCondition
+        internal bool HasTop
         {
             get { return m_hasTop; }
             set { m_hasTop = value; }
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the right side's set flag.
         /// </summary>
-        internal bool BuildResource
+        internal bool HasRight
         {
             get { return m_hasRight; }
             set { m_hasRight = value; }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the bottom side's set flag.
         /// </summary>
-        internal bool CleanSymbol
+        internal bool HasBottom
         {
             get { return m_hasBottom; }
             set { m_hasBottom = value; }
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the left side's set flag.
         /// </summary>
-        internal bool DisableBitmap
+        internal bool HasLeft
         {
             get { return m_hasLeft; }
             set { m_hasLeft = value; }

@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         #region Methods
 
-        internal virtual double SortStream(double width) 
+        internal virtual double GetCellHeight(double width) 
         {
             return cellHeight;
         }
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 pen = m_borders.Top;
             }
-            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Top == null && !m_borders.PrintCondition))
+            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Top == null && !m_borders.HasTop))
             {
                 if (m_parentRow != null && m_parentRow.Table != null)
                 {
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 pen = m_borders.Right;
             }
-            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Right == null && !m_borders.BuildResource)) 
+            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Right == null && !m_borders.HasRight)) 
             {
                 if (m_parentRow != null && m_parentRow.Table != null)
                 {
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 pen = m_borders.Bottom;
             }
-            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Bottom == null && !m_borders.CleanSymbol)) 
+            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Bottom == null && !m_borders.HasBottom)) 
             {
                 if (m_parentRow != null && m_parentRow.Table != null)
                 {
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 pen = m_borders.Left;
             }
-            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Left == null && !m_borders.DisableBitmap)) 
+            else if ((m_borders == null && !m_hasBorders) || (m_borders != null && m_borders.Left == null && !m_borders.HasLeft)) 
             {
                 if (m_parentRow != null && m_parentRow.Table != null)
                 {

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.FlowDocument
 	{
 		#region Private fields
 
-		private PdfFlowTableRow activeContainer;
+		private PdfFlowTableRow row;
 
 		#endregion Private fields
 		#region Constructors and Destructors
@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <summary>
 		/// Construct new instance.
 		/// </summary>
-		/// <param name="activeContainer">Active PdfFlowTableRow instance.</param>
-		internal PdfFlowTableCellCollection(PdfFlowTableRow activeContainer)
+		/// <param name="row">Active PdfFlowTableRow instance.</param>
+		internal PdfFlowTableCellCollection(PdfFlowTableRow row)
 			: base()
 		{
-			this.activeContainer = activeContainer;
+			this.row = row;
 		}
 
 		#endregion Constructors and Destructors
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.FlowDocument
 				// Each inserted cell is pointed back at the owning row, so the row link always
 				// matches the collection that holds the cell. Null items are stored without a row
 				// link.
-				newItem.Row = activeContainer;
+				newItem.Row = row;
 			}
 
 			base.InsertItem(index, newItem);
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.FlowDocument
 		{
 			// Unlike insertion, a null item here is dereferenced before the base call, so setting
 			// null throws before the slot changes.
-			newItem.Row = activeContainer;
+			newItem.Row = row;
 			base.SetItem(index, newItem);
 		}
 

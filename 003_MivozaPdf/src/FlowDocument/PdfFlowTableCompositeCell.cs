@@ -85,12 +85,12 @@ namespace Mivoza.Pdf.FlowDocument
 			return result;
 		}
 
-		internal override double SortStream(double activeContainer)
+		internal override double GetCellHeight(double width)
 		{
 			// The height is cached per width and recomputed only when the width changes.
-			if (widthForCellHeight != activeContainer)
+			if (widthForCellHeight != width)
 			{
-				widthForCellHeight = activeContainer;
+				widthForCellHeight = width;
 				cellHeight = 0.0;
 
 				PdfPen borderTop = this.GetBorderTop();
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.FlowDocument
 				cellHeight = this.InnerMargins.Top + this.InnerMargins.Bottom + borderTopCorrection + borderBottomCorrection;
 				// This is the width left for content once the horizontal margins and the border
 				// halves are removed. For example, 100 - 5 - 5 - 1 - 1 gives 88.
-				double offsetX = activeContainer - this.InnerMargins.Left - this.InnerMargins.Right - borderRightCorrection - borderLeftCorrection;
+				double offsetX = width - this.InnerMargins.Left - this.InnerMargins.Right - borderRightCorrection - borderLeftCorrection;
 
 				for (int i = 0; i < this.contentCollection.Count; i++)
 				{
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return cellHeight;
 		}
 
-		internal override PdfFlowTableCell[] SplitCell(double activeContainer, double node)
+		internal override PdfFlowTableCell[] SplitCell(double width, double availableHeight)
 		{
 			PdfFlowTableCompositeCell part1 = null;
 			PdfFlowTableCompositeCell part2 = this;
@@ -139,10 +139,10 @@ namespace Mivoza.Pdf.FlowDocument
 			PdfPen borderLeft = this.GetBorderRight();
 			double borderLeftCorrection = borderLeft != null ? borderLeft.Width / 2.0 : 0.0;
 
-			double offsetX = activeContainer - this.InnerMargins.Left - this.InnerMargins.Right - borderRightCorrection - borderLeftCorrection;
+			double offsetX = width - this.InnerMargins.Left - this.InnerMargins.Right - borderRightCorrection - borderLeftCorrection;
 			// This is the height left for content on the current page. The bottom margin is not
 			// subtracted here.
-			double offsetY = node - this.InnerMargins.Top - borderTopCorrection - borderBottomCorrection;
+			double offsetY = availableHeight - this.InnerMargins.Top - borderTopCorrection - borderBottomCorrection;
 
 			double pageOffset = 0.0;
 			double height = 0;
@@ -227,9 +227,9 @@ namespace Mivoza.Pdf.FlowDocument
 			return new PdfFlowTableCell[]{ part1, part2 };
 		}
 
-		internal override void RenderCell(PdfGraphics activeContainer, int node, double pathID, double previousAddress, double previousReason, double lockInstance)
+		internal override void RenderCell(PdfGraphics graphics, int colId, double x, double y, double width, double height)
 		{
-			this.DrawBackground(activeContainer, node, pathID, previousAddress, previousReason, lockInstance);
+			this.DrawBackground(graphics, colId, x, y, width, height);
 
 
 			PdfPen borderTop = this.GetBorderTop();
@@ -244,13 +244,13 @@ namespace Mivoza.Pdf.FlowDocument
 			PdfPen borderRight = this.GetBorderLeft();
 			double borderRightCorrection = borderRight != null ? borderRight.Width / 2.0 : 0.0;
 
-			double offsetX = previousReason - this.InnerMargins.Left - this.InnerMargins.Right - borderRightCorrection - borderLeftCorrection;
-			double offsetY = lockInstance - this.InnerMargins.Top - this.InnerMargins.Bottom - borderTopCorrection - bottomVorrection;
+			double offsetX = width - this.InnerMargins.Left - this.InnerMargins.Right - borderRightCorrection - borderLeftCorrection;
+			double offsetY = height - this.InnerMargins.Top - this.InnerMargins.Bottom - borderTopCorrection - bottomVorrection;
 
-			this.DrawBorder(activeContainer, borderTop, borderLeft, borderBottom, borderRight, pathID, previousAddress, previousReason, lockInstance);
+			this.DrawBorder(graphics, borderTop, borderLeft, borderBottom, borderRight, x, y, width, height);
 
-			double cellX = pathID + this.InnerMargins.Left + borderRightCorrection;
-			double cellY = previousAddress + this.InnerMargins.Top + borderTopCorrection;
+			double cellX = x + this.InnerMargins.Left + borderRightCorrection;
+			double cellY = y + this.InnerMargins.Top + borderTopCorrection;
 
 			switch (this.VerticalAlign)
 			{
@@ -258,13 +258,13 @@ namespace Mivoza.Pdf.FlowDocument
 
 					// Centering uses the cached content height for this width. For example, a row
 					// height of 100 and content of 60 start content 20 points lower.
-					cellY = previousAddress + (lockInstance - this.SortStream(previousReason)) / 2.0 + this.InnerMargins.Top + borderTopCorrection;
+					cellY = y + (height - this.GetCellHeight(width)) / 2.0 + this.InnerMargins.Top + borderTopCorrection;
 
 					break;
 
 				case PdfGraphicAlign.Far:
 
-					cellY = previousAddress + lockInstance - this.SortStream(previousReason) + this.InnerMargins.Top + borderTopCorrection;
+					cellY = y + height - this.GetCellHeight(width) + this.InnerMargins.Top + borderTopCorrection;
 
 					break;
 			}
@@ -273,13 +273,13 @@ namespace Mivoza.Pdf.FlowDocument
 
 			// Three layout rectangles are shared with each content item. Index 2 holds the item
 			// width used for horizontal alignment.
-			var rectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(pathID, previousAddress, 0.0, 0.0), new PdfVisualRectangle(), new PdfVisualRectangle() };
+			var rectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(x, y, 0.0, 0.0), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
 			for (int i = 0; i < this.contentCollection.Count; i++)
 			{
 				// The x position is reset for each item, so alignment applied to one item does not
 				// carry to the next.
-				cellX = pathID + this.InnerMargins.Left + borderRightCorrection;
+				cellX = x + this.InnerMargins.Left + borderRightCorrection;
 
 				this.contentCollection[i].ResetLayout();
 				this.contentCollection[i].Layout(cellX, cellY, offsetX, offsetY, rectangles, ref pageOffset);
@@ -289,11 +289,11 @@ namespace Mivoza.Pdf.FlowDocument
 					switch (this.HorizontalAlign)
 					{
 						case PdfGraphicAlign.Center:
-							cellX = pathID + (previousReason - rectangles[2].Width) / 2.0;
+							cellX = x + (width - rectangles[2].Width) / 2.0;
 							break;
 
 						case PdfGraphicAlign.Far:
-							cellX = pathID + previousReason - rectangles[2].Width;
+							cellX = x + width - rectangles[2].Width;
 							break;
 					}
 					rectangles[0].Left = cellX + this.contentCollection[i].OuterMargins.Left;
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.FlowDocument
 					rectangles[2].Left = cellX;
 				}
 				
-				this.contentCollection[i].Draw(activeContainer, cellX, cellY, offsetX, offsetY, rectangles);
+				this.contentCollection[i].Draw(graphics, cellX, cellY, offsetX, offsetY, rectangles);
 
 				// pageOffset is set by Layout through ref and moves the next item down by
 				// the height just laid out.

@@ -278,13 +278,13 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 cell.Borders = new PdfFlowContentBorders();
                 cell.Borders.Top = m_defaultCell.Borders.Top;
-                cell.Borders.PrintCondition = m_defaultCell.Borders.PrintCondition;
+                cell.Borders.HasTop = m_defaultCell.Borders.HasTop;
                 cell.Borders.Bottom = m_defaultCell.Borders.Bottom;
-                cell.Borders.CleanSymbol = m_defaultCell.Borders.CleanSymbol;
+                cell.Borders.HasBottom = m_defaultCell.Borders.HasBottom;
                 cell.Borders.Left = m_defaultCell.Borders.Left;
-                cell.Borders.DisableBitmap = m_defaultCell.Borders.DisableBitmap;
+                cell.Borders.HasLeft = m_defaultCell.Borders.HasLeft;
                 cell.Borders.Right = m_defaultCell.Borders.Right;
-                cell.Borders.BuildResource = m_defaultCell.Borders.BuildResource;
+                cell.Borders.HasRight = m_defaultCell.Borders.HasRight;
             }
 
             return cell;
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                         // The cell is measured at the summed width of the columns it spans.
                         // Example: spanning columns of 80 and 120 are measured at 200.
-                        cellHeight = cell.SortStream(cellWidth);
+                        cellHeight = cell.GetCellHeight(cellWidth);
                         if (m_cellSpanTree.ContainsKey(cell))
                         {
                             span = m_cellSpanTree[cell];
@@ -1291,12 +1291,12 @@ namespace Mivoza.Pdf.FlowDocument
                     if (cellDivisions[0] != null && cellDivisions[0].Borders != null && cellDivisions[0].Borders.Bottom != null)
                     {
                         cellDivisions[0].Borders.Bottom = null;
-                        cellDivisions[0].Borders.CleanSymbol = false;
+                        cellDivisions[0].Borders.HasBottom = false;
                     }
                     if (cellDivisions[1] != null && cellDivisions[1].Borders != null && cellDivisions[1].Borders.Top != null)
                     {
                         cellDivisions[1].Borders.Top = null;
-                        cellDivisions[1].Borders.PrintCondition = false;
+                        cellDivisions[1].Borders.HasTop = false;
                     }
 
                     // The split parts are used only when at least one first part reports

@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// The result is cached per canvas width in widthForCellHeight. Height is content height
 		/// plus top and bottom margins plus half of each horizontal border width.
 		/// </summary>
-		internal override double SortStream(double canvasWidth)
+		internal override double GetCellHeight(double canvasWidth)
 		{
 			if (widthForCellHeight != canvasWidth)
 			{
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.FlowDocument
 			PdfFlowTableFormXObjectCell firstCell = null;
 			PdfFlowTableFormXObjectCell secondCell = this;
 
-			double height = SortStream(canvasWidth);
+			double height = GetCellHeight(canvasWidth);
 
 			// The comparison is strict, so a height exactly equal to availableHeight moves the
 			// content into the second part.

@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Cached per canvas width. Height is image height plus top and bottom margins plus half of
 		/// each horizontal border.
 		/// </summary>
-		internal override double SortStream(double canvasWidth)
+		internal override double GetCellHeight(double canvasWidth)
 		{
 			if (widthForCellHeight != canvasWidth)
 			{
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.FlowDocument
 			PdfFlowTableImageCell firstCell = null;
 			PdfFlowTableImageCell secondCell = this;
 
-			double height = SortStream(canvasWidth);
+			double height = GetCellHeight(canvasWidth);
 
 			// Strict comparison: when the height equals the available space, the image moves to
 			// the second part.

@@ -162,11 +162,11 @@ namespace Mivoza.Pdf.FlowDocument
         /// Returns the cell height for the given width and caches it; a new measurement happens
         /// only when the width changes.
         /// </summary>
-        internal override double SortStream(double activeContainer)
+        internal override double GetCellHeight(double width)
         {
-            if (this.widthForCellHeight != activeContainer)
+            if (this.widthForCellHeight != width)
             {
-                this.widthForCellHeight = activeContainer;
+                this.widthForCellHeight = width;
                 // Reset first, so that if no branch below sets it, a stale height from a previous
                 // width is not returned.
                 this.cellHeight = 0;
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.FlowDocument
                         // The wrap width is the column width minus the left and right margins and
                         // half of each vertical border. For example, 100 - 4 - 4 - 0.5 - 0.5 gives
                         // 91.
-                        this.cellHeight += PdfTextEngine.GetStringHeight(this.content, this.font, activeContainer -
+                        this.cellHeight += PdfTextEngine.GetStringHeight(this.content, this.font, width -
                             this.InnerMargins.Left - this.InnerMargins.Right - rightBorderPathDelta - leftBorderPathDelta, forceLongWordsWrap);
                     }
                     else
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.FlowDocument
                 else
                 {
                     // With no text or no font, the base cell decides the height.
-                    this.cellHeight = base.SortStream(activeContainer);
+                    this.cellHeight = base.GetCellHeight(width);
                 }
             }
 
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Splits the cell at a page break into two parts: what fits in the remaining height and
         /// what carries on. Both parts keep the column and row span.
         /// </summary>
-        internal override PdfFlowTableCell[] SplitCell(double activeContainer, double node)
+        internal override PdfFlowTableCell[] SplitCell(double width, double availableHeight)
         {
             PdfFlowTableStringCell item1 = null;
             PdfFlowTableStringCell item2 = this;
@@ -239,8 +239,8 @@ namespace Mivoza.Pdf.FlowDocument
                 // remainder is taken as the rest of the string after that prefix, so the returned
                 // text must be an exact prefix of the content.
                 var value = PdfTextEngine.GetStringInBox(this.content, this.font,
-                    activeContainer - this.InnerMargins.Left - this.InnerMargins.Right - bottomBorderPathDelta - rightBorderPathDelta,
-                    node - this.InnerMargins.Top - borderPathDelta, forceLongWordsWrap);
+                    width - this.InnerMargins.Left - this.InnerMargins.Right - bottomBorderPathDelta - rightBorderPathDelta,
+                    availableHeight - this.InnerMargins.Top - borderPathDelta, forceLongWordsWrap);
                 
                 if (value != "")
                 {
@@ -279,11 +279,11 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 // Single-line text is never broken; it either fits whole on this page or moves
                 // whole to the next.
-                var requiredHeight = this.SortStream(activeContainer);
+                var requiredHeight = this.GetCellHeight(width);
 
                 // Strictly less than: a cell exactly as tall as the space left moves to the next
                 // page.
-                if (requiredHeight < node)
+                if (requiredHeight < availableHeight)
                 {
                     item1 = new PdfFlowTableStringCell(this);
                     item1.InnerMargins.Bottom = 0;
@@ -321,9 +321,9 @@ namespace Mivoza.Pdf.FlowDocument
         /// Draws the background and borders first, then the text inside the margins and half-border
         /// insets, aligned as the cell and row ask.
         /// </summary>
-        internal override void RenderCell(PdfGraphics activeContainer, int node, double pathID, double previousAddress, double previousReason, double lockInstance)
+        internal override void RenderCell(PdfGraphics graphics, int colId, double x, double y, double width, double height)
         {
-            this.DrawBackground(activeContainer, node, pathID, previousAddress, previousReason, lockInstance);
+            this.DrawBackground(graphics, colId, x, y, width, height);
 
             var borderPath = this.GetBorderTop();
             var borderPathDelta = borderPath != null ? borderPath.Width / 2 : 0;
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.FlowDocument
             var rightBorderPath = this.GetBorderLeft();
             var rightBorderPathDelta = rightBorderPath != null ? rightBorderPath.Width / 2 : 0;
 
-            this.DrawBorder(activeContainer, borderPath, leftBorderPath, bottomBorderPath, rightBorderPath, pathID, previousAddress, previousReason, lockInstance);
+            this.DrawBorder(graphics, borderPath, leftBorderPath, bottomBorderPath, rightBorderPath, x, y, width, height);
 
             if (this.content != null && this.font != null && this.color != null)
             {
@@ -349,10 +349,10 @@ namespace Mivoza.Pdf.FlowDocument
                 
                 // Start at the top-left of the content area. For centred or far-aligned
                 // single-line text, this anchor is replaced below by the centre or far edge.
-                layoutOptions.X = pathID + this.InnerMargins.Left + rightBorderPathDelta;
-                layoutOptions.Y = previousAddress + this.InnerMargins.Top + borderPathDelta;
+                layoutOptions.X = x + this.InnerMargins.Left + rightBorderPathDelta;
+                layoutOptions.Y = y + this.InnerMargins.Top + borderPathDelta;
 
-                switch (this.GetCellHorizontalAlign(node))
+                switch (this.GetCellHorizontalAlign(colId))
                 {
                     case PdfGraphicAlign.Near:
                         layoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.FlowDocument
                             // Centring adds half the cell width to the left edge and ignores
                             // margins and borders. For example, x 50 and width 100 give an anchor
                             // at 100.
-                            layoutOptions.X = pathID + previousReason / 2;
+                            layoutOptions.X = x + width / 2;
                         }
                         break;
 
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.FlowDocument
                         layoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Right;
                         if (!this.multiline)
                         {
-                            layoutOptions.X = pathID + previousReason - this.InnerMargins.Right - leftBorderPathDelta;
+                            layoutOptions.X = x + width - this.InnerMargins.Right - leftBorderPathDelta;
                         }
                         break;
 
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.FlowDocument
                         break;
                 }
 
-                switch (this.GetCellVerticalAlign(node))
+                switch (this.GetCellVerticalAlign(colId))
                 {
                     case PdfGraphicAlign.Near:
                         layoutOptions.VerticalAlign = PdfStringVerticalAlign.Top;
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.FlowDocument
                         {
                             // Vertical centring likewise uses half the cell height from the top
                             // edge, not the inner content area.
-                            layoutOptions.Y = previousAddress + lockInstance / 2;
+                            layoutOptions.Y = y + height / 2;
                         }
                         break;
 
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.FlowDocument
                         layoutOptions.VerticalAlign = PdfStringVerticalAlign.Bottom;
                         if (!this.multiline)
                         {
-                            layoutOptions.Y = previousAddress + lockInstance - this.InnerMargins.Bottom - bottomBorderPathDelta;
+                            layoutOptions.Y = y + height - this.InnerMargins.Bottom - bottomBorderPathDelta;
                         }
                         break;
 
@@ -414,12 +414,12 @@ namespace Mivoza.Pdf.FlowDocument
                     // Multiline text gets a box inside the margins and half-borders, so the text
                     // wraps and aligns within it. Single-line text is placed only at its anchor
                     // point.
-                    layoutOptions.Width = previousReason - this.InnerMargins.Left - this.InnerMargins.Right - rightBorderPathDelta - leftBorderPathDelta;
-                    layoutOptions.Height = lockInstance - this.InnerMargins.Top - this.InnerMargins.Bottom - borderPathDelta - bottomBorderPathDelta;
+                    layoutOptions.Width = width - this.InnerMargins.Left - this.InnerMargins.Right - rightBorderPathDelta - leftBorderPathDelta;
+                    layoutOptions.Height = height - this.InnerMargins.Top - this.InnerMargins.Bottom - borderPathDelta - bottomBorderPathDelta;
                     layoutOptions.ForceLongWordsWrap = this.forceLongWordsWrap;
                 }
 
-                activeContainer.DrawString(content, appearanceOptions, layoutOptions);
+                graphics.DrawString(content, appearanceOptions, layoutOptions);
             }
         }
 
