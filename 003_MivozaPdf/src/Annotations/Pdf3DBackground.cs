@@ -14,28 +14,28 @@ namespace Mivoza.Pdf.Annotations
         /// Every property reads and writes this dictionary directly, so changes show up in the
         /// document object with no separate save step.
         /// </summary>
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary activeDictionary;
 
         /// <summary>
         /// Class constructor.
         /// </summary>
         public Pdf3DBackground()
         {
-            this.activeContainer = new PdfCosDictionaryContainer();
+            this.activeDictionary = new PdfCosDictionaryContainer();
             // The constructor fills in subtype, type, colour space and extend flag, so a new
             // background is complete before any property is set.
-            this.activeContainer[PdfNames.Subtype] = PdfNames.SC;
-            this.activeContainer[PdfNames.Type] = PdfNames._3DBG;
-            this.activeContainer[PdfNames.CS] = PdfNames.DeviceRGB;
-            this.activeContainer[PdfNames.EA] = new PdfCosBoolean(false);
+            this.activeDictionary[PdfNames.Subtype] = PdfNames.SC;
+            this.activeDictionary[PdfNames.Type] = PdfNames._3DBG;
+            this.activeDictionary[PdfNames.CS] = PdfNames.DeviceRGB;
+            this.activeDictionary[PdfNames.EA] = new PdfCosBoolean(false);
             // Components run from 0 to 1, so {1, 1, 1} is white, the same as RGB (255, 255, 255).
             PdfCosArray colorArray = new PdfCosArray(new double[] { 1, 1, 1 });
-            this.activeContainer[PdfNames.C] = colorArray;
+            this.activeDictionary[PdfNames.C] = colorArray;
         }
 
-        internal Pdf3DBackground(PdfCosDictionary activeContainer)
+        internal Pdf3DBackground(PdfCosDictionary activeDictionary)
         {
-            this.activeContainer = activeContainer;
+            this.activeDictionary = activeDictionary;
         }
 
         /// <summary>
@@ -46,11 +46,11 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.activeContainer;
+                return this.activeDictionary;
             }
             set
             {
-                this.activeContainer = value;
+                this.activeDictionary = value;
             }
         }
 
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfRgbColor result = null;
                 // A missing entry, or an array of any length other than three, reads back as null
                 // rather than throwing.
-                PdfCosArray colorArray = this.activeContainer[PdfNames.C] as PdfCosArray;
+                PdfCosArray colorArray = this.activeDictionary[PdfNames.C] as PdfCosArray;
                 if (colorArray != null && colorArray.Length == 3)
                 {
                     // Adding 0.5 before the byte cast rounds to the nearest value, so 0.5 * 255 =
@@ -87,12 +87,12 @@ namespace Mivoza.Pdf.Annotations
                     colorArray.Add(new PdfCosNumber(value.R / 255.0));
                     colorArray.Add(new PdfCosNumber(value.G / 255.0));
                     colorArray.Add(new PdfCosNumber(value.B / 255.0));
-                    this.activeContainer[PdfNames.C] = colorArray;
+                    this.activeDictionary[PdfNames.C] = colorArray;
                 }
                 else
                 {
                     // Null clears the colour entry, and the getter then returns null.
-                    this.activeContainer[PdfNames.C] = null;
+                    this.activeDictionary[PdfNames.C] = null;
                 }
             }
         }
@@ -105,11 +105,11 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // When the entry is absent the background is treated as not extending.
-                return this.activeContainer.GetEntryAsBool("/EA", false);
+                return this.activeDictionary.GetEntryAsBool("/EA", false);
             }
             set
             {
-                this.activeContainer[PdfNames.EA] = new PdfCosBoolean(value);
+                this.activeDictionary[PdfNames.EA] = new PdfCosBoolean(value);
             }
         }
     }

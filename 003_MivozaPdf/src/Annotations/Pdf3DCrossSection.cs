@@ -10,33 +10,33 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DCrossSection
     {
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary activeDictionary;
 
         /// <summary>
         /// Class constructor.
         /// </summary>
         public Pdf3DCrossSection()
         {
-            this.activeContainer = new PdfCosDictionaryContainer();
+            this.activeDictionary = new PdfCosDictionaryContainer();
             // The defaults give a half-opaque plane graphic with the intersection outline hidden.
-            this.activeContainer[PdfNames.PO] = new PdfCosNumber(0.5);
-            this.activeContainer[PdfNames.IV] = new PdfCosBoolean(false);
+            this.activeDictionary[PdfNames.PO] = new PdfCosNumber(0.5);
+            this.activeDictionary[PdfNames.IV] = new PdfCosBoolean(false);
         }
 
-        internal Pdf3DCrossSection(PdfCosDictionary activeContainer)
+        internal Pdf3DCrossSection(PdfCosDictionary activeDictionary)
         {
-            this.activeContainer = activeContainer;
+            this.activeDictionary = activeDictionary;
         }
 
         internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return this.activeContainer;
+                return this.activeDictionary;
             }
             set
             {
-                this.activeContainer = value;
+                this.activeDictionary = value;
             }
         }
 
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double[] result = null;
-                PdfCosArray centerArray = this.activeContainer[PdfNames.C] as PdfCosArray;
+                PdfCosArray centerArray = this.activeDictionary[PdfNames.C] as PdfCosArray;
                 if (centerArray != null)
                 {
                     // The array comes back as given, with no length check; only the setter insists
@@ -64,11 +64,11 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value.Length != 3) { throw new ArgumentOutOfRangeException("Center", "Center array must have 3 elements."); }
                     PdfCosArray centerArray = new PdfCosArray(value);
-                    this.activeContainer[PdfNames.C] = centerArray;
+                    this.activeDictionary[PdfNames.C] = centerArray;
                 }
                 else
                 {
-                    this.activeContainer[PdfNames.C] = null;
+                    this.activeDictionary[PdfNames.C] = null;
                 }
             }
         }
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 object[] result = null;
-                PdfCosArray orientationArray = this.activeContainer[PdfNames.O] as PdfCosArray;
+                PdfCosArray orientationArray = this.activeDictionary[PdfNames.O] as PdfCosArray;
                 if (orientationArray != null)
                 {
                     // Null slots are kept as null, so callers can tell an unset axis apart from a
@@ -119,11 +119,11 @@ namespace Mivoza.Pdf.Annotations
                         }
                     }
 
-                    this.activeContainer[PdfNames.O] = orientationArray;
+                    this.activeDictionary[PdfNames.O] = orientationArray;
                 }
                 else
                 {
-                    this.activeContainer[PdfNames.O] = null;
+                    this.activeDictionary[PdfNames.O] = null;
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // When the entry is absent the opacity is 0.5, which matches the value the
                 // constructor writes.
-                return this.activeContainer.GetEntryAsNumber("/PO", 0.5);
+                return this.activeDictionary.GetEntryAsNumber("/PO", 0.5);
             }
             set
             {
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
                 // 1.5 as 1.
                 if (value < 0) { value = 0; }
                 if (value > 1) { value = 1; }
-                this.activeContainer[PdfNames.PO] = new PdfCosNumber(value);
+                this.activeDictionary[PdfNames.PO] = new PdfCosNumber(value);
             }
         }
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfRgbColor result = null;
-                PdfCosArray colorArray = this.activeContainer[PdfNames.PC] as PdfCosArray;
+                PdfCosArray colorArray = this.activeDictionary[PdfNames.PC] as PdfCosArray;
                 // The array holds a colour-space name followed by three components, so it has four
                 // entries and the RGB values start at index 1.
                 if (colorArray != null && colorArray.Length == 4)
@@ -181,11 +181,11 @@ namespace Mivoza.Pdf.Annotations
                     colorArray.Add(new PdfCosNumber(value.R / 255.0));
                     colorArray.Add(new PdfCosNumber(value.G / 255.0));
                     colorArray.Add(new PdfCosNumber(value.B / 255.0));
-                    this.activeContainer[PdfNames.PC] = colorArray;
+                    this.activeDictionary[PdfNames.PC] = colorArray;
                 }
                 else
                 {
-                    this.activeContainer[PdfNames.PC] = null;
+                    this.activeDictionary[PdfNames.PC] = null;
                 }
             }
         }
@@ -197,11 +197,11 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.activeContainer.GetEntryAsBool("/IV", false);
+                return this.activeDictionary.GetEntryAsBool("/IV", false);
             }
             set
             {
-                this.activeContainer[PdfNames.IV] = new PdfCosBoolean(value);
+                this.activeDictionary[PdfNames.IV] = new PdfCosBoolean(value);
             }
         }
 
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfRgbColor result = null;
-                PdfCosArray colorArray = this.activeContainer[PdfNames.IC] as PdfCosArray;
+                PdfCosArray colorArray = this.activeDictionary[PdfNames.IC] as PdfCosArray;
                 // Same layout as the plane colour: a colour-space name at index 0, then R, G and
                 // B.
                 if (colorArray != null && colorArray.Length == 4)
@@ -235,11 +235,11 @@ namespace Mivoza.Pdf.Annotations
                     colorArray.Add(new PdfCosNumber(value.R / 255.0));
                     colorArray.Add(new PdfCosNumber(value.G / 255.0));
                     colorArray.Add(new PdfCosNumber(value.B / 255.0));
-                    this.activeContainer[PdfNames.IC] = colorArray;
+                    this.activeDictionary[PdfNames.IC] = colorArray;
                 }
                 else
                 {
-                    this.activeContainer[PdfNames.IC] = null;
+                    this.activeDictionary[PdfNames.IC] = null;
                 }
             }
         }

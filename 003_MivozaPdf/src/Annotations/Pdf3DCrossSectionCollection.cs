@@ -14,14 +14,14 @@ namespace Mivoza.Pdf.Annotations
         /// This dictionary owns the section array; the collection and that array are kept in the
         /// same order, index for index.
         /// </summary>
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary viewDictionary;
 
-        internal Pdf3DCrossSectionCollection(PdfCosDictionary activeContainer)
+        internal Pdf3DCrossSectionCollection(PdfCosDictionary viewDictionary)
         {
-            this.activeContainer = activeContainer;
+            this.viewDictionary = viewDictionary;
             // Only dictionary entries are wrapped, so any other element is skipped and later
             // collection indexes may not match array indexes.
-            PdfCosArray sectionArray = activeContainer.GetEntryAsArray("/SA", null);
+            PdfCosArray sectionArray = viewDictionary.GetEntryAsArray("/SA", null);
             if (sectionArray != null)
             {
                 for (int i = 0; i < sectionArray.Length; i++)
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Annotations
         {
             // The array is created lazily on the first insert, so an empty collection leaves no
             // entry in the dictionary.
-            PdfCosArray sectionArray = activeContainer.GetEntryAsArray("/SA", null);
+            PdfCosArray sectionArray = viewDictionary.GetEntryAsArray("/SA", null);
             if (sectionArray == null)
             {
                 sectionArray = new PdfCosArray();
-                this.activeContainer[PdfNames.SA] = sectionArray;
+                this.viewDictionary[PdfNames.SA] = sectionArray;
             }
 
             // items already present in the array are not inserted again.
@@ -69,11 +69,11 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="newItem">The cross-section replacing an existing one.</param>
         protected override void SetItem(int index, Pdf3DCrossSection newItem)
         {
-            PdfCosArray sectionArray = activeContainer.GetEntryAsArray("/SA", null);
+            PdfCosArray sectionArray = viewDictionary.GetEntryAsArray("/SA", null);
             if (sectionArray == null)
             {
                 sectionArray = new PdfCosArray();
-                this.activeContainer[PdfNames.SA] = sectionArray;
+                this.viewDictionary[PdfNames.SA] = sectionArray;
             }
 
             // The old dictionary at this index is overwritten in the array, not removed by
@@ -92,12 +92,12 @@ namespace Mivoza.Pdf.Annotations
             // no longer points at it.
             PdfCosDictionary removedSection = this[index].CosDictionary;
             base.RemoveItem(index);
-            PdfCosArray sectionArray = this.activeContainer[PdfNames.SA] as PdfCosArray;
+            PdfCosArray sectionArray = this.viewDictionary[PdfNames.SA] as PdfCosArray;
             if (sectionArray != null)
             {
                 sectionArray.Remove(removedSection);
                 // An empty array is dropped so that no empty entry is left in the dictionary.
-                if (sectionArray.Length == 0) { this.activeContainer[PdfNames.SA] = null; }
+                if (sectionArray.Length == 0) { this.viewDictionary[PdfNames.SA] = null; }
             }
         }
 
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
         {
             base.ClearItems();
             // Clearing removes the whole array entry instead of emptying it.
-            this.activeContainer[PdfNames.SA] = null;
+            this.viewDictionary[PdfNames.SA] = null;
         }
     }
 }

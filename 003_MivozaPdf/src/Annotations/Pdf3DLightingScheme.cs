@@ -8,32 +8,32 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DLightingScheme
     {
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary activeDictionary;
 
         /// <summary>
         /// Initializes a new instance of the Pdf3DLightingScheme class.
         /// </summary>
         public Pdf3DLightingScheme()
         {
-            this.activeContainer = new PdfCosDictionary();
+            this.activeDictionary = new PdfCosDictionary();
             // The setter writes the subtype, so a new scheme is never left without a style.
             this.Style = Pdf3DLightingStyle.Artwork;
         }
 
-        internal Pdf3DLightingScheme(PdfCosDictionary activeContainer)
+        internal Pdf3DLightingScheme(PdfCosDictionary activeDictionary)
         {
-            this.activeContainer = activeContainer;
+            this.activeDictionary = activeDictionary;
         }
 
         internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return this.activeContainer;
+                return this.activeDictionary;
             }
             set
             {
-                this.activeContainer = value;
+                this.activeDictionary = value;
             }
         }
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
                 Pdf3DLightingStyle result = Pdf3DLightingStyle.Artwork;
                 // A missing subtype reads as Artwork, and so does any name the chain does not
                 // recognise.
-                string value = this.activeContainer.GetEntryAsString("/Subtype", "/Artwork");
+                string value = this.activeDictionary.GetEntryAsString("/Subtype", "/Artwork");
                 if (value == "/Artwork") { result = Pdf3DLightingStyle.Artwork; }
                 else if (value == "/None") { result = Pdf3DLightingStyle.None; }
                 else if (value == "/White") { result = Pdf3DLightingStyle.White; }
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The enum member name becomes the stored name, so renaming a member changes what
                 // is written; for example CAD is written as "/CAD".
-                this.activeContainer[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
+                this.activeDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
             }
         }
     }

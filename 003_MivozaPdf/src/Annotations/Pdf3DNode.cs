@@ -9,32 +9,32 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DNode
     {
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary activeDictionary;
 
         /// <summary>
         /// Class constructor.
         /// </summary>
         public Pdf3DNode()
         {
-            this.activeContainer = new PdfCosDictionaryContainer();
+            this.activeDictionary = new PdfCosDictionaryContainer();
             // The setter clamps to 0..1, so 100.0 is stored as 1, which means fully opaque.
             this.Opacity = 100.0;
         }
 
-        internal Pdf3DNode(PdfCosDictionary activeContainer)
+        internal Pdf3DNode(PdfCosDictionary activeDictionary)
         {
-            this.activeContainer = activeContainer;
+            this.activeDictionary = activeDictionary;
         }
 
         internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return this.activeContainer;
+                return this.activeDictionary;
             }
             set
             {
-                this.activeContainer = value;
+                this.activeDictionary = value;
             }
         }
 
@@ -45,14 +45,14 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.activeContainer.GetEntryAsString("/N", null);
+                return this.activeDictionary.GetEntryAsString("/N", null);
             }
             set
             {
                 // An empty string is rejected as well as null, and both raise
                 // ArgumentNullException.
                 if (String.IsNullOrEmpty(value)) { throw new ArgumentNullException("Name", "Name cannot be null or empty."); }
-                this.activeContainer[PdfNames.N] = new PdfCosString(value);
+                this.activeDictionary[PdfNames.N] = new PdfCosString(value);
             }
         }
 
@@ -64,13 +64,13 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // When the entry is absent the node is fully opaque.
-                return this.activeContainer.GetEntryAsNumber("/O", 1);
+                return this.activeDictionary.GetEntryAsNumber("/O", 1);
             }
             set
             {
                 if (value < 0) { value = 0; }
                 if (value > 1) { value = 1; }
-                this.activeContainer[PdfNames.O] = new PdfCosNumber(value);
+                this.activeDictionary[PdfNames.O] = new PdfCosNumber(value);
             }
         }
 
@@ -82,11 +82,11 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // When the entry is absent the node is visible.
-                return this.activeContainer.GetEntryAsBool("/V", true);
+                return this.activeDictionary.GetEntryAsBool("/V", true);
             }
             set
             {
-                this.activeContainer[PdfNames.V] = new PdfCosBoolean(value);
+                this.activeDictionary[PdfNames.V] = new PdfCosBoolean(value);
             }
         }
 
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double[] result = null;
-                PdfCosArray matrixArray = this.activeContainer[PdfNames.M] as PdfCosArray;
+                PdfCosArray matrixArray = this.activeDictionary[PdfNames.M] as PdfCosArray;
                 if (matrixArray != null)
                 {
                     result = matrixArray.LoadIcon();
@@ -114,11 +114,11 @@ namespace Mivoza.Pdf.Annotations
                     // stored, without checking its length.
                     if (value.Length != 12) { throw new ArgumentOutOfRangeException("Matrix", "Matrix array must have 12 elements."); }
                     PdfCosArray matrixArray = new PdfCosArray(value);
-                    this.activeContainer[PdfNames.M] = matrixArray;
+                    this.activeDictionary[PdfNames.M] = matrixArray;
                 }
                 else
                 {
-                    this.activeContainer[PdfNames.M] = null;
+                    this.activeDictionary[PdfNames.M] = null;
                 }
             }
         }

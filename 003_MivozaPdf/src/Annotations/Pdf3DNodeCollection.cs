@@ -15,12 +15,12 @@ namespace Mivoza.Pdf.Annotations
         /// This dictionary owns the node array; the collection and that array are kept in the same
         /// order, index for index.
         /// </summary>
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary viewDictionary;
 
-        internal Pdf3DNodeCollection(PdfCosDictionary activeContainer)
+        internal Pdf3DNodeCollection(PdfCosDictionary viewDictionary)
         {
-            this.activeContainer = activeContainer;
-            PdfCosArray nodeArray = activeContainer.GetEntryAsArray("/NA", null);
+            this.viewDictionary = viewDictionary;
+            PdfCosArray nodeArray = viewDictionary.GetEntryAsArray("/NA", null);
             if (nodeArray != null)
             {
                 for (int i = 0; i < nodeArray.Length; i++)
@@ -46,11 +46,11 @@ namespace Mivoza.Pdf.Annotations
         {
             // The array is created lazily on the first insert, so an empty collection leaves no
             // entry.
-            PdfCosArray nodeArray = activeContainer.GetEntryAsArray("/NA", null);
+            PdfCosArray nodeArray = viewDictionary.GetEntryAsArray("/NA", null);
             if (nodeArray == null)
             {
                 nodeArray = new PdfCosArray();
-                this.activeContainer[PdfNames.NA] = nodeArray;
+                this.viewDictionary[PdfNames.NA] = nodeArray;
             }
 
             // items already present in the array are not inserted again.
@@ -70,11 +70,11 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="newItem">The node replacing an existing one.</param>
         protected override void SetItem(int index, Pdf3DNode newItem)
         {
-            PdfCosArray nodeArray = activeContainer.GetEntryAsArray("/NA", null);
+            PdfCosArray nodeArray = viewDictionary.GetEntryAsArray("/NA", null);
             if (nodeArray == null)
             {
                 nodeArray = new PdfCosArray();
-                this.activeContainer[PdfNames.NA] = nodeArray;
+                this.viewDictionary[PdfNames.NA] = nodeArray;
             }
 
             base.SetItem(index, newItem);
@@ -90,12 +90,12 @@ namespace Mivoza.Pdf.Annotations
             // The dictionary is captured before the base removal shifts the indexes.
             PdfCosDictionary removedNode = this[index].CosDictionary;
             base.RemoveItem(index);
-            PdfCosArray nodelArray = this.activeContainer.GetEntryAsArray("/NA", null);
+            PdfCosArray nodelArray = this.viewDictionary.GetEntryAsArray("/NA", null);
             if (nodelArray != null)
             {
                 nodelArray.Remove(removedNode);
                 // An empty array is dropped rather than left in the dictionary.
-                if (nodelArray.Length == 0) { this.activeContainer[PdfNames.NA] = null; }
+                if (nodelArray.Length == 0) { this.viewDictionary[PdfNames.NA] = null; }
             }
         }
 
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
         {
             base.ClearItems();
             // Clearing removes the whole array entry instead of emptying it.
-            this.activeContainer[PdfNames.NA] = null;
+            this.viewDictionary[PdfNames.NA] = null;
         }
     }
 }

@@ -10,31 +10,31 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DProjection
     {
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary activeDictionary;
 
         /// <summary>
         /// Class constructor.
         /// </summary>
         public Pdf3DProjection()
         {
-            this.activeContainer = new PdfCosDictionaryContainer();
+            this.activeDictionary = new PdfCosDictionaryContainer();
             // The defaults are a perspective projection with automatic near and far clipping and a
             // 90-degree field of view.
-            this.activeContainer[PdfNames.Subtype] = new PdfCosString("/P");
-            this.activeContainer[PdfNames.CS] = new PdfCosString("/ANF");
-            this.activeContainer[PdfNames.FOV] = new PdfCosNumber(90);
+            this.activeDictionary[PdfNames.Subtype] = new PdfCosString("/P");
+            this.activeDictionary[PdfNames.CS] = new PdfCosString("/ANF");
+            this.activeDictionary[PdfNames.FOV] = new PdfCosNumber(90);
         }
 
-        internal Pdf3DProjection(PdfCosDictionary activeContainer)
+        internal Pdf3DProjection(PdfCosDictionary activeDictionary)
         {
-            this.activeContainer = activeContainer;
+            this.activeDictionary = activeDictionary;
         }
 
         internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return this.activeContainer;
+                return this.activeDictionary;
             }
         }
 
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
                 Pdf3DProjectionType result = Pdf3DProjectionType.Perspective;
                 // When the entry is absent the projection reads as Orthographic, although a new
                 // instance stores "/P"; any value other than "/O" means Perspective.
-                string value = this.activeContainer.GetEntryAsString("/Subtype", "/O");
+                string value = this.activeDictionary.GetEntryAsString("/Subtype", "/O");
                 if (value == "/O") { result = Pdf3DProjectionType.Orthographic; }
 
                 return result;
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 string name = value == Pdf3DProjectionType.Orthographic ? "/O" : "/P";
-                this.activeContainer[PdfNames.Subtype] = new PdfCosString(name);
+                this.activeDictionary[PdfNames.Subtype] = new PdfCosString(name);
             }
         }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 Pdf3DProjectionClippingStyle result = Pdf3DProjectionClippingStyle.AutomaticNearFar;
-                string value = this.activeContainer.GetEntryAsString("/CS", "/ANF");
+                string value = this.activeDictionary.GetEntryAsString("/CS", "/ANF");
                 // Any stored value other than "/ANF" counts as explicit, so an unexpected name
                 // reads as ExplicitNearFar.
                 if (value != "/ANF") { result = Pdf3DProjectionClippingStyle.ExplicitNearFar; }
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 string name = value == Pdf3DProjectionClippingStyle.AutomaticNearFar ? "/ANF" : "/XNF";
-                this.activeContainer[PdfNames.CS] = new PdfCosString(name);
+                this.activeDictionary[PdfNames.CS] = new PdfCosString(name);
             }
         }
 
@@ -89,11 +89,11 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.activeContainer.GetEntryAsNumber("/F", 0);
+                return this.activeDictionary.GetEntryAsNumber("/F", 0);
             }
             set
             {
-                this.activeContainer[PdfNames.F] = new PdfCosNumber(value);
+                this.activeDictionary[PdfNames.F] = new PdfCosNumber(value);
             }
         }
 
@@ -104,11 +104,11 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.activeContainer.GetEntryAsNumber("/N", 0);
+                return this.activeDictionary.GetEntryAsNumber("/N", 0);
             }
             set
             {
-                this.activeContainer[PdfNames.N] = new PdfCosNumber(value);
+                this.activeDictionary[PdfNames.N] = new PdfCosNumber(value);
             }
         }
 
@@ -121,14 +121,14 @@ namespace Mivoza.Pdf.Annotations
             {
                 // When the entry is absent this reads as 0, not the 90 that the constructor
                 // writes.
-                return this.activeContainer.GetEntryAsNumber("/FOV", 0);
+                return this.activeDictionary.GetEntryAsNumber("/FOV", 0);
             }
             set
             {
                 // Clamped to the range 0 to 180; for example 200 is stored as 180.
                 if (value > 180) { value = 180; }
                 if (value < 0) { value = 0; }
-                this.activeContainer[PdfNames.FOV] = new PdfCosNumber(value);
+                this.activeDictionary[PdfNames.FOV] = new PdfCosNumber(value);
             }
         }
 
@@ -143,10 +143,10 @@ namespace Mivoza.Pdf.Annotations
                 // setting Scaling; changing Type later leaves the value under the old entry.
                 if (this.Type == Pdf3DProjectionType.Orthographic)
                 {
-                    return this.activeContainer.GetEntryAsNumber("/OS", 0);
+                    return this.activeDictionary.GetEntryAsNumber("/OS", 0);
                 }
 
-                return this.activeContainer.GetEntryAsNumber("/PS", 0);
+                return this.activeDictionary.GetEntryAsNumber("/PS", 0);
             }
             set
             {
@@ -154,11 +154,11 @@ namespace Mivoza.Pdf.Annotations
                 if (value < 0) { value = 0; }
                 if (this.Type == Pdf3DProjectionType.Orthographic)
                 {
-                    this.activeContainer[PdfNames.OS] = new PdfCosNumber(value);
+                    this.activeDictionary[PdfNames.OS] = new PdfCosNumber(value);
                 }
                 else
                 {
-                    this.activeContainer[PdfNames.PS] = new PdfCosNumber(value);
+                    this.activeDictionary[PdfNames.PS] = new PdfCosNumber(value);
                 }
             }
         }
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
                 Pdf3DProjectionOrthoScaleStrategy result = Pdf3DProjectionOrthoScaleStrategy.Absolute;
                 // A missing entry, or any unrecognised name including "/Absolute", reads as
                 // Absolute.
-                string value = this.activeContainer.GetEntryAsString("/OB", "");
+                string value = this.activeDictionary.GetEntryAsString("/OB", "");
                 switch (value)
                 {
                     case "/W":
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Annotations
                         break;
                 }
 
-                this.activeContainer[PdfNames.OB] = PdfNames.GetMatchingName(strategyName);
+                this.activeDictionary[PdfNames.OB] = PdfNames.GetMatchingName(strategyName);
             }
         }
     }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Holds dictionary for this instance.
         /// </summary>
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary activeDictionary;
 
         /// <summary>
         /// Initializes a new instance of Pdf3DRendering class.
@@ -23,23 +23,23 @@ namespace Mivoza.Pdf.Annotations
         {
             // New dictionaries start with Solid mode, opacity 0.5 and crease angle 45, matching
             // the defaults the getters fall back to when a key is missing.
-            activeContainer = new PdfCosDictionaryContainer();
+            activeDictionary = new PdfCosDictionaryContainer();
 
-            activeContainer[PdfNames.Type] = PdfNames._3DRenderMode;
+            activeDictionary[PdfNames.Type] = PdfNames._3DRenderMode;
             // The subtype name is built from the enum member's text, so each enum member name must
             // match a PDF name known to PdfNames.GetMatchingName.
-            activeContainer[PdfNames.Subtype] = PdfNames.GetMatchingName("/" + Pdf3DRenderingMode.Solid.ToString());
-            activeContainer[PdfNames.O] = new PdfCosNumber(0.5);
-            activeContainer[PdfNames.CV] = new PdfCosNumber(45);
+            activeDictionary[PdfNames.Subtype] = PdfNames.GetMatchingName("/" + Pdf3DRenderingMode.Solid.ToString());
+            activeDictionary[PdfNames.O] = new PdfCosNumber(0.5);
+            activeDictionary[PdfNames.CV] = new PdfCosNumber(45);
         }
 
         /// <summary>
         /// Internal constructor, for updating document objects from file.
         /// </summary>
-        /// <param name="activeContainer">Active dictionary for this instance.</param>
-        internal Pdf3DRendering(PdfCosDictionary activeContainer)
+        /// <param name="activeDictionary">Active dictionary for this instance.</param>
+        internal Pdf3DRendering(PdfCosDictionary activeDictionary)
         {
-            this.activeContainer = activeContainer;
+            this.activeDictionary = activeDictionary;
         }
 
         /// <summary>
@@ -47,8 +47,8 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal PdfCosDictionary ActiveDictionary
         {
-            get { return activeContainer; }
-            set { activeContainer = value; }
+            get { return activeDictionary; }
+            set { activeDictionary = value; }
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The stored array is four entries: a color space name followed by three
                 // components, so components are read from indexes 1 to 3.
-                PdfCosArray arr = activeContainer[PdfNames.AC] as PdfCosArray;
+                PdfCosArray arr = activeDictionary[PdfNames.AC] as PdfCosArray;
                 // Any other length, or a value that is not an array, reads back as null rather
                 // than throwing.
                 if (arr != null && arr.Length == 4)
@@ -94,13 +94,13 @@ namespace Mivoza.Pdf.Annotations
                     colorArray.Add(new PdfCosNumber(value.G / 255.0));
                     colorArray.Add(new PdfCosNumber(value.B / 255.0));
 
-                    activeContainer[PdfNames.AC] = colorArray;
+                    activeDictionary[PdfNames.AC] = colorArray;
                 }
                 else
                 {
                     // Assigning null to the key removes the auxiliary color, so the getter then
                     // returns null.
-                    activeContainer[PdfNames.AC] = null;
+                    activeDictionary[PdfNames.AC] = null;
                 }
             }
         }
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfRgbColor returnValue = null;
 
-                PdfCosArray arr = activeContainer[PdfNames.FC] as PdfCosArray;
+                PdfCosArray arr = activeDictionary[PdfNames.FC] as PdfCosArray;
                 // The face color uses the same four-entry array layout as the auxiliary color;
                 // other lengths read back as null.
                 if (arr != null && arr.Length == 4)
@@ -137,11 +137,11 @@ namespace Mivoza.Pdf.Annotations
                     colorArray.Add(new PdfCosNumber(value.G / 255.0));
                     colorArray.Add(new PdfCosNumber(value.B / 255.0));
 
-                    activeContainer[PdfNames.FC] = colorArray;
+                    activeDictionary[PdfNames.FC] = colorArray;
                 }
                 else
                 {
-                    activeContainer[PdfNames.FC] = null;
+                    activeDictionary[PdfNames.FC] = null;
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Annotations
                 Pdf3DRenderingMode returnValue = Pdf3DRenderingMode.Solid;
                 // A missing subtype is read as Solid, and a name that matches no branch also falls
                 // through to Solid.
-                string subtypeText = activeContainer.GetEntryAsString(PdfNames.Subtype.Name, PdfNames.Solid.Name);
+                string subtypeText = activeDictionary.GetEntryAsString(PdfNames.Subtype.Name, PdfNames.Solid.Name);
 
                 if (subtypeText == PdfNames.Solid.Name)
                 {
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The setter relies on the enum member's text matching the PDF name, the same
                 // convention the constructor uses.
-                activeContainer[PdfNames.Subtype] = PdfNames.GetMatchingName("/" + value.ToString());
+                activeDictionary[PdfNames.Subtype] = PdfNames.GetMatchingName("/" + value.ToString());
             }
         }
 
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // When the key is absent the getter reports 0.5, the same value the public constructor
             // writes.
-            get { return activeContainer.GetEntryAsNumber(PdfNames.O.Name, 0.5); }
+            get { return activeDictionary.GetEntryAsNumber(PdfNames.O.Name, 0.5); }
             set
             {
                 // Out-of-range values are clamped rather than rejected, e.g. 1.7 is stored as 1
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Annotations
                     value = 1;
                 }
 
-                activeContainer[PdfNames.O] = new PdfCosNumber(value);
+                activeDictionary[PdfNames.O] = new PdfCosNumber(value);
             }
         }
 
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public double CreaseValue
         {
-            get { return activeContainer.GetEntryAsNumber(PdfNames.CV.Name, 45); }
+            get { return activeDictionary.GetEntryAsNumber(PdfNames.CV.Name, 45); }
             set
             {
                 // The crease angle is clamped to 0..360 degrees, e.g. 400 is stored as 360.
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Annotations
                     value = 360;
                 }
 
-                activeContainer[PdfNames.CV] = new PdfCosNumber(value);
+                activeDictionary[PdfNames.CV] = new PdfCosNumber(value);
             }
         }
     }

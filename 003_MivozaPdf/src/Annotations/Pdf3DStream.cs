@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Holds dictionary for this instance.
         /// </summary>
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary activeDictionary;
 
         /// <summary>
         /// Holds the value for OnInstantiate property.
@@ -43,37 +43,37 @@ namespace Mivoza.Pdf.Annotations
         public Pdf3DStream()
         {
             // A stream object is created here because Content casts the container to PdfCosStream.
-            activeContainer = new PdfCosStream();
+            activeDictionary = new PdfCosStream();
 
-            activeContainer[PdfNames.Type] = PdfNames._3D;
-            activeContainer[PdfNames.Subtype] = PdfNames.U3D;
+            activeDictionary[PdfNames.Type] = PdfNames._3D;
+            activeDictionary[PdfNames.Subtype] = PdfNames.U3D;
             PdfCosArray arr = new PdfCosArray();
             // The VA array is put into the dictionary before the collection wraps it, so views
             // added later go straight into the stored array.
-            activeContainer[PdfNames.VA] = arr;
+            activeDictionary[PdfNames.VA] = arr;
             views = new Pdf3DViewCollection(arr);
         }
 
         /// <summary>
         /// Internal constructor, for updating document objects from file.
         /// </summary>
-        /// <param name="activeContainer">Active dictionary for this instance.</param>
-        internal Pdf3DStream(PdfCosDictionary activeContainer)
+        /// <param name="activeDictionary">Active dictionary for this instance.</param>
+        internal Pdf3DStream(PdfCosDictionary activeDictionary)
         {
-            this.activeContainer = activeContainer;
+            this.activeDictionary = activeDictionary;
 
             // Files without a VA array get an empty one, so Views is never null.
-            PdfCosArray arr = activeContainer[PdfNames.VA] as PdfCosArray;
+            PdfCosArray arr = activeDictionary[PdfNames.VA] as PdfCosArray;
             if (arr == null)
             {
                 arr = new PdfCosArray();
-                activeContainer[PdfNames.VA] = arr;
+                activeDictionary[PdfNames.VA] = arr;
             }
             views = new Pdf3DViewCollection(arr);
 
             // Only the animation is rebuilt from the file. OnInstantiate and DefaultView stay null
             // here even if their keys exist.
-            PdfCosDictionary dict = activeContainer[PdfNames.AN] as PdfCosDictionary;
+            PdfCosDictionary dict = activeDictionary[PdfNames.AN] as PdfCosDictionary;
             if (dict != null)
             {
                 animation = new Pdf3DAnimation(dict);
@@ -85,13 +85,13 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal PdfCosDictionary ActiveDictionary
         {
-            get { return activeContainer; }
-            set { activeContainer = value; }
+            get { return activeDictionary; }
+            set { activeDictionary = value; }
         }
 
         internal PdfCosDictionary CosDictionary
         {
-            get { return activeContainer; }
+            get { return activeDictionary; }
         }
 
         /// <summary>
@@ -100,14 +100,14 @@ namespace Mivoza.Pdf.Annotations
         public byte[] Content
         {
             // The getter assumes the container is a stream and returns its decoded bytes.
-            get { return (((activeContainer as PdfCosStream).DecodedStream as PdfBlockStream).ToByteArray()); }
+            get { return (((activeDictionary as PdfCosStream).DecodedStream as PdfBlockStream).ToByteArray()); }
             set
             {
                 if (value == null)
                     throw new ArgumentNullException("Content", "Content canot be null.");
 
-                (activeContainer as PdfCosStream).InternalStream = StreamFilters.FlateCompress(new MemoryStream(value));
-                activeContainer[PdfNames.Filter] = PdfNames.FlateDecode;
+                (activeDictionary as PdfCosStream).InternalStream = StreamFilters.FlateCompress(new MemoryStream(value));
+                activeDictionary[PdfNames.Filter] = PdfNames.FlateDecode;
             }
         }
 
@@ -125,11 +125,11 @@ namespace Mivoza.Pdf.Annotations
                     // The stored entry is the JS value taken from the action's dictionary, not the
                     // action itself.
                     PdfCosDictionary dict = onInstantiate.CosDictionary[PdfNames.JS] as PdfCosDictionary;
-                    activeContainer[PdfNames.OnInstantiate] = dict;
+                    activeDictionary[PdfNames.OnInstantiate] = dict;
                 }
                 else
                 {
-                    activeContainer[PdfNames.OnInstantiate] = null;
+                    activeDictionary[PdfNames.OnInstantiate] = null;
                 }
             }
         }
@@ -156,11 +156,11 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // DV holds either the view dictionary, an index or a name. The DefaultView,
                     // DefaultViewIndex and DefaultViewName setters all overwrite the same key.
-                    activeContainer[PdfNames.DV] = defaultView.ActiveDictionary;
+                    activeDictionary[PdfNames.DV] = defaultView.ActiveDictionary;
                 }
                 else
                 {
-                    activeContainer[PdfNames.DV] = null;
+                    activeDictionary[PdfNames.DV] = null;
                 }
             }
         }
@@ -171,8 +171,8 @@ namespace Mivoza.Pdf.Annotations
         public int DefaultViewIndex
         {
             // Returns -1 when DV is absent or does not hold a number.
-            get { return activeContainer.GetEntryAsInt(PdfNames.DV.Name, -1); }
-            set { activeContainer[PdfNames.DV] = new PdfCosNumber(value); }
+            get { return activeDictionary.GetEntryAsInt(PdfNames.DV.Name, -1); }
+            set { activeDictionary[PdfNames.DV] = new PdfCosNumber(value); }
         }
 
         /// <summary>
@@ -181,16 +181,16 @@ namespace Mivoza.Pdf.Annotations
         public string DefaultViewName
         {
             // Returns null when DV is absent or does not hold a string.
-            get { return activeContainer.GetEntryAsString(PdfNames.DV.Name, null); }
+            get { return activeDictionary.GetEntryAsString(PdfNames.DV.Name, null); }
             set
             {
                 if (value != null)
                 {
-                    activeContainer[PdfNames.DV] = new PdfCosString(value);
+                    activeDictionary[PdfNames.DV] = new PdfCosString(value);
                 }
                 else
                 {
-                    activeContainer[PdfNames.DV] = null;
+                    activeDictionary[PdfNames.DV] = null;
                 }
             }
         }
@@ -206,11 +206,11 @@ namespace Mivoza.Pdf.Annotations
                 animation = value;
                 if (animation != null)
                 {
-                    activeContainer[PdfNames.AN] = animation.CosDictionary;
+                    activeDictionary[PdfNames.AN] = animation.CosDictionary;
                 }
                 else
                 {
-                    activeContainer[PdfNames.AN] = null;
+                    activeDictionary[PdfNames.AN] = null;
                 }
             }
         }

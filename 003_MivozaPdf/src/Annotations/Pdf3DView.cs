@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Holds dictionary for this instance.
         /// </summary>
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary activeDictionary;
 
         /// <summary>
         /// Holds the value for Projection property.
@@ -50,46 +50,46 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public Pdf3DView()
         {
-            activeContainer = new PdfCosDictionaryContainer();
+            activeDictionary = new PdfCosDictionaryContainer();
 
-            activeContainer[PdfNames.Type] = PdfNames._3DView;
+            activeDictionary[PdfNames.Type] = PdfNames._3DView;
             // Both collections are bound to this view's own dictionary, so changes to them are
             // written into it directly.
-            crossSections = new Pdf3DCrossSectionCollection(activeContainer);
-            nodes = new Pdf3DNodeCollection(activeContainer);
+            crossSections = new Pdf3DCrossSectionCollection(activeDictionary);
+            nodes = new Pdf3DNodeCollection(activeDictionary);
         }
 
         /// <summary>
         /// Internal constructor, for updating document objects from file.
         /// </summary>
-        /// <param name="activeContainer">Active dictionary for this instance.</param>
-        internal Pdf3DView(PdfCosDictionary activeContainer)
+        /// <param name="activeDictionary">Active dictionary for this instance.</param>
+        internal Pdf3DView(PdfCosDictionary activeDictionary)
         {
-            this.activeContainer = activeContainer;
-            crossSections = new Pdf3DCrossSectionCollection(activeContainer);
-            nodes = new Pdf3DNodeCollection(activeContainer);
+            this.activeDictionary = activeDictionary;
+            crossSections = new Pdf3DCrossSectionCollection(activeDictionary);
+            nodes = new Pdf3DNodeCollection(activeDictionary);
 
             // Sub-objects are built only for keys that hold dictionaries. Missing or mistyped
             // entries leave the properties null.
-            PdfCosDictionary dict1 = activeContainer[PdfNames.P] as PdfCosDictionary;
+            PdfCosDictionary dict1 = activeDictionary[PdfNames.P] as PdfCosDictionary;
             if (dict1 != null)
             {
                 projection = new Pdf3DProjection(dict1);
             }
 
-            PdfCosDictionary dict2 = activeContainer[PdfNames.BG] as PdfCosDictionary;
+            PdfCosDictionary dict2 = activeDictionary[PdfNames.BG] as PdfCosDictionary;
             if (dict2 != null)
             {
                 background = new Pdf3DBackground(dict2);
             }
 
-            PdfCosDictionary dict3 = activeContainer[PdfNames.RM] as PdfCosDictionary;
+            PdfCosDictionary dict3 = activeDictionary[PdfNames.RM] as PdfCosDictionary;
             if (dict3 != null)
             {
                 renderMode = new Pdf3DRendering(dict3);
             }
 
-            PdfCosDictionary dict4 = activeContainer[PdfNames.LS] as PdfCosDictionary;
+            PdfCosDictionary dict4 = activeDictionary[PdfNames.LS] as PdfCosDictionary;
             if (dict4 != null)
             {
                 lightingScheme = new Pdf3DLightingScheme(dict4);
@@ -101,12 +101,12 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal PdfCosDictionary ActiveDictionary
         {
-            get { return activeContainer; }
+            get { return activeDictionary; }
         }
 
         internal PdfCosDictionary CosDictionary
         {
-            get { return activeContainer; }
+            get { return activeDictionary; }
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public string ExternalName
         {
-            get { return activeContainer.GetEntryAsString(PdfNames.XN.Name, null); }
+            get { return activeDictionary.GetEntryAsString(PdfNames.XN.Name, null); }
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Annotations
                     // setter.
                     throw new ArgumentNullException("ExternalName", "ExternalName cannot be null or empty.");
                 }
-                activeContainer[PdfNames.XN] = new PdfCosString(value);
+                activeDictionary[PdfNames.XN] = new PdfCosString(value);
             }
         }
 
@@ -132,14 +132,14 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public string InternalName
         {
-            get { return activeContainer.GetEntryAsString(PdfNames.IN.Name, null); }
+            get { return activeDictionary.GetEntryAsString(PdfNames.IN.Name, null); }
             set
             {
                 if (string.IsNullOrEmpty(value))
                 {
                     throw new ArgumentNullException("InternalName", "InternalName cannot be null or empty.");
                 }
-                activeContainer[PdfNames.IN] = new PdfCosString(value);
+                activeDictionary[PdfNames.IN] = new PdfCosString(value);
             }
         }
 
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double[] returnValue = null;
-                PdfCosArray arr = activeContainer[PdfNames.C2W] as PdfCosArray;
+                PdfCosArray arr = activeDictionary[PdfNames.C2W] as PdfCosArray;
                 if (arr != null)
                 {
                     // The getter returns the stored array converted to doubles, with no check on
@@ -172,15 +172,15 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     PdfCosArray arr = new PdfCosArray(value);
-                    activeContainer[PdfNames.C2W] = arr;
+                    activeDictionary[PdfNames.C2W] = arr;
                     // MS is set to M so the matrix form applies, and clearing the matrix also
                     // clears MS.
-                    activeContainer[PdfNames.MS] = PdfNames.M;
+                    activeDictionary[PdfNames.MS] = PdfNames.M;
                 }
                 else
                 {
-                    activeContainer[PdfNames.C2W] = null;
-                    activeContainer[PdfNames.MS] = null;
+                    activeDictionary[PdfNames.C2W] = null;
+                    activeDictionary[PdfNames.MS] = null;
                 }
             }
         }
@@ -190,21 +190,21 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public string U3DPath
         {
-            get { return activeContainer.GetEntryAsString(PdfNames.U3DPath.Name, null); }
+            get { return activeDictionary.GetEntryAsString(PdfNames.U3DPath.Name, null); }
             set
             {
                 // A null or empty path removes both U3DPath and MS instead of throwing, unlike the
                 // name setters.
                 if (string.IsNullOrEmpty(value))
                 {
-                    activeContainer[PdfNames.U3DPath] = null;
-                    activeContainer[PdfNames.MS] = null;
+                    activeDictionary[PdfNames.U3DPath] = null;
+                    activeDictionary[PdfNames.MS] = null;
                     return;
                 }
-                activeContainer[PdfNames.U3DPath] = new PdfCosString(value);
+                activeDictionary[PdfNames.U3DPath] = new PdfCosString(value);
                 // MS set to U3D selects the path form, replacing an M value left by
                 // CameraToWorldMatrix.
-                activeContainer[PdfNames.MS] = PdfNames.U3D;
+                activeDictionary[PdfNames.MS] = PdfNames.U3D;
             }
         }
 
@@ -216,8 +216,8 @@ namespace Mivoza.Pdf.Annotations
         public double CenterOfOrbit
         {
             // A missing CO entry reads as 0.
-            get { return activeContainer.GetEntryAsNumber(PdfNames.CO.Name, 0); }
-            set { activeContainer[PdfNames.CO] = new PdfCosNumber(value); }
+            get { return activeDictionary.GetEntryAsNumber(PdfNames.CO.Name, 0); }
+            set { activeDictionary[PdfNames.CO] = new PdfCosNumber(value); }
         }
 
         /// <summary>
@@ -231,11 +231,11 @@ namespace Mivoza.Pdf.Annotations
                 projection = value;
                 if (projection != null)
                 {
-                    activeContainer[PdfNames.P] = projection.CosDictionary;
+                    activeDictionary[PdfNames.P] = projection.CosDictionary;
                 }
                 else
                 {
-                    activeContainer[PdfNames.P] = null;
+                    activeDictionary[PdfNames.P] = null;
                 }
             }
         }
@@ -251,11 +251,11 @@ namespace Mivoza.Pdf.Annotations
                 background = value;
                 if (background != null)
                 {
-                    activeContainer[PdfNames.BG] = background.CosDictionary;
+                    activeDictionary[PdfNames.BG] = background.CosDictionary;
                 }
                 else
                 {
-                    activeContainer[PdfNames.BG] = null;
+                    activeDictionary[PdfNames.BG] = null;
                 }
             }
         }
@@ -273,11 +273,11 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The view shares the rendering's dictionary, so later changes to that
                     // Pdf3DRendering show up in this view.
-                    activeContainer[PdfNames.RM] = renderMode.ActiveDictionary;
+                    activeDictionary[PdfNames.RM] = renderMode.ActiveDictionary;
                 }
                 else
                 {
-                    activeContainer[PdfNames.RM] = null;
+                    activeDictionary[PdfNames.RM] = null;
                 }
             }
         }
@@ -293,11 +293,11 @@ namespace Mivoza.Pdf.Annotations
                 lightingScheme = value;
                 if (lightingScheme != null)
                 {
-                    activeContainer[PdfNames.LS] = lightingScheme.CosDictionary;
+                    activeDictionary[PdfNames.LS] = lightingScheme.CosDictionary;
                 }
                 else
                 {
-                    activeContainer[PdfNames.LS] = null;
+                    activeDictionary[PdfNames.LS] = null;
                 }
             }
         }
@@ -324,8 +324,8 @@ namespace Mivoza.Pdf.Annotations
         public bool ResetNodes
         {
             // A missing NR entry reads as false.
-            get { return activeContainer.GetEntryAsBool(PdfNames.NR.Name, false); }
-            set { activeContainer[PdfNames.NR] = new PdfCosBoolean(value); }
+            get { return activeDictionary.GetEntryAsBool(PdfNames.NR.Name, false); }
+            set { activeDictionary[PdfNames.NR] = new PdfCosBoolean(value); }
         }
     }
 }

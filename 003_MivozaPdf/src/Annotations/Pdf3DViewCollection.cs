@@ -15,21 +15,21 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Holds array for this instance.
         /// </summary>
-        private PdfCosArray activeContainer;
+        private PdfCosArray activeArray;
 
         /// <summary>
         /// Internal constructor, for loading document objects from file.
         /// </summary>
-        /// <param name="activeContainer">Active array for the instance.</param>
-        internal Pdf3DViewCollection(PdfCosArray activeContainer)
+        /// <param name="activeArray">Active array for the instance.</param>
+        internal Pdf3DViewCollection(PdfCosArray activeArray)
         {
-            this.activeContainer = activeContainer;
+            this.activeArray = activeArray;
 
             // Entries that are not dictionaries are skipped, so collection indexes can drift from
             // array indexes when such entries exist.
-            for (int i = 0; i < activeContainer.Length; i++)
+            for (int i = 0; i < activeArray.Length; i++)
             {
-                PdfCosDictionary dict = activeContainer[i] as PdfCosDictionary;
+                PdfCosDictionary dict = activeArray[i] as PdfCosDictionary;
                 if (dict != null)
                 {
                     Pdf3DView view = new Pdf3DView(dict);
@@ -47,11 +47,11 @@ namespace Mivoza.Pdf.Annotations
         {
             // A view whose dictionary is already in the array is silently ignored, which prevents
             // duplicates.
-            if (activeContainer.IndexOf(newItem.ActiveDictionary) == -1)
+            if (activeArray.IndexOf(newItem.ActiveDictionary) == -1)
             {
                 base.InsertItem(index, newItem);
                 // Uses the collection index for the array, which assumes the two stay aligned.
-                activeContainer.Insert(index, newItem.ActiveDictionary);
+                activeArray.Insert(index, newItem.ActiveDictionary);
             }
         }
 
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
         {
             base.SetItem(index, newItem);
             // The array slot is replaced in place at the same index as the collection.
-            activeContainer[index] = newItem.ActiveDictionary;
+            activeArray[index] = newItem.ActiveDictionary;
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
             // by index.
             PdfCosDictionary dict = base[index].ActiveDictionary;
             base.RemoveItem(index);
-            activeContainer.Remove(dict);
+            activeArray.Remove(dict);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
         protected override void ClearItems()
         {
             base.ClearItems();
-            activeContainer.Clear();
+            activeArray.Clear();
         }
     }
 }
