@@ -169,12 +169,12 @@ namespace Mivoza.Pdf
 		/// C]] gives A with children B and C. References that match no group in this document add
 		/// nothing.
 		/// </summary>
-		private void ReconstructOCGHierarchy(PdfOptionalContentDisplayTreeNode activeContainer, PdfCosArray node)
+		private void ReconstructOCGHierarchy(PdfOptionalContentDisplayTreeNode parentNode, PdfCosArray order)
 		{
-			PdfOptionalContentDisplayTreeNode currentContainer = activeContainer;
-			for (int i = 0; i < node.Length; i++)
+			PdfOptionalContentDisplayTreeNode currentContainer = parentNode;
+			for (int i = 0; i < order.Length; i++)
 			{
-				PdfCosObjectReference reference = node[i] as PdfCosObjectReference;
+				PdfCosObjectReference reference = order[i] as PdfCosObjectReference;
 				if (reference != null)
 				{
 					for (int j = 0; j < this.optionalContentProperties.OptionalContentGroups.Count; j++)
@@ -182,25 +182,25 @@ namespace Mivoza.Pdf
 						if ((this.optionalContentProperties.OptionalContentGroups[j].Container as PdfCosDictionaryContainer).OriginalObjectNumber == reference.ObjectNumber)
 						{
 							currentContainer = new PdfOptionalContentDisplayTreeNode(this.optionalContentProperties.OptionalContentGroups[j]);
-							activeContainer.Nodes.Add(currentContainer);
+							parentNode.Nodes.Add(currentContainer);
 						}
 					}
 				}
 				else
 				{
-					PdfCosString text = node[i] as PdfCosString;
+					PdfCosString text = order[i] as PdfCosString;
 					if (text != null)
 					{
 						currentContainer = new PdfOptionalContentDisplayTreeNode(text.Value);
-						activeContainer.Nodes.Add(currentContainer);
+						parentNode.Nodes.Add(currentContainer);
 					}
 					else
 					{
-						PdfCosArray childArray = node[i] as PdfCosArray;
+						PdfCosArray childArray = order[i] as PdfCosArray;
 						if (childArray != null)
 						{
 							// A nested array attaches to the last node added at this level. If no
-							// node has been added yet, it attaches to activeContainer itself.
+							// node has been added yet, it attaches to parentNode itself.
 							ReconstructOCGHierarchy(currentContainer, childArray);
 						}
 					}
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Holds the state returned by BeginSave. EndSave reads it to finish writing.
 		/// </summary>
-		internal PdfDocumentSteamExtension FormatDeployment
+		internal PdfDocumentSteamExtension BeginSaveContext
 		{
 			get { return this.encryptInitialStream; }
 		}

@@ -1063,7 +1063,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before it can be saved.");
 			}
 
-			if (_document.FormatDeployment == null)
+			if (_document.BeginSaveContext == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
 			}
@@ -1075,16 +1075,16 @@ namespace Mivoza.Pdf
 			Dictionary<IIndirectObject, bool> pageObjectsCollection = _document.ListGroup.DisableBitmap.CollectPageObjects(contentStreamContainer);
 
 
-			long objectNumber = _document.FormatDeployment.NextObjectNumber;
+			long objectNumber = _document.BeginSaveContext.NextObjectNumber;
 
 			foreach (KeyValuePair<IIndirectObject, bool> pageObject in pageObjectsCollection)
 			{
-				objectNumber = pageObject.Key.AssignObjectNumber(_document.FormatDeployment, objectNumber);
+				objectNumber = pageObject.Key.AssignObjectNumber(_document.BeginSaveContext, objectNumber);
 			}
 
 			// Receives the highest number just assigned, 12 in the example above, and is called
 			// before any object is written.
-			_document.FormatDeployment.ResizeOffsets(objectNumber - 1);
+			_document.BeginSaveContext.ResizeOffsets(objectNumber - 1);
 
 			PdfCosName objectType = null;
 			PdfCosDictionaryContainer objectContainer = null;
@@ -1102,12 +1102,12 @@ namespace Mivoza.Pdf
 						continue;
 					}
 				}
-				pageObject.Key.Write(_document.FormatDeployment, pageObject.Key.Number);
+				pageObject.Key.Write(_document.BeginSaveContext, pageObject.Key.Number);
 			}
 
 			// Must be stored only after all writes, so that the next page continues numbering from
 			// here without reusing a number.
-			_document.FormatDeployment.NextObjectNumber = objectNumber;
+			_document.BeginSaveContext.NextObjectNumber = objectNumber;
 
 			// After saving, the page no longer holds annotations, fields or graphics. Any later
 			// use of Annotations, Fields or Graphics on this instance sees null or a drawing
@@ -1146,7 +1146,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 			}
 
-			if (_document.FormatDeployment == null)
+			if (_document.BeginSaveContext == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
@@ -1181,21 +1181,21 @@ namespace Mivoza.Pdf
 
 			// Uses the same numbering pattern as Save, but only for objects reachable from the
 			// XObjects in the page resources.
-			long objectNumber = _document.FormatDeployment.NextObjectNumber;
+			long objectNumber = _document.BeginSaveContext.NextObjectNumber;
 
 			for (int i = 0; i < pageImages.Count; i++)
 			{
-				objectNumber = pageImages[i].AssignObjectNumber(_document.FormatDeployment, objectNumber);
+				objectNumber = pageImages[i].AssignObjectNumber(_document.BeginSaveContext, objectNumber);
 			}
 
-			_document.FormatDeployment.ResizeOffsets(objectNumber - 1);
+			_document.BeginSaveContext.ResizeOffsets(objectNumber - 1);
 
 			for (int i = 0; i < pageImages.Count; i++)
 			{
-				pageImages[i].Write(_document.FormatDeployment, pageImages[i].Number);
+				pageImages[i].Write(_document.BeginSaveContext, pageImages[i].Number);
 			}
 
-			_document.FormatDeployment.NextObjectNumber = objectNumber;
+			_document.BeginSaveContext.NextObjectNumber = objectNumber;
 
 			for (int i = 0; i < pageImages.Count; i++)
 			{
@@ -1222,12 +1222,12 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 			}
 
-			if (_document.FormatDeployment == null)
+			if (_document.BeginSaveContext == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			long objectNumber = _document.FormatDeployment.NextObjectNumber;
+			long objectNumber = _document.BeginSaveContext.NextObjectNumber;
 
 			PdfCosArray pageContents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
@@ -1238,24 +1238,24 @@ namespace Mivoza.Pdf
 				PdfCosStream pageContentsStream = pageContents[i] as PdfCosStream;
 				if (pageContentsStream != null && pageContentsStream[PdfNames.Filter] != null)
 				{
-					objectNumber = pageContentsStream.AssignNumber(_document.FormatDeployment, objectNumber);
+					objectNumber = pageContentsStream.AssignNumber(_document.BeginSaveContext, objectNumber);
 				}
 			}
 
-			_document.FormatDeployment.ResizeOffsets(objectNumber - 1);
+			_document.BeginSaveContext.ResizeOffsets(objectNumber - 1);
 
 			for (int i = 0; i < pageContents.Length; i++)
 			{
 				PdfCosStream pageContentsStream = pageContents[i] as PdfCosStream;
 				if (pageContentsStream != null && pageContentsStream[PdfNames.Filter] != null)
 				{
-					pageContentsStream.ListAction(_document.FormatDeployment, pageContentsStream.ObjectNumber);
+					pageContentsStream.ListAction(_document.BeginSaveContext, pageContentsStream.ObjectNumber);
 					// The data of each written stream is released after the write.
 					pageContentsStream.InternalStream = null;
 				}
 			}
 
-			_document.FormatDeployment.NextObjectNumber = objectNumber;
+			_document.BeginSaveContext.NextObjectNumber = objectNumber;
 		}
 
 		/// <summary>

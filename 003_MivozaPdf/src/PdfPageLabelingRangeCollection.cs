@@ -11,35 +11,35 @@ namespace Mivoza.Pdf
     /// </summary>
     public class PdfPageLabelingRangeCollection : Collection<PdfPageLabelingRange>
     {
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary catalog;
 
-        internal PdfPageLabelingRangeCollection(PdfCosDictionary activeContainer)
+        internal PdfPageLabelingRangeCollection(PdfCosDictionary catalog)
         {
-            this.activeContainer = activeContainer;
+            this.catalog = catalog;
             // A catalog without a page-labels dictionary gives an empty collection, and nothing is
             // written to it until the first insert or set.
-            var pageLabelDictionary = activeContainer[PdfNames.PageLabels] as PdfCosDictionary;
+            var pageLabelDictionary = catalog[PdfNames.PageLabels] as PdfCosDictionary;
             if (pageLabelDictionary != null)
-                UpdateProject(pageLabelDictionary);
+                LoadNumberTree(pageLabelDictionary);
         }
 
         /// <summary>
         /// Visits Kids before this node's own Nums, so ranges from child nodes come first in the
         /// list.
         /// </summary>
-        private void UpdateProject(PdfCosDictionary activeContainer)
+        private void LoadNumberTree(PdfCosDictionary node)
         {
-            var kids = activeContainer[PdfNames.Kids] as PdfCosArray;
+            var kids = node[PdfNames.Kids] as PdfCosArray;
             if (kids != null)
             {
                 for (int i = 0; i < kids.Length; i++)
                 {
                     var child = kids[i] as PdfCosDictionary;
                     if (child != null)
-                        UpdateProject(child);
+                        LoadNumberTree(child);
                 }
             }
-            var nums = activeContainer[PdfNames.Nums] as PdfCosArray;
+            var nums = node[PdfNames.Nums] as PdfCosArray;
             if (nums != null)
             {
                 // Steps through key/value pairs, so with an odd count the trailing key is skipped,
@@ -58,28 +58,28 @@ namespace Mivoza.Pdf
         }
 
         // Returns nums array if such exists or creates a new one.
-        // If activeContainer is false does not create a new element and
+        // If create is false does not create a new element and
         // can return null.
-        private PdfCosArray ToggleControl(bool activeContainer)
+        private PdfCosArray GetNumsArray(bool create)
         {
             // With the flag set, any missing page-labels dictionary or Nums array is created in
             // the catalog, so callers can index the result without a null check.
             PdfCosArray nums = null;
-            var pageLabels = this.activeContainer[PdfNames.PageLabels] as PdfCosDictionary;
+            var pageLabels = this.catalog[PdfNames.PageLabels] as PdfCosDictionary;
 
             if (pageLabels == null)
             {
-                if (activeContainer)
+                if (create)
                 {
                     // Page labels does not exist and need to create new one.
                     pageLabels = new PdfCosDictionaryContainer();
-                    this.activeContainer[PdfNames.PageLabels] = pageLabels;
+                    this.catalog[PdfNames.PageLabels] = pageLabels;
                 }
             }
             if (pageLabels != null) {
                 nums = pageLabels[PdfNames.Nums] as PdfCosArray;
                 if (nums == null) {
-                    if (activeContainer) {
+                    if (create) {
                         // Nums object is not exists and need to create one.
                         nums = new PdfCosArray();
                         pageLabels[PdfNames.Nums] = nums;
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf
         // list indices match the array.
         private void FlattenKids()
         {
-            var pageLabels = activeContainer[PdfNames.PageLabels] as PdfCosDictionary;
+            var pageLabels = catalog[PdfNames.PageLabels] as PdfCosDictionary;
             if (pageLabels == null || !(pageLabels[PdfNames.Kids] is PdfCosArray))
                 return;
             var nums = new PdfCosArray();
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf
             }
             pageLabels = new PdfCosDictionaryContainer();
             pageLabels[PdfNames.Nums] = nums;
-            activeContainer[PdfNames.PageLabels] = pageLabels;
+            catalog[PdfNames.PageLabels] = pageLabels;
         }
 
         protected override void InsertItem(int index, PdfPageLabelingRange newItem)
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf
             FlattenKids();
             // Updates the list before the Nums array, so a null item never reaches the array.
             base.InsertItem(index, newItem);
-            var nums = ToggleControl(true);
+            var nums = GetNumsArray(true);
             // The number goes in before its dictionary, keeping each key directly ahead of its
             // value.
             nums.Insert(2 * index, new PdfCosNumber(newItem.DocumentPageNumber));
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf
                 throw new ArgumentNullException("PageLabelingRange");
             FlattenKids();
             base.SetItem(index, newItem);
-            var nums = ToggleControl(true);
+            var nums = GetNumsArray(true);
             nums[2 * index] = new PdfCosNumber(newItem.DocumentPageNumber);
             nums[2 * index + 1] = newItem.CosDictionary;
         }
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf
             base.RemoveItem(index);
             // Passes false so that removing an item never creates a page-labels dictionary that
             // was not already there.
-            var nums = ToggleControl(false);
+            var nums = GetNumsArray(false);
             if (nums != null) {
                 // Both calls use the same index, because the first removal moves the dictionary
                 // down into the number's slot.
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf
         {
             FlattenKids();
             base.ClearItems();
-            var nums = ToggleControl(false);
+            var nums = GetNumsArray(false);
             if (nums != null)
             {
                 // Clears only the Nums array and leaves the page-labels dictionary in place.

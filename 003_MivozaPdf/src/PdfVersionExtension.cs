@@ -8,12 +8,12 @@ namespace Mivoza.Pdf
     /// </summary>
     public class PdfVersionExtension
     {
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary dictionary;
         /// <summary>
         /// This name object backs ExtensionDeveloperID, is never stored in the dictionary, and
         /// starts out as "/ADBE" for every instance.
         /// </summary>
-        private PdfCosName node;
+        private PdfCosName developerId;
 
         /// <summary>
         /// Creates new instance of PdfVersionExtension class with default extension level (3).
@@ -43,10 +43,10 @@ namespace Mivoza.Pdf
             this.PdfVersion = version;
         }
 
-        internal PdfVersionExtension(PdfCosDictionary activeContainer)
+        internal PdfVersionExtension(PdfCosDictionary dictionary)
         {
-            this.activeContainer = activeContainer;
-            this.node = new PdfCosName("/ADBE");
+            this.dictionary = dictionary;
+            this.developerId = new PdfCosName("/ADBE");
         }
 
         /// <summary>
@@ -60,8 +60,8 @@ namespace Mivoza.Pdf
 
         internal PdfCosDictionary CosDictionary
         {
-            get { return activeContainer; }
-            set { activeContainer = value; }
+            get { return dictionary; }
+            set { dictionary = value; }
         }
 
         /// <summary>
@@ -69,8 +69,8 @@ namespace Mivoza.Pdf
         /// </summary>
         public string ExtensionDeveloperID
         {
-            get { return node.Value; }
-            set { node.Value = value;}
+            get { return developerId.Value; }
+            set { developerId.Value = value;}
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf
             get
             {
                 // Returns 0 when the entry is absent.
-                return activeContainer.GetEntryAsInt("/ExtensionLevel", 0);
+                return dictionary.GetEntryAsInt("/ExtensionLevel", 0);
             }
             set
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf
                 if (value < 0)
                     value = 0; //value must be non-negative integer 
 
-                activeContainer[PdfNames.ExtensionLevel] = new PdfCosNumber(value);
+                dictionary[PdfNames.ExtensionLevel] = new PdfCosNumber(value);
             }
         }
 
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf
                 PdfVersion pdfVersion = PdfVersion.Unknown;
                 // An absent entry becomes an empty string, and that or any name outside /1.0 to
                 // /1.7 reads back as Unknown.
-                string ver = activeContainer.GetEntryAsString("/BaseVersion", "");
+                string ver = dictionary.GetEntryAsString("/BaseVersion", "");
                 switch (ver)
                 {
                     case "/1.0":
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf
                         break;
                 }
 
-                activeContainer[PdfNames.BaseVersion] = new PdfCosName(pdfVersion);
+                dictionary[PdfNames.BaseVersion] = new PdfCosName(pdfVersion);
             }
         }
     }

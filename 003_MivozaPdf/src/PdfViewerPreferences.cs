@@ -12,7 +12,7 @@ namespace Mivoza.Pdf
         /// Each getter returns the shown default when its entry is missing, so reading never adds
         /// keys.
         /// </summary>
-        private PdfCosDictionary activeContainer;
+        private PdfCosDictionary dictionary;
 
         /// <summary>
         /// Creates instance of PdfViewerPreferences.
@@ -22,9 +22,9 @@ namespace Mivoza.Pdf
         {
         }
 
-        internal PdfViewerPreferences(PdfCosDictionary activeContainer)
+        internal PdfViewerPreferences(PdfCosDictionary dictionary)
         {
-            this.activeContainer = activeContainer;
+            this.dictionary = dictionary;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return activeContainer;
+                return dictionary;
             }
         }
 
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return activeContainer.GetEntryAsBool("/HideToolbar", false);
+                return dictionary.GetEntryAsBool("/HideToolbar", false);
             }
             set
             {
-                activeContainer[PdfNames.HideToolbar] = new PdfCosBoolean(value);
+                dictionary[PdfNames.HideToolbar] = new PdfCosBoolean(value);
             }
         }
 
@@ -60,11 +60,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return activeContainer.GetEntryAsBool("/HideMenubar", false);
+                return dictionary.GetEntryAsBool("/HideMenubar", false);
             }
             set
             {
-                activeContainer[PdfNames.HideMenubar] = new PdfCosBoolean(value);
+                dictionary[PdfNames.HideMenubar] = new PdfCosBoolean(value);
             }
         }
 
@@ -75,11 +75,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return activeContainer.GetEntryAsBool("/HideWindowUI", false);
+                return dictionary.GetEntryAsBool("/HideWindowUI", false);
             }
             set
             {
-                activeContainer[PdfNames.HideWindowUI] = new PdfCosBoolean(value);
+                dictionary[PdfNames.HideWindowUI] = new PdfCosBoolean(value);
             }
         }
 
@@ -90,11 +90,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return activeContainer.GetEntryAsBool("/FitWindow", false);
+                return dictionary.GetEntryAsBool("/FitWindow", false);
             }
             set
             {
-                activeContainer[PdfNames.FitWindow] = new PdfCosBoolean(value);
+                dictionary[PdfNames.FitWindow] = new PdfCosBoolean(value);
             }
         }
 
@@ -105,11 +105,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return activeContainer.GetEntryAsBool("/CenterWindow", false);
+                return dictionary.GetEntryAsBool("/CenterWindow", false);
             }
             set
             {
-                activeContainer[PdfNames.CenterWindow] = new PdfCosBoolean(value);
+                dictionary[PdfNames.CenterWindow] = new PdfCosBoolean(value);
             }
         }
 
@@ -120,11 +120,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return activeContainer.GetEntryAsBool("/DisplayDocTitle", false);
+                return dictionary.GetEntryAsBool("/DisplayDocTitle", false);
             }
             set
             {
-                activeContainer[PdfNames.DisplayDocTitle] = new PdfCosBoolean(value);
+                dictionary[PdfNames.DisplayDocTitle] = new PdfCosBoolean(value);
             }
         }
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf
             {
                 var value = PdfDisplayMode.UseNone;
                 // An unrecognised name falls back to UseNone, the same as a missing entry.
-                string pageLayout = activeContainer.GetEntryAsString("/NonFullScreenPageMode", "/UseNone");
+                string pageLayout = dictionary.GetEntryAsString("/NonFullScreenPageMode", "/UseNone");
                 if (pageLayout == "/UseNone")
                 {
                     value = PdfDisplayMode.UseNone;
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf
                 // must match the PDF names exactly.
                 if (this.NonFullScreenPageMode != value)
                 {
-                    activeContainer[PdfNames.NonFullScreenPageMode] =
+                    dictionary[PdfNames.NonFullScreenPageMode] =
                         new PdfCosName("/" + value.ToString());
                 }
             }
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf
             {
                 var value = PdfPrintScaling.AppDefault;
                 // Any name other than /None reads back as AppDefault.
-                string printScaling = activeContainer.GetEntryAsString("/PrintScaling", "/AppDefault");
+                string printScaling = dictionary.GetEntryAsString("/PrintScaling", "/AppDefault");
                 if (printScaling == "/AppDefault")
                 {
                     value = PdfPrintScaling.AppDefault;
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf
                 // names just as NonFullScreenPageMode does.
                 if (this.PrintScaling != value)
                 {
-                    activeContainer[PdfNames.PrintScaling] =
+                    dictionary[PdfNames.PrintScaling] =
                         new PdfCosName("/" + value.ToString());
                 }
             }
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf
             {
                 var value = PdfDuplexPrinting.None;
                 // Treats a missing entry as /None, which is not a valid Duplex name in the file.
-                string duplex = activeContainer.GetEntryAsString("/Duplex", "/None");
+                string duplex = dictionary.GetEntryAsString("/Duplex", "/None");
                 if (duplex == "/None")
                 {
                     value = PdfDuplexPrinting.None;
@@ -246,11 +246,11 @@ namespace Mivoza.Pdf
                     // None is stored by removing the key and never as a "/None" name.
                     if (value == PdfDuplexPrinting.None)
                     {
-                        activeContainer[PdfNames.Duplex] = null;
+                        dictionary[PdfNames.Duplex] = null;
                         return;
                     }
 
-                    activeContainer[PdfNames.Duplex] = new PdfCosName("/" + value.ToString());
+                    dictionary[PdfNames.Duplex] = new PdfCosName("/" + value.ToString());
                 }
             }
         }
@@ -262,11 +262,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return activeContainer.GetEntryAsBool("/PickTrayByPDFSize", false);
+                return dictionary.GetEntryAsBool("/PickTrayByPDFSize", false);
             }
             set
             {
-                activeContainer[PdfNames.PickTrayByPDFSize] = new PdfCosBoolean(value);
+                dictionary[PdfNames.PickTrayByPDFSize] = new PdfCosBoolean(value);
             }
         }
 
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf
                 int[] pageRange = null;
 
                 // Gives null when the entry is missing or is not an array.
-                var array = activeContainer[PdfNames.PrintPageRange] as PdfCosArray;
+                var array = dictionary[PdfNames.PrintPageRange] as PdfCosArray;
                 if (array != null)
                 {
                     pageRange = array.ConnectNode();
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf
             {
                 if (value == null)
                 {
-                    activeContainer[PdfNames.PrintPageRange] = null;
+                    dictionary[PdfNames.PrintPageRange] = null;
                     return;
                 }
 
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf
 
                 // Only the count is checked, so the page values and their order are stored as they
                 // are given.
-                activeContainer[PdfNames.PrintPageRange] = new PdfCosArray(value);
+                dictionary[PdfNames.PrintPageRange] = new PdfCosArray(value);
             }
         }
 
@@ -317,12 +317,12 @@ namespace Mivoza.Pdf
             get
             {
                 // A missing entry reads as 1 copy.
-                return activeContainer.GetEntryAsInt("/NumCopies", 1);
+                return dictionary.GetEntryAsInt("/NumCopies", 1);
             }
             set
             {
                 // No range check is done here, so 0 or a negative value is written as it is given.
-                activeContainer[PdfNames.NumCopies] = new PdfCosNumber(value);
+                dictionary[PdfNames.NumCopies] = new PdfCosNumber(value);
             }
         }
     }
