@@ -70,18 +70,18 @@ namespace Mivoza.Pdf.Forms
 			(Widgets[0] as PdfCheckBoxWidget).UncheckedStateNormalAppearance = new Mivoza.Pdf.Annotations.PdfAnnotationAppearance(1, 1);
 		}
 
-		internal PdfCheckBoxField(string activeContainer, PdfCosDictionary node, bool pathID)
-			: base(activeContainer)
+		internal PdfCheckBoxField(string fieldName, PdfCosDictionary dictionary, bool assignName)
+			: base(fieldName)
 		{
 			Type = PdfFieldType.CheckBox;
 
-			FieldDictionary = node;
+			FieldDictionary = dictionary;
 
 			// When the flag is set, the name given overrides the one derived from the dictionary's
 			// T chain.
-			if (pathID)
+			if (assignName)
 			{
-				name = activeContainer;
+				name = fieldName;
 				HierarchyRoot = FormFieldHelper.SplitQualifiedName(FieldDictionary);
 			}
 

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
         }
 
         /// <summary>
-        /// Also updates the cached edit flag, which SelectForm consults for unmatched values.
+        /// Also updates the cached edit flag, which ValueString consults for unmatched values.
         /// </summary>
         public bool Editable
         {
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Forms
             ReadOnly = false;
             // The value is applied first, while ReadOnly is temporarily cleared, and the flags are
             // applied afterwards.
-            SelectForm = data.Value;
+            ValueString = data.Value;
             ReadOnly = flag;
             base.ImportFdfField(data);
             // long.MaxValue acts as the marker for "not supplied". Every branch below reads its

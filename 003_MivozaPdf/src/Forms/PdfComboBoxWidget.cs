@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Forms
         {
         }
 
-        internal PdfComboBoxField UncheckMenuItem
+        internal PdfComboBoxField ComboBoxField
         {
             get
             {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
                                           appearance.Graphics.ContentStream.InternalStream, widgetProperties[0], widgetProperties[1],
                                           width - widgetProperties[0] - widgetProperties[2], height - widgetProperties[1] - widgetProperties[3], 0);
             PdfOperatorWriter.WriteClip(appearance.Graphics.ContentStream.InternalStream);
-            if (Font == null || UncheckMenuItem.SelectedIndex == -1)
+            if (Font == null || ComboBoxField.SelectedIndex == -1)
             {
                 return;
             }
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Forms
             var num = Math.Max(widgetProperties[0] * 2, 2);
             PdfTokenWriter.WriteNumber(appearance.Graphics.ContentStream.InternalStream, new double[] { num, y });
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "Td\n");
-            var buffer = Font.EncodeStringWithDelimiters(UncheckMenuItem.SelectedItem.Name);
+            var buffer = Font.EncodeStringWithDelimiters(ComboBoxField.SelectedItem.Name);
             appearance.Graphics.ContentStream.InternalStream.Write(buffer, 0, buffer.Length);
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Forms
 			ReadOnly = false;
 			
 			// Update most common parameters
-			SelectForm = fdfField.Value;
+			ValueString = fdfField.Value;
 				
 			ReadOnly = readOnly;
 

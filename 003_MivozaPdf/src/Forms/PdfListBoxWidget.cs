@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Forms
         {
         }
 
-        internal PdfListBoxField FindAssistant
+        internal PdfListBoxField ListBoxField
         {
             get
             {
@@ -131,15 +131,15 @@ namespace Mivoza.Pdf.Forms
                 // per line shows 4 entries.
                 int visibleCount = (int)((h - area[1] - area[3]) / height);
                 int startVisible = 0;
-                int lastVisible = FindAssistant.Items.Count - 1;
+                int lastVisible = ListBoxField.Items.Count - 1;
                 // When not all entries fit, the window starts at 0 unless the selection lies past
                 // it, in which case the window is scrolled so the selection is the last visible
                 // line.
-                if (visibleCount < FindAssistant.Items.Count)
+                if (visibleCount < ListBoxField.Items.Count)
                 { // Check if can show all items.
-                    if (FindAssistant.SelectedIndex != -1 && FindAssistant.SelectedIndex >= visibleCount)
+                    if (ListBoxField.SelectedIndex != -1 && ListBoxField.SelectedIndex >= visibleCount)
                     {
-                        lastVisible = FindAssistant.SelectedIndex;
+                        lastVisible = ListBoxField.SelectedIndex;
                         // With 4 visible lines and selection 6, entries 3 through 6 are drawn.
                         startVisible = lastVisible - visibleCount + 1;
                     }
@@ -151,9 +151,9 @@ namespace Mivoza.Pdf.Forms
                 PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
 
                 // Convert selected index to visible index and draw selection rectangle.
-                if (FindAssistant.SelectedIndex != -1)
+                if (ListBoxField.SelectedIndex != -1)
                 {
-                    int visible = FindAssistant.SelectedIndex - startVisible;
+                    int visible = ListBoxField.SelectedIndex - startVisible;
                     // The highlight's top row subtracts the top inset twice, so it does not align
                     // exactly with textTop.
                     double top = h - area[3] * 2 - height;
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Forms
 
                     // The name, not the value, is shown; the font encodes it into the bytes the Tj
                     // operator expects.
-                    byte[] BA = Font.EncodeStringWithDelimiters(FindAssistant.Items[index].Name); // Convert value of field to show correctly chars in pdf document.
+                    byte[] BA = Font.EncodeStringWithDelimiters(ListBoxField.Items[index].Name); // Convert value of field to show correctly chars in pdf document.
                     appearance.Graphics.ContentStream.InternalStream.Write(BA, 0, BA.Length);
 
                     PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, " Tj\n");

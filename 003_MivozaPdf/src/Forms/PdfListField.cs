@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Forms
         protected int selectedIndex = -1;
         protected bool edit;
         /// <summary>
-        /// True when an editable field holds typed text that matches no item. SelectForm then
+        /// True when an editable field holds typed text that matches no item. ValueString then
         /// returns the stored value instead of an item's Value.
         /// </summary>
         protected bool isUnlistedValue;
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Forms
         /// Selection as a value string: null when nothing is selected, otherwise the stored text or
         /// the selected item's Value.
         /// </summary>
-        internal string SelectForm
+        internal string ValueString
         {
             get
             {
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Forms
 
         /// <summary>
         /// Rebuilds the items from /Opt and picks the one whose Value equals /V. The item list is
-        /// flagged through ToggleControl during loading.
+        /// flagged through IsLoading during loading.
         /// </summary>
         protected internal void PopulateField()
         {
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Forms
             // Bit 18 (value 262144) marks the field as editable and allows text that is not in the
             // list.
             edit = (FieldFlags & (1 << 18)) == (1 << 18);
-            dataInstance.ToggleControl = true;
+            dataInstance.IsLoading = true;
             var array = FieldDictionary[PdfNames.Opt] as PdfCosArray;
             if (array != null)
             {
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Forms
                     selectedIndex = dataInstance.Count - 1;
                 }
             }
-            dataInstance.ToggleControl = false;
+            dataInstance.IsLoading = false;
         }
 
         /// <summary>
@@ -316,16 +316,16 @@ namespace Mivoza.Pdf.Forms
                 SelectedIndexCore = (int)value;
                 return;
             }
-            SelectForm = value.ToString();
+            ValueString = value.ToString();
         }
 
         internal override void ImportXfdfField(FormFieldValueNode data)
         {
-            // ReadOnly is lifted for the duration of the assignment, because SelectForm ignores
+            // ReadOnly is lifted for the duration of the assignment, because ValueString ignores
             // writes to read-only fields.
             var flag = ReadOnly;
             ReadOnly = false;
-            SelectForm = data.Value;
+            ValueString = data.Value;
             ReadOnly = flag;
         }
     }

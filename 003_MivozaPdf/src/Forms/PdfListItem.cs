@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Forms
             _value = value;
         }
 
-        internal static PdfListItem ToggleControl(string name, string choice)
+        internal static PdfListItem Create(string name, string choice)
         {
             return new PdfListItem(name, choice);
         }

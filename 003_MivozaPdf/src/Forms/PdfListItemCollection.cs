@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Forms
         /// While true, changes touch only this collection, which lets entries already present in
         /// Opt be loaded without being written twice.
         /// </summary>
-        internal bool ToggleControl
+        internal bool IsLoading
         {
             get
             {

@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal string SelectForm
+        internal string ValueString
         {
             get
             {
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // Imported values may carry the PDF name slash, e.g. "/Yes" is matched as "Yes".
                 int skipCount = data.Value.StartsWith("/") ? 1 : 0;
-                SelectForm = data.Value.Substring(skipCount);
+                ValueString = data.Value.Substring(skipCount);
             }
             ReadOnly = wasReadOnly;
             base.ImportFdfField(data);
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Forms
         {
             bool wasReadOnly = ReadOnly;
             ReadOnly = false;
-            SelectForm = data.Value;
+            ValueString = data.Value;
             ReadOnly = wasReadOnly;
         }
     }

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
 		/// <value>
 		/// The text box field.
 		/// </value>
-		internal PdfTextBoxField GenerateMemory
+		internal PdfTextBoxField TextBoxField
 		{
 			get { return Field as PdfTextBoxField; }
 		}
@@ -128,17 +128,17 @@ namespace Mivoza.Pdf.Forms
 			PdfOperatorWriter.WriteClip(appearance.Graphics.ContentStream.InternalStream);
 
 			double cellWidth = 0;
-			if (GenerateMemory.Comb == true)
+			if (TextBoxField.Comb == true)
 			{
 				// Each comb cell gets an equal share of the width, so 120 wide with MaxLength 6
 				// gives cells of 20. A MaxLength of zero would make this infinite or NaN.
-				cellWidth = width / GenerateMemory.MaxLength;
-				if (GenerateMemory.FieldDictionary["/XFld"] != null && borderGap[0] > 0)
+				cellWidth = width / TextBoxField.MaxLength;
+				if (TextBoxField.FieldDictionary["/XFld"] != null && borderGap[0] > 0)
 				{
 					PdfPen p = new PdfPen(BorderColor, 1);
 					// Dividers are drawn only between cells, so MaxLength cells need MaxLength
 					// minus one lines.
-					for (int i = 1; i < GenerateMemory.MaxLength; ++i)
+					for (int i = 1; i < TextBoxField.MaxLength; ++i)
 					{
 						appearance.Graphics.DrawLine(p, i * cellWidth, 0, i * cellWidth, height);
 					}
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Forms
 			string fontString = GetDefaultAppearanceString(Font, TextColor);
 			AttachOutline[PdfNames.DA] = new PdfCosString(fontString);
 
-			string text = GenerateMemory.Text ?? "";
+			string text = TextBoxField.Text ?? "";
 
 			PdfFont appearanceFont = this.appearanceFont;
 
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				appearanceFont.Size = 10;
 
-				if (GenerateMemory.Multiline == false && text != "")
+				if (TextBoxField.Multiline == false && text != "")
 				{
 					double labelWidth = appearanceFont.GetTextWidth(text);
 					// The 10-point width is scaled to fit the box less 4 points of padding; for
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Forms
 			System.Collections.Generic.List<string> lines = null;
 			double verticalPadding = 0;
 			double lineHeightMultiplier = 1.2f;
-			if (GenerateMemory.Multiline == true)
+			if (TextBoxField.Multiline == true)
 			{
 				PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 				options.Width = width - 4; // assume 2 left and 2 right padding
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Forms
 			double horizontalPadding = borderGap[0] * 2;
 
 			double last = 0;
-			if (GenerateMemory.Comb == false)
+			if (TextBoxField.Comb == false)
 			{
 				for (int j = 0; j < lines.Count; ++j)
 				{
@@ -374,14 +374,14 @@ namespace Mivoza.Pdf.Forms
 						// Right-aligned comb text starts in the cell that leaves its last
 						// character in the last cell; text longer than MaxLength gives a negative
 						// start.
-						localHorizontalPadding = GenerateMemory.MaxLength - text.Length;
+						localHorizontalPadding = TextBoxField.MaxLength - text.Length;
 						break;
 				}
 
 				double lastX = 0;
 				for (int i = 0; i < text.Length; ++i)
 				{
-					string character = GenerateMemory.Text.Substring(i, 1);
+					string character = TextBoxField.Text.Substring(i, 1);
 					double charWidth = appearanceFont.GetTextWidth(character);
 					// Each character is centered in its cell; for example a 20-wide cell, index 2
 					// and a 6-wide glyph give x = 47.
