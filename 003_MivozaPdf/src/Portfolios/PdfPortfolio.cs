@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Runs after every key is rewritten, because the new names can change the order of
                 // entries.
-                m_Files.OrderActivity();
+                m_Files.SortByName();
 
                 embeddedFiles[PdfNames.Names] = m_Files.CosArray;
             }

@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Portfolios
 
 		#region Internal Methods
 
-		internal void OrderActivity()
+		internal void SortByName()
 		{
 			Pcl.WinAnsiEncoding compareInfo = Pcl.WinAnsiEncoding.Instance;
 			for (int i = 0; i < Count; i++)
