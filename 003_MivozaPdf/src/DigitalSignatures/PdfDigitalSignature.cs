@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		internal int CertificationLevel { get { return certificationLevel; } set { certificationLevel = value; } }
 
-		internal long PrintSymbol { get { return cosSignatureDict.ContentsStart; } }
+		internal long ContentsStart { get { return cosSignatureDict.ContentsStart; } }
 
-		internal long SortFile { get { return cosSignatureDict.ContentsEnd; } }
+		internal long ContentsEnd { get { return cosSignatureDict.ContentsEnd; } }
 
-		internal long FindProject { get { return cosSignatureDict.ByteRangeStart; } }
+		internal long ByteRangeStart { get { return cosSignatureDict.ByteRangeStart; } }
 
 		public string Location { get { return cosSignatureDict.GetKeyValueAsString(PdfNames.Location, ""); } set { cosSignatureDict[PdfNames.Location] = value != null ? new PdfCosString(value) : null; } }
 
