@@ -1121,7 +1121,7 @@ namespace Mivoza.Pdf
 			PdfCosObject pageParent = contentStreamContainer[PdfNames.Parent];
 			// The page dictionary is reduced to Parent, Resources and Type, which are read before
 			// the call and put back after it.
-			contentStreamContainer.SortStream();
+			contentStreamContainer.ClearItems();
 			contentStreamContainer[PdfNames.Parent] = pageParent;
 			contentStreamContainer[PdfNames.Resources] = resources;
 			contentStreamContainer[PdfNames.Type] = PdfNames.Page;
@@ -1249,7 +1249,7 @@ namespace Mivoza.Pdf
 				PdfCosStream pageContentsStream = pageContents[i] as PdfCosStream;
 				if (pageContentsStream != null && pageContentsStream[PdfNames.Filter] != null)
 				{
-					pageContentsStream.ListAction(_document.BeginSaveContext, pageContentsStream.ObjectNumber);
+					pageContentsStream.WriteTo(_document.BeginSaveContext, pageContentsStream.ObjectNumber);
 					// The data of each written stream is released after the write.
 					pageContentsStream.InternalStream = null;
 				}

@@ -1057,7 +1057,7 @@ namespace Mivoza.Pdf.Core
 
 			if (this.infoDictionary != null)
 			{
-				this.infoDictionary.ListAction(result, this.infoDictionary.ObjectNumber);
+				this.infoDictionary.WriteTo(result, this.infoDictionary.ObjectNumber);
 			}
 
 			if (this.encryptDictionary != null)
@@ -1067,7 +1067,7 @@ namespace Mivoza.Pdf.Core
 				PdfSecurityHandler origNullSecurityHandler = result.SecurityHandler;
 				result.SecurityHandler = new NoSecurityHandler();
 
-				this.encryptDictionary.ListAction(result, this.encryptDictionary.ObjectNumber);
+				this.encryptDictionary.WriteTo(result, this.encryptDictionary.ObjectNumber);
 
 				result.SecurityHandler = origNullSecurityHandler;
 			}
@@ -1179,7 +1179,7 @@ namespace Mivoza.Pdf.Core
 					xReferenceStreamDict[PdfNames.Prev] = new PdfCosNumber(System.Math.Abs(prevOffset));
 				}
 				xReferenceStreamDict[PdfNames.ID] = id;
-				xReferenceStreamDict.ListAction(output, 0);
+				xReferenceStreamDict.WriteTo(output, 0);
 			}
 			else
 			{
@@ -1214,7 +1214,7 @@ namespace Mivoza.Pdf.Core
 				}
 				xReferenceStream[PdfNames.ID] = id;
 
-				xReferenceStream.ListAction(output, 0);
+				xReferenceStream.WriteTo(output, 0);
 			}
 
 			PdfTokenWriter.WriteAscii(output.Stream, "\r\nstartxref\r\n");
@@ -1285,7 +1285,7 @@ namespace Mivoza.Pdf.Core
 
 			if (this.infoDictionary != null)
 			{
-				this.infoDictionary.ListAction(stream, this.infoDictionary.ObjectNumber);
+				this.infoDictionary.WriteTo(stream, this.infoDictionary.ObjectNumber);
 			}
 
 			if (this.encryptDictionary != null)
@@ -1293,7 +1293,7 @@ namespace Mivoza.Pdf.Core
 				PdfSecurityHandler origNullSecurityHandler = stream.SecurityHandler;
 				stream.SecurityHandler = new NoSecurityHandler();
 
-				this.encryptDictionary.ListAction(stream, this.encryptDictionary.ObjectNumber);
+				this.encryptDictionary.WriteTo(stream, this.encryptDictionary.ObjectNumber);
 
 				stream.SecurityHandler = origNullSecurityHandler;
 			}
@@ -1375,7 +1375,7 @@ namespace Mivoza.Pdf.Core
 
 			if (this.infoDictionary != null)
 			{
-				this.infoDictionary.ListAction(result, this.infoDictionary.ObjectNumber);
+				this.infoDictionary.WriteTo(result, this.infoDictionary.ObjectNumber);
 			}
 
 			foreach (KeyValuePair<IIndirectObject, bool> kvp in cosObjCollection)

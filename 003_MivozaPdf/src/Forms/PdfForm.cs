@@ -735,7 +735,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// The root is written after fdfData and fdfFields are filled.
-			fdf.ListAction(fdfDocument, 1);
+			fdf.WriteTo(fdfDocument, 1);
 			
 			PdfTokenWriter.WriteAscii(stream, "trailer\n<</Root 1 0 R>>\n");
 

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
 
         public IndirectReference()
         {
-            activeContainer = PdfCosObjectType.IndirectReference;
+            objectType = PdfCosObjectType.IndirectReference;
         }
 
         public IndirectReference(int objectNumber, int generationNumber)
@@ -64,23 +64,23 @@ namespace Mivoza.Pdf.Pcl
             return string.Format(global::System.Globalization.CultureInfo.InvariantCulture, "{0} {1} R", this.number, this.generation);
         }
 
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            activeContainer.Stream.WriteInteger(Number, Generation);
-            activeContainer.Stream.WriteAscii("R");
+            saveContext.Stream.WriteInteger(Number, Generation);
+            saveContext.Stream.WriteAscii("R");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
-            IndirectReference activeSession = objectToMatch as IndirectReference;
-            if (activeSession == null)
+            IndirectReference reference = objectToMatch as IndirectReference;
+            if (reference == null)
             {
                 return false;
             }
     
             // References match only when both the object number and the generation number are
             // equal.
-            return activeSession.Number == this.Number && activeSession.Generation == this.Generation;
+            return reference.Number == this.Number && reference.Generation == this.Generation;
         }
     }
 }

@@ -632,7 +632,7 @@ namespace Mivoza.Pdf.Pcl
 
 					for (int i = 0; i < objectOperands.Count; ++i)
 					{
-						objectOperands[i].ListAction(saveContext, 0L);
+						objectOperands[i].WriteTo(saveContext, 0L);
 
 						content.WriteByte(0x20);
 					}
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.Pcl
 				{
 					for (int i = 0; i < objectOperands.Count; ++i)
 					{
-						objectOperands[i].ListAction(saveContext, 0L);
+						objectOperands[i].WriteTo(saveContext, 0L);
 
 						content.WriteByte(0x20);
 					}

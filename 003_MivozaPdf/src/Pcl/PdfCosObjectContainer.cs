@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		internal PdfCosObjectContainer(PdfCosObject containedObject)
 		{
-			this.activeContainer = PdfCosObjectType.CosContainer;
+			this.objectType = PdfCosObjectType.CosContainer;
 
 			this.containedObject = containedObject;
 		}
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
 			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void ListAction(SaveContext saveContext, long objectNumber)
+		internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
 			// Guards against writing the same object twice in one save pass when several entries
 			// refer to it.
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfTokenWriter.WriteAscii(saveContext.Stream, "0 obj\n");
 				// The wrapped value is written inside the obj block with this wrapper's own
 				// number.
-				this.ContainedObject.ListAction(saveContext, this.number);
+				this.ContainedObject.WriteTo(saveContext, this.number);
                 PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendobj\n");
 			}
 		}
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Pcl
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			this.ListAction(saveContext as SaveContext, objectNumber);
+			this.WriteTo(saveContext as SaveContext, objectNumber);
 		}
 	}
 }

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		/// <param name="activeContainer">COS object writer.</param>
 		/// <param name="node">Random access stream.</param>
-		internal override void ListAction(SaveContext activeContainer, long node)
+		internal override void WriteTo(SaveContext activeContainer, long node)
 		{
 			// The token is written raw, with no delimiters, escaping or encryption, unlike a
 			// string object.

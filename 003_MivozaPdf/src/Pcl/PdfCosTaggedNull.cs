@@ -44,9 +44,9 @@ namespace Mivoza.Pdf.Pcl
             return "null";
         }
 
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            activeContainer.Stream.WriteAscii("null");
+            saveContext.Stream.WriteAscii("null");
         }
     }
 }

@@ -1012,7 +1012,7 @@ namespace Mivoza.Pdf.Pcl
             // Writes the properties dictionary straight after the tag in the content stream, with
             // no object wrapper.
             SaveContext v = new SaveContext(0, canvas, new NoSecurityHandler(), false);
-            properties.ListAction(v, 0L);
+            properties.WriteTo(v, 0L);
             PdfTokenWriter.WriteAscii(canvas, " BDC\n");
         }
 

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Pcl
 			if (componentList != null)
 			{
 				SaveContext pdfTextArrayOperatorTokeziner = new SaveContext(0, this.outputStream, new NoSecurityHandler(), false);
-				componentList.ListAction(pdfTextArrayOperatorTokeziner, 0L);
+				componentList.WriteTo(pdfTextArrayOperatorTokeziner, 0L);
 
 				PdfTokenWriter.WriteAscii(this.outputStream, "TJ\n");
 			}
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			SaveContext pdfTextArrayOperatorTokeziner = new SaveContext(0, this.outputStream, new NoSecurityHandler(), false);
-			parsedArray.ListAction(pdfTextArrayOperatorTokeziner, 0L);
+			parsedArray.WriteTo(pdfTextArrayOperatorTokeziner, 0L);
 
 			PdfTokenWriter.WriteAscii(this.outputStream, "TJ\n");
 		}

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// The stream position where the Contents value starts, recorded during ListAction.
+        /// The stream position where the Contents value starts, recorded during WriteTo.
         /// </summary>
         internal long ContentsStart
         {
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// The stream position just after the Contents value, recorded during ListAction.
+        /// The stream position just after the Contents value, recorded during WriteTo.
         /// </summary>
         internal long ContentsEnd
         {
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// The stream position where the ByteRange value starts, recorded during ListAction.
+        /// The stream position where the ByteRange value starts, recorded during WriteTo.
         /// </summary>
         internal long ByteRangeStart
         {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext activeContainer, long node)
         {
             // A Contents placeholder is built from 4096 zero bytes, overwriting any existing
             // value, so that space for the signature is reserved.
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Pcl
                         contentsStart = activeContainer.Stream.Position;
                     }
 
-                    entry.Value.ListAction(activeContainer, node);
+                    entry.Value.WriteTo(activeContainer, node);
 
                     if (entry.Key.Equals(PdfNames.Contents))
                     {

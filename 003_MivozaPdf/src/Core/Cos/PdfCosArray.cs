@@ -29,39 +29,39 @@ namespace Mivoza.Pdf.Core.Cos
         /// The given list is used as the backing store as it stands, so later changes to it show up
         /// in this array.
         /// </summary>
-        internal PdfCosArray(List<PdfCosObject> activeContainer)
+        internal PdfCosArray(List<PdfCosObject> items)
         {
-            if (activeContainer == null) throw new ArgumentNullException("Items cannot be null");
-            this.items = activeContainer;
+            if (items == null) throw new ArgumentNullException("Items cannot be null");
+            this.items = items;
             // A new array starts out marked as modified.
             this.isModified = true;
 
-            this.activeContainer = PdfCosObjectType.Array;
+            this.objectType = PdfCosObjectType.Array;
         }
 
         /// <summary>
         /// Each value becomes a PdfCosNumber, in order; an empty input gives an empty array.
         /// </summary>
-        internal PdfCosArray(params double[] activeContainer)
+        internal PdfCosArray(params double[] items)
             : this()
         {
-            if (activeContainer == null) throw new ArgumentNullException("Items cannot be null");
+            if (items == null) throw new ArgumentNullException("Items cannot be null");
 
-            for (int i = 0; i < activeContainer.Length; ++i)
+            for (int i = 0; i < items.Length; ++i)
             {
-                items.Add(new PdfCosNumber(activeContainer[i]));
+                this.items.Add(new PdfCosNumber(items[i]));
             }
 
         }
 
-        internal PdfCosArray(int[] activeContainer)
+        internal PdfCosArray(int[] items)
             : this()
         {
-            if (activeContainer == null) throw new ArgumentNullException("Items cannot be null");
+            if (items == null) throw new ArgumentNullException("Items cannot be null");
 
-            for (int i = 0; i < activeContainer.Length; ++i)
+            for (int i = 0; i < items.Length; ++i)
             {
-                items.Add(new PdfCosNumber(activeContainer[i]));
+                this.items.Add(new PdfCosNumber(items[i]));
             }
         }
 
@@ -358,36 +358,36 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal bool IsChanged { get { return IsModified; } set { IsModified = value; } }
 
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            activeContainer.Stream.WriteAscii("[");
+            saveContext.Stream.WriteAscii("[");
 
             for (int i = 0; i < items.Count; ++i)
             {
                 PdfCosDictionaryContainer container = items[i] as PdfCosDictionaryContainer;
                 if (container != null)
                 {
-                    activeContainer.Stream.WriteInteger(container.ObjectNumber);
-                    activeContainer.Stream.WriteAscii("0 R ");
+                    saveContext.Stream.WriteInteger(container.ObjectNumber);
+                    saveContext.Stream.WriteAscii("0 R ");
                 }
                 else
                 {
-                    items[i].ListAction(activeContainer, node);
-                    activeContainer.Stream.WriteAscii(" ");
+                    items[i].WriteTo(saveContext, objectNumber);
+                    saveContext.Stream.WriteAscii(" ");
                 }
             }
 
-            activeContainer.Stream.WriteAscii("]");
+            saveContext.Stream.WriteAscii("]");
         }
 
         /// <summary>
         /// Each child is released first, then the list is emptied, leaving the array at length 0.
         /// </summary>
-        internal override void SortStream()
+        internal override void ClearItems()
         {
             for (int i = 0; i < items.Count; ++i)
             {
-                items[i].SortStream();
+                items[i].ClearItems();
             }
 
             items.Clear();
@@ -414,22 +414,22 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
-            PdfCosArray activeSession = objectToMatch as PdfCosArray;
-            if (activeSession == null)
+            PdfCosArray array = objectToMatch as PdfCosArray;
+            if (array == null)
             {
                 return false;
             }
 
-            if (activeSession.Length != this.Length)
+            if (array.Length != this.Length)
             {
                 return false;
             }
 
             for (int i = 0; i < this.Length; ++i)
             {
-                PdfCosObject node = activeSession.GetElement(i);
-                PdfCosObject resource = this.GetElement(i);
-                if (!resource.IsLogicalMatch(node))
+                PdfCosObject otherElement = array.GetElement(i);
+                PdfCosObject element = this.GetElement(i);
+                if (!element.IsLogicalMatch(otherElement))
                 {
                     return false;
                 }
@@ -440,29 +440,29 @@ namespace Mivoza.Pdf.Core.Cos
 
         public override string ToString()
         {
-            StringBuilder activeSession = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
 
-            activeSession.Append("[");
+            builder.Append("[");
 
             for (int i = 0; i < items.Count; ++i)
             {
-                PdfCosDictionaryContainer activeContainer = items[i] as PdfCosDictionaryContainer;
-                if (activeContainer != null)
+                PdfCosDictionaryContainer container = items[i] as PdfCosDictionaryContainer;
+                if (container != null)
                 {
                     // When the object number is still 0, PresetNumber is printed in its place, so
                     // unnumbered containers still get a distinct label.
-                    long node = activeContainer.ObjectNumber == 0 ? activeContainer.PresetNumber : activeContainer.ObjectNumber;
-                    activeSession.AppendFormat(global::System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", node);
+                    long number = container.ObjectNumber == 0 ? container.PresetNumber : container.ObjectNumber;
+                    builder.AppendFormat(global::System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", number);
                 }
                 else
                 {
-                    activeSession.AppendFormat(global::System.Globalization.CultureInfo.InvariantCulture, "{0} ", items[i].ToString());
+                    builder.AppendFormat(global::System.Globalization.CultureInfo.InvariantCulture, "{0} ", items[i].ToString());
                 }
             }
 
-            activeSession.Append("]");
+            builder.Append("]");
 
-            return activeSession.ToString();
+            return builder.ToString();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosBinaryString()
         {
-            activeContainer = PdfCosObjectType.String;
+            objectType = PdfCosObjectType.String;
         }
 
         public PdfCosBinaryString(byte[] value)
@@ -51,17 +51,17 @@ namespace Mivoza.Pdf.Core.Cos
             return "<" + activeSession.ToString() + ">";
         }
 
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            string activeSession = "0123456789ABCDEF";
+            string hexDigits = "0123456789ABCDEF";
             int resource = 0;
 
             // The bytes pass through SecurityHandler.UpdateDatabase with the object number first,
             // and the hex is written from the result, not from the stored bytes.
-            byte[] nodeBeforeOrCurrentVariable = activeContainer.SecurityHandler.UpdateDatabase(currentData, (int)node, 0);
+            byte[] nodeBeforeOrCurrentVariable = saveContext.SecurityHandler.UpdateDatabase(currentData, (int)objectNumber, 0);
 
             // 60 and 62 are the ASCII codes for '<' and '>', which enclose the hex digits.
-            activeContainer.Stream.WriteByte(60);
+            saveContext.Stream.WriteByte(60);
 
             if (nodeBeforeOrCurrentVariable != null)
             {
@@ -69,14 +69,14 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     // High nibble first, then low nibble, so 0x3C is written as "3C".
                     resource = (nodeBeforeOrCurrentVariable[i] >> 4) & 0xF;
-                    activeContainer.Stream.WriteByte((byte)activeSession[resource]);
+                    saveContext.Stream.WriteByte((byte)hexDigits[resource]);
 
                     resource = (nodeBeforeOrCurrentVariable[i]) & 0xF;
-                    activeContainer.Stream.WriteByte((byte)activeSession[resource]);
+                    saveContext.Stream.WriteByte((byte)hexDigits[resource]);
                 }
             }
 
-            activeContainer.Stream.WriteByte(62);
+            saveContext.Stream.WriteByte(62);
         }
 
         /// <summary>

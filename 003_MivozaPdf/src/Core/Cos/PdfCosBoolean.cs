@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosBoolean()
         {
-            this.activeContainer = PdfCosObjectType.Bool;
+            this.objectType = PdfCosObjectType.Bool;
         }
 
         public PdfCosBoolean(bool value)
@@ -85,9 +85,9 @@ namespace Mivoza.Pdf.Core.Cos
             return "true";
         }
 
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            activeContainer.Stream.WriteAscii(currentData ? "true" : "false");
+            saveContext.Stream.WriteAscii(currentData ? "true" : "false");
         }
 
         /// <summary>
@@ -95,13 +95,13 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
-            PdfCosBoolean activeSession = objectToMatch as PdfCosBoolean;
-            if (activeSession == null)
+            PdfCosBoolean boolean = objectToMatch as PdfCosBoolean;
+            if (boolean == null)
             {
                 return false;
             }
 
-            return activeSession.Value == this.Value;
+            return boolean.Value == this.Value;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Cos
 			this.items = new Dictionary<PdfCosName, PdfCosObject>();
 			this.isModified = true;
 
-			this.activeContainer = PdfCosObjectType.Dictionary;
+			this.objectType = PdfCosObjectType.Dictionary;
 		}
 
 		internal PdfCosDictionary(Dictionary<PdfCosName, PdfCosObject> items)
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Core.Cos
 			this.items = items != null ? items : new Dictionary<PdfCosName, PdfCosObject>();
 			this.isModified = false;
 
-			this.activeContainer = PdfCosObjectType.Dictionary;
+			this.objectType = PdfCosObjectType.Dictionary;
 		}
 
 		/// <summary>
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 		}
 
-		internal override void ListAction(SaveContext saveContext, long objectNumber)
+		internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
 			this.WriteDictionary(saveContext, objectNumber);
 		}
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Core.Cos
 				else
 				{
 					// Inline values receive the enclosing object's number.
-					pair.Value.ListAction(saveContext, objectNumber);
+					pair.Value.WriteTo(saveContext, objectNumber);
 				}
 			}
 		}

@@ -23,20 +23,20 @@ namespace Mivoza.Pdf.Core.Cos
 		public PdfCosDictionaryContainer()
 		{
 			this.presetNumber = 0;
-			this.activeContainer = PdfCosObjectType.Cos;
+			this.objectType = PdfCosObjectType.Cos;
 		}
 
 		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> items)
 			: base(items)
 		{
 			this.presetNumber = 0;
-			this.activeContainer = PdfCosObjectType.Cos;
+			this.objectType = PdfCosObjectType.Cos;
 		}
 
 		public PdfCosDictionaryContainer(PdfCosDictionary dictionary)
 		{
 			this.presetNumber = 0;
-			this.activeContainer = PdfCosObjectType.Cos;
+			this.objectType = PdfCosObjectType.Cos;
 
 			string[] keys = dictionary.Keys;
 
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Empties the entry map, which may be shared with the dictionary it was built from.
 		/// </summary>
-		internal override void SortStream()
+		internal override void ClearItems()
 		{
 			this.Items.Clear();
 		}
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return this.AssignNumber(saveContext as SaveContext, objectNumber);
 		}
 
-		internal override void ListAction(SaveContext saveContext, long objectNumber)
+		internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
 			// With the flag set, unmodified objects are skipped and keep their earlier output.
 			if (IsModified || !saveContext.DisableBitmap)
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 					// The base call writes only the bracketed entries; the numbered header and
 					// trailer come from this method.
-					base.ListAction(saveContext, this.number);
+					base.WriteTo(saveContext, this.number);
                     PdfTokenWriter.WriteAscii(saveContext.Stream, "\nendobj\r\n");
 				}
 			}
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			this.ListAction(saveContext as SaveContext, objectNumber);
+			this.WriteTo(saveContext as SaveContext, objectNumber);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosName()
         {
-            activeContainer = PdfCosObjectType.Name;
+            objectType = PdfCosObjectType.Name;
         }
 
         public PdfCosName(string value)
@@ -59,22 +59,22 @@ namespace Mivoza.Pdf.Core.Cos
             return currentData;
         }
 
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
             // Writes the escaped form from PdfLexerUtils.EscapeName, while ToString returns the
             // raw stored text.
-            activeContainer.Stream.WriteAscii(PdfLexerUtils.EscapeName(currentData, true));
+            saveContext.Stream.WriteAscii(PdfLexerUtils.EscapeName(currentData, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
-            PdfCosName activeSession = objectToMatch as PdfCosName;
-            if (activeSession == null)
+            PdfCosName name = objectToMatch as PdfCosName;
+            if (name == null)
             {
                 return false;
             }
 
-            return activeSession.Value == this.Value;
+            return name.Value == this.Value;
         }
 
         internal override PdfCosObject Clone()
@@ -87,16 +87,16 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public override bool Equals(object obj)
         {
-            PdfCosName activeSession = obj as PdfCosName;
+            PdfCosName name = obj as PdfCosName;
 
-            if (activeSession == null)
+            if (name == null)
             {
                 return false;
             }
 
             // CompareTo is culture-sensitive, while the hash code is ordinal, so two values that
             // compare equal under the culture may still hash differently.
-            return currentData.CompareTo(activeSession.Value) == 0;
+            return currentData.CompareTo(name.Value) == 0;
         }
 
         public override int GetHashCode()

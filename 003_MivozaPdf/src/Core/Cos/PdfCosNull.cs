@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosNull()
         {
-            activeContainer = PdfCosObjectType.Null;
+            objectType = PdfCosObjectType.Null;
         }
 
         internal static PdfCosNull Instance { get { return EnableSymbol; } }
@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.Core.Cos
             return "null";
         }
 
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            activeContainer.Stream.WriteAscii("null");
+            saveContext.Stream.WriteAscii("null");
         }
 
         /// <summary>
@@ -50,9 +50,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
-            PdfCosNull activeSession = objectToMatch as PdfCosNull;
+            PdfCosNull nullObject = objectToMatch as PdfCosNull;
 
-            if (activeSession == null)
+            if (nullObject == null)
             {
                 return false; 
             }

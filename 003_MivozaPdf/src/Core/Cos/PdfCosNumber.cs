@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosNumber()
         {
-            activeContainer = PdfCosObjectType.Number;
+            objectType = PdfCosObjectType.Number;
         }
 
         public PdfCosNumber(double value)
@@ -45,20 +45,20 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The writer formats the value itself, which may differ from ToString.
         /// </summary>
-        internal override void ListAction(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            activeContainer.Stream.WriteNumber(currentData);
+            saveContext.Stream.WriteNumber(currentData);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
-            PdfCosNumber activeSession = objectToMatch as PdfCosNumber;
-            if (activeSession == null)
+            PdfCosNumber number = objectToMatch as PdfCosNumber;
+            if (number == null)
             {
                 return false;
             }
 
-            return activeSession.Value == this.Value;
+            return number.Value == this.Value;
         }
 
         internal override PdfCosObject Clone()
@@ -68,15 +68,15 @@ namespace Mivoza.Pdf.Core.Cos
 
         public override bool Equals(object obj)
         {
-            PdfCosNumber activeSession = obj as PdfCosNumber;
+            PdfCosNumber number = obj as PdfCosNumber;
 
-            if (activeSession == null)
+            if (number == null)
             {
                 return false;
             }
 
             // This uses exact double equality, so a NaN value is never equal to itself.
-            return currentData == activeSession.Value;
+            return currentData == number.Value;
         }
 
         public override int GetHashCode()

@@ -8,24 +8,24 @@ namespace Mivoza.Pdf.Core.Cos
 	/// </summary>
 	public abstract class PdfCosObject
 	{
-		internal PdfCosObjectType activeContainer;
+		internal PdfCosObjectType objectType;
 
 		public PdfCosObject()
 		{
 
 		}
 
-		public PdfCosObjectType Type => this.activeContainer;
+		public PdfCosObjectType Type => this.objectType;
 
 		/// <summary>
 		/// Writes nothing by default, so a subclass without an override leaves no bytes in the
 		/// output.
 		/// </summary>
-		internal virtual void ListAction(SaveContext saveContext, long objectNumber)
+		internal virtual void WriteTo(SaveContext saveContext, long objectNumber)
 		{
 		}
 
-		internal virtual void SortStream()
+		internal virtual void ClearItems()
 		{
 		}
 

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.ObjectNumber, this.GenerationNumber, base.ToString());
 		}
 
-		internal override void ListAction(SaveContext saveContext, long objectNumber)
+		internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
 			if (IsModified || !saveContext.DisableBitmap)
 			{

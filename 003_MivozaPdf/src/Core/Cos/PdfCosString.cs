@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public PdfCosString()
 		{
-			activeContainer = PdfCosObjectType.String;
+			objectType = PdfCosObjectType.String;
 		}
 
 		/// <summary>
@@ -97,9 +97,9 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Implements object serialization logic.
 		/// </summary>
-		/// <param name="activeContainer">COS object writer.</param>
-		/// <param name="node">Random access stream.</param>
-		internal override void ListAction(SaveContext activeContainer, long node)
+		/// <param name="saveContext">COS object writer.</param>
+		/// <param name="objectNumber">Random access stream.</param>
+		internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
 			// The text form is converted first but is replaced whenever binary bytes are present,
 			// so binary data takes priority over Value.
@@ -113,11 +113,11 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				// Encryption receives the object number as an int, with generation zero; the
 				// encrypted bytes, not the plain ones, are what get escaped below.
-				binaryString = activeContainer.SecurityHandler.UpdateDatabase(binaryString, (int)node, 0);
+				binaryString = saveContext.SecurityHandler.UpdateDatabase(binaryString, (int)objectNumber, 0);
 			}
 
 			// A null result still writes an empty pair of parentheses.
-			this.WriteLiteralString(activeContainer.Stream, binaryString);
+			this.WriteLiteralString(saveContext.Stream, binaryString);
 		}
 
 		internal void WriteLiteralString(Stream stream, byte[] bytes)

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // A fresh serializer is built for each write and writes the properties object
                 // straight into the same stream.
                 SaveContext ser = new SaveContext(0, cosStream, new NoSecurityHandler(), false);
-                _properties.ListAction(ser, 0);
+                _properties.WriteTo(ser, 0);
                 cosStream.WriteByte((byte)' ');
             }
             base.Write(cosStream);
