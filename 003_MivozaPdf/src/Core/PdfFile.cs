@@ -1038,7 +1038,7 @@ namespace Mivoza.Pdf.Core
 
 			if (securityHandler != null)
 			{
-				this.encryptDictionary = securityHandler.OrderCommand();
+				this.encryptDictionary = securityHandler.CreateEncryptionDictionary();
 				totalObjectCount = this.encryptDictionary.AssignNumber(result, totalObjectCount);
 			}
 			else
@@ -1236,7 +1236,7 @@ namespace Mivoza.Pdf.Core
 
 			if (securityHandler != null)
 			{
-				this.encryptDictionary = securityHandler.OrderCommand();
+				this.encryptDictionary = securityHandler.CreateEncryptionDictionary();
 			}
 			else
 			{

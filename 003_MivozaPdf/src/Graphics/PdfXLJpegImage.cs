@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
 		private void LoadLazyData(Stream stream, SaveContext target, long position)
 		{
 			// The position is cast to int, so offsets beyond Int32.MaxValue do not fit.
-			target.SecurityHandler.SortStream(stream, target.Stream, (int)position, 0);
+			target.SecurityHandler.EncryptStream(stream, target.Stream, (int)position, 0);
 		}
 
 		#endregion

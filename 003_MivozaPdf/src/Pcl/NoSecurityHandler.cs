@@ -8,36 +8,36 @@ namespace Mivoza.Pdf.Pcl
         {
         }
 
-        internal override byte[] UpdateDatabase(byte[] activeContainer, int node, int pathID)
+        internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
         {
-            return activeContainer;
+            return data;
         }
 
-        internal override byte[] FindDockingPane(byte[] activeContainer, int node, int pathID)
+        internal override byte[] DecryptCore(byte[] data, int objectNumber, int generationNumber)
         {
-            return activeContainer;
+            return data;
         }
 
-        internal override void SortStream(Stream activeContainer, Stream node, int pathID, int previousAddress)
+        internal override void EncryptStream(Stream source, Stream destination, int objectNumber, int generationNumber)
         {
             byte[] buffer = new byte[0x10000];
-            int readBytes = activeContainer.Read(buffer, 0, buffer.Length);
+            int readBytes = source.Read(buffer, 0, buffer.Length);
 
             while (readBytes > 0)
             {
-                node.Write(buffer, 0, readBytes);
-                readBytes = activeContainer.Read(buffer, 0, buffer.Length);
+                destination.Write(buffer, 0, readBytes);
+                readBytes = source.Read(buffer, 0, buffer.Length);
             }
         }
 
-        internal override Stream UpdateDatabase(Stream activeContainer, int node, int pathID)
+        internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
         {
-            return activeContainer;
+            return data;
         }
 
-        internal override Stream FindDockingPane(Stream activeContainer, int node, int pathID)
+        internal override Stream DecryptCore(Stream data, int objectNumber, int generationNumber)
         {
-            return activeContainer;
+            return data;
         }
     }
 }

@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Pcl
 					if (ids != null)
 						documentId = (ids[0] as PdfCosString).BinaryValue;
 
-					securityHandler = PdfStandardSecurityHandler.HideConfig(encryptDictionary, documentId, password);
+					securityHandler = PdfStandardSecurityHandler.FromEncryptionDictionary(encryptDictionary, documentId, password);
 					parser.SecurityHandler = securityHandler;
 				}
 			}
@@ -174,16 +174,16 @@ namespace Mivoza.Pdf.Pcl
 
 					byte[] key1, key2, key3, key4, key5;
 
-					securityHandler = PdfStandardSecurityHandler.ReplaceDeployment(encryptDictionary, documentId, password, out key1, out key2, out key3, out key4, out key5);
+					securityHandler = PdfStandardSecurityHandler.ReadEncryptionDictionary(encryptDictionary, documentId, password, out key1, out key2, out key3, out key4, out key5);
 
 					switch (passwordType)
 					{
 						case 1:
-							valid = (securityHandler as PdfStandardSecurityHandler).TestQueue(key1, key2);
+							valid = (securityHandler as PdfStandardSecurityHandler).ValidateUserPassword(key1, key2);
 							break;
 
 						case 2:
-							valid = (securityHandler as PdfStandardSecurityHandler).UpdateToolbar(key1, key2);
+							valid = (securityHandler as PdfStandardSecurityHandler).ValidateOwnerPassword(key1, key2);
 							break;
 					}
 				}

@@ -834,7 +834,7 @@ namespace Mivoza.Pdf.Pcl
             switch (_compression)
             {
                 case TiffCompression.None:
-                    ch.SecurityHandler.SelectForm((int) offset, 0);
+                    ch.SecurityHandler.BeginEncrypt((int) offset, 0);
 
                     for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                     {
@@ -857,13 +857,13 @@ namespace Mivoza.Pdf.Pcl
 
                                 memStream.Position = 0;
                                 memOperation.Write(btCache, 0, btOffset);
-                                ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                             }
                             else
                             {
                                 memStream.Position = 0;
                                 memOperation.Write(chunk, 0, read);
-                                ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                             }
 
                             read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
@@ -873,8 +873,8 @@ namespace Mivoza.Pdf.Pcl
                     memStream.Position = 0;
                     memOperation.Finish();
                     memOperation.Close();
-                    ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
-                    ch.SecurityHandler.ListAction(ch.Stream);
+                    ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
+                    ch.SecurityHandler.EndEncrypt(ch.Stream);
                     break;
 
                 case TiffCompression.AdobeDeflate:
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.Pcl
                     var memOperationSubArray = new ZlibCodec(memStreamSubArray, ZlibMode.Decompress,
                         ZlibLevel.Default);
 
-                    ch.SecurityHandler.SelectForm((int) offset, 0);
+                    ch.SecurityHandler.BeginEncrypt((int) offset, 0);
 
                     for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                     {
@@ -922,13 +922,13 @@ namespace Mivoza.Pdf.Pcl
 
                                 memStream.Position = 0;
                                 memOperation.Write(btCache, 0, btOffset);
-                                ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                             }
                             else
                             {
                                 memStream.Position = 0;
                                 memOperation.Write(subArray, 0, (int) subArrayLength);
-                                ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                             }
 
                             read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
@@ -963,13 +963,13 @@ namespace Mivoza.Pdf.Pcl
 
                                 memStream.Position = 0;
                                 memOperation.Write(btCache, 0, btOffset);
-                                ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                             }
                             else
                             {
                                 memStream.Position = 0;
                                 memOperation.Write(subArray, 0, (int) subArrayLength);
-                                ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                             }
                         }
                     }
@@ -977,8 +977,8 @@ namespace Mivoza.Pdf.Pcl
                     memStream.Position = 0;
                     memOperation.Finish();
                     memOperation.Close();
-                    ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
-                    ch.SecurityHandler.ListAction(ch.Stream);
+                    ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
+                    ch.SecurityHandler.EndEncrypt(ch.Stream);
                     break;
 
                 case TiffCompression.Lzw:
@@ -1008,7 +1008,7 @@ namespace Mivoza.Pdf.Pcl
                                 comps++;
                             }
 
-                            ch.SecurityHandler.SelectForm((int) offset, 0);
+                            ch.SecurityHandler.BeginEncrypt((int) offset, 0);
 
                             for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                             {
@@ -1071,13 +1071,13 @@ namespace Mivoza.Pdf.Pcl
 
                                         memStream.Position = 0;
                                         memOperation.Write(btCache, 0, btOffset);
-                                        ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                        ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                                     }
                                     else
                                     {
                                         memStream.Position = 0;
                                         memOperation.Write(chunkArray, 0, (int) chunkArrayLength);
-                                        ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                        ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                                     }
 
                                     read = imcStream.Read(chunk, 0, chunk.Length);
@@ -1087,8 +1087,8 @@ namespace Mivoza.Pdf.Pcl
                             memStream.Position = 0;
                             memOperation.Finish();
                             memOperation.Close();
-                            ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
-                            ch.SecurityHandler.ListAction(ch.Stream);
+                            ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
+                            ch.SecurityHandler.EndEncrypt(ch.Stream);
                         }
                     }
                     break;
@@ -1121,7 +1121,7 @@ namespace Mivoza.Pdf.Pcl
             switch (_compression)
             {
                 case TiffCompression.None:
-                    ch.SecurityHandler.SelectForm((int) offset, 0);
+                    ch.SecurityHandler.BeginEncrypt((int) offset, 0);
 
                     for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                     {
@@ -1140,7 +1140,7 @@ namespace Mivoza.Pdf.Pcl
 
                             memStream.Position = 0;
                             memOperation.Write(btCache, 0, btOffset);
-                            ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                            ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
 
                             read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
                         }
@@ -1149,8 +1149,8 @@ namespace Mivoza.Pdf.Pcl
                     memStream.Position = 0;
                     memOperation.Finish();
                     memOperation.Close();
-                    ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
-                    ch.SecurityHandler.ListAction(ch.Stream);
+                    ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
+                    ch.SecurityHandler.EndEncrypt(ch.Stream);
                     break;
 
                 case TiffCompression.AdobeDeflate:
@@ -1161,7 +1161,7 @@ namespace Mivoza.Pdf.Pcl
                     var memOperationSubArray = new ZlibCodec(memStreamSubArray, ZlibMode.Decompress,
                         ZlibLevel.Default);
 
-                    ch.SecurityHandler.SelectForm((int) offset, 0);
+                    ch.SecurityHandler.BeginEncrypt((int) offset, 0);
 
                     for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                     {
@@ -1189,7 +1189,7 @@ namespace Mivoza.Pdf.Pcl
 
                             memStream.Position = 0;
                             memOperation.Write(btCache, 0, btOffset);
-                            ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                            ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
 
                             read = imgTiffMemStream.Read(chunk, 0, chunk.Length);
                         }
@@ -1214,15 +1214,15 @@ namespace Mivoza.Pdf.Pcl
 
                             memStream.Position = 0;
                             memOperation.Write(btCache, 0, btOffset);
-                            ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                            ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                         }
                     }
 
                     memStream.Position = 0;
                     memOperation.Finish();
                     memOperation.Close();
-                    ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
-                    ch.SecurityHandler.ListAction(ch.Stream);
+                    ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
+                    ch.SecurityHandler.EndEncrypt(ch.Stream);
                     break;
 
                 case TiffCompression.Lzw:
@@ -1236,7 +1236,7 @@ namespace Mivoza.Pdf.Pcl
                             var colRed = 0;
                             var comps = _indexed != null ? 4 : 3;
 
-                            ch.SecurityHandler.SelectForm((int) offset, 0);
+                            ch.SecurityHandler.BeginEncrypt((int) offset, 0);
 
                             for (var stripIndex = 0; stripIndex < _stripOffsets.Length; stripIndex++)
                             {
@@ -1289,7 +1289,7 @@ namespace Mivoza.Pdf.Pcl
 
                                     memStream.Position = 0;
                                     memOperation.Write(btCache, 0, btOffset);
-                                    ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
+                                    ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
                                     read = imcStream.Read(chunk, 0, chunk.Length);
                                 }
                             }
@@ -1297,8 +1297,8 @@ namespace Mivoza.Pdf.Pcl
                             memStream.Position = 0;
                             memOperation.Finish();
                             memOperation.Close();
-                            ch.SecurityHandler.RegisterConfig(memCache, 0, (int) memStream.Position, ch.Stream);
-                            ch.SecurityHandler.ListAction(ch.Stream);
+                            ch.SecurityHandler.EncryptPart(memCache, 0, (int) memStream.Position, ch.Stream);
+                            ch.SecurityHandler.EndEncrypt(ch.Stream);
                         }
                     }
                     break;

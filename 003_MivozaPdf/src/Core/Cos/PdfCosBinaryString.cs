@@ -56,9 +56,9 @@ namespace Mivoza.Pdf.Core.Cos
             string hexDigits = "0123456789ABCDEF";
             int resource = 0;
 
-            // The bytes pass through SecurityHandler.UpdateDatabase with the object number first,
+            // The bytes pass through SecurityHandler.Encrypt with the object number first,
             // and the hex is written from the result, not from the stored bytes.
-            byte[] nodeBeforeOrCurrentVariable = saveContext.SecurityHandler.UpdateDatabase(currentData, (int)objectNumber, 0);
+            byte[] nodeBeforeOrCurrentVariable = saveContext.SecurityHandler.Encrypt(currentData, (int)objectNumber, 0);
 
             // 60 and 62 are the ASCII codes for '<' and '>', which enclose the hex digits.
             saveContext.Stream.WriteByte(60);

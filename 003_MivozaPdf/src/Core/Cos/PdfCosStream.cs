@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Core.Cos
 						// Rewound so the transform reads the whole content; the resulting length
 						// is stored before the dictionary is written.
 						outputStream.Position = 0;
-						outputStream = saveContext.SecurityHandler.UpdateDatabase(outputStream, (int)this.ObjectNumber, 0) as PdfStream;
+						outputStream = saveContext.SecurityHandler.Encrypt(outputStream, (int)this.ObjectNumber, 0) as PdfStream;
 
 						this["/Length"] = new PdfCosNumber(outputStream.Length);
 					}

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				// Encryption receives the object number as an int, with generation zero; the
 				// encrypted bytes, not the plain ones, are what get escaped below.
-				binaryString = saveContext.SecurityHandler.UpdateDatabase(binaryString, (int)objectNumber, 0);
+				binaryString = saveContext.SecurityHandler.Encrypt(binaryString, (int)objectNumber, 0);
 			}
 
 			// A null result still writes an empty pair of parentheses.

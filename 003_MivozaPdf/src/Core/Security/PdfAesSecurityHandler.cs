@@ -80,21 +80,21 @@ namespace Mivoza.Pdf.Core.Security
             aesSecurityHandler = new AesCbcCipher();
         }
 
-        internal void ReduceAspect(byte[] key)
+        internal void SetKey(byte[] key)
         {
             this.key = key;
-            keywordsID = new Md5Hash();
+            md5Hash = new Md5Hash();
         }
 
-        internal override void ShowVector(byte[] password)
+        internal override void DeriveKeys(byte[] password)
         {
             if (KeySize == 128)
             {
-                base.ShowVector(password);
+                base.DeriveKeys(password);
             }
             else
             {
-                keywordsID = new Md5Hash();
+                md5Hash = new Md5Hash();
 
                 this.key = new byte[32];
 
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Core.Security
             byte[] buffer = new byte[16];
 
             // Sign-extended like /P, so bytes 4 to 7 are 0xFF as the specification asks.
-            long p = (int)IncreaseMenuItem;
+            long p = (int)Permissions;
 
             for (int i = 0; i < 8; i++)
             {
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Core.Security
             ecbCipher.ProcessBlock(buffer, 0, perms, 0);
         }
 
-        internal override byte[] UpdateDatabase(byte[] objectBlob, int objectNumber, int objectGeneration)
+        internal override byte[] Encrypt(byte[] objectBlob, int objectNumber, int objectGeneration)
         {
             long totalMemoryBytes = GC.GetTotalMemory(false);
             long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Core.Security
 
             #endregion Concatenate memoryBytes and ticksBytes
 
-            dataBytes = keywordsID.ComputeHash(dataBytes); // encrypt the initialization vector
+            dataBytes = md5Hash.ComputeHash(dataBytes); // encrypt the initialization vector
 
             byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
 
@@ -323,21 +323,21 @@ namespace Mivoza.Pdf.Core.Security
             return encryptedData;
         }
 
-        internal override byte[] FindDockingPane(byte[] activeContainer, int node, int pathID)
+        internal override byte[] DecryptCore(byte[] data, int objectNumber, int objectGeneration)
         {
             byte[] returnBlob = null;
 
-            if (activeContainer.Length > 16)
+            if (data.Length > 16)
             {
                 byte[] initializationVector = new byte[16];
 
-                Array.Copy(activeContainer, 0, initializationVector, 0, initializationVector.Length);
+                Array.Copy(data, 0, initializationVector, 0, initializationVector.Length);
 
-                byte[] blob = new byte[activeContainer.Length - initializationVector.Length];
+                byte[] blob = new byte[data.Length - initializationVector.Length];
 
-                Array.Copy(activeContainer, initializationVector.Length, blob, 0, blob.Length);
+                Array.Copy(data, initializationVector.Length, blob, 0, blob.Length);
 
-                byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(node, pathID, objSalt) : key;
+                byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
 
                 AesCipher cipher = new AesCipher(false, encryptionObjectKey, initializationVector);
 
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Core.Security
             return returnBlob;
         }
 
-        internal override void SelectForm(int objectNumber, int objectGeneration)
+        internal override void BeginEncrypt(int objectNumber, int objectGeneration)
         {
             long totalMemoryBytes = GC.GetTotalMemory(false);
             long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
@@ -384,14 +384,14 @@ namespace Mivoza.Pdf.Core.Security
 
             #endregion Concatenate memoryBytes and ticksBytes
 
-            dataBytes = keywordsID.ComputeHash(dataBytes); // encrypt the initialization vector
+            dataBytes = md5Hash.ComputeHash(dataBytes); // encrypt the initialization vector
 
             byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
 
             activeCryptoTransform = new AesCipher(true, encryptionObjectKey, dataBytes);
         }
 
-        internal override void RegisterConfig(byte[] buffer, int offset, int count, Stream destination)
+        internal override void EncryptPart(byte[] buffer, int offset, int count, Stream destination)
         {
             byte[] encryptedBuffer = activeCryptoTransform.ProcessBytes(buffer, offset, count);
 
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal override void ListAction(Stream destination)
+        internal override void EndEncrypt(Stream destination)
         {
             byte[] finalBuffer = activeCryptoTransform.DoFinal();
 
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal override void SortStream(Stream source, Stream destination, int objectNumber, int objectGeneration)
+        internal override void EncryptStream(Stream source, Stream destination, int objectNumber, int objectGeneration)
         {
             long totalMemoryBytes = GC.GetTotalMemory(false);
             long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Core.Security
 
             #endregion Concatenate memoryBytes and ticksBytes
 
-            dataBytes = keywordsID.ComputeHash(dataBytes); // encrypt the initialization vector
+            dataBytes = md5Hash.ComputeHash(dataBytes); // encrypt the initialization vector
 
             byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
 
@@ -475,28 +475,28 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal override Stream UpdateDatabase(Stream objectBlobStream, int objectNumber, int objectGeneration)
+        internal override Stream Encrypt(Stream objectBlobStream, int objectNumber, int objectGeneration)
         {
             PdfBlockStream returnStream = new PdfBlockStream();
 
-            SortStream(objectBlobStream, returnStream, objectNumber, objectGeneration);
+            EncryptStream(objectBlobStream, returnStream, objectNumber, objectGeneration);
 
             return returnStream;
         }
 
-        internal override Stream FindDockingPane(Stream activeContainer, int node, int pathID)
+        internal override Stream DecryptCore(Stream data, int objectNumber, int objectGeneration)
         {
             PdfBlockStream returnStream = null;
 
-            if (activeContainer.Length > 16)
+            if (data.Length > 16)
             {
-                activeContainer.Position = 0;
+                data.Position = 0;
 
                 byte[] initializationVector = new byte[16];
 
-                activeContainer.Read(initializationVector, 0, initializationVector.Length);
+                data.Read(initializationVector, 0, initializationVector.Length);
 
-                byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(node, pathID, objSalt) : key;
+                byte[] encryptionObjectKey = (KeySize == 128) ? GetObjectEncryptionKey(objectNumber, objectGeneration, objSalt) : key;
 
                 returnStream = new PdfBlockStream();
 
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Core.Security
 
                 do
                 {
-                    readbytes = activeContainer.Read(buffer, 0, buffer.Length);
+                    readbytes = data.Read(buffer, 0, buffer.Length);
 
                     if (readbytes > 0)
                     {
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Core.Security
             return returnStream;
         }
 
-        internal void FormatDeployment(bool useUserPassword, byte[] userValue, byte[] userEncryptedKey, byte[] ownerValue, byte[] ownerEncryptedKey, byte[] permsValue)
+        internal void DecryptFileKey(bool useUserPassword, byte[] userValue, byte[] userEncryptedKey, byte[] ownerValue, byte[] ownerEncryptedKey, byte[] permsValue)
         {
             byte[] keySalt = new byte[8];
             byte[] decryptedPerms = new byte[16];
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Core.Security
 
             byte[] hash = hashAlgorithm.ComputeHash(hashInput);
 
-            if (ClearPartition == 6)
+            if (Revision == 6)
             {
                 if (useUserPassword)
                 {
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Core.Security
             ecbCipher.ProcessBlock(permsValue, 0, decryptedPerms, 0);
         }
 
-        internal override PdfCosDictionaryContainer OrderCommand()
+        internal override PdfCosDictionaryContainer CreateEncryptionDictionary()
         {
             int vnum, rnum;
             string cfm;
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.Core.Security
                 cfm = "/AESV2";
             }
 
-            PdfCosDictionaryContainer encryptionDictionary = base.OrderCommand();
+            PdfCosDictionaryContainer encryptionDictionary = base.CreateEncryptionDictionary();
 
             if (oe != null)
             {

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Core.Security
             return returnStream;
         }
 
-        internal override byte[] UpdateDatabase(byte[] objectBlob, int objectNumber, int objectGeneration)
+        internal override byte[] Encrypt(byte[] objectBlob, int objectNumber, int objectGeneration)
         {
             byte[] encryptionObjectKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
 
@@ -101,20 +101,20 @@ namespace Mivoza.Pdf.Core.Security
             return encryptedData;
         }
 
-        internal override byte[] FindDockingPane(byte[] activeContainer, int node, int pathID)
+        internal override byte[] DecryptCore(byte[] data, int objectNumber, int objectGeneration)
         {
-            byte[] encryptionObjectKey = GetObjectEncryptionKey(node, pathID, null);
+            byte[] encryptionObjectKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
 
             SetupRC4(encryptionObjectKey, 0, encryptionObjectKey.Length);
 
-            byte[] decryptedData = new byte[activeContainer.Length];
+            byte[] decryptedData = new byte[data.Length];
 
-            EncryptRC4(activeContainer, 0, activeContainer.Length, decryptedData);
+            EncryptRC4(data, 0, data.Length, decryptedData);
 
             return decryptedData;
         }
 
-        internal override void SelectForm(int objectNumber, int objectGeneration)
+        internal override void BeginEncrypt(int objectNumber, int objectGeneration)
         {
             byte[] encryptionObjectKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
 
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Core.Security
             streamIndexJ = 0;
         }
 
-        internal override void RegisterConfig(byte[] buffer, int offset, int count, Stream destination)
+        internal override void EncryptPart(byte[] buffer, int offset, int count, Stream destination)
         {
             byte temp;
             byte[] encryptedBuffer = new byte[count];
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf.Core.Security
             destination.Write(encryptedBuffer, 0, count);
         }
 
-        internal override void ListAction(Stream destination)
+        internal override void EndEncrypt(Stream destination)
         {
         }
 
-        internal override void SortStream(Stream source, Stream destination, int objectNumber, int objectGeneration)
+        internal override void EncryptStream(Stream source, Stream destination, int objectNumber, int objectGeneration)
         {
             byte[] encryptionObjectKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Core.Security
             TransformRC4(source, destination);
         }
 
-        internal override Stream UpdateDatabase(Stream objectBlobStream, int objectNumber, int objectGeneration)
+        internal override Stream Encrypt(Stream objectBlobStream, int objectNumber, int objectGeneration)
         {
             byte[] encryptionObjectKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
 
@@ -166,16 +166,16 @@ namespace Mivoza.Pdf.Core.Security
             return TransformRC4(objectBlobStream);
         }
 
-        internal override Stream FindDockingPane(Stream activeContainer, int node, int pathID)
+        internal override Stream DecryptCore(Stream data, int objectNumber, int objectGeneration)
         {
-            byte[] encryptionObjectKey = GetObjectEncryptionKey(node, pathID, null);
+            byte[] encryptionObjectKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
 
             SetupRC4(encryptionObjectKey, 0, encryptionObjectKey.Length);
 
-            return TransformRC4(activeContainer);
+            return TransformRC4(data);
         }
 
-        internal override PdfCosDictionaryContainer OrderCommand()
+        internal override PdfCosDictionaryContainer CreateEncryptionDictionary()
         {
             int vnum, rnum;
             int keyLength = KeySize;
@@ -196,11 +196,11 @@ namespace Mivoza.Pdf.Core.Security
                 rnum = 2;
             }
 
-            PdfCosDictionaryContainer encryptionDictionary = base.OrderCommand();
+            PdfCosDictionaryContainer encryptionDictionary = base.CreateEncryptionDictionary();
 
             encryptionDictionary["/O"] = new Core.Cos.PdfCosString(ownerKey);
             encryptionDictionary["/U"] = new Core.Cos.PdfCosString(userKey);
-            encryptionDictionary["/P"] = new Core.Cos.PdfCosNumber((int)IncreaseMenuItem);
+            encryptionDictionary["/P"] = new Core.Cos.PdfCosNumber((int)Permissions);
             encryptionDictionary["/V"] = new Core.Cos.PdfCosNumber(vnum);
             encryptionDictionary["/R"] = new Core.Cos.PdfCosNumber(rnum);
 

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Core.Security
 			set { this.documentID = value; }
 		}
 
-		internal byte[] CheckView
+		internal byte[] DocumentID
 		{
 			get { return this.documentID; }
 			set { this.documentID = value; }
@@ -30,60 +30,60 @@ namespace Mivoza.Pdf.Core.Security
 		/// </summary>
 		internal void Initialize()
 		{
-			this.BuildDatabase();
+			this.ComputeKeys();
 		}
 
-		internal virtual void BuildDatabase()
+		internal virtual void ComputeKeys()
 		{
 		}
 
 		/// <summary>
 		/// Builds the /Encrypt dictionary; null when the handler does not encrypt.
 		/// </summary>
-		internal virtual PdfCosDictionaryContainer OrderCommand()
+		internal virtual PdfCosDictionaryContainer CreateEncryptionDictionary()
 		{
 			return null;
 		}
 
 		internal byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
-			return this.FindDockingPane(data, objectNumber, generationNumber);
+			return this.DecryptCore(data, objectNumber, generationNumber);
 		}
 
 		internal Stream Decrypt(PdfBlockStream data, int objectNumber, int generationNumber)
 		{
-			return this.FindDockingPane(data, objectNumber, generationNumber);
+			return this.DecryptCore(data, objectNumber, generationNumber);
 		}
 
 		// encrypt
-		internal abstract byte[] UpdateDatabase(byte[] data, int objectNumber, int generationNumber);
+		internal abstract byte[] Encrypt(byte[] data, int objectNumber, int generationNumber);
 
-		internal abstract Stream UpdateDatabase(Stream data, int objectNumber, int generationNumber);
+		internal abstract Stream Encrypt(Stream data, int objectNumber, int generationNumber);
 
 		// decrypt
-		internal abstract byte[] FindDockingPane(byte[] data, int objectNumber, int generationNumber);
+		internal abstract byte[] DecryptCore(byte[] data, int objectNumber, int generationNumber);
 
-		internal abstract Stream FindDockingPane(Stream data, int objectNumber, int generationNumber);
+		internal abstract Stream DecryptCore(Stream data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Encrypts the whole source stream into the destination.
 		/// </summary>
-		internal abstract void SortStream(Stream source, Stream destination, int objectNumber, int generationNumber);
+		internal abstract void EncryptStream(Stream source, Stream destination, int objectNumber, int generationNumber);
 
 		/// <summary>
-		/// Starts encrypting one object in pieces: SelectForm, then RegisterConfig per piece, then
-		/// ListAction to write what is left.
+		/// Starts encrypting one object in pieces: BeginEncrypt, then EncryptPart per piece, then
+		/// EndEncrypt to write what is left.
 		/// </summary>
-		internal virtual void SelectForm(int objectNumber, int generationNumber)
+		internal virtual void BeginEncrypt(int objectNumber, int generationNumber)
 		{
 		}
 
-		internal virtual void RegisterConfig(byte[] buffer, int offset, int count, Stream destination)
+		internal virtual void EncryptPart(byte[] buffer, int offset, int count, Stream destination)
 		{
 			destination.Write(buffer, offset, count);
 		}
 
-		internal virtual void ListAction(Stream destination)
+		internal virtual void EndEncrypt(Stream destination)
 		{
 		}
 	}

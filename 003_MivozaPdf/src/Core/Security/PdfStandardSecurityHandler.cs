@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Core.Security
         private byte[] m_objectKey;
         private int m_objectKeyLength;
 
-        internal Md5Hash keywordsID;
+        internal Md5Hash md5Hash;
 
         private byte[] m_userPasswordBytes;
 
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Core.Security
 
         #region protected properties
 
-        internal int ClearPartition
+        internal int Revision
         {
             get { return m_revision; }
             set { m_revision = value; }
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Core.Security
             set { m_checkActivity = value; }
         }
 
-        internal long IncreaseMenuItem
+        internal long Permissions
         {
             get { return m_access; }
             set { m_access = value; }
@@ -302,18 +302,18 @@ namespace Mivoza.Pdf.Core.Security
         /// <summary>
         /// Calculates the encryption keys from the passwords and security handler parameters.
         /// </summary>
-        internal override void BuildDatabase()
+        internal override void ComputeKeys()
         {
-            ShowVector(null);
+            DeriveKeys(null);
         }
 
-        internal virtual void ShowVector(byte[] key)
+        internal virtual void DeriveKeys(byte[] key)
         {
             // A fresh context is created for each derivation. The order matters. Passwords are
             // padded first, because the owner key encrypts the padded user password. The owner key
             // is then computed before the encryption key, because O is hashed into it. The user
             // key comes last, because it is encrypted with the encryption key.
-            keywordsID = new Md5Hash();
+            md5Hash = new Md5Hash();
 
             PadPasswords();
             ComputeOwnerKey(key);
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Core.Security
             stream.Write(m_paddedUserPassword, 0, m_paddedUserPassword.Length);
             stream.Write(ownerKey, 0, ownerKey.Length);
 
-            long perm = IncreaseMenuItem;
+            long perm = Permissions;
             byte[] permBytes = new byte[4];
             // P is written as 4 little-endian bytes of its low 32 bits. The default 0xFFFFFFFC
             // gives FC FF FF FF.
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Core.Security
                 stream.WriteByte(0xff);
             }
 
-            byte[] hash = keywordsID.ComputeHash(stream.ToArray());
+            byte[] hash = md5Hash.ComputeHash(stream.ToArray());
             Array.Copy(hash, 0, m_objectKey, 0, m_objectKey.Length);
             // For 128-bit keys or revision 3, the first n key bytes are re-hashed 50 times. Only
             // those n bytes are fed back in each time.
@@ -399,8 +399,8 @@ namespace Mivoza.Pdf.Core.Security
             {
                 for (int k = 0; k < 50; ++k)
                 {
-                    Array.Copy(keywordsID.ComputeHash(m_objectKey), 0, m_objectKey, 0, m_objectKey.Length);
-                    keywordsID.Reset();
+                    Array.Copy(md5Hash.ComputeHash(m_objectKey), 0, m_objectKey, 0, m_objectKey.Length);
+                    md5Hash.Reset();
                 }
             }
         }
@@ -409,23 +409,23 @@ namespace Mivoza.Pdf.Core.Security
         {
             if (key == null)
             {
-                byte[] digest = keywordsID.ComputeHash(m_paddedOwnerPassword);
+                byte[] digest = md5Hash.ComputeHash(m_paddedOwnerPassword);
                 if (m_keySize == 128 || m_revision == 3)
                 {
                     for (int k = 0; k < 50; ++k)
                     {
-                        digest = keywordsID.ComputeHash(digest);
+                        digest = md5Hash.ComputeHash(digest);
                     }
                 }
                 byte[] key2 = new byte[m_keySize == 128 ? 16 : 5];
                 Array.Copy(digest, 0, key2, 0, key2.Length);
                 SetupRC4(key2, 0, key2.Length);
                 // The owner key is the padded user password encrypted with a key derived only from
-                // the owner password. That is what lets UpdateToolbar recover the user password.
+                // the owner password. That is what lets ValidateOwnerPassword recover the user password.
                 EncryptRC4(m_paddedUserPassword, 0, ownerKey.Length, ownerKey);
                 if (m_keySize == 128 || m_revision == 3)
                 {
-                    // XOR rounds 1..19 follow the initial pass, which is round 0. UpdateToolbar
+                    // XOR rounds 1..19 follow the initial pass, which is round 0. ValidateOwnerPassword
                     // replays them in reverse.
                     for (int k = 1; k < 20; ++k)
                     {
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Core.Security
                 md5.Write(m_padding, 0, m_padding.Length);
                 if (documentID != null)
                     md5.Write(documentID, 0, documentID.Length);
-                byte[] digest = keywordsID.ComputeHash(md5.ToArray());
+                byte[] digest = md5Hash.ComputeHash(md5.ToArray());
                 Array.Copy(digest, 0, userKey, 0, 16);
 
                 SetupRC4(m_objectKey, 0, m_objectKey.Length);
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Core.Security
             if (salt != null)
                 stream.Write(salt, 0, salt.Length);
 
-            byte[] key = keywordsID.ComputeHash(stream.ToArray());
+            byte[] key = md5Hash.ComputeHash(stream.ToArray());
             byte[] result = new byte[m_objectKeyLength];
             Array.Copy(key, 0, result, 0, m_objectKeyLength);
 
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Core.Security
         /// <param name="userValue">U value of the encryption dictionary.</param>
         /// <param name="ownerValue">O value of the encryption dictionary.</param>
         /// <returns>Returns true if password validation was successfull, otherwise false.</returns>
-        internal bool TestQueue(byte[] userValue, byte[] ownerValue)
+        internal bool ValidateUserPassword(byte[] userValue, byte[] ownerValue)
         {
 
             bool isValid = true;
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Core.Security
                 byte[] vsalt = new byte[8];
                 byte[] ksalt = new byte[8];
                 // U bytes 32..39 are the validation salt and bytes 40..47 the key salt. This
-                // requires U to be at least 48 bytes, which ReplaceDeployment enforces for 256-bit
+                // requires U to be at least 48 bytes, which ReadEncryptionDictionary enforces for 256-bit
                 // keys.
                 Array.Copy(userValue, 32, vsalt, 0, 8);
                 Array.Copy(userValue, 40, ksalt, 0, 8);
@@ -629,9 +629,9 @@ namespace Mivoza.Pdf.Core.Security
             }
             else
             {
-                // Passing the stored O value makes ShowVector copy it rather than derive it from
+                // Passing the stored O value makes DeriveKeys copy it rather than derive it from
                 // the owner password, so U is recomputed against the document's own O.
-                ShowVector(ownerValue);
+                DeriveKeys(ownerValue);
                 // When 128-bit keys or revision 3 are used, only the first 16 bytes of U are
                 // compared, because ComputeUserKey fills bytes 16..31 with random values.
                 int length = (m_keySize == 128 || m_revision == 3) ? 16 : 32;
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Core.Security
         /// <param name="userValue">U value of the encryption dictionary.</param>
         /// <param name="ownerValue">O value of the encryption dictionary.</param>
         /// <returns>Returns true if password validation was successfull, otherwise false.</returns>
-        internal bool UpdateToolbar(byte[] userValue, byte[] ownerValue)
+        internal bool ValidateOwnerPassword(byte[] userValue, byte[] ownerValue)
         {
             if (ownerValue == null)
                 return false;
@@ -710,16 +710,16 @@ namespace Mivoza.Pdf.Core.Security
             }
             else
             {
-                keywordsID = new Md5Hash();
+                md5Hash = new Md5Hash();
 
                 PadPasswords();
-                byte[] digest = keywordsID.ComputeHash(m_paddedOwnerPassword);
+                byte[] digest = md5Hash.ComputeHash(m_paddedOwnerPassword);
 
                 if (m_keySize == 128 || m_revision == 3)
                 {
                     for (int k = 0; k < 50; ++k)
                     {
-                        digest = keywordsID.ComputeHash(digest);
+                        digest = md5Hash.ComputeHash(digest);
                     }
                 }
 
@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.Core.Security
                 // correct owner password reduces to a user password check.
                 m_userPasswordBytes = usr;
 
-                return TestQueue(userValue, ownerValue);
+                return ValidateUserPassword(userValue, ownerValue);
             }
         }
 
@@ -850,7 +850,7 @@ namespace Mivoza.Pdf.Core.Security
         /// <param name="objectID">Pdf object number.</param>
         /// <param name="generationNumber">Pdf object generation number.</param>
         /// <returns>Returns encrypted data.</returns>
-        internal override byte[] UpdateDatabase(byte[] data, int objectID, int generationNumber)
+        internal override byte[] Encrypt(byte[] data, int objectID, int generationNumber)
         {
             return data;
         }
@@ -862,43 +862,43 @@ namespace Mivoza.Pdf.Core.Security
         /// <param name="objectID">Pdf object number.</param>
         /// <param name="generationNumber">Pdf object generation number.</param>
         /// <returns>Returns decrypted data.</returns>
-        internal override byte[] FindDockingPane(byte[] data, int objectID, int generationNumber)
+        internal override byte[] DecryptCore(byte[] data, int objectID, int generationNumber)
         {
             return data;
         }
 
-        internal override PdfCosDictionaryContainer OrderCommand()
+        internal override PdfCosDictionaryContainer CreateEncryptionDictionary()
         {
             PdfCosDictionaryContainer dictionary = new PdfCosDictionaryContainer();
             dictionary[PdfNames.Filter] = PdfNames.Standard;
             dictionary[PdfNames.Length] = new PdfCosNumber(m_keySize);
-            // O and U are written as the raw computed byte arrays, so BuildDatabase must run
+            // O and U are written as the raw computed byte arrays, so ComputeKeys must run
             // before this.
             dictionary[PdfNames.O] = new PdfCosString(ownerKey);
             dictionary[PdfNames.U] = new PdfCosString(userKey);
             // P is narrowed to int, so the default 0xFFFFFFFC is written as -4.
-            dictionary[PdfNames.P] = new PdfCosNumber((int)IncreaseMenuItem);
+            dictionary[PdfNames.P] = new PdfCosNumber((int)Permissions);
 
             return dictionary;
         }
 
-        internal static PdfSecurityHandler HideConfig(PdfCosDictionaryContainer dictionary, byte[] documentID, string password)
+        internal static PdfSecurityHandler FromEncryptionDictionary(PdfCosDictionaryContainer dictionary, byte[] documentID, string password)
         {
             if (dictionary == null)
             {
                 return new NoSecurityHandler();
             }
             byte[] userKey, ownerKey, userEncryptedKey, ownerEncryptedKey, permsValue;
-            PdfStandardSecurityHandler security = ReplaceDeployment(dictionary, documentID, password, out userKey, out ownerKey,
+            PdfStandardSecurityHandler security = ReadEncryptionDictionary(dictionary, documentID, password, out userKey, out ownerKey,
                 out userEncryptedKey, out ownerEncryptedKey, out permsValue);
 
             // The user password is tried first. Only if it fails is the same password tried as the
             // owner password, and it is rejected only when both checks fail.
-            bool test = security.TestQueue(userKey, ownerKey);
+            bool test = security.ValidateUserPassword(userKey, ownerKey);
 
             if (!test)
             {
-                bool ownerPasswordIsCorrect = security.UpdateToolbar(userKey, ownerKey);
+                bool ownerPasswordIsCorrect = security.ValidateOwnerPassword(userKey, ownerKey);
                 if (!ownerPasswordIsCorrect)
                     throw (new PdfInvalidPasswordException("Can not decrypt pdf file. Invalid password."));
             }
@@ -907,13 +907,13 @@ namespace Mivoza.Pdf.Core.Security
             // which of the two passwords matched.
             if (security.KeySize == 256)
             {
-                ((security as PdfAesSecurityHandler)).FormatDeployment(test, userKey, userEncryptedKey, ownerKey, ownerEncryptedKey, permsValue);
+                ((security as PdfAesSecurityHandler)).DecryptFileKey(test, userKey, userEncryptedKey, ownerKey, ownerEncryptedKey, permsValue);
             }
 
             return security;
         }
 
-        internal static PdfStandardSecurityHandler ReplaceDeployment(PdfCosDictionaryContainer dictionary, byte[] documentID,
+        internal static PdfStandardSecurityHandler ReadEncryptionDictionary(PdfCosDictionaryContainer dictionary, byte[] documentID,
             string password, out byte[] userKey, out byte[] ownerKey,
             out byte[] userEncryptedKey, out byte[] ownerEncryptedKey, out byte[] permsValue)
         {
@@ -993,13 +993,13 @@ namespace Mivoza.Pdf.Core.Security
                 security = new PdfRc4SecurityHandler();
             }
 
-            security.IncreaseMenuItem = access;
-            security.ClearPartition = R;
+            security.Permissions = access;
+            security.Revision = R;
             // The single supplied password is set as both user and owner password, so either check
             // can accept it.
             security.UserPassword = password;
             security.OwnerPassword = password;
-            security.CheckView = documentID;
+            security.DocumentID = documentID;
             // V=1 always means a 40-bit key, whatever /Length says.
             if (V == 1)
             {
@@ -1012,7 +1012,7 @@ namespace Mivoza.Pdf.Core.Security
             }
 
             // 256-bit handlers need at least 48 bytes in U and O, and the others need 32. O may be
-            // absent, which is checked again in UpdateToolbar.
+            // absent, which is checked again in ValidateOwnerPassword.
             int minKeyLength = security.KeySize == 256 ? 48 : 32;
             if (userKey.Length < minKeyLength || (ownerKey != null && ownerKey.Length < minKeyLength))
             {
