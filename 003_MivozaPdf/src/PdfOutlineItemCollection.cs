@@ -120,7 +120,7 @@ namespace Mivoza.Pdf
 			// Outlines dictionary instead. This branch needs the Document property to be set.
 			if (_owner == null)
 			{
-				PdfCosDictionary outlinesDictionary = (_document.ListGroup.DisableBitmap[PdfNames.Outlines] as PdfCosDictionary);
+				PdfCosDictionary outlinesDictionary = (_document.ListGroup.Catalog[PdfNames.Outlines] as PdfCosDictionary);
 				if (outlinesDictionary != null)
 				{
 					newItem.ItemDictionary[PdfNames.Parent] = outlinesDictionary;
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                cosDictionary = (_document.ListGroup.DisableBitmap[PdfNames.Outlines] as PdfCosDictionary);
+                cosDictionary = (_document.ListGroup.Catalog[PdfNames.Outlines] as PdfCosDictionary);
             }
 			
 			// When the Custom flag is set, the caller maintains the count itself.
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf
 
 			if (_owner == null)
 			{
-				PdfCosDictionary outlinesDictionary = (_document.ListGroup.DisableBitmap[PdfNames.Outlines] as PdfCosDictionary);
+				PdfCosDictionary outlinesDictionary = (_document.ListGroup.Catalog[PdfNames.Outlines] as PdfCosDictionary);
 				if (outlinesDictionary != null)
 				{
 					newItem.ItemDictionary[PdfNames.Parent] = outlinesDictionary;
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                cosDictionary = (_document.ListGroup.DisableBitmap[PdfNames.Outlines] as PdfCosDictionary);
+                cosDictionary = (_document.ListGroup.Catalog[PdfNames.Outlines] as PdfCosDictionary);
             }
 						
 			// After removal, Count is the old count minus one, so index == Count means the last
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                cosDictionary = (_document.ListGroup.DisableBitmap[PdfNames.Outlines] as PdfCosDictionary);
+                cosDictionary = (_document.ListGroup.Catalog[PdfNames.Outlines] as PdfCosDictionary);
             }
 
 			cosDictionary[PdfNames.First] = null;
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf
                 }
                 else
                 {
-                    cosDictionary = (_document.ListGroup.DisableBitmap[PdfNames.Outlines] as PdfCosDictionary);
+                    cosDictionary = (_document.ListGroup.Catalog[PdfNames.Outlines] as PdfCosDictionary);
                 }
 
 				cosDictionary[PdfNames.First] = item.ItemDictionary;
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf
                 }
                 else
                 {
-                    cosDictionary = (_document.ListGroup.DisableBitmap[PdfNames.Outlines] as PdfCosDictionary);
+                    cosDictionary = (_document.ListGroup.Catalog[PdfNames.Outlines] as PdfCosDictionary);
                 }
 
 				cosDictionary[PdfNames.Last] = item.ItemDictionary;

@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf
 			// Numbering starts at the writer's counter, and each call returns the next free
 			// number. With a counter of 10 and three objects, they get 10, 11 and 12 and the
 			// counter ends at 13.
-			Dictionary<IIndirectObject, bool> pageObjectsCollection = _document.ListGroup.DisableBitmap.CollectPageObjects(contentStreamContainer);
+			Dictionary<IIndirectObject, bool> pageObjectsCollection = _document.ListGroup.Catalog.CollectPageObjects(contentStreamContainer);
 
 
 			long objectNumber = _document.BeginSaveContext.NextObjectNumber;
@@ -1168,7 +1168,7 @@ namespace Mivoza.Pdf
 
 						if (xobject != null)
 						{
-							Dictionary<IIndirectObject, bool> objectCollection = _document.ListGroup.DisableBitmap.CollectPageObjects(xobject);
+							Dictionary<IIndirectObject, bool> objectCollection = _document.ListGroup.Catalog.CollectPageObjects(xobject);
 
 							foreach (KeyValuePair<IIndirectObject, bool> pageObject in objectCollection)
 							{

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf
             m_Document = document;
             // The root Pages node; its Count is read before any Kids array is created, so a
             // document with no Kids starts from the stored count.
-            m_Node = document.ListGroup.DisableBitmap[PdfNames.Pages] as PdfCosDictionaryContainer;
+            m_Node = document.ListGroup.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             int count = m_Node.GetEntryAsInt("/Count", 0);
 
             PdfCosArray kids = m_Node[PdfNames.Kids] as PdfCosArray;
@@ -29,14 +29,14 @@ namespace Mivoza.Pdf
 
             // When the flattened page list is present its length takes over from the root Count,
             // since the loop below reads pages from that list by index.
-            if (document.ListGroup.ReduceStub != null)
+            if (document.ListGroup.Parser != null)
             {
-                count = document.ListGroup.ReduceStub.PageObjects.Count;
+                count = document.ListGroup.Parser.PageObjects.Count;
             }
 
             for (int i = 0; i < count; ++i)
             {
-                PdfPage page = new PdfPage(document.ListGroup.ReduceStub.PageObjects[i] as PdfCosDictionaryContainer, readParts, strictParsing, suppressExceptions);
+                PdfPage page = new PdfPage(document.ListGroup.Parser.PageObjects[i] as PdfCosDictionaryContainer, readParts, strictParsing, suppressExceptions);
                 page.Document = document;
                 // Pages loaded from the file are marked so they are not written back as changed
                 // until edited.

@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Core
 		/// <returns>PdfPage</returns>
 		public PdfPage ExtractPage(int pageNumber)
 		{
-			return this.PrintCondition(pageNumber, false);
+			return this.LoadPage(pageNumber, false);
 		}
 
 		/// <summary>
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Core
 			return result;
 		}
 
-		internal PdfPage PrintCondition(int pageNumber, bool initializeAcroForm)
+		internal PdfPage LoadPage(int pageNumber, bool initializeAcroForm)
 		{
 			// initializeAcroForm is false on the public ExtractPage path.
 			PdfCosDictionary pageDictionary = this.parser.OrderCommand(pageNumber, true, initializeAcroForm);
@@ -710,14 +710,14 @@ namespace Mivoza.Pdf.Core
 			}
 		}
 
-		internal Mivoza.Pdf.Pcl.CatalogDictionary DisableBitmap
+		internal Mivoza.Pdf.Pcl.CatalogDictionary Catalog
 		{
 			get
 			{
 				return this.catalog;
 			}
 		}
-		internal Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer TogglePlugin
+		internal Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer InfoDictionary
 		{
 			get
 			{
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Core
 				this.infoDictionary = value;
 			}
 		}
-		internal Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer HideWindow
+		internal Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer EncryptDictionary
 		{
 			get
 			{
@@ -777,30 +777,30 @@ namespace Mivoza.Pdf.Core
 
 		internal PdfPage GetPage(int pageNumber, bool initializeAcroForm)
 		{
-			return this.PrintCondition(pageNumber, initializeAcroForm);
+			return this.LoadPage(pageNumber, initializeAcroForm);
 		}
 
 		internal void Save(Stream stream, byte[] fileID, PdfSecurityHandler securityHandler, bool useObjectStreams)
 		{
-			this.ExtractNetwork(stream, fileID, securityHandler, useObjectStreams);
+			this.WriteFile(stream, fileID, securityHandler, useObjectStreams);
 		}
 
 		internal void SaveNoDefaultFeatures(Stream stream, byte[] fileID, PdfSecurityHandler securityHandler, long objectIdentifier)
 		{
-			this.FindDockingPane(stream, fileID, securityHandler, objectIdentifier);
+			this.WriteIncrementalUpdate(stream, fileID, securityHandler, objectIdentifier);
 		}
 
 		internal PdfDocumentSteamExtension Write(Stream output, PdfSecurityHandler securityHandler, long objectIdentifier)
 		{
-			return (PdfDocumentSteamExtension)this.BuildDatabase(output, securityHandler, objectIdentifier);
+			return (PdfDocumentSteamExtension)this.BeginWrite(output, securityHandler, objectIdentifier);
 		}
 
 		internal void Write(SaveContext stream, byte[] fileID)
 		{
-			this.UpdateDatabase(stream, fileID);
+			this.FinishWrite(stream, fileID);
 		}
 
-		internal PdfFileParser ReduceStub
+		internal PdfFileParser Parser
 		{
 			get
 			{
@@ -998,18 +998,18 @@ namespace Mivoza.Pdf.Core
 		/// asNewDocument selects the object-stream body with a full cross-reference stream.
 		/// Otherwise a classic xref table is written.
 		/// </summary>
-		internal void ExtractNetwork(Stream stream, byte[] fileID, PdfSecurityHandler securityHandler, bool asNewDocument)
+		internal void WriteFile(Stream stream, byte[] fileID, PdfSecurityHandler securityHandler, bool asNewDocument)
 		{
 			this.WriteHeader(stream);
-			SaveContext bootLoader = this.WriteBody(stream, securityHandler, asNewDocument);
+			SaveContext saveContext = this.WriteBody(stream, securityHandler, asNewDocument);
 			long number = 0;
 			if (!asNewDocument)
 			{
 				// For a new document, the 0 passed on is replaced inside WriteTrailer by the
 				// position of the xref stream.
-				number = this.WriteXRefTable(bootLoader);
+				number = this.WriteXRefTable(saveContext);
 			}
-			this.WriteTrailer(bootLoader, number, 0L, fileID, asNewDocument);
+			this.WriteTrailer(saveContext, number, 0L, fileID, asNewDocument);
 		}
 
 		private void WriteHeader(Stream stream)
@@ -1223,7 +1223,7 @@ namespace Mivoza.Pdf.Core
 			PdfTokenWriter.WriteAscii(output.Stream, "\r\n%%EOF\r\n");
 		}
 
-		internal SaveContext BuildDatabase(Stream output, PdfSecurityHandler securityHandler, long totalIndirectObejctCount)
+		internal SaveContext BeginWrite(Stream output, PdfSecurityHandler securityHandler, long totalIndirectObejctCount)
 		{
 			bool writePdfHeader = true;
 			// The PDF header is written only when numbering starts at 1, which means this is the
@@ -1249,7 +1249,7 @@ namespace Mivoza.Pdf.Core
 
 			PdfCosDictionaryContainer pageTree = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 
-			// Only the page tree is numbered here. UpdateDatabase continues from NextObjectNumber to
+			// Only the page tree is numbered here. FinishWrite continues from NextObjectNumber to
 			// number the rest.
 			totalIndirectObejctCount = pageTree.AssignNumber(result, totalIndirectObejctCount);
 
@@ -1258,7 +1258,7 @@ namespace Mivoza.Pdf.Core
 			return result;
 		}
 
-		internal void UpdateDatabase(SaveContext stream, byte[] fileID)
+		internal void FinishWrite(SaveContext stream, byte[] fileID)
 		{
 			long totalObjectCount = stream.NextObjectNumber;
 
@@ -1325,7 +1325,7 @@ namespace Mivoza.Pdf.Core
 		/// <param name="fileID">A fileID to be used in a trailer.</param>
 		/// <param name="securityHandler">A security handler of the document. If null the document will not be encrypted after save.</param>
 		/// <param name="startXRefPosition">The first object number to assign to the updated objects.</param>
-		internal void FindDockingPane(Stream output, byte[] fileID, PdfSecurityHandler securityHandler, long startXRefPosition)
+		internal void WriteIncrementalUpdate(Stream output, byte[] fileID, PdfSecurityHandler securityHandler, long startXRefPosition)
 		{
 			// File trailer must be separated from the last section of the document's body by an EOL marker.
 			output.Seek(0, SeekOrigin.End);

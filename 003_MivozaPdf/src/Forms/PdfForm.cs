@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Forms
 
 			form = new PdfCosDictionaryContainer();
 			form[PdfNames.Fields] = new PdfCosArray();
-			document.ListGroup.DisableBitmap[PdfNames.AcroForm] = form;
+			document.ListGroup.Catalog[PdfNames.AcroForm] = form;
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 PdfVersion version = PdfVersion.Unknown;
                 // An unrecognised or absent /Version maps to Unknown.
-                string versionName = ListGroup.DisableBitmap.GetEntryAsString("/Version", "");
+                string versionName = ListGroup.Catalog.GetEntryAsString("/Version", "");
 
                 switch (versionName)
                 {
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Portfolios
                     }
                 }
 
-                ListGroup.DisableBitmap[PdfNames.Version] = new PdfCosName(version);
+                ListGroup.Catalog[PdfNames.Version] = new PdfCosName(version);
             }
         }
 
@@ -162,11 +162,11 @@ namespace Mivoza.Pdf.Portfolios
                     m_Extensions = value;
                     if (m_Extensions != null)
                     {
-                        PdfCosDictionary cosExtensions = ListGroup.DisableBitmap[PdfNames.Extensions] as PdfCosDictionary;
+                        PdfCosDictionary cosExtensions = ListGroup.Catalog[PdfNames.Extensions] as PdfCosDictionary;
                         if (cosExtensions == null)
                         {
                             cosExtensions = new PdfCosDictionary();
-                            ListGroup.DisableBitmap[PdfNames.Extensions] = cosExtensions;
+                            ListGroup.Catalog[PdfNames.Extensions] = cosExtensions;
                         }
 
                         // An existing ADBE entry keeps its other keys; only the level and base
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Portfolios
                     }
                     else
                     {
-                        PdfCosDictionary cosExtensions = ListGroup.DisableBitmap[PdfNames.Extensions] as PdfCosDictionary;
+                        PdfCosDictionary cosExtensions = ListGroup.Catalog[PdfNames.Extensions] as PdfCosDictionary;
                         if (cosExtensions != null)
                         {
                             PdfCosDictionary adbeDictionary = cosExtensions[PdfNames.ADBE] as PdfCosDictionary;
@@ -287,11 +287,11 @@ namespace Mivoza.Pdf.Portfolios
 
             if (m_Files != null && m_Files.Count > 0)
             {
-                PdfCosDictionary names = ListGroup.DisableBitmap[PdfNames.Names] as PdfCosDictionary;
+                PdfCosDictionary names = ListGroup.Catalog[PdfNames.Names] as PdfCosDictionary;
                 if (names == null)
                 {
                     names = new PdfCosDictionary();
-                    ListGroup.DisableBitmap[PdfNames.Names] = names;
+                    ListGroup.Catalog[PdfNames.Names] = names;
                 }
 
                 PdfCosDictionary embeddedFiles = names[PdfNames.EmbeddedFiles] as PdfCosDictionary;
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Portfolios
             // Names are refreshed before writing so the saved tree matches the current items and
             // folders.
             UpdateFileAttachments();
-            pdfFile.ExtractNetwork(stream, id, securityHandler, enableObjectCompression);
+            pdfFile.WriteFile(stream, id, securityHandler, enableObjectCompression);
         }
 
         protected override void InitDocument(PdfFile stream)
@@ -363,15 +363,15 @@ namespace Mivoza.Pdf.Portfolios
             ext.PdfVersion = PdfVersion.Version17;
 
             VersionExtension = ext;
-            stream.DisableBitmap[PdfNames.PageMode] = PdfNames.UseAttachments;
+            stream.Catalog[PdfNames.PageMode] = PdfNames.UseAttachments;
             // /Perms is dropped from the catalog.
-            stream.DisableBitmap[PdfNames.Perms] = null;
+            stream.Catalog[PdfNames.Perms] = null;
 
             // Pages come first, then the collection; the flattened page list is dropped
             // afterwards.
             InitPages();
             InitCollection();
-            pdfFile.ReduceStub = null;
+            pdfFile.Parser = null;
         }
 
         /// <summary>
@@ -380,12 +380,12 @@ namespace Mivoza.Pdf.Portfolios
         /// </summary>
         private void InitPages()
         {
-            PdfCosDictionary pages = pdfFile.DisableBitmap[PdfNames.Pages] as PdfCosDictionary;
+            PdfCosDictionary pages = pdfFile.Catalog[PdfNames.Pages] as PdfCosDictionary;
             if (pages == null)
             {
                 pages = new PdfCosDictionaryContainer();
                 pages[PdfNames.Type] = PdfNames.Pages;
-                pdfFile.DisableBitmap[PdfNames.Pages] = pages;
+                pdfFile.Catalog[PdfNames.Pages] = pages;
             }
 
             int count = pages.GetEntryAsInt("/Count", 0);
@@ -405,9 +405,9 @@ namespace Mivoza.Pdf.Portfolios
 
         private void InitCollection()
         {
-            m_Files = new PdfPortfolioItemCollection(pdfFile.DisableBitmap);
+            m_Files = new PdfPortfolioItemCollection(pdfFile.Catalog);
 
-            PdfCosDictionary collection = pdfFile.DisableBitmap[PdfNames.Collection] as PdfCosDictionary;
+            PdfCosDictionary collection = pdfFile.Catalog[PdfNames.Collection] as PdfCosDictionary;
 
             if (collection != null)
             {
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Portfolios
                 // A new collection starts in Details mode and is attached to the catalog at once.
                 m_Collection = new ResourceEditor();
                 m_Collection.LoadPane = PdfPortfolioDisplayMode.Details;
-                pdfFile.DisableBitmap[PdfNames.Collection] = m_Collection.ReplaceEditor;
+                pdfFile.Catalog[PdfNames.Collection] = m_Collection.ReplaceEditor;
             }
         }
     }
