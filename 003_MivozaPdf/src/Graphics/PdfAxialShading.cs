@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
 				_function = value;
 				// Stores the function's own dictionary, so later changes to that function object
 				// show in this shading.
-				DictionaryContainer[PdfNames.Function] = _function.ReplaceEditor;
+				DictionaryContainer[PdfNames.Function] = _function.CosDictionary;
 			}
 		}
 

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Order matters: the array must end up as name, names, alternate, transform so the
 			// positional indexes used elsewhere stay valid.
-			this.CosColorSpace.Add(this._tintTransform.ReplaceEditor);
+			this.CosColorSpace.Add(this._tintTransform.CosDictionary);
 
 			this.type = PdfColorSpaceType.DeviceN;
 			this.strokeOperator = "SCN";
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
 				this._tintTransform = value;
 				// The array slot is replaced as well so the written object always matches the
 				// in-memory function.
-				this.CosColorSpace[3] = this._tintTransform.ReplaceEditor;
+				this.CosColorSpace[3] = this._tintTransform.CosDictionary;
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("Function", "Function cannot be null.");
 
 				_function = value;
-				DictionaryContainer[PdfNames.Function] = _function.ReplaceEditor;
+				DictionaryContainer[PdfNames.Function] = _function.CosDictionary;
 			}
 		}
 

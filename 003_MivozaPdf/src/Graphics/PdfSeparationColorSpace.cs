@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
             (_tintTransform as PdfPostScriptFunction).PostScript = PdfStringConverter.Convert("{dup dup dup}");
             // Elements are appended in the order name, colorant, alternate, function, so indexes 1
             // to 3 line up with the setters below.
-            _cosArray.Add(_tintTransform.ReplaceEditor);
+            _cosArray.Add(_tintTransform.CosDictionary);
 
             type = PdfColorSpaceType.Separation;
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics
                 _tintTransform = value;
                 // The COS array is updated as well, so the written PDF uses the same function as
                 // the in-memory conversion.
-                _cosArray[3] = _tintTransform.ReplaceEditor;
+                _cosArray[3] = _tintTransform.CosDictionary;
             }
         }
 

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		/// </summary>
 		public PdfExponentialFunction()
 		{
-			this.ReplaceEditor[PdfNames.FunctionType] = new PdfCosNumber(2);
+			this.CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			this.Exponent = 1;
 			double[] c0 = new double[4];
 			this.C0 = c0;
-			this.ReplaceEditor[PdfNames.FunctionType] = new PdfCosNumber(2);
+			this.CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			this.C0 = c0;
 			this.C1 = c1;
 			this.Exponent = exponent;
-			this.ReplaceEditor[PdfNames.FunctionType] = new PdfCosNumber(2);
+			this.CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		#region function properties
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] returnValue = null;
-				PdfCosArray cosC0 = this.ReplaceEditor[PdfNames.C0] as PdfCosArray;
+				PdfCosArray cosC0 = this.CosDictionary[PdfNames.C0] as PdfCosArray;
 
 				if (cosC0 != null)
 				{
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				if (value != null)
 				{
-					this.ReplaceEditor[PdfNames.C0] = new PdfCosArray(value);
+					this.CosDictionary[PdfNames.C0] = new PdfCosArray(value);
 				}
 				else
 				{
-					this.ReplaceEditor[PdfNames.C0] = null;
+					this.CosDictionary[PdfNames.C0] = null;
 				}
 			}
 		}
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] returnValue = null;
-				PdfCosArray cosC1 = this.ReplaceEditor[PdfNames.C1] as PdfCosArray;
+				PdfCosArray cosC1 = this.CosDictionary[PdfNames.C1] as PdfCosArray;
 				if (cosC1 != null)
 				{
 					returnValue = cosC1.LoadIcon();
@@ -111,11 +111,11 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				if (value != null)
 				{
-					this.ReplaceEditor[PdfNames.C1] = new PdfCosArray(value);
+					this.CosDictionary[PdfNames.C1] = new PdfCosArray(value);
 				}
 				else
 				{
-					this.ReplaceEditor[PdfNames.C1] = null;
+					this.CosDictionary[PdfNames.C1] = null;
 				}
 			}
 		}
@@ -129,12 +129,12 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				// A missing N reads as 0, and x to the power 0 is 1, so the result is C1 for any
 				// input.
-				return this.ReplaceEditor.GetEntryAsNumber("/N", 0);
+				return this.CosDictionary.GetEntryAsNumber("/N", 0);
 			}
 
 			set
 			{
-				this.ReplaceEditor[PdfNames.N] = new PdfCosNumber(value);
+				this.CosDictionary[PdfNames.N] = new PdfCosNumber(value);
 			}
 		}
 
@@ -143,11 +143,11 @@ namespace Mivoza.Pdf.PdfFunctions
 		/// <summary>
 		/// Gets the number of return values.
 		/// </summary>
-		internal override int OrderActivity
+		internal override int OutputCount
 		{
 			get
 			{
-				int returnValue = base.OrderActivity;
+				int returnValue = base.OutputCount;
 
 				// With no Range the output count comes from the C0 length, then the C1 length, and
 				// otherwise is 1.
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override double[] Calculate(double[] input)
 		{
-			int outputCount = this.OrderActivity;
+			int outputCount = this.OutputCount;
 
 			double[] C0 = this.C0;
 			if (C0 == null)

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		/// <summary>
 		/// Gets or sets underlying cos dictionary.
 		/// </summary>
-		internal PdfCosDictionary ReplaceEditor
+		internal PdfCosDictionary CosDictionary
 		{
 			get { return cosDictionary; }
 			set { cosDictionary = value; }
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		/// <summary>
 		/// Gets number of input arguments.
 		/// </summary>
-		internal int LoadPane
+		internal int InputCount
 		{
 			// Domain and Range hold min and max pairs, so the number of inputs and outputs is half
 			// the array length; a missing array counts as zero.
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		/// <summary>
 		/// Gets the number of return values.
 		/// </summary>
-		internal virtual int OrderActivity
+		internal virtual int OutputCount
 		{
 			get
 			{

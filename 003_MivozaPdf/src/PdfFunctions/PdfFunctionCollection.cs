@@ -58,9 +58,9 @@ namespace Mivoza.Pdf.PdfFunctions
 
 			// Adding a function whose dictionary is already in the array does not insert it a
 			// second time.
-			if (this.cosArray.IndexOf(newItem.ReplaceEditor) == -1)
+			if (this.cosArray.IndexOf(newItem.CosDictionary) == -1)
 			{
-				this.cosArray.Insert(index, newItem.ReplaceEditor);
+				this.cosArray.Insert(index, newItem.CosDictionary);
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		protected override void SetItem(int index, PdfFunction newItem)
 		{
 			base.SetItem(index, newItem);
-			this.cosArray[index] = newItem.ReplaceEditor;
+			this.cosArray[index] = newItem.CosDictionary;
 		}
 
 		/// <summary>
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			base.RemoveItem(index);
 			// Remove matches by the dictionary rather than by index, so the first matching entry
 			// in the array is the one taken out.
-			this.cosArray.Remove(removedItem.ReplaceEditor);
+			this.cosArray.Remove(removedItem.CosDictionary);
 		}
 
 		/// <summary>

@@ -11,8 +11,8 @@ namespace Mivoza.Pdf.PdfFunctions
 	/// </summary>
 	public class PdfPostScriptFunction : PdfFunction
 	{
-		internal PdfPostScriptFunction(PdfCosDictionary activeContainer)
-			: base(activeContainer)
+		internal PdfPostScriptFunction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 			EnsureParsed();
 		}
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		public PdfPostScriptFunction()
 			: base(new PdfCosStream())
 		{
-			ReplaceEditor[PdfNames.FunctionType] = new PdfCosNumber(4);
+			CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(4);
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			: this()
 		{
 			PostScript = postScript;
-			ReplaceEditor[PdfNames.FunctionType] = new PdfCosNumber(4);
+			CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(4);
 		}
 
 		/// <summary>
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (ReplaceEditor as PdfCosStream).Stream;
+				return (CosDictionary as PdfCosStream).Stream;
 			}
 			set
 			{
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.PdfFunctions
 					throw new ArgumentNullException("Stream", "Stream cannot be null.");
 				}
 
-				(ReplaceEditor as PdfCosStream).Stream = value;
+				(CosDictionary as PdfCosStream).Stream = value;
 				instructions = null;
 			}
 		}
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 				byte[] buffer = new byte[64];
 
-				Pcl.Lexer lexer = new Pcl.Lexer((ReplaceEditor as PdfCosStream).DecodedStream);
+				Pcl.Lexer lexer = new Pcl.Lexer((CosDictionary as PdfCosStream).DecodedStream);
 				ParseBlock(lexer, buffer);
 			}
 		}
@@ -165,8 +165,8 @@ namespace Mivoza.Pdf.PdfFunctions
 			OperandStack stack = new OperandStack();
 			double value;
 			int i;
-			int inputCount = LoadPane;
-			int outputCount = OrderActivity;
+			int inputCount = InputCount;
+			int outputCount = OutputCount;
 			double[] output = new double[outputCount];
 
 			double[] domain = Domain;

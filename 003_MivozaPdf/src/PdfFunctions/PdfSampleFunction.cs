@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.PdfFunctions
         /// </summary>
         public PdfSampleFunction()
         {
-            ReplaceEditor[PdfNames.FunctionType] = new Cos.PdfCosNumber(0);
+            CosDictionary[PdfNames.FunctionType] = new Cos.PdfCosNumber(0);
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                Cos.PdfCosStream stream = ReplaceEditor as Cos.PdfCosStream;
+                Cos.PdfCosStream stream = CosDictionary as Cos.PdfCosStream;
                 return stream.Stream;
             }
             set
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Samples");
                 }
 
-                Cos.PdfCosStream stream = ReplaceEditor as Cos.PdfCosStream;
+                Cos.PdfCosStream stream = CosDictionary as Cos.PdfCosStream;
                 stream.Stream = value;
             }
         }
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 int[] size = null;
-                Cos.PdfCosArray sizeArray = ReplaceEditor[PdfNames.Size] as Cos.PdfCosArray;
+                Cos.PdfCosArray sizeArray = CosDictionary[PdfNames.Size] as Cos.PdfCosArray;
                 if (sizeArray != null)
                 {
                     size = sizeArray.ConnectNode();
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Size");
                 }
 
-                ReplaceEditor[PdfNames.Size] = new Cos.PdfCosArray(value);
+                CosDictionary[PdfNames.Size] = new Cos.PdfCosArray(value);
             }
         }
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] encode = null;
-                Cos.PdfCosArray encodeArray = ReplaceEditor[PdfNames.Encode] as Cos.PdfCosArray;
+                Cos.PdfCosArray encodeArray = CosDictionary[PdfNames.Encode] as Cos.PdfCosArray;
                 if (encodeArray != null)
                 {
                     encode = encodeArray.LoadIcon();
@@ -122,11 +122,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    ReplaceEditor[PdfNames.Encode] = new Cos.PdfCosArray(value);
+                    CosDictionary[PdfNames.Encode] = new Cos.PdfCosArray(value);
                 }
                 else
                 {
-                    ReplaceEditor[PdfNames.Encode] = null;
+                    CosDictionary[PdfNames.Encode] = null;
                 }
             }
         }
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] decode = null;
-                Cos.PdfCosArray decodeArray = ReplaceEditor[PdfNames.Decode] as Cos.PdfCosArray;
+                Cos.PdfCosArray decodeArray = CosDictionary[PdfNames.Decode] as Cos.PdfCosArray;
                 if (decodeArray != null)
                 {
                     decode = decodeArray.LoadIcon();
@@ -151,11 +151,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    ReplaceEditor[PdfNames.Decode] = new Cos.PdfCosArray(value);
+                    CosDictionary[PdfNames.Decode] = new Cos.PdfCosArray(value);
                 }
                 else
                 {
-                    ReplaceEditor[PdfNames.Decode] = null;
+                    CosDictionary[PdfNames.Decode] = null;
                 }
             }
         }
@@ -167,11 +167,11 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                return ReplaceEditor.GetEntryAsInt("/BitsPerSample", 0);
+                return CosDictionary.GetEntryAsInt("/BitsPerSample", 0);
             }
             set
             {
-                ReplaceEditor[PdfNames.BitsPerSample] = new Cos.PdfCosNumber(value);
+                CosDictionary[PdfNames.BitsPerSample] = new Cos.PdfCosNumber(value);
             }
         }
 
@@ -182,11 +182,11 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                return (PdfFunctionInterpolationMode)ReplaceEditor.GetEntryAsInt("/Order", 1);
+                return (PdfFunctionInterpolationMode)CosDictionary.GetEntryAsInt("/Order", 1);
             }
             set
             {
-                ReplaceEditor[PdfNames.Order] = new Cos.PdfCosNumber((int)value);
+                CosDictionary[PdfNames.Order] = new Cos.PdfCosNumber((int)value);
             }
         }
 
@@ -202,8 +202,8 @@ namespace Mivoza.Pdf.PdfFunctions
             int index;
 
             int[] size = Size;
-            int inputCount = LoadPane;
-            int outputCount = OrderActivity;
+            int inputCount = InputCount;
+            int outputCount = OutputCount;
             int sampleCount = GetSampleCount(size, inputCount, outputCount);
             double[] output = new double[outputCount];
             double[] domain = Domain;
@@ -347,11 +347,11 @@ namespace Mivoza.Pdf.PdfFunctions
 
         private void LoadSamples()
         {
-            int index = 0, inputCount = LoadPane;
+            int index = 0, inputCount = InputCount;
             int[] size = Size;
-            int count = GetSampleCount(size, inputCount, OrderActivity);
+            int count = GetSampleCount(size, inputCount, OutputCount);
 
-            Stream stream = (ReplaceEditor as Cos.PdfCosStream).DecodedStream;
+            Stream stream = (CosDictionary as Cos.PdfCosStream).DecodedStream;
             int bitsPerSample = BitsPerSample;
             if (stream.CanSeek && (long)count * bitsPerSample > stream.Length * 8)
             {

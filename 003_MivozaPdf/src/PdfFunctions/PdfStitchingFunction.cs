@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.PdfFunctions
 
         internal PdfStitchingFunction(Cos.PdfCosDictionary dictionary) : base(dictionary)
         {
-            Cos.PdfCosArray functionsArray = ReplaceEditor[PdfNames.Functions] as Cos.PdfCosArray;
+            Cos.PdfCosArray functionsArray = CosDictionary[PdfNames.Functions] as Cos.PdfCosArray;
 
             if (functionsArray == null)
             {
                 functionsArray = new Cos.PdfCosArray();
-                ReplaceEditor[PdfNames.Functions] = functionsArray;
+                CosDictionary[PdfNames.Functions] = functionsArray;
             }
 
             functions = new PdfFunctionCollection(functionsArray);
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.PdfFunctions
         public PdfStitchingFunction()
         {
             Cos.PdfCosArray functionsArray = new Cos.PdfCosArray();
-            ReplaceEditor[PdfNames.Functions] = functionsArray;
+            CosDictionary[PdfNames.Functions] = functionsArray;
             functions = new PdfFunctionCollection(functionsArray);
-            ReplaceEditor[PdfNames.FunctionType] = new Cos.PdfCosNumber(3);
+            CosDictionary[PdfNames.FunctionType] = new Cos.PdfCosNumber(3);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] bounds = null;
-                Cos.PdfCosArray boundsArray = ReplaceEditor[PdfNames.Bounds] as Cos.PdfCosArray;
+                Cos.PdfCosArray boundsArray = CosDictionary[PdfNames.Bounds] as Cos.PdfCosArray;
                 if (boundsArray != null)
                 {
                     bounds = boundsArray.LoadIcon();
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Bounds");
                 }
 
-                ReplaceEditor[PdfNames.Bounds] = new Cos.PdfCosArray(value);
+                CosDictionary[PdfNames.Bounds] = new Cos.PdfCosArray(value);
             }
         }
 
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] encode = null;
-                Cos.PdfCosArray encodeArray = ReplaceEditor[PdfNames.Encode] as Cos.PdfCosArray;
+                Cos.PdfCosArray encodeArray = CosDictionary[PdfNames.Encode] as Cos.PdfCosArray;
                 if (encodeArray != null)
                 {
                     encode = encodeArray.LoadIcon();
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Encode");
                 }
 
-                ReplaceEditor[PdfNames.Encode] = new Cos.PdfCosArray(value);
+                CosDictionary[PdfNames.Encode] = new Cos.PdfCosArray(value);
             }
         }
 
