@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Graphics
 				// step.
 				if (this.measure != null)
 				{
-					this.ContentStreamContainer[PdfNames.Measure] = this.measure.PrintCondition;
+					this.ContentStreamContainer[PdfNames.Measure] = this.measure.CosDictionary;
 				}
 				else
 				{

@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// The measure's object is stored here, or the entry is removed when the
 					// measure is null.
-					imageStream[PdfNames.Measure] = measure.PrintCondition;
+					imageStream[PdfNames.Measure] = measure.CosDictionary;
 				}
 				else
 				{

@@ -26,13 +26,13 @@ namespace Mivoza.Pdf.Spatial
 
 			{ get => cosCoodinateSystem.GetEntryAsString("/WKT", null); set { if (value != null) { cosCoodinateSystem[PdfNames.WKT] = new PdfCosString(value); } else { cosCoodinateSystem[PdfNames.WKT] = null; } } }
 		
-		internal PdfCosDictionary PublishFunction => cosCoodinateSystem;
+		internal PdfCosDictionary CosDictionary => cosCoodinateSystem;
 
 		/// <summary>
 		/// Wraps the dictionary according to its /Type. It returns null when /Type is missing or is
 		/// neither GEOGCS nor PROJCS.
 		/// </summary>
-		internal static PdfCoordinateSystem UpdateProject(PdfCosDictionary dictionary)
+		internal static PdfCoordinateSystem FromCosDictionary(PdfCosDictionary dictionary)
 		{
 			PdfCoordinateSystem system = null;
 

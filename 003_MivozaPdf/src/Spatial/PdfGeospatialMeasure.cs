@@ -40,14 +40,14 @@ namespace Mivoza.Pdf.Spatial
             {
                 // GCS and DCS entries that are absent or not dictionaries leave the cached
                 // coordinate system null.
-                this.gcsDictionary = PdfCoordinateSystem.UpdateProject(gcs);
+                this.gcsDictionary = PdfCoordinateSystem.FromCosDictionary(gcs);
             }
 
             gcs = measureDictionary[PdfNames.DCS] as PdfCosDictionary;
 
             if (gcs != null)
             {
-                dcsDictionary = PdfCoordinateSystem.UpdateProject(gcs);
+                dcsDictionary = PdfCoordinateSystem.FromCosDictionary(gcs);
             }
         }
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Spatial
 
                 gcsDictionary = value;
 
-                cosMeasure[PdfNames.GCS] = gcsDictionary.PublishFunction;
+                cosMeasure[PdfNames.GCS] = gcsDictionary.CosDictionary;
             }
         }
 
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (dcsDictionary != null)
                 {
-                    cosMeasure[PdfNames.DCS] = dcsDictionary.PublishFunction;
+                    cosMeasure[PdfNames.DCS] = dcsDictionary.CosDictionary;
                 }
                 else
                 {

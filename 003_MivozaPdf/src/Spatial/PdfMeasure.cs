@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Spatial
 		/// <summary>
 		/// Gets or sets the backing COS dictionary.
 		/// </summary>
-		internal PdfCosDictionary PrintCondition { get => cosMeasure; set => cosMeasure = value; }
+		internal PdfCosDictionary CosDictionary { get => cosMeasure; set => cosMeasure = value; }
 
 		/// <summary>
 		/// Only the /GEO subtype is recognized. Any other or missing subtype returns null.
 		/// </summary>
-		internal static PdfMeasure BuildResource(PdfCosDictionary dictionary)
+		internal static PdfMeasure FromCosDictionary(PdfCosDictionary dictionary)
 		{
 			PdfMeasure measure = null;
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Spatial
             if (measureDict != null)
             {
                 // The factory picks the concrete measure type from the dictionary.
-                this.measure = PdfMeasure.BuildResource(measureDict);
+                this.measure = PdfMeasure.FromCosDictionary(measureDict);
             }
 
             PdfCosDictionary pointDataDict = viewportDictionary[PdfNames.PtData] as PdfCosDictionary;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Spatial
         /// <summary>
         /// Gets the cos dictionary that represents viewport.
         /// </summary>
-        internal PdfCosDictionary OrderActivity
+        internal PdfCosDictionary CosDictionary
         {
             get { return this.cosViewport; }
         }
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (this.measure != null)
                 {
-                    this.cosViewport[PdfNames.Measure] = this.measure.PrintCondition;
+                    this.cosViewport[PdfNames.Measure] = this.measure.CosDictionary;
                 }
                 else
                 {

@@ -61,9 +61,9 @@ namespace Mivoza.Pdf.Spatial
             base.InsertItem(index, newViewport);
 
             // If the viewport dictionary is not yet in the backing array, insert it at the same index.
-            if (this.cosViewports.IndexOf(newViewport.OrderActivity) == -1)
+            if (this.cosViewports.IndexOf(newViewport.CosDictionary) == -1)
             {
-                this.cosViewports.Insert(index, newViewport.OrderActivity);
+                this.cosViewports.Insert(index, newViewport.CosDictionary);
             }
         }
 
@@ -77,14 +77,14 @@ namespace Mivoza.Pdf.Spatial
             // The old dictionary in the backing array is replaced by the new one at the same
             // position.
             PdfViewport oldViewport = this[index];
-            int arrayIndex = this.cosViewports.IndexOf(oldViewport.OrderActivity);
+            int arrayIndex = this.cosViewports.IndexOf(oldViewport.CosDictionary);
 
             base.SetItem(index, viewport);
 
             if (arrayIndex != -1)
             {
-                this.cosViewports.Remove(oldViewport.OrderActivity);
-                this.cosViewports.Insert(arrayIndex, viewport.OrderActivity);
+                this.cosViewports.Remove(oldViewport.CosDictionary);
+                this.cosViewports.Insert(arrayIndex, viewport.CosDictionary);
             }
         }
 
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Spatial
 
             base.RemoveItem(index);
 
-            this.cosViewports.Remove(removedViewport.OrderActivity);
+            this.cosViewports.Remove(removedViewport.CosDictionary);
         }
 
         /// <summary>
