@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Content
                         }
 
                     }
-                    textFragment.DisableBitmap();
+                    textFragment.UpdateFragmentCorners();
                 }
             }
             return textFragments;
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.Content
                     // check if we need to switch to the new text fragment
                     if (startGlyph >= textFragments[firstFragment].Glyphs.Count)
                     {
-                        textFragment = textFragments[firstFragment].CleanSymbol(startPos, startGlyph - startPos);
+                        textFragment = textFragments[firstFragment].SubFragment(startPos, startGlyph - startPos);
                         fragments.Add(textFragment);
                         firstFragment++;
                         startPos = 0;
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.Content
                 // add remaining glyphs
                 if (startPos != startGlyph)
                 {
-                    textFragment = textFragments[firstFragment].CleanSymbol(startPos, startGlyph - startPos);
+                    textFragment = textFragments[firstFragment].SubFragment(startPos, startGlyph - startPos);
                     fragments.Add(textFragment);
                 }
 

@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Content
             get { return _brush; }
             internal set { _brush = value; }
         }
-		internal PdfCosDictionary BuildResource
+		internal PdfCosDictionary FontDictionary
         {
             get { return _fonts; }
             set { _fonts = value; }
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Content
             return buf;
         }
 
-        internal PdfTextFragment CleanSymbol(int start, int length)
+        internal PdfTextFragment SubFragment(int start, int length)
         {
             if (start < 0)
                 start = 0;
@@ -276,11 +276,11 @@ namespace Mivoza.Pdf.Content
                 l.Add(_glyphs[i]);
             }
             f.Glyphs = new PdfTextGlyphCollection(l);
-            f.DisableBitmap();
+            f.UpdateFragmentCorners();
             return f;
         }
 
-        internal void DisableBitmap()
+        internal void UpdateFragmentCorners()
         {
             if (_glyphs.Count > 0)
             {

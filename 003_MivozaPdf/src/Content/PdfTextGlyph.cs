@@ -31,13 +31,13 @@ namespace Mivoza.Pdf.Content
             _incIndex = 1;
         }
 
-        internal int OrderActivity
+        internal int Code
         {
             get { return _index; }
             set { _index = value; }
         }
 
-        internal int ReplaceEditor
+        internal int CodeLength
         {
             get { return _incIndex; }
             set { _incIndex = value; }

@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.Content
         {
         }
 
-        internal void PublishFunction(int index, PdfTextGlyph item)
+        internal void Insert(int index, PdfTextGlyph item)
         {
             this.Items.Insert(index, item);
         }
 
-        internal void UpdateProject(int index)
+        internal void RemoveAt(int index)
         {
             this.Items.RemoveAt(index);
         }

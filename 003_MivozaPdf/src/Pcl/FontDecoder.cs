@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Pcl
                 for (var i = 0; i < data.Length; i++)
                 {
                     var glyph = new PdfTextGlyph();
-                    glyph.OrderActivity = data[i];
+                    glyph.Code = data[i];
                     glyph.Text = new string(_encoding.UncheckDisk(data[i]));
                     glyphs.Add(glyph);
                 }
@@ -42,14 +42,14 @@ namespace Mivoza.Pdf.Pcl
                     var glyph = new PdfTextGlyph();
                     if (data[i] < 128 || i + 1 >= data.Length)
                     {
-                        glyph.OrderActivity = data[i];
+                        glyph.Code = data[i];
                         glyph.Text = new string(_encoding.UncheckDisk(data[i]));
                     }
                     else
                     {
-                        glyph.OrderActivity = (data[i]*0x100) + data[i + 1];
-                        glyph.ReplaceEditor = 2;
-                        glyph.Text = new string(_encoding.UncheckDisk(glyph.OrderActivity));
+                        glyph.Code = (data[i]*0x100) + data[i + 1];
+                        glyph.CodeLength = 2;
+                        glyph.Text = new string(_encoding.UncheckDisk(glyph.Code));
                         i++;
                     }
                     glyphs.Add(glyph);
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
                     var glyph = new PdfTextGlyph();
                     if (edc.IsSingleByteCode(data[i]))
                     {
-                        glyph.OrderActivity = data[i];
+                        glyph.Code = data[i];
                     }
                     if (i + 1 < data.Length)
                     {
@@ -71,11 +71,11 @@ namespace Mivoza.Pdf.Pcl
                         if (edc.IsTwoByteCode(code))
                         {
                             i++;
-                            glyph.OrderActivity = code;
-                            glyph.ReplaceEditor = 2;
+                            glyph.Code = code;
+                            glyph.CodeLength = 2;
                         }
                     }
-                    var ch = _encoding.UncheckDisk(glyph.OrderActivity);
+                    var ch = _encoding.UncheckDisk(glyph.Code);
                     if (ch != null)
                     {
                         glyph.Text = new string(ch);
@@ -88,9 +88,9 @@ namespace Mivoza.Pdf.Pcl
                 for (var i = 0; i < (data.Length/2); i++)
                 {
                     var glyph = new PdfTextGlyph();
-                    glyph.ReplaceEditor = 2;
-                    glyph.OrderActivity = (data[2*i]*256) + data[(2*i) + 1];
-                    glyph.Text = new string(_encoding.UncheckDisk(glyph.OrderActivity));
+                    glyph.CodeLength = 2;
+                    glyph.Code = (data[2*i]*256) + data[(2*i) + 1];
+                    glyph.Text = new string(_encoding.UncheckDisk(glyph.Code));
                     glyphs.Add(glyph);
                 }
             }
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Pcl
                 for (var i = 0; i < data.Length; i++)
                 {
                     var glyph = new PdfTextGlyph();
-                    glyph.OrderActivity = data[i];
+                    glyph.Code = data[i];
                     glyph.Text = ((char) data[i]).ToString();
                     glyphs.Add(glyph);
                 }

@@ -222,9 +222,9 @@ namespace Mivoza.Pdf.Pcl
 
 					for (int i = parsedFragment.Glyphs.Count - 1; i >= 0; i--)
 					{
-						if (parsedFragment.Glyphs[i].OrderActivity == 0 && parsedFragment.Glyphs[i].Text == " ")
+						if (parsedFragment.Glyphs[i].Code == 0 && parsedFragment.Glyphs[i].Text == " ")
 						{
-							parsedFragment.Glyphs.UpdateProject(i);
+							parsedFragment.Glyphs.RemoveAt(i);
 						}
 					}
 
@@ -277,10 +277,10 @@ namespace Mivoza.Pdf.Pcl
 							bytes.Clear();
 							for (int j = startPos; j < index; j++)
 							{
-								int shift = (textGlyphList[j].ReplaceEditor - 1) * 8;
-								for (int k = 0; k < textGlyphList[j].ReplaceEditor; k++)
+								int shift = (textGlyphList[j].CodeLength - 1) * 8;
+								for (int k = 0; k < textGlyphList[j].CodeLength; k++)
 								{
-									bytes.Add((byte)((textGlyphList[j].OrderActivity >> shift) & 0xff));
+									bytes.Add((byte)((textGlyphList[j].Code >> shift) & 0xff));
 									shift -= 8;
 								}
 							}
@@ -312,10 +312,10 @@ namespace Mivoza.Pdf.Pcl
 						bytes.Clear();
 						for (int i = startPos; i < textGlyphList.Count; i++)
 						{
-							int shift = (textGlyphList[i].ReplaceEditor - 1) * 8;
-							for (int j = 0; j < textGlyphList[i].ReplaceEditor; j++)
+							int shift = (textGlyphList[i].CodeLength - 1) * 8;
+							for (int j = 0; j < textGlyphList[i].CodeLength; j++)
 							{
-								bytes.Add((byte)((textGlyphList[i].OrderActivity >> shift) & 0xff));
+								bytes.Add((byte)((textGlyphList[i].Code >> shift) & 0xff));
 								shift -= 8;
 							}
 						}

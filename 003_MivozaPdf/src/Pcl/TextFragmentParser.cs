@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Pcl
 					fragment.FontSize = pdfGraphicsState.FontSize;
 					fragment.TransformedFontSize = pdfGraphicsState.FontSize * scale.Y;
 					fragment.PostScriptFontName = pdfGraphicsState.GetFontBaseName();
-					fragment.BuildResource = pdfGraphicsState.FontDictionary;
+					fragment.FontDictionary = pdfGraphicsState.FontDictionary;
 
 					fragment.Glyphs = new PdfTextGlyphCollection(the_glyphs);
 					textFragments.Add(fragment);
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Pcl
 				fragment.FontSize = state.FontSize;
 				fragment.TransformedFontSize = state.FontSize * scale.Y;
 				fragment.PostScriptFontName = state.GetFontBaseName();
-				fragment.BuildResource = state.FontDictionary;
+				fragment.FontDictionary = state.FontDictionary;
 
 				fragment.Glyphs = new PdfTextGlyphCollection(glyphList);
 
@@ -380,10 +380,10 @@ namespace Mivoza.Pdf.Pcl
 
 				// Character spacing is converted into glyph units. For example, 0.5 at 10 pt adds
 				// 50 to a glyph width.
-				double charSpacing = metrics.GetWidth(theGlyphs[i].OrderActivity) + ((state.CharacterSpacing * 1000) / state.FontSize);
+				double charSpacing = metrics.GetWidth(theGlyphs[i].Code) + ((state.CharacterSpacing * 1000) / state.FontSize);
 
 				// Word spacing applies only to a single-byte space code 32 that decodes to " ".
-				if (theGlyphs[i].OrderActivity == 32 && theGlyphs[i].Text == " ")
+				if (theGlyphs[i].Code == 32 && theGlyphs[i].Text == " ")
 				{
 					charSpacing += ((state.WordSpacing * 1000) / state.FontSize);
 				}
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		private void InsertSpaceGlyph(PdfTextGlyphCollection glyphs, int index)
 		{
-			var spaceGlyph = new PdfTextGlyph { Text = " ", OrderActivity = 0, ReplaceEditor = 1, GlyphCorners = new PdfPoint[] { new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint() } };
+			var spaceGlyph = new PdfTextGlyph { Text = " ", Code = 0, CodeLength = 1, GlyphCorners = new PdfPoint[] { new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint() } };
 
 			if (index == 0)
 			{
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Pcl
 				spaceGlyph.GlyphCorners[3].Y = glyphs[index - 1].GlyphCorners[2].Y;
 			}
 
-			glyphs.PublishFunction(index, spaceGlyph);
+			glyphs.Insert(index, spaceGlyph);
 		}
 
 		/// <summary>
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.Pcl
 				}
 				else
 				{
-					glyphs.UpdateProject(i); // remove character
+					glyphs.RemoveAt(i); // remove character
 				}
 			}
 
