@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Content
             get { return _encodings; }
         }
 
-        internal void OrderActivity()
+        internal void ParseContentStreams()
         {
             // Streams are parsed in order with one parser, so state carries across stream
             // boundaries, and HandleEndParsing runs once after the last one.

@@ -20,11 +20,11 @@ namespace Mivoza.Pdf.Content
 	public class PdfContentParser
 	{
 		/// <summary>
-		/// The bottom of this stack is the state that drawing starts from; DeleteActivator replaces
+		/// The bottom of this stack is the state that drawing starts from; ResetGraphicsState replaces
 		/// the whole stack with a single state.
 		/// </summary>
 		protected Stack<PdfGraphicsState> graphicsState;
-		internal ObjectParser activeContainer;
+		internal ObjectParser objectParser;
 		/// <summary>
 		/// Volatile because Stop may be called from another thread while ParseContent is looping;
 		/// the flag is checked once per token.
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Content
 			}
 
 			PdfCosObject obj = null;
-			activeContainer = new ObjectParser(stream);
+			objectParser = new ObjectParser(stream);
 			int readed = 0;
 			bool end = false;
 			while (!end)
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Content
 				if (this.stopRequested)
 					break;
 				TokenKind nextToken;
-				readed = this.activeContainer.OrderActivity.ReadToken(this.workBuffer, out nextToken);
+				readed = this.objectParser.OrderActivity.ReadToken(this.workBuffer, out nextToken);
 				// A negative length means the token could not be read; no operator after it is
 				// handled.
 				if (readed < 0)
@@ -126,12 +126,12 @@ namespace Mivoza.Pdf.Content
 						continue;
 
 					case TokenKind.ArrayStart:
-						obj = activeContainer.LoadPane(this.workBuffer, 0, 0);
+						obj = objectParser.LoadPane(this.workBuffer, 0, 0);
 						objectOperandList.Add(obj);
 						continue;
 
 					case TokenKind.DictionaryStart: //inline image dictionary
-						obj = activeContainer.UncheckDisk(this.workBuffer, 0, 0);
+						obj = objectParser.UncheckDisk(this.workBuffer, 0, 0);
 						objectOperandList.Add(obj);
 						continue;
 
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Content
 
 			// The container is dropped after each stream; HandleInlineImage relies on it, so it is
 			// valid only while parsing.
-			activeContainer = null;
+			objectParser = null;
 		}
 
 		/// <exclude />
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Content
 			stopRequested = true;
 		}
 
-		internal void DeleteActivator(PdfGraphicsState state)
+		internal void ResetGraphicsState(PdfGraphicsState state)
 		{
 			this.graphicsState.Clear();
 			this.graphicsState.Push(state);
@@ -824,18 +824,18 @@ namespace Mivoza.Pdf.Content
 			// position.
 			if (imageDictionary == null)
 			{
-				imageDictionary = this.activeContainer.UncheckDisk(this.workBuffer, 0, 0);
+				imageDictionary = this.objectParser.UncheckDisk(this.workBuffer, 0, 0);
 			}
 
-			int peek = this.activeContainer.InsertServer.Peek();
+			int peek = this.objectParser.InsertServer.Peek();
 			// Skips one whitespace byte after the image-data keyword, or a CR LF pair, so the
 			// image data starts at the first data byte.
 			if (peek == 13 || peek == 10 || peek == 32)
 			{
-				this.activeContainer.InsertServer.ReadByte();
-				if (peek == 13 && this.activeContainer.InsertServer.Peek() == 10)
+				this.objectParser.InsertServer.ReadByte();
+				if (peek == 13 && this.objectParser.InsertServer.Peek() == 10)
 				{
-					peek = this.activeContainer.InsertServer.ReadByte();
+					peek = this.objectParser.InsertServer.ReadByte();
 				}
 			}
 
@@ -908,21 +908,21 @@ namespace Mivoza.Pdf.Content
 
 			if (decodeImageData == true)
 			{
-				inlineImageDictionary.InternalStream = this.activeContainer.InsertServer;
+				inlineImageDictionary.InternalStream = this.objectParser.InsertServer;
 				inlineImageDictionary.IsInlineImage = true;
 				
-				long prevPos = this.activeContainer.InsertServer.Position;
+				long prevPos = this.objectParser.InsertServer.Position;
 				image = PdfImageDecoder.Decode(inlineImageDictionary, true, true, null) as PdfVisualImage;
-				long afterPos = this.activeContainer.InsertServer.Position;
+				long afterPos = this.objectParser.InsertServer.Position;
 
 				// If the decoder did not advance the shared stream, the position is moved past the
 				// image data by hand so the search for "EI" starts after it.
 				if (prevPos == afterPos)
 				{
-					this.activeContainer.InsertServer.Position += image.ImageStream.Length;
+					this.objectParser.InsertServer.Position += image.ImageStream.Length;
 				}
 
-				peek = this.activeContainer.InsertServer.Peek();
+				peek = this.objectParser.InsertServer.Peek();
 
 				// An 'I' here is taken to follow an 'E' the decoder has already consumed. peek is
 				// set to 'E' and prev to a space so that the loop below accepts the "EI" at once.
@@ -937,7 +937,7 @@ namespace Mivoza.Pdf.Content
 					if (peek == 69) // 'E'
 					{
 						prev = 32;
-						this.activeContainer.InsertServer.ReadByte();
+						this.objectParser.InsertServer.ReadByte();
 					}
 				}
 			}
@@ -969,7 +969,7 @@ namespace Mivoza.Pdf.Content
 						case 8: bytesPerLine = width * numberOfComponents; break;
 					}
 
-					this.activeContainer.InsertServer.Position += height * bytesPerLine;
+					this.objectParser.InsertServer.Position += height * bytesPerLine;
 
 					// A space stands in as the current byte so that the scan starts cleanly right
 					// after the skipped data.
@@ -982,8 +982,8 @@ namespace Mivoza.Pdf.Content
 			{
 				if (peek == 69) // 'E'
 				{
-					peek = this.activeContainer.InsertServer.ReadByte();
-					if (peek == 73 && PdfLexerUtils.IsWhiteSpace(this.activeContainer.InsertServer.Peek())) // 'I'
+					peek = this.objectParser.InsertServer.ReadByte();
+					if (peek == 73 && PdfLexerUtils.IsWhiteSpace(this.objectParser.InsertServer.Peek())) // 'I'
 					{
 						if (PdfLexerUtils.IsWhiteSpace(prev) || prev == '>' || prev == '~')
 							break;
@@ -991,7 +991,7 @@ namespace Mivoza.Pdf.Content
 				}
 
 				prev = peek;
-				peek = this.activeContainer.InsertServer.ReadByte();
+				peek = this.objectParser.InsertServer.ReadByte();
 			}
 
 			return image;

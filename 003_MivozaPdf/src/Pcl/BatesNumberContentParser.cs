@@ -116,24 +116,24 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Inline image data is binary and could look like operators, so it is skipped byte
 				// by byte up to the end-of-image marker.
-				base.activeContainer.UncheckDisk(base.workBuffer, 0L, 0);
-				int current = base.activeContainer.InsertServer.ReadByte();
+				base.objectParser.UncheckDisk(base.workBuffer, 0L, 0);
+				int current = base.objectParser.InsertServer.ReadByte();
 				// A CR LF pair after the image start counts as a single separator, so both bytes
 				// are consumed before the data begins.
-				if (current == 13 && base.activeContainer.InsertServer.Peek() == 10)
+				if (current == 13 && base.objectParser.InsertServer.Peek() == 10)
 				{
-					current = base.activeContainer.InsertServer.ReadByte();
+					current = base.objectParser.InsertServer.ReadByte();
 				}
 				int previous = 0;
 				while (current != -1)
 				{
 					if (current == 0x45)
 					{
-						current = base.activeContainer.InsertServer.ReadByte();
+						current = base.objectParser.InsertServer.ReadByte();
 						// 0x45 followed by 0x49 is "EI". It only ends the image when a byte
 						// passing IsWhiteSpace comes after it, so the same bytes inside image
 						// data are not taken as the end.
-						if ((current == 0x49) && PdfLexerUtils.IsWhiteSpace(base.activeContainer.InsertServer.Peek()))
+						if ((current == 0x49) && PdfLexerUtils.IsWhiteSpace(base.objectParser.InsertServer.Peek()))
 						{
 							// The byte before "EI" must also pass IsWhiteSpace or be '>' (0x3e)
 							// or '~' (0x7e), the last bytes of hex and ASCII85 data. Otherwise
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Pcl
 						}
 					}
 					previous = current;
-					current = base.activeContainer.InsertServer.ReadByte();
+					current = base.objectParser.InsertServer.ReadByte();
 				}
 			}
 			else if ((op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList) && (objectOperands.Count > 1))
@@ -216,11 +216,11 @@ namespace Mivoza.Pdf.Pcl
 					base.HandleOperator(op, doubleOperands, objectOperands);
 					// The raw bytes are re-read from the source position rather than
 					// re-serialized, so kept content is written out unchanged.
-					base.activeContainer.InsertServer.Position = base.operatorStartIndex;
+					base.objectParser.InsertServer.Position = base.operatorStartIndex;
 					while (remaining > 0L)
 					{
 						int count = (int) Math.Min(remaining, (long) this._copyBuffer.Length);
-						count = base.activeContainer.InsertServer.Read(this._copyBuffer, 0, count);
+						count = base.objectParser.InsertServer.Read(this._copyBuffer, 0, count);
 						this._outputStream.Write(this._copyBuffer, 0, count);
 						remaining -= count;
 					}

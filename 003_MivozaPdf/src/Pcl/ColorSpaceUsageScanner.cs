@@ -89,14 +89,14 @@ namespace Mivoza.Pdf.Pcl
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
                 // Inline image data is skipped byte by byte until the EI keyword.
-                this.activeContainer.UncheckDisk(this.workBuffer, 0L, 0);
+                this.objectParser.UncheckDisk(this.workBuffer, 0L, 0);
 
-                int b = this.activeContainer.InsertServer.ReadByte();
+                int b = this.objectParser.InsertServer.ReadByte();
 
                 // A CR LF after ID counts as one separator.
-                if (b == '\r' && this.activeContainer.InsertServer.Peek() == '\n')
+                if (b == '\r' && this.objectParser.InsertServer.Peek() == '\n')
                 {
-                    b = this.activeContainer.InsertServer.ReadByte();
+                    b = this.objectParser.InsertServer.ReadByte();
                 }
 
                 int last = 0;
@@ -105,12 +105,12 @@ namespace Mivoza.Pdf.Pcl
                 {
                     if (b == 'E')
                     {
-                        b = this.activeContainer.InsertServer.ReadByte();
+                        b = this.objectParser.InsertServer.ReadByte();
 
                         // EI counts only when it is followed by a delimiter and preceded by a
                         // delimiter or '>', which makes a false match inside binary data less
                         // likely.
-                        if (b == 'I' && PdfLexerUtils.IsWhiteSpace(this.activeContainer.InsertServer.Peek()))
+                        if (b == 'I' && PdfLexerUtils.IsWhiteSpace(this.objectParser.InsertServer.Peek()))
                         {
                             if ((PdfLexerUtils.IsWhiteSpace(last) || last == '>'))
                             {
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Pcl
                         }
                     }
                     last = b;
-                    b = this.activeContainer.InsertServer.ReadByte();
+                    b = this.objectParser.InsertServer.ReadByte();
                 }
             }
             else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)

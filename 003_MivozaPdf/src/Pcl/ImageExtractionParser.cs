@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
-				var inlineParams = this.activeContainer.UncheckDisk(this.workBuffer, 0, 0);
+				var inlineParams = this.objectParser.UncheckDisk(this.workBuffer, 0, 0);
 
 				PdfVisualImage image = new PdfVisualImage();
 
@@ -239,13 +239,13 @@ namespace Mivoza.Pdf.Pcl
 				// One whitespace byte after the inline image parameters is consumed, and a CR
 				// followed by LF is treated as a single separator, so the image data starts at the
 				// right byte.
-				int ch = this.activeContainer.InsertServer.ReadByte();
+				int ch = this.objectParser.InsertServer.ReadByte();
 
 				if (ch == 0x0d)
 				{
-					if (this.activeContainer.InsertServer.Peek() == 0x0a)
+					if (this.objectParser.InsertServer.Peek() == 0x0a)
 					{
-						ch = this.activeContainer.InsertServer.ReadByte();
+						ch = this.objectParser.InsertServer.ReadByte();
 					}
 				}
 

@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
-				PdfCosDictionary imageDictionary = activeContainer.UncheckDisk(workBuffer, 0L, 0);
+				PdfCosDictionary imageDictionary = objectParser.UncheckDisk(workBuffer, 0L, 0);
 
 				if (depth > 0)
 				{
@@ -253,16 +253,16 @@ namespace Mivoza.Pdf.Pcl
 
 				// Reads the single white space after ID; a CR LF pair is consumed as one separator
 				// so it is not counted as image data.
-				Int32 v = activeContainer.InsertServer.ReadByte();
+				Int32 v = objectParser.InsertServer.ReadByte();
 
 				if (depth > 0)
 				{
 					content.WriteByte((byte)v);
 				}
 
-				if (v == 0x0D && activeContainer.InsertServer.Peek() == 0x0A)
+				if (v == 0x0D && objectParser.InsertServer.Peek() == 0x0A)
 				{
-					v = activeContainer.InsertServer.ReadByte();
+					v = objectParser.InsertServer.ReadByte();
 
 					if (depth > 0)
 					{
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Pcl
 					{
 						Int32 count = Math.Min(remaining, imageData.Length);
 
-						activeContainer.InsertServer.Read(imageData, 0, count);
+						objectParser.InsertServer.Read(imageData, 0, count);
 
 						if (depth > 0)
 						{
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Pcl
 					//	Try to find inline image end.
 					//	Skip white space character after ID operator.
 
-					v = activeContainer.InsertServer.ReadByte();
+					v = objectParser.InsertServer.ReadByte();
 
 					if (depth > 0)
 					{
@@ -366,14 +366,14 @@ namespace Mivoza.Pdf.Pcl
 				{
 					if (v == 0x45)
 					{
-						v = activeContainer.InsertServer.ReadByte();
+						v = objectParser.InsertServer.ReadByte();
 
 						if (depth > 0)
 						{
 							content.WriteByte((byte)v);
 						}
 
-						if (v == 0x49 && PdfLexerUtils.IsWhiteSpace(activeContainer.InsertServer.Peek()))
+						if (v == 0x49 && PdfLexerUtils.IsWhiteSpace(objectParser.InsertServer.Peek()))
 						{
 							// Accepts EI only after white space or after '>' or '~', which end hex
 							// and ASCII85 data; any other preceding byte is treated as image data
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Pcl
 
 					previous = v;
 
-					v = activeContainer.InsertServer.ReadByte();
+					v = objectParser.InsertServer.ReadByte();
 
 					if (depth > 0)
 					{

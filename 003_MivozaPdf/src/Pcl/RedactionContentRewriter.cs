@@ -95,12 +95,12 @@ namespace Mivoza.Pdf.Pcl
 			{
 				base.HandleOperator(op, doubleOperands, objectOperands);
 
-				this.activeContainer.InsertServer.Position = this.operatorStartIndex;
+				this.objectParser.InsertServer.Position = this.operatorStartIndex;
 
 				while (pathLength > 0)
 				{
 					int readCount = (int)System.Math.Min(pathLength, (long)copyBuffer.Length);
-					readCount = this.activeContainer.InsertServer.Read(this.copyBuffer, 0, readCount);
+					readCount = this.objectParser.InsertServer.Read(this.copyBuffer, 0, readCount);
 
 					this.outputStream.Write(this.copyBuffer, 0, readCount);
 
@@ -129,13 +129,13 @@ namespace Mivoza.Pdf.Pcl
 			}
 			else
 			{
-				this.activeContainer.InsertServer.Position = this.operatorStartIndex;
+				this.objectParser.InsertServer.Position = this.operatorStartIndex;
 				long pathLength = this.operatorEndIndex - this.operatorStartIndex;
 
 				while (pathLength > 0)
 				{
 					int readCount = (int)System.Math.Min(pathLength, (long)copyBuffer.Length);
-					readCount = this.activeContainer.InsertServer.Read(this.copyBuffer, 0, readCount);
+					readCount = this.objectParser.InsertServer.Read(this.copyBuffer, 0, readCount);
 
 					this.outputStream.Write(this.copyBuffer, 0, readCount);
 

@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// An inline image's dictionary is read from the current work buffer, not from the
 				// page resources, so it has no ImageID.
-				PdfCosDictionary imageDictionary = this.activeContainer.ReadInlineImageDictionary(this.workBuffer, 0L, 0);
+				PdfCosDictionary imageDictionary = this.objectParser.ReadInlineImageDictionary(this.workBuffer, 0L, 0);
 				PdfVisualImage img = new PdfVisualImage();
 				img.ImageID = null;
 				PdfPoint[] imageCorners = new PdfPoint[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
@@ -503,12 +503,12 @@ namespace Mivoza.Pdf.Pcl
 			{
 				// Glyphs gathered under the old font are flushed before the font changes, so one
 				// run never mixes two fonts.
-				this.textContentParser.DeleteActivator(activeState);
+				this.textContentParser.ResetGraphicsState(activeState);
 				this.textContentParser.HandleOperator(op, doubleOperands, objectOperands);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2 || op == PdfContentStreamOperatorType.ShowText3 || op == PdfContentStreamOperatorType.ShowText4)
 			{
-				this.textContentParser.DeleteActivator(activeState);
+				this.textContentParser.ResetGraphicsState(activeState);
 				this.textContentParser.HandleOperator(op, doubleOperands, objectOperands);
 				// Each glyph collection becomes its own text object. The text state is copied at
 				// this point, so later Tc, Tw or Tz operators do not change runs that were already
