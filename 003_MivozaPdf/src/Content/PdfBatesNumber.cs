@@ -135,18 +135,18 @@ namespace Mivoza.Pdf.Content
     {
       // Marked content is removed from the page streams first, then the piece info entries are
       // removed.
-      PublishFunction(page);
-      UpdateProject(page.CosDictionary);
+      RemoveMarkedContent(page);
+      RemovePieceInfo(page.CosDictionary);
     }
 
-    private static void PublishFunction(PdfPage activeContainer)
+    private static void RemoveMarkedContent(PdfPage page)
     {
-      PdfCosArray contents = activeContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+      PdfCosArray contents = page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
       if (contents != null)
       {
         BatesNumberContentParser editor = new BatesNumberContentParser();
-        editor.Context = activeContainer.ContentStreamContainer;
+        editor.Context = page.ContentStreamContainer;
         editor.RemoveBatesNumbers = true;
 
         PdfBlockStream block = new PdfBlockStream();
@@ -251,9 +251,9 @@ namespace Mivoza.Pdf.Content
     /// Deletes piece info entries whose Private name is /BatesN, then recurses into Form XObjects,
     /// which may carry their own.
     /// </summary>
-    private static void UpdateProject(PdfCosDictionary activeContainer)
+    private static void RemovePieceInfo(PdfCosDictionary container)
     {
-      PdfCosDictionary pieceInfo = activeContainer[PdfNames.PieceInfo] as PdfCosDictionary;
+      PdfCosDictionary pieceInfo = container[PdfNames.PieceInfo] as PdfCosDictionary;
       if (pieceInfo != null)
       {
         // The keys are copied before the loop because entries are cleared while iterating.
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Content
         }
       }
 
-      PdfCosDictionary resources = activeContainer[PdfNames.Resources] as PdfCosDictionary;
+      PdfCosDictionary resources = container[PdfNames.Resources] as PdfCosDictionary;
       if (resources != null)
       {
         PdfCosDictionary xobject = resources[PdfNames.XObject] as PdfCosDictionary;
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Content
                 string checkpoint = dictionary.GetEntryAsString("/Subtype", "");
                 if (checkpoint == "/Form")
                 {
-                  UpdateProject(dictionary);
+                  RemovePieceInfo(dictionary);
                 }
               }
             }
