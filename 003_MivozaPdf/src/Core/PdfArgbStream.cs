@@ -11,11 +11,11 @@ namespace Mivoza.Pdf.Core
 	public class PdfArgbStream : PdfStream
 	{
 		private int[] buffer;
-        private long activeContainer;
+        private long position;
 		/// <summary>
 		/// Bytes per int. Positions and lengths count bytes, not ints.
 		/// </summary>
-		private const int node = 4;
+		private const int bytesPerValue = 4;
 
 		/// <summary>
 		/// Creates a new instance of the PdfStream
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Core
 		public PdfArgbStream(int size) : base()
 		{
 			this.buffer = new int[size];
-			this.activeContainer = 0;
+			this.position = 0;
 		}
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Core
 		{
 			// Keeps the caller's array without copying, so changes to it show through Buffer.
 			this.buffer = data;
-			this.activeContainer = 0;
+			this.position = 0;
 		}
 
 
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Core
 		public override long Length
 		{
 			// 10 ints give a length of 40 bytes.
-			get { return this.buffer.Length*node; }
+			get { return this.buffer.Length*bytesPerValue; }
 		}
 
 
@@ -63,9 +63,9 @@ namespace Mivoza.Pdf.Core
 		/// <returns>The value of the <see cref="Stream.Position"/> property.</returns>
 		public override long Position
 		{
-			get { return this.activeContainer; }
+			get { return this.position; }
 			// Only the upper end is clamped here; Seek clamps both ends.
-			set { this.activeContainer = (value > this.buffer.Length * node) ? (this.buffer.Length * node) : value; }
+			set { this.position = (value > this.buffer.Length * bytesPerValue) ? (this.buffer.Length * bytesPerValue) : value; }
 		}
 
 		/// <summary>
@@ -97,16 +97,16 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			if (this.buffer.Length == 0 || this.activeContainer == this.buffer.Length * node)
+			if (this.buffer.Length == 0 || this.position == this.buffer.Length * bytesPerValue)
 				return 0;
 
-      var lastError = (int)Math.Min(this.buffer.Length * node - this.activeContainer, count);
-        // BlockCopy takes byte offsets, so activeContainer is used directly as the byte offset
+      var bytesToRead = (int)Math.Min(this.buffer.Length * bytesPerValue - this.position, count);
+        // BlockCopy takes byte offsets, so position is used directly as the byte offset
         // into the int array.
-        System.Buffer.BlockCopy(this.buffer, (int)this.activeContainer, buffer, offset, lastError);
+        System.Buffer.BlockCopy(this.buffer, (int)this.position, buffer, offset, bytesToRead);
 
-			this.activeContainer += lastError;
-			return lastError;
+			this.position += bytesToRead;
+			return bytesToRead;
 		}
 
 		/// <summary>
@@ -114,10 +114,10 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override int ReadByte()
 		{
-			if (this.activeContainer == this.buffer.Length*node)
+			if (this.position == this.buffer.Length*bytesPerValue)
 				return -1;
 
-			return System.Buffer.GetByte(this.buffer, (int)this.activeContainer++);
+			return System.Buffer.GetByte(this.buffer, (int)this.position++);
 		}
 
 		/// <summary>
@@ -156,24 +156,24 @@ namespace Mivoza.Pdf.Core
 			switch (origin)
 			{
 				case SeekOrigin.Begin:
-					this.activeContainer = offset;
+					this.position = offset;
 					break;
 
 				case SeekOrigin.Current:
-					this.activeContainer = this.activeContainer + offset;
+					this.position = this.position + offset;
 					break;
 
 				case SeekOrigin.End:
-					this.activeContainer = this.buffer.Length*node + offset;
+					this.position = this.buffer.Length*bytesPerValue + offset;
 					break;
 
 			}
-      if(activeContainer < 0)
-        activeContainer = 0;
-      if(activeContainer > buffer.Length*node)
-        activeContainer = buffer.Length*node;
+      if(position < 0)
+        position = 0;
+      if(position > buffer.Length*bytesPerValue)
+        position = buffer.Length*bytesPerValue;
 
-			return this.activeContainer;
+			return this.position;
 		}
 
 		/// <summary>
@@ -181,10 +181,10 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override int Peek()
 		{
-			if (this.activeContainer == this.buffer.Length * node)
+			if (this.position == this.buffer.Length * bytesPerValue)
 				return -1;
 
-			return System.Buffer.GetByte(this.buffer, (int)this.activeContainer);
+			return System.Buffer.GetByte(this.buffer, (int)this.position);
 		}
 
 
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Core
 		{
 			// The clone shares the int array with this stream; only its position is separate.
 			var clone = new PdfArgbStream(buffer);
-			clone.activeContainer = 0;
+			clone.position = 0;
 			return clone;
 		}
 

@@ -94,35 +94,35 @@ namespace Mivoza.Pdf.Core
 			if (this.streamLength == 0 || this.streamPosition == this.streamLength)
 				return 0;
 
-			int lastError = (int)(this.streamPosition / BlockSize);
-			int loadError = (int)(this.streamPosition - lastError * BlockSize);
+			int blockIndex = (int)(this.streamPosition / BlockSize);
+			int blockOffset = (int)(this.streamPosition - blockIndex * BlockSize);
 			// Reads stop at the length, not at the block capacity.
-			int nowError = (int)Math.Min(this.streamLength - this.streamPosition, count);
-			if (nowError <= (BlockSize - loadError))
+			int bytesToRead = (int)Math.Min(this.streamLength - this.streamPosition, count);
+			if (bytesToRead <= (BlockSize - blockOffset))
 			{
-				Array.Copy(this.blocks[lastError], loadError, buffer, offset, nowError);
+				Array.Copy(this.blocks[blockIndex], blockOffset, buffer, offset, bytesToRead);
 			}
 			else
 			{
 				// First the tail of the current block, then whole blocks, then a partial last
 				// block.
-				Array.Copy(this.blocks[lastError], loadError, buffer, offset, (BlockSize - loadError));
-				offset += (BlockSize - loadError);
-				++lastError;
-				int doc = nowError - (BlockSize - loadError);
-				while (doc > 0)
+				Array.Copy(this.blocks[blockIndex], blockOffset, buffer, offset, (BlockSize - blockOffset));
+				offset += (BlockSize - blockOffset);
+				++blockIndex;
+				int remaining = bytesToRead - (BlockSize - blockOffset);
+				while (remaining > 0)
 				{
-					int ef = Math.Min(doc, BlockSize);
-					Array.Copy(this.blocks[lastError], 0, buffer, offset, ef);
+					int ef = Math.Min(remaining, BlockSize);
+					Array.Copy(this.blocks[blockIndex], 0, buffer, offset, ef);
 					offset += ef;
-					++lastError;
-					doc -= ef;
+					++blockIndex;
+					remaining -= ef;
 				}
 			}
 
-			this.streamPosition += nowError;
+			this.streamPosition += bytesToRead;
 
-			return nowError;
+			return bytesToRead;
 		}
 
 		/// <summary>
@@ -404,19 +404,19 @@ namespace Mivoza.Pdf.Core
         /// Reads one line into the array, including its CR, LF or CRLF, and returns the byte count.
         /// The end of the stream also ends the line.
         /// </summary>
-        internal int HideQueue(byte[] activeContainer)
+        internal int ReadLine(byte[] buffer)
         {
-            int startError = 0;
+            int count = 0;
             for (int i = ReadByte(); i != -1; i = ReadByte())
             {
-                activeContainer[startError++] = (byte)i;
+                buffer[count++] = (byte)i;
                 if (i == '\r')
                 {
                     i = Peek();
                     if (i == '\n')
                     {
                         i = ReadByte();
-                        activeContainer[startError++] = (byte)i;
+                        buffer[count++] = (byte)i;
                     }
                     // A lone CR ends the line like LF.
                     i = '\n';
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Core
                 if (i == '\n') break;
             }
 
-            return startError;
+            return count;
 
         }
     }

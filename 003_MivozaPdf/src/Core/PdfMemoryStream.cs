@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core
 	public class PdfMemoryStream : PdfStream
 	{
 		private byte[] buffer;
-        private long activeContainer;
+        private long position;
 
 		/// <summary>
 		/// Creates a new instance of the PdfStream
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Core
 		public PdfMemoryStream(int size) : base()
 		{
 			this.buffer = new byte[size];
-			this.activeContainer = 0;
+			this.position = 0;
 		}
 
 		/// <summary>
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Core
 		public PdfMemoryStream(byte[] data) : base()
 		{
 			this.buffer = data;
-			this.activeContainer = 0;
+			this.position = 0;
 		}
 
 
@@ -58,8 +58,8 @@ namespace Mivoza.Pdf.Core
 		/// <returns>The value of the <see cref="Stream.Position"/> property.</returns>
 		public override long Position
 		{
-			get { return this.activeContainer; }
-			set { this.activeContainer = (value > this.buffer.Length) ? this.buffer.Length : value; }
+			get { return this.position; }
+			set { this.position = (value > this.buffer.Length) ? this.buffer.Length : value; }
 		}
 
 		/// <summary>
@@ -91,12 +91,12 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			if (this.buffer.Length == 0 || this.activeContainer == this.buffer.Length)
+			if (this.buffer.Length == 0 || this.position == this.buffer.Length)
 				return 0;
 
-			int retVal = (int)Math.Min(this.buffer.Length - this.activeContainer, count);
-			System.Buffer.BlockCopy(this.buffer, (int)this.activeContainer, buffer, offset, retVal);
-			this.activeContainer += retVal;
+			int retVal = (int)Math.Min(this.buffer.Length - this.position, count);
+			System.Buffer.BlockCopy(this.buffer, (int)this.position, buffer, offset, retVal);
+			this.position += retVal;
 			return retVal;
 		}
 
@@ -105,10 +105,10 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override int ReadByte()
 		{
-			if (this.activeContainer == this.buffer.Length)
+			if (this.position == this.buffer.Length)
 				return -1;
 
-			return (int)this.buffer[this.activeContainer++];
+			return (int)this.buffer[this.position++];
 		}
 
 		/// <summary>
@@ -116,11 +116,11 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override void Write(byte[] buffer, int offset, int count)
 		{
-			int lastError = (int)Math.Min(this.buffer.Length - this.activeContainer, (long)count);
-			if (lastError <= 0)
+			int bytesToCopy = (int)Math.Min(this.buffer.Length - this.position, (long)count);
+			if (bytesToCopy <= 0)
 				return;
-			System.Buffer.BlockCopy(buffer, offset, this.buffer, (int)this.activeContainer, lastError);
-			this.activeContainer += lastError;
+			System.Buffer.BlockCopy(buffer, offset, this.buffer, (int)this.position, bytesToCopy);
+			this.position += bytesToCopy;
 		}
 
 		/// <summary>
@@ -128,8 +128,8 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override void WriteByte(byte value)
 		{
-			if (this.activeContainer < this.buffer.Length)
-				this.buffer[this.activeContainer++] = value;
+			if (this.position < this.buffer.Length)
+				this.buffer[this.position++] = value;
 		}
 
 		/// <summary>
@@ -140,8 +140,8 @@ namespace Mivoza.Pdf.Core
 			if (value != this.buffer.Length)
 			{
 				byte[] retVal = new byte[value];
-				int lastError = Math.Min(this.buffer.Length, retVal.Length);
-				System.Buffer.BlockCopy(this.buffer, 0, retVal, 0, lastError);
+				int copyLength = Math.Min(this.buffer.Length, retVal.Length);
+				System.Buffer.BlockCopy(this.buffer, 0, retVal, 0, copyLength);
 				this.buffer = retVal;
 			}
 		}
@@ -161,26 +161,26 @@ namespace Mivoza.Pdf.Core
 			switch (origin)
 			{
 				case SeekOrigin.Begin:
-					this.activeContainer = offset;
+					this.position = offset;
 					break;
 
 				case SeekOrigin.Current:
-					this.activeContainer = this.activeContainer + offset;
+					this.position = this.position + offset;
 					break;
 
 				case SeekOrigin.End:
-					this.activeContainer = this.buffer.Length + offset;
+					this.position = this.buffer.Length + offset;
 					break;
 
 			}
 
-			if (this.activeContainer < 0)
-				this.activeContainer = 0;
+			if (this.position < 0)
+				this.position = 0;
 
-			if (this.activeContainer > this.buffer.Length)
-				this.activeContainer = this.buffer.Length;
+			if (this.position > this.buffer.Length)
+				this.position = this.buffer.Length;
 
-			return this.activeContainer;
+			return this.position;
 		}
 
 		/// <summary>
@@ -188,10 +188,10 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override int Peek()
 		{
-			if (this.activeContainer == this.buffer.Length)
+			if (this.position == this.buffer.Length)
 				return -1;
 
-			return this.buffer[this.activeContainer];
+			return this.buffer[this.position];
 		}
 
 
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Core
 		public override PdfStream Clone()
 		{
 			var clone = new PdfMemoryStream((byte[])buffer.Clone());
-			clone.activeContainer = 0;
+			clone.position = 0;
 			return clone;
 		}
 	}

@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Pcl
             var endbfcharTok = new[] {(byte) 'e', (byte) 'n', (byte) 'd', (byte) 'b', (byte) 'f', (byte) 'c', (byte) 'h', (byte) 'a', (byte) 'r'};
             var stream = toUnicode.DecodedStream as PdfBlockStream;
             int length;
-            while ((length = stream.HideQueue(buf)) > 0)
+            while ((length = stream.ReadLine(buf)) > 0)
             {
                 if (PdfLexerUtils.IndexOf(buf, 0, bfrangeTok) >= 0)
                 {
