@@ -194,7 +194,7 @@ namespace Mivoza.Pdf
             {
                 // Round-trips every name through the encoder before sorting, so the ordinal
                 // comparison sees the stored form.
-                base[i].InsertServer.Value = encoding.BuildResource(encoding.PrintCondition(base[i].InsertServer.Value));
+                base[i].InsertServer.Value = encoding.Decode(encoding.Encode(base[i].InsertServer.Value));
             }
             // Bubble sort through the indexer, so each swap also goes through SetItem and the pair
             // list is reordered with the items.

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf
                 {
                     throw new ArgumentNullException("Script", "script cannot be null.");
                 }
-                byte[] data = WinAnsiEncoding.Instance.PrintCondition(value);
+                byte[] data = WinAnsiEncoding.Instance.Encode(value);
                 PdfBlockStream blockStream = new PdfBlockStream();
                 blockStream.Write(data, 0, data.Length);
                 data = null;

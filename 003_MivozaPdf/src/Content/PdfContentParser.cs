@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Content
 						continue;
 
 					case TokenKind.Name:
-						obj = PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.BuildResource(this.workBuffer, 0, readed));
+						obj = PdfNames.GetMatchingName("/" + WinAnsiEncoding.Instance.Decode(this.workBuffer, 0, readed));
 						objectOperandList.Add(obj);
 						continue;
 

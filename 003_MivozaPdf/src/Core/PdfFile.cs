@@ -1616,7 +1616,7 @@ namespace Mivoza.Pdf.Core
 					PdfCosStream objectStream = new PdfCosStream();
 					PdfBlockStream blockStream = new PdfBlockStream();
 					FlateStreamCompressor stringWriter = new FlateStreamCompressor(blockStream);
-					byte[] bytes = WinAnsiEncoding.Instance.PrintCondition(objAndStmOffsetsSb.ToString());
+					byte[] bytes = WinAnsiEncoding.Instance.Encode(objAndStmOffsetsSb.ToString());
 					stringWriter.Write(new MemoryStream(bytes));
 					objStmStream.Position = 0;
 					stringWriter.Write(objStmStream);

@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Forms
 					}
 
 					// Check if TrueType CMap can support glyph outside ASCII code range.
-					if (unicodeTextIdentified == true || trueTypeFont.Encoding.CleanSymbol(text) == false)
+					if (unicodeTextIdentified == true || trueTypeFont.Encoding.CanEncode(text) == false)
 					{
 						// Must generate TrueType font that has Microsoft glyph encoding and registers cmap (3,1)
 						// so that can support unicode values of glyphs in the text.

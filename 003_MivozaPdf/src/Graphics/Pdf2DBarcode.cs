@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Text is converted to bytes only when no binary data was given, and the
                 // conversion runs on every call.
-                return WinAnsiEncoding.Instance.PrintCondition(data);
+                return WinAnsiEncoding.Instance.Encode(data);
             }
 
             return null;

@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
             // escaped themselves.
             text = '(' + text + ")";
 
-            return WinAnsiEncoding.Instance.PrintCondition(text);
+            return WinAnsiEncoding.Instance.Encode(text);
         }
 
         ///<summary>

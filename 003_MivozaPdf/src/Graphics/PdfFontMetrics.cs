@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
                     metrics = standardFont.Metrics;
                 for (int code = 0; code < 256; code++)
                 {
-                    char[] chars = encoding != null ? encoding.UncheckDisk(code) : new char[] { (char)code };
+                    char[] chars = encoding != null ? encoding.GetCharacters(code) : new char[] { (char)code };
                     if (chars != null && chars.Length > 0)
                         metrics.widths[code] = standardFont.GetCharWidth(chars[0]);
                 }

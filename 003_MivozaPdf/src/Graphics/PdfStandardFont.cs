@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override byte[] EncodeStringWithDelimiters(string text)
         {
-            return encoding.PrintCondition("(" + EscapeString(text) + ")");
+            return encoding.Encode("(" + EscapeString(text) + ")");
         }
 
         internal override double GetCharWidth(char character)
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
             int code = character;
             if (FaceIndex < 12)
             {
-                byte[] bytes = encoding.PrintCondition(character.ToString());
+                byte[] bytes = encoding.Encode(character.ToString());
                 code = bytes.Length > 0 ? bytes[0] : 0;
             }
             return code >= 32 && code < 256 ? widths[FaceIndex][code - 32] : 0;

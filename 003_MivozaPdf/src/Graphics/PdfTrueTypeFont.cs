@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics
             // A missing encoding is passed on as an empty name.
             string encodingNameValue = encodingName != null ? encodingName.Value : "";
 
-            encoding = PdfEncoding.DisableBitmap(encodingNameValue); 
+            encoding = PdfEncoding.FromName(encodingNameValue); 
             enableTextCopy = true;
             LoadMetrics();
         }
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 text = EscapeString(text);
                 
-                data = encoding.PrintCondition(text);
+                data = encoding.Encode(text);
             }
             else
             {
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    data = encoding.PrintCondition(text);
+                    data = encoding.Encode(text);
                 }
             }
                        
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Graphics
                 // A simple font writes a literal string; other fonts write a hex string of glyph
                 // IDs.
                 text = "(" + EscapeString(text) + ")";
-                data = encoding.PrintCondition(text);
+                data = encoding.Encode(text);
             }
             else
             {
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    data = encoding.PrintCondition(text);
+                    data = encoding.Encode(text);
 
                     for (int i = 0; i < data.Length; i++)
                     {
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Graphics
 
                 hex.Append(">");
 
-                data = WinAnsiEncoding.Instance.PrintCondition(hex.ToString());
+                data = WinAnsiEncoding.Instance.Encode(hex.ToString());
             }
 
             return data;
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Graphics
 
                 hex.Append(">");
 
-                data = WinAnsiEncoding.Instance.PrintCondition(hex.ToString());
+                data = WinAnsiEncoding.Instance.Encode(hex.ToString());
 
             return data;
         }
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (fontProgram == null)
                     {
-                        foreach (byte code in encoding.PrintCondition(text[i].ToString()))
+                        foreach (byte code in encoding.Encode(text[i].ToString()))
                             hex.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", code);
                         continue;
                     }
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Graphics
 
                 hex.Append(">");
 
-                data = WinAnsiEncoding.Instance.PrintCondition(hex.ToString());
+                data = WinAnsiEncoding.Instance.Encode(hex.ToString());
             }
 
             return data;

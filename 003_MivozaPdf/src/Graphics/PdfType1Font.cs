@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
                     if (code >= 0) widths[code] = values[valueIndex];
                 }
             }
-            encoding = PdfEncoding.TogglePlugin(fontDictionary[PdfNames.Encoding]);
+            encoding = PdfEncoding.FromCosObject(fontDictionary[PdfNames.Encoding]);
             LoadFontMetrics();
         }
 
@@ -178,13 +178,13 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] EncodeStringWithDelimiters(string text)
         {
             string literal = "(" + EscapeString(text) + ")";
-            var bytes = encoding.PrintCondition(literal);
+            var bytes = encoding.Encode(literal);
             return bytes;
         }
 
         internal override double GetCharWidth(char character)
         {
-            var bytes = encoding.PrintCondition(character.ToString());
+            var bytes = encoding.Encode(character.ToString());
             double width = 0;
             if (widths != null && bytes[0] < widths.Length)
             {

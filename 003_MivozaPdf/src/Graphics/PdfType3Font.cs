@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] EncodeStringWithDelimiters(string text)
         {
             text = "(" + EscapeString(text) + ")";
-            return WinAnsiEncoding.Instance.PrintCondition(text);
+            return WinAnsiEncoding.Instance.Encode(text);
         }
 
         /// <summary>

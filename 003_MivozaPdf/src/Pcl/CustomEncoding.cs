@@ -12,17 +12,17 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// A repeated code keeps the last name.
         /// </summary>
-        internal override void ReplaceEditor(int code, string name)
+        internal override void MapCode(int code, string name)
         {
             this.differences[code] = name;
         }
 
-        internal override int LoadPane(char character)
+        internal override int GetCode(char character)
         {
             return -1;
         }
 
-        internal override char[] UncheckDisk(int code)
+        internal override char[] GetCharacters(int code)
         {
             string tableEntry = "";
             // On a miss, TryGetValue sets tableEntry to null, so the early return below avoids
@@ -35,17 +35,17 @@ namespace Mivoza.Pdf.Pcl
             return tableEntry.ToCharArray();
         }
 
-        internal override byte[] PrintCondition(string text)
+        internal override byte[] Encode(string text)
         {
             return null;
         }
 
-        internal override int PrintCondition(string text, byte[] buffer)
+        internal override int Encode(string text, byte[] buffer)
         {
             return 0;
         }
 
-        internal override string BuildResource(byte[] data, int offset, int count)
+        internal override string Decode(byte[] data, int offset, int count)
         {
             return null;
         }

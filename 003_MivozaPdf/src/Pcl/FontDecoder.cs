@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     var glyph = new PdfTextGlyph();
                     glyph.Code = data[i];
-                    glyph.Text = new string(_encoding.UncheckDisk(data[i]));
+                    glyph.Text = new string(_encoding.GetCharacters(data[i]));
                     glyphs.Add(glyph);
                 }
             }
@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.Pcl
                     if (data[i] < 128 || i + 1 >= data.Length)
                     {
                         glyph.Code = data[i];
-                        glyph.Text = new string(_encoding.UncheckDisk(data[i]));
+                        glyph.Text = new string(_encoding.GetCharacters(data[i]));
                     }
                     else
                     {
                         glyph.Code = (data[i]*0x100) + data[i + 1];
                         glyph.CodeLength = 2;
-                        glyph.Text = new string(_encoding.UncheckDisk(glyph.Code));
+                        glyph.Text = new string(_encoding.GetCharacters(glyph.Code));
                         i++;
                     }
                     glyphs.Add(glyph);
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Pcl
                             glyph.CodeLength = 2;
                         }
                     }
-                    var ch = _encoding.UncheckDisk(glyph.Code);
+                    var ch = _encoding.GetCharacters(glyph.Code);
                     if (ch != null)
                     {
                         glyph.Text = new string(ch);
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Pcl
                     var glyph = new PdfTextGlyph();
                     glyph.CodeLength = 2;
                     glyph.Code = (data[2*i]*256) + data[(2*i) + 1];
-                    glyph.Text = new string(_encoding.UncheckDisk(glyph.Code));
+                    glyph.Text = new string(_encoding.GetCharacters(glyph.Code));
                     glyphs.Add(glyph);
                 }
             }
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         for (var i = 0; i < freeEncodings.Count; i++)
                         {
-                            if (name.Value == freeEncodings[i].HideWindow)
+                            if (name.Value == freeEncodings[i].BaseEncodingName)
                             {
                                 _encoding = freeEncodings[i];
                                 break;
@@ -202,9 +202,9 @@ namespace Mivoza.Pdf.Pcl
                     {
                         var glyphName = gn.Value.Substring(1);
                         char glyph;
-                        if (PdfAdobeGlyphList.UpdateProject.TryGetValue(glyphName, out glyph))
+                        if (PdfAdobeGlyphList.GlyphCodes.TryGetValue(glyphName, out glyph))
                         {
-                            _encoding.ReplaceEditor(index, glyph.ToString());
+                            _encoding.MapCode(index, glyph.ToString());
                         }
                         else if (glyphName.StartsWith("uni"))
                         {
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Pcl
                                 var s = 0;
                                 if (int.TryParse(glyphName, (NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowHexSpecifier), CultureInfo.InvariantCulture, out s))
                                 {
-                                    _encoding.ReplaceEditor(index, ((char) s).ToString());
+                                    _encoding.MapCode(index, ((char) s).ToString());
                                 }
                             }
                         }
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Pcl
                         continue;
 
                     case TokenKind.Operator:
-                        var keyw = WinAnsiEncoding.Instance.BuildResource(buf, 0, length);
+                        var keyw = WinAnsiEncoding.Instance.Decode(buf, 0, length);
                         if (keyw == "beginbfchar")
                         {
                             bfchar = true;
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Pcl
                 for (i = start[0]; i <= start[1]; i++)
                 {
                     var ch = new string(current.ToArray());
-                    _encoding.ReplaceEditor(i, ch);
+                    _encoding.MapCode(i, ch);
                     (_encoding as ToUnicodeEncoding).SetCodeKind(i, glyphs[0]);
                     i1++;
                     current[current.Count - 1] = (char) i1;
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Pcl
                     }
                     ld = chars[i - start[0]];
                     var ch = new string(ld.ToArray());
-                    _encoding.ReplaceEditor(i, ch);
+                    _encoding.MapCode(i, ch);
                     (_encoding as ToUnicodeEncoding).SetCodeKind(i, glyphs[0]);
                 }
             }
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Pcl
             if (chars.Count == 1)
             {
                 var ch = new string(chars[0].ToArray());
-                _encoding.ReplaceEditor(start[0], ch);
+                _encoding.MapCode(start[0], ch);
                 (_encoding as ToUnicodeEncoding).SetCodeKind(start[0], glyphs[0]);
             }
         }

@@ -10,31 +10,31 @@ namespace Mivoza.Pdf.Pcl
         {
         }
 
-        internal override void ReplaceEditor(int code, string name)
+        internal override void MapCode(int code, string name)
         {
         }
 
-        internal override int LoadPane(char character)
+        internal override int GetCode(char character)
         {
             return -1;
         }
 
-        internal override char[] UncheckDisk(int code)
+        internal override char[] GetCharacters(int code)
         {
             return null;
         }
 
-        internal override byte[] PrintCondition(string text)
+        internal override byte[] Encode(string text)
         {
             return null;
         }
 
-        internal override int PrintCondition(string text, byte[] buffer)
+        internal override int Encode(string text, byte[] buffer)
         {
             return 0;
         }
 
-        internal override string BuildResource(byte[] data, int offset, int count)
+        internal override string Decode(byte[] data, int offset, int count)
         {
             return null;
         }

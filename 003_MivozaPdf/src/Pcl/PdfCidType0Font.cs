@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Pcl
 
             // The text is escaped and wrapped in parentheses to form a literal string operand.
             activeContainer = "(" + EscapeString(activeContainer) + ")";
-            data = Ucs2Encoding.Instance.PrintCondition(activeContainer);
+            data = Ucs2Encoding.Instance.Encode(activeContainer);
 
             return data;
         }

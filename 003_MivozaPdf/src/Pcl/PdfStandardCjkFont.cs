@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Pcl
 
             SB.Append(">");
 
-            byte[] result = WinAnsiEncoding.Instance.PrintCondition(SB.ToString());
+            byte[] result = WinAnsiEncoding.Instance.Encode(SB.ToString());
             return result;
         }
 
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Pcl
 
             SB.Append(">");
 
-            result = WinAnsiEncoding.Instance.PrintCondition(SB.ToString());
+            result = WinAnsiEncoding.Instance.Encode(SB.ToString());
             return result;
         }
     }

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal static byte[] Convert(string text)
         {
-            return WinAnsiEncoding.Instance.PrintCondition(text);
+            return WinAnsiEncoding.Instance.Encode(text);
         }
     }
 }

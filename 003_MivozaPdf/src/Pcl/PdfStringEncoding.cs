@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal string ConvertToString(byte[] buffer, int offset, int count)
         {
-            return WinAnsiEncoding.Instance.BuildResource(buffer, offset, count);
+            return WinAnsiEncoding.Instance.Decode(buffer, offset, count);
         }
     }
 }

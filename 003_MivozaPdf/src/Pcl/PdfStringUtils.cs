@@ -21,9 +21,9 @@ namespace Mivoza.Pdf.Pcl
             byte[] retVal = null;
             if (text != null)
             {
-                if (PdfEncoding.ReduceStub(text))
+                if (PdfEncoding.RequiresUnicode(text))
                 {
-                    // When ReduceStub is true the text is written as UTF-16BE behind the FE FF
+                    // When RequiresUnicode is true the text is written as UTF-16BE behind the FE FF
                     // byte mark: two bytes per char plus two, so "ab" becomes FE FF 00 61 00 62.
                     retVal = new byte[text.Length * 2 + 2];
                     retVal[0] = 0xFE;
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Pcl
                 else
                 {
                     // common aligned string
-                    retVal = WinAnsiEncoding.Instance.PrintCondition(text);
+                    retVal = WinAnsiEncoding.Instance.Encode(text);
                 }
             }
 
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Pcl
 
         /// <summary>
         /// Decodes length bytes starting at offset. A leading FE FF or FF FE mark selects UTF-16 and
-        /// is skipped; anything else goes to BuildResource. Null input or a length of zero or less
+        /// is skipped; anything else goes to Decode. Null input or a length of zero or less
         /// gives "".
         /// </summary>
         internal static string DecodeTextString(System.Byte[] data, int offset, int length)
@@ -63,12 +63,12 @@ namespace Mivoza.Pdf.Pcl
                             return Encoding.Unicode.GetString(data, offset + 2, length - 2);
                     }
                     // default
-                    var retVal = WinAnsiEncoding.Instance.BuildResource(data, offset, length);
+                    var retVal = WinAnsiEncoding.Instance.Decode(data, offset, length);
                     return retVal;
                 }
                 else
                 {
-                    var retVal = WinAnsiEncoding.Instance.BuildResource(data, offset, length);
+                    var retVal = WinAnsiEncoding.Instance.Decode(data, offset, length);
                     return retVal;
                 }
             }

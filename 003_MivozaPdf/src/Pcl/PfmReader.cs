@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Pcl
                 if (data[i] == 0)
                     break;
             }
-            return WinAnsiEncoding.Instance.BuildResource(data, 0, i);
+            return WinAnsiEncoding.Instance.Decode(data, 0, i);
         }
 
         /// <summary>

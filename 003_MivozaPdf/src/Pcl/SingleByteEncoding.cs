@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Pcl
         /// position is replaced, and an unmatched code is ignored. name should be one character, or
         /// the later characters no longer line up with codes.
         /// </summary>
-        internal override void ReplaceEditor(int code, string name)
+        internal override void MapCode(int code, string name)
         {
             int i = System.Array.IndexOf(codes, (byte)code);
             if (i != -1)
@@ -35,19 +35,19 @@ namespace Mivoza.Pdf.Pcl
         /// Returns the position in the table, not the byte at that position, with -1 meaning
         /// absent.
         /// </summary>
-        internal override int LoadPane(char character)
+        internal override int GetCode(char character)
         {
             return characters.IndexOf(character);
         }
 
-        internal override char[] UncheckDisk(int code)
+        internal override char[] GetCharacters(int code)
         {
             // code must appear in codes, otherwise i is -1 and the indexing throws.
             int i = System.Array.IndexOf(codes, (byte)code);
             return new char[] { characters[i] };
         }
 
-        internal override byte[] PrintCondition(string text)
+        internal override byte[] Encode(string text)
         {
             if (text == null)
                 return null;
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
             return buffer;
         }
 
-        internal override int PrintCondition(string text, byte[] buffer)
+        internal override int Encode(string text, byte[] buffer)
         {
             if (string.IsNullOrEmpty(text))
                 return 0;
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Pcl
             return num;
         }
 
-        internal override string BuildResource(byte[] data, int offset, int count)
+        internal override string Decode(byte[] data, int offset, int count)
         {
             if (data == null)
                 return null;
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// True when every character has a table entry. Null or empty text also gives true.
         /// </summary>
-        internal override bool CleanSymbol(string text)
+        internal override bool CanEncode(string text)
         {
             if (text != null)
             {

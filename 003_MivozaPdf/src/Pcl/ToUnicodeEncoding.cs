@@ -51,17 +51,17 @@ namespace Mivoza.Pdf.Pcl
         /// <summary>
         /// A later name for the same code replaces the earlier one.
         /// </summary>
-        internal override void ReplaceEditor(int code, string name)
+        internal override void MapCode(int code, string name)
         {
             this.differences[code] = name;
         }
 
-        internal override int LoadPane(char character)
+        internal override int GetCode(char character)
         {
             return -1;
         }
 
-        internal override char[] UncheckDisk(int code)
+        internal override char[] GetCharacters(int code)
         {
             // A code with no entry yields an empty array, never null.
             string tableEntry = "";
@@ -77,17 +77,17 @@ namespace Mivoza.Pdf.Pcl
             return tableEntry.ToCharArray();
         }
 
-        internal override byte[] PrintCondition(string text)
+        internal override byte[] Encode(string text)
         {
             return null;
         }
 
-        internal override int PrintCondition(string text, byte[] buffer)
+        internal override int Encode(string text, byte[] buffer)
         {
             return 0;
         }
 
-        internal override string BuildResource(byte[] data, int offset, int count)
+        internal override string Decode(byte[] data, int offset, int count)
         {
             return null;
         }

@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Pcl
                 double[] widths = new double[224];
                 for (int code = 32; code < 256; code++)
                 {
-                    char[] characters = WinAnsiEncoding.Instance.UncheckDisk(code);
+                    char[] characters = WinAnsiEncoding.Instance.GetCharacters(code);
                     if (characters != null && characters.Length > 0)
                         widths[code - 32] = Math.Round(GetGlyphWidth(GetGlyphId(characters[0])));
                 }

@@ -12,18 +12,18 @@ namespace Mivoza.Pdf.Pcl
 
         #endregion
 
-        internal override int LoadPane(char character)
+        internal override int GetCode(char character)
         {
             return -1;
         }
 
-        internal override char[] UncheckDisk(int code)
+        internal override char[] GetCharacters(int code)
         {
             // The code is the UTF-16 unit itself, so no table is needed.
             return new char[] { (char)code };
         }
 
-        internal override byte[] PrintCondition(string text)
+        internal override byte[] Encode(string text)
         {
             byte[] buffer = null;
 
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // Two bytes per UTF-16 unit, so a surrogate pair takes four.
                 buffer = new byte[text.Length * 2];
-                PrintCondition(text, buffer);
+                Encode(text, buffer);
             }
 
             return buffer;
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
         /// buffer must hold at least 2 * text.Length bytes, since writes are not bounds-checked.
         /// Returns the number of bytes written.
         /// </summary>
-        internal override int PrintCondition(string text, byte[] buffer)
+        internal override int Encode(string text, byte[] buffer)
         {
             int num = 0;
 
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
             return num;
         }
 
-        internal override string BuildResource(byte[] data, int offset, int count)
+        internal override string Decode(byte[] data, int offset, int count)
         {
             return null;
         }

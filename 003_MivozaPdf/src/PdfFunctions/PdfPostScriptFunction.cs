@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 									if (tokenType == Pcl.TokenKind.Operator)
 									{
-										string name = Pcl.WinAnsiEncoding.Instance.BuildResource(buffer, 0, length);
+										string name = Pcl.WinAnsiEncoding.Instance.Decode(buffer, 0, length);
 
 										if (name == "if")
 										{
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 					case Pcl.TokenKind.Operator: // Command
 						{
-							string name = Pcl.WinAnsiEncoding.Instance.BuildResource(buffer, 0, length);
+							string name = Pcl.WinAnsiEncoding.Instance.Decode(buffer, 0, length);
 							int index = Array.IndexOf<string>(Operators, name);
 
 							if (index < 0)

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Portfolios
 			Pcl.WinAnsiEncoding compareInfo = Pcl.WinAnsiEncoding.Instance;
 			for (int i = 0; i < Count; i++)
 			{
-				this[i].ReplaceEditor.Value = compareInfo.BuildResource(compareInfo.PrintCondition(this[i].ReplaceEditor.Value));
+				this[i].ReplaceEditor.Value = compareInfo.Decode(compareInfo.Encode(this[i].ReplaceEditor.Value));
 			}
 
 			// sort items using bubble sort

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Core.Encodings
     {
         #region members
 
-        private static Dictionary<string, char> activeContainer;
+        private static Dictionary<string, char> glyphCodes;
 
         #endregion
 
@@ -42,9 +42,9 @@ namespace Mivoza.Pdf.Core.Encodings
         /// <summary>
         /// Gets code table containing  glyph names codes.
         /// </summary>
-        internal static Dictionary<string, char> UpdateProject
+        internal static Dictionary<string, char> GlyphCodes
         {
-            get { return activeContainer; }
+            get { return glyphCodes; }
         }
 
         #endregion
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Core.Encodings
             char code = '\0';
 
             // A name found in the table takes precedence over the numeric forms below.
-            if (activeContainer.TryGetValue(charName, out code))
+            if (glyphCodes.TryGetValue(charName, out code))
                 return code;
 
             // Stays 0 when no pattern matches. int.TryParse also writes 0 when parsing fails, so 0
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
             // num - 1 leaves out the last byte read before the '\n'. The name is decoded with the
             // shared WinAnsiEncoding.Instance encoding.
-            encoding.HideWindow = WinAnsiEncoding.Instance.BuildResource(buffer, 0, num - 1);
+            encoding.BaseEncodingName = WinAnsiEncoding.Instance.Decode(buffer, 0, num - 1);
 
             // read difference table
             int code = 0;
@@ -151,13 +151,13 @@ namespace Mivoza.Pdf.Core.Encodings
                 // Example: bytes 00 41 00 42 map code 65 to 'B'.
                 name = (buffer[2] * 256) + buffer[3];
 
-                encoding.ReplaceEditor(code, ((char)name).ToString());
+                encoding.MapCode(code, ((char)name).ToString());
             }
 
             return encoding;
         }
 
-        internal static PdfEncoding DisableBitmap(string encodingName)
+        internal static PdfEncoding FromName(string encodingName)
         {
             PdfEncoding encoding = new WinAnsiEncoding();
             // Names keep their leading '/'. Any name not listed, including /WinAnsiEncoding, gets
@@ -185,14 +185,14 @@ namespace Mivoza.Pdf.Core.Encodings
             return encoding;
         }
 
-        internal static PdfEncoding TogglePlugin(Core.Cos.PdfCosObject encodingObject)
+        internal static PdfEncoding FromCosObject(Core.Cos.PdfCosObject encodingObject)
         {
             // Used when the object is neither a name nor a dictionary.
             PdfEncoding encoding = WinAnsiEncoding.Instance;
 
             Core.Cos.PdfCosName cosName = encodingObject as Core.Cos.PdfCosName;
             if (cosName != null)
-                encoding = DisableBitmap(cosName.Value);
+                encoding = FromName(cosName.Value);
             else
             {
                 Core.Cos.PdfCosDictionary encodingDictionary = encodingObject as Core.Cos.PdfCosDictionary;
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Core.Encodings
                 {
                     cosName = encodingDictionary[PdfNames.BaseEncoding] as Core.Cos.PdfCosName;
                     if (cosName != null)
-                        encoding = DisableBitmap(cosName.Value);
+                        encoding = FromName(cosName.Value);
                     else
                         encoding = new WinAnsiEncoding();
 
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Core.Encodings
                             if (cosName != null && cosName.Value.Length > 1)
                             {
                                 char gliphName = (char)PdfAdobeGlyphList.LookupGlyphCode(cosName.Value.Substring(1));
-                                encoding.ReplaceEditor(code, gliphName.ToString());
+                                encoding.MapCode(code, gliphName.ToString());
                             }
 
                             if (cosName != null)
@@ -243,35 +243,35 @@ namespace Mivoza.Pdf.Core.Encodings
         /// <summary>
         /// Gets base encoding name (i. e. StandardEncoding, MacRomanEncoding, WinAnsiEncoding, Identity-H, Identity-V ).
         /// </summary>
-        internal string HideWindow
+        internal string BaseEncodingName
         {
             get { return baseEncodingName; }
             set { this.baseEncodingName = value; }
         }
 
-        internal virtual void ReplaceEditor(int code, string name)
+        internal virtual void MapCode(int code, string name)
         {
         }
 
         /// <summary>
         /// Returns -1 when the character has no code. The base class maps nothing.
         /// </summary>
-        internal virtual int LoadPane(char character)
+        internal virtual int GetCode(char character)
         {
             return -1;
         }
 
-        internal virtual char[] UncheckDisk(int code)
+        internal virtual char[] GetCharacters(int code)
         {
             return null;
         }
 
-        internal virtual byte[] PrintCondition(string text)
+        internal virtual byte[] Encode(string text)
         {
             return null;
         }
 
-        internal virtual int PrintCondition(string text, byte[] buffer)
+        internal virtual int Encode(string text, byte[] buffer)
         {
             return 0;
         }
@@ -279,20 +279,20 @@ namespace Mivoza.Pdf.Core.Encodings
         /// <summary>
         /// Null data gives null instead of throwing.
         /// </summary>
-        internal string BuildResource(byte[] data)
+        internal string Decode(byte[] data)
         {
             if (data == null)
                 return null;
 
-            return BuildResource(data, 0, data.Length);
+            return Decode(data, 0, data.Length);
         }
 
-        internal virtual string BuildResource(byte[] data, int offset, int count)
+        internal virtual string Decode(byte[] data, int offset, int count)
         {
             return null;
         }
 
-        internal virtual bool CleanSymbol(string text)
+        internal virtual bool CanEncode(string text)
         {
             return true;
         }
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Core.Encodings
         /// True as soon as one character has no code in a fresh WinAnsiEncoding. Null and empty text
         /// give false.
         /// </summary>
-        internal static bool ReduceStub(string text)
+        internal static bool RequiresUnicode(string text)
         {
             if (text == null)
                 return false;
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
             for (int i = 0; i < text.Length; i++)
             {
-                if (encoding.LoadPane(text[i]) == -1)
+                if (encoding.GetCode(text[i]) == -1)
                     return true;
             }
 

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Core.Security
                 m_userPassword = value;
                 // The encoded bytes are cached here, and PadPasswords reads them instead of the
                 // string.
-                m_userPasswordBytes = m_userPassword != null ? WinAnsiEncoding.Instance.PrintCondition(m_userPassword) : null;
+                m_userPasswordBytes = m_userPassword != null ? WinAnsiEncoding.Instance.Encode(m_userPassword) : null;
             }
         }
 
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Core.Security
             }
 
             // pad the owner password
-            byte[] oKey = m_ownerPassword != null ? WinAnsiEncoding.Instance.PrintCondition(m_ownerPassword) : null;
+            byte[] oKey = m_ownerPassword != null ? WinAnsiEncoding.Instance.Encode(m_ownerPassword) : null;
             // An empty owner password is treated the same as a null one: the owner slot is padding
             // only.
             if (oKey == null || oKey.Length == 0)

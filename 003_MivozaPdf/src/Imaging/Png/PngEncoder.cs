@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Imaging.Png
 			output.WriteByte((byte)((dataLength) & 0xff));
 
 			// Data type
-			byte[] asiicType = WinAnsiEncoding.Instance.PrintCondition(chunkType);
+			byte[] asiicType = WinAnsiEncoding.Instance.Encode(chunkType);
 			output.Write(asiicType, 0, asiicType.Length);
 
 			if (data != null)
