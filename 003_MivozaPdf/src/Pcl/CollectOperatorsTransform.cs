@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Pcl
 
 		#region Methods
 
-		internal override void PrintCondition()
+		internal override void TransformContent()
 		{
 			// A fresh output stream and operator list are prepared before Setup, as the parser
 			// writes into them.

@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.Pcl
 			}
             if (parsedOperator != null)
 			{
-				pageTransform.BuildResource(parsedOperator);
+				pageTransform.ProcessOperator(parsedOperator);
 			}
 		}
 	}

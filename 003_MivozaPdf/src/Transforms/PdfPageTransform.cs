@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Transforms
 
         #region Methods
 
-        internal virtual void PrintCondition()
+        internal virtual void TransformContent()
         {
             activeContainers.Add(context.ContentStreamContainer);
             transformedStreams.Push(new PdfBlockStream());
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Transforms
             return false;
         }
 
-        internal void BuildResource(PdfContentStreamOperator parsedOperator)
+        internal void ProcessOperator(PdfContentStreamOperator parsedOperator)
         {
             parsedOperator.Context = context;
 
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Transforms
                 outputOperators.Clear();
                 PdfContentStreamContainer parentContext = context;
                 context = xO.FormXObject;
-                PrintCondition();
+                TransformContent();
                 context = parentContext;
             }
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Transforms
                     outputOperators.Clear();
                     PdfContentStreamContainer parentContext = context;
                     context = pattern.PatternContainer;
-                    PrintCondition();
+                    TransformContent();
                     context = parentContext;
                 }
             }
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Transforms
                     outputOperators.Clear();
                     PdfContentStreamContainer parentContext = context;
                     context = pattern.PatternContainer;
-                    PrintCondition();
+                    TransformContent();
                     context = parentContext;
                 }
             }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Transforms
 			// The context must be set before PrintCondition, because the transform reads resources
 			// and contents from it.
 			pageTransform.Context = m_page;
-			pageTransform.PrintCondition();
+			pageTransform.TransformContent();
 		}
 		#endregion
 
