@@ -7,8 +7,8 @@ namespace Mivoza.Pdf.Content {
 	/// </summary>
 	public class PdfContentExtractionContext {
 
-		private ProcessContext viewModel;
-		private VisualObjectProcessContext view;
+		private ProcessContext processContext;
+		private VisualObjectProcessContext visualObjectProcessContext;
 
 		/// <summary>
 		/// Creates an instance of PdfContentExtractionContext.
@@ -16,26 +16,26 @@ namespace Mivoza.Pdf.Content {
 		public PdfContentExtractionContext( ) {
 			// Both helpers are created once per context and reused for every extraction that
 			// shares it.
-			this.viewModel = new ProcessContext( null );
-			this.view = new VisualObjectProcessContext( null );
+			this.processContext = new ProcessContext( null );
+			this.visualObjectProcessContext = new VisualObjectProcessContext( null );
 		}
 
-		internal ProcessContext ToggleControl {
-			get { return this.viewModel; }
+		internal ProcessContext ProcessContext {
+			get { return this.processContext; }
 		}
 
 		/// <summary>
 		/// Gets or sets text extraction options.
 		/// </summary>
 		public PdfTextExtractionOptions TextExtractionOptions {
-			// Options live on the process context, so setting them here changes what ToggleControl
+			// Options live on the process context, so setting them here changes what ProcessContext
 			// uses.
-			get { return this.viewModel.ExtractionOptions; }
-			set { this.viewModel.ExtractionOptions = value; }
+			get { return this.processContext.ExtractionOptions; }
+			set { this.processContext.ExtractionOptions = value; }
 		}
 
-		internal VisualObjectProcessContext InsertServer {
-			get { return this.view; }
+		internal VisualObjectProcessContext VisualObjectProcessContext {
+			get { return this.visualObjectProcessContext; }
 		}
 	}
 }

@@ -107,11 +107,11 @@ namespace Mivoza.Pdf.Content
                 // first of all combine all content strings into one pdf stream and parse it
                 // for efficient string combining
                 VisualObjectParser visualObjectsLoader = new VisualObjectParser();
-                context.InsertServer.Resources = _page.ContentStreamContainer;
-                context.InsertServer.Encodings = _encodings;
-                context.InsertServer.IncludeImageData = includeImageData;
-                context.InsertServer.KeepGraphicContainers = keepGraphicContainers;
-                visualObjectsLoader.Context = context.InsertServer;
+                context.VisualObjectProcessContext.Resources = _page.ContentStreamContainer;
+                context.VisualObjectProcessContext.Encodings = _encodings;
+                context.VisualObjectProcessContext.IncludeImageData = includeImageData;
+                context.VisualObjectProcessContext.KeepGraphicContainers = keepGraphicContainers;
+                visualObjectsLoader.Context = context.VisualObjectProcessContext;
 
                 PdfBlockStream combinedStream = new PdfBlockStream(); 
                 for (int i = 0; i < contentArray.Length; i++)
@@ -329,15 +329,15 @@ namespace Mivoza.Pdf.Content
             {
                 // Extraction bounds are turned into the loader's coordinate space once, before
                 // parsing.
-                if (context.ToggleControl.ExtractionOptions != null && context.ToggleControl.ExtractionOptions.VisualExtractionBounds != null)
+                if (context.ProcessContext.ExtractionOptions != null && context.ProcessContext.ExtractionOptions.VisualExtractionBounds != null)
                 {
-                    context.ToggleControl.ExtractionOptions.InsertServer =
-                        PdfPageHelper.ToStandardRectangle(context.ToggleControl.ExtractionOptions.VisualExtractionBounds, this._page);
+                    context.ProcessContext.ExtractionOptions.InsertServer =
+                        PdfPageHelper.ToStandardRectangle(context.ProcessContext.ExtractionOptions.VisualExtractionBounds, this._page);
                 }
                 T textLoader = new T();
-                context.ToggleControl.Resources = _page.ContentStreamContainer; 
-                context.ToggleControl.Encodings = _encodings;
-                textLoader.Context = context.ToggleControl;
+                context.ProcessContext.Resources = _page.ContentStreamContainer; 
+                context.ProcessContext.Encodings = _encodings;
+                textLoader.Context = context.ProcessContext;
 
                 // first of all combine all content strings into one pdf stream and parse it
                 // for efficient string combining
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Content
                 // Only with bounds set, fragments that lost every glyph to the bounds filter are
                 // dropped. The list is walked backwards so RemoveAt does not shift entries still
                 // to be checked.
-                if (context.ToggleControl.ExtractionOptions != null && context.ToggleControl.ExtractionOptions.VisualExtractionBounds != null)
+                if (context.ProcessContext.ExtractionOptions != null && context.ProcessContext.ExtractionOptions.VisualExtractionBounds != null)
                 {
                     // remove empty text fragments
                     for (int i = textLoader.TextFragments.Count - 1; i >= 0; i--)
