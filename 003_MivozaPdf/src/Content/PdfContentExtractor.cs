@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Content
                 // parsing.
                 if (context.ProcessContext.ExtractionOptions != null && context.ProcessContext.ExtractionOptions.VisualExtractionBounds != null)
                 {
-                    context.ProcessContext.ExtractionOptions.InsertServer =
+                    context.ProcessContext.ExtractionOptions.StandardExtractionBounds =
                         PdfPageHelper.ToStandardRectangle(context.ProcessContext.ExtractionOptions.VisualExtractionBounds, this._page);
                 }
                 T textLoader = new T();

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Content
 		/// <summary>
         /// Gets or sets an internal value that contains the same data as <see cref="PdfTextExtractionOptions.VisualExtractionBounds"/> property.
         /// </summary>
-        internal PdfStandardRectangle InsertServer
+        internal PdfStandardRectangle StandardExtractionBounds
         {
             get { return _innerBounds; }
             set { _innerBounds = value; }

@@ -420,11 +420,11 @@ namespace Mivoza.Pdf.Pcl
 
 			state.Tlm.Translate(totalAdvance * metric, 0);
 
-			if (options != null && options.InsertServer != null)
+			if (options != null && options.StandardExtractionBounds != null)
 			{
 				// Clipping is done after the line matrix moves, so glyphs that are dropped still
 				// advance the text position.
-				offsets = ClipGlyphs(theGlyphs, options.InsertServer, options.IncludePartialMatches, offsets);
+				offsets = ClipGlyphs(theGlyphs, options.StandardExtractionBounds, options.IncludePartialMatches, offsets);
 			}
 
 			StringBuilder text = new StringBuilder();
