@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.Content
     /// </summary>
     private PdfMatrix _textMatrix;
 
-    private string _selectExpression;
-    private PdfCosDictionary _selectExpressionResources;
+    private string _fontDictionaryID;
+    private PdfCosDictionary _fontDictionary;
 
     /// <summary>
     /// The fragment is kept as passed and may be null; ToString handles that case.
@@ -109,19 +109,19 @@ namespace Mivoza.Pdf.Content
     /// Internal and settable from outside the property, unlike the public properties, so the reader
     /// can fill it after the object is built.
     /// </summary>
-    internal string SelectForm
+    internal string FontDictionaryID
     {
-      get { return _selectExpression; }
-      set { _selectExpression = value; }
+      get { return _fontDictionaryID; }
+      set { _fontDictionaryID = value; }
     }
 
     /// <summary>
-    /// Holds a dictionary paired with the value in SelectForm; both start out null.
+    /// Holds a dictionary paired with the value in FontDictionaryID; both start out null.
     /// </summary>
-    internal PdfCosDictionary RegisterConfig
+    internal PdfCosDictionary FontDictionary
     {
-      get { return _selectExpressionResources; }
-      set { _selectExpressionResources = value; }
+      get { return _fontDictionary; }
+      set { _fontDictionary = value; }
     }
     
     /// <summary>

@@ -529,8 +529,8 @@ namespace Mivoza.Pdf.Pcl
 					tio.HorizontalScaling = activeState.HorizontalScaling;
 					tio.TextLeading = activeState.TextLeading;
 					tio.TextRise = activeState.TextRise;
-					tio.RegisterConfig = activeState.FontDictionary;
-					tio.SelectForm = activeState.FontDictionaryID;
+					tio.FontDictionary = activeState.FontDictionary;
+					tio.FontDictionaryID = activeState.FontDictionaryID;
 					this.visualObjects.Add(tio);
 				}
 				// The collections are cleared so the next show operator does not emit these runs
