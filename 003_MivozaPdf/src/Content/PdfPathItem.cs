@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Content
     /// as the decimal separator, and the format writes at most six decimals with no trailing zeros,
     /// so 1.5000000 becomes "1.5".
     /// </summary>
-    internal string ToggleControl()
+    internal string ToOperatorString()
     {
       string text = null;
       switch (_type)

@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.Content
     /// <summary>
     /// Joins the operator form of every item into a single content fragment, one operator per line.
     /// </summary>
-    internal string FindDockingPane()
+    internal string ToOperatorString()
     {
       StringBuilder result = new StringBuilder();
       for (int i = 0; i < _pathItems.Count; i++)
-        result.Append(_pathItems[i].ToggleControl() + "\r\n");
+        result.Append(_pathItems[i].ToOperatorString() + "\r\n");
       return result.ToString();
     }
   }
