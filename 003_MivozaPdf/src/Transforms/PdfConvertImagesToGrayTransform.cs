@@ -68,46 +68,46 @@ namespace Mivoza.Pdf.Transforms
 			output.Add(input);
 		}
 
-		private PdfCosStream ConvertImageToGray(PdfVisualImage activeContainer)
+		private PdfCosStream ConvertImageToGray(PdfVisualImage image)
 		{
 			PdfCosStream cosStream =null;
-			if (activeContainer.ColorSpace.Type == PdfColorSpaceType.Rgb || activeContainer.ColorSpace.Type == PdfColorSpaceType.CalRgb)
+			if (image.ColorSpace.Type == PdfColorSpaceType.Rgb || image.ColorSpace.Type == PdfColorSpaceType.CalRgb)
 			{
-				cosStream=ConvertRgbImageToGray(activeContainer);
+				cosStream=ConvertRgbImageToGray(image);
 			}
 			else
-					if(activeContainer.ColorSpace.Type == PdfColorSpaceType.CalGray)
+					if(image.ColorSpace.Type == PdfColorSpaceType.CalGray)
 					{
-						cosStream = new PdfCosStream(activeContainer.CosStream.Items);
+						cosStream = new PdfCosStream(image.CosStream.Items);
 						cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 						cosStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-						cosStream.InternalStream = StreamFilters.FlateCompress(activeContainer.ImageStream);
+						cosStream.InternalStream = StreamFilters.FlateCompress(image.ImageStream);
 					}
 				else
-					if (activeContainer.ColorSpace.Type == PdfColorSpaceType.Indexed)
+					if (image.ColorSpace.Type == PdfColorSpaceType.Indexed)
 					{
 						
-							cosStream = ConvertIndexedImageToGray(activeContainer);
+							cosStream = ConvertIndexedImageToGray(image);
 						
 					}
 
 					else
 					{
-						cosStream = ConvertGenericImageToGray(activeContainer);
+						cosStream = ConvertGenericImageToGray(image);
 					}
 			return cosStream;
 
 		}
-		private PdfCosStream ConvertRgbImageToGray(PdfVisualImage activeContainer)
+		private PdfCosStream ConvertRgbImageToGray(PdfVisualImage image)
 		{
-			if (activeContainer.BitsPerComponent != 8 && activeContainer.BitsPerComponent != 4)
+			if (image.BitsPerComponent != 8 && image.BitsPerComponent != 4)
 				return null;
 			PdfBlockStream blockStream = new PdfBlockStream();
-			if (activeContainer.BitsPerComponent == 8)
+			if (image.BitsPerComponent == 8)
 			{
 				byte[] buffer = new byte[3];
 				// A short final read ends the loop, so a trailing partial pixel is dropped.
-				while (activeContainer.ImageStream.Read(buffer, 0, 3) == 3)
+				while (image.ImageStream.Read(buffer, 0, 3) == 3)
 				{
 					// The weights sum to 1.0, so the result stays within 0..255. Adding 0.5 before
 					// the truncating cast rounds to nearest: pure red (255,0,0) gives 53.55 + 0.5
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Transforms
 				}
 			}
 			else
-				if (activeContainer.BitsPerComponent == 4)
+				if (image.BitsPerComponent == 4)
 				{
 					bool alterPart = true;
 					byte red = 0;
@@ -129,17 +129,17 @@ namespace Mivoza.Pdf.Transforms
 					// At 4 bits, two RGB pixels take three bytes, so the reads alternate between a
 					// two-byte step and a one-byte step. tmpb carries the shared byte between
 					// them.
-					for (int i = 0; i < activeContainer.Height; i++)
+					for (int i = 0; i < image.Height; i++)
 					{
 						// Each row restarts the alternation because rows begin on a byte boundary.
 						alterPart = true;
-						for (int j = 0; j < activeContainer.Width; j++)
+						for (int j = 0; j < image.Width; j++)
 						{
 							if (alterPart)
 							{
 
-								tmp = (byte)activeContainer.ImageStream.ReadByte();
-								tmpb = (byte)activeContainer.ImageStream.ReadByte();
+								tmp = (byte)image.ImageStream.ReadByte();
+								tmpb = (byte)image.ImageStream.ReadByte();
 								red = (byte)(tmp | 0xF);
 
 								green = (byte)((tmp << 4) | 0xF);
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Transforms
 							}
 							else
 							{
-								tmp = (byte)activeContainer.ImageStream.ReadByte();
+								tmp = (byte)image.ImageStream.ReadByte();
 								red = (byte)((tmpb << 4) | 0xF);
 
 								green = (byte)(tmp | 0xF);
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Transforms
 				
 			// Rewind so the serializer reads the gray data from the start.
 			blockStream.Position = 0;
-			PdfCosStream newStream = new PdfCosStream(activeContainer.CosStream.Items);
+			PdfCosStream newStream = new PdfCosStream(image.CosStream.Items);
 			newStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			newStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 			// The output is always one byte per pixel, whatever the source depth.
@@ -171,10 +171,10 @@ namespace Mivoza.Pdf.Transforms
 			newStream.InternalStream = StreamFilters.FlateCompress(blockStream);
 			return newStream;
 		}
-		private PdfCosStream ConvertIndexedImageToGray(PdfVisualImage activeContainer)
+		private PdfCosStream ConvertIndexedImageToGray(PdfVisualImage image)
 		{
-			(activeContainer.ColorSpace as PdfIndexedColorSpace).Init();
-			byte[] sourceColors = (activeContainer.ColorSpace as PdfIndexedColorSpace).RgbColorTable;
+			(image.ColorSpace as PdfIndexedColorSpace).Init();
+			byte[] sourceColors = (image.ColorSpace as PdfIndexedColorSpace).RgbColorTable;
 			// The palette holds three bytes per entry; one or two leftover bytes form no entry and
 			// are ignored.
 			byte[] grayColors = new byte[sourceColors.Length / 3];
@@ -186,27 +186,27 @@ namespace Mivoza.Pdf.Transforms
 			grayIndexed.BaseColorSpace = new PdfGrayColorSpace();
 			grayIndexed.ColorCount = grayColors.Length;
 			grayIndexed.ColorTable = grayColors;
-			PdfCosStream newStream = new PdfCosStream(activeContainer.CosStream.Items);
+			PdfCosStream newStream = new PdfCosStream(image.CosStream.Items);
 			newStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			newStream[PdfNames.ColorSpace] = grayIndexed.CosColorSpaceObject;
 			// Only the palette is converted. The index data is copied as is because each index
 			// still points to the same entry, now gray.
-			newStream.InternalStream = StreamFilters.FlateCompress(activeContainer.ImageStream);
+			newStream.InternalStream = StreamFilters.FlateCompress(image.ImageStream);
 			return newStream;
 			
 		}
 
-		private PdfCosStream ConvertGenericImageToGray(PdfVisualImage activeContainer)
+		private PdfCosStream ConvertGenericImageToGray(PdfVisualImage image)
 		{
-			if (activeContainer.BitsPerComponent != 8)
+			if (image.BitsPerComponent != 8)
 				return null;
 			PdfBlockStream blockStream = new PdfBlockStream();
-			int numOfColorComponets = activeContainer.ColorSpace.ColorComponentCount;
+			int numOfColorComponets = image.ColorSpace.ColorComponentCount;
 	double [] color;
-			if (activeContainer.BitsPerComponent == 8)
+			if (image.BitsPerComponent == 8)
 			{
 				color = new double[numOfColorComponets];
-				while (activeContainer.ImageStream.Read(workBuffer, 0, numOfColorComponets) == numOfColorComponets)
+				while (image.ImageStream.Read(workBuffer, 0, numOfColorComponets) == numOfColorComponets)
 				{
 					
 					for (int i = 0; i < numOfColorComponets; i++)
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Transforms
 					}
 					//convert to rgb
 
-					activeContainer.ColorSpace.ConvertToRgb(color ,0, workBuffer, 0);
+					image.ColorSpace.ConvertToRgb(color ,0, workBuffer, 0);
 					byte gray = (byte)(0.21 * workBuffer[0] + 0.72 * workBuffer[1] + 0.07 * workBuffer[2] + 0.5); // +0.5 for round
 					blockStream.WriteByte(gray);
 				}
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Transforms
 			
 			// Rewind so the serializer reads the gray data from the start.
 			blockStream.Position = 0;
-			PdfCosStream newStream = new PdfCosStream(activeContainer.CosStream.Items);
+			PdfCosStream newStream = new PdfCosStream(image.CosStream.Items);
 			newStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			newStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 			newStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
