@@ -11,8 +11,8 @@ namespace Mivoza.Pdf.Content {
 		/// <summary>
 		/// Builds the form the same way as a normal page content.
 		/// </summary>
-		internal PdfPageOptionalContent( PdfCosDictionary activeContainer )
-			: base( activeContainer ) {
+		internal PdfPageOptionalContent( PdfCosDictionary pageDictionary )
+			: base( pageDictionary ) {
 		}
 	}
 }

@@ -9,8 +9,8 @@ namespace Mivoza.Pdf.Pcl
 	{
 		private bool includeImageData; private bool keepGraphicContainers;
 
-		internal VisualObjectProcessContext(PdfCosDictionary dictionary)
-			: base(dictionary)
+		internal VisualObjectProcessContext(PdfCosDictionary resources)
+			: base(resources)
 		{
 		}
 
