@@ -29,43 +29,43 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal Dictionary<IIndirectObject, bool> CollectReachableObjects()
         {
-            Stack<PdfCosObject> nextQuery = new Stack<PdfCosObject>();
+            Stack<PdfCosObject> pending = new Stack<PdfCosObject>();
 
-            nextQuery.Push(this);
+            pending.Push(this);
 
-            Dictionary<IIndirectObject, bool> showOutputSymbol = new Dictionary<IIndirectObject, bool>();
+            Dictionary<IIndirectObject, bool> collected = new Dictionary<IIndirectObject, bool>();
 
-            while (nextQuery.Count > 0)
+            while (pending.Count > 0)
             {
-                PdfCosObject activeObject = nextQuery.Pop();
+                PdfCosObject activeObject = pending.Pop();
 
                 switch (activeObject.Type)
                 {
                     case PdfCosObjectType.CosContainer:
                         {
-                            PdfCosObjectContainer ActiveContainer = activeObject as PdfCosObjectContainer;
+                            PdfCosObjectContainer container = activeObject as PdfCosObjectContainer;
                             // Streams are recorded but never looked into.
-                            if (!showOutputSymbol.ContainsKey(ActiveContainer))
+                            if (!collected.ContainsKey(container))
                             {
-                                showOutputSymbol[ActiveContainer] = true;
+                                collected[container] = true;
                             }
                         }
                         break;
 
                     case PdfCosObjectType.Cos:
                         {
-                            PdfCosDictionaryContainer ActiveContainer = activeObject as PdfCosDictionaryContainer;
+                            PdfCosDictionaryContainer container = activeObject as PdfCosDictionaryContainer;
                             // The visited check stops cycles: a container already seen is not
                             // expanded again.
-                            if (!showOutputSymbol.ContainsKey(ActiveContainer))
+                            if (!collected.ContainsKey(container))
                             {
-                                showOutputSymbol[ActiveContainer] = true;
+                                collected[container] = true;
 
-                                string[] activeCollection = ActiveContainer.Keys;
+                                string[] keys = container.Keys;
 
-                                for (int i = 0; i < activeCollection.Length; ++i)
+                                for (int i = 0; i < keys.Length; ++i)
                                 {
-              activeObject = ActiveContainer[activeCollection[i]];
+              activeObject = container[keys[i]];
 
                                     switch (activeObject.Type)
                                     {
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Pcl
                                         case PdfCosObjectType.CosContainer:
                                         case PdfCosObjectType.Dictionary:
                                             {
-                                                nextQuery.Push(activeObject);
+                                                pending.Push(activeObject);
                                             }
                                             break;
 
@@ -84,9 +84,9 @@ namespace Mivoza.Pdf.Pcl
                                         // fewer duplicates go on the stack.
                                         case PdfCosObjectType.Cos:
                                             {
-                                                if (!showOutputSymbol.ContainsKey(activeObject as PdfCosDictionaryContainer))
+                                                if (!collected.ContainsKey(activeObject as PdfCosDictionaryContainer))
                                                 {
-                                                    nextQuery.Push(activeObject);
+                                                    pending.Push(activeObject);
                                                 }
                                             }
                                             break;
@@ -98,12 +98,12 @@ namespace Mivoza.Pdf.Pcl
 
                     case PdfCosObjectType.Dictionary:
                         {
-                            PdfCosDictionary ActiveObject = activeObject as PdfCosDictionary;
-                            string[] activeCollection = ActiveObject.Keys;
+                            PdfCosDictionary dictionary = activeObject as PdfCosDictionary;
+                            string[] keys = dictionary.Keys;
 
-                            for (int i = 0; i < activeCollection.Length; ++i)
+                            for (int i = 0; i < keys.Length; ++i)
                             {
-                                activeObject = ActiveObject[activeCollection[i]];
+                                activeObject = dictionary[keys[i]];
 
                                 switch (activeObject.Type)
                                 {
@@ -111,15 +111,15 @@ namespace Mivoza.Pdf.Pcl
                                     case PdfCosObjectType.CosContainer:
                                     case PdfCosObjectType.Dictionary:
                                         {
-                                            nextQuery.Push(activeObject);
+                                            pending.Push(activeObject);
                                         }
                                         break;
 
                                     case PdfCosObjectType.Cos:
                                         {
-                                            if (!showOutputSymbol.ContainsKey(activeObject as PdfCosDictionaryContainer))
+                                            if (!collected.ContainsKey(activeObject as PdfCosDictionaryContainer))
                                             {
-                                                nextQuery.Push(activeObject);
+                                                pending.Push(activeObject);
                                             }
                                         }
                                         break;
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.Pcl
 
                     case PdfCosObjectType.Array:
                         {
-                            PdfCosArray activeContainer = activeObject as PdfCosArray;
+                            PdfCosArray array = activeObject as PdfCosArray;
 
-                            for (int i = 0; i < activeContainer.Length; ++i)
+                            for (int i = 0; i < array.Length; ++i)
                             {
-                                activeObject = activeContainer[i];
+                                activeObject = array[i];
 
                                 switch (activeObject.Type)
                                 {
@@ -142,14 +142,14 @@ namespace Mivoza.Pdf.Pcl
                                     case PdfCosObjectType.CosContainer:
                                     case PdfCosObjectType.Dictionary:
                                         {
-                                            nextQuery.Push(activeObject);
+                                            pending.Push(activeObject);
                                         }
                                         break;
                                     case PdfCosObjectType.Cos:
                                         {
-                                            if (!showOutputSymbol.ContainsKey(activeObject as PdfCosDictionaryContainer))
+                                            if (!collected.ContainsKey(activeObject as PdfCosDictionaryContainer))
                                             {
-                                                nextQuery.Push(activeObject);
+                                                pending.Push(activeObject);
                                             }
                                         }
                                         break;
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Pcl
                 }
             }
 
-            return showOutputSymbol;
+            return collected;
         }
 
         /// <summary>
@@ -170,45 +170,45 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal Dictionary<IIndirectObject, bool> CollectPageObjects(PdfCosDictionary page)
         {
-            Stack<PdfCosObject> nextQuery = new Stack<PdfCosObject>();
+            Stack<PdfCosObject> pending = new Stack<PdfCosObject>();
 
-            nextQuery.Push(page);
+            pending.Push(page);
 
             // Type is cleared during the walk and restored at the end; an exception in between
             // leaves it cleared.
             page[PdfNames.Type] = null;
 
-            Dictionary<IIndirectObject, bool> showOutputSymbol = new Dictionary<IIndirectObject, bool>();
+            Dictionary<IIndirectObject, bool> collected = new Dictionary<IIndirectObject, bool>();
 
-            while (nextQuery.Count > 0)
+            while (pending.Count > 0)
             {
-                PdfCosObject activeObject = nextQuery.Pop();
+                PdfCosObject activeObject = pending.Pop();
                 switch (activeObject.Type)
                 {
                     case PdfCosObjectType.CosContainer:
                         {
-                            PdfCosObjectContainer ActiveContainer = activeObject as PdfCosObjectContainer;
-                            if (!showOutputSymbol.ContainsKey(ActiveContainer))
+                            PdfCosObjectContainer container = activeObject as PdfCosObjectContainer;
+                            if (!collected.ContainsKey(container))
                             {
-                                showOutputSymbol[ActiveContainer] = true;
+                                collected[container] = true;
                             }
                         }
                         break;
 
                     case PdfCosObjectType.Cos:
                         {
-                            PdfCosDictionaryContainer ActiveContainer = activeObject as PdfCosDictionaryContainer;
+                            PdfCosDictionaryContainer container = activeObject as PdfCosDictionaryContainer;
                             // A missing /Type reads as "", so such containers are expanded.
-                            string resource = ActiveContainer.GetEntryAsString("/Type", "");
-                            if (resource != "/Page" && resource != "/Pages")
+                            string type = container.GetEntryAsString("/Type", "");
+                            if (type != "/Page" && type != "/Pages")
                             {
-                                if (!showOutputSymbol.ContainsKey(ActiveContainer))
+                                if (!collected.ContainsKey(container))
                                 {
-                                    showOutputSymbol[ActiveContainer] = true;
-                                    string[] activeCollection = ActiveContainer.Keys;
-                                    for (int i = 0; i < activeCollection.Length; ++i)
+                                    collected[container] = true;
+                                    string[] keys = container.Keys;
+                                    for (int i = 0; i < keys.Length; ++i)
                                     {
-                    activeObject = ActiveContainer[activeCollection[i]];
+                    activeObject = container[keys[i]];
 
                                         switch (activeObject.Type)
                                         {
@@ -216,14 +216,14 @@ namespace Mivoza.Pdf.Pcl
                                             case PdfCosObjectType.CosContainer:
                                             case PdfCosObjectType.Dictionary:
                                                 {
-                                                    nextQuery.Push(activeObject);
+                                                    pending.Push(activeObject);
                                                 }
                                                 break;
                                             case PdfCosObjectType.Cos:
                                                 {
-                                                    if (!showOutputSymbol.ContainsKey(activeObject as PdfCosDictionaryContainer))
+                                                    if (!collected.ContainsKey(activeObject as PdfCosDictionaryContainer))
                                                     {
-                                                        nextQuery.Push(activeObject);
+                                                        pending.Push(activeObject);
                                                     }
                                                 }
                                                 break;
@@ -236,28 +236,28 @@ namespace Mivoza.Pdf.Pcl
 
                     case PdfCosObjectType.Dictionary:
                         {
-                            PdfCosDictionary ActiveObject = activeObject as PdfCosDictionary;
+                            PdfCosDictionary dictionary = activeObject as PdfCosDictionary;
 
-                            string[] activeCollection = ActiveObject.Keys;
+                            string[] keys = dictionary.Keys;
 
-                            for (int i = 0; i < activeCollection.Length; ++i)
+                            for (int i = 0; i < keys.Length; ++i)
                             {
-                                activeObject = ActiveObject[activeCollection[i]];
+                                activeObject = dictionary[keys[i]];
                                 switch (activeObject.Type)
                                 {
                                     case PdfCosObjectType.Array:
                                     case PdfCosObjectType.CosContainer:
                                     case PdfCosObjectType.Dictionary:
                                         {
-                                            nextQuery.Push(activeObject);
+                                            pending.Push(activeObject);
                                         }
                                         break;
 
                                     case PdfCosObjectType.Cos:
                                         {
-                                            if (!showOutputSymbol.ContainsKey(activeObject as PdfCosDictionaryContainer))
+                                            if (!collected.ContainsKey(activeObject as PdfCosDictionaryContainer))
                                             {
-                                                nextQuery.Push(activeObject);
+                                                pending.Push(activeObject);
                                             }
                                         }
                                         break;
@@ -268,26 +268,26 @@ namespace Mivoza.Pdf.Pcl
 
                     case PdfCosObjectType.Array:
                         {
-                            PdfCosArray activeArray = activeObject as PdfCosArray;
+                            PdfCosArray array = activeObject as PdfCosArray;
 
-                            for (int i = 0; i < activeArray.Length; ++i)
+                            for (int i = 0; i < array.Length; ++i)
                             {
-                                activeObject = activeArray[i];
+                                activeObject = array[i];
                                 switch (activeObject.Type)
                                 {
                                     case PdfCosObjectType.Array:
                                     case PdfCosObjectType.CosContainer:
                                     case PdfCosObjectType.Dictionary:
                                         {
-                                            nextQuery.Push(activeObject);
+                                            pending.Push(activeObject);
                                         }
                                         break;
 
                                     case PdfCosObjectType.Cos:
                                        {
-                                            if (!showOutputSymbol.ContainsKey(activeObject as PdfCosDictionaryContainer))
+                                            if (!collected.ContainsKey(activeObject as PdfCosDictionaryContainer))
                                             {
-                                                nextQuery.Push(activeObject);
+                                                pending.Push(activeObject);
                                             }
                                         }
                                         break;
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Pcl
             // Type is always set to /Page afterwards, even if it held another value before.
             page[PdfNames.Type] = PdfNames.Page;
 
-            return showOutputSymbol;
+            return collected;
         }
     }
 }
