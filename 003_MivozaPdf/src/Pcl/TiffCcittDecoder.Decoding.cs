@@ -54,11 +54,11 @@ namespace Mivoza.Pdf.Pcl
 				// state carries across chunks.
 				if (newChunk != currentChunk)
 				{
-					uriMap = strips[newChunk];
-					syncObjectID = 0;
-					activeTimer = uriMap.Length;
+					stripData = strips[newChunk];
+					inputPosition = 0;
+					inputLength = stripData.Length;
 					AllocateRunTables();
-					ShowBuilder(0);
+					PreDecode(0);
 					currentChunk = newChunk;
 				}
 
@@ -80,26 +80,26 @@ namespace Mivoza.Pdf.Pcl
 		/// Clears the bit buffer and the EOL flag, picks the byte translation table, and seeds the
 		/// reference row with one run spanning the full width followed by a zero run.
 		/// </summary>
-		internal bool ShowBuilder(short activeContainer)
+		internal bool PreDecode(short sample)
 		{
-			url = 0;
-			versionLength = 0;
+			bitsAvailable = 0;
+			bitAccumulator = 0;
 
-			optionsLength = 0;
-			outputToken = fillOrder == 1 ? lastVariable : linePosition;
+			eolCount = 0;
+			fillOrderTable = fillOrder == 1 ? bitReverseTable : noBitReverseTable;
 
-			// A negative dataAvailable means one-dimensional coding with no reference row.
-			if (dataAvailable >= 0)
+			// A negative referenceRuns means one-dimensional coding with no reference row.
+			if (referenceRuns >= 0)
 			{
-				nextOptions[dataAvailable] = width;
-				nextOptions[dataAvailable + 1] = 0;
+				runs[referenceRuns] = width;
+				runs[referenceRuns + 1] = 0;
 			}
-			firstUrl = 0;
+			rowsDecoded = 0;
 
 			return true;
 		}
 
-		internal bool DecodeRows(byte[] activeContainer, int node, int pathID, short previousAddress)
+		internal bool DecodeRows(byte[] buffer, int offset, int count, short sample)
 		{
 			// Chooses the one-dimensional Group 3, two-dimensional Group 3 or Group 4 decoder; any
 			// other mode decodes nothing and returns false.
@@ -107,15 +107,15 @@ namespace Mivoza.Pdf.Pcl
 			{
 				case TiffCompression.CcittRle:
 					{
-						return DecodeGroup3OneDimensional(activeContainer, node, pathID);
+						return DecodeGroup3OneDimensional(buffer, offset, count);
 					}
 				case TiffCompression.CcittFax3:
 					{
-						return (DecodeGroup3TwoDimensional(activeContainer, node, pathID));
+						return (DecodeGroup3TwoDimensional(buffer, offset, count));
 					}
 				case TiffCompression.CcittFax4:
 					{
-						return (DecodeGroup4(activeContainer, node, pathID));
+						return (DecodeGroup4(buffer, offset, count));
 					}
 				default:
 					{
@@ -124,14 +124,14 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal bool DisconnectRegistry(byte[] activeContainer, int node, int pathID, short previousAddress)
+		internal bool DisconnectRegistry(byte[] buffer, int offset, int count, short sample)
 		{
-			return (DecodeRows(activeContainer, node, pathID, previousAddress));
+			return (DecodeRows(buffer, offset, count, sample));
 		}
 
-		internal bool AllocateLine(byte[] activeContainer, int node, int pathID, short previousAddress)
+		internal bool AllocateLine(byte[] buffer, int offset, int count, short sample)
 		{
-			return (DecodeRows(activeContainer, node, pathID, previousAddress));
+			return (DecodeRows(buffer, offset, count, sample));
 		}
 
 		/// <summary>
@@ -139,12 +139,12 @@ namespace Mivoza.Pdf.Pcl
 		/// current position or reaches the width. Nothing moves before the current row has its
 		/// first run, and reads stay inside the reference row's half of the table.
 		/// </summary>
-		private void AddIcon(ref int activeContainer)
+		private void AdvanceB1(ref int b1)
 		{
-			while ((reasonToken != rootWrapper) && (activeContainer <= cancelDisposed) && (activeContainer < width)
-				&& (urlCache >= dataAvailable) && (urlCache + 1 < dataAvailable + nextOptions.Length / 2))
+			while ((runIndex != thisRun) && (b1 <= a0) && (b1 < width)
+				&& (referenceIndex >= referenceRuns) && (referenceIndex + 1 < referenceRuns + runs.Length / 2))
 			{
-				activeContainer += nextOptions[urlCache++] + nextOptions[urlCache++];
+				b1 += runs[referenceIndex++] + runs[referenceIndex++];
 			}
 		}
 
@@ -153,9 +153,9 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		private int NextReferenceRun()
 		{
-			if (urlCache >= dataAvailable && urlCache < dataAvailable + nextOptions.Length / 2)
+			if (referenceIndex >= referenceRuns && referenceIndex < referenceRuns + runs.Length / 2)
 			{
-				return nextOptions[urlCache++];
+				return runs[referenceIndex++];
 			}
 			return 0;
 		}
@@ -165,9 +165,9 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		private int PreviousReferenceRun()
 		{
-			if (urlCache > dataAvailable && urlCache <= dataAvailable + nextOptions.Length / 2)
+			if (referenceIndex > referenceRuns && referenceIndex <= referenceRuns + runs.Length / 2)
 			{
-				return nextOptions[--urlCache];
+				return runs[--referenceIndex];
 			}
 			return 0;
 		}
@@ -176,89 +176,89 @@ namespace Mivoza.Pdf.Pcl
 		/// Swapping the two row offsets makes the row just decoded the reference for the next one
 		/// without copying runs.
 		/// </summary>
-		private static void ListActivator(
-			ref int activeContainer,
-			ref int node)
+		private static void Swap(
+			ref int first,
+			ref int second)
 		{
-			int tmp = activeContainer;
-			activeContainer = node;
-			node = tmp;
+			int tmp = first;
+			first = second;
+			second = tmp;
 		}
 
-		private static bool DeleteActivator(int activeContainer)
+		private static bool IsAligned4(int offset)
 		{
-			return activeContainer % 4 == 0;
+			return offset % 4 == 0;
 		}
 
-		private static bool ConnectNode(int activeContainer)
+		private static bool IsAligned2(int offset)
 		{
-			return activeContainer % 2 == 0;
+			return offset % 2 == 0;
 		}
 
 		/// <summary>
-		/// Fills 1 to 7 bytes with the value and advances pathID; any other count does nothing, so
+		/// Fills 1 to 7 bytes with the value and advances offset; any other count does nothing, so
 		/// callers pass only a leftover below 8.
 		/// </summary>
-		private static void LoadIcon(int activeContainer, byte[] node, ref int pathID, byte previousAddress)
+		private static void FillBytes(int count, byte[] buffer, ref int offset, byte value)
 		{
 			// check length count
-			if (activeContainer <= 0x07 && activeContainer > 0)
+			if (count <= 0x07 && count > 0)
 			{
-				for (int i = activeContainer; i > 0; i--)
+				for (int i = count; i > 0; i--)
 				{
-					node[pathID + i - 1] = previousAddress;
+					buffer[offset + i - 1] = value;
 				}
-				pathID += activeContainer;
+				offset += count;
 			}
 		}
 
 		/// <summary>
-		/// Paints a row of runs into the bitmap at byte offset node, most significant bit first.
+		/// Paints a row of runs into the bitmap at byte offset rowOffset, most significant bit first.
 		/// The first run of each pair clears bits, the second sets them, and the total is kept
-		/// within the width lockInstance.
+		/// within the width rowWidth.
 		/// </summary>
-		private static void QuoteDeployment(
-			byte[] activeContainer,
-			int node,
-			int[] pathID,
-			int previousAddress,
-			int previousReason,
-			int lockInstance)
+		private static void FillRuns(
+			byte[] buffer,
+			int rowOffset,
+			int[] runs,
+			int runStart,
+			int runEnd,
+			int rowWidth)
 		{
 			// check parity
-			if ((previousReason - previousAddress & 0x1) != 0)
+			if ((runEnd - runStart & 0x1) != 0)
 			{
 				// Add missing element
-				if (previousReason < previousAddress + pathID.Length / 2 && previousReason < pathID.Length)
+				if (runEnd < runStart + runs.Length / 2 && runEnd < runs.Length)
 				{
 					// An odd run count is made even by adding a zero run when there is room,
 					// otherwise by dropping the last run, so the pair loop never reads past the
 					// list.
-					pathID[previousReason] = 0;
-					previousReason++;
+					runs[runEnd] = 0;
+					runEnd++;
 				}
 				else
 				{
-					previousReason--;
+					runEnd--;
 				}
 			}
 
 			int i = 0;
 
-			for (; previousAddress < previousReason; previousAddress += 2)
+			for (; runStart < runEnd; runStart += 2)
 			{ //for each vlc code
-				int count = pathID[previousAddress];
+				int count = runs[runStart];
 				// The unsigned compare also catches negative counts. A run ending past the width
 				// is cut; with width 1728 and 1700 bits done, a run of 40 becomes 28.
-				if ((uint)(i + count) > (uint)lockInstance || (uint)count > (uint)lockInstance)
+				if ((uint)(i + count) > (uint)rowWidth || (uint)count > (uint)rowWidth)
 				{
-					pathID[previousAddress] = lockInstance - i;
-					count = pathID[previousAddress];
+					runs[runStart] = rowWidth - i;
+					count = runs[runStart];
 				}
 				if (count != 0x0)
 				{
-					// Byte and bit of the run start; bit position 11 gives byte node+1, shift 3.
-					int off = node + (i >> 3);
+					// Byte and bit of the run start; bit position 11 gives byte rowOffset+1, shift 3.
+					int off = rowOffset + (i >> 3);
 					int sft = i & 0x7;
 
 					if (count > 8 - sft)
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Pcl
 						{
 							// Keeps the sft leading bits that belong to earlier runs; with shift 3
 							// the mask is 0xE0.
-							activeContainer[off] &= (byte)(0xFF << (8 - sft));
+							buffer[off] &= (byte)(0xFF << (8 - sft));
 							off++;
 							count -= 8 - sft;
 						}
@@ -276,14 +276,14 @@ namespace Mivoza.Pdf.Pcl
 						if (len != 0)
 						{
 							// Eight or more whole bytes: fill singly up to a 4-aligned offset,
-							// then in groups of four, leaving at most 3 for LoadIcon. Fewer than 8
-							// go straight to LoadIcon.
+							// then in groups of four, leaving at most 3 for FillBytes. Fewer than 8
+							// go straight to FillBytes.
 							if (len / 0x04 > 0x01)
 							{
 								// Align 4
-								for (; len != 0 && !DeleteActivator(off); off++, len--)
+								for (; len != 0 && !IsAligned4(off); off++, len--)
 								{
-									activeContainer[off] = 0x00;
+									buffer[off] = 0x00;
 								}
 								int len2 = len - (len % 4);
 								len -= len2;
@@ -291,44 +291,44 @@ namespace Mivoza.Pdf.Pcl
 
 								while (off < len2)
 								{
-									activeContainer[off] = 0x00;
+									buffer[off] = 0x00;
 									off++;
 								}
 							}
-							LoadIcon(len, activeContainer, ref off, 0x00);
+							FillBytes(len, buffer, ref off, 0x00);
 							count &= 0x07;
 						}
 						if (count != 0)
 						{
 							// Clears the leading count bits of the last byte; a count of 3 uses
 							// mask 0x1F.
-							activeContainer[off] &= (byte)(0xFF >> count);
+							buffer[off] &= (byte)(0xFF >> count);
 						}
 					}
 					else
 					{
-						// The run fits inside the current byte, so one pathMap mask shifted to the
+						// The run fits inside the current byte, so one leadingBitMasks mask shifted to the
 						// bit position covers it.
-						activeContainer[off] &= (byte)~(pathMap[count] >> sft);
+						buffer[off] &= (byte)~(leadingBitMasks[count] >> sft);
 					}
 					// Advances by the stored, possibly clamped, run length.
-					i += pathID[previousAddress];
+					i += runs[runStart];
 				}
-				count = pathID[previousAddress + 1];
-				if ((uint)(i + count) > (uint)lockInstance || (uint)count > (uint)lockInstance)
+				count = runs[runStart + 1];
+				if ((uint)(i + count) > (uint)rowWidth || (uint)count > (uint)rowWidth)
 				{
-					pathID[previousAddress + 1] = lockInstance - i;
-					count = pathID[previousAddress + 1];
+					runs[runStart + 1] = rowWidth - i;
+					count = runs[runStart + 1];
 				}
 				if (count != 0x0)
 				{
-					int off = node + (i >> 3);
+					int off = rowOffset + (i >> 3);
 					int sft = i & 0x7;
 					if (count > 8 - sft)
 					{
 						if (sft != 0)
 						{
-							activeContainer[off] |= (byte)(0xFF >> sft);
+							buffer[off] |= (byte)(0xFF >> sft);
 							off++;
 							count -= 8 - sft;
 						}
@@ -339,9 +339,9 @@ namespace Mivoza.Pdf.Pcl
 							if (len / 0x04 > 0x01)
 							{
 								// Align 4
-								for (; len != 0 && !DeleteActivator(off); off++, len--)
+								for (; len != 0 && !IsAligned4(off); off++, len--)
 								{
-									activeContainer[off] = 0xFF;
+									buffer[off] = 0xFF;
 								}
 								int len2 = len - (len % 4);
 								len -= len2;
@@ -349,25 +349,25 @@ namespace Mivoza.Pdf.Pcl
 
 								while (off < len2)
 								{
-									activeContainer[off] = 0xFF;
+									buffer[off] = 0xFF;
 									off++;
 								}
 							}
-							LoadIcon(len, activeContainer, ref off, 0xFF);
+							FillBytes(len, buffer, ref off, 0xFF);
 							count &= 0x07;
 						}
 						if (count != 0)
 						{
 							// Sets the leading count bits: for a count of 3, 0xFF00 >> 3 is
 							// 0x1FE0, whose low byte 0xE0 is kept.
-							activeContainer[off] |= (byte)(0xFF00 >> count);
+							buffer[off] |= (byte)(0xFF00 >> count);
 						}
 					}
 					else
 					{
-						activeContainer[off] |= (byte)(pathMap[count] >> sft);
+						buffer[off] |= (byte)(leadingBitMasks[count] >> sft);
 					}
-					i += pathID[previousAddress + 1];
+					i += runs[runStart + 1];
 				}
 			}
 		}
@@ -375,47 +375,47 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// True once every input byte of the chunk has been loaded.
 		/// </summary>
-		private bool PrintSymbol()
+		private bool EndOfInput()
 		{
-			return syncObjectID >= activeTimer;
+			return inputPosition >= inputLength;
 		}
 
 		/// <summary>
-		/// Bits are taken from the low end of versionLength; url counts how many are buffered.
+		/// Bits are taken from the low end of bitAccumulator; bitsAvailable counts how many are buffered.
 		/// </summary>
-		private int SortFile(int activeContainer)
+		private int GetBits(int bitCount)
 		{
-			return versionLength & ((1 << activeContainer) - 1);
+			return bitAccumulator & ((1 << bitCount) - 1);
 		}
 
-		private void FindProject(int activeContainer)
+		private void ClearBits(int bitCount)
 		{
-			url -= activeContainer;
-			versionLength >>= activeContainer;
+			bitsAvailable -= bitCount;
+			bitAccumulator >>= bitCount;
 		}
 
 		/// <summary>
-		/// Ensures activeContainer bits are buffered, loading at most one byte, so requests must be
+		/// Ensures bitCount bits are buffered, loading at most one byte, so requests must be
 		/// 8 or fewer. At end of input the missing bits read as zero; it fails only when no bit is
 		/// left at all.
 		/// </summary>
-		private bool GenerateActivator(int activeContainer)
+		private bool NeedBits8(int bitCount)
 		{
-			if (url < activeContainer)
+			if (bitsAvailable < bitCount)
 			{
-				if (PrintSymbol())
+				if (EndOfInput())
 				{
-					if (url == 0)
+					if (bitsAvailable == 0)
 					{
 						return false;
 					}
-					url = activeContainer;
+					bitsAvailable = bitCount;
 				}
 				else
 				{
-					versionLength |= outputToken[uriMap[syncObjectID]] << url;
-					syncObjectID++;
-					url += 8;
+					bitAccumulator |= fillOrderTable[stripData[inputPosition]] << bitsAvailable;
+					inputPosition++;
+					bitsAvailable += 8;
 				}
 			}
 
@@ -423,37 +423,37 @@ namespace Mivoza.Pdf.Pcl
 		}
 
 		/// <summary>
-		/// Like GenerateActivator but loads up to two bytes, for the 11- to 13-bit lookups.
+		/// Like NeedBits8 but loads up to two bytes, for the 11- to 13-bit lookups.
 		/// </summary>
-		private bool AttachOutline(int activeContainer)
+		private bool NeedBits16(int bitCount)
 		{
-			if (url < activeContainer)
+			if (bitsAvailable < bitCount)
 			{
-				if (PrintSymbol())
+				if (EndOfInput())
 				{
-					if (url == 0)
+					if (bitsAvailable == 0)
 					{
 						return false;
 					}
-					url = activeContainer;
+					bitsAvailable = bitCount;
 				}
 				else
 				{
-					versionLength |= outputToken[uriMap[syncObjectID]] << url;
-					syncObjectID++;
-					url += 8;
+					bitAccumulator |= fillOrderTable[stripData[inputPosition]] << bitsAvailable;
+					inputPosition++;
+					bitsAvailable += 8;
 
-					if (url < activeContainer)
+					if (bitsAvailable < bitCount)
 					{
-						if (PrintSymbol())
+						if (EndOfInput())
 						{
-							url = activeContainer;
+							bitsAvailable = bitCount;
 						}
 						else
 						{
-							versionLength |= outputToken[uriMap[syncObjectID]] << url;
-							syncObjectID++;
-							url += 8;
+							bitAccumulator |= fillOrderTable[stripData[inputPosition]] << bitsAvailable;
+							inputPosition++;
+							bitsAvailable += 8;
 						}
 					}
 				}
@@ -463,40 +463,40 @@ namespace Mivoza.Pdf.Pcl
 		}
 
 		/// <summary>
-		/// Peeks node bits, looks the code up in windowPosition and consumes only the code's own
+		/// Peeks bitCount bits, looks the code up in modeTable and consumes only the code's own
 		/// length.
 		/// </summary>
-		private bool EnableSymbol(out FaxTableEntry activeContainer, int node)
+		private bool Lookup8(out FaxTableEntry entry, int bitCount)
 		{
-			if (!GenerateActivator(node))
+			if (!NeedBits8(bitCount))
 			{
-				activeContainer = default(FaxTableEntry);
+				entry = default(FaxTableEntry);
 				return false;
 			}
-			activeContainer = FaxTableEntry.FromArray(windowPosition, SortFile(node));
-			FindProject(activeContainer.width);
+			entry = FaxTableEntry.FromArray(modeTable, GetBits(bitCount));
+			ClearBits(entry.width);
 			return true;
 		}
 
 		/// <summary>
-		/// As EnableSymbol, with pathID choosing propStoreID over activeNames.
+		/// As Lookup8, with isBlack choosing blackTable over whiteTable.
 		/// </summary>
-		private bool ToggleDockingPane(out FaxTableEntry activeContainer, int node, bool pathID)
+		private bool Lookup16(out FaxTableEntry entry, int bitCount, bool isBlack)
 		{
-			if (!AttachOutline(node))
+			if (!NeedBits16(bitCount))
 			{
-				activeContainer = default(FaxTableEntry);
+				entry = default(FaxTableEntry);
 				return false;
 			}
-			if (pathID)
+			if (isBlack)
 			{
-				activeContainer = FaxTableEntry.FromArray(propStoreID, SortFile(node));
+				entry = FaxTableEntry.FromArray(blackTable, GetBits(bitCount));
 			}
 			else
 			{
-				activeContainer = FaxTableEntry.FromArray(activeNames, SortFile(node));
+				entry = FaxTableEntry.FromArray(whiteTable, GetBits(bitCount));
 			}
-			FindProject(activeContainer.width);
+			ClearBits(entry.width);
 			return true;
 		}
 
@@ -505,45 +505,45 @@ namespace Mivoza.Pdf.Pcl
 		/// 11 zero bits lie ahead; then zero bytes are skipped, and the zeros up to and including
 		/// the closing 1 bit are consumed. Returns false when input runs out.
 		/// </summary>
-		private bool CloneComponent()
+		private bool SyncEol()
 		{
-			if (optionsLength == 0)
+			if (eolCount == 0)
 			{
 				do
 				{
-					if (!AttachOutline(11))
+					if (!NeedBits16(11))
 					{
 						return false;
 					}
-					else if (SortFile(11) == 0)
+					else if (GetBits(11) == 0)
 					{
 						break;
 					}
-					FindProject(1);
+					ClearBits(1);
 				} while (true);
 			}
 
 			while (true)
 			{
-				if (!GenerateActivator(8))
+				if (!NeedBits8(8))
 				{
 					return false;
 				}
-				else if (SortFile(8) != 0)
+				else if (GetBits(8) != 0)
 				{
 					break;
 				}
 				else
 				{
-					FindProject(8);
+					ClearBits(8);
 				}
 			}
-			while (SortFile(1) == 0)
+			while (GetBits(1) == 0)
 			{
-				FindProject(1);
+				ClearBits(1);
 			}
-			FindProject(1);
-			optionsLength = 0;
+			ClearBits(1);
+			eolCount = 0;
 			return true;
 		}
 
@@ -551,11 +551,11 @@ namespace Mivoza.Pdf.Pcl
 		{
 			// Width is rounded up to a multiple of 32, for example 1730 to 1760. Two-dimensional
 			// modes double it and split the table: current row at 0, reference row at
-			// dataAvailable. Zero width or a size beyond int range returns false.
+			// referenceRuns. Zero width or a size beyond int range returns false.
 			bool na = compression == TiffCompression.CcittFax3 || compression == TiffCompression.CcittFax4;
 
 			// Free old tables, if any
-			nextOptions = null;
+			runs = null;
 
 			// Allocate max horizontal size table
 			int maxRowLen = (width + 31) / 32 * 32;
@@ -574,29 +574,29 @@ namespace Mivoza.Pdf.Pcl
 			{
 				return false;
 			}
-			nextOptions = new int[2 * maxRowLen];
-			urlLength = 0;
+			runs = new int[2 * maxRowLen];
+			currentRuns = 0;
 			if (na)
 			{
-				dataAvailable = maxRowLen;
+				referenceRuns = maxRowLen;
 			}
 			else
 			{
-				dataAvailable = -1;
+				referenceRuns = -1;
 			}
 
 			if (compression == TiffCompression.CcittFax3)
 			{
-				lineEnabled = RowDecoder.Group3TwoDimensional;
+				rowDecoder = RowDecoder.Group3TwoDimensional;
 			}
 
 			if (na)
 			{
-				cancelList = new byte[rowLength + 1]; // one extra byte for possible align
+				referenceLine = new byte[rowLength + 1]; // one extra byte for possible align
 			}
 			else
 			{
-				cancelList = null;
+				referenceLine = null;
 			}
 
 			return true;
@@ -606,32 +606,32 @@ namespace Mivoza.Pdf.Pcl
 		/// One-dimensional Group 3: each row starts after an EOL. At end of input the partial row
 		/// is padded to full width and still written before false is returned.
 		/// </summary>
-		private bool DecodeGroup3OneDimensional(byte[] activeContainer, int node, int pathID)
+		private bool DecodeGroup3OneDimensional(byte[] buffer, int offset, int count)
 		{
-			rootWrapper = urlLength;
-			while (pathID > 0)
+			thisRun = currentRuns;
+			while (count > 0)
 			{
-				cancelDisposed = 0;
-				variableEnabled = 0;
-				reasonToken = rootWrapper;
-				if (!CloneComponent())
+				a0 = 0;
+				runLength = 0;
+				runIndex = thisRun;
+				if (!SyncEol())
 				{ // end of buffer reached, restore buffer state
-					DeployNetwork("Fax3Decode1D");
-					QuoteDeployment(activeContainer, node, nextOptions, rootWrapper, reasonToken, width);
+					CleanupRuns("Fax3Decode1D");
+					FillRuns(buffer, offset, runs, thisRun, runIndex, width);
 					return false;
 				}
-				bool error = SelectBuilder("Fax3Decode1D");
+				bool error = Expand1D("Fax3Decode1D");
 				if (!error)
 				{
-					QuoteDeployment(activeContainer, node, nextOptions, rootWrapper, reasonToken, width);
+					FillRuns(buffer, offset, runs, thisRun, runIndex, width);
 					return false;
 				}
-				QuoteDeployment(activeContainer, node, nextOptions, rootWrapper, reasonToken, width);
-				// Each row advances the output by the row stride rowLength; firstUrl counts
+				FillRuns(buffer, offset, runs, thisRun, runIndex, width);
+				// Each row advances the output by the row stride rowLength; rowsDecoded counts
 				// rows.
-				node += rowLength;
-				pathID -= rowLength;
-				firstUrl++;
+				offset += rowLength;
+				count -= rowLength;
+				rowsDecoded++;
 			}
 
 			return true;
@@ -641,22 +641,22 @@ namespace Mivoza.Pdf.Pcl
 		/// Two-dimensional Group 3: after each EOL one tag bit chooses the row's coding, 1 for
 		/// one-dimensional and 0 for two-dimensional against the reference row.
 		/// </summary>
-		private bool DecodeGroup3TwoDimensional(byte[] activeContainer, int node, int pathID)
+		private bool DecodeGroup3TwoDimensional(byte[] buffer, int offset, int count)
 		{ 	// Check available input
-			while (pathID > 0)
+			while (count > 0)
 			{
-				cancelDisposed = 0;
-				variableEnabled = 0;
-				reasonToken = urlLength;
-				rootWrapper = urlLength;
+				a0 = 0;
+				runLength = 0;
+				runIndex = currentRuns;
+				thisRun = currentRuns;
 
 				bool error = false;
 
-				if (!CloneComponent())
+				if (!SyncEol())
 				{
 					error = true;
 				}
-				if (!error && !GenerateActivator(1))
+				if (!error && !NeedBits8(1))
 				{
 					error = true;
 				}
@@ -664,47 +664,47 @@ namespace Mivoza.Pdf.Pcl
 				if (!error)
 				{
 					// Check start of EOL
-					int bit = SortFile(1);
-					FindProject(1);
+					int bit = GetBits(1);
+					ClearBits(1);
 
-					urlCache = dataAvailable;
+					referenceIndex = referenceRuns;
 					// b1 starts as the first run of the reference row.
-					int b1 = nextOptions[urlCache];
-					urlCache++;
+					int b1 = runs[referenceIndex];
+					referenceIndex++;
 
 					bool band = false;
 					if (bit != 0)
 					{
-						band = SelectBuilder("Fax3Decode2D");
+						band = Expand1D("Fax3Decode2D");
 					}
 					else
 					{
-						band = ClearAssembly("Fax3Decode2D", b1);
+						band = Expand2D("Fax3Decode2D", b1);
 					}
 
 					if (band)
 					{
-						QuoteDeployment(activeContainer, node, nextOptions, rootWrapper, reasonToken, width);
+						FillRuns(buffer, offset, runs, thisRun, runIndex, width);
 						// end of code
-						GenerateOptions(0);
+						StoreRun(0);
 						// Swap so the row just written becomes the reference; the next row goes
 						// into the other half.
-						ListActivator(ref urlLength, ref dataAvailable);
+						Swap(ref currentRuns, ref referenceRuns);
 
-						node += rowLength;
-						pathID -= rowLength;
-						firstUrl++;
+						offset += rowLength;
+						count -= rowLength;
+						rowsDecoded++;
 					}
 					else
 					{
-						QuoteDeployment(activeContainer, node, nextOptions, rootWrapper, reasonToken, width);
+						FillRuns(buffer, offset, runs, thisRun, runIndex, width);
 						return false;
 					}
 				}
 				else
 				{ // end of buffer reached, restore buffer state
-					DeployNetwork("Fax3Decode2D");
-					QuoteDeployment(activeContainer, node, nextOptions, rootWrapper, reasonToken, width);
+					CleanupRuns("Fax3Decode2D");
+					FillRuns(buffer, offset, runs, thisRun, runIndex, width);
 					return false;
 				}
 			}
@@ -713,20 +713,20 @@ namespace Mivoza.Pdf.Pcl
 		}
 
 		/// <summary>
-		/// Stores one run: the makeup length gathered in variableEnabled plus the terminating
+		/// Stores one run: the makeup length gathered in runLength plus the terminating
 		/// length. Only the terminating part moves the position, since makeup codes already added
 		/// theirs; makeup 64 and terminating 5 store 69. Runs past the row's half of the table are
 		/// dropped.
 		/// </summary>
-		private void GenerateOptions(int activeContainer)
+		private void StoreRun(int length)
 		{
-			if (reasonToken < rootWrapper + nextOptions.Length / 2)
+			if (runIndex < thisRun + runs.Length / 2)
 			{
-				nextOptions[reasonToken] = variableEnabled + activeContainer;
-				reasonToken++;
+				runs[runIndex] = runLength + length;
+				runIndex++;
 			}
-			cancelDisposed += activeContainer;
-			variableEnabled = 0;
+			a0 += length;
+			runLength = 0;
 		}
 
 		/// <summary>
@@ -735,62 +735,62 @@ namespace Mivoza.Pdf.Pcl
 		/// slot, after a zero run if the count is odd. Width 1728 with three runs summing 1700
 		/// gains 0 and 28.
 		/// </summary>
-		private void DeployNetwork(string activeContainer)
+		private void CleanupRuns(string module)
 		{
-			if (variableEnabled != 0)
+			if (runLength != 0)
 			{
-				GenerateOptions(0);
+				StoreRun(0);
 			}
 
-			if (cancelDisposed != width)
+			if (a0 != width)
 			{
-				while (cancelDisposed > width && reasonToken > rootWrapper)
+				while (a0 > width && runIndex > thisRun)
 				{
-					reasonToken--;
-					cancelDisposed -= nextOptions[reasonToken];
+					runIndex--;
+					a0 -= runs[runIndex];
 				}
-				if (cancelDisposed < width)
+				if (a0 < width)
 				{
-					if (cancelDisposed < 0)
+					if (a0 < 0)
 					{
-						cancelDisposed = 0;
+						a0 = 0;
 					}
-					if (((reasonToken - rootWrapper) & 0x1) != 0)
+					if (((runIndex - thisRun) & 0x1) != 0)
 					{
-						GenerateOptions(0);
+						StoreRun(0);
 					}
-					GenerateOptions(width - cancelDisposed);
+					StoreRun(width - a0);
 				}
-				else if (cancelDisposed > width)
+				else if (a0 > width)
 				{
 					// Nothing left to remove: the row becomes one full-width run and a zero run.
-					GenerateOptions(width);
-					GenerateOptions(0);
+					StoreRun(width);
+					StoreRun(0);
 				}
 			}
 		}
 
-		private void ReduceDatabase(string activeContainer)
+		private void ReduceDatabase(string module)
 		{
-			DeployNetwork(activeContainer);
+			CleanupRuns(module);
 		}
 
 		/// <summary>
 		/// Decodes one row of one-dimensional runs, alternating between the two run tables. Kinds 9
 		/// and 11, or 10 and 11 in the second table, are makeup lengths that accumulate; 7 and 8
-		/// end a run. EOL sets optionsLength so the next row skips the EOL search. An unknown code
+		/// end a run. EOL sets eolCount so the next row skips the EOL search. An unknown code
 		/// ends the row padded and returns true; false comes only when input runs out.
 		/// </summary>
-		private bool SelectBuilder(string activeContainer)
+		private bool Expand1D(string module)
 		{
 			while (true)
 			{
 				FaxTableEntry S;
 
-				if (!ToggleDockingPane(out S, 12,
+				if (!Lookup16(out S, 12,
 									 false))
 				{
-					DeployNetwork(activeContainer);
+					CleanupRuns(module);
 					return false;
 				}
 				bool next = false;
@@ -799,43 +799,43 @@ namespace Mivoza.Pdf.Pcl
 					case 12:
 						{   // EOL
 
-							optionsLength = 1;
-							DeployNetwork(activeContainer);
+							eolCount = 1;
+							CleanupRuns(module);
 							return true;
 						}
 					case 7:
 						{
-							GenerateOptions(S.param);
+							StoreRun(S.param);
 							next = true;
 							break;
 						}
 					case 9:
 					case 11:
 						{
-							cancelDisposed += S.param;
-							variableEnabled += S.param;
+							a0 += S.param;
+							runLength += S.param;
 							break;
 						}
 					default:
 						{ // Invalid mode code
-							DeployNetwork(activeContainer);
+							CleanupRuns(module);
 							return true;
 						}
 				}
 				if (next)
 				{
-					if (cancelDisposed >= width)
+					if (a0 >= width)
 					{
-						DeployNetwork(activeContainer);
+						CleanupRuns(module);
 						return true;
 					}
 
 					do
 					{
-						if (!ToggleDockingPane(out S, 13,
+						if (!Lookup16(out S, 13,
 											 true))
 						{
-							DeployNetwork(activeContainer);
+							CleanupRuns(module);
 							return false;
 						}
 						next = false;
@@ -843,63 +843,63 @@ namespace Mivoza.Pdf.Pcl
 						{
 							case 12:
 								{
-									optionsLength = 1;
-									DeployNetwork(activeContainer);
+									eolCount = 1;
+									CleanupRuns(module);
 									return true;
 								}
 							case 8:
 								{
-									GenerateOptions(S.param);
+									StoreRun(S.param);
 									next = true;
 									break;
 								}
 							case 10:
 							case 11:
 								{
-									cancelDisposed += S.param;
-									variableEnabled += S.param;
+									a0 += S.param;
+									runLength += S.param;
 									break;
 								}
 							default:
 								{ // Invalid mode code
-									DeployNetwork(activeContainer);
+									CleanupRuns(module);
 									return true;
 								}
 						}
 					} while (!next);
 
-					if (cancelDisposed >= width)
+					if (a0 >= width)
 					{
-						DeployNetwork(activeContainer);
+						CleanupRuns(module);
 						return true;
 					}
 					// A pair of two zero-length runs adds nothing and is dropped.
-					if (nextOptions[reasonToken - 1] == 0 && nextOptions[reasonToken - 2] == 0)
+					if (runs[runIndex - 1] == 0 && runs[runIndex - 2] == 0)
 					{
-						reasonToken -= 2;
+						runIndex -= 2;
 					}
 				}
 			}
 		}
 
 		/// <summary>
-		/// Decodes one two-dimensional row; d tracks the reference position, starting at node.
-		/// Vertical modes end a run at d shifted by S.pathID. Returns false only when input runs
+		/// Decodes one two-dimensional row; d tracks the reference position, starting at b1.
+		/// Vertical modes end a run at d shifted by S.param. Returns false only when input runs
 		/// out; otherwise the row is padded to width.
 		/// </summary>
-		private bool ClearAssembly(
-			string activeContainer,
-			int node)
+		private bool Expand2D(
+			string module,
+			int b1)
 		{
-			int d = node;
+			int d = b1;
 
 			bool error = false;
 			FaxTableEntry S;
-			while (!error && cancelDisposed < width)
+			while (!error && a0 < width)
 			{
-				if (!EnableSymbol(out S, 7))
+				if (!Lookup8(out S, 7))
 				{
-					ReduceDatabase(activeContainer);
+					ReduceDatabase(module);
 					return false;
 				}
 				switch (S.state)
@@ -908,10 +908,10 @@ namespace Mivoza.Pdf.Pcl
 						{ // Pass mode
 							// Pass mode: the stretch up to the end of the next reference run joins
 							// the pending run without storing one, so the colour does not change.
-							AddIcon(ref d);
+							AdvanceB1(ref d);
 							d += NextReferenceRun();
-							variableEnabled += d - cancelDisposed;
-							cancelDisposed = d;
+							runLength += d - a0;
+							a0 = d;
 							d += NextReferenceRun();
 							break;
 						}
@@ -920,14 +920,14 @@ namespace Mivoza.Pdf.Pcl
 							bool next;
 							// An odd run count means the next run is of the second kind, so the
 							// 13-bit table is read first.
-							if (((reasonToken - rootWrapper) & 0x1) != 0)
+							if (((runIndex - thisRun) & 0x1) != 0)
 							{
 								do
 								{
-									if (!ToggleDockingPane(out S, 13,
+									if (!Lookup16(out S, 13,
 										 true))
 									{
-										ReduceDatabase(activeContainer);
+										ReduceDatabase(module);
 										return false;
 									}
 									next = false;
@@ -935,15 +935,15 @@ namespace Mivoza.Pdf.Pcl
 									{
 										case 8:
 											{	// White Run Length
-												GenerateOptions(S.param);
+												StoreRun(S.param);
 												next = true;
 												break;
 											}
 										case 10:
 										case 11:
 											{   // Black Run Length
-												cancelDisposed += S.param;
-												variableEnabled += S.param;
+												a0 += S.param;
+												runLength += S.param;
 												break;
 											}
 										case 9:
@@ -961,10 +961,10 @@ namespace Mivoza.Pdf.Pcl
 								}
 								do
 								{
-									if (!ToggleDockingPane(out S, 12,
+									if (!Lookup16(out S, 12,
 										 false))
 									{
-										ReduceDatabase(activeContainer);
+										ReduceDatabase(module);
 										return false;
 									}
 									next = false;
@@ -972,15 +972,15 @@ namespace Mivoza.Pdf.Pcl
 									{
 										case 7:
 											{   // White Run Length
-												GenerateOptions(S.param);
+												StoreRun(S.param);
 												next = true;
 												break;
 											}
 										case 9:
 										case 11:
 											{   // Black Run Length
-												cancelDisposed += S.param;
-												variableEnabled += S.param;
+												a0 += S.param;
+												runLength += S.param;
 												break;
 											}
 										default:
@@ -1000,10 +1000,10 @@ namespace Mivoza.Pdf.Pcl
 							{
 								do
 								{
-									if (!ToggleDockingPane(out S, 12,
+									if (!Lookup16(out S, 12,
 										 false))
 									{
-										ReduceDatabase(activeContainer);
+										ReduceDatabase(module);
 										return false;
 									}
 									next = false;
@@ -1011,15 +1011,15 @@ namespace Mivoza.Pdf.Pcl
 									{
 										case 7:
 											{   // White Run Length
-												GenerateOptions(S.param);
+												StoreRun(S.param);
 												next = true;
 												break;
 											}
 										case 9:
 										case 11:
 											{   // Black Run Length
-												cancelDisposed += S.param;
-												variableEnabled += S.param;
+												a0 += S.param;
+												runLength += S.param;
 												break;
 											}
 										default:
@@ -1036,10 +1036,10 @@ namespace Mivoza.Pdf.Pcl
 								}
 								do
 								{
-									if (!ToggleDockingPane(out S, 13,
+									if (!Lookup16(out S, 13,
 										 true))
 									{
-										ReduceDatabase(activeContainer);
+										ReduceDatabase(module);
 										return false;
 									}
 									next = false;
@@ -1047,15 +1047,15 @@ namespace Mivoza.Pdf.Pcl
 									{
 										case 8:
 											{	// White Run Length
-												GenerateOptions(S.param);
+												StoreRun(S.param);
 												next = true;
 												break;
 											}
 										case 10:
 										case 11:
 											{   // Black Run Length
-												cancelDisposed += S.param;
-												variableEnabled += S.param;
+												a0 += S.param;
+												runLength += S.param;
 												break;
 											}
 										case 9:
@@ -1072,27 +1072,27 @@ namespace Mivoza.Pdf.Pcl
 									break;
 								}
 							}
-							AddIcon(ref d);
+							AdvanceB1(ref d);
 							break;
 						}
 					case 3:
 						{  // V0
-							AddIcon(ref d);
-							GenerateOptions(d - cancelDisposed);
+							AdvanceB1(ref d);
+							StoreRun(d - a0);
 							d += NextReferenceRun();
 							break;
 						}
 					case 4:
 						{ // VR1
-							AddIcon(ref d);
-							GenerateOptions(d - cancelDisposed + S.param);
+							AdvanceB1(ref d);
+							StoreRun(d - a0 + S.param);
 							d += NextReferenceRun();
 							break;
 						}
 					case 5:
 						{ // VL1
-							AddIcon(ref d);
-							GenerateOptions(d - cancelDisposed - S.param);
+							AdvanceB1(ref d);
+							StoreRun(d - a0 - S.param);
 							// A left shift can put b1 before the current reference run, so the
 							// reference index steps back.
 							d -= PreviousReferenceRun();
@@ -1100,30 +1100,30 @@ namespace Mivoza.Pdf.Pcl
 						}
 					case 6:
 						{ // End of buffer
-							if (reasonToken < rootWrapper + nextOptions.Length / 2)
+							if (runIndex < thisRun + runs.Length / 2)
 							{
-								nextOptions[reasonToken++] = width - cancelDisposed;
+								runs[runIndex++] = width - a0;
 							}
 							error = true;
 							break;
 						}
 					case 12:
 						{// EOL code
-							if (reasonToken < rootWrapper + nextOptions.Length / 2)
+							if (runIndex < thisRun + runs.Length / 2)
 							{
-								nextOptions[reasonToken++] = width - cancelDisposed;
+								runs[runIndex++] = width - a0;
 							}
 
-							// Four more bits after the EOL are consumed, and optionsLength records
+							// Four more bits after the EOL are consumed, and eolCount records
 							// that the EOL was read.
-							if (!GenerateActivator(4))
+							if (!NeedBits8(4))
 							{
-								ReduceDatabase(activeContainer);
+								ReduceDatabase(module);
 								return false;
 							}
-							SortFile(4);
-							FindProject(4);
-							optionsLength = 1; // Have read EOL
+							GetBits(4);
+							ClearBits(4);
+							eolCount = 1; // Have read EOL
 
 							error = true;
 							break;
@@ -1136,32 +1136,32 @@ namespace Mivoza.Pdf.Pcl
 				}
 			}
 
-			if (!error && variableEnabled != 0)
+			if (!error && runLength != 0)
 			{
 				// Add pass code
-				if (variableEnabled + cancelDisposed < width)
+				if (runLength + a0 < width)
 				{
-					if (!GenerateActivator(1))
+					if (!NeedBits8(1))
 					{
-						ReduceDatabase(activeContainer);
+						ReduceDatabase(module);
 						return false;
 					}
-					if (SortFile(1) == 0)
+					if (GetBits(1) == 0)
 					{
 						error = true;
 					}
 					if (!error)
 					{
-						FindProject(1);
+						ClearBits(1);
 					}
 				}
 				if (!error)
 				{
-					GenerateOptions(0);
+					StoreRun(0);
 				}
 			}
 
-			DeployNetwork(activeContainer);
+			CleanupRuns(module);
 			return true;
 		}
 
@@ -1171,22 +1171,22 @@ namespace Mivoza.Pdf.Pcl
 		/// partial row is still written.
 		/// </summary>
 		private bool DecodeGroup4(
-			byte[] activeContainer,
-			int node,
-			int pathID)
+			byte[] buffer,
+			int offset,
+			int count)
 		{ 	// Check available input
-			while (pathID > 0)
+			while (count > 0)
 			{
-				cancelDisposed = 0;
-				variableEnabled = 0;
-				rootWrapper = urlLength;
-				reasonToken = urlLength;
+				a0 = 0;
+				runLength = 0;
+				thisRun = currentRuns;
+				runIndex = currentRuns;
 
-				urlCache = dataAvailable;
-				int b1 = nextOptions[urlCache];
-				urlCache++;
-				bool band = ClearAssembly("Fax4Decode", b1);
-				if (band && optionsLength != 0)
+				referenceIndex = referenceRuns;
+				int b1 = runs[referenceIndex];
+				referenceIndex++;
+				bool band = Expand2D("Fax4Decode", b1);
+				if (band && eolCount != 0)
 				{
 					band = false;
 				}
@@ -1194,21 +1194,21 @@ namespace Mivoza.Pdf.Pcl
 				if (band)
 				{
 
-					QuoteDeployment(activeContainer, node, nextOptions, rootWrapper, reasonToken, width);
+					FillRuns(buffer, offset, runs, thisRun, runIndex, width);
 					// end of code
-					GenerateOptions(0);
-					ListActivator(ref urlLength, ref dataAvailable);
+					StoreRun(0);
+					Swap(ref currentRuns, ref referenceRuns);
 
-					node += rowLength;
-					pathID -= rowLength;
-					firstUrl++;
+					offset += rowLength;
+					count -= rowLength;
+					rowsDecoded++;
 				}
 				else
 				{
-					AttachOutline(13);
-					FindProject(13);
+					NeedBits16(13);
+					ClearBits(13);
 
-					QuoteDeployment(activeContainer, node, nextOptions, rootWrapper, reasonToken, width);
+					FillRuns(buffer, offset, runs, thisRun, runIndex, width);
 					return false;
 				}
 
@@ -1216,17 +1216,17 @@ namespace Mivoza.Pdf.Pcl
 			return true;
 		}
 
-		private static readonly int[] windowPosition;
+		private static readonly int[] modeTable;
 
-		private static readonly int[] activeNames;
+		private static readonly int[] whiteTable;
 
-		private static readonly int[] propStoreID;
+		private static readonly int[] blackTable;
 
-		private static readonly byte[] pathMap;
+		private static readonly byte[] leadingBitMasks;
 
-		private static readonly byte[] lastVariable;
+		private static readonly byte[] bitReverseTable;
 
-		private static readonly byte[] linePosition;
+		private static readonly byte[] noBitReverseTable;
 
 		/// <summary>
 		/// Builds the lookup tables from the code words of ITU-T T.4, which T.6 shares, each written
@@ -1238,21 +1238,21 @@ namespace Mivoza.Pdf.Pcl
 		/// </summary>
 		static TiffCcittDecoder()
 		{
-			windowPosition = new int[128 * 3];
-			activeNames = new int[4096 * 3];
-			propStoreID = new int[8192 * 3];
+			modeTable = new int[128 * 3];
+			whiteTable = new int[4096 * 3];
+			blackTable = new int[8192 * 3];
 			string extended =
 				"00000001000 00000001100 00000001101 000000010010 000000010011 000000010100 000000010101 " +
 				"000000010110 000000010111 000000011100 000000011101 000000011110 000000011111";
 
-			FillCodes(windowPosition, 1, 0, 0, "0001");
-			FillCodes(windowPosition, 2, 0, 0, "001");
-			FillCodes(windowPosition, 3, 0, 0, "1");
-			FillCodes(windowPosition, 4, 1, 1, "011 000011 0000011");
-			FillCodes(windowPosition, 5, 1, 1, "010 000010 0000010");
-			FillCodes(windowPosition, 6, 0, 0, "0000001");
-			FillCodes(windowPosition, 12, 0, 0, "0000000");
-			FillCodes(activeNames, 7, 0, 1,
+			FillCodes(modeTable, 1, 0, 0, "0001");
+			FillCodes(modeTable, 2, 0, 0, "001");
+			FillCodes(modeTable, 3, 0, 0, "1");
+			FillCodes(modeTable, 4, 1, 1, "011 000011 0000011");
+			FillCodes(modeTable, 5, 1, 1, "010 000010 0000010");
+			FillCodes(modeTable, 6, 0, 0, "0000001");
+			FillCodes(modeTable, 12, 0, 0, "0000000");
+			FillCodes(whiteTable, 7, 0, 1,
 				"00110101 000111 0111 1000 1011 1100 1110 1111 10011 10100 00111 01000 001000 000011 " +
 				"110100 110101 101010 101011 0100111 0001100 0001000 0010111 0000011 0000100 0101000 " +
 				"0101011 0010011 0100100 0011000 00000010 00000011 00011010 00011011 00010010 00010011 " +
@@ -1260,13 +1260,13 @@ namespace Mivoza.Pdf.Pcl
 				"00101101 00000100 00000101 00001010 00001011 01010010 01010011 01010100 01010101 " +
 				"00100100 00100101 01011000 01011001 01011010 01011011 01001010 01001011 00110010 " +
 				"00110011 00110100");
-			FillCodes(activeNames, 9, 64, 64,
+			FillCodes(whiteTable, 9, 64, 64,
 				"11011 10010 010111 0110111 00110110 00110111 01100100 01100101 01101000 01100111 " +
 				"011001100 011001101 011010010 011010011 011010100 011010101 011010110 011010111 " +
 				"011011000 011011001 011011010 011011011 010011000 010011001 010011010 011000 010011011");
-			FillCodes(activeNames, 11, 1792, 64, extended);
-			FillCodes(activeNames, 12, 0, 0, "00000000000");
-			FillCodes(propStoreID, 8, 0, 1,
+			FillCodes(whiteTable, 11, 1792, 64, extended);
+			FillCodes(whiteTable, 12, 0, 0, "00000000000");
+			FillCodes(blackTable, 8, 0, 1,
 				"0000110111 010 11 10 011 0011 0010 00011 000101 000100 0000100 0000101 0000111 00000100 " +
 				"00000111 000011000 0000010111 0000011000 0000001000 00001100111 00001101000 00001101100 " +
 				"00000110111 00000101000 00000010111 00000011000 000011001010 000011001011 000011001100 " +
@@ -1276,30 +1276,30 @@ namespace Mivoza.Pdf.Pcl
 				"000001010111 000001100100 000001100101 000001010010 000001010011 000000100100 " +
 				"000000110111 000000111000 000000100111 000000101000 000001011000 000001011001 " +
 				"000000101011 000000101100 000001011010 000001100110 000001100111");
-			FillCodes(propStoreID, 10, 64, 64,
+			FillCodes(blackTable, 10, 64, 64,
 				"0000001111 000011001000 000011001001 000001011011 000000110011 000000110100 000000110101 " +
 				"0000001101100 0000001101101 0000001001010 0000001001011 0000001001100 0000001001101 " +
 				"0000001110010 0000001110011 0000001110100 0000001110101 0000001110110 0000001110111 " +
 				"0000001010010 0000001010011 0000001010100 0000001010101 0000001011010 0000001011011 " +
 				"0000001100100 0000001100101");
-			FillCodes(propStoreID, 11, 1792, 64, extended);
-			FillCodes(propStoreID, 12, 0, 0, "00000000000");
+			FillCodes(blackTable, 11, 1792, 64, extended);
+			FillCodes(blackTable, 12, 0, 0, "00000000000");
 
-			// pathMap[n] has the n leading bits set; lastVariable reverses the bits of a byte for
-			// fill order 1, linePosition keeps them for fill order 2.
-			pathMap = new byte[9];
-			lastVariable = new byte[256];
-			linePosition = new byte[256];
+			// leadingBitMasks[n] has the n leading bits set; bitReverseTable reverses the bits of a byte for
+			// fill order 1, noBitReverseTable keeps them for fill order 2.
+			leadingBitMasks = new byte[9];
+			bitReverseTable = new byte[256];
+			noBitReverseTable = new byte[256];
 			for (int i = 0; i < 256; i++)
 			{
-				linePosition[i] = (byte)i;
+				noBitReverseTable[i] = (byte)i;
 				for (int bit = 0; bit < 8; bit++)
 				{
-					lastVariable[i] |= (byte)((i >> bit & 1) << (7 - bit));
+					bitReverseTable[i] |= (byte)((i >> bit & 1) << (7 - bit));
 				}
-				if (i < pathMap.Length)
+				if (i < leadingBitMasks.Length)
 				{
-					pathMap[i] = (byte)(0xFF00 >> i);
+					leadingBitMasks[i] = (byte)(0xFF00 >> i);
 				}
 			}
 		}
