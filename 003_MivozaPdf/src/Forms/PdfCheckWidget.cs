@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Forms
 {
     public partial class PdfCheckWidget : PdfFieldWidget
     {
-        private int propStoreID;
+        private int optionIndex;
         private PdfCosArray optionsArray;
         protected string exportValue;
         private PdfAnnotationAppearance uncheckedAppearance;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Forms
         public PdfCheckWidget()
         {
             exportValue = "Yes";
-            propStoreID = -1;
+            optionIndex = -1;
         }
 
         public PdfCheckStyle CheckStyle
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Forms
                 // In the plain case the /N on-stream is moved from the old state key to the new
                 // one, so the checked appearance keeps showing after a rename. The old key is
                 // built before exportValue changes because it is derived from it.
-                if (propStoreID == -1)
+                if (optionIndex == -1)
                 {
                     string oldExportValue = "/" + PdfHelper.ReplaceAllSlashes(exportValue);
                     exportValue = value;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Forms
                     // In the indexed case the state name is the index and does not change, so only
                     // the /Opt entry is rewritten with the new text.
                     exportValue = value;
-                    optionsArray[propStoreID] = new PdfCosString(value);
+                    optionsArray[optionIndex] = new PdfCosString(value);
                 }
             }
         }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                if (propStoreID == -1)
+                if (optionIndex == -1)
                 {
                     // Checked means /AS equals the widget's own state name. When the widget is
                     // indexed into /Opt, that name is the index (for example "/2") rather than the
@@ -179,9 +179,9 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    // In the indexed case the state name is "/" plus propStoreID, so a widget at
+                    // In the indexed case the state name is "/" plus optionIndex, so a widget at
                     // /Opt index 2 is checked only when /AS is "/2".
-                    return AppearanceState == "/" + propStoreID;
+                    return AppearanceState == "/" + optionIndex;
                 }
             }
             set
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Forms
         internal PdfCheckWidget(PdfCosDictionary internalObject) : base(internalObject)
         {
             exportValue = "Yes";
-            propStoreID = -1;
+            optionIndex = -1;
 
             PdfCosDictionary apDictionary = InternalObject[PdfNames.AP] as PdfCosDictionary;
             if (apDictionary != null)
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Forms
                         {
                             // The key loses its leading slash and goes through CutOff. If any
                             // check below fails, the loop breaks with this name kept as the export
-                            // value and propStoreID stays -1.
+                            // value and optionIndex stays -1.
                             exportValue = PdfHelper.CutOff(key.Substring(1));
 
                             PdfCosDictionary fieldDictionary = InternalObject[PdfNames.Parent] as PdfCosDictionary;
@@ -378,8 +378,8 @@ namespace Mivoza.Pdf.Forms
 
                             // A parent /Opt array is used only when the state name parses as an
                             // invariant integer below the array length. Then the export text comes
-                            // from /Opt and propStoreID keeps the index; for example state "/1"
-                            // with /Opt [(A) (B)] gives export value "B" and propStoreID 1.
+                            // from /Opt and optionIndex keeps the index; for example state "/1"
+                            // with /Opt [(A) (B)] gives export value "B" and optionIndex 1.
                             int exportValueInt = -1;
                             if (!int.TryParse(exportValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out exportValueInt))
                             {
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Forms
                             }
 
                             exportValue = optionsArray.GetElementAsString(exportValueInt);
-                            propStoreID = exportValueInt;
+                            optionIndex = exportValueInt;
                             // Only the first non-Off key is considered; any other on-state keys
                             // are ignored.
                             break;
@@ -411,13 +411,13 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 string appearanceState = "";
-                if (propStoreID == -1)
+                if (optionIndex == -1)
                 {
                     appearanceState = "/" + PdfHelper.ReplaceAllSlashes(ExportValue);
                 }
                 else
                 {
-                    appearanceState = "/" + propStoreID;
+                    appearanceState = "/" + optionIndex;
                 }
 
                 return appearanceState;

@@ -47,12 +47,12 @@ namespace Mivoza.Pdf.Forms
             {
                 return;
             }
-            PdfStandardRectangle cache = StandardRectangle;
-            int delta = Rotation;
-            double w = cache.Width, h = cache.Height;
+            PdfStandardRectangle rectangle = StandardRectangle;
+            int rotation = Rotation;
+            double w = rectangle.Width, h = rectangle.Height;
             // A rotation of a quarter turn either way swaps width and height, so the appearance is
             // built in the unrotated frame the matrix below maps back.
-            switch (delta)
+            switch (rotation)
             {
                 case 90:
                 case 270:
@@ -92,8 +92,8 @@ namespace Mivoza.Pdf.Forms
 
                 // The same font and colour string is written to DA and later into the text block,
                 // so both describe the text identically.
-                string selectForm = GetDefaultAppearanceString(Font, TextColor);
-                AttachOutline[PdfNames.DA] = new PdfCosString(selectForm);
+                string defaultAppearance = GetDefaultAppearanceString(Font, TextColor);
+                AttachOutline[PdfNames.DA] = new PdfCosString(defaultAppearance);
 
                 var resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
                 if (resources == null)

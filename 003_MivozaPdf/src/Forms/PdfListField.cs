@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Forms
     public abstract class PdfListField : PdfField
     {
         /// <summary>
-        /// -1 means nothing is selected. Otherwise it is an index into dataInstance.
+        /// -1 means nothing is selected. Otherwise it is an index into items.
         /// </summary>
         protected int selectedIndex = -1;
         protected bool edit;
@@ -21,21 +21,21 @@ namespace Mivoza.Pdf.Forms
         /// returns the stored value instead of an item's Value.
         /// </summary>
         protected bool isUnlistedValue;
-        internal PdfListItemCollection dataInstance;
+        internal PdfListItemCollection items;
 
         internal PdfListField(string name)
             : base(name)
         {
             edit = false;
             isUnlistedValue = false;
-            dataInstance = new PdfListItemCollection(this);
+            items = new PdfListItemCollection(this);
         }
 
         public PdfListItemCollection Items
         {
             get
             {
-                return dataInstance;
+                return items;
             }
         }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Forms
             set
             {
                 // Only -1 through Count - 1 are accepted. With an empty list, only -1 is valid.
-                if (value < -1 || value >= dataInstance.Count)
+                if (value < -1 || value >= items.Count)
                 {
                     throw new ArgumentOutOfRangeException("SelectedIndex", "SelectedIndex can not be lower than -1 or greater than or equal to Items.Count");
                 }
@@ -147,13 +147,13 @@ namespace Mivoza.Pdf.Forms
                 {
                     return null;
                 }
-                return dataInstance[selectedIndex];
+                return items[selectedIndex];
             }
             set
             {
                 // A null value gives IndexOf -1 and clears the selection, while an item that is
                 // not in the list throws.
-                var num = dataInstance.IndexOf(value);
+                var num = items.IndexOf(value);
                 if (num == -1 && value != null)
                 {
                     throw new ArgumentOutOfRangeException("SelectedItem", "The item does not exist in the field.");
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     return null;
                 }
-                return dataInstance[selectedIndex].Value;
+                return items[selectedIndex].Value;
             }
             set
             {
@@ -198,9 +198,9 @@ namespace Mivoza.Pdf.Forms
                 var flag = false;
                 // The first item whose Value matches wins, so duplicate values always select the
                 // lowest index.
-                for (var i = 0; i < dataInstance.Count; i++)
+                for (var i = 0; i < items.Count; i++)
                 {
-                    if (dataInstance[i].Value == value)
+                    if (items[i].Value == value)
                     {
                         SelectedIndex = i;
                         flag = true;
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Forms
             // Bit 18 (value 262144) marks the field as editable and allows text that is not in the
             // list.
             edit = (FieldFlags & (1 << 18)) == (1 << 18);
-            dataInstance.IsLoading = true;
+            items.IsLoading = true;
             var array = FieldDictionary[PdfNames.Opt] as PdfCosArray;
             if (array != null)
             {
@@ -287,17 +287,17 @@ namespace Mivoza.Pdf.Forms
                     {
                         continue;
                     }
-                    dataInstance.Add(pdfListItem);
+                    items.Add(pdfListItem);
                     if (pdfListItem.Value != str)
                     {
                         continue;
                     }
                     // The index is set directly with no redraw. If several items match /V, the
                     // last one wins.
-                    selectedIndex = dataInstance.Count - 1;
+                    selectedIndex = items.Count - 1;
                 }
             }
-            dataInstance.IsLoading = false;
+            items.IsLoading = false;
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Forms
         internal PdfPushButtonWidget(PdfCosDictionary dictionary)
             : base(dictionary) { }
 
-        internal PdfPushButtonField ViewPane
+        internal PdfPushButtonField PushButtonField
         {
             get
             {

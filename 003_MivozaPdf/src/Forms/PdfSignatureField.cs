@@ -49,8 +49,8 @@ namespace Mivoza.Pdf.Forms
         /// Loads an existing field. Lock and V are read only if they are dictionaries; other values
         /// are ignored.
         /// </summary>
-        internal PdfSignatureField(string stateID, PdfCosDictionary core, bool createWidget)
-            : base(stateID)
+        internal PdfSignatureField(string fieldName, PdfCosDictionary core, bool createWidget)
+            : base(fieldName)
         {
             Type = PdfFieldType.Signature;
             Core = core;

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
             PdfBrush brush = new PdfBrush(TextColor != null ? TextColor : new PdfRgbColor(0, 0, 0));
 
             // Each line is left empty when its value is missing, and empty lines are not drawn.
-            string buildReason = string.IsNullOrEmpty(SignatureField.Signature.ContactInfo) ? "" : "Digitally signed by " + SignatureField.Signature.ContactInfo;
+            string signedBy = string.IsNullOrEmpty(SignatureField.Signature.ContactInfo) ? "" : "Digitally signed by " + SignatureField.Signature.ContactInfo;
             string reason = string.IsNullOrEmpty(SignatureField.Signature.Reason) ? "" : "Reason: " + SignatureField.Signature.Reason;
             string locaton = string.IsNullOrEmpty(SignatureField.Signature.Location) ? "" : "Location: " + SignatureField.Signature.Location;
             string signDate = "";
@@ -86,12 +86,12 @@ namespace Mivoza.Pdf.Forms
                 signDate = string.Format(CultureInfo.InvariantCulture, "{0}", PdfDateConverter.ParseDate(signingTime.Value));
             }
 
-            double buildReasonWidth = font.MeasureTextWidth(buildReason);
+            double signedByWidth = font.MeasureTextWidth(signedBy);
             double reasonWidth = font.MeasureTextWidth(reason);
             double locatonWidth = font.MeasureTextWidth(locaton);
             double signDateWidth = font.MeasureTextWidth(signDate);
 
-            double mediaBoxWidth = Math.Max(buildReasonWidth, reasonWidth);
+            double mediaBoxWidth = Math.Max(signedByWidth, reasonWidth);
             mediaBoxWidth = Math.Max(mediaBoxWidth, locatonWidth);
             // 2 points of padding cover the 1-point left offset of every line.
             mediaBoxWidth = Math.Max(mediaBoxWidth, signDateWidth) + 2;
@@ -103,9 +103,9 @@ namespace Mivoza.Pdf.Forms
 
             double startPoint = 1;
 
-            if (buildReason != "")
+            if (signedBy != "")
             {
-                viewPortXObject2.Graphics.DrawString(buildReason, font, brush, 1, startPoint);
+                viewPortXObject2.Graphics.DrawString(signedBy, font, brush, 1, startPoint);
                 // Lines step by 10 points, matching the font size.
                 startPoint += 10;
             }

@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Forms
             Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
         }
 
-        internal PdfTextBoxField(string stateID, PdfCosDictionary core, bool createWidget)
-            : base(stateID)
+        internal PdfTextBoxField(string fieldName, PdfCosDictionary core, bool createWidget)
+            : base(fieldName)
         {
             Type = PdfFieldType.TextBox;
             Core = core;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Forms
             if (createWidget)
             {
                 // Loaded fields take their name from stateID only when a widget is created.
-                name = stateID;
+                name = fieldName;
                 MergeResource = FormFieldHelper.SplitQualifiedName(Core);
             }
 

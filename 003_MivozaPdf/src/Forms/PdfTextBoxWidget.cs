@@ -50,23 +50,23 @@ namespace Mivoza.Pdf.Forms
 			{
 				// The Q entry is looked up on the widget first, then on each Parent in turn, so
 				// the nearest ancestor that sets it wins.
-				PdfCosDictionary resource = AttachOutline[PdfNames.Parent] as PdfCosDictionary;
-				int state = AttachOutline.GetEntryAsInt(PdfNames.Q, -1);
-				while (state == -1 && resource != null)
+				PdfCosDictionary parent = AttachOutline[PdfNames.Parent] as PdfCosDictionary;
+				int quadding = AttachOutline.GetEntryAsInt(PdfNames.Q, -1);
+				while (quadding == -1 && parent != null)
 				{
-					state = resource.GetEntryAsInt(PdfNames.Q, -1);
-					resource = resource[PdfNames.Parent] as PdfCosDictionary;
+					quadding = parent.GetEntryAsInt(PdfNames.Q, -1);
+					parent = parent[PdfNames.Parent] as PdfCosDictionary;
 				}
 
 				// If can't find alignment inherit treat as the default value: left.
-				if (state == -1)
+				if (quadding == -1)
 				{
 					// A missing Q anywhere in the chain falls back to 0, which the cast below
 					// turns into left alignment.
-					state = 0;
+					quadding = 0;
 				}
 
-				return (PdfStringHorizontalAlign)state;
+				return (PdfStringHorizontalAlign)quadding;
 			}
 
 			set
