@@ -917,27 +917,27 @@ namespace Mivoza.Pdf.Annotations
 		/// <param name="action">PDF action.</param>
 		internal void SetAction(string actionKey, PdfAction action)
 		{
-			PdfCosDictionary activityFrame;
+			PdfCosDictionary additionalActions;
 			if (action != null)
 			{
 				// set actions dictionary
-				activityFrame = this.annotationDictionary[PdfNames.AA] as PdfCosDictionary;
-				if (activityFrame == null)
+				additionalActions = this.annotationDictionary[PdfNames.AA] as PdfCosDictionary;
+				if (additionalActions == null)
 				{
-					activityFrame = new PdfCosDictionary();
-					this.annotationDictionary[PdfNames.AA] = activityFrame;
+					additionalActions = new PdfCosDictionary();
+					this.annotationDictionary[PdfNames.AA] = additionalActions;
 				}
 
-				activityFrame[actionKey] = action.CosAction;
+				additionalActions[actionKey] = action.CosAction;
 			}
 			else
 			{
 				// remove actions dictionary
-				activityFrame = this.annotationDictionary[PdfNames.AA] as PdfCosDictionary;
-				if (activityFrame != null)
+				additionalActions = this.annotationDictionary[PdfNames.AA] as PdfCosDictionary;
+				if (additionalActions != null)
 				{
-					activityFrame[actionKey] = null;
-					if (activityFrame.Count == 0)
+					additionalActions[actionKey] = null;
+					if (additionalActions.Count == 0)
 					{
 						this.annotationDictionary[PdfNames.AA] = null;
 					}

@@ -207,17 +207,17 @@ namespace Mivoza.Pdf.Annotations
 
 			normal[PdfNames.Resources] = resources;
 
-			PdfStandardRectangle activator = StandardRectangle;
-			double width = activator.Width;
-			double height = activator.Height;
+			PdfStandardRectangle rectangle = StandardRectangle;
+			double width = rectangle.Width;
+			double height = rectangle.Height;
 
 			int rotation = Rotation;
 			// For quarter-turn rotations width and height are swapped so the box is laid out in
 			// the unrotated frame.
 			if ((rotation == 90) || (rotation == -90) || (rotation == 270) || (rotation == -270))
 			{
-				width = activator.Height;
-				height = activator.Width;
+				width = rectangle.Height;
+				height = rectangle.Width;
 			}
 
 			double[] bBox = new double[] { 0, 0, width, height };

@@ -441,10 +441,10 @@ namespace Mivoza.Pdf.Annotations
             }
 
             // Creates normal appearance
-            PdfStandardRectangle deleteActivator = this.StandardRectangle;
+            PdfStandardRectangle rectangle = this.StandardRectangle;
             int rotation = this.Rotation;
-            double width = deleteActivator.Width;
-            double height = deleteActivator.Height;
+            double width = rectangle.Width;
+            double height = rectangle.Height;
             // For a quarter-turn rotation, the appearance box is laid out with width and height
             // swapped. The content is then drawn upright in the rotated frame.
             switch (rotation)
@@ -499,10 +499,10 @@ namespace Mivoza.Pdf.Annotations
             }
 
             // Draws border
-            double[] borderActivator = this.DrawBorder(appearance, false);
+            double[] borderInsets = this.DrawBorder(appearance, false);
             // This uses the inset returned by the border step. With a border width of 1 on a 100 x
             // 50 box, the rectangle is 1, 1, 98, 48.
-            PdfOperatorWriter.WriteRectangle(appearance.Graphics.ContentStream.InternalStream, borderActivator[0], borderActivator[1], width - borderActivator[0] - borderActivator[2], height - borderActivator[1] - borderActivator[3], 0);
+            PdfOperatorWriter.WriteRectangle(appearance.Graphics.ContentStream.InternalStream, borderInsets[0], borderInsets[1], width - borderInsets[0] - borderInsets[2], height - borderInsets[1] - borderInsets[3], 0);
 
             PdfOperatorWriter.WriteClip(appearance.Graphics.ContentStream.InternalStream);
 
@@ -560,8 +560,8 @@ namespace Mivoza.Pdf.Annotations
             // closing ET and EMC written after the loop must stay paired with these.
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
-            string fontActiovityString = this.GetDefaultAppearance(resourceFont, this.TextColor);
-            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, fontActiovityString);
+            string resourceFontAppearance = this.GetDefaultAppearance(resourceFont, this.TextColor);
+            PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, resourceFontAppearance);
 
             PdfTokenWriter.WriteAscii(appearance.Graphics.ContentStream.InternalStream, "\n");
 
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The left inset is twice the left border width, but never less than 2. A border
                 // of 3 gives 6, and a border of 0 gives 2.
-                double margin = Math.Max(borderActivator[0] * 2, 2);
+                double margin = Math.Max(borderInsets[0] * 2, 2);
 
                 byte[] line = resourceFont.EncodeStringWithDelimiters(lines[i].TrimEnd('\r', '\n'));
 

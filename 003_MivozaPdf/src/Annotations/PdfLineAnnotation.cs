@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary resources = new PdfCosDictionary();
             resources[PdfNames.ProcSet] = procSet;
 
-            string control = "";
+            string opacityCommand = "";
 
             // The ExtGState is added only when opacity is in [0, 1). A value of 1 or more, or
             // below zero, draws fully opaque without a gs operator.
@@ -511,13 +511,13 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary opacityDic = new PdfCosDictionary();
                 opacityDic["/Opacity"] = exdicContainer;
                 resources[PdfNames.ExtGState] = opacityDic;
-                control = "/Opacity gs\r\n";
+                opacityCommand = "/Opacity gs\r\n";
             }
 
             aps[PdfNames.Resources] = resources;
             aps.InternalStream = new PdfBlockStream();
 
-            PdfTokenWriter.WriteAscii(aps.InternalStream, control);
+            PdfTokenWriter.WriteAscii(aps.InternalStream, opacityCommand);
 
             PdfStandardRectangle rect = this.StandardRectangle;
             double rectWidth = rect.Width;

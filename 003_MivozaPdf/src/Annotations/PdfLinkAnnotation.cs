@@ -137,8 +137,8 @@ namespace Mivoza.Pdf.Annotations
 					{
 						throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 					}
-					double[] hideQueue = value.ComponentArray;
-					AttachOutline[PdfNames.C] = new PdfCosArray(hideQueue);
+					double[] colorComponents = value.ComponentArray;
+					AttachOutline[PdfNames.C] = new PdfCosArray(colorComponents);
 				}
 				else
 				{
@@ -264,16 +264,16 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
 			pdfCosDictionary[PdfNames.ProcSet] = pdfCosArray;
 			pdfCosStream[PdfNames.Resources] = pdfCosDictionary;
-			PdfStandardRectangle deleteActivator = StandardRectangle;
-			double width = deleteActivator.Width;
-			double height = deleteActivator.Height;
+			PdfStandardRectangle rectangle = StandardRectangle;
+			double width = rectangle.Width;
+			double height = rectangle.Height;
 			int rotation = Rotation;
 			// For quarter-turn rotations the form's box swaps width and height so the matrix can
 			// turn it back onto the page rectangle.
 			if (rotation == 90 || rotation == -90 || rotation == 270 || rotation == -270)
 			{
-				width = deleteActivator.Height;
-				height = deleteActivator.Width;
+				width = rectangle.Height;
+				height = rectangle.Width;
 			}
 			double[] array = new double[4]
 			{

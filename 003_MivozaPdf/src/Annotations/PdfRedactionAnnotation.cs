@@ -360,11 +360,11 @@ namespace Mivoza.Pdf.Annotations
             cloneStream[PdfNames.Type] = PdfNames.XObject;
             cloneStream[PdfNames.Subtype] = PdfNames.Form;
             cloneStream[PdfNames.FormType] = new PdfCosNumber(1);
-            var copyset = new PdfCosArray();
-            copyset.Add(PdfNames.PDF);
+            var procSet = new PdfCosArray();
+            procSet.Add(PdfNames.PDF);
 
             var tonedResources = new PdfCosDictionary();
-            tonedResources[PdfNames.ProcSet] = copyset;
+            tonedResources[PdfNames.ProcSet] = procSet;
             cloneStream[PdfNames.Resources] = tonedResources;
 
             var icon_vRec = this.StandardRectangle;

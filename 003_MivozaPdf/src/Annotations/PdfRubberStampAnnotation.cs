@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
             cosdtReceivedA[PdfNames.XObject] = xcont;
             // Stays empty unless opacity is in [0, 1), so a fully opaque stamp writes no graphics
             // state operator and no ExtGState resource.
-            string hasConcens3 = "";
+            string opacityCommand = "";
             if (base.Opacity < 1 && base.Opacity >= 0)
 {
 var container2 = new PdfCosDictionaryContainer();
@@ -79,11 +79,11 @@ container2[PdfNames.ca] = new PdfCosNumber(base.Opacity);
 var xcont2 = new PdfCosDictionary();
 xcont2["/Opacity"] = container2;
 cosdtReceivedA[PdfNames.ExtGState] = xcont2;
-hasConcens3 = "/Opacity gs\r\n";
+opacityCommand = "/Opacity gs\r\n";
 }
 			stampAppearance[PdfNames.Resources] = cosdtReceivedA;
 			stampAppearance.InternalStream = new PdfBlockStream();
-PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
+PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, opacityCommand);
 			// BBox starts at the origin and takes only the rectangle's size; for a rect of 100,200
 			// to 250,260 it is [0 0 150 60].
 			double[] rectangleValues = this.StandardRectangle.ToDoubleArray();
@@ -94,9 +94,9 @@ PdfTokenWriter.WriteAscii(stampAppearance.InternalStream, hasConcens3);
 			// by 150 before the matrix is built from it.
 			if (this.Rotation == 90 || this.Rotation == -90 || this.Rotation == 270 || this.Rotation == -270)
 			{
-				double dleftRotset = arrayForBBox[2];
+				double swap = arrayForBBox[2];
 				arrayForBBox[2] = arrayForBBox[3];
-				arrayForBBox[3] = dleftRotset;
+				arrayForBBox[3] = swap;
 			}
 			stampAppearance[PdfNames.BBox] = new PdfCosArray(arrayForBBox);
 			double[] arrayForMatrix = PdfOperatorWriter.GetRotationMatrix(arrayForBBox, this.Rotation);

@@ -272,12 +272,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                var activeContainer = "";
+                var fileName = "";
                 if (this.renditionAction != null)
                 {
-                    activeContainer = this.renditionAction.Rendition.MediaClip.Data.InsertServer;
+                    fileName = this.renditionAction.Rendition.MediaClip.Data.InsertServer;
                 }
-                return activeContainer;
+                return fileName;
             }
             set
             {

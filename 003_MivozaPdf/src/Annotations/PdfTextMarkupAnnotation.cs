@@ -221,14 +221,14 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 		PdfColor markupColor = TextMarkupColor;
 		if (markupColor != null)
 		{
-			int colorSpaceToggleNo = markupColor.GetComponents(doubleBuffer, 0);
+			int componentCount = markupColor.GetComponents(doubleBuffer, 0);
 			switch (TextMarkupType)
 			{
 				case PdfTextMarkupAnnotationType.Highlight:
 					{
 						// The last argument is false for highlight, which fills, and true for the
 						// other three, which stroke.
-						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, false);
+						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, componentCount, false);
 						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0 0 ");
 						// This writes "0 0 w h re f", a rectangle filling the whole box.
 						PdfTokenWriter.WriteNumber(iconDictionary.InternalStream, [width, height]);
@@ -240,7 +240,7 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 						// A 1-unit line drawn at y=0.5 sits fully inside the box, with its lower
 						// edge at 0.
 						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "1 w ");
-						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
+						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, componentCount, true);
 						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0 0.5 m ");
 						PdfTokenWriter.WriteNumber(iconDictionary.InternalStream, [width]);
 						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0.5 l S");
@@ -248,7 +248,7 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 					}
 				case PdfTextMarkupAnnotationType.StrikeOut:
 					{
-						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
+						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, componentCount, true);
 						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0 ");
 						// The strike-out line runs through the vertical middle of the box. For
 						// example, a height of 20 puts it at y=10.
@@ -260,7 +260,7 @@ public class PdfTextMarkupAnnotation : PdfMarkupAnnotation
 					}
 				case PdfTextMarkupAnnotationType.Squiggly:
 					{
-						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, colorSpaceToggleNo, true);
+						PdfTokenWriter.WriteDeviceColor(iconDictionary.InternalStream, doubleBuffer, 0, componentCount, true);
 						PdfTokenWriter.WriteAscii(iconDictionary.InternalStream, "0 0 m ");
 						bool up = true;
 						double height2 = 2.0;
