@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Cos
     [CLSCompliant(false)]
     public class PdfCosBinaryString : PdfCosObject
     {
-        private byte[] currentData;
+        private byte[] binaryValue;
 
         public PdfCosBinaryString()
         {
@@ -21,15 +21,15 @@ namespace Mivoza.Pdf.Core.Cos
         public PdfCosBinaryString(byte[] value)
             : this()
         {
-            currentData = value;
+            binaryValue = value;
         }
 
         public byte[] Value
         {
             [DebuggerStepThrough()]
-            get { return currentData; }
+            get { return binaryValue; }
             [DebuggerStepThrough()]
-            set { currentData = value; }
+            set { binaryValue = value; }
         }
 
         /// <summary>
@@ -38,41 +38,41 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public override string ToString()
         {
-            StringBuilder activeSession = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
 
-            if (currentData != null)
+            if (binaryValue != null)
             {
-                for (int i = 0; i < currentData.Length; ++i)
+                for (int i = 0; i < binaryValue.Length; ++i)
                 {
-                    activeSession.AppendFormat("{0:X02}", currentData[i]);
+                    builder.AppendFormat("{0:X02}", binaryValue[i]);
                 }
             }
 
-            return "<" + activeSession.ToString() + ">";
+            return "<" + builder.ToString() + ">";
         }
 
         internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
             string hexDigits = "0123456789ABCDEF";
-            int resource = 0;
+            int nibble = 0;
 
             // The bytes pass through SecurityHandler.Encrypt with the object number first,
             // and the hex is written from the result, not from the stored bytes.
-            byte[] nodeBeforeOrCurrentVariable = saveContext.SecurityHandler.Encrypt(currentData, (int)objectNumber, 0);
+            byte[] encryptedData = saveContext.SecurityHandler.Encrypt(binaryValue, (int)objectNumber, 0);
 
             // 60 and 62 are the ASCII codes for '<' and '>', which enclose the hex digits.
             saveContext.Stream.WriteByte(60);
 
-            if (nodeBeforeOrCurrentVariable != null)
+            if (encryptedData != null)
             {
-                for (int i = 0; i < nodeBeforeOrCurrentVariable.Length; ++i)
+                for (int i = 0; i < encryptedData.Length; ++i)
                 {
                     // High nibble first, then low nibble, so 0x3C is written as "3C".
-                    resource = (nodeBeforeOrCurrentVariable[i] >> 4) & 0xF;
-                    saveContext.Stream.WriteByte((byte)hexDigits[resource]);
+                    nibble = (encryptedData[i] >> 4) & 0xF;
+                    saveContext.Stream.WriteByte((byte)hexDigits[nibble]);
 
-                    resource = (nodeBeforeOrCurrentVariable[i]) & 0xF;
-                    saveContext.Stream.WriteByte((byte)hexDigits[resource]);
+                    nibble = (encryptedData[i]) & 0xF;
+                    saveContext.Stream.WriteByte((byte)hexDigits[nibble]);
                 }
             }
 
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Core.Cos
         internal override PdfCosObject Clone()
         {
             // The copy shares the same byte array rather than cloning it.
-            return new PdfCosBinaryString(currentData);
+            return new PdfCosBinaryString(binaryValue);
         }
     }
 }

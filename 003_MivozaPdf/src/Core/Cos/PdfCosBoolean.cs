@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Core.Cos
     [CLSCompliant(false)]
     public class PdfCosBoolean : PdfCosObject
     {
-        private bool currentData;
+        private bool booleanValue;
 
         public PdfCosBoolean()
         {
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Core.Cos
         public PdfCosBoolean(bool value)
             : this()
         {
-            this.currentData = value;
+            this.booleanValue = value;
         }
 
         /// <summary>
@@ -66,18 +66,18 @@ namespace Mivoza.Pdf.Core.Cos
             [DebuggerStepThrough()]
             get
             {
-                return currentData;
+                return booleanValue;
             }
             [DebuggerStepThrough()]
             set
             {
-                currentData = value;
+                booleanValue = value;
             }
         }
 
         public override string ToString()
         {
-            if (currentData == false)
+            if (booleanValue == false)
             {
                 return "false";
             }
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            saveContext.Stream.WriteAscii(currentData ? "true" : "false");
+            saveContext.Stream.WriteAscii(booleanValue ? "true" : "false");
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override PdfCosObject Clone()
         {
-            return new PdfCosBoolean(this.currentData);
+            return new PdfCosBoolean(this.booleanValue);
         }
     }
 }

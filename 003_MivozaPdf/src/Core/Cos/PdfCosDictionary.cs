@@ -424,11 +424,11 @@ namespace Mivoza.Pdf.Core.Cos
 
 				// Numbered objects are written as "N 0 R" references, so they must be numbered
 				// before this dictionary is written.
-				IIndirectObject helper = pair.Value as IIndirectObject;
+				IIndirectObject indirectObject = pair.Value as IIndirectObject;
 
-				if (helper != null)
+				if (indirectObject != null)
 				{
-                    PdfTokenWriter.WriteInteger(saveContext.Stream, helper.Number);
+                    PdfTokenWriter.WriteInteger(saveContext.Stream, indirectObject.Number);
                     PdfTokenWriter.WriteAscii(saveContext.Stream, "0 R");
 				}
 				else

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Core.Cos
     [CLSCompliant(false)]
     public class PdfCosName : PdfCosObject
     {
-        private string currentData;
+        private string nameValue;
 
         public PdfCosName()
         {
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Core.Cos
             [DebuggerStepThrough()]
             get
             {
-                return currentData;
+                return nameValue;
             }
             [DebuggerStepThrough()]
             set
@@ -45,25 +45,25 @@ namespace Mivoza.Pdf.Core.Cos
                     throw new ArgumentException("PDF names must start with /.");
                 }
 
-                currentData = value;
+                nameValue = value;
             }
         }
 
         internal string Name
         {
-            get { return currentData; }
+            get { return nameValue; }
         }
 
         public override string ToString()
         {
-            return currentData;
+            return nameValue;
         }
 
         internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
             // Writes the escaped form from PdfLexerUtils.EscapeName, while ToString returns the
             // raw stored text.
-            saveContext.Stream.WriteAscii(PdfLexerUtils.EscapeName(currentData, true));
+            saveContext.Stream.WriteAscii(PdfLexerUtils.EscapeName(nameValue, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override PdfCosObject Clone()
         {
-            return new PdfCosName(currentData);
+            return new PdfCosName(nameValue);
         }
 
         /// <summary>
@@ -96,12 +96,12 @@ namespace Mivoza.Pdf.Core.Cos
 
             // CompareTo is culture-sensitive, while the hash code is ordinal, so two values that
             // compare equal under the culture may still hash differently.
-            return currentData.CompareTo(name.Value) == 0;
+            return nameValue.CompareTo(name.Value) == 0;
         }
 
         public override int GetHashCode()
         {
-            return currentData.GetHashCode();
+            return nameValue.GetHashCode();
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Cos
     [CLSCompliant(false)]
     public class PdfCosNumber : PdfCosObject
     {
-        private double currentData;
+        private double numberValue;
 
         public PdfCosNumber()
         {
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Core.Cos
         public PdfCosNumber(double value)
             : this()
         {
-            currentData = value;
+            numberValue = value;
         }
 
         public double Value
@@ -26,12 +26,12 @@ namespace Mivoza.Pdf.Core.Cos
             [DebuggerStepThrough()]
             get
             {
-                return currentData;
+                return numberValue;
             }
             [DebuggerStepThrough()]
             set
             {
-                currentData = value;
+                numberValue = value;
             }
         }
 
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Invariant culture with at most nine decimals, so 1.5 gives "1.5", 3.0 gives "3", and
             // 0.1234567891 is rounded.
-            return currentData.ToString("0.#########", global::System.Globalization.CultureInfo.InvariantCulture);
+            return numberValue.ToString("0.#########", global::System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
-            saveContext.Stream.WriteNumber(currentData);
+            saveContext.Stream.WriteNumber(numberValue);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override PdfCosObject Clone()
         {
-            return new PdfCosNumber(this.currentData);
+            return new PdfCosNumber(this.numberValue);
         }
 
         public override bool Equals(object obj)
@@ -76,12 +76,12 @@ namespace Mivoza.Pdf.Core.Cos
             }
 
             // This uses exact double equality, so a NaN value is never equal to itself.
-            return currentData == number.Value;
+            return numberValue == number.Value;
         }
 
         public override int GetHashCode()
         {
-            return currentData.GetHashCode();
+            return numberValue.GetHashCode();
         }
     }
 }
