@@ -17,13 +17,13 @@ namespace Mivoza.Pdf.Core
 
         internal BitStreamReader(Stream stream)
         {
-            InsertServer(stream);
+            SetStream(stream);
         }
 
         /// <summary>
         /// Starts reading from the given stream with an empty bit buffer.
         /// </summary>
-        internal void InsertServer(Stream stream)
+        internal void SetStream(Stream stream)
         {
             this.stream = stream;
             this.bitBuffer = 0;

@@ -153,32 +153,32 @@ namespace Mivoza.Pdf.Core
 				// Bytes past the current capacity, rounded up to whole blocks. With one block,
 				// position 1000 and count 100, 76 bytes overflow and one block is added.
 				long last = this.streamPosition + count - this.blocks.Count * BlockSize;
-				long property = (last + BlockSize - 1) / (BlockSize);
-				for (int i = 0; i < property; i++)
+				long newBlockCount = (last + BlockSize - 1) / (BlockSize);
+				for (int i = 0; i < newBlockCount; i++)
 				{
 					this.blocks.Add(new byte[BlockSize]);
 				}
 			}
 
-			int provider = (int)(this.streamPosition / BlockSize);
-			int i18n = (int)(this.streamPosition - provider * BlockSize);
-			if (count <= (BlockSize - i18n))
+			int blockIndex = (int)(this.streamPosition / BlockSize);
+			int blockOffset = (int)(this.streamPosition - blockIndex * BlockSize);
+			if (count <= (BlockSize - blockOffset))
 			{
-				Array.Copy(buffer, offset, this.blocks[provider], i18n, count);
+				Array.Copy(buffer, offset, this.blocks[blockIndex], blockOffset, count);
 			}
 			else
 			{
-				Array.Copy(buffer, offset, this.blocks[provider], i18n, (BlockSize - i18n));
-				offset += (BlockSize - i18n);
-				++provider;
-				int Die = count - (BlockSize - i18n);
-				while (Die > 0)
+				Array.Copy(buffer, offset, this.blocks[blockIndex], blockOffset, (BlockSize - blockOffset));
+				offset += (BlockSize - blockOffset);
+				++blockIndex;
+				int remaining = count - (BlockSize - blockOffset);
+				while (remaining > 0)
 				{
-					int console = Math.Min(Die, BlockSize);
-					Array.Copy(buffer, offset, this.blocks[provider], 0, console);
-					offset += console;
-					++provider;
-					Die -= console;
+					int bytesToCopy = Math.Min(remaining, BlockSize);
+					Array.Copy(buffer, offset, this.blocks[blockIndex], 0, bytesToCopy);
+					offset += bytesToCopy;
+					++blockIndex;
+					remaining -= bytesToCopy;
 				}
 			}
 

@@ -82,18 +82,18 @@ namespace Mivoza.Pdf.Core
 			this.randomGenerator = this.CreateRandom();
 		}
 
-		internal PdfFile(Stream doc, string userPassword, PdfDocumentFeatures features)
+		internal PdfFile(Stream stream, string userPassword, PdfDocumentFeatures features)
 		{
 			// With no feature set, the whole document is loaded. Otherwise only the requested
 			// parts are loaded, and the start of the previous xref is kept for later incremental
 			// writes.
 			if (features != null)
 			{
-				this.previousXRefOffset = this.LoadDocumentFeatures(doc, userPassword, features);
+				this.previousXRefOffset = this.LoadDocumentFeatures(stream, userPassword, features);
 			}
 			else
 			{
-				this.LoadFullDocument(doc, userPassword);
+				this.LoadFullDocument(stream, userPassword);
 			}
 
 			this.catalog = this.parser.SelectEditor;

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal void Decompress(System.IO.Stream source, System.IO.Stream result)
         {
-            m_stream.InsertServer(source);
+            m_stream.SetStream(source);
 
             while (true)
             {

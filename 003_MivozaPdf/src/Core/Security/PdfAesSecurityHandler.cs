@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Core.Security
         internal override byte[] Encrypt(byte[] objectBlob, int objectNumber, int objectGeneration)
         {
             long totalMemoryBytes = GC.GetTotalMemory(false);
-            long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
+            long ticks = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
 
             #region Concatenate memoryBytes and ticksBytes
 
@@ -300,15 +300,15 @@ namespace Mivoza.Pdf.Core.Security
             dataBytes[6] = (byte)((totalMemoryBytes >> 1) & 0xFF);
             dataBytes[7] = (byte)(totalMemoryBytes & 0xFF);
 
-            dataBytes[8] = (byte)((ticksForError >> 7) & 0xFF);
-            dataBytes[9] = (byte)((ticksForError >> 6) & 0xFF);
-            dataBytes[10] = (byte)((ticksForError >> 5) & 0xFF);
-            dataBytes[11] = (byte)((ticksForError >> 4) & 0xFF);
+            dataBytes[8] = (byte)((ticks >> 7) & 0xFF);
+            dataBytes[9] = (byte)((ticks >> 6) & 0xFF);
+            dataBytes[10] = (byte)((ticks >> 5) & 0xFF);
+            dataBytes[11] = (byte)((ticks >> 4) & 0xFF);
 
-            dataBytes[12] = (byte)((ticksForError >> 3) & 0xFF);
-            dataBytes[13] = (byte)((ticksForError >> 2) & 0xFF);
-            dataBytes[14] = (byte)((ticksForError >> 1) & 0xFF);
-            dataBytes[15] = (byte)(ticksForError & 0xFF);
+            dataBytes[12] = (byte)((ticks >> 3) & 0xFF);
+            dataBytes[13] = (byte)((ticks >> 2) & 0xFF);
+            dataBytes[14] = (byte)((ticks >> 1) & 0xFF);
+            dataBytes[15] = (byte)(ticks & 0xFF);
 
             #endregion Concatenate memoryBytes and ticksBytes
 
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Core.Security
         internal override void BeginEncrypt(int objectNumber, int objectGeneration)
         {
             long totalMemoryBytes = GC.GetTotalMemory(false);
-            long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
+            long ticks = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
 
             #region Concatenate memoryBytes and ticksBytes
 
@@ -372,15 +372,15 @@ namespace Mivoza.Pdf.Core.Security
             dataBytes[6] = (byte)((totalMemoryBytes >> 1) & 0xFF);
             dataBytes[7] = (byte)(totalMemoryBytes & 0xFF);
 
-            dataBytes[8] = (byte)((ticksForError >> 7) & 0xFF);
-            dataBytes[9] = (byte)((ticksForError >> 6) & 0xFF);
-            dataBytes[10] = (byte)((ticksForError >> 5) & 0xFF);
-            dataBytes[11] = (byte)((ticksForError >> 4) & 0xFF);
+            dataBytes[8] = (byte)((ticks >> 7) & 0xFF);
+            dataBytes[9] = (byte)((ticks >> 6) & 0xFF);
+            dataBytes[10] = (byte)((ticks >> 5) & 0xFF);
+            dataBytes[11] = (byte)((ticks >> 4) & 0xFF);
 
-            dataBytes[12] = (byte)((ticksForError >> 3) & 0xFF);
-            dataBytes[13] = (byte)((ticksForError >> 2) & 0xFF);
-            dataBytes[14] = (byte)((ticksForError >> 1) & 0xFF);
-            dataBytes[15] = (byte)(ticksForError & 0xFF);
+            dataBytes[12] = (byte)((ticks >> 3) & 0xFF);
+            dataBytes[13] = (byte)((ticks >> 2) & 0xFF);
+            dataBytes[14] = (byte)((ticks >> 1) & 0xFF);
+            dataBytes[15] = (byte)(ticks & 0xFF);
 
             #endregion Concatenate memoryBytes and ticksBytes
 
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Core.Security
         internal override void EncryptStream(Stream source, Stream destination, int objectNumber, int objectGeneration)
         {
             long totalMemoryBytes = GC.GetTotalMemory(false);
-            long ticksForError = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
+            long ticks = DateTime.Now.Ticks + Environment.TickCount; // (DateTime.Now.Ticks + Environment.TickCount)
 
             #region Concatenate memoryBytes and ticksBytes
 
@@ -430,15 +430,15 @@ namespace Mivoza.Pdf.Core.Security
             dataBytes[6] = (byte)((totalMemoryBytes >> 1) & 0xFF);
             dataBytes[7] = (byte)(totalMemoryBytes & 0xFF);
 
-            dataBytes[8] = (byte)((ticksForError >> 7) & 0xFF);
-            dataBytes[9] = (byte)((ticksForError >> 6) & 0xFF);
-            dataBytes[10] = (byte)((ticksForError >> 5) & 0xFF);
-            dataBytes[11] = (byte)((ticksForError >> 4) & 0xFF);
+            dataBytes[8] = (byte)((ticks >> 7) & 0xFF);
+            dataBytes[9] = (byte)((ticks >> 6) & 0xFF);
+            dataBytes[10] = (byte)((ticks >> 5) & 0xFF);
+            dataBytes[11] = (byte)((ticks >> 4) & 0xFF);
 
-            dataBytes[12] = (byte)((ticksForError >> 3) & 0xFF);
-            dataBytes[13] = (byte)((ticksForError >> 2) & 0xFF);
-            dataBytes[14] = (byte)((ticksForError >> 1) & 0xFF);
-            dataBytes[15] = (byte)(ticksForError & 0xFF);
+            dataBytes[12] = (byte)((ticks >> 3) & 0xFF);
+            dataBytes[13] = (byte)((ticks >> 2) & 0xFF);
+            dataBytes[14] = (byte)((ticks >> 1) & 0xFF);
+            dataBytes[15] = (byte)(ticks & 0xFF);
 
             #endregion Concatenate memoryBytes and ticksBytes
 
