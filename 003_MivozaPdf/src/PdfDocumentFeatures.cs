@@ -114,7 +114,7 @@ namespace Mivoza.Pdf
         /// Internal name for m_useStandardGlyphNames; it is not reachable from outside the
         /// assembly, and the constructors differ on its value.
         /// </summary>
-        internal bool CleanSymbol
+        internal bool UseStandardGlyphNames
         {
             get { return m_useStandardGlyphNames; }
             set { m_useStandardGlyphNames = value; }
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf
         /// Internal name for m_disableDirectImage; true when built with allFeatures and false from
         /// the public constructor.
         /// </summary>
-        internal bool DisableBitmap
+        internal bool DisableDirectImage
         {
             get { return m_disableDirectImage; }
             set { m_disableDirectImage = value; }

@@ -958,14 +958,14 @@ namespace Mivoza.Pdf.Core
 							{
 								this.parser.UpdateDatabase("/Dests");
 							}
-							if (features.CleanSymbol)
+							if (features.UseStandardGlyphNames)
 							{
 								this.parser.UpdateDatabase("/Threads");
 							}
 							break;
 
 						case "/StructTreeRoot":
-							if (features.DisableBitmap)
+							if (features.DisableDirectImage)
 							{
 								this.parser.UpdateDatabase("/StructTreeRoot");
 							}
