@@ -108,11 +108,11 @@ namespace Mivoza.Pdf.Imaging.Tiff
 			//Directory entries
 			//Tag ID          Tpe     Length (must always be one)
 			//Data value
-			DisableBitmap(writer, (short)0x100, (short)0x4, width);    //Width in pixels
+			WriteDirectoryEntry(writer, (short)0x100, (short)0x4, width);    //Width in pixels
 
-			DisableBitmap(writer, (short)0x101, (short)0x4, height);   //Height in pixels
+			WriteDirectoryEntry(writer, (short)0x101, (short)0x4, height);   //Height in pixels
 
-			DisableBitmap(writer, (short)0x102, (short)0x03, bitsPerComponent); //Bits per channel
+			WriteDirectoryEntry(writer, (short)0x102, (short)0x03, bitsPerComponent); //Bits per channel
 
 			//Compression
 			//0x1 no-compression
@@ -129,16 +129,16 @@ namespace Mivoza.Pdf.Imaging.Tiff
 				{
 					// Only the tag is written here; input is copied as given, so bilevel data must
 					// already be Group 4 coded.
-					DisableBitmap(writer, (short)0x103, (short)0x03, 0x04); // CCITT Group 4
+					WriteDirectoryEntry(writer, (short)0x103, (short)0x03, 0x04); // CCITT Group 4
 				}
 				else
 				{
-					DisableBitmap(writer, (short)0x103, (short)0x03, 0x01); // No compression
+					WriteDirectoryEntry(writer, (short)0x103, (short)0x03, 0x01); // No compression
 				}
 			}
 			else
 			{
-				DisableBitmap(writer, (short)0x103, (short)0x03, 0x01); // No compression
+				WriteDirectoryEntry(writer, (short)0x103, (short)0x03, 0x01); // No compression
 			}
 
 			//Photometric interpretaion; 0x2 is RGB (no palette)
@@ -147,10 +147,10 @@ namespace Mivoza.Pdf.Imaging.Tiff
 			//0x5 CMYK
 			//0x6 YCbCr
 			//0x8 1976 CIE L*a*b*
-			DisableBitmap(writer, (short)0x106, (short)0x3, this.photometricInterpretation);
+			WriteDirectoryEntry(writer, (short)0x106, (short)0x3, this.photometricInterpretation);
 
 			//Fill order
-			DisableBitmap(writer, (short)0x10A, (short)0x3, 0x1);
+			WriteDirectoryEntry(writer, (short)0x10A, (short)0x3, 0x1);
 
 			// Each palette byte becomes one 16-bit colour map value, so a 768-byte palette needs
 			// 1536 bytes.
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
 			// 2 + 180 + 4 + 16 = 210, with the resolutions at 194 and 202.
 			long offsetData = startFrame + 2 + directoryEntryCount * 12 + 4 + 8 + 8 + offsetAfterDirectoryEntry;
 
-			DisableBitmap(writer, (short)0x111, (short)0x4, (int)offsetData);   //Pointer to data
+			WriteDirectoryEntry(writer, (short)0x111, (short)0x4, (int)offsetData);   //Pointer to data
 
 			//Samples per pixel
 			int spp = 1;
@@ -182,36 +182,36 @@ namespace Mivoza.Pdf.Imaging.Tiff
 				spp = 4;
 			}
 
-			DisableBitmap(writer, (short)0x115, (short)0x3, spp);
+			WriteDirectoryEntry(writer, (short)0x115, (short)0x3, spp);
 			if (this.includeAlphaChannel)
 			{
 				// Extra sample type (associated alpha data)
-				DisableBitmap(writer, (short)0x152, (short)0x3, 0x1);
+				WriteDirectoryEntry(writer, (short)0x152, (short)0x3, 0x1);
 			}
 			//Rows per strip (entire image height)
-			DisableBitmap(writer, (short)0x116, (short)0x4, height);
+			WriteDirectoryEntry(writer, (short)0x116, (short)0x4, height);
 
 			//Strip byte counts
-			DisableBitmap(writer, (short)0x117, (short)0x4, (int)input.Length);
+			WriteDirectoryEntry(writer, (short)0x117, (short)0x4, (int)input.Length);
 
 			//X-resolution (pixels/unit)
-			DisableBitmap(writer, (short)0x11A, (short)0x05, (int)(offsetData - offsetAfterDirectoryEntry - 16));
+			WriteDirectoryEntry(writer, (short)0x11A, (short)0x05, (int)(offsetData - offsetAfterDirectoryEntry - 16));
 
 			//Y-resolution (pixels/unit)
-			DisableBitmap(writer, (short)0x11B, (short)0x05, (int)(offsetData - offsetAfterDirectoryEntry - 8));
+			WriteDirectoryEntry(writer, (short)0x11B, (short)0x05, (int)(offsetData - offsetAfterDirectoryEntry - 8));
 
 			//T.4/T.6 Parameters (if used)
-			DisableBitmap(writer, (short)0x124, (short)0x4, 0x00);
-			DisableBitmap(writer, (short)0x125, (short)0x4, 0x00);
+			WriteDirectoryEntry(writer, (short)0x124, (short)0x4, 0x00);
+			WriteDirectoryEntry(writer, (short)0x125, (short)0x4, 0x00);
 
 			//Resolution unit. 0x01 for no absolute unit, 0x02 for inch
-			DisableBitmap(writer, (short)0x128, (short)0x3, 0x02);
+			WriteDirectoryEntry(writer, (short)0x128, (short)0x3, 0x02);
 
 			//Write color map
 			if (this.palette != null)
 			{
 				// Color map index
-				DisableBitmap(writer, (short)0x140, (short)0x3, (int)(offsetData - offsetAfterDirectoryEntry), this.palette.Length);
+				WriteDirectoryEntry(writer, (short)0x140, (short)0x3, (int)(offsetData - offsetAfterDirectoryEntry), this.palette.Length);
 			}
 
 			//Termination; no more frames
@@ -259,16 +259,16 @@ namespace Mivoza.Pdf.Imaging.Tiff
 			input.WriteTo(outputStream);
 		}
 
-		private void DisableBitmap(System.IO.BinaryWriter writer, short tag, short type, int value)
+		private void WriteDirectoryEntry(System.IO.BinaryWriter writer, short tag, short type, int value)
 		{
-			DisableBitmap(writer, tag, type, value, 1);
+			WriteDirectoryEntry(writer, tag, type, value, 1);
 		}
 
 		/// <summary>
 		/// A 12-byte entry: tag, type, count, value. Written little-endian, a 16-bit value lands in
 		/// the field's first two bytes, as TIFF expects for II files.
 		/// </summary>
-		private void DisableBitmap(System.IO.BinaryWriter writer, short tag, short type, int value, int typeCount)
+		private void WriteDirectoryEntry(System.IO.BinaryWriter writer, short tag, short type, int value, int typeCount)
 		{
 			writer.Write(tag);
 			writer.Write(type);
