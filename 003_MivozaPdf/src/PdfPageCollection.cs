@@ -254,8 +254,8 @@ namespace Mivoza.Pdf
         private void RemoveFromPageTree(PdfPage page)
         {
             PdfCosDictionary cosEmpty = null;
-            PdfCosDictionary cosUpdate = page.CosDictionary;
-            PdfCosDictionary cosNode = cosUpdate[PdfNames.Parent] as PdfCosDictionary;
+            PdfCosDictionary cosPage = page.CosDictionary;
+            PdfCosDictionary cosNode = cosPage[PdfNames.Parent] as PdfCosDictionary;
 
             while (cosNode != null)
             {
@@ -272,14 +272,14 @@ namespace Mivoza.Pdf
 
                 PdfCosArray cosChildren = cosNode[PdfNames.Kids] as PdfCosArray;
 
-                if (cosChildren != null && cosUpdate != null)
+                if (cosChildren != null && cosPage != null)
                 {
-                    cosChildren.Remove(cosUpdate);
+                    cosChildren.Remove(cosPage);
 
-                    cosUpdate[PdfNames.Parent] = null;
+                    cosPage[PdfNames.Parent] = null;
                 }
 
-                cosUpdate = cosEmpty;
+                cosPage = cosEmpty;
                 cosNode = cosNode[PdfNames.Parent] as PdfCosDictionary;
             }
         }

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf
         /// <summary>
 		/// Page labeling range dictionary.
 		/// </summary>
-		PdfCosDictionary _dictionaryModul;
+		PdfCosDictionary _rangeDictionary;
 
         /// <summary>
         /// Page number.
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf
         /// </summary>
         public PdfPageLabelingRange()
         {
-            _dictionaryModul = new PdfCosDictionary();
+            _rangeDictionary = new PdfCosDictionary();
 
             // The document page number is held only in a field and is not written into the
             // dictionary.
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf
 		internal PdfPageLabelingRange(PdfCosDictionary dictionary)
 		{
 			// A range loaded from a dictionary leaves DocumentPageNumber at 0.
-			_dictionaryModul = dictionary;
+			_rangeDictionary = dictionary;
 		}
 	
         #endregion
@@ -66,8 +66,8 @@ namespace Mivoza.Pdf
 
 		internal PdfCosDictionary RangeDictionary
 		{
-			get { return _dictionaryModul; }
-			set { _dictionaryModul = value; }
+			get { return _rangeDictionary; }
+			set { _rangeDictionary = value; }
 		}
 		/// <summary>
 		/// Gets or sets document page number.
@@ -84,8 +84,8 @@ namespace Mivoza.Pdf
 		public int LabelPageNumber
 		{
             // A missing St reads as 1, so labels start at 1 by default.
-            get { return _dictionaryModul.GetEntryAsInt("/St", 1); }
-            set { _dictionaryModul[PdfNames.St] = new PdfCosNumber(value); }
+            get { return _rangeDictionary.GetEntryAsInt("/St", 1); }
+            set { _rangeDictionary[PdfNames.St] = new PdfCosNumber(value); }
 		}
 
 		/// <summary>
@@ -93,8 +93,8 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public string Prefix
 		{
-            get { return _dictionaryModul.GetEntryAsString("/P", ""); }
-			set { _dictionaryModul[PdfNames.P] = new PdfCosString(value); }
+            get { return _rangeDictionary.GetEntryAsString("/P", ""); }
+			set { _rangeDictionary[PdfNames.P] = new PdfCosString(value); }
 		}
 
 		/// <summary>
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf
 				PdfPageLabelNumberStyle numberStyle = PdfPageLabelNumberStyle.None;
 
                 // A missing or unknown S reads as None.
-                string pageNumberStyle = _dictionaryModul.GetEntryAsString("/S", "");
+                string pageNumberStyle = _rangeDictionary.GetEntryAsString("/S", "");
                 switch (pageNumberStyle)
 				{
 					case "/D":
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf
 						break;
 				}
                 
-				_dictionaryModul[PdfNames.S] = new PdfCosName(numberStyle);
+				_rangeDictionary[PdfNames.S] = new PdfCosName(numberStyle);
 			}
 		}
 	    #endregion

@@ -373,8 +373,8 @@ namespace Mivoza.Pdf.FlowDocument
                         // The parent must have been added to the outline earlier; a parent
                         // excluded by the level limit is not in the dictionary and this lookup
                         // throws.
-                        PdfOutlineItem joinItem = outlineBookmarks[headings[i].ParentHeading];
-                        currentOutlineItems = joinItem.Items;
+                        PdfOutlineItem parentItem = outlineBookmarks[headings[i].ParentHeading];
+                        currentOutlineItems = parentItem.Items;
                     }
 
                     currentOutlineItems.Add(outlineItem);

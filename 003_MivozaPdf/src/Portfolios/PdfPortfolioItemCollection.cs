@@ -139,10 +139,10 @@ namespace Mivoza.Pdf.Portfolios
 
 		internal void SortByName()
 		{
-			Pcl.WinAnsiEncoding compareInfo = Pcl.WinAnsiEncoding.Instance;
+			Pcl.WinAnsiEncoding encoding = Pcl.WinAnsiEncoding.Instance;
 			for (int i = 0; i < Count; i++)
 			{
-				this[i].ReplaceEditor.Value = compareInfo.Decode(compareInfo.Encode(this[i].ReplaceEditor.Value));
+				this[i].ReplaceEditor.Value = encoding.Decode(encoding.Encode(this[i].ReplaceEditor.Value));
 			}
 
 			// sort items using bubble sort
