@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
                 // reset numcount if not number or reference
                 switch (lt)
                 {
-                    case TokenType.Number:
+                    case TokenType.Integer:
                     case TokenType.Reference:
                         break;
                     default:
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Pcl
                         break;
                 }
 
-                if (lt == TokenType.Number && numCount == 2)
+                if (lt == TokenType.Integer && numCount == 2)
                 {
                     cosArray.Add(new PdfCosNumber(left));
                     left = right;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Pcl
                         cosArray.IsModified = false;
                         return cosArray;
 
-                    case TokenType.Number:
+                    case TokenType.Integer:
                         if (numCount == 0)
                         {
                             left = (int)PdfTokenParser.ParseNumber(buffer, 0, len);
@@ -133,10 +133,10 @@ namespace Mivoza.Pdf.Pcl
                     case TokenType.Identifier:
                         cosArray.Add(PdfNames.GetMatchingName("/" + PdfStringEncoding.ANSI.ConvertToString(buffer, 0, len)));
                         break;
-                    case TokenType.Integer:
+                    case TokenType.Real:
                         cosArray.Add(new PdfCosNumber(PdfTokenParser.ParseNumber(buffer, 0, len)));
                         break;
-                    case TokenType.RealNumber:
+                    case TokenType.String:
                         byte[] d = new byte[len];
                         Array.Copy(buffer, d, len);
                         d = this.m_securityHandler.Decrypt(d, (int)mlb, mrb);
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         return d;
                     }
-                    if (lt == TokenType.EndOfToken && num == 2 && buffer[0] == 73 && buffer[1] == 68)
+                    if (lt == TokenType.Operator && num == 2 && buffer[0] == 73 && buffer[1] == 68)
                     {
                         return d;
                     }
@@ -237,10 +237,10 @@ namespace Mivoza.Pdf.Pcl
                         case TokenType.Identifier:
                             value = PdfNames.GetMatchingName("/" + PdfStringEncoding.ANSI.ConvertToString(buffer, 0, len2));
                             break;
-                        case TokenType.Integer:
+                        case TokenType.Real:
                             value = new PdfCosNumber(PdfTokenParser.ParseNumber(buffer, 0, len2));
                             break;
-                        case TokenType.RealNumber:
+                        case TokenType.String:
                             byte[] d2 = new byte[len2];
                             Array.Copy(buffer, d2, len2);
                             d2 = this.m_securityHandler.Decrypt(d2, (int)mlb, mrb);
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Pcl
                         case TokenType.Null:
                             value = PdfCosNull.EnableSymbol;
                             break;
-                        case TokenType.Number:
+                        case TokenType.Integer:
                             {
                                 long left = (long)PdfTokenParser.ParseNumber(buffer, 0, len2);
                                 int len3 = this.m_lineProvider.NextToken(buffer, out lt);
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Pcl
                                 }
                                 num = len3;
                                 if (lt == TokenType.EndDictionary || lt == TokenType.Identifier ||
-                                    (lt == TokenType.EndOfToken && len3 == 2 && buffer[0] == 73 && buffer[1] == 68))
+                                    (lt == TokenType.Operator && len3 == 2 && buffer[0] == 73 && buffer[1] == 68))
                                 {
                                     value = new PdfCosNumber(left);
                                     d[PdfNames.GetMatchingName("/" + key)] = value;
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Pcl
                                 }
                                 else
                                 {
-                                    if (lt == TokenType.Number)
+                                    if (lt == TokenType.Integer)
                                     {
                                         int right = (int)PdfTokenParser.ParseNumber(buffer, 0, len3);
                                         int len4 = this.m_lineProvider.NextToken(buffer, out lt);
@@ -351,11 +351,11 @@ namespace Mivoza.Pdf.Pcl
                 case TokenType.Identifier:
                     cosObject = PdfNames.GetMatchingName("/" + PdfStringEncoding.ANSI.ConvertToString(buffer, 0, len));
                     break;
-                case TokenType.Number:
                 case TokenType.Integer:
+                case TokenType.Real:
                     cosObject = new PdfCosNumber(PdfTokenParser.ParseNumber(buffer, 0, len));
                     break;
-                case TokenType.RealNumber:
+                case TokenType.String:
                     cosObject = new PdfCosString(PdfTokenParser.BytesToString(buffer, 0, len));
                     break;
                 case TokenType.True:
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Pcl
                 return null;
             }
 
-            if (lt != TokenType.Number)
+            if (lt != TokenType.Integer)
             {
                 return null;
             }
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Pcl
                 // error
                 return null;
             }
-            if (lt != TokenType.Number)
+            if (lt != TokenType.Integer)
             {
                 return null;
             }
@@ -449,10 +449,10 @@ namespace Mivoza.Pdf.Pcl
                 case TokenType.Identifier:
                     cosObject = PdfNames.GetMatchingName("/" + PdfStringEncoding.ANSI.ConvertToString(buffer, 0, len));
                     break;
-                case TokenType.Integer:
+                case TokenType.Real:
                     cosObject = new PdfCosNumber(PdfTokenParser.ParseNumber(buffer, 0, len));
                     break;
-                case TokenType.RealNumber:
+                case TokenType.String:
                     byte[] d = new byte[len];
                     Array.Copy(buffer, d, len);
                     d = this.m_securityHandler.Decrypt(d, (int)left, right);
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Pcl
                 case TokenType.Null:
                     cosObject = PdfCosNull.EnableSymbol;
                     break;
-                case TokenType.Number:
+                case TokenType.Integer:
                     {
                         int v1 = (int)PdfTokenParser.ParseNumber(buffer, 0, len);
                         len = m_lineProvider.NextToken(buffer, out lt);
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Pcl
                             cosObject = new PdfCosNumber(v1);
                             parsedObject = true;
                         }
-                        else if (lt == TokenType.Number)
+                        else if (lt == TokenType.Integer)
                         {
                             int v2 = (int)PdfTokenParser.ParseNumber(buffer, 0, len);
 
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Pcl
                 case TokenType.EndOfData:
                 case TokenType.EndList:
                 case TokenType.EndDictionary:
-                case TokenType.EndOfToken:
+                case TokenType.Operator:
                 case TokenType.StartObject:
                 default:
                     return null;

@@ -1169,7 +1169,7 @@ namespace Mivoza.Pdf.Pcl
 
 				token = parser.LineProvider.NextToken(buffer, out keyword);
 
-				if (keyword == TokenType.Number)
+				if (keyword == TokenType.Integer)
 				{
 					objectOffset = lastNumberOffset;
 					objectNumber = lastNumber;
@@ -1683,14 +1683,14 @@ namespace Mivoza.Pdf.Pcl
 
 				token = parser.LineProvider.NextToken(buffer, out keyword);
 
-				if (keyword != TokenType.Number)
+				if (keyword != TokenType.Integer)
 					return false;
 
 				var startObjectNumber = (int)NumberParser.Parse(buffer, 0, token);
 
 				token = parser.LineProvider.NextToken(buffer, out keyword);
 
-				if (keyword != TokenType.Number)
+				if (keyword != TokenType.Integer)
 					return false;
 
 				var count = (int)NumberParser.Parse(buffer, 0, token);
@@ -1704,14 +1704,14 @@ namespace Mivoza.Pdf.Pcl
 				{
 					token = parser.LineProvider.NextToken(buffer, out keyword);
 
-					if (keyword != TokenType.Number)
+					if (keyword != TokenType.Integer)
 						return false;
 
 					var value1 = (long)NumberParser.Parse(buffer, 0, token);
 
 					token = parser.LineProvider.NextToken(buffer, out keyword);
 
-					if (keyword != TokenType.Number)
+					if (keyword != TokenType.Integer)
 						return false;
 
 					var value2 = (int)NumberParser.Parse(buffer, 0, token);
@@ -1983,12 +1983,12 @@ namespace Mivoza.Pdf.Pcl
 			{
 				var token = streamParser.LineProvider.NextToken(buffer, out keyword);
 
-				if (keyword == TokenType.Number)
+				if (keyword == TokenType.Integer)
 					objectNumbers[i] = (int)NumberParser.Parse(buffer, 0, token);
 
 				token = streamParser.LineProvider.NextToken(buffer, out keyword);
 
-				if (keyword == TokenType.Number)
+				if (keyword == TokenType.Integer)
 					offsets[i] = (int)NumberParser.Parse(buffer, 0, token);
 			}
 

@@ -7,8 +7,8 @@ namespace Mivoza.Pdf.Pcl
 	internal enum TokenType
 	{
 		None = -1,
-		Number = 0,
-		Integer = 1,
+		Integer = 0,
+		Real = 1,
 		Reference = 2,
 		True = 3,
 		False = 4,
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
 		EndStream = 10,
 		StartXref = 11,
 		Xref = 12,
-		EndOfToken = 13,
+		Operator = 13,
 		EndOfFile = 14,
 		EndOfData = EndOfFile,
 		Unknown = 15,
@@ -36,6 +36,6 @@ namespace Mivoza.Pdf.Pcl
 		StartProcedure = 20,
 		EndProcedure = 21,
 		Identifier = 22,
-		RealNumber = 23,
+		String = 23,
 	}
 }
