@@ -9,13 +9,13 @@ namespace Mivoza.Pdf.Pcl
     internal class ObjectParser
     {
         private PdfStream m_contentStream = null;
-        private Lexer m_lineProvider = null;
+        private Lexer m_lexer = null;
         private PdfSecurityHandler m_securityHandler = null;
 
         internal ObjectParser(PdfStream contentStream)
         {
             m_contentStream = contentStream;
-            m_lineProvider = new Lexer(contentStream);
+            m_lexer = new Lexer(contentStream);
             m_securityHandler = new NoSecurityHandler();
         }
 
@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.Pcl
             get { return m_contentStream; }
         }
 
-        internal Lexer LineProvider
+        internal Lexer Lexer
         {
-            get { return m_lineProvider; }
+            get { return m_lexer; }
         }
 
         internal PdfSecurityHandler SecurityHandler
@@ -37,12 +37,12 @@ namespace Mivoza.Pdf.Pcl
 
         // Names used by the content parsers.
         internal PdfStream InsertServer => m_contentStream;
-        internal Lexer OrderActivity => m_lineProvider;
-        internal PdfCosArray LoadPane(byte[] buffer, long mlb, int mrb) => ReadCosArray(buffer, mlb, mrb);
-        internal PdfCosDictionary UncheckDisk(byte[] buffer, long mlb, int mrb) => ReadCosDictionary(buffer, mlb, mrb);
-        internal PdfCosDictionary ReadInlineImageDictionary(byte[] buffer, long mlb, int mrb) => ReadCosDictionary(buffer, mlb, mrb);
+        internal Lexer OrderActivity => m_lexer;
+        internal PdfCosArray LoadPane(byte[] buffer, long objectNumber, int generationNumber) => ReadCosArray(buffer, objectNumber, generationNumber);
+        internal PdfCosDictionary UncheckDisk(byte[] buffer, long objectNumber, int generationNumber) => ReadCosDictionary(buffer, objectNumber, generationNumber);
+        internal PdfCosDictionary ReadInlineImageDictionary(byte[] buffer, long objectNumber, int generationNumber) => ReadCosDictionary(buffer, objectNumber, generationNumber);
 
-        internal PdfCosArray ReadCosArray(byte[] buffer, long mlb, int mrb)
+        internal PdfCosArray ReadCosArray(byte[] buffer, long objectNumber, int generationNumber)
         {
             int left = 0;
             int right = 0;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (true)
             {
-                int len = m_lineProvider.NextToken(buffer, out lt);
+                int len = m_lexer.NextToken(buffer, out lt);
 
                 if (len < 0)
                 {
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Pcl
                         numCount = 0;
                         break;
                     case TokenType.StartList:
-                        PdfCosArray inArray = ReadCosArray(buffer, mlb, mrb);
+                        PdfCosArray inArray = ReadCosArray(buffer, objectNumber, generationNumber);
                         if (inArray == null)
                         {
                             return null;
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Pcl
                         cosArray.Add(inArray);
                         break;
                     case TokenType.StartDictionary:
-                        PdfCosDictionary cosDict = ReadCosDictionary(buffer, mlb, mrb);
+                        PdfCosDictionary cosDict = ReadCosDictionary(buffer, objectNumber, generationNumber);
                         if (cosDict == null)
                         {
                             return null;
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Pcl
                     case TokenType.String:
                         byte[] d = new byte[len];
                         Array.Copy(buffer, d, len);
-                        d = this.m_securityHandler.Decrypt(d, (int)mlb, mrb);
+                        d = this.m_securityHandler.Decrypt(d, (int)objectNumber, generationNumber);
 
                         if (d == null)
                         {
@@ -165,9 +165,9 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal PdfCosDictionary ReadCosDictionary(byte[] buffer, long mlb, int mrb)
+        internal PdfCosDictionary ReadCosDictionary(byte[] buffer, long objectNumber, int generationNumber)
         {
-            Dictionary<PdfCosName, PdfCosObject> d = ReadCosDictionaryInternal(buffer, mlb, mrb);
+            Dictionary<PdfCosName, PdfCosObject> d = ReadCosDictionaryInternal(buffer, objectNumber, generationNumber);
 
             if (d == null)
             {
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Pcl
             return new PdfCosDictionary(d);
         }
 
-        internal Dictionary<PdfCosName, PdfCosObject> ReadCosDictionaryInternal(byte[] buffer, long mlb, int mrb)
+        internal Dictionary<PdfCosName, PdfCosObject> ReadCosDictionaryInternal(byte[] buffer, long objectNumber, int generationNumber)
         {
             TokenType lt;
             string key = null;
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Pcl
 
             while (true)
             {
-                int num = this.m_lineProvider.NextToken(buffer, out lt);
+                int num = this.m_lexer.NextToken(buffer, out lt);
                 if (num < 0)
                 {
                     return null;
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Pcl
 
                     key = PdfStringEncoding.ANSI.ConvertToString(buffer, 0, num);
 
-                    int len2 = this.m_lineProvider.NextToken(buffer, out lt);
+                    int len2 = this.m_lexer.NextToken(buffer, out lt);
                     if (len2 < 0)
                     {
                         return null;
@@ -221,14 +221,14 @@ namespace Mivoza.Pdf.Pcl
                     switch (lt)
                     {
                         case TokenType.StartList:
-                            value = ReadCosArray(buffer, mlb, mrb);
+                            value = ReadCosArray(buffer, objectNumber, generationNumber);
                             if (value == null)
                             {
                                 return null;
                             }
                             break;
                         case TokenType.StartDictionary:
-                            value = ReadCosDictionary(buffer, mlb, mrb);
+                            value = ReadCosDictionary(buffer, objectNumber, generationNumber);
                             if (value == null)
                             {
                                 return null;
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Pcl
                         case TokenType.String:
                             byte[] d2 = new byte[len2];
                             Array.Copy(buffer, d2, len2);
-                            d2 = this.m_securityHandler.Decrypt(d2, (int)mlb, mrb);
+                            d2 = this.m_securityHandler.Decrypt(d2, (int)objectNumber, generationNumber);
                             if (d2 != null)
                             {
                                 value = new PdfCosString(PdfTokenParser.BytesToString(d2, 0, d2.Length));
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Pcl
                         case TokenType.Integer:
                             {
                                 long left = (long)PdfTokenParser.ParseNumber(buffer, 0, len2);
-                                int len3 = this.m_lineProvider.NextToken(buffer, out lt);
+                                int len3 = this.m_lexer.NextToken(buffer, out lt);
                                 if (len3 < 0)
                                 {
                                     return null;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Pcl
                                     if (lt == TokenType.Integer)
                                     {
                                         int right = (int)PdfTokenParser.ParseNumber(buffer, 0, len3);
-                                        int len4 = this.m_lineProvider.NextToken(buffer, out lt);
+                                        int len4 = this.m_lexer.NextToken(buffer, out lt);
                                         if (len4 < 0)
                                         {
                                             return null;
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Pcl
         {
             TokenType lt;
             PdfCosObject cosObject = null;
-            int len = this.m_lineProvider.NextToken(buffer, out lt);
+            int len = this.m_lexer.NextToken(buffer, out lt);
 
             if (len < 0)
             {
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Pcl
             TokenType lt;
             PdfCosObject cosObject = null;
             PdfBlockStream blockStream = null;
-            int len = m_lineProvider.NextToken(buffer, out lt);
+            int len = m_lexer.NextToken(buffer, out lt);
 
             if (len < 0)
             {
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Pcl
 
             left = (int)PdfTokenParser.ParseNumber(buffer, 0, len);
 
-            len = m_lineProvider.NextToken(buffer, out lt);
+            len = m_lexer.NextToken(buffer, out lt);
             if (len < 0)
             {
                 // error
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Pcl
 
             right = (int)PdfTokenParser.ParseNumber(buffer, 0, len);
 
-            len = m_lineProvider.NextToken(buffer, out lt);
+            len = m_lexer.NextToken(buffer, out lt);
             if (len < 0)
             {
                 // error
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Pcl
                 return null;
             }
 
-            len = m_lineProvider.NextToken(buffer, out lt);
+            len = m_lexer.NextToken(buffer, out lt);
             if (len < 0)
             {
                 // error
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.Pcl
                 case TokenType.Integer:
                     {
                         int v1 = (int)PdfTokenParser.ParseNumber(buffer, 0, len);
-                        len = m_lineProvider.NextToken(buffer, out lt);
+                        len = m_lexer.NextToken(buffer, out lt);
                         if (len < 0)
                         {
                             // error
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             int v2 = (int)PdfTokenParser.ParseNumber(buffer, 0, len);
 
-                            len = m_lineProvider.NextToken(buffer, out lt);
+                            len = m_lexer.NextToken(buffer, out lt);
                             if (len < 0)
                             {
                                 // error
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Pcl
             if (!parsedObject)
             {
                 // read next token
-                len = m_lineProvider.NextToken(buffer, out lt);
+                len = m_lexer.NextToken(buffer, out lt);
                 if (len < 0)
                 {
                     // error

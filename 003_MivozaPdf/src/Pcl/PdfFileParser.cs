@@ -1167,7 +1167,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				readOffset = container.Position;
 
-				token = parser.LineProvider.NextToken(buffer, out keyword);
+				token = parser.Lexer.NextToken(buffer, out keyword);
 
 				if (keyword == TokenType.Integer)
 				{
@@ -1283,7 +1283,7 @@ namespace Mivoza.Pdf.Pcl
 
 			PdfCosDictionary objectDict = null;
 
-			parser.LineProvider.NextToken(buffer, out keyword);
+			parser.Lexer.NextToken(buffer, out keyword);
 
 			if (keyword == TokenType.DictionaryStart)
 			{
@@ -1310,7 +1310,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			while ((keyword != TokenType.Stream) && (keyword != TokenType.EndObj) && (keyword != TokenType.Unknown) && (keyword != TokenType.EndOfFile))
-				parser.LineProvider.NextToken(buffer, out keyword);
+				parser.Lexer.NextToken(buffer, out keyword);
 
 			if (keyword == TokenType.Stream)
 			{
@@ -1334,7 +1334,7 @@ namespace Mivoza.Pdf.Pcl
 
 					container.Position = streamBegin + length;
 
-					parser.LineProvider.NextToken(buffer, out keyword);
+					parser.Lexer.NextToken(buffer, out keyword);
 
 					if (keyword != TokenType.EndStream)
 					{
@@ -1674,21 +1674,21 @@ namespace Mivoza.Pdf.Pcl
 			// read xref sections
 			while (true)
 			{
-				parser.LineProvider.SkipWhitespace();
+				parser.Lexer.SkipWhitespace();
 
 				var ch = container.Peek();
 
 				if (ch < '0' || ch > '9')
 					break;
 
-				token = parser.LineProvider.NextToken(buffer, out keyword);
+				token = parser.Lexer.NextToken(buffer, out keyword);
 
 				if (keyword != TokenType.Integer)
 					return false;
 
 				var startObjectNumber = (int)NumberParser.Parse(buffer, 0, token);
 
-				token = parser.LineProvider.NextToken(buffer, out keyword);
+				token = parser.Lexer.NextToken(buffer, out keyword);
 
 				if (keyword != TokenType.Integer)
 					return false;
@@ -1702,21 +1702,21 @@ namespace Mivoza.Pdf.Pcl
 
 				for (var x = startObjectNumber; x < startObjectNumber + count; ++x)
 				{
-					token = parser.LineProvider.NextToken(buffer, out keyword);
+					token = parser.Lexer.NextToken(buffer, out keyword);
 
 					if (keyword != TokenType.Integer)
 						return false;
 
 					var value1 = (long)NumberParser.Parse(buffer, 0, token);
 
-					token = parser.LineProvider.NextToken(buffer, out keyword);
+					token = parser.Lexer.NextToken(buffer, out keyword);
 
 					if (keyword != TokenType.Integer)
 						return false;
 
 					var value2 = (int)NumberParser.Parse(buffer, 0, token);
 
-					token = parser.LineProvider.NextToken(buffer, out keyword);
+					token = parser.Lexer.NextToken(buffer, out keyword);
 
 					var xrefMarker = (char)buffer[0];
 
@@ -1729,12 +1729,12 @@ namespace Mivoza.Pdf.Pcl
 			}
 
 			// verify trailer
-			token = parser.LineProvider.NextToken(buffer, out keyword);
+			token = parser.Lexer.NextToken(buffer, out keyword);
 
 			if (keyword != TokenType.Trailer)
 				return false;
 
-			token = parser.LineProvider.NextToken(buffer, out keyword);
+			token = parser.Lexer.NextToken(buffer, out keyword);
 
 			if (keyword != TokenType.DictionaryStart)
 				return false;
@@ -1981,12 +1981,12 @@ namespace Mivoza.Pdf.Pcl
 
 			for (var i = 0; i < n; ++i)
 			{
-				var token = streamParser.LineProvider.NextToken(buffer, out keyword);
+				var token = streamParser.Lexer.NextToken(buffer, out keyword);
 
 				if (keyword == TokenType.Integer)
 					objectNumbers[i] = (int)NumberParser.Parse(buffer, 0, token);
 
-				token = streamParser.LineProvider.NextToken(buffer, out keyword);
+				token = streamParser.Lexer.NextToken(buffer, out keyword);
 
 				if (keyword == TokenType.Integer)
 					offsets[i] = (int)NumberParser.Parse(buffer, 0, token);
