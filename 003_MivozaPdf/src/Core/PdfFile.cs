@@ -1306,7 +1306,7 @@ namespace Mivoza.Pdf.Core
 			long startXRefPosition = 0;
 			// Depending on the writer's flag, either sparse subsections are written or a single
 			// contiguous table.
-			if (stream.DisableBitmap)
+			if (stream.IncrementalUpdate)
 			{
 				startXRefPosition = this.WriteXRefSubsections(stream, this.previousXRefOffset < 0);
 			}

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
-			if (this.IsModified || !saveContext.DisableBitmap)
+			if (this.IsModified || !saveContext.IncrementalUpdate)
 			{
 				if (saveContext.SaveId != this.saveContextID)
 				{

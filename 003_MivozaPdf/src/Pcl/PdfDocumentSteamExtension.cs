@@ -8,8 +8,8 @@ namespace Mivoza.Pdf.Pcl
     /// </summary>
     internal class PdfDocumentSteamExtension : SaveContext
     {
-        internal PdfDocumentSteamExtension(int numDocs, Stream stream, PdfSecurityHandler securityHandler, bool disableBitmap)
-            : base(numDocs, stream, securityHandler, disableBitmap)
+        internal PdfDocumentSteamExtension(int saveId, Stream stream, PdfSecurityHandler securityHandler, bool incrementalUpdate)
+            : base(saveId, stream, securityHandler, incrementalUpdate)
         {
         }
 

@@ -20,13 +20,13 @@ namespace Mivoza.Pdf.Pcl
 
 		private long nextObjectNumber;
 
-        private bool disableBitmap;
+        private bool incrementalUpdate;
 
-		internal SaveContext (int saveId, Stream stream, PdfSecurityHandler securityHandler, bool disableBitmap)
+		internal SaveContext (int saveId, Stream stream, PdfSecurityHandler securityHandler, bool incrementalUpdate)
 		{
 			this.saveId = saveId;
 			this.stream = stream;
-			this.disableBitmap = disableBitmap;
+			this.incrementalUpdate = incrementalUpdate;
 			this.securityHandler = securityHandler;
 		}
 
@@ -82,11 +82,11 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		internal bool DisableBitmap
+		internal bool IncrementalUpdate
 		{
 			get
 			{
-				return this.disableBitmap;
+				return this.incrementalUpdate;
 			}
 		}
 

@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 				// When the context flag is set, a nonzero preset number is kept and the counter
 				// does not advance; zero means no preset.
-				if (!saveContext.DisableBitmap)
+				if (!saveContext.IncrementalUpdate)
 				{
 					this.number = objectNumber;
 					objectNumber++;
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
 			// With the flag set, unmodified objects are skipped and keep their earlier output.
-			if (IsModified || !saveContext.DisableBitmap)
+			if (IsModified || !saveContext.IncrementalUpdate)
 			{
 				if (saveContext.SaveId != this.saveContextID)
 				{

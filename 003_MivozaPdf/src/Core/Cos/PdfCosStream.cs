@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
-			if (IsModified || !saveContext.DisableBitmap)
+			if (IsModified || !saveContext.IncrementalUpdate)
 			{
 				if (saveContext.SaveId != this.saveContextID)
 				{
