@@ -71,13 +71,13 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary>
 		/// Implements object serialization logic.
 		/// </summary>
-		/// <param name="activeContainer">COS object writer.</param>
-		/// <param name="node">Random access stream.</param>
-		internal override void WriteTo(SaveContext activeContainer, long node)
+		/// <param name="saveContext">COS object writer.</param>
+		/// <param name="objectNumber">Random access stream.</param>
+		internal override void WriteTo(SaveContext saveContext, long objectNumber)
 		{
 			// The token is written raw, with no delimiters, escaping or encryption, unlike a
 			// string object.
-			PdfTokenWriter.WriteAscii(activeContainer.Stream, ToString());
+			PdfTokenWriter.WriteAscii(saveContext.Stream, ToString());
 		}
 
 		/// <summary>

@@ -15,21 +15,21 @@ namespace Mivoza.Pdf.Pcl
         private long contentsEnd;
         private long byteRangeStart;
 
-        internal SignatureDictionary(PdfDigitalSignature activeContainer)
+        internal SignatureDictionary(PdfDigitalSignature source)
         {
-            signature = activeContainer;
+            signature = source;
         }
 
-        internal SignatureDictionary(PdfCosDictionary activeContainer)
+        internal SignatureDictionary(PdfCosDictionary source)
         {
-            string[] keys = activeContainer.Keys;
+            string[] keys = source.Keys;
             foreach (string key in keys)
             {
         // Each value is deep-copied so that changes here do not reach the source dictionary.
-        this[key] = activeContainer[key].Clone();
+        this[key] = source[key].Clone();
             }
 
-            PdfCosString contents = activeContainer[PdfNames.Contents] as PdfCosString;
+            PdfCosString contents = source[PdfNames.Contents] as PdfCosString;
             if (contents != null)
             {
                 string hexContents = PdfStringUtils.ToHexString(contents.BinaryValue);
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override void WriteTo(SaveContext activeContainer, long node)
+        internal override void WriteTo(SaveContext saveContext, long objectNumber)
         {
             // A Contents placeholder is built from 4096 zero bytes, overwriting any existing
             // value, so that space for the signature is reserved.
@@ -99,49 +99,49 @@ namespace Mivoza.Pdf.Pcl
 
             // Records this object's offset before anything is written, for use in the
             // cross-reference table.
-            activeContainer.Offsets[ObjectNumber] = activeContainer.Stream.Position;
-            activeContainer.Stream.WriteInteger(ObjectNumber);
+            saveContext.Offsets[ObjectNumber] = saveContext.Stream.Position;
+            saveContext.Stream.WriteInteger(ObjectNumber);
 
-            activeContainer.Stream.WriteAscii("0 obj\n");
-            activeContainer.Stream.WriteAscii("<<\n");
+            saveContext.Stream.WriteAscii("0 obj\n");
+            saveContext.Stream.WriteAscii("<<\n");
             foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> entry in Items)
             {
                 PdfCosDictionaryContainer valueContainer = entry.Value as PdfCosDictionaryContainer;
                 if (valueContainer != null)
                 {
-                    activeContainer.Stream.WriteAscii(entry.Key.Value + " ");
-                    activeContainer.Stream.WriteInteger(valueContainer.ObjectNumber);
-                    activeContainer.Stream.WriteAscii("0 R\n");
+                    saveContext.Stream.WriteAscii(entry.Key.Value + " ");
+                    saveContext.Stream.WriteInteger(valueContainer.ObjectNumber);
+                    saveContext.Stream.WriteAscii("0 R\n");
                 }
                 else
                 {
-                    activeContainer.Stream.WriteAscii(entry.Key.Value + " ");
+                    saveContext.Stream.WriteAscii(entry.Key.Value + " ");
 
                     if (entry.Key.Equals(PdfNames.ByteRange))
                     {
                         // The position is taken after the key but before the value, so it points
                         // at the reserved ByteRange text itself.
-                        byteRangeStart = activeContainer.Stream.Position;
+                        byteRangeStart = saveContext.Stream.Position;
                     }
 
                     if (entry.Key.Equals(PdfNames.Contents))
                     {
-                        contentsStart = activeContainer.Stream.Position;
+                        contentsStart = saveContext.Stream.Position;
                     }
 
-                    entry.Value.WriteTo(activeContainer, node);
+                    entry.Value.WriteTo(saveContext, objectNumber);
 
                     if (entry.Key.Equals(PdfNames.Contents))
                     {
                         // Together with ContentsStart this brackets the Contents bytes; any change
                         // to the order of these steps breaks both offsets.
-                        contentsEnd = activeContainer.Stream.Position;
+                        contentsEnd = saveContext.Stream.Position;
                     }
                 }
             }
 
-            activeContainer.Stream.WriteAscii(">>");
-            activeContainer.Stream.WriteAscii("\nendobj\r\n");
+            saveContext.Stream.WriteAscii(">>");
+            saveContext.Stream.WriteAscii("\nendobj\r\n");
         }
     }
 }
