@@ -177,27 +177,27 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override byte[] EncodeStringWithDelimiters(string activeContainer)
+        internal override byte[] EncodeStringWithDelimiters(string text)
         {
             byte[] data = null;
 
             // The text is escaped and wrapped in parentheses to form a literal string operand.
-            activeContainer = "(" + EscapeString(activeContainer) + ")";
-            data = Ucs2Encoding.Instance.Encode(activeContainer);
+            text = "(" + EscapeString(text) + ")";
+            data = Ucs2Encoding.Instance.Encode(text);
 
             return data;
         }
 
-        internal override double GetCharWidth(char activeContainer)
+        internal override double GetCharWidth(char character)
         {
             int width = defaultWidth;
 
             // Single-code widths take priority over ranges.
-            if (!codeWidths.TryGetValue((int)activeContainer, out width))
+            if (!codeWidths.TryGetValue((int)character, out width))
             {
                 width = defaultWidth;
 
-                int code = (int)activeContainer;
+                int code = (int)character;
 
                 // Ranges are searched from the last one added, so a later range wins where ranges
                 // overlap.
