@@ -57,124 +57,124 @@ namespace Mivoza.Pdf.Pcl
             get { return 3; }
         }
 
-        internal override void SynthesizeLowPass(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        internal override void SynthesizeLowPass(object lowSignal, int lowOffset, int lowLength, int lowStep, object highSignal, int highOffset, int highLength, int highStep, object outSignal, int outOffset, int outStep)
         {
-            AllocateXmlFile((int[])activeContainer, offset, length, count, (int[])highPass, stage, step, n, (int[])lowPass, firstLow, k);
+            SynthesizeLowPass((int[])lowSignal, lowOffset, lowLength, lowStep, (int[])highSignal, highOffset, highLength, highStep, (int[])outSignal, outOffset, outStep);
         }
 
-        internal override void SynthesizeHighPass(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        internal override void SynthesizeHighPass(object lowSignal, int lowOffset, int lowLength, int lowStep, object highSignal, int highOffset, int highLength, int highStep, object outSignal, int outOffset, int outStep)
         {
-            ToggleEmulator((int[])activeContainer, offset, length, count, (int[])highPass, stage, step, n, (int[])lowPass, firstLow, k);
+            SynthesizeHighPass((int[])lowSignal, lowOffset, lowLength, lowStep, (int[])highSignal, highOffset, highLength, highStep, (int[])outSignal, outOffset, outStep);
         }
 
-        internal void AllocateXmlFile(int[] activeContainer, int offset, int length, int count, int[] highPass, int stage, int step, int n, int[] lowPass, int firstLow, int k)
+        internal void SynthesizeLowPass(int[] lowSignal, int lowOffset, int lowLength, int lowStep, int[] highSignal, int highOffset, int highLength, int highStep, int[] outSignal, int outOffset, int outStep)
         {
             int i;
-            int even = length + step;
-            int k2 = 2 * k;
+            int even = lowLength + highLength;
+            int k2 = 2 * outStep;
 
-            int n1 = offset;
-            int sa1 = stage;
-            int l1 = firstLow;
+            int n1 = lowOffset;
+            int sa1 = highOffset;
+            int l1 = outOffset;
             if (even > 1)
             {
-                lowPass[l1] = activeContainer[n1] - ((highPass[sa1] + 1) >> 1);
+                outSignal[l1] = lowSignal[n1] - ((highSignal[sa1] + 1) >> 1);
             }
             else
             {
-                lowPass[l1] = activeContainer[n1];
+                outSignal[l1] = lowSignal[n1];
             }
 
-            n1 += count;
-            sa1 += n;
+            n1 += lowStep;
+            sa1 += highStep;
             l1 += k2;
 
             for (i = 2; i < even - 1; i += 2)
             {
-                lowPass[l1] = activeContainer[n1] - ((highPass[sa1 - n] + highPass[sa1] + 2) >> 2);
-                n1 += count;
-                sa1 += n;
+                outSignal[l1] = lowSignal[n1] - ((highSignal[sa1 - highStep] + highSignal[sa1] + 2) >> 2);
+                n1 += lowStep;
+                sa1 += highStep;
                 l1 += k2;
             }
 
             if (even % 2 == 1 && even > 2)
             {
-                lowPass[l1] = activeContainer[n1] - ((2 * highPass[sa1 - n] + 2) >> 2);
+                outSignal[l1] = lowSignal[n1] - ((2 * highSignal[sa1 - highStep] + 2) >> 2);
             }
 
-            sa1 = stage;
-            l1 = firstLow + k;
+            sa1 = highOffset;
+            l1 = outOffset + outStep;
             for (i = 1; i < even - 1; i += 2)
             {
-                lowPass[l1] = highPass[sa1] + ((lowPass[l1 - k] + lowPass[l1 + k]) >> 1);
-                sa1 += n;
+                outSignal[l1] = highSignal[sa1] + ((outSignal[l1 - outStep] + outSignal[l1 + outStep]) >> 1);
+                sa1 += highStep;
                 l1 += k2;
             }
 
             if (even % 2 == 0 && even > 1)
             {
-                lowPass[l1] = highPass[sa1] + lowPass[l1 - k];
+                outSignal[l1] = highSignal[sa1] + outSignal[l1 - outStep];
             }
         }
 
-        internal void ToggleEmulator(int[] activeContainer, int offset, int length, int count, int[] highPass, int stage, int step, int n, int[] lowPass, int firstLow, int k)
+        internal void SynthesizeHighPass(int[] lowSignal, int lowOffset, int lowLength, int lowStep, int[] highSignal, int highOffset, int highLength, int highStep, int[] outSignal, int outOffset, int outStep)
         {
             int i;
-            int even = length + step;
-            int k2 = 2 * k;
+            int even = lowLength + highLength;
+            int k2 = 2 * outStep;
 
-            int n1 = offset;
-            int sa1 = stage;
-            int l1 = firstLow + k;
+            int n1 = lowOffset;
+            int sa1 = highOffset;
+            int l1 = outOffset + outStep;
 
             for (i = 1; i < even - 1; i += 2)
             {
-                lowPass[l1] = activeContainer[n1] - ((highPass[sa1] + highPass[sa1 + n] + 2) >> 2);
-                n1 += count;
-                sa1 += n;
+                outSignal[l1] = lowSignal[n1] - ((highSignal[sa1] + highSignal[sa1 + highStep] + 2) >> 2);
+                n1 += lowStep;
+                sa1 += highStep;
                 l1 += k2;
             }
 
             
             if (even > 1 && even % 2 == 0)
             {
-                lowPass[l1] = activeContainer[n1] - ((2 * highPass[sa1] + 2) >> 2);
+                outSignal[l1] = lowSignal[n1] - ((2 * highSignal[sa1] + 2) >> 2);
             }
             
 
-            sa1 = stage;
+            sa1 = highOffset;
 
-            l1 = firstLow;
+            l1 = outOffset;
             if (even > 1)
             {
-                lowPass[l1] = highPass[sa1] + lowPass[l1 + k];
+                outSignal[l1] = highSignal[sa1] + outSignal[l1 + outStep];
             }
             else
             {
-                lowPass[l1] = highPass[sa1] >> 1;
+                outSignal[l1] = highSignal[sa1] >> 1;
             }
 
             l1 += k2;
-            sa1 += n;
+            sa1 += highStep;
 
             for (i = 2; i < even - 1; i += 2)
             {
-                lowPass[l1] = highPass[sa1] + ((lowPass[l1 - k] + lowPass[l1 + k]) >> 1);
+                outSignal[l1] = highSignal[sa1] + ((outSignal[l1 - outStep] + outSignal[l1 + outStep]) >> 1);
                 l1 += k2;
-                sa1 += n;
+                sa1 += highStep;
             }
 
             if (even % 2 == 1 && even > 1)
             {
-                lowPass[l1] = highPass[sa1] + lowPass[l1 - k];
+                outSignal[l1] = highSignal[sa1] + outSignal[l1 - outStep];
             }
         }
 
-        internal override bool IsSameAsFullTransform(int height, int width, int filterNo)
+        internal override bool IsSameAsFullTransform(int tailOverlap, int headOverlap, int inputLength)
         {
-            if (filterNo % 2 == 0)
+            if (inputLength % 2 == 0)
             {
-                if (height >= 2 && width >= 1)
+                if (tailOverlap >= 2 && headOverlap >= 1)
                 {
                     return true;
                 }
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Pcl
             }
             else
             {
-                if (height >= 2 && width >= 2)
+                if (tailOverlap >= 2 && headOverlap >= 2)
                 {
                     return true;
                 }

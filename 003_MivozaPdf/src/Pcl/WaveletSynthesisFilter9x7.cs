@@ -66,199 +66,199 @@ namespace Mivoza.Pdf.Pcl
             get { return false; }
         }
 
-        internal void AllocateXmlFile(double[] activeContainer, int offset, int length, int count, double[] highPass, int stage, int step, int n, double[] lowPass, int firstLow, int k)
+        internal void SynthesizeLowPass(double[] lowSignal, int lowOffset, int lowLength, int lowStep, double[] highSignal, int highOffset, int highLength, int highStep, double[] outSignal, int outOffset, int outStep)
         {
             int i;
-            int even = length + step;
-            int k2 = 2 * k;
+            int even = lowLength + highLength;
+            int k2 = 2 * outStep;
             
-            int n1 = offset;
-            int sa1 = stage;
-            int l1 = firstLow;
+            int n1 = lowOffset;
+            int sa1 = highOffset;
+            int l1 = outOffset;
             if (even > 1)
             {
-                lowPass[l1] = activeContainer[n1] / WaveletSynthesisFilter9x7.lowScale - 2 * WaveletSynthesisFilter9x7.delta * highPass[sa1] / WaveletSynthesisFilter9x7.highScale;
+                outSignal[l1] = lowSignal[n1] / WaveletSynthesisFilter9x7.lowScale - 2 * WaveletSynthesisFilter9x7.delta * highSignal[sa1] / WaveletSynthesisFilter9x7.highScale;
             }
             else
             {
-                lowPass[l1] = activeContainer[n1];
+                outSignal[l1] = lowSignal[n1];
             }
 
-            n1 += count;
-            sa1 += n;
+            n1 += lowStep;
+            sa1 += highStep;
             l1 += k2;
 
             for (i = 2; i < even - 1; i += 2)
             {
-                lowPass[l1] = activeContainer[n1] / WaveletSynthesisFilter9x7.lowScale - WaveletSynthesisFilter9x7.delta * (highPass[sa1 - n] + highPass[sa1]) / WaveletSynthesisFilter9x7.highScale;
+                outSignal[l1] = lowSignal[n1] / WaveletSynthesisFilter9x7.lowScale - WaveletSynthesisFilter9x7.delta * (highSignal[sa1 - highStep] + highSignal[sa1]) / WaveletSynthesisFilter9x7.highScale;
                 l1 += k2;
-                n1 += count;
-                sa1 += n;
+                n1 += lowStep;
+                sa1 += highStep;
             }
 
             if (even%2 == 1 && even > 2)
             {
-                lowPass[l1] = activeContainer[n1] / WaveletSynthesisFilter9x7.lowScale - 2 * WaveletSynthesisFilter9x7.delta * highPass[sa1 - n] / WaveletSynthesisFilter9x7.highScale;
+                outSignal[l1] = lowSignal[n1] / WaveletSynthesisFilter9x7.lowScale - 2 * WaveletSynthesisFilter9x7.delta * highSignal[sa1 - highStep] / WaveletSynthesisFilter9x7.highScale;
             }
 
-            n1 = offset;
-            sa1 = stage;
-            l1 = firstLow + k;
+            n1 = lowOffset;
+            sa1 = highOffset;
+            l1 = outOffset + outStep;
             for (i = 1; i < even - 1; i += 2)
             {
-                lowPass[l1] = highPass[sa1] / WaveletSynthesisFilter9x7.highScale - WaveletSynthesisFilter9x7.gamma * (lowPass[l1 - k] + lowPass[l1 + k]);
+                outSignal[l1] = highSignal[sa1] / WaveletSynthesisFilter9x7.highScale - WaveletSynthesisFilter9x7.gamma * (outSignal[l1 - outStep] + outSignal[l1 + outStep]);
                 l1 += k2;
-                sa1 += n;
-                n1 += count;
+                sa1 += highStep;
+                n1 += lowStep;
             }
 
             if (even%2 == 0)
             {
-                lowPass[l1] = highPass[sa1] / WaveletSynthesisFilter9x7.highScale - 2 * WaveletSynthesisFilter9x7.gamma * lowPass[l1 - k];
+                outSignal[l1] = highSignal[sa1] / WaveletSynthesisFilter9x7.highScale - 2 * WaveletSynthesisFilter9x7.gamma * outSignal[l1 - outStep];
             }
 
-            l1 = firstLow;
+            l1 = outOffset;
             if (even > 1)
             {
-                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.beta * lowPass[l1 + k];
+                outSignal[l1] -= 2 * WaveletSynthesisFilter9x7.beta * outSignal[l1 + outStep];
             }
 
             l1 += k2;
             for (i = 2; i < even - 1; i += 2)
             {
-                lowPass[l1] -= WaveletSynthesisFilter9x7.beta * (lowPass[l1 - k] + lowPass[l1 + k]);
+                outSignal[l1] -= WaveletSynthesisFilter9x7.beta * (outSignal[l1 - outStep] + outSignal[l1 + outStep]);
                 l1 += k2;
             }
 
             if (even%2 == 1 && even > 2)
             {
-                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.beta * lowPass[l1 - k];
+                outSignal[l1] -= 2 * WaveletSynthesisFilter9x7.beta * outSignal[l1 - outStep];
             }
 
-            l1 = firstLow + k;
+            l1 = outOffset + outStep;
             for (i = 1; i < even - 1; i += 2)
             {
-                lowPass[l1] -= WaveletSynthesisFilter9x7.alpha * (lowPass[l1 - k] + lowPass[l1 + k]);
+                outSignal[l1] -= WaveletSynthesisFilter9x7.alpha * (outSignal[l1 - outStep] + outSignal[l1 + outStep]);
                 l1 += k2;
             }
 
             if (even%2 == 0)
             {
-                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * lowPass[l1 - k];
+                outSignal[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * outSignal[l1 - outStep];
             }
         }
 
-        internal void ToggleEmulator(double[] activeContainer, int offset, int length, int count, double[] highPass, int stage, int step, int n, double[] lowPass, int firstLow, int k)
+        internal void SynthesizeHighPass(double[] lowSignal, int lowOffset, int lowLength, int lowStep, double[] highSignal, int highOffset, int highLength, int highStep, double[] outSignal, int outOffset, int outStep)
         {
             int even, i;
-            int even2 = length + step;
-            int k2 = 2 * k;
+            int even2 = lowLength + highLength;
+            int k2 = 2 * outStep;
             
-            int n1 = offset;
-            int sa1 = stage;
+            int n1 = lowOffset;
+            int sa1 = highOffset;
 
             if (even2 != 1)
             {
                 for (i = 0, even = even2 >> 1; i < even; i++)
                 {
-                    activeContainer[n1] /= WaveletSynthesisFilter9x7.lowScale;
-                    highPass[sa1] /= WaveletSynthesisFilter9x7.highScale;
+                    lowSignal[n1] /= WaveletSynthesisFilter9x7.lowScale;
+                    highSignal[sa1] /= WaveletSynthesisFilter9x7.highScale;
 
-                    n1 += count;
-                    sa1 += n;
+                    n1 += lowStep;
+                    sa1 += highStep;
                 }
                 if (even2%2 == 1)
                 {
-                    highPass[sa1] /= WaveletSynthesisFilter9x7.highScale;
+                    highSignal[sa1] /= WaveletSynthesisFilter9x7.highScale;
                 }
             }
             else
             {
-                highPass[stage] /= 2d;
+                highSignal[highOffset] /= 2d;
             }
 
 
-            n1 = offset;
-            sa1 = stage;
-            int l1 = firstLow + k;
+            n1 = lowOffset;
+            sa1 = highOffset;
+            int l1 = outOffset + outStep;
             
             for (i = 1; i < even2 - 1; i += 2)
             {
-                lowPass[l1] = activeContainer[n1] - WaveletSynthesisFilter9x7.delta * (highPass[sa1] + highPass[sa1 + n]);
+                outSignal[l1] = lowSignal[n1] - WaveletSynthesisFilter9x7.delta * (highSignal[sa1] + highSignal[sa1 + highStep]);
                 l1 += k2;
-                n1 += count;
-                sa1 += n;
+                n1 += lowStep;
+                sa1 += highStep;
             }
 
             if (even2%2 == 0 && even2 > 1)
             {
-                lowPass[l1] = activeContainer[n1] - 2 * WaveletSynthesisFilter9x7.delta * highPass[sa1];
+                outSignal[l1] = lowSignal[n1] - 2 * WaveletSynthesisFilter9x7.delta * highSignal[sa1];
             }
 
-            sa1 = stage;
+            sa1 = highOffset;
 
-            l1 = firstLow;
+            l1 = outOffset;
             if (even2 > 1)
             {
-                lowPass[l1] = highPass[sa1] - 2 * WaveletSynthesisFilter9x7.gamma * lowPass[l1 + k];
+                outSignal[l1] = highSignal[sa1] - 2 * WaveletSynthesisFilter9x7.gamma * outSignal[l1 + outStep];
             }
             else
             {
-                lowPass[l1] = highPass[sa1];
+                outSignal[l1] = highSignal[sa1];
             }
 
             l1 += k2;
-            sa1 += n;
+            sa1 += highStep;
 
             for (i = 2; i < even2 - 1; i += 2)
             {
-                lowPass[l1] = highPass[sa1] - WaveletSynthesisFilter9x7.gamma * (lowPass[l1 - k] + lowPass[l1 + k]);
+                outSignal[l1] = highSignal[sa1] - WaveletSynthesisFilter9x7.gamma * (outSignal[l1 - outStep] + outSignal[l1 + outStep]);
                 l1 += k2;
-                sa1 += n;
+                sa1 += highStep;
             }
 
             if (even2%2 == 1 && even2 > 1)
             {
-                lowPass[l1] = highPass[sa1] - 2 * WaveletSynthesisFilter9x7.gamma * lowPass[l1 - k];
+                outSignal[l1] = highSignal[sa1] - 2 * WaveletSynthesisFilter9x7.gamma * outSignal[l1 - outStep];
             }
 
-            l1 = firstLow + k;
+            l1 = outOffset + outStep;
             for (i = 1; i < even2 - 1; i += 2)
             {
-                lowPass[l1] -= WaveletSynthesisFilter9x7.beta * (lowPass[l1 - k] + lowPass[l1 + k]);
+                outSignal[l1] -= WaveletSynthesisFilter9x7.beta * (outSignal[l1 - outStep] + outSignal[l1 + outStep]);
                 l1 += k2;
             }
 
             if (even2%2 == 0 && even2 > 1)
             {
-                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.beta * lowPass[l1 - k];
+                outSignal[l1] -= 2 * WaveletSynthesisFilter9x7.beta * outSignal[l1 - outStep];
             }
 
-            l1 = firstLow;
+            l1 = outOffset;
             if (even2 > 1)
             {
-                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * lowPass[l1 + k];
+                outSignal[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * outSignal[l1 + outStep];
             }
 
             l1 += k2;
             for (i = 2; i < even2 - 1; i += 2)
             {
-                lowPass[l1] -= WaveletSynthesisFilter9x7.alpha * (lowPass[l1 - k] + lowPass[l1 + k]);
+                outSignal[l1] -= WaveletSynthesisFilter9x7.alpha * (outSignal[l1 - outStep] + outSignal[l1 + outStep]);
                 l1 += k2;
             }
 
             if (even2%2 == 1 && even2 > 1)
             {
-                lowPass[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * lowPass[l1 - k];
+                outSignal[l1] -= 2 * WaveletSynthesisFilter9x7.alpha * outSignal[l1 - outStep];
             }
 
         }
 
-        internal override bool IsSameAsFullTransform(int height, int width, int filterNo)
+        internal override bool IsSameAsFullTransform(int tailOverlap, int headOverlap, int inputLength)
         {
-            if (filterNo%2 == 0)
+            if (inputLength%2 == 0)
             {
-                if (height >= 2 && width >= 1)
+                if (tailOverlap >= 2 && headOverlap >= 1)
                 {
                     return true;
                 }
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Pcl
             }
             else
             {
-                if (height >= 2 && width >= 2)
+                if (tailOverlap >= 2 && headOverlap >= 2)
                 {
                     return true;
                 }
@@ -276,14 +276,14 @@ namespace Mivoza.Pdf.Pcl
             }
         }
 
-        internal override void SynthesizeLowPass(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        internal override void SynthesizeLowPass(object lowSignal, int lowOffset, int lowLength, int lowStep, object highSignal, int highOffset, int highLength, int highStep, object outSignal, int outOffset, int outStep)
         {
-            AllocateXmlFile((double[]) activeContainer, offset, length, count, (double[]) highPass, stage, step, n, (double[]) lowPass, firstLow, k);
+            SynthesizeLowPass((double[]) lowSignal, lowOffset, lowLength, lowStep, (double[]) highSignal, highOffset, highLength, highStep, (double[]) outSignal, outOffset, outStep);
         }
 
-        internal override void SynthesizeHighPass(object activeContainer, int offset, int length, int count, object highPass, int stage, int step, int n, object lowPass, int firstLow, int k)
+        internal override void SynthesizeHighPass(object lowSignal, int lowOffset, int lowLength, int lowStep, object highSignal, int highOffset, int highLength, int highStep, object outSignal, int outOffset, int outStep)
         {
-            ToggleEmulator((double[]) activeContainer, offset, length, count, (double[]) highPass, stage, step, n, (double[]) lowPass, firstLow, k);
+            SynthesizeHighPass((double[]) lowSignal, lowOffset, lowLength, lowStep, (double[]) highSignal, highOffset, highLength, highStep, (double[]) outSignal, outOffset, outStep);
         }
     }
 }
