@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Pcl
 			return new int[length];
 		}
 
-		public string ToggleControl()
+		public string ToDisplayString()
 		{
 			StringBuilder stringBuilder = new StringBuilder(bitCount);
 			for (int i = 0; i < bitCount; i++)

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Pcl
 			}
 		}
 
-		public string InsertServer()
+		public string ToDisplayString()
 		{
 			StringBuilder stringBuilder = new StringBuilder(2 * width * height + 2);
 			for (int y = 0; y < height; y++)
