@@ -89,9 +89,9 @@ namespace Mivoza.Pdf.Pcl
             dictionary = new PdfCosDictionaryContainer();
             dictionary[Core.PdfNames.S] = Core.PdfNames.MCD;
 
-            PdfCosDictionary secondaryContainer = new PdfCosDictionary();
-            secondaryContainer[Core.PdfNames.TF] = new PdfCosString("TEMPACCESS");
-            dictionary[Core.PdfNames.P] = secondaryContainer;
+            PdfCosDictionary mediaPermissions = new PdfCosDictionary();
+            mediaPermissions[Core.PdfNames.TF] = new PdfCosString("TEMPACCESS");
+            dictionary[Core.PdfNames.P] = mediaPermissions;
         }
 
         #endregion
