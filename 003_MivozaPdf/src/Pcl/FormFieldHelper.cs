@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Pcl
                         }
 
                         var ttfFont = sourceFont as PdfTrueTypeFont;
-                        // Only TrueType fonts with ExtractNetwork set are replaced; others are
+                        // Only TrueType fonts with IsSimpleFont set are replaced; others are
                         // returned unchanged.
                         if (ttfFont == null || !ttfFont.IsSimpleFont)
                         {
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Pcl
                         break;
 
                     case 2:
-                        // A font whose FindDockingPane is a Ucs2Encoding is kept as it is, so no cached
+                        // A font whose Encoding is a Ucs2Encoding is kept as it is, so no cached
                         // replacement is used for it. This same rule applies to the matching
                         // branches in cases 3 and 4.
                         if (sourceFont.Encoding != null && sourceFont.Encoding is Ucs2Encoding)

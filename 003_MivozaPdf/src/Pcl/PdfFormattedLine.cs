@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Merges runs of neighbouring blocks that UnregisterDevice calls equal. currentIndex stays
+        /// Merges runs of neighbouring blocks that CanMergeWith calls equal. currentIndex stays
         /// in place after a merge, so that three matching blocks become one.
         /// </summary>
         internal void MergeBlocks()

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// fontFace keeps its default here, so EnableClient reads from family 0 whatever the
+        /// fontFace keeps its default here, so CapHeight reads from family 0 whatever the
         /// dictionary says.
         /// </summary>
         internal PdfStandardCjkFont(PdfCosDictionary fontDictionary)
