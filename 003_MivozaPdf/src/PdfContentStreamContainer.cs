@@ -49,7 +49,7 @@ namespace Mivoza.Pdf
 		{
 		}
 
-		internal virtual void ListAction()
+		internal virtual void WritePrologue()
 		{
 		}
 

@@ -523,7 +523,7 @@ namespace Mivoza.Pdf
 			PdfOperatorWriter.WriteRestoreState(_graphics.ContentStream.InternalStream);
 		}
 
-		internal override void ListAction()
+		internal override void WritePrologue()
 		{
 			PdfOperatorWriter.WriteSaveState(_graphics.ContentStream.InternalStream);
 			// The CropBox is used when present, otherwise the MediaBox, and the page rotation is

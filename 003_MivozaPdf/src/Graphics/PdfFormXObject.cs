@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 			this.graphics.ContentStream = this.ContentStreamContainer as PdfCosStream;
 			this.graphics.ContentStream.InternalStream = new PdfBlockStream();
 
-			// Writes the bounding box as the first content, the same call ListAction uses.
+			// Writes the bounding box as the first content, the same call WritePrologue uses.
 			PdfOperatorWriter.WriteYFlipTransform(this.graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 		}
 
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Writes the bounding box of the form to the content stream.
 		/// </summary>
-		internal override void ListAction()
+		internal override void WritePrologue()
 		{
 			PdfCosArray bbox = this.ContentStreamContainer[PdfNames.BBox] as PdfCosArray;
 

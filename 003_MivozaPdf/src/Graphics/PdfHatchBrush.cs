@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
             double height = this.Height;
             PdfGraphics graphics = ((this.color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
             graphics.Reset();
-            graphics.Container.ListAction();
+            graphics.Container.WritePrologue();
             // The background is drawn first so that the hatch is painted on top of it.
             if (this.backgroundBrush != null)
             {
