@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class CustomEncoding : PaneType
+    internal class CustomEncoding : MultiByteEncoding
     {
         internal CustomEncoding()
         {

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Pcl
                     glyphs.Add(glyph);
                 }
             }
-            else if (_encoding is PaneType || _encoding is Ucs2Encoding)
+            else if (_encoding is MultiByteEncoding || _encoding is Ucs2Encoding)
             {
                 for (var i = 0; i < (data.Length/2); i++)
                 {
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Pcl
             }
             else if (name.Value == "/PdfDocEncoding")
             {
-                _encoding = createNew ? new PdfDocEncoding() : PdfDocEncoding.UnregisterDevice;
+                _encoding = createNew ? new PdfDocEncoding() : PdfDocEncoding.Instance;
             }
             else if (name.Value == "/MacRomanEncoding")
             {
-                _encoding = createNew ? new MacRomanEncoding() : MacRomanEncoding.UnregisterDevice;
+                _encoding = createNew ? new MacRomanEncoding() : MacRomanEncoding.Instance;
             }
             else if (name.Value == "/UniGB-UCS2-H" ||
                      name.Value == "/UniGB-UCS2-V" ||

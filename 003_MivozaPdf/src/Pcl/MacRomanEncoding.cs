@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
         {
         }
 
-        internal static new MacRomanEncoding UnregisterDevice
+        internal static new MacRomanEncoding Instance
         {
             get { return instance; }
         }

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
             characters = new string(table);
         }
 
-        internal static new PdfDocEncoding UnregisterDevice
+        internal static new PdfDocEncoding Instance
         {
             get { return instance; }
         }

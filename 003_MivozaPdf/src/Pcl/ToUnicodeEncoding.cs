@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Pcl
 {
-    internal class ToUnicodeEncoding : PaneType
+    internal class ToUnicodeEncoding : MultiByteEncoding
     {
         internal ToUnicodeEncoding()
         {

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Pcl
 {
-    internal class Ucs2Encoding : PaneType
+    internal class Ucs2Encoding : MultiByteEncoding
     {
         public Ucs2Encoding()
         {

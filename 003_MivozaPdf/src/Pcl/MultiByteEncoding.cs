@@ -4,9 +4,9 @@ namespace Mivoza.Pdf.Pcl
     /// Base for encodings with no byte table. Each member returns an empty result until a subclass
     /// overrides it.
     /// </summary>
-    internal class PaneType : Core.Encodings.PdfEncoding
+    internal class MultiByteEncoding : Core.Encodings.PdfEncoding
     {
-        public PaneType()
+        public MultiByteEncoding()
         {
         }
 
