@@ -36,9 +36,9 @@ namespace Mivoza.Pdf.Graphics
         private bool canSubset;
         private string name;
 
-        internal PdfTrueTypeFont(PdfCosDictionary activeContainer, bool node)
+        internal PdfTrueTypeFont(PdfCosDictionary fontDictionary, bool loadFontProgram)
         {
-            CosDictionary = activeContainer;
+            CosDictionary = fontDictionary;
 
             PdfCosDictionary fontDescriptor = CosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // The embedded FontFile2 is parsed only when the caller asks for it; otherwise the
                 // name comes from BaseFont.
-                if (fontStream != null && node != false)
+                if (fontStream != null && loadFontProgram != false)
                 {
                     fontProgram = new TrueTypeFontFile(fontStream.DecodedStream);
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    name = activeContainer.GetEntryAsString("/BaseFont", "/").Substring(1);
+                    name = fontDictionary.GetEntryAsString("/BaseFont", "/").Substring(1);
                     int subsetNameEnd = name.IndexOf("+");
                     if (subsetNameEnd != -1)
                     {
@@ -67,13 +67,13 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            PdfCosName encodingName = activeContainer[PdfNames.Encoding] as PdfCosName;
+            PdfCosName encodingName = fontDictionary[PdfNames.Encoding] as PdfCosName;
 
             if (encodingName == null)
             {
                 // Encoding may be a name or a dictionary; in the dictionary form only BaseEncoding
                 // is used.
-                PdfCosDictionary encodingDict = activeContainer[PdfNames.Encoding] as PdfCosDictionary;
+                PdfCosDictionary encodingDict = fontDictionary[PdfNames.Encoding] as PdfCosDictionary;
 
                 if (encodingDict != null)
                 {
@@ -89,43 +89,43 @@ namespace Mivoza.Pdf.Graphics
             LoadMetrics();
         }
 
-        internal PdfTrueTypeFont(Stream activeContainer, double node, bool pathID)
-            : this(activeContainer, node, pathID, false)
+        internal PdfTrueTypeFont(Stream stream, double size, bool embed)
+            : this(stream, size, embed, false)
         { 
 
         }
 
-        internal PdfTrueTypeFont(Stream activeContainer, double node, bool pathID, bool previousAddress)
+        internal PdfTrueTypeFont(Stream stream, double size, bool embed, bool unicode)
         {
-            Size = node;
-            fontProgram = new TrueTypeFontFile(activeContainer);
-            InitializeFromFontProgram(pathID, previousAddress);                        
+            Size = size;
+            fontProgram = new TrueTypeFontFile(stream);
+            InitializeFromFontProgram(embed, unicode);                        
         }
 
         /// <summary>
         /// Shares the parsed program, dictionary and metrics of the source font rather than copying
         /// them.
         /// </summary>
-        internal PdfTrueTypeFont(PdfTrueTypeFont activeContainer)
+        internal PdfTrueTypeFont(PdfTrueTypeFont font)
         {
-            this.Size = activeContainer.Size;
-            this.fontProgram = activeContainer.FontProgram;
-            this.CosDictionary = activeContainer.CosDictionary;
-            this.fontMetrics = activeContainer.fontMetrics;
-            this.encoding = activeContainer.Encoding;
-            this.widthRanges = activeContainer.widthRanges;
-            this.name = activeContainer.name;
-            this.enableTextCopy = activeContainer.enableTextCopy;
+            this.Size = font.Size;
+            this.fontProgram = font.FontProgram;
+            this.CosDictionary = font.CosDictionary;
+            this.fontMetrics = font.fontMetrics;
+            this.encoding = font.Encoding;
+            this.widthRanges = font.widthRanges;
+            this.name = font.name;
+            this.enableTextCopy = font.enableTextCopy;
         }
 
-        internal PdfTrueTypeFont(Stream activeContainer, int node, double pathID, bool previousAddress, bool previousReason)
+        internal PdfTrueTypeFont(Stream stream, int index, double size, bool embed, bool unicode)
         {
-            Size = pathID;
-            fontProgram = new TrueTypeFontFile(activeContainer);
+            Size = size;
+            fontProgram = new TrueTypeFontFile(stream);
 
-            (fontProgram as TrueTypeFontFile).FontIndex = node;
+            (fontProgram as TrueTypeFontFile).FontIndex = index;
 
-            InitializeFromFontProgram(previousAddress, previousReason);
+            InitializeFromFontProgram(embed, unicode);
         }
 
         internal TrueTypeFontProgram FontProgram
@@ -819,8 +819,8 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public class PdfAnsiTrueTypeFont : PdfTrueTypeFont
     {
-        internal PdfAnsiTrueTypeFont(PdfCosDictionary activeContainer, bool node)
-            : base(activeContainer, node)
+        internal PdfAnsiTrueTypeFont(PdfCosDictionary fontDictionary, bool loadFontProgram)
+            : base(fontDictionary, loadFontProgram)
         { 
 
         }
