@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.Graphics
 		/// These three characters are keys into symbolTable. Changing a character here
 		/// changes which input character, if any, selects the matching code value.
 		/// </summary>
-		internal const char logCollection = 'ô';
-		internal const char currentVariable = 'ü';
-		internal const char lineEnabled = 'ú';
+		internal const char shiftSymbol = 'ô';
+		internal const char codeCSymbol = 'ü';
+		internal const char codeASymbol = 'ú';
 		/// <summary>
 		/// Primary constructor inheriting the base.
 		/// </summary>
@@ -42,9 +42,9 @@ namespace Mivoza.Pdf.Graphics
 			startSymbol = (char)253;
 			// This string is the whitelist of characters accepted in input text. Every character
 			// in it needs an entry in symbolTable below, or encoding that character finds no
-			// mapping. The five trailing non-printable characters (240 to 243 and logCollection)
-			// are allowed, but 253, 255, currentVariable and lineEnabled are not.
-			allowedSymbols = " !\"#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~" + (char)127 + (char)240 + (char)241 + (char)242 + (char)243 + logCollection;
+			// mapping. The five trailing non-printable characters (240 to 243 and shiftSymbol)
+			// are allowed, but 253, 255, codeCSymbol and codeASymbol are not.
+			allowedSymbols = " !\"#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~" + (char)127 + (char)240 + (char)241 + (char)242 + (char)243 + shiftSymbol;
 			// For the printable range from space to 127, the code value is the character code
 			// minus 32. For example ' ' (32) gives 0, 'A' (65) gives 33 and '~' (126) gives 94.
 			// Keep this offset when editing entries.
@@ -153,12 +153,12 @@ namespace Mivoza.Pdf.Graphics
 			symbolTable[(char)241] = new BarcodeSymbol((char)241, 97, new byte[] { 4, 1, 1, 1, 1, 3 });
 			symbolTable[(char)242] = new BarcodeSymbol((char)242, 96, new byte[] { 1, 1, 4, 3, 1, 1 });
 			symbolTable[(char)243] = new BarcodeSymbol((char)243, 100, new byte[] { 1, 1, 4, 1, 3, 1 });
-			// logCollection is allowed in input text and encodes as value 98.
-			symbolTable[logCollection] = new BarcodeSymbol(logCollection, 98, new byte[] { 4, 1, 1, 3, 1, 1 });
-			// currentVariable and lineEnabled get patterns but are left out of allowedSymbols.
+			// shiftSymbol is allowed in input text and encodes as value 98.
+			symbolTable[shiftSymbol] = new BarcodeSymbol(shiftSymbol, 98, new byte[] { 4, 1, 1, 3, 1, 1 });
+			// codeCSymbol and codeASymbol get patterns but are left out of allowedSymbols.
 			// Input text can therefore never contain them; only code that adds them itself can.
-			symbolTable[currentVariable] = new BarcodeSymbol(currentVariable, 99, new byte[] { 1, 1, 3, 1, 4, 1 });
-			symbolTable[lineEnabled] = new BarcodeSymbol(lineEnabled, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
+			symbolTable[codeCSymbol] = new BarcodeSymbol(codeCSymbol, 99, new byte[] { 1, 1, 3, 1, 4, 1 });
+			symbolTable[codeASymbol] = new BarcodeSymbol(codeASymbol, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
 			// Entry for the start symbol set above. It is not in allowedSymbols, so it cannot
 			// appear in input text.
 			symbolTable[(char)253] = new BarcodeSymbol((char)253, 104, new byte[] { 2, 1, 1, 2, 1, 4 });

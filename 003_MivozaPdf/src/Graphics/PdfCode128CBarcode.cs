@@ -13,12 +13,12 @@ namespace Mivoza.Pdf.Graphics
 		/// Character key under which the symbol with value 101 is stored; its pattern is registered
 		/// further down in Initialize.
 		/// </summary>
-		internal const char lineEnabled = 'ú';
+		internal const char codeASymbol = 'ú';
 		/// <summary>
 		/// Character key under which the symbol with value 100 is stored; its pattern is registered
 		/// further down in Initialize.
 		/// </summary>
-		internal const char outputToken = 'û';
+		internal const char codeBSymbol = 'û';
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="PdfCode128CBarcode"/> class.
@@ -157,8 +157,8 @@ namespace Mivoza.Pdf.Graphics
 			// The last few keys are not in code order: each value is given explicitly and must not
 			// be taken from the key.
 			symbolTable['ð'] = new BarcodeSymbol('ð', 102, new byte[] { 4, 1, 1, 1, 3, 1 });
-			symbolTable[lineEnabled] = new BarcodeSymbol(lineEnabled, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
-			symbolTable[outputToken] = new BarcodeSymbol(outputToken, 100, new byte[] { 1, 1, 4, 1, 3, 1 });
+			symbolTable[codeASymbol] = new BarcodeSymbol(codeASymbol, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
+			symbolTable[codeBSymbol] = new BarcodeSymbol(codeBSymbol, 100, new byte[] { 1, 1, 4, 1, 3, 1 });
 			symbolTable['þ'] = new BarcodeSymbol('þ', 105, new byte[] { 2, 1, 1, 2, 3, 2 });
 			// The stop pattern has seven elements where the others have six, and value -1 keeps it
 			// from matching any checksum result.
@@ -173,8 +173,8 @@ namespace Mivoza.Pdf.Graphics
 			// When checksums are disabled this returns null rather than an empty array.
 			if (this.enableCheckSum)
 			{
-				BarcodeSymbol actContainer = this.symbolTable[startSymbol];
-				int currVal = actContainer.ReplaceEditor;
+				BarcodeSymbol symbol = this.symbolTable[startSymbol];
+				int currVal = symbol.ReplaceEditor;
 				// The data is padded here in the same way GetDataToEncode pads it, so the checksum
 				// covers exactly the symbols that are drawn.
 				string data = this.GetDataForChecksum();
@@ -203,12 +203,12 @@ namespace Mivoza.Pdf.Graphics
 					int val = Int32.Parse(digits);
 					// Pair values run from 0 to 99, so each one selects one of the entries keyed
 					// by the characters with codes 0 to 99.
-					actContainer = this.symbolTable[(char)val];
-					if (actContainer != null)
+					symbol = this.symbolTable[(char)val];
+					if (symbol != null)
 					{
 						// Each pair is weighted by its 1-based position. For "1234": 105 + 12*1 +
 						// 34*2 = 185, and 185 % 103 = 82.
-						currVal += (actContainer.ReplaceEditor * pos);
+						currVal += (symbol.ReplaceEditor * pos);
 					}
 
 					pos++;

@@ -56,8 +56,8 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Each digit is looked up by its symbol value instead of its character code, so
                 // the weights multiply the digit values.
-                BarcodeSymbol curentDataDivision = symbolTable[encodedData[i]];
-                sum += curentDataDivision.ReplaceEditor * multiplier;
+                BarcodeSymbol symbol = symbolTable[encodedData[i]];
+                sum += symbol.ReplaceEditor * multiplier;
                 multiplier++;
             }
             sum %= 11;
