@@ -84,8 +84,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The check digit is computed on the expanded UPC-A form, not on the seven UPC-E
             // digits.
-            string extendedContainer = ExpandToUpca(data);
-            char[] checkSum = GetCheckSumSymbols(extendedContainer);
+            string upcaData = ExpandToUpca(data);
+            char[] checkSum = GetCheckSumSymbols(upcaData);
             string checkSumString = new string(checkSum);
 
             return data + checkSumString;
@@ -114,18 +114,18 @@ namespace Mivoza.Pdf.Graphics
         protected override string GetDataToEncode(string originalData)
         {
             StringBuilder result = new StringBuilder();
-            string extendedContainer = ExpandToUpca(data);
-            char[] checkSum = GetCheckSumSymbols(extendedContainer);
+            string upcaData = ExpandToUpca(data);
+            char[] checkSum = GetCheckSumSymbols(upcaData);
             // Uses the full data, not the originalData argument, to select the parity row.
             int parityRowIndex = checkSum[0] - '0';
             parityRowIndex = data[0] == '0' ? parityRowIndex : (parityRowIndex + 10);
 
-            byte[] activeData = parityRows[parityRowIndex];
+            byte[] parityRow = parityRows[parityRowIndex];
             // originalData must have at most six characters, since a parity row has six entries.
             for (int i = 0; i < originalData.Length; i++)
             {
                 int currentVal = originalData[i] - '0';
-                result.Append((char)(currentVal + (int)activeData[i]));
+                result.Append((char)(currentVal + (int)parityRow[i]));
             }
 
             return result.ToString();
@@ -135,30 +135,30 @@ namespace Mivoza.Pdf.Graphics
 
         private string ExpandToUpca(string upceData)
         {
-            string extendedContainer = "";
+            string upcaData = "";
             // The last digit decides how the compressed form expands. Example: 0123452 expands to
             // 0 12 2 0000 345 = 01220000345.
             if (upceData[6] == '0' || upceData[6] == '1' || upceData[6] == '2')
             {
-                extendedContainer = upceData.Substring(1, 2) + upceData.Substring(6, 1) + "0000" + upceData.Substring(3, 3);
+                upcaData = upceData.Substring(1, 2) + upceData.Substring(6, 1) + "0000" + upceData.Substring(3, 3);
             }
             if (upceData[6] == '3')
             {
-                extendedContainer = upceData.Substring(1, 3) + "00000" + upceData.Substring(4, 2);
+                upcaData = upceData.Substring(1, 3) + "00000" + upceData.Substring(4, 2);
             }
             if (upceData[6] == '4')
             {
-                extendedContainer = upceData.Substring(1, 4) + "00000" + upceData.Substring(5, 1);
+                upcaData = upceData.Substring(1, 4) + "00000" + upceData.Substring(5, 1);
             }
             if (upceData[6] == '5' || upceData[6] == '6' || upceData[6] == '7' || upceData[6] == '8' || upceData[6] == '9')
             {
-                extendedContainer = upceData.Substring(1, 5) + "0000" + upceData.Substring(6, 1);
+                upcaData = upceData.Substring(1, 5) + "0000" + upceData.Substring(6, 1);
             }
             // The number system digit is placed at the front so the result has eleven digits,
             // ready for the UPC-A check digit.
-            extendedContainer = (upceData.Substring(0, 1) + extendedContainer);
+            upcaData = (upceData.Substring(0, 1) + upcaData);
 
-            return extendedContainer;
+            return upcaData;
         }
 
         #endregion
