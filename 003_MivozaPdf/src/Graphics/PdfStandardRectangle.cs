@@ -309,16 +309,16 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfPoint[] OrderActivity(PdfPoint[] source)
+        internal PdfPoint[] ClipPolygon(PdfPoint[] source)
         {
             // Only the lower-left and upper-right corners are passed to the conversion.
-            PdfPoint[] playground = new PdfPoint[]
+            PdfPoint[] corners = new PdfPoint[]
             {
                 new PdfPoint(LLX, LLY),
                 new PdfPoint(URX, URY)
             };
 
-            return PdfOperatorWriter.ClipPolygon(playground, source);
+            return PdfOperatorWriter.ClipPolygon(corners, source);
         }
 
         #endregion Methods

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         static internal bool Overlaps(PdfStandardRectangle rectangle, PdfPoint[] points)
         {
-            PdfPoint[] points2 = rectangle.OrderActivity(points);
+            PdfPoint[] points2 = rectangle.ClipPolygon(points);
 
             return points2.Length > 0;
         }

@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Pcl
 			{
 				if ((redactionContext.RedactTypes[i] & PdfContentRedactType.Image) != 0)
 				{
-					PdfPoint[] cornerPoints = redactionContext.RedactAreas[i].OrderActivity(pdfPoints);
+					PdfPoint[] cornerPoints = redactionContext.RedactAreas[i].ClipPolygon(pdfPoints);
 					if (cornerPoints != null && cornerPoints.Length > 0)
 					{
 						state.CTM.InverseTransformPoints(cornerPoints);
