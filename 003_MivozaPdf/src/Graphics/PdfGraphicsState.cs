@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Graphics
                         // Index 1 of the pattern colour space array holds the underlying space
                         // name. It is set before the pattern is registered so the resource refers
                         // to the paint colour's space.
-                        patternColorSpace.SelectForm[1] = new PdfCosName(paintColorSpaceName);
+                        patternColorSpace.CosArray[1] = new PdfCosName(paintColorSpaceName);
                     }
                     else
                     {
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Graphics
                     string paintColorSpaceName = container.RegisterColorSpace(patternBrush.UncoloredPatternPaintColor.ColorSpace);
                     colorSpaceName = container.RegisterColorSpace(brush.Color.ColorSpace);
                     PdfPatternColorSpace patternColorSpace = brush.Color.ColorSpace as PdfPatternColorSpace;
-                    patternColorSpace.SelectForm[1] = new PdfCosName(paintColorSpaceName);
+                    patternColorSpace.CosArray[1] = new PdfCosName(paintColorSpaceName);
                 }
                 else
                 {

@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.Graphics
             // The family name must come first in the array, followed by the underlying colour
             // space. Adding these entries in the other order would produce an invalid colour space
             // array.
-            this.SelectForm.Add(PdfNames.Pattern);
-            this.SelectForm.Add(PdfNames.DeviceRGB);
+            this.CosArray.Add(PdfNames.Pattern);
+            this.CosArray.Add(PdfNames.DeviceRGB);
         }
 
-        internal PdfCosArray SelectForm
+        internal PdfCosArray CosArray
         {
             // Returns the same array passed to the base constructor, so additions here change the
             // written colour space.

@@ -35,10 +35,10 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// The container may be null, as it is from the public constructor; Shading then stays
 		/// null.
 		/// </summary>
-		internal PdfSetShadingOperator(PdfCosName shadingID, PdfCosDictionaryContainer nodeContainer) : base(PdfContentStreamOperatorType.SetShading)
+		internal PdfSetShadingOperator(PdfCosName shadingID, PdfCosDictionaryContainer shadingDictionary) : base(PdfContentStreamOperatorType.SetShading)
 		{
 			shadingName = shadingID;
-			shadingContainer = nodeContainer;
+			shadingContainer = shadingDictionary;
 		}
 
 		/// <summary>
