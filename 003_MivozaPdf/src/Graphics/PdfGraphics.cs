@@ -1012,7 +1012,7 @@ namespace Mivoza.Pdf.Graphics
         ///</param>
         public void DrawArc(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
         {
-            // The last argument to SaveVector selects the shape kind. Arc passes 0, pie passes 1
+            // The last argument to WriteArc selects the shape kind. Arc passes 0, pie passes 1
             // and chord passes 2; the rest of the code is shared.
             if (pen != null || brush != null)
             {
@@ -2080,7 +2080,7 @@ namespace Mivoza.Pdf.Graphics
                     double y1 = y;
                     double y2 = y;
                     // A StrikethroughOffset of zero means none was set. The line then goes near
-                    // half of EnableClient above the baseline, adjusted by the thickness.
+                    // half of CapHeight above the baseline, adjusted by the thickness.
                     if (font.StrikethroughOffset == 0d)
                     {
                         y1 -= font.CapHeight / 2 - thickness;
@@ -2250,7 +2250,7 @@ namespace Mivoza.Pdf.Graphics
                         if (appearance.Font.Strikethrough)
                         {
                             double x1 = decorationLines[counter];
-                            // Bounded strikethrough always uses half of EnableClient and ignores
+                            // Bounded strikethrough always uses half of CapHeight and ignores
                             // StrikethroughOffset, unlike the unbounded path.
                             double y1 = decorationLines[counter + 1] - appearance.Font.CapHeight / 2;
                             double x2 = x1 + decorationLines[counter + 2];
@@ -2550,7 +2550,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     block = (PdfFormattedTextBlock)blocks[j];
                     // Justified widths apply only to lines that are neither paragraph ends nor
-                    // excluded by DisableBitmap. This condition must match DrawTexts exactly.
+                    // excluded by EndsWithLineBreak. This condition must match DrawTexts exactly.
                     double blockWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && (!lines[i].IsLastLine) && (!lines[i].EndsWithLineBreak) ? block.LayoutWidth : block.NaturalWidth;
                     double ascenderWidth = Math.Max(block.SuperscriptWidth, block.SubscriptWidth);
                     // The wider of the superscript and subscript runs is held back from the block
@@ -2915,7 +2915,7 @@ namespace Mivoza.Pdf.Graphics
 
                             if (block.Font.Strikethrough)
                             {
-                                // A zero StrikethroughOffset falls back to half of EnableClient.
+                                // A zero StrikethroughOffset falls back to half of CapHeight.
                                 var offset = block.Font.StrikethroughOffset == 0d ? block.Font.CapHeight / 2 : block.Font.StrikethroughOffset;
                                 PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, x, firstLeading - offset);
                                 PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, x + blockWidth, firstLeading - offset);
@@ -2967,7 +2967,7 @@ namespace Mivoza.Pdf.Graphics
                                     if (item.Font.Strikethrough)
                                     {
                                         // Sub and superscript strikethrough always uses half of
-                                        // EnableClient and ignores StrikethroughOffset.
+                                        // CapHeight and ignores StrikethroughOffset.
                                         PdfOperatorWriter.WriteMoveTo(this.contentStream.InternalStream, componentwidth, -offset + firstLeading - item.Font.CapHeight / 2);
                                         PdfOperatorWriter.WriteLineTo(this.contentStream.InternalStream, componentwidth + itemWidth, -offset + firstLeading - item.Font.CapHeight / 2);
                                     }

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			imageStream = new PdfCosStream();
 			imageStream[PdfNames.Subtype] = PdfNames.Image;
-			// The type starts as activeContainer. JPEG loaders overwrite it from the decoder.
+			// The type starts as TopLeft. JPEG loaders overwrite it from the decoder.
 			imageType = ImageOrientation.TopLeft;
 		}
 
