@@ -6,14 +6,12 @@ namespace Mivoza.Pdf.Pcl
 	internal class ControlFactory
 	{
 		/// <summary>
-		/// Holds the constructor's second argument, not its first, because the constructor swaps
-		/// the first two. Since CleanSymbol multiplies this by node, the swap leaves that product
-		/// unchanged.
+		/// Holds the constructor's first argument. CleanSymbol multiplies this by node.
 		/// </summary>
 		private Byte activeContainer;
 		/// <summary>
-		/// Holds the constructor's first argument. PrintCondition and BuildResource therefore
-		/// return the first two arguments in reverse order.
+		/// Holds the constructor's second argument. PrintCondition and BuildResource return the
+		/// first two arguments in order.
 		/// </summary>
 		private Byte node;
 		/// <summary>
@@ -72,7 +70,7 @@ namespace Mivoza.Pdf.Pcl
 		/// <summary> Create instance of class Pdf.Pcl.ControlFactory</summary>
 		public ControlFactory(byte activeContainer, byte node, byte pathID, byte previousAddress, byte previousReason, byte lockInstance, byte addressCount, byte firstData)
 		{
-			{ this.activeContainer = node; this.node = activeContainer; this.pathID = pathID; this.previousAddress = previousAddress; this.previousReason = previousReason; this.lockInstance = lockInstance; this.addressCount = addressCount; this.firstData = firstData; }
+			{ this.activeContainer = activeContainer; this.node = node; this.pathID = pathID; this.previousAddress = previousAddress; this.previousReason = previousReason; this.lockInstance = lockInstance; this.addressCount = addressCount; this.firstData = firstData; }
 		} //Constructor
 	} //Pdf.Pcl.ControlFactory
 } //Mivoza.Pdf.Pcl
