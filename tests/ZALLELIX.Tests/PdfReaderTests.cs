@@ -6,9 +6,12 @@ using System.Linq;
 using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Portfolios;
+using SkiaSharp;
 using Xunit;
 
 namespace ZALLELIX.Tests
@@ -107,6 +110,38 @@ namespace ZALLELIX.Tests
 
             Assert.Equal(new[] { "Open page" }, Texts(plain.ToArray()));
             Qpdf(plain.ToArray(), "--check");
+        }
+
+        [Fact]
+        public void PortfolioStartupFileAndFolderEntriesReloadAndClear()
+        {
+            var portfolio = new PdfPortfolio();
+            var item = new PdfPortfolioItem { FileName = "a.txt", Payload = new byte[] { 65 } };
+            portfolio.Items.Add(item);
+            portfolio.StartupDocument = item;
+            var folder = new PdfPortfolioFolder("Docs") { PortfolioAttributes = new PdfPortfolioItemAttributes() };
+            folder.PortfolioAttributes["Author"] = new PdfCosString("Ann");
+            folder.Thumbnail = new PdfPngImage(new MemoryStream(new SKBitmap(2, 2).Encode(SKEncodedImageFormat.Png, 100).ToArray()));
+            portfolio.Folders.Add(folder);
+            PdfPortfolio Reload(PdfPortfolio document)
+            {
+                var saved = new MemoryStream();
+                document.Save(saved);
+                return new PdfPortfolio(new MemoryStream(saved.ToArray()));
+            }
+
+            var loaded = Reload(portfolio);
+            Assert.Equal("a.txt", loaded.StartupDocument.FileName);
+            Assert.Equal("Ann", (loaded.Folders[0].PortfolioAttributes["Author"] as PdfCosString).Value);
+            Assert.NotNull(loaded.Folders[0].Thumbnail);
+            loaded.StartupDocument = null;
+            loaded.Folders[0].PortfolioAttributes = null;
+            loaded.Folders[0].Thumbnail = null;
+
+            var cleared = Reload(loaded);
+            Assert.Null(cleared.StartupDocument);
+            Assert.Null(cleared.Folders[0].PortfolioAttributes);
+            Assert.Null(cleared.Folders[0].Thumbnail);
         }
 
         [Fact]

@@ -84,7 +84,14 @@ namespace Mivoza.Pdf.Pcl
 		internal PdfPortfolioItem DefaultItem
 		{
 			get { return _defaultItem; }
-			set { _defaultItem = value; }
+			set
+			{
+				_defaultItem = value;
+                if (_defaultItem != null)
+                    _container[PdfNames.D] = _defaultItem.ReplaceEditor;
+				else
+                    _container[PdfNames.D] = null;
+			}
 		}
 
 		internal PdfPortfolioSortInformation SortInformation

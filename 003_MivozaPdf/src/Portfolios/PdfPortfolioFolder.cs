@@ -60,6 +60,12 @@ namespace Mivoza.Pdf.Portfolios
 		internal PdfPortfolioFolder( PdfCosDictionary dictionary, HashSet<PdfCosDictionary> loaded )
 		{
 			_container = dictionary;
+			PdfCosDictionary ci = _container[PdfNames.CI] as PdfCosDictionary;
+			if ( ci != null )
+				_portfolioAttributes = new PdfPortfolioItemAttributes( ci );
+			PdfCosStream thumb = _container[PdfNames.Thumb] as PdfCosStream;
+			if ( thumb != null )
+				_thumbnail = new PdfImage() { ImageStream = thumb };
 			// Building the collection reads the /Child chain at once, so the whole subtree below a
 			// loaded dictionary is created eagerly here.
 			_folders = new PdfPortfolioFolderCollection( this, loaded );
