@@ -111,7 +111,12 @@ namespace ZALLELIX.Core
                                     response.Data = fileService.ReadFile(args.Path, args.Size, args.Offset, args.Converter);
                                     break;
                                 case CopyAction:
-                                    fileService.Copy(args.Src, args.Dst, args.Override);
+                                    if (Valid(args.Src) && Valid(args.Dst)) {
+                                        fileService.Copy(args.Src, args.Dst, args.Override);
+                                    } else {
+                                        response.Error = true;
+                                        response.Data = "Incorrect path " + (Valid(args.Src) ? args.Dst : args.Src);
+                                    }
                                     break;
                                 case ListAction:
                                     response.Data = fileService.List(args.Path, args.Maxdepth);

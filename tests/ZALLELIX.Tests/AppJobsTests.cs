@@ -354,6 +354,7 @@ namespace ZALLELIX.Tests
         [InlineData("fs", "read_file", "{\"path\":\"/nothing/here.txt\"}", null)]
         [InlineData("fs", "read_file", "{\"path\":\"/Upper/a.txt\"}", "Incorrect path /Upper/a.txt")]
         [InlineData("fs", "remove", "{\"path\":\"/\"}", null)]
+        [InlineData("fs", "copy", "{\"path\":\"\",\"source\":\"/img/a.png\",\"destination\":\"/../a.png\"}", "Incorrect path /../a.png")]
         [InlineData("fs", "hash", "{\"type\":\"sha1\",\"paths\":[\"/a.txt\"]}", "unsupported hash algorythm 'sha1'")]
         [InlineData("fs", "unzip", "{\"src\":\"/none.zip\",\"target\":\"/u2/\"}", null)]
         [InlineData("share", "decode", "{\"filename\":\"a.txt\"}", "Request type:share;Message:Missing content value;")]

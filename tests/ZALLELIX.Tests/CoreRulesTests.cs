@@ -120,6 +120,7 @@ namespace ZALLELIX.Tests
         [Theory]
         [InlineData("R{\"action\":\"size\"}", "EInvalid request 'size'")]
         [InlineData("R{not json", "ERequest could not be parsed")]
+        [InlineData("R{\"action\":\"copy\",\"arguments\":{\"source\":\"/w/x.txt\",\"destination\":\"/../x.txt\"}}", "ECould not perform the file copy: Path /../x.txt is outside the storage folder")]
         public async Task BadWebSocketRequestsGetAnErrorReply(string frame, string expected)
         {
             WebAppHost.Instance.ForceWSEndpointActive();

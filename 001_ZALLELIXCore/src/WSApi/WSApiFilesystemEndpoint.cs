@@ -364,6 +364,9 @@ namespace ZALLELIX.Core.WSApi
             try
             {
                 IFileService fileService = WebApp.Container.Resolve<IFileService>();
+                // Both paths must stay inside the storage folder, as those of a read, write or remove.
+                ResolveStoragePath(fileService.GetFilesExternalStorageFolder(), source);
+                ResolveStoragePath(fileService.GetFilesExternalStorageFolder(), destination);
                 fileService.Copy(source, destination, replace);
                 socket.Send(FSStatusPrefix.ToString());
             }
