@@ -103,13 +103,16 @@ namespace ZALLELIX.Tests
         {
             WebAppHost.Instance.ForceWSEndpointActive();
             Directory.CreateDirectory(Path.Combine(Root, "w", "folder"));
+            File.WriteAllText(Path.Combine(Root, "w", "kept.txt"), "old");
             using var socket = new ClientWebSocket();
             await socket.ConnectAsync(new Uri(WebAppHost.Instance.WsEndpoint), CancellationToken.None);
 
-            await Send(socket, "R{\"action\":\"write\",\"arguments\":{\"paths\":[{\"path\":\"/w/folder\",\"binary\":false},{\"path\":\"/w/y.txt\",\"binary\":false}]}}");
+            await Send(socket, "R{\"action\":\"write\",\"arguments\":{\"paths\":[{\"path\":\"/w/kept.txt\",\"binary\":false},{\"path\":\"/w/folder\",\"binary\":false},{\"path\":\"/w/y.txt\",\"binary\":false}]}}");
+            await Send(socket, "Dnew");
             await Send(socket, "Done");
             await Send(socket, "Dtwo");
             Assert.StartsWith("EError while trying to write to /w/folder", await Receive(socket));
+            Assert.True(File.Exists(Path.Combine(Root, "w", "kept.txt"))); // a file that was there is not deleted by the failed write
 
             await Send(socket, "R{\"action\":\"write\",\"arguments\":{\"paths\":[{\"path\":\"/w/z.txt\",\"binary\":false}]}}");
             await Send(socket, "Dthree");

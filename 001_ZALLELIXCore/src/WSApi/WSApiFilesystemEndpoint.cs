@@ -270,14 +270,16 @@ namespace ZALLELIX.Core.WSApi
                         // position.
                         var dataItem = clientData[clientId].Dequeue();
                         var fsPath = ResolveStoragePath(fileService.GetFilesExternalStorageFolder(), requestPath);
+                        var existed = File.Exists(fsPath);
                         Directory.CreateDirectory(Path.GetDirectoryName(fsPath));
                         File.WriteAllBytes(fsPath, dataItem);
-                        createdFilePaths.Add(fsPath);
+                        if (!existed)
+                            createdFilePaths.Add(fsPath);
                     }
                     catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
                     {
-                        // On failure, files already written by this request are deleted, best
-                        // effort, so a partly applied write is undone.
+                        // On failure, files this request created are deleted, best effort; a
+                        // file that existed before keeps the data written to it.
                         createdFilePaths.ForEach((p) =>
                         {
                             try
