@@ -674,6 +674,17 @@ namespace ZALLELIX.Android
       UpdateStatusBarAppearance();
     }
 
+    /// <summary>
+    /// The url of a deep link is loaded only when it names one of the app's own service hosts (WebApp.IsInternalUrl,
+    /// judged on the scheme and host alone) or a web server on this device, such as the source of a local cache.
+    /// </summary>
+    private static bool IsOwnServiceUrl(string url)
+    {
+      return Uri.TryCreate(url, UriKind.Absolute, out var uri)
+        && (WebApp.IsInternalUrl(uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.UriEscaped))
+          || (uri.IsLoopback && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)));
+    }
+
     protected override void OnNewIntent(Intent intent)
     {
       base.OnNewIntent(intent);
@@ -701,13 +712,13 @@ namespace ZALLELIX.Android
 
             // ... and the the scheme part (for example some.app://) of the link could be removed successful...
             if (url.StartsWith(WebApp.CustomUrlPrefix) || url.StartsWith("https://app.vendor-eu.example")) {
-              // ... then check whether we have a parameter 'url' which indicates we want to open some web site
+              // ... then check whether we have a parameter 'url' which names one of our own sites (IsOwnServiceUrl) to open
               // this is not super clean but works for our purposes since we don't expect more parameters beside 'url'
               // for such purposes
               var regex = new Regex(@"[?&]url=(?<url>.*)$");
               var match = regex.Match(url);
 
-              if (match.Success) {
+              if (match.Success && IsOwnServiceUrl(WebUtility.UrlDecode(match.Groups["url"].Value))) {
                 WebApp.CustomUrl = WebUtility.UrlDecode(match.Groups["url"].Value);
 
                 // To prevent Loop we will make just one redirect to destination url.
@@ -1023,7 +1034,8 @@ namespace ZALLELIX.Android
           if (this.Intent != null && "android.intent.action.VIEW".Equals(this.Intent.Action)) {
             if (!this.Intent.Scheme.Equals("file") && !this.Intent.Scheme.Equals("content") && !string.IsNullOrEmpty(this.Intent.DataString)) {
               var urlForCustom = WebUtility.UrlDecode(this.Intent.DataString);
-              if (urlForCustom.StartsWith(WebApp.ResetDefaultUrlPrefix, StringComparison.InvariantCulture)) {
+              if (urlForCustom.StartsWith(WebApp.ResetDefaultUrlPrefix, StringComparison.InvariantCulture)
+                  && IsOwnServiceUrl(urlForCustom.Substring(WebApp.ResetDefaultUrlPrefix.Length))) {
                 WebApp.CustomUrl = urlForCustom.Substring(WebApp.ResetDefaultUrlPrefix.Length);
 
                 LoadPage(WebApp.GetServiceAndroidUrl(false));

@@ -336,6 +336,8 @@ namespace ZALLELIX.Tests
         public void DeepLinksLoadTheUrlOrKeepTheLaunchArguments()
         {
             Expect(() => app.Intent("android.intent.action.VIEW", "sample.pfx://?url=https%3A%2F%2Fbox.service.example%2Fdeep"), "load", "https://box.service.example/deep");
+            app.Intent("android.intent.action.VIEW", "sample.pfx://?url=https%3A%2F%2Fexample.org%2F"); // not one of the app's sites
+            Assert.Equal("https://box.service.example/deep", WebApp.CustomUrl);
             Expect(() => app.Intent("android.intent.action.VIEW", "sample.pfx://?launch=abc"), "load", "(reload)");
             Assert.Equal("abc", (string)app.Post(Msg(210, "information", "app_info"))["data"]["initialization_argument"]);
         }
