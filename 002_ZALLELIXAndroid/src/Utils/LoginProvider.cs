@@ -165,8 +165,8 @@ namespace ZALLELIX.Android.Utils
         }
 
         /// <summary>
-        /// Blocks the caller until revocation finishes. When offline with a token, it waits until
-        /// the user retries and the device is online.
+        /// Blocks the caller until revocation finishes. When offline with a token, it returns false
+        /// at once, and the revocation runs when the user retries and the device is online.
         /// </summary>
         public bool RunLogout()
         {
@@ -185,11 +185,20 @@ namespace ZALLELIX.Android.Utils
 
             if (!string.IsNullOrEmpty(AccessToken))
             {
+                var revokeStarted = false;
                 PerformActionIfOnline(() =>
                 {
+                    revokeStarted = true;
                     ConsoleMessagesHelper.PrintMessage("RunLogout: trying to revoke AccessToken..");
                     Task.Run(() => WebAppHost.Instance.RunAuthRevokeFlow(AccessToken, HandleAuthResult));
                 });
+                // Offline, only the retry button runs the revocation, and it cannot run while its
+                // thread waits here.
+                if (!revokeStarted)
+                {
+                    LoginIsActive = false;
+                    authFlowCompletion.SetResult(false);
+                }
             } else
             {
                 ConsoleMessagesHelper.PrintMessage("RunLogout: no valid AccessToken, nothing to do here");
