@@ -113,6 +113,21 @@ namespace ZALLELIX.Tests
             Assert.Equal("Exported Value", Assert.IsType<PdfTextBoxField>(target.Form.Fields["name"]).Text);
         }
 
+        [Theory]
+        [InlineData("/ClrFf 4096", "False False True False False")]   // clears multiline, leaves the rest
+        [InlineData("/Ff 4096", "True False True False False")]       // multiline, still exported
+        public void FdfFlagsChangeOnlyTheFlagsTheyName(string flags, string expected)
+        {
+            var document = OnePage(out var page);
+            var field = new PdfTextBoxField("name") { Multiline = true };
+            var list = new PdfListBoxField("list");
+            page.Fields.Add(field);
+            page.Fields.Add(list);
+            var fdf = "%FDF-1.2\n1 0 obj\n<< /FDF << /Fields [<< /T (name) /V (x) " + flags + " >> << /T (list) " + flags + " >>] >> >>\nendobj\ntrailer\n<< /Root 1 0 R >>\n%%EOF\n";
+            document.Form.ImportData(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(fdf)), PdfFormDataFormat.FDF);
+            Assert.Equal(expected, $"{field.Multiline} {field.ReadOnly} {field.Export} {field.Comb} {list.Sort}");
+        }
+
         [Fact]
         public void TextSetBeforeTheRectangleShowsWhole()
         {

@@ -125,8 +125,8 @@ namespace Mivoza.Pdf.Forms
             ValueString = data.Value;
             ReadOnly = flag;
             base.ImportFdfField(data);
-            // long.MaxValue acts as the marker for "not supplied". Every branch below reads its
-            // bits from FieldFlags.
+            // long.MaxValue acts as the marker for "not supplied". Each branch below reads its
+            // bits from the value it checks.
             if (data.FieldFlags != long.MaxValue)
             {
                 Editable = (data.FieldFlags & (1 << 18)) == (1 << 18);

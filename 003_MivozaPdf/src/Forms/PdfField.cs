@@ -767,8 +767,8 @@ namespace Mivoza.Pdf.Forms
 			{
 				ReadOnly = ((fdfField.FieldFlags & 1) == 1);
 				Required = ((fdfField.FieldFlags & 2) == 2);
-				// Here a set bit 4 turns Export on, the opposite of the Ff no-export bit.
-				Export = ((fdfField.FieldFlags & 4) == 4);
+				// Bit 4 is the Ff no-export bit, so Export is on when it is clear.
+				Export = ((fdfField.FieldFlags & 4) != 4);
 
 				return;
 			}
@@ -778,16 +778,20 @@ namespace Mivoza.Pdf.Forms
 				{
 					ReadOnly = ((fdfField.SetFieldFlags & 1) == 1);
 					Required = ((fdfField.SetFieldFlags & 2) == 2);
-					Export = ((fdfField.SetFieldFlags & 4) == 4);
+					Export = ((fdfField.SetFieldFlags & 4) != 4);
 				}
 			}
 
 			if (fdfField.ClearFieldFlags != long.MaxValue)
 			{
-				// ClearFieldFlags bits are inverted: a set bit clears the matching property.
-				ReadOnly = !((fdfField.ClearFieldFlags & 1) == 1);
-				Required = !((fdfField.ClearFieldFlags & 2) == 2);
-				Export = !((fdfField.ClearFieldFlags & 4) == 4);
+				// A bit present in the clear mask clears its flag; absent bits leave it unchanged.
+				if ((fdfField.ClearFieldFlags & 1) == 1)
+					ReadOnly = false;
+				if ((fdfField.ClearFieldFlags & 2) == 2)
+					Required = false;
+				// Clearing the no-export bit turns Export on.
+				if ((fdfField.ClearFieldFlags & 4) == 4)
+					Export = true;
 			}
 		}
 

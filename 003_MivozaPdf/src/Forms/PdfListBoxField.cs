@@ -123,8 +123,6 @@ namespace Mivoza.Pdf.Forms
 			}
 			else
 			{
-				// Both branches below test FieldFlags, not the values they checked, so under
-				// this else they compare against long.MaxValue.
 				if (fdfField.SetFieldFlags != long.MaxValue)
 				{
 					Sort = (fdfField.SetFieldFlags & 0x80000) == 0x80000;
@@ -134,9 +132,12 @@ namespace Mivoza.Pdf.Forms
 				
 				if (fdfField.ClearFieldFlags != long.MaxValue)
 				{
-					Sort = (fdfField.ClearFieldFlags & 0x80000) != 0x80000;
+					// A bit present in the clear mask clears its flag; absent bits leave it unchanged.
+					if ((fdfField.ClearFieldFlags & 0x80000) == 0x80000)
+						Sort = false;
 					
-					CommitOnSelectionChange = (fdfField.ClearFieldFlags & 0x04000000) != 0x04000000;
+					if ((fdfField.ClearFieldFlags & 0x04000000) == 0x04000000)
+						CommitOnSelectionChange = false;
 				}
 			}
 		}

@@ -362,11 +362,17 @@ namespace Mivoza.Pdf.Forms
             }
             if (properties.ClearFieldFlags != long.MaxValue)
             {
-                Multiline = !((properties.ClearFieldFlags & 4096) == 4096);
-                Password = !((properties.ClearFieldFlags & 8192) == 8192);
-                SpellCheck = ((properties.ClearFieldFlags & 4194304) == 4194304);
-                Scroll = ((properties.ClearFieldFlags & 8388608) == 8388608);
-                Comb = !((properties.ClearFieldFlags & 16777216) == 16777216);
+                // A bit present in the clear mask clears its flag; absent bits leave it unchanged.
+                if ((properties.ClearFieldFlags & 4096) == 4096)
+                    Multiline = false;
+                if ((properties.ClearFieldFlags & 8192) == 8192)
+                    Password = false;
+                if ((properties.ClearFieldFlags & 4194304) == 4194304)
+                    SpellCheck = true;
+                if ((properties.ClearFieldFlags & 8388608) == 8388608)
+                    Scroll = true;
+                if ((properties.ClearFieldFlags & 16777216) == 16777216)
+                    Comb = false;
             }
         }
 
