@@ -129,6 +129,18 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
+        public void EditableComboKeepsTypedTextAfterASelection()
+        {
+            var document = OnePage(out var page);
+            var field = new PdfComboBoxField("city") { Editable = true };
+            page.Fields.Add(field);
+            field.Items.Add(new PdfListItem("Paris", "Paris"));
+            field.SelectedIndex = 0;
+            field.Value = "Lyon";
+            Assert.Equal("Lyon", Reload(document).Form.Fields["city"].Value);
+        }
+
+        [Fact]
         public void TextSetBeforeTheRectangleShowsWhole()
         {
             var document = OnePage(out var page);

@@ -211,12 +211,12 @@ namespace Mivoza.Pdf.Forms
                 // dropped.
                 if (!flag)
                 {
+                    SelectedIndexCore = -1;
                     if (edit)
                     {
                         isUnlistedValue = true;
                         base.SetFieldValue(value);
                     }
-                    SelectedIndexCore = -1;
                 }
             }
         }
