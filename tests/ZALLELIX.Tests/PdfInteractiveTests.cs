@@ -175,6 +175,27 @@ namespace ZALLELIX.Tests
         }
 
         [Theory]
+        [InlineData(PdfPushButtonIconLayout.IconOnly, "Go")]
+        [InlineData(PdfPushButtonIconLayout.IconOverlay, "")]
+        [InlineData(PdfPushButtonIconLayout.IconOverlay, "Go")]
+        public void PushButtonDrawsItsIconOutsideTheText(PdfPushButtonIconLayout layout, string caption)
+        {
+            var document = OnePage(out var page);
+            var button = new PdfPushButtonField("go");
+            page.Fields.Add(button);
+            var widget = (PdfPushButtonWidget)button.Widgets[0];
+            widget.VisualRectangle = new PdfVisualRectangle(50, 100, 100, 40);
+            var icon = new PdfFormXObject(20, 20);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 0, 0)), 0, 0, 20, 20);
+            (button.Caption, widget.IconLayout, widget.Icon) = (caption, layout, icon);
+
+            Assert.True(DarkPixels(document, 90, 110, 20, 20) > 300);   // the icon, centred
+            var face = ((PdfPushButtonWidget)Reload(document).Form.Fields["go"].Widgets[0]).NormalAppearance;
+            var drawn = new StreamReader(((PdfCosStream)face.ContentStreamContainer).DecodedStream).ReadToEnd();
+            Assert.DoesNotMatch(@"(?s)BT((?!ET).)*(Do|$)", drawn);   // each text object closed, no icon in one
+        }
+
+        [Theory]
         [InlineData("code39", "ABC123", "ABC123", 1 + 8 * 5 + 1)]         // background, *ABC123* as 8 symbols of 5 bars, text background
         [InlineData("ean13", "590123412345", "5 901234 123457", 1 + 30)]  // background, guards 3 x 2 bars + 12 digits x 2 bars; check digit 7
         public void BarcodesDrawTheirBarsAndText(string kind, string data, string text, int fills)

@@ -459,8 +459,6 @@ namespace Mivoza.Pdf.Forms
                 procsetArray.Add(PdfNames.ImageI);
                 resourcesDictionary[PdfNames.ProcSet] = procsetArray;
 
-                PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, "BT\n");
-
                 string tmpSetting = GetDefaultAppearanceString(tmpFont, TextColor);
 
                 // A font size of 0 means auto size; a fixed 10 is used instead, and the settings
@@ -470,8 +468,6 @@ namespace Mivoza.Pdf.Forms
                     tmpFont.Size = 10;
                     tmpSetting = GetDefaultAppearanceString(tmpFont, TextColor);
                 }
-
-                PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, tmpSetting + "\n");
 
                 // startX holds the vertical baseline and startY the horizontal offset, as they are
                 // written to Td in that order. E.g. height 20 with a 10-unit line gives a baseline
@@ -596,6 +592,9 @@ namespace Mivoza.Pdf.Forms
                 // IconOnly draws no text; IconOverlay still writes the caption over the icon.
                 if (IconLayout != PdfPushButtonIconLayout.IconOnly)
                 {
+                    PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, "BT\n");
+                    PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, tmpSetting + "\n");
+
                     PdfStream contentStream = targetAppearance.Graphics.ContentStream.InternalStream;
                     double[] textPosition = new double[2];
                     textPosition[0] = startY;
@@ -614,11 +613,14 @@ namespace Mivoza.Pdf.Forms
                     PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, " Tj\n");
                     PdfTokenWriter.WriteAscii(targetAppearance.Graphics.ContentStream.InternalStream, "ET\n");
                 }
-
-                // The stream is compressed and closed here only when a caption is drawn; with no
-                // font or caption this method never reaches it.
-                targetAppearance.Graphics.CompressAndClose();
             }
+            else if (icon != null && iconSize.Width > 0 && iconSize.Height > 0 && IconLayout != PdfPushButtonIconLayout.NoIcon)
+            {
+                // With no caption to place it by, the icon is centred as in the icon-only layout.
+                targetAppearance.Graphics.DrawFormXObject(icon, (targetAppearance.Width - iconSize.Width) / 2, (targetAppearance.Height - iconSize.Height) / 2, iconSize.Width, iconSize.Height);
+            }
+
+            targetAppearance.Graphics.CompressAndClose();
         }
     }
 }
