@@ -190,9 +190,12 @@ namespace ZALLELIX.Tests
             (button.Caption, widget.IconLayout, widget.Icon) = (caption, layout, icon);
 
             Assert.True(DarkPixels(document, 90, 110, 20, 20) > 300);   // the icon, centred
-            var face = ((PdfPushButtonWidget)Reload(document).Form.Fields["go"].Widgets[0]).NormalAppearance;
+            var read = Reload(document);
+            var face = ((PdfPushButtonWidget)read.Form.Fields["go"].Widgets[0]).NormalAppearance;
             var drawn = new StreamReader(((PdfCosStream)face.ContentStreamContainer).DecodedStream).ReadToEnd();
             Assert.DoesNotMatch(@"(?s)BT((?!ET).)*(Do|$)", drawn);   // each text object closed, no icon in one
+            ((PdfPushButtonField)read.Form.Fields["go"]).Caption = "Stop";   // the loaded icon is redrawn
+            Assert.True(DarkPixels(read, 90, 110, 20, 20) > 300);
         }
 
         [Theory]

@@ -359,6 +359,8 @@ namespace Mivoza.Pdf.Forms
                 if (iStream != null)
                 {
                     icon = new PdfFormXObject(iStream);
+                    // A loaded icon is drawn at its natural size, as the Icon setter gives it.
+                    iconSize = new PdfSize(icon.Width, icon.Height);
                 }
             }
         }
