@@ -677,11 +677,14 @@ namespace ZALLELIX.Android
     /// <summary>
     /// The url of a deep link is loaded only when it names one of the app's own service hosts (WebApp.IsInternalUrl,
     /// judged on the scheme and host alone) or a web server on this device, such as the source of a local cache.
+    /// IsInternalUrl compares prefixes, so the host must also end where the service host ends: one character shorter,
+    /// it no longer passes (https://box.service.example.other.org does not).
     /// </summary>
     private static bool IsOwnServiceUrl(string url)
     {
-      return Uri.TryCreate(url, UriKind.Absolute, out var uri)
-        && (WebApp.IsInternalUrl(uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.UriEscaped))
+      var origin = Uri.TryCreate(url, UriKind.Absolute, out var uri) ? uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.UriEscaped) : null;
+      return origin != null
+        && ((WebApp.IsInternalUrl(origin) && !WebApp.IsInternalUrl(origin.Remove(origin.Length - 1)))
           || (uri.IsLoopback && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)));
     }
 

@@ -337,6 +337,7 @@ namespace ZALLELIX.Tests
         {
             Expect(() => app.Intent("android.intent.action.VIEW", "sample.pfx://?url=https%3A%2F%2Fbox.service.example%2Fdeep"), "load", "https://box.service.example/deep");
             app.Intent("android.intent.action.VIEW", "sample.pfx://?url=https%3A%2F%2Fexample.org%2F"); // not one of the app's sites
+            app.Intent("android.intent.action.VIEW", "sample.pfx://?url=https%3A%2F%2Fbox.service.example.other.org%2F");
             Assert.Equal("https://box.service.example/deep", WebApp.CustomUrl);
             Expect(() => app.Intent("android.intent.action.VIEW", "sample.pfx://?launch=abc"), "load", "(reload)");
             Assert.Equal("abc", (string)app.Post(Msg(210, "information", "app_info"))["data"]["initialization_argument"]);
