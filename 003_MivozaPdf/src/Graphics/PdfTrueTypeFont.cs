@@ -731,11 +731,8 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontProgram != null)
             {
-                width = fontProgram.GetAdvanceWidth(glyph);
-
-                // This scaling from 2048 units to 1000 only changes the parameter; the raw width
-                // is what gets returned.
-                glyph = (ushort)(((ushort)((double)width * 1000d / 2048d + 0.5d)));
+                // The advance width is scaled from the font's units per em to thousandths of the font size.
+                width = (ushort)(fontProgram.GetGlyphWidth(glyph) + 0.5d);
             }
 
             return width;
@@ -747,7 +744,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < glyphs.Length; i++)
             {
-		        // The sum is in the font program's own units.
+		        // The sum is in thousandths of the font size.
 		        width += GetGlyphWidth((int)(glyphs[i]));
             }
 
