@@ -225,6 +225,8 @@ namespace ZALLELIX.Tests
             Assert.Equal(40, (Modules(new PdfCode32Barcode("12345678")).Length + 1) / 2);
             // MSI "6" has the mod 11 check 10, written as the digits 1 and 0: start bar, 3 digits of 4 bars, 2 stop bars.
             Assert.Equal(15, (Modules(new PdfMsiPlesseyBarcode("6")).Length + 1) / 2);
+            // Code 128 "A": start A, A, the check symbol (103 + 33) % 103 = 33, which is A again, and the stop.
+            Assert.Equal(new[] { 2, 1, 1, 4, 1, 2, 1, 1, 1, 3, 2, 3, 1, 1, 1, 3, 2, 3, 2, 3, 3, 1, 1, 1, 2 }, Modules(new PdfCode128Barcode("A")));
             // A 21-digit USPS PIC that does not start with 91 is drawn as well.
             Assert.NotEmpty(Modules(new PdfUspsPicBarcode("920550000000000000001")));
         }

@@ -85,8 +85,8 @@ namespace Mivoza.Pdf.Graphics
                 char checkSumSymbol = '\0';
                 if (isMixedBarcode)
                 {
-                    // The encoder stores the check entry under a key pushed up by multiples of
-                    // 256, so the offset has to be added back here to find that key.
+                    // The encoder stores the check entry under a key that lies checkSumOffset
+                    // above the check value, so the offset has to be added back here to find it.
                     checkSumSymbol = (char) (encodedDataSum + checkSumOffset);
                 }
                 else
@@ -130,7 +130,8 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // A single character cannot form a digit pair, so it is encoded in A if A holds it and
-            // in B otherwise. The check entry is stored straight under its code A key.
+            // in B otherwise. The check entry is stored straight under its key in that set, and
+            // checkSumOffset leads GetCheckSumSymbols from the check value to that key.
             if (originalData.Length == 1)
             {
                 if (codeA.AllowedSymbols.IndexOf(originalData[0]) != -1)
@@ -146,6 +147,7 @@ namespace Mivoza.Pdf.Graphics
                     symbolCode = codeA.Symbols[originalData[0]];
                     checkSumValue = (checkSumValue + symbolCode.ReplaceEditor) % 103;
                     char char1 = codeA.GetSymbolByValue(checkSumValue);
+                    checkSumOffset = char1 - checkSumValue;
                     symbolTable[char1] = codeA.Symbols[char1];
                     return originalData;
                 }
@@ -160,6 +162,7 @@ namespace Mivoza.Pdf.Graphics
                     symbolCode = codeB.Symbols[originalData[0]];
                     checkSumValue = (checkSumValue + symbolCode.ReplaceEditor) % 103;
                     char char1 = codeB.GetSymbolByValue(checkSumValue);
+                    checkSumOffset = char1 - checkSumValue;
                     symbolTable[char1] = codeB.Symbols[char1];
                     return originalData;
                 }
