@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using BitMiracle.LibTiff.Classic;
 using Mivoza.Pdf;
 using Mivoza.Pdf.FlowDocument;
+using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Imaging.Png;
@@ -264,6 +265,34 @@ namespace ZALLELIX.Tests
             var fitting = content.SplitByBox(80, 15, true);
             Assert.Single(fitting.ParagraphHeights);
             Assert.Equal("Second line ", content.Paragraphs[0].ToString());
+        }
+
+        [Fact]
+        public void KoreanTextFieldBreaksItsLinesAtSpaces()
+        {
+            // A multiline field, 54 points wide (50 for text), in the predefined Korean font at 12 points: 12 a syllable, 6 a space.
+            string font = "<</Type/Font/Subtype/Type0/BaseFont/HYGoThic-Medium/Encoding/UniKS-UCS2-H/DescendantFonts[<</Type/Font/Subtype/CIDFontType0" +
+                "/BaseFont/HYGoThic-Medium/CIDSystemInfo<</Registry(Adobe)/Ordering(Korea1)/Supplement 1>>/FontDescriptor<</Type/FontDescriptor/FontName/HYGoThic-Medium/Flags 6>>>>]>>";
+            var objects = new[] { "<</Type/Catalog/Pages 2 0 R/AcroForm<</Fields[4 0 R]>>>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Annots[4 0 R]>>",
+                "<</Type/Annot/Subtype/Widget/FT/Tx/T(name)/Ff 4096/Rect[10 10 64 110]/P 3 0 R/DA(/F1 12 Tf 0 g)/DR<</Font<</F1 5 0 R>>>>>>", font };
+            var text = new System.Text.StringBuilder("%PDF-1.4\n");
+            var offsets = objects.Select((o, i) => { int at = text.Length; text.Append(i + 1 + " 0 obj" + o + "\nendobj\n"); return at; }).ToList();
+            text.Append("xref\n0 6\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
+            text.Append("trailer<</Size 6/Root 1 0 R>>\nstartxref\n" + text.ToString().IndexOf("xref") + "\n%%EOF");
+            var document = new PdfFixedDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(text.ToString())));
+            ((PdfTextBoxField)document.Form.Fields["name"]).Text = "가나 다라 마바";
+            var pdf = new MemoryStream();
+            document.Save(pdf);
+
+            string qdf = Path.GetTempFileName();
+            Run("qpdf", "--qdf --object-streams=disable", pdf.ToArray(), qdf);
+            string content = File.ReadAllText(qdf);
+            File.Delete(qdf);
+            // "가나 다" would fit, but the line breaks after the last space: 가나 / 다라 / 마바.
+            Assert.Contains("<AC00B0980020> Tj", content);
+            Assert.Contains("<B2E4B77C0020> Tj", content);
+            Assert.Contains("<B9C8BC14> Tj", content);
         }
 
         /// <summary>A PNG written by hand: the header, the extra chunks and the filtered rows, zlib-packed.</summary>

@@ -223,8 +223,7 @@ namespace Mivoza.Pdf.Pcl
                 if (i >= length)
                     break;
 
-                // strCharCount stays one behind i after the loop, which the later branches use to
-                // tell how the loop ended.
+                // strCharCount is the last character looked at.
                 strCharCount = i;
 
                 if (text[i] == ' ')
@@ -251,8 +250,8 @@ namespace Mivoza.Pdf.Pcl
             // line ends with line ending char, include the char into current line
             if (wordEnd == i)
                 trimmed = wordEnd + 1;
-            // rect width to small to place char in it, return 0 len
-            else if (strCharCount == i || i == length)
+            // all text fits, or no space to break at: the characters that fit (0 when none does)
+            else if (index == 0 || i == length)
                 trimmed = i;
 
             else if (strCharCount == 0) // if first word is too long
@@ -272,7 +271,7 @@ namespace Mivoza.Pdf.Pcl
             }
             else
             {
-                trimmed = strCharCount + 1; // include the single character after the fitted text
+                trimmed = index + 1; // break after the last space, which stays on this line
             }
 
             return trimmed;
