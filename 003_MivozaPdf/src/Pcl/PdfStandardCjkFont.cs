@@ -51,12 +51,12 @@ namespace Mivoza.Pdf.Pcl
             get { return fontFace; }
             set
             {
-                // The dictionary is rebuilt only when the face actually changes, and the metrics
-                // are not recomputed.
+                // The dictionary and the metrics are rebuilt only when the face actually changes.
                 if (value != fontFace)
                 {
                     fontFace = value;
                     CosDictionary = CreateFontDictionary();
+                    InitializeMetrics();
                 }
             }
         }
