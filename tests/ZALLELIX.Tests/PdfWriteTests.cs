@@ -6,11 +6,13 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using BitMiracle.LibTiff.Classic;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.FlowDocument;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Imaging.Png;
+using Mivoza.Pdf.Imaging.Tiff;
 using SkiaSharp;
 using Xunit;
 
@@ -192,6 +194,20 @@ namespace ZALLELIX.Tests
                         for (int x = 0; x < width; x++)
                             Assert.True(black(x, y) == image.GetPixel(x, y).Red < 128, $"{photometric} pixel {x},{y}");
                 }
+        }
+
+        [Fact]
+        public void RgbTiffWithAlphaListsItsTagsInAscendingOrder()
+        {
+            var pixels = new PdfBlockStream();
+            pixels.Write(new byte[8], 0, 8);
+            var tiff = new MemoryStream();
+            new TiffEncoder(2, 1, pixels) { BitsPerComponent = 8, PhotometricInterpretation = 2, IncludeAlphaChannel = true }.Encode(tiff);
+
+            var bytes = tiff.ToArray();
+            var tags = Enumerable.Range(0, BitConverter.ToInt16(bytes, 8)).Select(i => BitConverter.ToUInt16(bytes, 10 + 12 * i)).ToList();
+            Assert.Contains((ushort)0x152, tags);
+            Assert.Equal(tags.OrderBy(t => t), tags);
         }
 
         /// <summary>Draws the barcode at one point a module and reads the widths of its bars and spaces, in modules, off a rendered row.</summary>

@@ -183,11 +183,6 @@ namespace Mivoza.Pdf.Imaging.Tiff
 			}
 
 			WriteDirectoryEntry(writer, (short)0x115, (short)0x3, spp);
-			if (this.includeAlphaChannel)
-			{
-				// Extra sample type (associated alpha data)
-				WriteDirectoryEntry(writer, (short)0x152, (short)0x3, 0x1);
-			}
 			//Rows per strip (entire image height)
 			WriteDirectoryEntry(writer, (short)0x116, (short)0x4, height);
 
@@ -212,6 +207,12 @@ namespace Mivoza.Pdf.Imaging.Tiff
 			{
 				// Color map index
 				WriteDirectoryEntry(writer, (short)0x140, (short)0x3, (int)(offsetData - offsetAfterDirectoryEntry), this.palette.Length);
+			}
+			// Entries go in ascending tag order, so the extra-samples tag comes last.
+			if (this.includeAlphaChannel)
+			{
+				// Extra sample type (associated alpha data)
+				WriteDirectoryEntry(writer, (short)0x152, (short)0x3, 0x1);
 			}
 
 			//Termination; no more frames
