@@ -123,6 +123,8 @@ namespace ZALLELIX.Tests
         [Theory]
         [InlineData("R{\"action\":\"size\"}", "EInvalid request 'size'")]
         [InlineData("R{not json", "ERequest could not be parsed")]
+        [InlineData("R{\"action\":\"list\",\"arguments\":{\"path\":\"/..\",\"maxdepth\":1}}", "EUnable to list requested path: Path /.. is outside the storage folder")]
+        [InlineData("R{\"action\":\"size\",\"arguments\":{\"path\":\"/../x.txt\"}}", "EUnable to get the size of the requested path: Path /../x.txt is outside the storage folder")]
         [InlineData("R{\"action\":\"copy\",\"arguments\":{\"source\":\"/w/x.txt\",\"destination\":\"/../x.txt\"}}", "ECould not perform the file copy: Path /../x.txt is outside the storage folder")]
         public async Task BadWebSocketRequestsGetAnErrorReply(string frame, string expected)
         {

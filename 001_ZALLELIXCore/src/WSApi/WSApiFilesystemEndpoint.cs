@@ -305,6 +305,7 @@ namespace ZALLELIX.Core.WSApi
             try
             {
                 IFileService fileService = WebApp.Container.Resolve<IFileService>();
+                ResolveStoragePath(fileService.GetFilesExternalStorageFolder(), path);
                 var list = fileService.List(path, maxDepth);
                 ConsoleMessagesHelper.PrintMessage($"[WSApiFilesystemEndpoint]: {socket.ConnectionInfo.Id}: Sending file list for {path}, maxDepeth={maxDepth}");
                 socket.Send($"{FSStatusPrefix}{JsonConvert.SerializeObject(list, Formatting.None)}");
@@ -321,6 +322,7 @@ namespace ZALLELIX.Core.WSApi
             try
             {
                 IFileService fileService = WebApp.Container.Resolve<IFileService>();
+                ResolveStoragePath(fileService.GetFilesExternalStorageFolder(), path);
                 var fileSize = fileService.FileSize(path);
                 ConsoleMessagesHelper.PrintMessage($"[WSApiFilesystemEndpoint]: {socket.ConnectionInfo.Id}: Sending file size for {path} ({fileSize}byte)");
                 socket.Send($"{FSStatusPrefix}{fileSize}");
