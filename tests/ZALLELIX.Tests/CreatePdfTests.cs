@@ -160,12 +160,14 @@ namespace ZALLELIX.Tests
         [Theory]
         [InlineData("gallery_mosaic", "gallery", true)]
         [InlineData("productsheet", "images", false)]
+        [InlineData("productsheet", "description", true)]
         [InlineData("articlelist", "images", false)]
         public void CreatePdfRules(string template, string without, bool error)
         {
             var arguments = Arguments(template, "/pdf/rule.pdf");
             if (without == "gallery") arguments.Remove("gallery");
             if (without == "images") foreach (JObject item in arguments["items"]) item.Remove("images");
+            if (without == "description") ((JObject)arguments["items"][1]).Remove("description");
             Assert.Equal(error, (bool)Create(arguments)["error"]);
             if (!error) Has(string.Join("\n", Read("/pdf/rule.pdf").Select(p => p.Text)), template == "productsheet" ? "Oak Table" : "476.00 EUR");
         }

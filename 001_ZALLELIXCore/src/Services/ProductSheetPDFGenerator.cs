@@ -606,6 +606,8 @@ namespace ZALLELIX.Core.Services
             }
             catch (Exception ex)
             {
+                // A product that cannot be laid out fails the whole sheet rather than being left out.
+                throw;
             }
         }
     }
