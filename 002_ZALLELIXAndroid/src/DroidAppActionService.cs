@@ -125,13 +125,15 @@ namespace ZALLELIX.Android
                         }
                         else if (args.Source == "camera")
                         {
-                            // The permission request is asynchronous, so the capture intent below
-                            // is launched without waiting for the user's answer.
+                            // The permission request is asynchronous: without the permission the
+                            // capture is not launched and the import fails, so the page can ask
+                            // again once the user has answered.
                             if (ContextCompat.CheckSelfPermission(MainActivity.Instance,
                                 global::Android.Manifest.Permission.Camera) == Permission.Denied)
                             {
                                 MainActivity.Instance.RequestPermissions(
                                     new string[] { global::Android.Manifest.Permission.Camera }, 0);
+                                return Task.FromResult(false);
                             }
                             ContentValues values = new ContentValues();
                             // An empty MediaStore row is inserted, and its URI is kept on the
