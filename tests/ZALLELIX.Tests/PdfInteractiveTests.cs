@@ -175,10 +175,12 @@ namespace ZALLELIX.Tests
         }
 
         [Theory]
-        [InlineData(PdfPushButtonIconLayout.IconOnly, "Go")]
-        [InlineData(PdfPushButtonIconLayout.IconOverlay, "")]
-        [InlineData(PdfPushButtonIconLayout.IconOverlay, "Go")]
-        public void PushButtonDrawsItsIconOutsideTheText(PdfPushButtonIconLayout layout, string caption)
+        [InlineData(PdfPushButtonIconLayout.IconOnly, "Go", 110)]
+        [InlineData(PdfPushButtonIconLayout.IconOverlay, "", 110)]
+        [InlineData(PdfPushButtonIconLayout.IconOverlay, "Go", 110)]
+        [InlineData(PdfPushButtonIconLayout.IconTop, "Go", 106)]      // above the caption
+        [InlineData(PdfPushButtonIconLayout.IconBottom, "Go", 115)]   // below it
+        public void PushButtonDrawsItsIconOutsideTheText(PdfPushButtonIconLayout layout, string caption, int iconTop)
         {
             var document = OnePage(out var page);
             var button = new PdfPushButtonField("go");
@@ -186,16 +188,16 @@ namespace ZALLELIX.Tests
             var widget = (PdfPushButtonWidget)button.Widgets[0];
             widget.VisualRectangle = new PdfVisualRectangle(50, 100, 100, 40);
             var icon = new PdfFormXObject(20, 20);
-            icon.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 0, 0)), 0, 0, 20, 20);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 0, 0)), 0, 0, 20, 5);   // a band along its top
             (button.Caption, widget.IconLayout, widget.Icon) = (caption, layout, icon);
 
-            Assert.True(DarkPixels(document, 90, 110, 20, 20) > 300);   // the icon, centred
+            Assert.True(DarkPixels(document, 90, iconTop, 20, 5) > 75);   // the band, at the icon's top where the layout puts it
             var read = Reload(document);
             var face = ((PdfPushButtonWidget)read.Form.Fields["go"].Widgets[0]).NormalAppearance;
             var drawn = new StreamReader(((PdfCosStream)face.ContentStreamContainer).DecodedStream).ReadToEnd();
             Assert.DoesNotMatch(@"(?s)BT((?!ET).)*(Do|$)", drawn);   // each text object closed, no icon in one
             ((PdfPushButtonField)read.Form.Fields["go"]).Caption = "Stop";   // the loaded icon is redrawn
-            Assert.True(DarkPixels(read, 90, 110, 20, 20) > 300);
+            Assert.True(DarkPixels(read, 90, iconTop, 20, 5) > 75);
         }
 
         [Theory]

@@ -502,6 +502,11 @@ namespace Mivoza.Pdf.Forms
                 // An icon with zero width or height is never drawn, whatever the layout.
                 if (icon != null && iconSize.Width > 0 && iconSize.Height > 0)
                 {
+                    // DrawFormXObject takes a top-left origin with y growing downward, as on a
+                    // page, while this face is written bottom-up; the icon is placed in a flipped
+                    // space, so imageY is measured from the top and the icon stays upright.
+                    PdfOperatorWriter.WriteSaveState(targetAppearance.Graphics.ContentStream.InternalStream);
+                    PdfOperatorWriter.WriteYFlipTransform(targetAppearance.Graphics.ContentStream.InternalStream, 0, 0, nWidth, nHeight, 0);
                     switch (IconLayout)
                     {
                         case PdfPushButtonIconLayout.NoIcon:
@@ -511,9 +516,9 @@ namespace Mivoza.Pdf.Forms
                             {
                                 double imageY = (nHeight - Font.CapHeight - iconSize.Height) / 2;
                                 targetAppearance.Graphics.DrawFormXObject(icon, (targetAppearance.Width - iconSize.Width) / 2d, imageY, iconSize.Width, iconSize.Height);
-                                // With the icon below the text the caption baseline moves above
-                                // it: imageY + icon height + line height + 1.
-                                startX = imageY + iconSize.Height + Font.CapHeight + 1;
+                                // With the icon above the text the caption baseline goes below
+                                // it, at imageY + icon height + line height + 1 from the top.
+                                startX = nHeight - (imageY + iconSize.Height + Font.CapHeight + 1);
                             }
                             break;
 
@@ -522,7 +527,7 @@ namespace Mivoza.Pdf.Forms
                             {
                                 double imageY = (nHeight - Font.CapHeight - iconSize.Height) / 2 + Font.CapHeight + 1;
                                 targetAppearance.Graphics.DrawFormXObject(icon, (targetAppearance.Width - iconSize.Width) / 2, imageY, iconSize.Width, iconSize.Height);
-                                startX = imageY - Font.CapHeight;
+                                startX = nHeight - (imageY - Font.CapHeight);
                             }
                             break;
 
@@ -589,6 +594,7 @@ namespace Mivoza.Pdf.Forms
                             targetAppearance.Graphics.DrawFormXObject(icon, (targetAppearance.Width - iconSize.Width) / 2, (targetAppearance.Height - iconSize.Height) / 2, iconSize.Width, iconSize.Height);
                             break;
                     }
+                    PdfOperatorWriter.WriteRestoreState(targetAppearance.Graphics.ContentStream.InternalStream);
                 }
 
                 // IconOnly draws no text; IconOverlay still writes the caption over the icon.
@@ -618,8 +624,12 @@ namespace Mivoza.Pdf.Forms
             }
             else if (icon != null && iconSize.Width > 0 && iconSize.Height > 0 && IconLayout != PdfPushButtonIconLayout.NoIcon)
             {
-                // With no caption to place it by, the icon is centred as in the icon-only layout.
+                // With no caption to place it by, the icon is centred as in the icon-only layout,
+                // in the same flipped space.
+                PdfOperatorWriter.WriteSaveState(targetAppearance.Graphics.ContentStream.InternalStream);
+                PdfOperatorWriter.WriteYFlipTransform(targetAppearance.Graphics.ContentStream.InternalStream, 0, 0, nWidth, nHeight, 0);
                 targetAppearance.Graphics.DrawFormXObject(icon, (targetAppearance.Width - iconSize.Width) / 2, (targetAppearance.Height - iconSize.Height) / 2, iconSize.Width, iconSize.Height);
+                PdfOperatorWriter.WriteRestoreState(targetAppearance.Graphics.ContentStream.InternalStream);
             }
 
             targetAppearance.Graphics.CompressAndClose();
