@@ -121,13 +121,14 @@ namespace Mivoza.Pdf
 
         protected override void SetItem(int index, PdfPage newItem)
         {
+            PdfCosDictionary oldPage = this[index].ContentStreamContainer;
             base.SetItem(index, newItem);
-            PdfCosArray kids = m_Node[PdfNames.Kids] as PdfCosArray;
-            // Replaces the kid at the same index in the root array, which assumes the collection
-            // index and the root kids index agree.
-            kids[index] = newItem.ContentStreamContainer;
-            newItem.ContentStreamContainer[PdfNames.Parent] = m_Node;
-            m_Node[PdfNames.Count] = new PdfCosNumber(kids.Length);
+            // The new page takes the old page's place in its own parent node, which in a nested
+            // tree need not be the root; a replacement changes no Count.
+            PdfCosDictionary parent = oldPage[PdfNames.Parent] as PdfCosDictionary;
+            PdfCosArray kids = parent[PdfNames.Kids] as PdfCosArray;
+            kids[kids.IndexOf(oldPage)] = newItem.ContentStreamContainer;
+            newItem.ContentStreamContainer[PdfNames.Parent] = parent;
             newItem.Document = m_Document;
         }
 

@@ -158,6 +158,40 @@ namespace ZALLELIX.Tests
             Assert.Contains("Flate with predictor", text);
         }
 
+        [Fact]
+        public void ReplacingAPageInANestedPageTreeKeepsTheOtherPages()
+        {
+            // The first two pages sit in an inner Pages node, the third right under the root.
+            var document = new PdfFixedDocument(new MemoryStream(Objects(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R 6 0 R] /Count 3 >>",
+                "<< /Type /Pages /Parent 2 0 R /Kids [4 0 R 5 0 R] /Count 2 >>",
+                "<< /Type /Page /Parent 3 0 R /MediaBox [0 0 100 100] >>",
+                "<< /Type /Page /Parent 3 0 R /MediaBox [0 0 200 200] >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 300] >>")));
+            document.Pages[1] = new PdfPage();
+            document.Pages[2] = new PdfPage { MediaBox = new PdfStandardRectangle(0, 0, 400, 400) };
+            var saved = new MemoryStream();
+            document.Save(saved);
+
+            var widths = new PdfFixedDocument(new MemoryStream(saved.ToArray())).Pages.Select(p => p.Width);
+            Assert.Equal(new[] { 100d, 612d, 400d }, widths);
+            Qpdf(saved.ToArray(), "--check");
+        }
+
+        /// <summary>A file of the given objects, numbered from 1, the first being the catalog.</summary>
+        static byte[] Objects(params string[] objects)
+        {
+            var pdf = new StringBuilder("%PDF-1.4\n");
+            var xref = new StringBuilder($"xref\n0 {objects.Length + 1}\n0000000000 65535 f \n");
+            for (int i = 0; i < objects.Length; i++)
+            {
+                xref.Append($"{pdf.Length:D10} 00000 n \n");
+                pdf.Append($"{i + 1} 0 obj\n{objects[i]}\nendobj\n");
+            }
+            return Encoding.Latin1.GetBytes($"{pdf}{xref}trailer\n<< /Size {objects.Length + 1} /Root 1 0 R >>\nstartxref\n{pdf.Length}\n%%EOF\n");
+        }
+
         /// <summary>One page whose contents are an LZWDecode stream and a FlateDecode stream with /Predictor 12.</summary>
         static byte[] Handmade(byte[] lzw, byte[] flate)
         {
