@@ -1226,6 +1226,12 @@ namespace Mivoza.Pdf
 				PdfCosArray printArray = new PdfCosArray();
 				PdfCosArray exportArray = new PdfCosArray();
 
+				// The lists are refilled from the current states, so a loaded or earlier saved
+				// configuration keeps no group whose state has since changed.
+				this.optionalContentProperties.OnOptionalContentGroups.Clear();
+				this.optionalContentProperties.OffOptionalContentGroups.Clear();
+				this.optionalContentProperties.LockedOptionalContentGroups.Clear();
+
 				for (int i = 0; i < this.optionalContentProperties.OptionalContentGroups.Count; i++)
 				{
 					if (this.optionalContentProperties.OptionalContentGroups[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)

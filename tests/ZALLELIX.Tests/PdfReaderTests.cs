@@ -10,6 +10,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.OptionalContent;
 using Mivoza.Pdf.Portfolios;
 using SkiaSharp;
 using Xunit;
@@ -177,6 +178,26 @@ namespace ZALLELIX.Tests
             var widths = new PdfFixedDocument(new MemoryStream(saved.ToArray())).Pages.Select(p => p.Width);
             Assert.Equal(new[] { 100d, 612d, 400d }, widths);
             Qpdf(saved.ToArray(), "--check");
+        }
+
+        [Fact]
+        public void OptionalContentStatesFollowTheLastSaveAndLoadWithoutPages()
+        {
+            var document = new PdfFixedDocument { OptionalContentProperties = new PdfOptionalContentProperties() };
+            var group = new PdfOptionalContentGroup { Name = "Layer", DefaultState = PdfOptionalContentGroupDefaultState.Off, Locked = true };
+            var graphics = document.Pages.Add().Graphics;
+            graphics.BeginOptionalContentGroup(group);
+            graphics.DrawString("Layer text", new PdfStandardFont(PdfStandardFontFace.Helvetica, 14), new PdfBrush(PdfRgbColor.Black), 50, 100);
+            graphics.EndOptionalContentGroup();
+            document.Save(new MemoryStream());
+            group.DefaultState = PdfOptionalContentGroupDefaultState.On;
+            group.Locked = false;
+            var saved = new MemoryStream();
+            document.Save(saved);
+
+            var loaded = new PdfFixedDocument(new MemoryStream(saved.ToArray())).Pages[0].OptionalContentGroups[0];
+            Assert.Equal(PdfOptionalContentGroupDefaultState.On, loaded.DefaultState);
+            Assert.False(loaded.Locked);
         }
 
         /// <summary>A file of the given objects, numbered from 1, the first being the catalog.</summary>
