@@ -1829,8 +1829,8 @@ namespace Mivoza.Pdf
 
 				// For each page, the groups listed under its /Properties resources are linked to
 				// the document-level group objects. Entries that are not /OCG, or that match no
-				// group, are skipped.
-				for (int i = 0; i < this.Pages.Count; i++)
+				// group, are skipped. A document loaded without pages has none to link.
+				for (int i = 0; this.pages != null && i < this.Pages.Count; i++)
 				{
 					PdfCosDictionary resources = this.Pages[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
 					if (resources != null)

@@ -198,6 +198,7 @@ namespace ZALLELIX.Tests
             var loaded = new PdfFixedDocument(new MemoryStream(saved.ToArray())).Pages[0].OptionalContentGroups[0];
             Assert.Equal(PdfOptionalContentGroupDefaultState.On, loaded.DefaultState);
             Assert.False(loaded.Locked);
+            Assert.Null(new PdfFixedDocument(new MemoryStream(saved.ToArray()), new PdfDocumentFeatures { EnablePages = false }).Pages);
         }
 
         /// <summary>A file of the given objects, numbered from 1, the first being the catalog.</summary>
