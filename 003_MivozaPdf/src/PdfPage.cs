@@ -1230,6 +1230,17 @@ namespace Mivoza.Pdf
 			long objectNumber = _document.BeginSaveContext.NextObjectNumber;
 
 			PdfCosArray pageContents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
+			// A page loaded without graphics keeps a single Contents stream as the file had it,
+			// and that stream is taken as the only entry.
+			if (pageContents == null)
+			{
+				pageContents = new PdfCosArray();
+				PdfCosStream singleContentsStream = contentStreamContainer[PdfNames.Contents] as PdfCosStream;
+				if (singleContentsStream != null)
+				{
+					pageContents.Add(singleContentsStream);
+				}
+			}
 
 			// Only content streams that carry a Filter entry are numbered and written here. The
 			// others are left to Save.

@@ -201,6 +201,16 @@ namespace ZALLELIX.Tests
             Assert.Null(new PdfFixedDocument(new MemoryStream(saved.ToArray()), new PdfDocumentFeatures { EnablePages = false }).Pages);
         }
 
+        [Fact]
+        public void PageWithOneContentsStreamSavesItsGraphicsWhenLoadedWithoutGraphics()
+        {
+            var pdf = Qpdf(Write("Single stream"), "--coalesce-contents");
+            var document = new PdfFixedDocument(new MemoryStream(pdf), new PdfDocumentFeatures());
+            document.BeginSave(new MemoryStream());
+
+            Assert.Null(Record.Exception(() => document.Pages[0].SaveGraphics()));
+        }
+
         /// <summary>A file of the given objects, numbered from 1, the first being the catalog.</summary>
         static byte[] Objects(params string[] objects)
         {
