@@ -244,6 +244,8 @@ namespace ZALLELIX.Tests
             Assert.Equal(15, (Modules(new PdfMsiPlesseyBarcode("6")).Length + 1) / 2);
             // Code 128 "A": start A, A, the check symbol (103 + 33) % 103 = 33, which is A again, and the stop.
             Assert.Equal(new[] { 2, 1, 1, 4, 1, 2, 1, 1, 1, 3, 2, 3, 1, 1, 1, 3, 2, 3, 2, 3, 3, 1, 1, 1, 2 }, Modules(new PdfCode128Barcode("A")));
+            // Code 128 "AB": start B, A (33), B (34), the check symbol (104 + 33 + 2 * 34) % 103 = 102, and the stop.
+            Assert.Equal(new[] { 2, 1, 1, 2, 1, 4, 1, 1, 1, 3, 2, 3, 1, 3, 1, 1, 2, 3, 4, 1, 1, 1, 3, 1, 2, 3, 3, 1, 1, 1, 2 }, Modules(new PdfCode128Barcode("AB")));
             // A 21-digit USPS PIC that does not start with 91 is drawn as well.
             Assert.NotEmpty(Modules(new PdfUspsPicBarcode("920550000000000000001")));
         }

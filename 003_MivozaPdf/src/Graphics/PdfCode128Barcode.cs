@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Keys go up in steps of 256 until a free slot turns up. Keys therefore take the form
             // value + k*256, and each data occurrence keeps its own table entry.
-            while (symbolTable[symbol] != null)
+            while (symbolTable.ContainsKey(symbol))
             {
                 symbol += (char)256;
             }
