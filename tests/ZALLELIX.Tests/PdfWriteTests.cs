@@ -246,6 +246,10 @@ namespace ZALLELIX.Tests
             Assert.Equal(new[] { 2, 1, 1, 4, 1, 2, 1, 1, 1, 3, 2, 3, 1, 1, 1, 3, 2, 3, 2, 3, 3, 1, 1, 1, 2 }, Modules(new PdfCode128Barcode("A")));
             // Code 128 "AB": start B, A (33), B (34), the check symbol (104 + 33 + 2 * 34) % 103 = 102, and the stop.
             Assert.Equal(new[] { 2, 1, 1, 2, 1, 4, 1, 1, 1, 3, 2, 3, 1, 3, 1, 1, 2, 3, 4, 1, 1, 1, 3, 1, 2, 3, 3, 1, 1, 1, 2 }, Modules(new PdfCode128Barcode("AB")));
+            // 300 times "A" is encoded too (start B and the first A shown), though a key value repeats past its 256 keys.
+            var repeated = System.Threading.Tasks.Task.Run(() => Modules(new PdfCode128Barcode(new string('A', 300))).Take(12).ToArray());
+            Assert.True(repeated.Wait(20000));
+            Assert.Equal(new[] { 2, 1, 1, 2, 1, 4, 1, 1, 1, 3, 2, 3 }, repeated.Result);
             // A 21-digit USPS PIC that does not start with 91 is drawn as well.
             Assert.NotEmpty(Modules(new PdfUspsPicBarcode("920550000000000000001")));
         }

@@ -184,8 +184,8 @@ namespace Mivoza.Pdf.Graphics
                 // "42" becomes (52-48)*10 + (50-48) = 42.
                 var digitPair = (char)(((int)originalData[0] - 48) * 10 + ((int)originalData[1]) - 48);
                 // A digit-pair value can clash with a char already in use, such as a control char
-                // in A, so a free key is looked for.
-                var symbol = GetUniqueSymbol(digitPair);
+                // in A, so a free key (or one holding the same code) is looked for.
+                var symbol = GetUniqueSymbol(digitPair, codeC.Symbols[digitPair]);
                 symbolTable[symbol] = codeC.Symbols[digitPair];
                 result.Append(symbol);
                 index += 2;
@@ -204,10 +204,10 @@ namespace Mivoza.Pdf.Graphics
                     checkSumValue = 104;
                     startSymbol = codeB.StartSymbol;
                     symbolTable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
-                    var symbol = GetUniqueSymbol(originalData[0]);
+                    var symbol = GetUniqueSymbol(originalData[0], codeB.Symbols[originalData[0]]);
                     symbolTable[symbol] = codeB.Symbols[originalData[0]];
                     result.Append(symbol);
-                    symbol = GetUniqueSymbol(originalData[1]);
+                    symbol = GetUniqueSymbol(originalData[1], codeB.Symbols[originalData[1]]);
                     symbolTable[symbol] = codeB.Symbols[originalData[1]];
                     result.Append(symbol);
                     index += 2;
@@ -226,10 +226,10 @@ namespace Mivoza.Pdf.Graphics
                         checkSumValue = 103;
                         startSymbol = codeA.StartSymbol;
                         symbolTable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
-                        var symbol = GetUniqueSymbol(originalData[0]);
+                        var symbol = GetUniqueSymbol(originalData[0], codeA.Symbols[originalData[0]]);
                         symbolTable[symbol] = codeA.Symbols[originalData[0]];
                         result.Append(symbol);
-                        symbol = GetUniqueSymbol(originalData[1]);
+                        symbol = GetUniqueSymbol(originalData[1], codeA.Symbols[originalData[1]]);
                         symbolTable[symbol] = codeA.Symbols[originalData[1]];
                         result.Append(symbol);
                         index += 2;
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Graphics
                             checkSumValue = 104;
                             startSymbol = codeB.StartSymbol;
                             symbolTable[codeB.StartSymbol] = codeB.Symbols[codeB.StartSymbol];
-                            var symbol = GetUniqueSymbol(originalData[0]);
+                            var symbol = GetUniqueSymbol(originalData[0], codeB.Symbols[originalData[0]]);
                             symbolTable[symbol] = codeB.Symbols[originalData[0]];
                             result.Append(symbol);
                             index++;
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Graphics
                             checkSumValue = 103;
                             startSymbol = codeA.StartSymbol;
                             symbolTable[codeA.StartSymbol] = codeA.Symbols[codeA.StartSymbol];
-                            var symbol = GetUniqueSymbol(originalData[0]);
+                            var symbol = GetUniqueSymbol(originalData[0], codeA.Symbols[originalData[0]]);
                             symbolTable[symbol] = codeA.Symbols[originalData[0]];
                             result.Append(symbol);
                             index++;
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (codeA.AllowedSymbols.IndexOf(originalData[index]) != -1)
                     {
-                        char symbol = GetUniqueSymbol(originalData[index]);
+                        char symbol = GetUniqueSymbol(originalData[index], codeA.Symbols[originalData[index]]);
                         result.Append(symbol);
                         symbolTable[symbol] = codeA.Symbols[originalData[index]];
                         symbolCode = codeA.Symbols[originalData[index]];
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Graphics
                         // stays as it is.
                         result.Append('\u00f4');
                         symbolTable['\u00f4'] = codeA.Symbols['\u00f4'];
-                        var symbol = GetUniqueSymbol(originalData[index]);
+                        var symbol = GetUniqueSymbol(originalData[index], codeB.Symbols[originalData[index]]);
                         result.Append(symbol);
                         symbolTable[symbol] = codeB.Symbols[originalData[index]];
                         symbolCode = codeA.Symbols['\u00f4'];
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (codeB.AllowedSymbols.IndexOf(originalData[index]) != -1)
                     {
-                        char symbol = GetUniqueSymbol(originalData[index]);
+                        char symbol = GetUniqueSymbol(originalData[index], codeB.Symbols[originalData[index]]);
                         result.Append(symbol);
                         symbolTable[symbol] = codeB.Symbols[originalData[index]];
                         symbolCode = codeB.Symbols[originalData[index]];
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Graphics
 
                         result.Append('\u00f4');
                         symbolTable['\u00f4'] = codeB.Symbols['\u00f4'];
-                        var symbol = GetUniqueSymbol(originalData[index]);
+                        var symbol = GetUniqueSymbol(originalData[index], codeA.Symbols[originalData[index]]);
                         result.Append(symbol);
                         symbolTable[symbol] = codeA.Symbols[originalData[index]];
                         symbolCode = codeB.Symbols['\u00f4'];
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Graphics
                         char.IsDigit(originalData[index + 1]))
                     {
                         var digitPair = (char)(((int)originalData[index] - 48) * 10 + ((int)originalData[index + 1]) - 48);
-                        char symbol = GetUniqueSymbol(digitPair);
+                        char symbol = GetUniqueSymbol(digitPair, codeC.Symbols[digitPair]);
                         symbolTable[symbol] = codeC.Symbols[digitPair];
                         result.Append(symbol);
                         index += 2;
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Graphics
             char checkSumSymbol = codeA.GetSymbolByValue(checkSumValue);
             // The check value is stored under a key that does not clash with data keys.
             // GetCheckSumSymbols uses the offset to find this key again.
-            var uniqueSymbol = GetUniqueSymbol((char) checkSumValue);
+            var uniqueSymbol = GetUniqueSymbol((char) checkSumValue, codeA.Symbols[checkSumSymbol]);
             checkSumOffset = uniqueSymbol - checkSumValue;
             symbolTable[uniqueSymbol] = codeA.Symbols[checkSumSymbol];
             stopSymbol = codeA.StopSymbol;
@@ -493,13 +493,15 @@ namespace Mivoza.Pdf.Graphics
         }
 
 		/// <summary>
-        /// Finds a symbol that is not yet used in the symbol table, starting from the specified symbol.
+        /// Finds a symbol that is not yet used in the symbol table, or already holds the given code,
+        /// starting from the specified symbol.
         /// </summary>
-        private char GetUniqueSymbol(char symbol)
+        private char GetUniqueSymbol(char symbol, BarcodeSymbol code)
         {
-            // Keys go up in steps of 256 until a free slot turns up. Keys therefore take the form
-            // value + k*256, and each data occurrence keeps its own table entry.
-            while (symbolTable.ContainsKey(symbol))
+            // Keys go up in steps of 256 until a free slot, or one holding the same code, turns up.
+            // Keys therefore take the form value + k*256, and a repeated character shares its key,
+            // so long data cannot use up the 256 keys of one value.
+            while (symbolTable.TryGetValue(symbol, out BarcodeSymbol used) && used != code)
             {
                 symbol += (char)256;
             }
