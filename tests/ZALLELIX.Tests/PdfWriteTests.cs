@@ -255,6 +255,16 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
+        public void MemoryStreamKeepsBytesWrittenPastItsSize()
+        {
+            // A stream of four bytes takes six more from position 2, then a seventh byte after them.
+            var stream = new PdfMemoryStream(4) { Position = 2 };
+            stream.Write(new byte[] { 1, 2, 3, 4, 5, 6 }, 0, 6);
+            stream.WriteByte(7);
+            Assert.Equal(new byte[] { 0, 0, 1, 2, 3, 4, 5, 6, 7 }, stream.Buffer);
+        }
+
+        [Fact]
         public void LoadedAttachmentKeepsItsStoredDates()
         {
             var document = new PdfFixedDocument();

@@ -116,6 +116,8 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override void Write(byte[] buffer, int offset, int count)
 		{
+			if (this.position + count > this.buffer.Length)
+				SetLength(this.position + count);
 			int bytesToCopy = (int)Math.Min(this.buffer.Length - this.position, (long)count);
 			if (bytesToCopy <= 0)
 				return;
@@ -128,8 +130,9 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public override void WriteByte(byte value)
 		{
-			if (this.position < this.buffer.Length)
-				this.buffer[this.position++] = value;
+			if (this.position >= this.buffer.Length)
+				SetLength(this.position + 1);
+			this.buffer[this.position++] = value;
 		}
 
 		/// <summary>
