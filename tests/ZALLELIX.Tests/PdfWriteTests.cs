@@ -265,6 +265,23 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
+        public void StoredEncodingDecodesTheFontThatNamesIt()
+        {
+            // A font whose /Encoding is /Custom, and a stored encoding of that name (ended by a plain '\n') mapping code 0x41 to 'B'.
+            var objects = new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Contents[4 0 R]/Resources<</Font<</F1 5 0 R>>>>>>",
+                "<</Length 31>>stream\nBT /F1 12 Tf 10 10 Td (A) Tj ET\nendstream", "<</Type/Font/Subtype/Type1/BaseFont/Helvetica/Encoding/Custom>>" };
+            var text = new System.Text.StringBuilder("%PDF-1.4\n");
+            var offsets = objects.Select((o, i) => { int at = text.Length; text.Append(i + 1 + " 0 obj" + o + "\nendobj\n"); return at; }).ToList();
+            text.Append("xref\n0 6\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
+            text.Append("trailer<</Size 6/Root 1 0 R>>\nstartxref\n" + text.ToString().IndexOf("xref") + "\n%%EOF");
+            var document = new PdfFixedDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(text.ToString())));
+            var extractor = new Mivoza.Pdf.Content.PdfContentExtractor(document.Pages[0]);
+            extractor.Encodings.Add(Mivoza.Pdf.Core.Encodings.PdfEncoding.CreateEncoding(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("/Custom\n\0A\0B"))));
+            Assert.Equal("B", extractor.ExtractText().Trim());
+        }
+
+        [Fact]
         public void LoadedAttachmentKeepsItsStoredDates()
         {
             var document = new PdfFixedDocument();

@@ -135,9 +135,9 @@ namespace Mivoza.Pdf.Core.Encodings
                 b = stream.ReadByte();
             }
 
-            // num - 1 leaves out the last byte read before the '\n'. The name is decoded with the
-            // shared WinAnsiEncoding.Instance encoding.
-            encoding.BaseEncodingName = WinAnsiEncoding.Instance.Decode(buffer, 0, num - 1);
+            // A '\r' before the '\n' is left out of the name. The name is decoded with the shared
+            // WinAnsiEncoding.Instance encoding.
+            encoding.BaseEncodingName = WinAnsiEncoding.Instance.Decode(buffer, 0, num > 0 && buffer[num - 1] == '\r' ? num - 1 : num);
 
             // read difference table
             int code = 0;
