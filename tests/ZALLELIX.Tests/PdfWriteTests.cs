@@ -282,6 +282,29 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
+        public void SvgGradientsReferencingOneTemplateKeepTheirOwnGeometry()
+        {
+            // Two 50-point squares: the left one's gradient runs right to left, the right one's keeps the default left to right; both take the stops of "t".
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='100' height='50'><defs>" +
+                "<linearGradient id='t'><stop offset='0' stop-color='red'/><stop offset='1' stop-color='blue'/></linearGradient>" +
+                "<linearGradient id='a' x1='1' x2='0' xlink:href='#t'/><linearGradient id='b' xlink:href='#t'/></defs>" +
+                "<rect x='0' y='0' width='50' height='50' fill='url(#a)'/><rect x='50' y='0' width='50' height='50' fill='url(#b)'/></svg>";
+            var drawing = new Mivoza.Pdf.Graphics.Svg.PdfSvgDrawing(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(svg)));
+            drawing.RenderSvgDrawing();
+            var document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawFormXObject(drawing, 0, 0, drawing.Width, drawing.Height);
+            var pdf = new MemoryStream();
+            document.Save(pdf);
+
+            string qdf = Path.GetTempFileName();
+            Run("qpdf", "--qdf --object-streams=disable", pdf.ToArray(), qdf);
+            string content = string.Join(" ", File.ReadAllText(qdf).Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+            File.Delete(qdf);
+            Assert.Contains("/Coords [ 50 0 0 50 ]", content);
+            Assert.Contains("/Coords [ 50 0 100 50 ]", content);
+        }
+
+        [Fact]
         public void LoadedAttachmentKeepsItsStoredDates()
         {
             var document = new PdfFixedDocument();

@@ -229,12 +229,13 @@ namespace Mivoza.Pdf.Pcl
                 XmlName hrefTag = new XmlName("xlink:href");
                 if (result.Attributes.ContainsKey(hrefTag))
                 {
-                    // The referencing gradient's geometry attributes are copied onto the node it
-                    // references, and that node is returned. Stops are taken from the end of the
-                    // chain, and the referenced node's attributes are changed in place.
+                    // The referencing gradient's geometry attributes are copied onto a copy of the
+                    // node it references, and that copy is returned. Stops are taken from the end
+                    // of the chain, and the referenced node itself is left as it is.
                     XmlNode node1 = FindGradient(result, hrefTag, visited);
                     if (node1 != null)
                     {
+                        node1 = new XmlNode(node1.Name) { Document = node1.Document, ParentNode = node1.ParentNode, ChildNodes = node1.ChildNodes, Attributes = new Dictionary<XmlName, string>(node1.Attributes) };
                         CopyAttributes(result, node1, new string[] {"gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
                     }
                     // If the href cannot be resolved, the result becomes null even though a
