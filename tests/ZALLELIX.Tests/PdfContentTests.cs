@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Operators;
 using Mivoza.Pdf.Redaction;
@@ -51,6 +52,23 @@ namespace ZALLELIX.Tests
         }
 
         static string Source([CallerFilePath] string file = "") => file;
+
+        /// <summary>A 200 x 100 page with the given content and resources; objects 5 on are the given ones.</summary>
+        static byte[] Written(string content, string resources, params string[] more)
+        {
+            var objects = new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]/Resources" + resources + "/Contents 4 0 R>>",
+                "<</Length " + content.Length + ">>stream\n" + content + "\nendstream" }.Concat(more).ToArray();
+            var pdf = new StringBuilder("%PDF-1.4\n");
+            var offsets = objects.Select((o, i) => { int at = pdf.Length; pdf.Append(i + 1 + " 0 obj" + o + "\nendobj\n"); return at; }).ToList();
+            pdf.Append("xref\n0 " + (objects.Length + 1) + "\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
+            pdf.Append("trailer<</Size " + (objects.Length + 1) + "/Root 1 0 R>>\nstartxref\n" + pdf.ToString().IndexOf("xref") + "\n%%EOF");
+            return Encoding.ASCII.GetBytes(pdf.ToString());
+        }
+
+        /// <summary>A 2 x 1 image XObject with the given entries and hex-coded samples.</summary>
+        static string Image(string entries, string hex) =>
+            "<</Type/XObject/Subtype/Image/Width 2/Height 1" + entries + "/Filter/ASCIIHexDecode/Length " + (hex.Length + 1) + ">>stream\n" + hex + ">\nendstream";
 
         static PdfContentStreamOperatorCollection Operators(PdfPage page) => new PdfContentExtractor(page).ExtractContentStreamOperators();
 
@@ -143,6 +161,28 @@ namespace ZALLELIX.Tests
 
                 Assert.Contains(operators.OfType<PdfSetFillColorSpaceOperator>(), o => o.ColorSpaceID.Value == "/Pattern");
                 Assert.Equal("/P1", operators.OfType<PdfSetFillColorNOperator>().Single().PatternID.Value);
+            }
+        }
+
+        [Fact]
+        public void ColourTransformsKeepAnImagesSoftMaskAndStencilMask()
+        {
+            string masks = "/BitsPerComponent 8/SMask 7 0 R/Mask 8 0 R";
+            byte[] pdf = Written("q 100 0 0 50 0 0 cm /Im0 Do Q q 100 0 0 50 100 0 cm /Im1 Do Q", "<</XObject<</Im0 5 0 R/Im1 6 0 R>>>>",
+                Image("/ColorSpace/DeviceCMYK" + masks, "ff000000000000ff"), Image("/ColorSpace/DeviceRGB" + masks, "ff00000000ff"),
+                Image("/ColorSpace/DeviceGray/BitsPerComponent 8", "ff80"), Image("/ImageMask true/BitsPerComponent 1", "40"));
+
+            foreach (PdfPageTransform transform in new PdfPageTransform[] { new PdfConvertToCmykTransform(), new PdfConvertToGrayTransform(), new PdfConvertToRgbTransform() })
+            {
+                var document = new PdfFixedDocument(new MemoryStream(pdf));
+                new PdfPageTransformer(document.Pages[0]).ApplyTransform(transform);
+                var resources = (PdfCosDictionary)Reload(document).Pages[0].CosDictionary["/Resources"];
+                var images = new[] { "/Im0", "/Im1" }.Select(name => (PdfCosStream)((PdfCosDictionary)resources["/XObject"])[name]).ToList();
+
+                // Each transform turns one or both images into its own space; masks stay with them.
+                Assert.Single(images.Select(image => image["/ColorSpace"].ToString()).Distinct());
+                Assert.All(images, image => Assert.IsType<PdfCosStream>(image["/SMask"]));
+                Assert.All(images, image => Assert.IsType<PdfCosStream>(image["/Mask"]));
             }
         }
 

@@ -469,8 +469,10 @@ namespace Mivoza.Pdf.Transforms
 
 				img = WriteRawData(visImg, compress);
 
-				// The mask is carried over to the new stream, which is built from scratch.
+				// The soft mask and a stencil mask are carried over to the new stream, which is
+				// built from scratch; a colour key Mask array holds ranges of the old samples.
 				img[PdfNames.SMask] = mask;
+				img[PdfNames.Mask] = visImg.CosStream[PdfNames.Mask] as PdfCosStream;
 			}
 
 			if (mask != null)

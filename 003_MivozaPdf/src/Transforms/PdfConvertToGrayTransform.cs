@@ -470,6 +470,11 @@ namespace Mivoza.Pdf.Transforms
 			grayImage[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 			grayImage[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
+			// The soft mask and a stencil mask stay with the image; a colour key Mask array holds
+			// ranges of the old samples, and Decode is already applied to the decoded samples.
+			grayImage[PdfNames.SMask] = pdfImage.CosStream[PdfNames.SMask];
+			grayImage[PdfNames.Mask] = pdfImage.CosStream[PdfNames.Mask] as PdfCosStream;
+
 			if(isXObject)
 			{
 				grayImage[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -433,6 +433,10 @@ namespace Mivoza.Pdf.Transforms
 			imageStream[PdfNames.Height] = new PdfCosNumber(visualImage.Height);
 			imageStream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
 			imageStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+			// The soft mask and a stencil mask stay with the image; a colour key Mask array holds
+			// ranges of the old samples, and Decode is already applied to the decoded samples.
+			imageStream[PdfNames.SMask] = visualImage.CosStream[PdfNames.SMask];
+			imageStream[PdfNames.Mask] = visualImage.CosStream[PdfNames.Mask] as PdfCosStream;
 
 			if (compress == true)
 			{
