@@ -187,6 +187,31 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
+        public void CmykTransformConvertsImagesOfOtherDepths()
+        {
+            // Red then blue: an inline image of 4 bits per component, an image XObject of 16.
+            byte[] pdf = Written("q 100 0 0 50 0 0 cm BI /W 2 /H 1 /CS /RGB /BPC 4 /F /AHx ID f0000f> EI Q q 100 0 0 50 100 0 cm /Im0 Do Q",
+                "<</XObject<</Im0 5 0 R>>>>", Image("/ColorSpace/DeviceRGB/BitsPerComponent 16", "ffff0000000000000000ffff"));
+            var document = new PdfFixedDocument(new MemoryStream(pdf));
+            new PdfPageTransformer(document.Pages[0]).ApplyTransform(new PdfConvertToCmykTransform());
+            var stream = new MemoryStream();
+            document.Save(stream);
+
+            string target = Path.GetTempFileName();
+            PdfWriteTests.Run("pdftoppm", "-r 72 -singlefile", stream.ToArray(), target);
+            var ppm = File.ReadAllBytes(target + ".ppm");
+            File.Delete(target);
+            File.Delete(target + ".ppm");
+            // Pixels (x, 75) of the 200 x 100 page, drawn from the image halves at x 0-50, 50-100, 100-150 and 150-200.
+            foreach (int x in new[] { 25, 75, 125, 175 })
+            {
+                var rgb = ppm.Skip(ppm.Length - 3 * 200 * 100 + 3 * (200 * 75 + x)).Take(3).ToArray();
+                bool red = x % 100 < 50;
+                Assert.True(red ? rgb[0] > 200 && rgb[2] < 80 : rgb[2] > 120 && rgb[0] < 80, x + ": " + string.Join(" ", rgb));
+            }
+        }
+
+        [Fact]
         public void UnderlinedTextDrawnWithAPenOnlyGetsItsLine()
         {
             var document = new PdfFixedDocument();

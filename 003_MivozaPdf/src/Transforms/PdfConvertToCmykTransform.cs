@@ -369,9 +369,10 @@ namespace Mivoza.Pdf.Transforms
 
 					imgData.ImageData = (newImg.DecodedStream as PdfBlockStream).ToArray();
 
-					// The inline dictionary takes the color space produced by recoloring, so the
-					// rewritten bytes and the declared space agree.
+					// The inline dictionary takes the color space and depth produced by recoloring,
+					// so the rewritten bytes and the declared space agree.
 					imgData.ImageDictionary[PdfNames.ColorSpace] = newImg[PdfNames.ColorSpace];
+					imgData.ImageDictionary[PdfNames.BitsPerComponent] = newImg[PdfNames.BitsPerComponent];
 				}
 			}
 			else if (input.Type == PdfContentStreamOperatorType.DisplayXObject)
@@ -492,55 +493,59 @@ namespace Mivoza.Pdf.Transforms
 
 		PdfCosStream WriteRawData(PdfVisualImage img, bool compress)
 		{
-			// The same buffer holds both one input pixel and the four output bytes. It must
-			// therefore be at least max(componentsCount, 4) bytes long.
+			// The buffer holds the four output bytes of one pixel.
 			byte[] buffer = workBuffer;
 
 			PdfBlockStream stream = new PdfBlockStream();
 
 			int componentsCount = img.ColorSpace.ColorComponentCount;
 
-			// Only 8-bit samples are converted. For any other depth the new image gets its
-			// dictionary but an empty data stream.
-			if (img.BitsPerComponent == 8)
+			// Samples of 1, 2, 4, 8 and 16 bits are converted. For any other depth the new image
+			// gets its dictionary but an empty data stream.
+			if (img.BitsPerComponent == 8 || img.BitsPerComponent == 1 || img.BitsPerComponent == 2 || img.BitsPerComponent == 4 || img.BitsPerComponent == 16)
 			{
 				double[] colorComponents = new double[componentsCount];
 				double[] cmyk = new double[4];
+				int maxValue = (1 << img.BitsPerComponent) - 1;
+				byte[] row = new byte[(img.Width * componentsCount * img.BitsPerComponent + 7) / 8];
 
-				// One pixel is read per pass. A trailing partial pixel ends the loop and is
-				// dropped.
-				while (img.ImageStream.Read(workBuffer, 0, componentsCount) == componentsCount)
+				// One row is read per pass and its pixels are converted one at a time. A trailing
+				// partial row ends the loop and is dropped.
+				for (int y = 0; y < img.Height && img.ImageStream.Read(row, 0, row.Length) == row.Length; y++)
 				{
-					for (int i = 0; i < componentsCount; i++)
+					for (int x = 0; x < img.Width; x++)
 					{
-						colorComponents[i] = buffer[i] / 255.0;
-					}
-
-					img.ColorSpace.ToDeviceColor(colorComponents, 0, m_colorUtilBuffer, 0);
-
-					if (img.ColorSpace.ColorSpaceType == PdfColorSpaceType.Rgb)
-					{
-						PdfColorUtility.RgbToCmyk(m_colorUtilBuffer[0], m_colorUtilBuffer[1], m_colorUtilBuffer[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
-					}
-					else if (img.ColorSpace.ColorSpaceType == PdfColorSpaceType.Cmyk)
-					{
-						for (int i = 0; i < cmyk.Length; i++)
+						for (int i = 0; i < componentsCount; i++)
 						{
-							cmyk[i] = m_colorUtilBuffer[i];
+							colorComponents[i] = PdfConvertToRgbTransform.ReadSample(row, (x * componentsCount + i) * img.BitsPerComponent, img.BitsPerComponent) / (double)maxValue;
 						}
-					}
-					else if (img.ColorSpace.ColorSpaceType == PdfColorSpaceType.Gray)
-					{
-						cmyk[0] = cmyk[1] = cmyk[2] = 0;
-						cmyk[3] = 1 - m_colorUtilBuffer[0];
-					}
 
-					buffer[0] = (byte)((cmyk[0] * 255) + 0.5);
-					buffer[1] = (byte)((cmyk[1] * 255) + 0.5);
-					buffer[2] = (byte)((cmyk[2] * 255) + 0.5);
-					buffer[3] = (byte)((cmyk[3] * 255) + 0.5);
+						img.ColorSpace.ToDeviceColor(colorComponents, 0, m_colorUtilBuffer, 0);
 
-					stream.Write(buffer, 0, 4);
+						if (img.ColorSpace.ColorSpaceType == PdfColorSpaceType.Rgb)
+						{
+							PdfColorUtility.RgbToCmyk(m_colorUtilBuffer[0], m_colorUtilBuffer[1], m_colorUtilBuffer[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+						}
+						else if (img.ColorSpace.ColorSpaceType == PdfColorSpaceType.Cmyk)
+						{
+							for (int i = 0; i < cmyk.Length; i++)
+							{
+								cmyk[i] = m_colorUtilBuffer[i];
+							}
+						}
+						else if (img.ColorSpace.ColorSpaceType == PdfColorSpaceType.Gray)
+						{
+							cmyk[0] = cmyk[1] = cmyk[2] = 0;
+							cmyk[3] = 1 - m_colorUtilBuffer[0];
+						}
+
+						buffer[0] = (byte)((cmyk[0] * 255) + 0.5);
+						buffer[1] = (byte)((cmyk[1] * 255) + 0.5);
+						buffer[2] = (byte)((cmyk[2] * 255) + 0.5);
+						buffer[3] = (byte)((cmyk[3] * 255) + 0.5);
+
+						stream.Write(buffer, 0, 4);
+					}
 				}
 			}
 
