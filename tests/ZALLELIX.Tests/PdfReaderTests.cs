@@ -204,11 +204,16 @@ namespace ZALLELIX.Tests
         [Fact]
         public void PageWithOneContentsStreamSavesItsGraphicsWhenLoadedWithoutGraphics()
         {
-            var pdf = Qpdf(Write("Single stream"), "--coalesce-contents");
-            var document = new PdfFixedDocument(new MemoryStream(pdf), new PdfDocumentFeatures());
-            document.BeginSave(new MemoryStream());
+            // A document loaded with a feature set is saved as an update appended to its own stream.
+            MemoryStream Growable(byte[] pdf) { var stream = new MemoryStream(); stream.Write(pdf); stream.Position = 0; return stream; }
+            var file = Growable(Qpdf(Write("Single stream"), "--coalesce-contents"));
+            var document = new PdfFixedDocument(file, new PdfDocumentFeatures());
+            document.BeginSave(file);
 
             Assert.Null(Record.Exception(() => document.Pages[0].SaveGraphics()));
+            document.EndSave();
+            Assert.Equal(new[] { "Single stream" }, Texts(file.ToArray()));
+            Qpdf(file.ToArray(), "--check");
         }
 
         /// <summary>A file of the given objects, numbered from 1, the first being the catalog.</summary>

@@ -347,6 +347,7 @@ namespace Mivoza.Pdf.Pcl
                     cosObject = new PdfCosDictionaryContainer(d);
                     (cosObject as PdfCosDictionaryContainer).ObjectNumber = objectNumber;
                     (cosObject as PdfCosDictionaryContainer).OriginalObjectNumber = objectNumber;
+                    (cosObject as PdfCosDictionaryContainer).PresetNumber = objectNumber;
                     break;
                 case TokenType.Identifier:
                     cosObject = PdfNames.GetMatchingName("/" + PdfStringEncoding.ANSI.ConvertToString(buffer, 0, len));
@@ -598,6 +599,7 @@ namespace Mivoza.Pdf.Pcl
 
                 containerDict.ObjectNumber = left;
                 containerDict.OriginalObjectNumber = left;
+                containerDict.PresetNumber = left;
                 containerDict.GenerationNumber = right;
 
                 cosObject = containerDict;

@@ -750,6 +750,7 @@ namespace Mivoza.Pdf.Pcl
 			catalog = new CatalogDictionary(root);
 			catalog.ObjectNumber = root.ObjectNumber;
 			catalog.OriginalObjectNumber = root.ObjectNumber;
+			catalog.PresetNumber = root.ObjectNumber;
 
 			// decoded cross-reference table
 			xrefEntries[root.ObjectNumber].ParsedObject = catalog;
@@ -872,6 +873,7 @@ namespace Mivoza.Pdf.Pcl
 				pages = new PdfCosDictionaryContainer(pagesObject as PdfCosDictionary);
 				pages.ObjectNumber = pagesRef.Number;
 				pages.OriginalObjectNumber = pagesRef.Number;
+				pages.PresetNumber = pagesRef.Number;
 			}
 			else
 			{
@@ -1030,6 +1032,7 @@ namespace Mivoza.Pdf.Pcl
 							{
 								var oc = o as PdfCosDictionaryContainer;
 								oc.ObjectNumber = 0;
+								oc.PresetNumber = 0;
 								oc.IsModified = true;
 							}
 						}
@@ -1940,6 +1943,7 @@ namespace Mivoza.Pdf.Pcl
 										var cosDictContainer = new PdfCosDictionaryContainer(cosDict);
 										cosDictContainer.ObjectNumber = key;
 										cosDictContainer.OriginalObjectNumber = key;
+										cosDictContainer.PresetNumber = key;
 
 										xrefEntries[key].ParsedObject = cosDictContainer;
 										value = cosDictContainer;

@@ -136,7 +136,8 @@ namespace Mivoza.Pdf.Core.Cos
 				this.setObjectNumberContextID = saveContext.SaveId;
 
 				// When the context flag is set, a nonzero preset number is kept and the counter
-				// does not advance; zero means no preset.
+				// does not advance; zero means no preset. The parser presets each object it reads
+				// to its number in the file, so an incremental update keeps the file's numbers.
 				if (!saveContext.IncrementalUpdate)
 				{
 					this.number = objectNumber;
