@@ -431,6 +431,19 @@ namespace Mivoza.Pdf
 			if (ContentStreamContainer != null)
 			{
 			    PdfCosArray pageContents = ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+				// A page loaded without graphics keeps a single Contents stream (or its reference)
+				// as the file had it; it becomes the first entry of an array set as Contents, so
+				// the layer can follow it.
+				if (pageContents == null)
+				{
+					pageContents = new PdfCosArray();
+					PdfCosObject singleContents = ContentStreamContainer[PdfNames.Contents];
+					if (singleContents != null)
+					{
+						pageContents.Add(singleContents);
+					}
+					ContentStreamContainer[PdfNames.Contents] = pageContents;
+				}
 					
 				for (int i = 0; i < pageContents.Length; i++)
 				{

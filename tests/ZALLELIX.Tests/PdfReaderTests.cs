@@ -9,6 +9,7 @@ using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.OptionalContent;
 using Mivoza.Pdf.Portfolios;
@@ -202,7 +203,7 @@ namespace ZALLELIX.Tests
         }
 
         [Fact]
-        public void PageWithOneContentsStreamSavesItsGraphicsWhenLoadedWithoutGraphics()
+        public void PageWithOneContentsStreamSavesAndFlattensWhenLoadedWithoutGraphics()
         {
             // A document loaded with a feature set is saved as an update appended to its own stream.
             MemoryStream Growable(byte[] pdf) { var stream = new MemoryStream(); stream.Write(pdf); stream.Position = 0; return stream; }
@@ -214,6 +215,29 @@ namespace ZALLELIX.Tests
             document.EndSave();
             Assert.Equal(new[] { "Single stream" }, Texts(file.ToArray()));
             Qpdf(file.ToArray(), "--check");
+
+            var form = new PdfFixedDocument();
+            var page = form.Pages.Add();
+            page.Graphics.DrawString("Page text", new PdfStandardFont(PdfStandardFontFace.Helvetica, 14), new PdfBrush(PdfRgbColor.Black), 50, 300);
+            var field = new PdfTextBoxField("name");
+            page.Fields.Add(field);
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 100, 200, 30);
+            field.Text = "Filled Value";
+            var saved = new MemoryStream();
+            form.Save(saved);
+            var coalesced = Qpdf(saved.ToArray(), "--coalesce-contents");
+            foreach (Action<PdfForm> flatten in new Action<PdfForm>[] { f => f.FlattenFields() })
+            {
+                file = Growable(coalesced);
+                document = new PdfFixedDocument(file, new PdfDocumentFeatures { EnableDocumentFormFields = true, EnablePageAnnotations = true });
+                flatten(document.Form);
+                document.Save(file);
+
+                Qpdf(file.ToArray(), "--check");
+                var text = PdfWriteTests.Run("pdftotext", "", file.ToArray());
+                Assert.Contains("Page text", text);
+                Assert.Contains("Filled Value", text);
+            }
         }
 
         /// <summary>A file of the given objects, numbered from 1, the first being the catalog.</summary>
