@@ -226,7 +226,7 @@ namespace ZALLELIX.Tests
             var saved = new MemoryStream();
             form.Save(saved);
             var coalesced = Qpdf(saved.ToArray(), "--coalesce-contents");
-            foreach (Action<PdfForm> flatten in new Action<PdfForm>[] { f => f.FlattenFields() })
+            foreach (Action<PdfForm> flatten in new Action<PdfForm>[] { f => f.FlattenFields(), f => f.FlattenField(f.Fields["name"]) })
             {
                 file = Growable(coalesced);
                 document = new PdfFixedDocument(file, new PdfDocumentFeatures { EnableDocumentFormFields = true, EnablePageAnnotations = true });

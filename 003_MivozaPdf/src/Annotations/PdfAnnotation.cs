@@ -664,12 +664,13 @@ namespace Mivoza.Pdf.Annotations
 		{
 			PdfCosStream stream = null;
 			bool isNewStream = true;
-			// Assumes the annotation has a page and only streams in its Contents; a single-stream
-			// or absent Contents is turned into an array, and a detached annotation fails here.
+			// Assumes the annotation has a page; a single stream (or its reference, as a page loaded
+			// without graphics keeps it) or absent Contents is turned into an array, and a detached
+			// annotation fails here.
 			PdfCosArray contents = this.Page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			if (contents == null)
 			{
-				PdfCosStream singleStream = this.Page.ContentStreamContainer[PdfNames.Contents] as PdfCosStream;
+				PdfCosObject singleStream = this.Page.ContentStreamContainer[PdfNames.Contents];
 				contents = new PdfCosArray(new double[0]);
 				if (singleStream != null)
 				{
@@ -683,7 +684,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosStream cosStream = contents[i] as PdfCosStream;
 				// The page stream tagged AnnotationsLayer is reused so repeated flattening appends
 				// to one shared layer; with several tags, the last one wins.
-				if (cosStream.GetEntryAsString("/XFSPDF:Type", string.Empty) == "/AnnotationsLayer")
+				if (cosStream != null && cosStream.GetEntryAsString("/XFSPDF:Type", string.Empty) == "/AnnotationsLayer")
 				{
 					stream = cosStream;
 					isNewStream = false; 
