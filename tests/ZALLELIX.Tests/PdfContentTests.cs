@@ -59,11 +59,7 @@ namespace ZALLELIX.Tests
             var objects = new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>",
                 "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]/Resources" + resources + "/Contents 4 0 R>>",
                 "<</Length " + content.Length + ">>stream\n" + content + "\nendstream" }.Concat(more).ToArray();
-            var pdf = new StringBuilder("%PDF-1.4\n");
-            var offsets = objects.Select((o, i) => { int at = pdf.Length; pdf.Append(i + 1 + " 0 obj" + o + "\nendobj\n"); return at; }).ToList();
-            pdf.Append("xref\n0 " + (objects.Length + 1) + "\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
-            pdf.Append("trailer<</Size " + (objects.Length + 1) + "/Root 1 0 R>>\nstartxref\n" + pdf.ToString().IndexOf("xref") + "\n%%EOF");
-            return Encoding.ASCII.GetBytes(pdf.ToString());
+            return PdfReaderTests.Objects(objects);
         }
 
         /// <summary>A 2 x 1 image XObject with the given entries and hex-coded samples.</summary>

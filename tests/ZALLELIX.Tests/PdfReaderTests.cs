@@ -241,7 +241,7 @@ namespace ZALLELIX.Tests
         }
 
         /// <summary>A file of the given objects, numbered from 1, the first being the catalog.</summary>
-        static byte[] Objects(params string[] objects)
+        internal static byte[] Objects(params string[] objects)
         {
             var pdf = new StringBuilder("%PDF-1.4\n");
             var xref = new StringBuilder($"xref\n0 {objects.Length + 1}\n0000000000 65535 f \n");

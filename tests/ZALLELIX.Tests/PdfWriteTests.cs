@@ -271,11 +271,7 @@ namespace ZALLELIX.Tests
             var objects = new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>",
                 "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Contents[4 0 R]/Resources<</Font<</F1 5 0 R>>>>>>",
                 "<</Length 31>>stream\nBT /F1 12 Tf 10 10 Td (A) Tj ET\nendstream", "<</Type/Font/Subtype/Type1/BaseFont/Helvetica/Encoding/Custom>>" };
-            var text = new System.Text.StringBuilder("%PDF-1.4\n");
-            var offsets = objects.Select((o, i) => { int at = text.Length; text.Append(i + 1 + " 0 obj" + o + "\nendobj\n"); return at; }).ToList();
-            text.Append("xref\n0 6\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
-            text.Append("trailer<</Size 6/Root 1 0 R>>\nstartxref\n" + text.ToString().IndexOf("xref") + "\n%%EOF");
-            var document = new PdfFixedDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(text.ToString())));
+            var document = new PdfFixedDocument(new MemoryStream(PdfReaderTests.Objects(objects)));
             var extractor = new Mivoza.Pdf.Content.PdfContentExtractor(document.Pages[0]);
             extractor.Encodings.Add(Mivoza.Pdf.Core.Encodings.PdfEncoding.CreateEncoding(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("/Custom\n\0A\0B"))));
             Assert.Equal("B", extractor.ExtractText().Trim());
@@ -348,11 +344,7 @@ namespace ZALLELIX.Tests
             var objects = new[] { "<</Type/Catalog/Pages 2 0 R/AcroForm<</Fields[4 0 R]>>>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>",
                 "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Annots[4 0 R]>>",
                 "<</Type/Annot/Subtype/Widget/FT/Tx/T(name)/Ff 4096/Rect[10 10 64 110]/P 3 0 R/DA(/F1 12 Tf 0 g)/DR<</Font<</F1 5 0 R>>>>>>", font };
-            var text = new System.Text.StringBuilder("%PDF-1.4\n");
-            var offsets = objects.Select((o, i) => { int at = text.Length; text.Append(i + 1 + " 0 obj" + o + "\nendobj\n"); return at; }).ToList();
-            text.Append("xref\n0 6\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
-            text.Append("trailer<</Size 6/Root 1 0 R>>\nstartxref\n" + text.ToString().IndexOf("xref") + "\n%%EOF");
-            var document = new PdfFixedDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(text.ToString())));
+            var document = new PdfFixedDocument(new MemoryStream(PdfReaderTests.Objects(objects)));
             ((PdfTextBoxField)document.Form.Fields["name"]).Text = "가나 다라 마바";
             var pdf = new MemoryStream();
             document.Save(pdf);
